@@ -1,0 +1,45 @@
+using Elmetor.Ops.CommandValidators;
+using Elmetor.PosCore.Common;
+using Elmetor.PosCore.Common.Interfaces;
+using Elmetor.PosCore.DataStore;
+using Elmetor.PosCore.DataStore.DbRecords;
+using Elmetor.Ops.Void;
+using Elmetor.PosCore.Common.Classes;
+using Elmetor.PosCore.Posting;
+using Elmetor.PosCore.Printing;
+using Elmetor.ServiceInterface.DataStoreServiceInterface;
+using Elmetor.PosCore.Common.Extensibility;
+using Elmetor.PosCore.Extensibility.Payment;
+using Elmetor.PosCore.Extensibility.Ops;
+using Elmetor.PosCore.ExternalMedia;
+using Elmetor.PosCore.ExternalMedia.StoredValue;
+using Elmetor.Ops.OpsText;
+using Elmetor.PosCore.Extensibility.Logging;
+
+namespace Elmetor.Ops.CommandHandlers
+{
+    /*
+     * Derived from CancelOrder
+     * Command Class:			    CommandClasses.CancelOrderNoPrompt
+	 * Command Handler Class:       CommandHandlers.CancelOrderNoPrompt
+     * Database Table:              none
+     * Database Set Procedure:      none
+     * Database Read Procedure:     none
+	 */
+
+    class CancelOrderNoPrompt : CancelOrder
+    {
+        /// <summary>
+        /// Cancels without prompts or sign-out and always takes the full void path. The flags must
+        /// be set before base.RunCommand reads them.
+        /// </summary>
+        protected override CommandResult RunCommand()
+        {          
+            SetNoPrompt(true);
+            SetSignOut(false);
+            SetUnseatGuest(true);
+
+            return base.RunCommand();
+        }
+    }
+}

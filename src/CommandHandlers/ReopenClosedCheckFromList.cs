@@ -1,0 +1,13 @@
+namespace Elmetor.Ops.CommandHandlers
+{
+  internal class ReopenClosedCheckFromList : ReopenClosedCheck
+  {
+    /// <summary>
+    /// Only the source of the closed check differs; the reopen flow is inherited.
+    /// </summary>
+    protected override PosCore.Common.CommandResult GetClosedCheck()
+    {
+      return GetClosedCheckFromList();
+    }
+  }
+}

@@ -1,0 +1,19 @@
+namespace Elmetor.Ops.CommandHandlers
+{
+    /// <summary>
+    ///   This class handles the Tax Exempt Current command.
+    /// </summary>
+    class TaxExemptItemAll : TaxExemptAll
+    {
+        /// <summary>
+        /// Acts on the selected item and falls back to the check when none is selected.
+        /// </summary>
+        protected override bool IsCheckOperation
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Elmetor.Ops.CashManagement;
+using Elmetor.Ops.OpsText;
+
+namespace Elmetor.Ops.CommandHandlers
+{
+  /// <summary>
+  /// Safe-to-server-bank transfer; the destination is a server-bank receptacle.
+  /// </summary>
+  internal class TransferFromSafeToServerBank : SafeTransferHandler
+  {
+    protected override BaseReceptacle SetDestinationReceptacle()
+    {
+      return (BaseReceptacle) new ServerBankReceptacle(this.OP, ETitlesIds.SafeTitle);
+    }
+  }
+}

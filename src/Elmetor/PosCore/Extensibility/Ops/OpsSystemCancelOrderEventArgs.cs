@@ -1,0 +1,28 @@
+using Elmetor.PosCore.Extensibility;
+namespace Elmetor.PosCore.Extensibility.Ops {
+    [APIIgnoreClass()]
+    public class OpsSystemCancelOrderEventArgs : OpsVoidCheckEventArgsBase {
+        public OpsCheckHeader CheckHeader;
+        public ArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem, CheckDetailItem, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> CheckDetail;
+        /// <summary>
+        /// Starts as the final event. SetPreviewEvent switches the same instance to the preview
+        /// type.
+        /// </summary>
+        public OpsSystemCancelOrderEventArgs() : 
+                base(OpsEventType.SystemCancelOrder, false) {
+        }
+        public override string EventName {
+            get {
+                return "System Cancel Order";
+            }
+        }
+        public override void SetEvent() {
+            this.EventType = OpsEventType.SystemCancelOrder;
+        }
+        public override void SetPreviewEvent() {
+            // The preview type is kept apart from SystemCancelOrder so handlers can tell a preview
+            // from the final cancel.
+            this.EventType = OpsEventType.SystemCancelOrderPreview;
+        }
+    }
+}

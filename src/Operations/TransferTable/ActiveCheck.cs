@@ -1,0 +1,69 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Windows.Controls;
+using Elmetor.Ops.Framework.TemplateManager;
+using System.Resources;
+using Elmetor.Ops;
+using Elmetor.Ops.CensusCache;
+using Elmetor.Ops.HardKeys;
+using Elmetor.Ops.Devices.ElectronicPaymentDevice;
+using Elmetor.Common.SystemLogger;
+using Elmetor.Ops.Devices.ElectronicPaymentDevice.CharmsGoMobile;
+using Elmetor.Ops.SignAndPay;
+using Elmetor.POSSCO.FMC.FMCAppLib;
+using Elmetor.OPS.Check;
+using Elmetor.Ops.Tab;
+using Elmetor.Ops.Devices.PaymentDevice;
+using Elmetor.Ops.BaseClasses;
+using Elmetor.Ops.HardKeys.Translation;
+
+namespace Elmetor.Ops.Operations.TransferTable
+{
+    /// <summary>
+    /// Selectable row wrapping a check summary. IsSelected and InRvc are nullable so a checkbox
+    /// binding can show an unset state. Each setter raises PropertyChanged with the property name,
+    /// which must match the binding path.
+    /// </summary>
+    class ActiveCheck : INotifyPropertyChanged
+    {
+        Boolean? m_IsSelected;
+        CheckSummaryData m_CheckSummary;
+        Boolean? m_InRvc;
+        OpsProcessor m_op;
+        public ActiveCheck(OpsProcessor op)
+        {
+            m_op = op;
+        }
+        public override string ToString()
+        {
+            return TransferTableUtil.CheckToString(m_CheckSummary, m_op);
+        }
+        public Boolean? IsSelected
+        {
+            get { return m_IsSelected; }
+            set { m_IsSelected = value; OnPropertyChanged("IsSelected"); }
+        }
+        public CheckSummaryData CheckSummary
+        {
+            get { return m_CheckSummary; }
+            set { m_CheckSummary = value; OnPropertyChanged("CheckSummary"); }
+        }
+
+        public Boolean? InRvc
+        {
+            get { return m_InRvc; }
+            set { m_InRvc = value; OnPropertyChanged("InRvc"); }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(String name)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(name));
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Elmetor.PosCore.Extensibility.SIM;
+
+namespace Elmetor.Ops.SIM.SystemVariables
+{
+	internal class AddXfer_Grp_To : OpsSystemVariable
+	{
+		internal override value_type Value
+		{
+			get
+			{
+				// Read-only. The value comes straight from OP, with no state check.
+				return new value_type(OP.AddXferGroupTo);
+			}
+		}
+	}
+}

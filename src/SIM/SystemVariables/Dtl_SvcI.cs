@@ -1,0 +1,34 @@
+using Elmetor.PosCore.DataStore.DbRecords;
+using Elmetor.PosCore.Extensibility.SIM;
+
+namespace Elmetor.Ops.SIM.SystemVariables
+{
+    /// <summary>
+    /// Service charge itemizer index taken from the menu item class, or 0 when the line is not a
+    /// menu item or has no class.
+    /// </summary>
+    class Dtl_SvcI : OpsDtlSystemVariable
+    {
+        internal override value_type this[int index]
+        {
+            get
+            {
+                long dtlSVcI = 0;
+
+                if (GetDetailValue(index))
+                {
+                    if (checkDetailItem is DbMenuItemDetail)
+                    {
+                        DbMenuItemClass mic = GetMenuItemClass();
+
+                        if (mic != null)
+                        {
+                            dtlSVcI = mic.SvcChgItmzrIndex;
+                        }
+                    }
+                }
+                return new value_type((decimal)dtlSVcI);
+            }
+        }
+    }
+}

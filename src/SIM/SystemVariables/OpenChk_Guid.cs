@@ -1,0 +1,24 @@
+using System;
+using Elmetor.PosCore.Extensibility.SIM;
+
+// used by SimCode
+namespace Elmetor.Ops.SIM.SystemVariables
+{
+    /// <summary>
+    /// System variable for order key (Guid) of check openning by this terminal. Valid for all SIM.
+    /// </summary>
+    class OpenChk_Guid : OpsOpenChkSystemVariable
+    {
+        #region Public Properties
+        internal override value_type this[int index]
+        {
+            get
+            {
+                // Returns the Guid of the check summary at the 1-based index. Range checking
+                // happens in GetItem.
+                return new value_type(GetItem(index).Guid);
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,20 @@
+using Elmetor.PosCore.Extensibility.SIM;
+
+namespace Elmetor.Ops.SIM.SystemVariables
+{
+    internal class WSType : OpsSystemVariable
+    {
+        internal override value_type Value
+        {
+            get
+            {
+                // Enum cast to its integer code; 0 when no workstation definition is loaded.
+                if (OP.TransactionState != null && OP.TransactionState.UwsDef != null)
+                {
+                    return new value_type((int)OP.TransactionState.UwsDef.WkstaType);
+                }
+                return new value_type(0);
+            }
+        }
+    }
+}

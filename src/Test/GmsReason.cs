@@ -1,0 +1,9 @@
+namespace Elmetor.Ops.Test
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class GMSReason
+    {
+    }
+}
