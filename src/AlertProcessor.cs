@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Extensibility.Networking;
 using Elmetor.PosCore.Printing;
 using System.Linq;
 

@@ -1,4 +1,3 @@
-using Elmetor.Lib.Sys.Types;
 
 namespace Elmetor.Ops
 {

@@ -1,33 +1,14 @@
-using Elmetor.Customer;
-using Elmetor.Customer.Txn;
-using Elmetor.Employee;
 using Elmetor.LES.MWS.Utils;
 using Elmetor.LES.TerminalActions;
-using Elmetor.PaymentProcessing;
 using Elmetor.Portability.Independent;
 using Elmetor.PosCore;
-using Elmetor.PosCore.Authentications.Dto;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Day;
-using Elmetor.PosCore.Definitions;
-using Elmetor.PosCore.EclipseDefsWrapper;
 using Elmetor.PosCore.GuestProfile;
-using Elmetor.PosCore.HighAvail;
-using Elmetor.PosCore.InternetDef;
-using Elmetor.PosCore.MenuItems;
-using Elmetor.PosCore.MenuItemSelections;
-using Elmetor.PosCore.Reports;
-using Elmetor.PosCore.Security;
-using Elmetor.PosCore.Txn;
-using Elmetor.PosCore.Txn.TxnMessageConversion;
-using Elmetor.PosCore.Variable;
-using Elmetor.Workstation;
-using Elmetor.WS.TxnPost;
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -38,7 +19,6 @@ using SimphonyUtilities.Common;
 using EMC.Data.Constants;
 using Elmetor.Ops.Classes;
 using Elmetor.LES.EGateway;
-using Elmetor.PosCore.Txn.CheckPayments;
 
 namespace Elmetor.Ops
 {
@@ -704,6 +684,14 @@ namespace Elmetor.Ops
             get
             {
                 return m_FirstPrintDateTimeLocal;
+            }
+        }
+
+        public DateTime? ServiceTotalTimeDateTimeLocal
+        {
+            get
+            {
+                return m_CheckSummary.mServiceTotalTime.ToLocalTime();
             }
         }
 

@@ -13,7 +13,6 @@ using SimphonyUtilities;
 using Elmetor.PosCore.Common.Classes;
 using System.Linq;
 using Elmetor.Ops.Input;
-using SimphonyUtilities.Logger;
 using Elmetor.LES.EGateway;
 using Elmetor.TotalsPosting;
 using Elmetor.PosCore.DataStore.DbRecords;

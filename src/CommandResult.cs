@@ -2,13 +2,11 @@ using System;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.ClientState.OpsView;
 using Elmetor.LES.EGateway;
 
 namespace Elmetor.Ops
 {
     using PosCore.DataStore;
-    using static Elmetor.Ops.OpsText;
 
     public class CommandResult : ResultBase
     {

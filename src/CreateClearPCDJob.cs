@@ -1,4 +1,3 @@
-using Elmetor.LES.MWS.SystemServices.Diag;
 using Elmetor.LES.MWS.SystemServices.Jobs;
 using Elmetor.PosCore.Extensibility.DataStore.DbRecords;
 using Elmetor.Ops;

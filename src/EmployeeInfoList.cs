@@ -7,7 +7,6 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.PaData.Interfaces;
 using Elmetor.Ops.CommandHandlers;
 using Elmetor.Ops.Posting;
 

@@ -1,4 +1,3 @@
-using Elmetor.PosCore.Bll;
 
 namespace Elmetor.Ops
 {

@@ -1,5 +1,6 @@
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility.Ops;
 
 namespace Elmetor.Ops

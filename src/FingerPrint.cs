@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elmetor.PosCore.Common.Interfaces;
 using Elmetor.PosCore.Common.Classes;
 using ElmetorFingerPrintDeviceSupport = ELMETOR.ElmetorFingerPrintDeviceSupport;
 

@@ -1,5 +1,4 @@
 using System;
-using Elmetor.PosCore.Common.Interfaces;
 
 namespace Elmetor.Ops
 {
@@ -29,7 +28,7 @@ namespace Elmetor.Ops
             // 999999999.
             if (tenderMediaID == 0)
             {
-                return new CommandResult(OpsText.EErrorIds.INCOMPLETE_COMMAND_STRING, tenderMediaID, 1, 999999999);
+                return new CommandResult(OpsText.EErrorIds.INCOMPLETE_COMMAND_STRING, new object[] { tenderMediaID, 1, 999999999 });
             }
 
             // The flag is set before the command is processed, so the tender handler treats the

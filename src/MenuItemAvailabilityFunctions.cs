@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.DataStore.DbAccess;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Common;

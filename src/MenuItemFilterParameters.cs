@@ -1,5 +1,4 @@
 using Elmetor.PosCore.DataStore.DbManager;
-using Elmetor.PosCore.DbEntities;
 using System;
 using System.ComponentModel;
 

@@ -11,14 +11,6 @@ using Elmetor.PosCore.DataStore.DbRecords;
 
 namespace Elmetor.Ops
 {
-    public enum MenuItemInfoListType : int
-    {
-        //Item for all sizes are available
-        AllSizes = 0,
-        //Only the item definition with sequence one is available
-        OnlySequenceOne
-    }
-
     /// <summary>
     /// A collection over the menu item definitions of one revenue center. It keeps id lists per
     /// revenue center and caches definition and class records. Enumeration yields a MenuItemInfo

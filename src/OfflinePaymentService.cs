@@ -7,17 +7,12 @@ using Elmetor.Ops.CommandHandlers;
 using Elmetor.Payment;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Common.Interop;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.DataStore.DAL;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.RawRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.Helpers;
-using Elmetor.PosCore.Interfaces;
 using Elmetor.PosCore.Printing;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.UserSecurity;
 
 namespace Elmetor.Ops
 {

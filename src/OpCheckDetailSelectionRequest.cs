@@ -1,13 +1,7 @@
 using Elmetor.PosCore.Checks;
-using Elmetor.PosCore.CompMgmtSupport;
-using Elmetor.PosCore.ConfigDataStore;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.Util;
-using Elmetor.PosCore.Extensions;
-using Elmetor.PosCore.Services.DbMediator;
 using Elmetor.PosCore.Text;
-using SimphonyUtilities.Appliances;
 using SimphonyUtilities.CPCPlatform;
 using System;
 using System.Collections.Generic;

@@ -7,24 +7,7 @@ using Elmetor.Ops.UI.Framework;
 using Elmetor.Ops.Xml;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.CommandProcessor;
-using Elmetor.PosCore.Configuration;
-using Elmetor.PosCore.Extensions;
-using Elmetor.PosCore.FormatInfo;
-using Elmetor.PosCore.Framework;
-using Elmetor.PosCore.Helpers;
-using Elmetor.PosCore.KeyboardMapping;
-using Elmetor.PosCore.Logging;
-using Elmetor.PosCore.PosHardware;
-using Elmetor.PosCore.PosManager;
-using Elmetor.PosCore.Providers;
-using Elmetor.PosCore.Snooping;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.SecurityManager;
-using Elmetor.PosCore.SecurityManager.Objects;
-using Elmetor.PosCore.ServiceProvider;
-using Elmetor.PosCore.Utilities;
-using Elmetor.PosCore.Xml;
 
 namespace Elmetor.Ops
 {

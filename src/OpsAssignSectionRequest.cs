@@ -5,7 +5,6 @@ using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.DataStore.Helpers;
 
 namespace Elmetor.Ops
 {

@@ -5,18 +5,7 @@ using Elmetor.Ops.Extensions;
 using Elmetor.Ops.UI.Framework;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.CommandProcessor;
-using Elmetor.PosCore.Configuration;
-using Elmetor.PosCore.Extensions;
-using Elmetor.PosCore.Framework;
-using Elmetor.PosCore.Helpers;
-using Elmetor.PosCore.Interfaces.DataObjects;
-using Elmetor.PosCore.Logging;
-using Elmetor.PosCore.PosHardware;
-using Elmetor.PosCore.SecurityManager.Objects;
-using Elmetor.PosCore.Utilities;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Xml;
 
 namespace Elmetor.Ops
 {
@@ -155,7 +144,7 @@ namespace Elmetor.Ops
             // post the shift update against.
             if (SelectedCashier != null && SelectedCashier.m_cashierDef != null)
             {
-                CheckClass checksession = OpsContext.OpsProcessor.CheckSession;
+                State.CheckSession checksession = OpsContext.OpsProcessor.CheckSession;
 
                 // A cashier with no shift info yet gets a fresh ShiftInfo, so the increment below
                 // starts from that object's default shift number.

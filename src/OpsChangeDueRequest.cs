@@ -3,9 +3,7 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Threading;
 using Elmetor.PosCore.Extensibility;
-using Elmetor.PosCore.Ops.Common;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Ops.ViewModels;
 using SimphonyUtilities.CPCPlatform;
 
 namespace Elmetor.Ops

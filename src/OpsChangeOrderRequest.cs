@@ -1,5 +1,4 @@
 using Elmetor.CashManagement;
-using Elmetor.KitchenPrinter;
 using Elmetor.LES.EGateway;
 using Elmetor.Ops.CashManagement;
 using Elmetor.Ops.IntegratedCashManagement;
@@ -10,7 +9,6 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Text.Specialized;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

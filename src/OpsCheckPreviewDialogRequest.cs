@@ -1,5 +1,4 @@
 using Elmetor.Ops.Input;
-using Elmetor.PosCore.Negotiation;
 
 namespace Elmetor.Ops
 {

@@ -2,7 +2,6 @@ using System;
 using Elmetor.Ops.CommandHandlers;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Posting;
-using Elmetor.PosCore.Presentation;
 using Elmetor.PosCore.Text;
 
 

@@ -5,7 +5,6 @@ using Elmetor.Ops.CommandHandlers;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Posting;
-using Elmetor.PosCore.Presentation;
 using Elmetor.PosCore.Text;
 
 

@@ -1,8 +1,6 @@
 using Elmetor.Ops.Internal.Commanding;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.DataStore.DbProxies.Activity;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Ops;
 using System;
 using System.ComponentModel;
 

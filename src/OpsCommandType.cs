@@ -14,6 +14,13 @@ namespace Elmetor.Ops
 		[OpsCommandAttribute(CommandCategory.PageControl)]
 		None = 2000,
 
+		/// <summary>
+		/// No command assigned (a command whose number is 0)
+		/// </summary>
+		[OpsCommandAttribute(CommandCategory.Internal)]
+		[OpsCommandNotUserConfigurable]
+		Unknown = 0,
+
 		#endregion
 		#region Sales Commands
 		/// <summary>
@@ -2078,6 +2085,13 @@ namespace Elmetor.Ops
 		LocalActivity = 9015,
 
 		/// <summary>
+		/// Internal command of the activity log; not profiled
+		/// </summary>
+		[OpsCommandAttribute(CommandCategory.Internal)]
+		[OpsCommandNotUserConfigurable]
+		ActivityLog = 9185,
+
+		/// <summary>
 		/// Internal use only - handles mag strip reader data
 		/// </summary>
 		[OpsCommandAttribute(CommandCategory.Internal)]
@@ -3894,6 +3908,48 @@ namespace Elmetor.Ops
         /// </summary>
         [OpsCommandAttribute(CommandCategory.IntegratedCashManagement)]
         ReconcileChangeOrder = 0x0407,
+
+        /// <summary>
+        /// Deposit funds into the tills selected on the cash management dashboard.
+        /// </summary>
+        [OpsCommandAttribute(CommandCategory.IntegratedCashManagement)]
+        DepositMultipleTillFunds = 0x0408,
+
+        /// <summary>
+        /// Deposit the funds of the tills selected on the cash management dashboard and close them.
+        /// </summary>
+        [OpsCommandAttribute(CommandCategory.IntegratedCashManagement)]
+        DepositTillFundsAndClose = 0x0409,
+
+        /// <summary>
+        /// Show the detail of the tills selected on the cash management dashboard.
+        /// </summary>
+        [OpsCommandAttribute(CommandCategory.IntegratedCashManagement)]
+        DisplayMultipleTillDetail = 0x040A,
+
+        /// <summary>
+        /// Deposit funds into the server banks selected on the cash management dashboard.
+        /// </summary>
+        [OpsCommandAttribute(CommandCategory.IntegratedCashManagement)]
+        DepositMultipleServerBankFunds = 0x040B,
+
+        /// <summary>
+        /// Show the detail of the server banks selected on the cash management dashboard.
+        /// </summary>
+        [OpsCommandAttribute(CommandCategory.IntegratedCashManagement)]
+        DisplayMultipleServerBankDetail = 0x040C,
+
+        /// <summary>
+        /// Adjust the amount of the bank deposit selected on the cash management dashboard.
+        /// </summary>
+        [OpsCommandAttribute(CommandCategory.IntegratedCashManagement)]
+        AdjustBankDepositAmount = 0x040D,
+
+        /// <summary>
+        /// Show the detail of the bank deposits selected on the cash management dashboard.
+        /// </summary>
+        [OpsCommandAttribute(CommandCategory.IntegratedCashManagement)]
+        DisplayMultipleBankDepositDetail = 0x040E,
 
         /// <summary>
         /// Notify OPS that an event has been requested to start

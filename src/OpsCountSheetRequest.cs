@@ -13,8 +13,6 @@ using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.DataStore.Helper;
-using Elmetor.PosCore.Interfaces;
 using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops;
@@ -106,7 +104,7 @@ public class OpsCountSheetRequest : OpsEntryRequest
 				SelectedTotalGroup = CountSheet.TotalsPageIndex.FirstOrDefault();
 				List<Item> items = CountSheet.Items.Values.ToList();
 				List<DbCmItem> classes = null;
-				ReceptacleHelper.GetAvailableCmClasses(countSheet.OP, getPrimaries: false, getSecondaries: false, out classes, null, EErrorIds.FailedGetCmClasses);
+				ReceptacleHelper.GetAvailableCmClasses(countSheet.OP, false, false, out classes, null, EErrorIds.FailedGetCmClasses);
 				foreach (DbCmItem cmClass in classes)
 				{
 					int itemIndex = items.FindIndex((Item i) => i.DbItem == cmClass);
@@ -940,12 +938,12 @@ public class OpsCountSheetRequest : OpsEntryRequest
 	private void ProcessKeyboardPopup()
 	{
 		EICMDialogIds currentOperationEnum = GetCurrentOperationEnum();
-		if (OpsContext.OpsProcessor.GetStringFromUser(EICMDialogIds.EnterTotal, currentOperationEnum, isPassword: true, out var response))
+		if (OpsContext.OpsProcessor.GetStringFromUser(EICMDialogIds.EnterTotal, currentOperationEnum, true, out var response))
 		{
 			// The popup is a masked entry, and the buffer is widened to the reference length so
 			// longer input fits before it is committed.
 			SetBufferLength(m_MaxReferenceSize);
-			StuffBuffer(response, isNumeric: true);
+			StuffBuffer(response);
 			UpdateEntry(progressForward: true);
 			UpdateCurrentOperationText();
 		}
@@ -1339,7 +1337,7 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		if (SelectedCountSheetEntry is DenominatedEntry)
 		{
 			SetBufferLength(m_MaxEntrySize);
-			StuffBuffer("0", isNumeric: true);
+			StuffBuffer("0");
 		}
 		else if (SelectedCountSheetEntry is NonDenominatedEntry)
 		{
@@ -1365,7 +1363,7 @@ public class OpsCountSheetRequest : OpsEntryRequest
 			SetBufferLength(m_MaxEntrySize);
 			if (OpsContext.OpsProcessor.TransactionState.RvcParm.CmParameter.CountingMethod == 1)
 			{
-				StuffBuffer(denominatedEntry.Count.ToString(), isNumeric: true);
+				StuffBuffer(denominatedEntry.Count.ToString());
 			}
 			else if (OpsContext.OpsProcessor.TransactionState.RvcParm.CmParameter.CountingMethod == 2)
 			{
@@ -1457,14 +1455,14 @@ public class OpsCountSheetRequest : OpsEntryRequest
 				CountSheet.OP.ShowError(new CommandResult(EErrorIds.InvalidRangeValueWithMin, 0, int.MaxValue));
 			}
 			CurrentOperationTextColor = "Red";
-			StuffBuffer(entry.Count.ToString(), isNumeric: true);
+			StuffBuffer(entry.Count.ToString());
 			return false;
 		}
 		decimal num2 = CalculateTotal(entry, num);
 		if (num2 < 0m)
 		{
 			CurrentOperationTextColor = "Red";
-			StuffBuffer(entry.Count.ToString(), isNumeric: true);
+			StuffBuffer(entry.Count.ToString());
 			return false;
 		}
 		entry.Count = num;
@@ -1614,7 +1612,7 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		bool flag2 = false;
 		StringBuilder stringBuilder2 = new StringBuilder();
 		List<DbCmItem> allClasses = new List<DbCmItem>();
-		ReceptacleHelper.GetAvailableCmClasses(CountSheet.OP, getPrimaries: false, getSecondaries: false, out allClasses, null, EErrorIds.FailedReceiveCashMagClasses);
+		ReceptacleHelper.GetAvailableCmClasses(CountSheet.OP, false, false, out allClasses, null, EErrorIds.FailedReceiveCashMagClasses);
 		foreach (DbCmItem item in allClasses)
 		{
 			foreach (Item value in CountSheet.Items.Values)
@@ -1706,7 +1704,7 @@ public class OpsCountSheetRequest : OpsEntryRequest
 
 	private void LogFailedAttempt()
 	{
-		CGwICMCountReq iCMCountReq = ReceptacleHelper.BuildCountRequest(OpsContext.OpsProcessor, CountSheet, CountSheet.ReceptacleDetail, storeCounts: false);
+		CGwICMCountReq iCMCountReq = ReceptacleHelper.BuildCountRequest(OpsContext.OpsProcessor, CountSheet, CountSheet.ReceptacleDetail, isSave: false);
 		iCMCountReq.mFailedCount = CountSheet.FailedCount;
 		ITranslatableString receptacleName = ReceptacleHelper.GetReceptacleName(CountSheet.ReceptacleDetail, OpsContext.OpsProcessor, false, false);
 		Elmetor.PosCore.Posting.JournalFormatter.ICMTillCountData cMTillCountData = ReceptacleHelper.BuildCountJournalData(OpsContext.OpsProcessor, CountSheet, iCMCountReq, receptacleName);

@@ -9,7 +9,6 @@ using Elmetor.PosCore.Text;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.DataStore.Helpers;
 using Elmetor.Ops.Input;
 using Elmetor.Payment;
 using Elmetor.CommandModule;

@@ -1,13 +1,9 @@
 using Elmetor.PosCore.Posting;
-using Elmetor.PosCore.Presentation;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.DTO;
-using Elmetor.PosCore.Event;
 using Elmetor.Ops.Input;
-using Elmetor.PosCore.Presentation.Controls;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Event.Infrastructure;
 
 
 namespace Elmetor.Ops

@@ -4,14 +4,10 @@ using System;
 using System.Collections.Generic;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Posting;
-using Elmetor.PosCore.Presentation;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.DTO;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Event;
 using Elmetor.Ops.Input;
-using Elmetor.PosCore.Presentation.Controls;
-using Elmetor.PosCore.Common.Constants;
 
 #endregion
 

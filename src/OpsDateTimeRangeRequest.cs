@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Elmetor.PosCore.Ops.Dialogs;
 using Elmetor.PosCore.Extensibility;
 
 namespace Elmetor.Ops

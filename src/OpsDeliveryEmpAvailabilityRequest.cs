@@ -1,17 +1,11 @@
 using System.Collections.Generic;
-using Elmetor.PosCore.Common.Interfaces;
-using Elmetor.PosCore.Extensions;
 using Elmetor.PosCore.Text;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosAppCommon.PosDatabase;
 using System.Threading;
 using Elmetor.CashManagement;
-using Elmetor.PosAppCommon.Delivery.Interfaces;
 using Elmetor.Ops.Reports.ReportResultProcessors;
 using Elmetor.Ops.Delivery.Builders;
-using Elmetor.Portability.Independent.PosProperty.StandardProperties;
-using Elmetor.CashManagementModule;
 
 namespace Elmetor.Ops
 {

@@ -84,7 +84,7 @@ namespace Elmetor.Ops
         {
         }
 
-        Elmetor.PosCore.CommandResult ICommandProcessor.ProcessCommand(OpsCommand command)
+        CommandResult ICommandProcessor.ProcessCommand(OpsCommand command)
         {
             CommandResult result = CommandResult.Success;
             // The default printer is refreshed before each command. A selection whose ID is 0 or

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.Ops;
-using Elmetor.PosCore.Forms;
 using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops

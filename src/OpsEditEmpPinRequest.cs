@@ -1,7 +1,6 @@
 using Elmetor.Ops.Input;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Enums;
 using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops

@@ -2,17 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Elmetor.PosCore.Bll;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Bll.Report;
-using Elmetor.Platform.Core;
 using Elmetor.PosCore;
-using Elmetor.PosCore.DataObject;
 
-using Elmetor.PosCore.Email;
 using System.Windows.Forms;
-using Elmetor.PosCore.Library;
 
 using ELMETOR.ElmetorFingerPrintDeviceSupport;
 using DPUruNet;

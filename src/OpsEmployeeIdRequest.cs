@@ -1,16 +1,10 @@
 using System.Collections.Generic;
 using System.Text;
-using Elmetor.PosCore.Bll;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Bll.Report;
-using Elmetor.Platform.Core;
 using Elmetor.PosCore;
-using Elmetor.PosCore.DataObject;
 
-using Elmetor.PosCore.Email;
 using System.Windows.Forms;
-using Elmetor.PosCore.Library;
 
 using ELMETOR.ElmetorFingerPrintDeviceSupport;
 using DPUruNet;

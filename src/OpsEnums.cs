@@ -64,6 +64,7 @@ namespace Elmetor.Ops
         Shift = 25,
         IntegratedCashManagement = 26,
         EventManagement = 27,
+        Operations = 28,
         Internal = -1,
         Deprecated = -2,
         Future = -3,
@@ -128,6 +129,7 @@ namespace Elmetor.Ops
     {
         AllDefinitions = 0,
         OnlySequenceOne = 1,
+        LimitedByLevel = 2,
     }
 
     /// <summary>

@@ -23,7 +23,7 @@ namespace Elmetor.Ops
         {
         }
 
-        Elmetor.PosCore.CommandResult ICommandProcessor.ProcessCommand(OpsCommand command)
+        CommandResult ICommandProcessor.ProcessCommand(OpsCommand command)
         {
             CommandResult result = CommandResult.Success;
 

@@ -53,7 +53,7 @@ namespace Elmetor.Ops
             // Not used.
         }
 
-        Elmetor.PosCore.CommandResult ICommandProcessor.ProcessCommand(OpsCommand command)
+        CommandResult ICommandProcessor.ProcessCommand(OpsCommand command)
         {
             CommandResult result = CommandResult.Success;
 

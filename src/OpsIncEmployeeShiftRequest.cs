@@ -1,15 +1,8 @@
-using Elmetor.PosCore.Bll;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Bll.Report;
-using Elmetor.Platform.Core;
 using Elmetor.PosCore;
-using Elmetor.PosCore.DataObject;
 
-using Elmetor.PosCore.Email;
 using System.Windows.Forms;
-using Elmetor.PosCore.Library;
-using Elmetor.PosCore.Bll.Report.Result;
 using Elmetor.Ops.State;
 
 

@@ -1,5 +1,4 @@
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Enums;
 
 namespace Elmetor.Ops
 {

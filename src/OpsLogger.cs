@@ -114,6 +114,30 @@ namespace Elmetor.Ops
 		{
 			LogUtils.LogGCSweepTime(context);
 		}
+
+		/// <summary>
+		/// Verbose messages are written at DEBUG level.
+		/// </summary>
+		public static void LogVerbose(string message)
+		{
+			Log(Elmetor.LES.EGateway.ELogLevel.DEBUG, () => message);
+		}
+
+		/// <summary>
+		/// Logs entry to the calling method at DEBUG level.
+		/// </summary>
+		public static void MethodEntry([System.Runtime.CompilerServices.CallerMemberName] string methodName = "")
+		{
+			Log(Elmetor.LES.EGateway.ELogLevel.DEBUG, () => "Enter " + methodName);
+		}
+
+		/// <summary>
+		/// Logs exit from the calling method at DEBUG level.
+		/// </summary>
+		public static void MethodExit([System.Runtime.CompilerServices.CallerMemberName] string methodName = "")
+		{
+			Log(Elmetor.LES.EGateway.ELogLevel.DEBUG, () => "Exit " + methodName);
+		}
         #endregion
     }
 }

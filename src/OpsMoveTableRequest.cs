@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.ReceiptGeneration.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 
 namespace Elmetor.Ops

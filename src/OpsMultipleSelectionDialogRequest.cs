@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.Ops;
 using Elmetor.Ops.Input;
-using Elmetor.PosCore.Forms;
 using Elmetor.PosCore;
-using Elmetor.PosCore.Negotiation;
 using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops

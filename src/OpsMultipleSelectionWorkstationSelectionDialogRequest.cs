@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Elmetor.PosCore;
-using Elmetor.PosCore.Forms;
 
 namespace Elmetor.Ops
 {

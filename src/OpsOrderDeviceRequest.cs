@@ -1,7 +1,5 @@
 using System;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Negotiation;
-using Elmetor.PosCore.Forms;
 using Elmetor.PosCore.Text;
 using System.Text;
 using Elmetor.Ops;

@@ -1,5 +1,4 @@
 #region using
-using Elmetor.ApplicationGlobal.UtilsApp;
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.Engage.Hosting;
 using Elmetor.LES.MWS.Utils;
@@ -23,39 +22,20 @@ using Elmetor.Ops.Scales;
 using Elmetor.Ops.Security;
 using Elmetor.Ops.Tenders;
 using Elmetor.Ops.Transactions;
-using Elmetor.ORBitalModule.Common;
-using Elmetor.PaymentHandling.PosCore;
-using Elmetor.PMS.LocalPMS;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Data.Exceptions;
-using Elmetor.PosCore.Data.Workstations;
-using Elmetor.PosCore.Data.WorkstationStates;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.DataStore.EventHandling;
-using Elmetor.PosCore.DrawerAudit;
 using Elmetor.PosCore.EventNotifications;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.Extensibility.PaymentReporting;
-using Elmetor.PosCore.IRemote;
-using Elmetor.PosCore.Log.Diagnostics;
 using Elmetor.PosCore.Payments;
-using Elmetor.PosCore.Payments.ImplUseGpds;
 using Elmetor.PosCore.Posting;
 using Elmetor.PosCore.Printing;
-using Elmetor.PosCore.Reports;
-using Elmetor.PosCore.Tender;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.TMOrders;
-using Elmetor.PosCore.Tracking;
-using Elmetor.Printing.Framework.Format.Reports.Params;
-using Elmetor.SimphonyPaymentShared.Interface;
-using Elmetor.SimphonyPaymentShared.PosCore;
 using Elmetor.TotalsPosting;
-using SimphonyDataStore.Custom;
 using SimphonyUtilities.Common;
 using System;
 using System.Collections;
@@ -70,11 +50,7 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using Task = System.Threading.Tasks.Task;
-using Elmetor.PosCore.DrawerAudit.BankValidation;
-using Ops.Handlers.BankReconciliation;
-using Elmetor.PosCore.DrawerAudit.BankReconciliation;
 using Elmetor.Ops.Pos;
-using Elmetor.Printing.Framework.Format.Reports;
 #endregion
 
 namespace Elmetor.Ops
@@ -401,7 +377,7 @@ namespace Elmetor.Ops
             DbKdsController kdsController = DataStore.ReadKdsControllerByID(new DbKey.KdsControllerID(kdsId));
             if (kdsController != null && kdsController.BackupIsActive != backupIsActive)
             {
-                PostTransactionResult result = Elmetor.Ops.Posting.Update.UpdateActiveKdsController(this, kdsId, backupIsActive, autoActivated, false);
+                CommandResult result = Elmetor.Ops.Posting.Update.UpdateActiveKdsController(this, kdsId, backupIsActive, autoActivated, false);
                 // The local record, flag, journal and prompt change only after the posting update
                 // succeeds. A failed post leaves the state untouched, so a later notification can
                 // retry.
@@ -684,6 +660,8 @@ namespace Elmetor.Ops
             // The time of day is dropped so the result matches a date-only BusinessDate.
             return busDate.Date;
         }
+
+        private const int MINUTES_IN_DAY = 24 * 60;
 
         /// <summary>
         /// Returns the wall-clock start of the business period for the given business date.

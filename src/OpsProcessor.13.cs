@@ -1,6 +1,5 @@
 using System.Security;
 using System.Security.Permissions;
-using Elmetor.PosCore.Logging;
 using Elmetor.LES.EGateway;
 using Elmetor.Ops.ExecutableProcesses;
 using Elmetor.Ops.ExecutableProcesses.Common.Exceptions;
@@ -11,13 +10,10 @@ using Elmetor.Ops.ExecutableProcesses.ReadChequeTotal;
 using Elmetor.Ops.ExecutableProcesses.ReadSpecificChequeTotal;
 using Elmetor.Ops.ExecutableProcesses.Utilities;
 using Elmetor.Ops.ExecutableProcessUtils;
-using Elmetor.PosCore.Network;
 using SimphonyUtilities.Common;
-using Elmetor.SolutionUtility.DataStore;
 using Elmetor.Ops.CommandProcessors.UpdateSalesTax;
 using Elmetor.Ops.CommandProcessors.Signature;
 using SimphonyUtilities.CPCPlatform;
-using Elmetor.SolutionUtility;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Printing;
@@ -28,11 +24,7 @@ using Elmetor.Engage.Hosting;
 namespace Elmetor.Ops
 {
     using Elmetor.PosCore.DataStore;
-    using Elmetor.PosCore.DataStore.DbRecords.Group;
     using Elmetor.Ops.Messaging;
-    using Elmetor.SolutionUtility.Tender.DualPricing;
-    using Elmetor.CommandModule.Dto;
-    using Elmetor.Admin;
     
     partial class OpsProcessor : IOpsProcessor, IPrintStateProvider, IHostApplication
     {

@@ -7,7 +7,6 @@ using ELMETOR.ElmetorFingerPrintDeviceSupport;
 
 using Elmetor.Engage.Hosting;
 using Elmetor.Engage.Hosting.Messages;
-using Elmetor.Engage.Hosting.Messages.Simphony2x;
 using Elmetor.Ops.CashManagement;
 using Elmetor.Ops.CommandHandlers;
 using Elmetor.Ops.Common;
@@ -29,7 +28,6 @@ using Elmetor.PosCore.Text;
 using Elmetor.TotalsPosting;
 
 using Elmetor.LES.EGateway;
-using Elmetor.LES.MWS.SystemServices.Network;
 
 using SimphonyUtilities.CPCPlatform;
 using SimphonyUtilities.Settings;

@@ -53,24 +53,11 @@ using Elmetor.LES.EGateway;
 using Elmetor.Portability;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Common.Configuration;
-using Elmetor.PosCore.Common.Diagnostics;
-using Elmetor.PosCore.Common.Extensions;
-using Elmetor.PosCore.CustomerInformation;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Enums;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.COSEmulator;
-using Elmetor.PosCore.Idrs;
-using Elmetor.PosCore.SimModel;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.UI;
-using Elmetor.PosCore.WPF.Enums;
-using OpsCashManagement;
 using SimphonyUtilities.Common;
-using SimphonyUtilities.Diagnostic;
-using SimphonyUtilities.Tracking.ApplicationProfiler;
 
 namespace Elmetor.Ops
 {

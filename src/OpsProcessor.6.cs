@@ -9,7 +9,6 @@ namespace Elmetor.Ops {
     using Elmetor.PosCore.Common;
     using Elmetor.PosCore.Printing;
     using Elmetor.PosCore.Text;
-    using Elmetor.PosCore.Printer;
     using Elmetor.PosCore.DataStore;
     using Elmetor.PosCore.Common.Classes;
     using Elmetor.PosCore.Transaction;
@@ -21,32 +20,22 @@ namespace Elmetor.Ops {
     using Elmetor.EGatewayHandlerCommon;
     using Ionic.Zip;
     using Elmetor.Ops.CommandHandlers;
-    using Elmetor.LES.Extensibility;
     using Elmetor.PosCore.DataStore.DbRecords;
-    using Elmetor.PosCore.Devices;
     using Elmetor.PosCore.EventNotifications;
     using Elmetor.PosCore.Extensibility.Implementation;
-    using Elmetor.PosCore.Media;
-    using Elmetor.PosCore.OpsCommon;
-    using Elmetor.PosCore.Software;
-    using Synotix.Elmetor.MPEGateway.Responses;
     using SimphonyUtilities.Tracking.Messaging;
 
     using Elmetor.Ops.AutomatedTesting;
     using Elmetor.Ops.MacroExecution;
     using Elmetor.Ops.RestrictionCondition;
 
-    using Elmetor.PosCore.Logging;
-    using Elmetor.PosCore.Process;
 
     using Elmetor.Engage.Hosting;
     using Elmetor.Ops.OpsRctMessage;
 
     using EventUtil = Elmetor.PosCore.Extensibility.SIM.EventUtil;
     using CreditCard = Elmetor.PosCore.Transaction.CreditCard;
-    using EmvState = Elmetor.Ops.ElectronicHousekeeping.EmvState;
     using ElmetorPayment = Elmetor.Payment;
-    using Elmetor.Health.ImmunizationRegistries;
 
     internal partial class OpsProcessor : IOpsProcessor, Elmetor.PosCore.DataStore.DbRecords.IPrintStateProvider, IHostApplication
     {
@@ -603,7 +592,7 @@ namespace Elmetor.Ops {
             request.LanguageId = this.CurrentLangId;
 
             CommandProcessorStackEntry entry = new CommandProcessorStackEntry();
-            entry.CommandProcessor = request;
+            entry.CommandProcessor = (ICommandProcessor)request;
             // The push must come before ApplicationContext.OpenRequest so commands arriving while
             // the request is open reach it rather than the screen beneath.
             m_CommandProcessors.Push(entry);
@@ -729,7 +718,7 @@ namespace Elmetor.Ops {
             ShowMessage(new TranslatableFormatter(new TransTextString(e, Text), args));
         }
 
-        internal void ShowMessage(System.Enum e, object[] args)
+        internal void ShowMessage(System.Enum e, params object[] args)
         {
             ShowMessage(new TranslatableFormatter(new TransTextString(e, Text), args));
         }
@@ -794,7 +783,7 @@ namespace Elmetor.Ops {
             ShowError(new TranslatableFormatter(new TransTextString(e, Text), args));
         }
 
-        internal void ShowError(System.Enum e, object[] args)
+        internal void ShowError(System.Enum e, params object[] args)
         {
             ShowError(new TranslatableFormatter(new TransTextString(e, Text), args));
         }

@@ -19,30 +19,16 @@ using Elmetor.Ops.Payment;
 using Elmetor.PosCore.Common;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Crypto;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Resources;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.DataStore;
 using Elmetor.PosCore.Extensibility.Implementation;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.MenuModel;
-using Elmetor.PosCore.MenuModel.Buttons;
 using Elmetor.PosCore.Printing;
-using Elmetor.PosCore.Resources.CommonIds;
-using Elmetor.PosCore.Resources.Interface;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Transaction;
-using Elmetor.PosCore.Tender;
-using Elmetor.PosCore.Printing.Kitchen;
-using Elmetor.Portability.Interfaces;
-using Elmetor.Core;
-using Elmetor.Core.Firmware;
-using Elmetor.PosCore.Logging;
-using Elmetor.PosCore.Peripherals;
-using Elmetor.Portability.Factory;
 #endregion
 
 
@@ -621,7 +607,7 @@ namespace Elmetor.Ops
             }
         }
 
-        private void SetEngageVisibility(bool visible, bool clearWidgetDetails)
+        private void SetEngageVisibility(bool visible, bool clearWidgetDetails = false)
         {
             // In simulated mode no messages are posted, and the hub page flag is left unchanged.
             if (EngageSimulated)

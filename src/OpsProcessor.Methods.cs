@@ -1,4 +1,3 @@
-using Elmetor.Handheld;
 using ELMETOR.ElmetorFingerPrintDeviceSupport;
 using Elmetor.Engage.Hosting;
 using Elmetor.Ops.CommandHandlers;
@@ -21,21 +20,13 @@ using Elmetor.Ops.PayProcess.EncPayProc;
 using Elmetor.Ops.SIM.Input;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Timers.Templates;
-using Elmetor.OpsCashManagement.CashManagement.Request;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Common.Enums;
-using Elmetor.PosCore.Controller;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.DbRecords.CustomerList;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.DataStore.DbRecords.DynamicAllowances;
-using Elmetor.PosCore.DataStore.DbRecords.QuebecSrm;
-using Elmetor.PosCore.Global;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Transaction;
-using ELMETOR.myLabor.MyLaborInterfaces;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -136,7 +127,7 @@ namespace Elmetor.Ops
                     // the dialog opens already showing it.
                     opsRequest.StuffBuffer(request.InitialValue);
                 }
-                opsRequest.Initialize();
+                ((ICommandProcessor)opsRequest).Initialize();
                 OpenRequest(opsRequest);
                 if (!opsRequest.Success)
                 {
@@ -246,7 +237,7 @@ namespace Elmetor.Ops
             opsRequest.ShowTranslateButton = translationEnabled &&
                 (request.Title.HasTranslation || request.Prompt.HasTranslation);
             opsRequest.OpsContext = OpsContext;
-            opsRequest.Initialize();
+            ((ICommandProcessor)opsRequest).Initialize();
             OpenRequest(opsRequest);
             if (opsRequest.Success)
             {
@@ -291,7 +282,7 @@ namespace Elmetor.Ops
                     // places is shown as 12.50.
                     opsRequest.StuffBuffer(CurrencyToString(request.InitialValue.Value, m_OpsContext.CurrentCurrencyDp));
                 }
-                opsRequest.Initialize();
+                ((ICommandProcessor)opsRequest).Initialize();
                 OpenRequest(opsRequest);
                 if (!opsRequest.Success)
                 {
@@ -366,7 +357,7 @@ namespace Elmetor.Ops
             {
                 opsRequest.EntryArea = request.Value;
             }
-            opsRequest.Initialize();
+            ((ICommandProcessor)opsRequest).Initialize();
             OpenRequest(opsRequest);
             if (opsRequest.Success)
             {
@@ -505,7 +496,7 @@ namespace Elmetor.Ops
             opsRequest.OpsContext = OpsContext;
             opsRequest.ShowTranslateButton = translationEnabled &&
                 (request.Title.HasTranslation || request.Prompt.HasTranslation);
-            opsRequest.Initialize();
+            ((ICommandProcessor)opsRequest).Initialize();
             OpenRequest(opsRequest);
             if (opsRequest.Success && opsRequest.ResultingSelectedEntry != null)
             {
@@ -552,7 +543,7 @@ namespace Elmetor.Ops
             opsRequest.OpsContext = OpsContext;
             opsRequest.ShowTranslateButton = translationEnabled &&
                 (request.Title.HasTranslation || request.Prompt.HasTranslation);
-            opsRequest.Initialize();
+            ((ICommandProcessor)opsRequest).Initialize();
             OpenRequest(opsRequest);
             if (opsRequest.Success && opsRequest.ResultingSelectedEntry != null)
             {
@@ -593,7 +584,7 @@ namespace Elmetor.Ops
             opsRequest.OpsContext = OpsContext;
             opsRequest.ShowTranslateButton = translationEnabled &&
                 (request.Title.HasTranslation || request.Prompt.HasTranslation);
-            opsRequest.Initialize();
+            ((ICommandProcessor)opsRequest).Initialize();
             OpenRequest(opsRequest);
             if (opsRequest.Success)
             {
@@ -1056,7 +1047,7 @@ namespace Elmetor.Ops
                 request.CurrencySeparator = ".";
                 request.DecimalVisibile = false;
             }
-            request.Initialize();
+            ((ICommandProcessor)request).Initialize();
             OpenRequest(request);
             return request.Success;
         }
@@ -1101,7 +1092,7 @@ namespace Elmetor.Ops
                 (request.Title.HasTranslation || request.Prompt.HasTranslation);
             opsRequest.OpsContext = OpsContext;
             opsRequest.SelectedDate = request.InitialValue;
-            opsRequest.Initialize();
+            ((ICommandProcessor)opsRequest).Initialize();
 
             OpenRequest(opsRequest);
             // IsCancelled mirrors the return value: true after a cancel and false after a date is

@@ -21,7 +21,6 @@ using Elmetor.PosCore;
 using Elmetor.PosCore.CheckSharing;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Database;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.DataStore;
@@ -29,10 +28,7 @@ using Elmetor.PosCore.Extensibility.Implementation;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Printing;
 using Elmetor.PosCore.Transaction;
-using Elmetor.PosCore.Utility;
 using SimphonyUtilities;
-using Elmetor.PosCore.Extensions;
-using Elmetor.PosCore.Fiscal;
 using Elmetor.PosCore.Text;
 using Loyalty = Elmetor.CommandModule.Loyalty;
 using Printers = Simphony.PosManagedDevices.Printers;
@@ -40,12 +36,9 @@ using Elmetor.Ops.Hardware;
 using System.Linq;
 using Elmetor.Ops.State;
 using Elmetor.Ops.CommandHandlers;
-using ELMETOR.Adaptivity.Metadata.DataAccess;
-using ELMETOR.Adaptivity.Metadata.Models;
 using Newtonsoft.Json;
 
 using SimphonyUtilities.Common;
-using Elmetor.LES.SATP;
 namespace Elmetor.Ops
 {
     /// <summary>
@@ -1028,8 +1021,8 @@ namespace Elmetor.Ops
                     this.TransactionState.OperationsActive = false;
                     this.TransactionState.RepeatingCommand = false;
                     this.TransactionState.CheckResult = 0;
-                    this.Ui.StoredCommand = null;
-                    this.Clear(OpsTransitionState.Holding);
+                    this.popupStoredCommand = null;
+                    m_PreviousOpsTransitionState = OpsTransitionState.Initial;
                     isClear = false;
                 }
             }

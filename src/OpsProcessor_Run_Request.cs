@@ -169,7 +169,7 @@ namespace Elmetor.Ops
                 }
                 // Initialize runs after the buffer is stuffed, so the initial value is already in
                 // place when the dialog is set up.
-                Nrequest.Initialize();
+                ((ICommandProcessor)Nrequest).Initialize();
                     OpenRequest(Nrequest);
 
                 if (Nrequest.Success)
@@ -259,7 +259,7 @@ namespace Elmetor.Ops
                     // END PDTS #185, 186, 188, 189.
 
                     CommandResult validationResult = Utility.ReadLongNumericValue(
-                        Nrequest.Result, request.Minimum, request.Maximum, out request.Value, OpsNumberFormatInfo);
+                        Nrequest.Result, request.Minimum, request.Maximum, ref request.Value, OpsNumberFormatInfo);
                     // A generic request accepts the entry even when parsing or the range check
                     // fails. Only non-generic requests re-prompt.
                     if ((!request.IsGeneric) && (validationResult.IsFailed))
@@ -352,14 +352,14 @@ namespace Elmetor.Ops
                     // The initial percentage is shown using the same formatting as weights.
                     Nrequest.StuffBuffer(WeightToString(request.InitialValue.Value));
                 }
-                Nrequest.Initialize();
+                ((ICommandProcessor)Nrequest).Initialize();
                 OpenRequest(Nrequest);
 
                 if (Nrequest.Success)
                 {
                     // No minimum or maximum is applied here; any value that parses is accepted.
                     CommandResult validationResult = Utility.ReadDecimalValue(
-                        Nrequest.Result, out request.Value, OpsNumberFormatInfo);
+                        Nrequest.Result, ref request.Value, OpsNumberFormatInfo);
                     if (validationResult.IsFailed)
                     {
                         ShowError(validationResult);
@@ -407,7 +407,7 @@ namespace Elmetor.Ops
             if (request.InitialValue != null)
                 Nrequest.StuffBuffer(request.InitialValue, request.ResetAfterFirstKey);
 
-            Nrequest.Initialize();
+            ((ICommandProcessor)Nrequest).Initialize();
 
             OpenRequest(Nrequest);
 
@@ -435,7 +435,7 @@ namespace Elmetor.Ops
                 (request.Title.HasTranslation || request.Prompt.HasTranslation);
             Nrequest.OpsContext = OpsContext;
             Nrequest.IsPassword = request.IsPassword;
-            Nrequest.Initialize();
+            ((ICommandProcessor)Nrequest).Initialize();
 
             OpenRequest(Nrequest);
 
@@ -474,7 +474,7 @@ namespace Elmetor.Ops
             if (request.InitialValue != null)
                 Nrequest.StuffBuffer(request.InitialValue, false);
 
-            Nrequest.Initialize();
+            ((ICommandProcessor)Nrequest).Initialize();
 
             OpenRequest(Nrequest);
 
@@ -502,7 +502,7 @@ namespace Elmetor.Ops
             if (request.InitialValue != null)
                 Nrequest.SelectedDate = request.InitialValue;
 
-            Nrequest.Initialize();
+            ((ICommandProcessor)Nrequest).Initialize();
 
             OpenRequest(Nrequest);
 
@@ -530,7 +530,7 @@ namespace Elmetor.Ops
             if (request.InitialValue != null)
                 Nrequest.SelectedDate = request.InitialValue;
 
-            Nrequest.Initialize();
+            ((ICommandProcessor)Nrequest).Initialize();
 
             OpenRequest(Nrequest);
 
@@ -570,7 +570,7 @@ namespace Elmetor.Ops
             if (request.InitialValue != null)
                 Nrequest.SelectedDate = request.InitialValue;
 
-            Nrequest.Initialize();
+            ((ICommandProcessor)Nrequest).Initialize();
 
             OpenRequest(Nrequest);
 
@@ -602,7 +602,7 @@ namespace Elmetor.Ops
             // is built with them.
             Nrequest.MinuteInterval = request.MinuteInterval;
             Nrequest.Is24HrTimeFmt = request.Is24HrTimeFmt;
-            Nrequest.Initialize();
+            ((ICommandProcessor)Nrequest).Initialize();
 
             OpenRequest(Nrequest);
 
@@ -630,7 +630,7 @@ namespace Elmetor.Ops
             Nrequest.Hour = request.Hour;
             Nrequest.Minute = request.Minute;
             Nrequest.AMPM = request.AMPM;
-            Nrequest.Initialize();
+            ((ICommandProcessor)Nrequest).Initialize();
 
             OpenRequest(Nrequest);
 
@@ -675,7 +675,7 @@ namespace Elmetor.Ops
             if (request.Value != null)
                 Nrequest.SelectedDateTime = request.Value;
 
-            Nrequest.Initialize();
+            ((ICommandProcessor)Nrequest).Initialize();
 
             OpenRequest(Nrequest);
 
@@ -753,7 +753,7 @@ namespace Elmetor.Ops
             Nrequest.Minutes = request.Minutes;
             Nrequest.CurrentHour = request.CurrentHour;
             Nrequest.Hours = request.Hours;
-            Nrequest.Initialize();
+            ((ICommandProcessor)Nrequest).Initialize();
 
             OpenRequest(Nrequest);
 
@@ -781,7 +781,7 @@ namespace Elmetor.Ops
             Nrequest.ShowTranslateButton = bShowTranslateButton &&
                 (request.Title.HasTranslation || request.Prompt.HasTranslation);
             Nrequest.OpsContext = OpsContext;
-            Nrequest.Initialize();
+            ((ICommandProcessor)Nrequest).Initialize();
 
             OpenRequest(Nrequest);
 
@@ -835,7 +835,7 @@ namespace Elmetor.Ops
                 {
                     Nrequest.StuffBuffer(request.InitialValue.Value.ToString());
                 }
-                Nrequest.Initialize();
+                ((ICommandProcessor)Nrequest).Initialize();
                 // The decimal separator is assigned again after Initialize, so the request's
                 // separator is the one in force when the dialog opens, whatever Initialize did to
                 // it.
@@ -930,7 +930,7 @@ namespace Elmetor.Ops
                         }
                         request.EnteredMethod = ResponseEntryMethod.Manual;
                         CommandResult validationResult = Utility.ReadDecimalValue(
-                            Nrequest.Result, out request.Value, OpsNumberFormatInfo);
+                            Nrequest.Result, ref request.Value, OpsNumberFormatInfo);
                         if (validationResult.IsFailed)
                         {
                             ShowError(validationResult);
@@ -989,7 +989,7 @@ namespace Elmetor.Ops
                 {
                     Nrequest.StuffBuffer(request.InitialValue.Value.ToString());
                 }
-                Nrequest.Initialize();
+                ((ICommandProcessor)Nrequest).Initialize();
                 OpenRequest(Nrequest);
 
                 if (Nrequest.Success)
@@ -1072,7 +1072,7 @@ namespace Elmetor.Ops
                         // Manual entry accepts any value in the full long range; the request sets
                         // no limits.
                         CommandResult validationResult = Utility.ReadLongNumericValue(
-                            Nrequest.Result, long.MinValue, long.MaxValue, out request.Value, OpsNumberFormatInfo);
+                            Nrequest.Result, long.MinValue, long.MaxValue, ref request.Value, OpsNumberFormatInfo);
                         if (validationResult.IsFailed)
                         {
                             ShowError(validationResult);

@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Collections.Generic;
 using Elmetor.PosCore.Extensibility;
-using Elmetor.PosCore.Ops.Common;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Ops.ViewModels;
 
 namespace Elmetor.Ops
 {

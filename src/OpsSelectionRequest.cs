@@ -7,7 +7,6 @@ using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Text;
 using Elmetor.Ops.Input;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.DataStore.Helpers;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using SimphonyUtilities.CPCPlatform;

@@ -2,10 +2,7 @@ using System;
 using System.Windows;
 using System.Collections.Generic;
 using Elmetor.PosCore.Extensibility;
-using Elmetor.PosCore.Ops.Common;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Ops.ViewModels;
-using Elmetor.PosCore.TMSClasses;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore.DbRecords;
 

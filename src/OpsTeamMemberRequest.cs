@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Text;
 using System.Threading;
-using ELMETOR.Utility;
 using Elmetor.Ops.CommandTranslation;
 using Elmetor.Ops.CashManagement;
-using Elmetor.Common.Constants;
 
 namespace Elmetor.Ops
 {

@@ -1,12 +1,7 @@
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.DbRecords.Base;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.DataStore.QueryCommands;
-using Elmetor.PosCore.DataStore.QueryCommands.Base;
-using Elmetor.PosCore.DataStore.Extensions;
-using Elmetor.PosCore.Library;
 using Elmetor.PosCore.Printing;
 using Elmetor.PosCore.Text;
 using System;

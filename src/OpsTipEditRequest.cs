@@ -1,15 +1,9 @@
 using System;
-using Elmetor.PosCore.Bll;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Bll.Report;
-using Elmetor.Platform.Core;
 using Elmetor.PosCore;
-using Elmetor.PosCore.DataObject;
 
-using Elmetor.PosCore.Email;
 using System.Windows.Forms;
-using Elmetor.PosCore.Library;
 
 using ELMETOR.ElmetorFingerPrintDeviceSupport;
 using DPUruNet;
@@ -70,7 +64,7 @@ namespace Elmetor.Ops
         protected override void KeyboardChanged()
         {
             decimal value = 0;
-            if (Utility.ReadCurrencyValue(m_KeyboardBuffer.DisplayedText, _op.TransactionState.BaseCurrencyDP, out value, _op.OpsNumberFormatInfo).IsSuccess)
+            if (Utility.ReadCurrencyValue(m_KeyboardBuffer.DisplayedText, _op.TransactionState.BaseCurrencyDP, ref value, _op.OpsNumberFormatInfo).IsSuccess)
                 NewTipValue = value;
             else
                 NewTipValue = 0;

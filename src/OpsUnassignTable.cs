@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.ReceiptGeneration.DataStore;
 using Elmetor.PosCore.Extensibility;
 
 namespace Elmetor.Ops
@@ -24,7 +23,7 @@ namespace Elmetor.Ops
         #region Methods
 
         public OpsUnassignTable(TranslatedText tt)
-            : base("TableManagementDialog.UnassignTableDialog")
+            : base("TableManagementDialog.UnassignTableDialog", null, null, null)
         {
             RequestType = OpsRequestType.UnassignTable;
             TemplateName = "Request.UnassignTable";

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Elmetor.PosCore.Extensibility;
-using Elmetor.PosCore.Ops.Common;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Ops.ViewModels;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.ReceiptGeneration.DataStore;
 
 namespace Elmetor.Ops
 {

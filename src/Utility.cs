@@ -25,7 +25,7 @@ namespace Elmetor.Ops
         /// an error is returned.
         /// </summary>
         public static CommandResult ReadNumericValue(  string alpha, int min, int max, 
-                                                        out int result, NumberFormatInfo numFmtInfo)
+                                                        ref int result, NumberFormatInfo numFmtInfo)
         {
             MathUtils.ToIntResult err = MathUtils.StringToInt32(alpha, out result, numFmtInfo);
             // max is used only to fill the TOO_LARGE message. For min 1 and max 99, "100" parses
@@ -47,7 +47,7 @@ namespace Elmetor.Ops
         /// Same order of checks as ReadNumericValue, on a 64-bit range.
         /// </summary>
         public static CommandResult ReadLongNumericValue(string alpha, long min, long max,
-                                                    out long result, NumberFormatInfo numFmtInfo)
+                                                    ref long result, NumberFormatInfo numFmtInfo)
         {
             MathUtils.ToIntResult err = MathUtils.StringToInt64(alpha, out result, numFmtInfo);
             CommandResult rc = InterpretToIntResult(err, max);
@@ -68,7 +68,7 @@ namespace Elmetor.Ops
         /// <param name="numFmtInfo"></param>
         /// <returns></returns>
         public static CommandResult ReadDecimalValue(   string alpha, 
-                                                        out decimal result, NumberFormatInfo numFmtInfo)
+                                                        ref decimal result, NumberFormatInfo numFmtInfo)
         {
             decimal value;
             MathUtils.ToIntResult err = MathUtils.StringToDecimal(alpha, out value, numFmtInfo);
@@ -89,7 +89,7 @@ namespace Elmetor.Ops
         /// <param name="numFmtInfo"></param>
         /// <returns></returns>
         public static CommandResult ReadCurrencyValue(  string alpha, int decimalPlaces, 
-                                                        out decimal result, NumberFormatInfo numFmtInfo)
+                                                        ref decimal result, NumberFormatInfo numFmtInfo)
         {
             decimal value;
             MathUtils.ToIntResult err = MathUtils.StringToCurrency(alpha, out value, decimalPlaces, numFmtInfo);

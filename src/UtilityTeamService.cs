@@ -1,6 +1,5 @@
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.DataAccess.DbView;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.TotalsPosting;
 using System;

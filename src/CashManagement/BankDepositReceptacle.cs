@@ -6,13 +6,10 @@ using System.Text;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Printing;
 using Elmetor.PosCore.Posting;
-using Elmetor.PosCore.Log;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Hardware;
 
-using Elmetor.LES.EGateway.Classes;
 using Elmetor.CashManagement;
 using Elmetor.LES.EGateway;
 using Elmetor.TotalsPosting;
@@ -30,14 +27,33 @@ namespace Elmetor.Ops.CashManagement
         {}
         #endregion
         /// <summary>
+        /// Adjusts a deposit of the bank deposit chosen on the cash management dashboard, as
+        /// AdjustCashDeposit does for a bank deposit chosen from the list.
+        /// </summary>
+        internal CommandResult AdjustBankDepositAmount(CGwReceptacleDetail receptacleDetail)
+        {
+            mPreselectedReceptacle = receptacleDetail;
+            try
+            {
+                return AdjustCashDeposit();
+            }
+            finally
+            {
+                mPreselectedReceptacle = null;
+            }
+        }
+
+        /// <summary>
         /// Adjusts a past bank deposit by recording a DEPOSIT_ADJUST transaction that carries the
         /// difference between the new and the current amount.
         /// </summary>
         internal CommandResult AdjustCashDeposit()
         {
             // Get drawer to adjust and record deposit transaction to be adjusted
-            CGwReceptacleDetail receptacleDetail = null;
-            CommandResult cmdResult = GetOpenReceptacleSelection(ref receptacleDetail, true);
+            CGwReceptacleDetail receptacleDetail = mPreselectedReceptacle;
+            CommandResult cmdResult = CommandResult.Success;
+            if (receptacleDetail == null)
+                cmdResult = GetOpenReceptacleSelection(ref receptacleDetail, true);
             if (cmdResult.IsFailed)
                 return cmdResult;
 

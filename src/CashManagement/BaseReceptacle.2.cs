@@ -120,7 +120,7 @@ namespace Elmetor.Ops.CashManagement
             }
             else
             {
-                result = mOP.GetSelectionFromList(availableReceptacles, OpParameters.TitleId, this.mSelectPromptId, largeList: false, resultItem: out dbReceptacle);
+                result = mOP.GetSelectionFromList(availableReceptacles, OpParameters.TitleId, this.mSelectPromptId, false, out dbReceptacle);
                 if (result.IsFailed)
                     return result;
             }
@@ -142,7 +142,7 @@ namespace Elmetor.Ops.CashManagement
             if (mReceptacleType == CMReceptacleType.btBankDeposits)
             {
                 CMLogger.GeneralLog(() => "Opening/activating: Selecting class for Bank Deposit");
-                result = GetCmClassToUse(out classToUse, true);
+                result = GetCmClassToUse(out classToUse, true, false, new ClassSelectionParameters(false));
                 if (result.IsFailed)
                     return result;
             }
@@ -284,7 +284,7 @@ namespace Elmetor.Ops.CashManagement
             // vendors, vendor keeps whatever the caller passed.
             if (vendorList != null && vendorList.Count > 0)
             {
-                CommandResult result = mOP.GetSelectionFromList(vendorList, OpParameters.TitleId, EPromptsIds.VendorsList, largeList: false, resultItem: out vendor);
+                CommandResult result = mOP.GetSelectionFromList(vendorList, OpParameters.TitleId, EPromptsIds.VendorsList, false, out vendor);
                 if (result.IsFailed)
                     return result;
                 // A vendor linked to an account supplies that account, so the account prompt below
@@ -302,7 +302,7 @@ namespace Elmetor.Ops.CashManagement
                 if (availableAccounts != null && availableAccounts.Count > 0)
                 {
                     // Accounts use the large list form and vendors the small one.
-                    CommandResult result = mOP.GetSelectionFromList(availableAccounts, OpParameters.TitleId, EPromptsIds.AccountList, largeList: true, resultItem: out account);
+                    CommandResult result = mOP.GetSelectionFromList(availableAccounts, OpParameters.TitleId, EPromptsIds.AccountList, true, out account);
                     if (result.IsFailed)
                         return result;
                 }
@@ -394,8 +394,9 @@ namespace Elmetor.Ops.CashManagement
             CommandResult result = ReceptacleHelper.CheckLocalMRequestsProcessed(mOP, this.mReceptacleType, CMTransactionType.ttTransCloseReceptacle);
             if (result.IsFailed)
                 return result;
-            CGwReceptacleDetail receptacleDetail = null;
-            result = GetOpenReceptacleSelection(ref receptacleDetail, true);
+            CGwReceptacleDetail receptacleDetail = mPreselectedReceptacle;
+            if (receptacleDetail == null)
+                result = GetOpenReceptacleSelection(ref receptacleDetail, true);
             if (result.IsFailed)
                 return result;
             // The balance is captured before the confirmation and the validations run. It is the
@@ -498,7 +499,7 @@ namespace Elmetor.Ops.CashManagement
                     if (balClass != null)
                         classSelParams.FilteredClassList.Add(balClass);
                 }
-            result = GetCmClassToUse(out info.AdjustedClass, cmParams: classSelParams);
+            result = GetCmClassToUse(out info.AdjustedClass, false, false, classSelParams);
             if (result.IsFailed)
                 return result;
             //  Get the current unadjusted balance for the selected class

@@ -1,23 +1,15 @@
 using Elmetor.CashManagement;
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.LES.EGateway;
-using Elmetor.LoyaltyCommandModule;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.IntegratedCashManagement;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
-using Elmetor.POSCore.Ops.Interfaces.Module.EventArg;
-using Elmetor.Portability.EStoreUtil;
 using Elmetor.PosCore;
-using Elmetor.PosCore.DataStore.DbModel;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Ops;
-using Elmetor.PosCore.Ops.Interfaces.Module.EventArg;
 using Elmetor.PosCore.Posting;
 using Elmetor.PosCore.Text;
-using Elmetor.StoredValueCommandModule;
 using Elmetor.TotalsPosting;
-using ELMETOR.myLabor.MyLaborInterfaces;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
@@ -88,7 +80,7 @@ namespace Elmetor.Ops.CashManagement
                 return commandResult;
             }
 
-            ITranslatableString mTitle = ReceptacleHelper.GetReceptacleName(item, mOP, useIssuingType: false, false);
+            ITranslatableString mTitle = ReceptacleHelper.GetReceptacleName(item, mOP, false, false);
             ITranslatableString title = new TranslatableFormatter(OpsText.EICMDialogIds.Count, mOP.Text, mTitle);
             CMLogger.GeneralLog(() => "Create and display the Count Sheet dialog and get user to enter count details");
             OpsCountSheetRequest request = new OpsCountSheetRequest(countSheet, title, countSheet.Reference);
@@ -178,7 +170,7 @@ namespace Elmetor.Ops.CashManagement
                 return commandResult;
             }
 
-            cashManagementState.ReceptacleName = ReceptacleHelper.GetReceptacleName(item, mOP, useIssuingType: false, false);
+            cashManagementState.ReceptacleName = ReceptacleHelper.GetReceptacleName(item, mOP, false, false);
             cashManagementState.CmItem = null;
             CMLogger.GeneralLog(() => "Validating selected receptacle session");
             commandResult = ValidateRemoteOperations(mOP, item);
@@ -194,7 +186,7 @@ namespace Elmetor.Ops.CashManagement
                 return new CommandResult(OpsText.EErrorIds.cmCannotAdjustClosedSession);
             }
 
-            ITranslatableString receptacleName = ReceptacleHelper.GetReceptacleName(item, mOP, useIssuingType: false, false);
+            ITranslatableString receptacleName = ReceptacleHelper.GetReceptacleName(item, mOP, false, false);
             if (item.mState == 7)
             {
                 return new CommandResult(OpsText.EErrorIds.ICMUnresolvedStatus, new object[] { receptacleName });
@@ -249,7 +241,7 @@ namespace Elmetor.Ops.CashManagement
                 CMLogger.GeneralLog(() => "Get class and amount for adjustment");
                 ClassSelectionParameters parms = default(ClassSelectionParameters);
                 parms.CountDetail = countResp;
-                commandResult = GetCmClassToUse(out cashManagementState.CmItem, allowNonCounted: false, checkSplit: false, parms);
+                commandResult = GetCmClassToUse(out cashManagementState.CmItem, false, false, parms);
                 if (commandResult.IsFailed)
                 {
                     return commandResult;

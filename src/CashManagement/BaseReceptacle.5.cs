@@ -4,7 +4,6 @@ using Elmetor.Ops.CashManagement;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Reports;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Transaction;
 using Elmetor.Ops.State;
@@ -20,33 +19,8 @@ namespace Elmetor.Ops.CashManagement
   /// <summary>
   /// Holds receptacle fields/methods for common functionality
   /// </summary>
-  internal abstract class BaseReceptacle
+  internal abstract partial class BaseReceptacle
   {
-    internal OperationalParameters OpParameters;
-
-    protected OpsProcessor mOP;
-
-    #region Methods-ReceptacleType
-
-    /// <summary>
-    /// Receptacle type for this class
-    /// </summary>
-    protected abstract CMReceptacleType mReceptacleType { get; }
-
-    /// <summary>
-    /// NoneAvailable Error Id
-    /// </summary>
-    protected abstract EErrorIds mNoneAvailableErrorId { get; }
-
-    /// <summary>
-    /// Classes to select Id
-    /// </summary>
-    protected abstract EPromptsIds mSelectPromptId { get; }
-
-    protected virtual EErrorIds mNotAssignedErrorId { get { return EErrorIds.BankNotAssigned; } }
-
-    #endregion
-
     #region Methods
 
     #region Methods-Validate
@@ -291,8 +265,9 @@ namespace Elmetor.Ops.CashManagement
         return retResult;
 
       CMLogger.GeneralLog(() => { return "Select source receptacle session"; });
-      CGwReceptacleDetail srcReceptacleDetail = null;
-      retResult = GetOpenReceptacleSelection(ref srcReceptacleDetail, true);
+      CGwReceptacleDetail srcReceptacleDetail = mPreselectedReceptacle;
+      if (srcReceptacleDetail == null)
+        retResult = GetOpenReceptacleSelection(ref srcReceptacleDetail, true);
       if (retResult.IsFailed)
         return retResult;
 
@@ -353,7 +328,7 @@ namespace Elmetor.Ops.CashManagement
       }
 
       //simple entity class for book keeping
-      DepositInfo depositInfo = new DepositInfo(mOP, srcReceptacleDetail, destReceptacleDetail, cmClassToUse);
+      Elmetor.CashManagement.DepositInfo depositInfo = new Elmetor.CashManagement.DepositInfo(mOP, srcReceptacleDetail, destReceptacleDetail, cmClassToUse);
 
       CMLogger.GeneralLog(() => { return "Performing deposit funds against the database"; });
       //Perform the deposit
@@ -451,10 +426,10 @@ namespace Elmetor.Ops.CashManagement
       CommandResult result = CommandResult.Success;
       // The detail's balance is used only for the cash class; for other classes, or when it is
       // zero, the balance is read for the chosen class.
-      ClsPosMoney srcReceptacleBalance = ReceptacleHelper.GetCashCmClassId(mOP) == transferInfo.CashManagmentClass.CmItemID ? transferInfo.SourceReceptacleDetail.mBalance : (ClsPosMoney)0.0M;
+      decimal srcReceptacleBalance = ReceptacleHelper.GetCashCmClassId(mOP) == transferInfo.CashManagmentClass.CmItemID ? transferInfo.SourceReceptacleDetail.mBalance : 0.0M;
       if (srcReceptacleBalance == 0.0M)
       {
-        result = ReceptacleHelper.GetReceptacleBalance(mReceptacleType, OpParameters.ServerBankOfflineSupported, transferInfo.SourceReceptacleDetail.mGuid, transferInfo.CashManagmentClass.CmItemID, mOP, out srcReceptacleBalance);
+        result = ReceptacleHelper.GetReceptacleBalance(mReceptacleType, OpParameters.ServerBankOfflineSupported, transferInfo.SourceReceptacleDetail.mGuid, transferInfo.CashManagmentClass.CmItemID, mOP, ref srcReceptacleBalance);
         if (result.IsFailed) return result;
       }
       // Nothing can be transferred from an empty or negative source; the user is not asked for an
@@ -464,9 +439,9 @@ namespace Elmetor.Ops.CashManagement
         return new CommandResult(EErrorIds.ReceptacleEmpty);
       }
 
-      ClsPosMoney transferAmount = default(ClsPosMoney);
+      decimal transferAmount = default(decimal);
       // The source balance is passed as the amount limit for the entry.
-      result = mOP.GetAmountFromUser(OpParameters.TitleId, srcReceptacleBalance, false, ETenderDescriptorUses.Enter, out transferAmount, transferInfo.CashManagmentClass.GetName().ToString(), transferInfo.CashManagmentClass);
+      result = mOP.GetAmountFromUser(OpParameters.TitleId, srcReceptacleBalance, false, EErrorIds.AmountExceedsLimit, ref transferAmount, transferInfo.CashManagmentClass.GetName().ToString(), transferInfo.CashManagmentClass);
       if (result.IsFailed) return result;
 
       transferInfo.Validate(transferAmount);
@@ -503,7 +478,7 @@ namespace Elmetor.Ops.CashManagement
 
         if (template.TemplateClasses.Count >= 0 || ReceptacleHelper.GetCashCmClassId(mOP) == transferInfo.CashManagmentClass.CmItemID)
         {
-          ClsPosMoney targetReceptacleBalance = 0.0M;
+          decimal targetReceptacleBalance = 0.0M;
 
           // The target balance is read fresh so the limit check reflects what it will hold after
           // the transfer.
@@ -512,7 +487,7 @@ namespace Elmetor.Ops.CashManagement
                                                        , transferInfo.TargetReceptacleDetail.mGuid
                                                        , transferInfo.CashManagmentClass.CmItemID
                                                        , mOP
-                                                       , out targetReceptacleBalance);
+                                                       , ref targetReceptacleBalance);
           if (result.IsFailed) return result;
 
           // The target is checked on its balance plus the transfer; for example 200 plus 120

@@ -4,11 +4,9 @@ using System.Linq;
 using Elmetor.CashManagement;
 using Elmetor.Engage.Hosting;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Config;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Menu;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Transaction;
 using Elmetor.Ops.IntegratedCashManagement;
@@ -464,7 +462,7 @@ namespace Elmetor.Ops.CashManagement
 					// OpsRouteCash transfer. The min/max check below applies only to the Routing
 					// case.
 					if (cmClassRoutingReceptacleDetail.mReceptacleType == (byte)CMReceptacleType.Routing)
-						depositData = new DepositInfo(mOP, closingReceptacleDetail, cmClassRoutingReceptacleDetail, closingAmount.CmItem);
+						depositData = new Elmetor.CashManagement.DepositInfo(mOP, closingReceptacleDetail, cmClassRoutingReceptacleDetail, closingAmount.CmItem);
 					else
 						depositData = new TransferInfo(mOP, closingReceptacleDetail, cmClassRoutingReceptacleDetail, closingAmount.CmItem, EActionIds.OpsRouteCash);
 					depositData.Amount = closingAmount.CountedValue - closingAmount.StartAmount;

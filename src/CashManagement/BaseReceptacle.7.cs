@@ -9,7 +9,6 @@ using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils;
 using Elmetor.Ops.Hardware;
-using Elmetor.PosCore.Peripherals;
 using Elmetor.PosCore.Text;
 using Elmetor.CashManagement;
 using Elmetor.PosCore;
@@ -47,7 +46,7 @@ namespace Elmetor.Ops.CashManagement
             CMLogger.GeneralLog(() => "Getting and selecting receptacle session");
 
             CGwReceptacleDetail targetReceptacleDetail = null;
-            result = GetOpenReceptacleSelection(ref targetReceptacleDetail);
+            result = GetOpenReceptacleSelection(ref targetReceptacleDetail, false);
             if (result.IsFailed)
                 return result;
 

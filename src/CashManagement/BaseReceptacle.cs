@@ -2,11 +2,9 @@ using System.Collections.Generic;
 
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Printing;
-using Elmetor.PosCore.Log;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Text;
 using Elmetor.LES.EGateway;
-using Elmetor.LES.EGateway.Classes;
 using Elmetor.CashManagement;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;

@@ -354,7 +354,7 @@ namespace Elmetor.Ops.CashManagement
                 return new CommandResult(EErrorIds.CM_NO_COUNT_SHEETS);
             }
 
-            return op.GetSelectionFromList(sheets, titleId, EPromptsIds.SELECT_A_COUNTSHEET, forceSelectionScreen: false, selection: out countSheet);
+            return op.GetSelectionFromList(sheets, titleId, EPromptsIds.SELECT_A_COUNTSHEET, false, out countSheet);
         }
     }
 }

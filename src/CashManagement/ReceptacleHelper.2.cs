@@ -12,7 +12,6 @@ using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Printing;
 using Elmetor.PosCore.Transaction;
 using Elmetor.TotalsPosting;
-using DbKey = Elmetor.PosCore.DataStore.DbRecords.DbKey;
 
 namespace Elmetor.Ops.CashManagement
 {
@@ -375,7 +374,7 @@ namespace Elmetor.Ops.CashManagement
             if (localOperationOnly)
             {
                 return SendToLocalDatabase(OP,
-                        EGateway.EMsgTypes.ICMSetReceptacleDetailReqID,
+                        Elmetor.LES.EGateway.EMsgTypes.ICMSetReceptacleDetailReqID,
                         setReceptacleDetailReq,
                         setReceptacleDetailRsp,
                         ref setReceptacleDetailRsp.mReturnCode);
@@ -384,7 +383,7 @@ namespace Elmetor.Ops.CashManagement
             {
                 return WriteToLocalOrCmServiceDatabase(OP,
                         (CMReceptacleType)receptacleDetail.mReceptacleType,
-                        EGateway.EMsgTypes.ICMSetReceptacleDetailReqID,
+                        Elmetor.LES.EGateway.EMsgTypes.ICMSetReceptacleDetailReqID,
                         setReceptacleDetailReq,
                         setReceptacleDetailRsp,
                         ref setReceptacleDetailRsp.mReturnCode);
@@ -541,7 +540,7 @@ namespace Elmetor.Ops.CashManagement
         /// <returns>ITranslatableString containing the receptacle name</returns>
         internal static ITranslatableString GetReceptacleName(  CGwReceptacleDetail receptacleDetail,
                                                                 OpsProcessor OP,
-                                                                bool appendReferenceForBankDeposits,
+                                                                bool appendReferenceForBankDeposits = true,
                                                                 bool appendServerBankInfo = false)
         {
             CMLogger.BufferDumpsLog(() => { return string.Format("ReceptacleHelper.GetReceptacleName()"); });
@@ -673,7 +672,7 @@ namespace Elmetor.Ops.CashManagement
             // below. Copying them in as groups would print the totals twice.
             List<IntegratedCashManagement.Page> pages = countSheet.Pages.Where(p => !(p is IntegratedCashManagement.TotalsPage)).ToList();
             List<DbCmItem> cmItems = null;
-            ReceptacleHelper.GetAvailableCmClasses(countSheet.OP, false, false, out cmItems);
+            ReceptacleHelper.GetAvailableCmClasses(countSheet.OP, false, false, out cmItems, null, EErrorIds.NoClasses);
             List<IntegratedCashManagement.Item> items = countSheet.Items.Values.ToList();
             List<IntegratedCashManagement.Item> classTotals = new List<IntegratedCashManagement.Item>();
             List<IntegratedCashManagement.IGroup> groups = new List<IntegratedCashManagement.IGroup>();

@@ -2,13 +2,13 @@
 
 using Elmetor.CashManagement;
 using Elmetor.LES.EGateway;
-using Elmetor.Ops.Hardware.CashDrawers;
+using Elmetor.Ops.Hardware;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Posting;
-using Elmetor.PosCore.Text.PosCoreTransText;
+using Elmetor.PosCore.Text;
 using Elmetor.TotalsPosting;
 using System.Collections.Generic;
 using System.Linq;
@@ -296,7 +296,7 @@ namespace Elmetor.Ops.CashManagement
                 operationReceptacleType = CMReceptacleType.ServerBank;
             }
 
-            var commandResult = ReceptacleHelper.WriteToLocalOrCmServiceDatabase(transferInfo.OP, operationReceptacleType, EMsgTypes.MsgICM_PostTransfer, request, response, out response.mReturnCode);
+            var commandResult = ReceptacleHelper.WriteToLocalOrCmServiceDatabase(transferInfo.OP, operationReceptacleType, EMsgTypes.MsgICM_PostTransfer, request, response, ref response.mReturnCode);
             return commandResult;
         }
 
@@ -345,7 +345,7 @@ namespace Elmetor.Ops.CashManagement
                     CMReceptacleType.Safe;
 
             var response = new CGwRsp();
-            var commandResult = ReceptacleHelper.WriteToLocalOrCmServiceDatabase(mOP, operationReceptacleType, EMsgTypes.MsgICM_PostTransfer, request, response, out response.mReturnCode);
+            var commandResult = ReceptacleHelper.WriteToLocalOrCmServiceDatabase(mOP, operationReceptacleType, EMsgTypes.MsgICM_PostTransfer, request, response, ref response.mReturnCode);
             return commandResult;
         }
 
@@ -376,7 +376,7 @@ namespace Elmetor.Ops.CashManagement
             };
 
             var response = new CGwGetTransactionListResp();
-            var res = ReceptacleHelper.ReadFromLocalOrCmServiceDatabase(OP, receptacleType, false, EMsgTypes.MsgICM_GetTransactionList, request, response, out response.mReturnCode);
+            var res = ReceptacleHelper.ReadFromLocalOrCmServiceDatabase(OP, receptacleType, false, EMsgTypes.MsgICM_GetTransactionList, request, response, ref response.mReturnCode);
             if (res.IsFailed)
             {
                 return res;
@@ -526,7 +526,7 @@ namespace Elmetor.Ops.CashManagement
             var icmResponse = new CGwRsp();
             // If this write fails, the method returns before anything is journaled, the drawer
             // mapping is saved, or a transfer is made.
-            CommandResult cmdResult = ReceptacleHelper.WriteToLocalOrCmServiceDatabase(OP, CMReceptacleType.Till, EMsgTypes.MsgICM_AssignTillToCashDrawer, assignTillReq, icmResponse, out icmResponse.mReturnCode);
+            CommandResult cmdResult = ReceptacleHelper.WriteToLocalOrCmServiceDatabase(OP, CMReceptacleType.Till, EMsgTypes.MsgICM_AssignTillToCashDrawer, assignTillReq, icmResponse, ref icmResponse.mReturnCode);
             if (cmdResult.IsFailed)
             {
                 return cmdResult;

@@ -5,13 +5,11 @@ using Elmetor.Ops;
 using Elmetor.Ops.Hardware;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.DbRecords.DbDescriptor;
 using Elmetor.PosCore.Posting;
 using Elmetor.PosCore.Posting.JournalFormatter;
 using Elmetor.PosCore.Text;
 using Elmetor.TotalsPosting;
 using Elmetor.LES.EGateway;
-using Elmetor.Checks;
 using Elmetor.CashManagement;
 using DataStoreDbKey = Elmetor.PosCore.DataStore.DbRecords.DbKey;
 

@@ -4,18 +4,9 @@ using System.Linq;
 using Elmetor.Ops.OpsCashManagement;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.DataStore.DbRecords.DbLists;
-using Elmetor.PosCore.DataStore.DbRecords.DbMapping;
-using Elmetor.Common.RecordIteratorQueries;
-using Elmetor.Common.RecordIteratorListeners;
 using Elmetor.PosCore.DataStore;
-using Elmetor.ELS.DataStore;
-using Elmetor.ELS.DataStore.DataContracts;
-using Elmetor.PosCore.DataStore.DbRecords.DbMenu;
 using Elmetor.PosCore.Posting;
-using Elmetor.PosCore.Enums;
 using Elmetor.PosCore.Posting.JournalFormatter;
-using Elmetor.PosCore.Utility;
 using Elmetor.PosCore.Common;
 using Elmetor.LES.EGateway;
 using Elmetor.EGatewayHandlerCommon;
@@ -26,7 +17,6 @@ using Elmetor.PosCore.Text;
 using Elmetor.Ops.OpsMessage;
 using Elmetor.CashManagement.CmService;
 using Elmetor.CashManagement.CmService.DbRecords;
-using Elmetor.PosCore.Logger;
 
 namespace Elmetor.Ops.CashManagement
 {

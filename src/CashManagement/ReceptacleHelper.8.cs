@@ -18,7 +18,6 @@ using Elmetor.PosCore.Common;
 using Elmetor.Ops.PosCoreText;
 using Elmetor.Ops.CommandObjects.Context.Source;
 using Elmetor.Ops.Dependencies;
-using Elmetor.PosCore.Services;
 using Elmetor.Ops.CashMgmt;
 using System.Windows.Forms;
 

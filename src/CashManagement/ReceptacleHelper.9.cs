@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows;
 using Elmetor.CashManagement;
 using Elmetor.CommandModule;
-using Elmetor.EGateway.Definitions;
 using Elmetor.LoyaltyCommand;
 using Elmetor.Ops.CashManagement.Properties;
 using Elmetor.Ops.IntegratedCashManagement;

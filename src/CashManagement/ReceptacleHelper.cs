@@ -8,25 +8,17 @@ using Elmetor.CashManagement;
 using Elmetor.Ops.WSCommunication.MessageHandle;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.Reporting.DataObjects;
 using Elmetor.PosCore.Transaction;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.Ops.WSCommunication;
 using Elmetor.LES.EGateway;
-using Elmetor.PosCore.Numerics;
-using Elmetor.PosCore.Reporting.Utility;
-using Elmetor.PosCore.Transaction.OperatorSession.MessageHandlers;
-using Elmetor.PosCore.Data.Abstractions;
-using Elmetor.PosCore.UwsParams;
 using System.Windows.Forms.VisualStyles;
 using Ionic.Zip;
 using Elmetor.TotalsPosting;
 using Elmetor.Ops;
 using Elmetor.Ops.CashManagement;
-using IODStore;
-using Elmetor.myLabor;
 using Elmetor.Ops.Reporting;
 
 namespace Elmetor.Ops.CashManagement
@@ -57,12 +49,12 @@ namespace Elmetor.Ops.CashManagement
             if ((receptacleType == CMReceptacleType.TO || receptacleType == CMReceptacleType.W) && forceLocalRead)
             {
                 // Force local database read for till banks/till items, for locking purposes
-                result = ReadFromLocalDatabase(OP, EMsgTypes.M_CGW_ICM_GET_RECEPTACLE_DETAIL_REQ, req, resp, out resp.mReturnCode);
+                result = ReadFromLocalDatabase(OP, EMsgTypes.M_CGW_ICM_GET_RECEPTACLE_DETAIL_REQ, req, resp, ref resp.mReturnCode);
             }
             else
             {
                 result = ReadFromLocalOrCmServiceDatabase(OP, receptacleType, serverBankAllowedOffline,
-                EMsgTypes.M_CGW_ICM_GET_RECEPTACLE_DETAIL_REQ, req, resp, out resp.mReturnCode);
+                EMsgTypes.M_CGW_ICM_GET_RECEPTACLE_DETAIL_REQ, req, resp, ref resp.mReturnCode);
             }
 
             if (result.IsFailed)
@@ -103,7 +95,7 @@ namespace Elmetor.Ops.CashManagement
             CGwCMGetReceptacleListResp response = new CGwCMGetReceptacleListResp();
 
             CommandResult result = ReadFromLocalOrCmServiceDatabase(
-                OP, receptacleType, false, EMsgTypes.M_CGW_CM_GET_RECEPTACLE_REQ, req, response, out response.mReturnCode);
+                OP, receptacleType, false, EMsgTypes.M_CGW_CM_GET_RECEPTACLE_REQ, req, response, ref response.mReturnCode);
             if (result.IsFailed)
             {
                 return result;
@@ -226,7 +218,7 @@ namespace Elmetor.Ops.CashManagement
 
             resp = new CGwICMGetAssignedEmployeesResp();
 
-            CommandResult result = ReadFromLocalOrCmServiceDatabase(OP, CMReceptacleType.W, false, EMsgTypes.M_CGW_ICM_GET_ASSIGNED_EMPLOYEES_REQ, req, resp, out resp.mReturnCode);
+            CommandResult result = ReadFromLocalOrCmServiceDatabase(OP, CMReceptacleType.W, false, EMsgTypes.M_CGW_ICM_GET_ASSIGNED_EMPLOYEES_REQ, req, resp, ref resp.mReturnCode);
 
             if (result.IsFailed)
             {
@@ -349,7 +341,7 @@ namespace Elmetor.Ops.CashManagement
             {
                 // Fall through: For all other session types get the additional information from the CM Service database
                 result = ReadFromLocalOrCmServiceDatabase(OP, rtype, serverBankAllowedOffline,
-                EMsgTypes.M_CGW_ICM_GET_RECEPTACLE_DETAIL_REQ, req, resp, out resp.mReturnCode);
+                EMsgTypes.M_CGW_ICM_GET_RECEPTACLE_DETAIL_REQ, req, resp, ref resp.mReturnCode);
                 if (result.IsFailed)
                 {
                     return result;
@@ -381,7 +373,7 @@ namespace Elmetor.Ops.CashManagement
             CGwICMReceptacleDetailListResp localResp = new CGwICMReceptacleDetailListResp();
             // Local database read
             CommandResult result = ReadFromLocalDatabase(OP, EMsgTypes.M_CGW_ICM_GET_RECEPTACLE_DETAIL_REQ,
-                req, localResp, out localResp.mReturnCode);
+                req, localResp, ref localResp.mReturnCode);
             if (result.IsFailed)
             {
                 return result;
@@ -402,7 +394,7 @@ namespace Elmetor.Ops.CashManagement
             }
             // CM Service Database read
             result = ReadFromCmServiceDatabase(OP, EMsgTypes.M_CGW_ICM_GET_RECEPTACLE_DETAIL_REQ,
-                req, resp, out resp.mReturnCode);
+                req, resp, ref resp.mReturnCode);
             if (result.IsFailed)
             {
                 return result;
@@ -592,7 +584,7 @@ namespace Elmetor.Ops.CashManagement
 
             // Ask the CMService for the active receptacles of the given type
             return ReadFromCmServiceDatabase(OP, EMsgTypes.M_CGW_ICM_GET_RECEPTACLE_DETAIL_REQ,
-                req, resp, out resp.mReturnCode);
+                req, resp, ref resp.mReturnCode);
         }
 
         internal static bool IsOpenReceptacle(DbCmReceptacle receptacle,

@@ -6,7 +6,6 @@ using Elmetor.Ops.State;
 using Elmetor.LES.EGateway;
 using Elmetor.Ops.PosCoreText;
 using Elmetor.Ops.IntegratedCashManagement;
-using Elmetor.PosCore.LogTracePerfWatch;
 using Elmetor.PosCore.Printing;
 using Elmetor.PosCore.Posting.JournalFormatter;
 using Elmetor.PosCore.DataStore;
@@ -284,13 +283,13 @@ namespace Elmetor.Ops.CashManagement
         private CommandResult GetChangeOrderSafe(out CGwReceptacleDetail receptacleDetail)
         {
             CMLogger.BufferDumpsLog(() => "SafeReceptacle.GetChangeOrderSafe()");
-            ReceptacleHelper.ReceptacleSelector receptacleSelector = new SafeSelector(mOP, CMReceptacleState.Available, OpParameters.TitleId);
+            BaseReceptacleSelector receptacleSelector = new SafeSelector(mOP, CMReceptacleState.Available, OpParameters.TitleId);
             return ReceptacleHelper.GetReceptacleListandSelectOne(receptacleSelector, false, 0, out receptacleDetail);
         }
 
         private CommandResult GetChangeOrderBankDeposit(out CGwReceptacleDetail receptacleDetail)
         {
-            ReceptacleHelper.ReceptacleSelector receptacleSelector = new DepositableReceptacleSelector(mOP, CMReceptacleState.Available, OpParameters.TitleId);
+            BaseReceptacleSelector receptacleSelector = new DepositableReceptacleSelector(mOP, CMReceptacleState.Available, OpParameters.TitleId);
             return ReceptacleHelper.GetReceptacleListandSelectOne(receptacleSelector, false, 0, out receptacleDetail);
         }
 

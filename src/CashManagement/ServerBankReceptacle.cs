@@ -8,7 +8,6 @@ using Elmetor.Ops.State;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Logging;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Transaction;
 using Elmetor.TotalsPosting;

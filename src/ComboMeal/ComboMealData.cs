@@ -3,18 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.DataStore.DbCreation;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Extensions;
 using Elmetor.Ops.CheckCalculation;
 using Elmetor.Ops.Forms;
 using Elmetor.Ops.State;
-using Elmetor.PosCore.Services.Authentication;
-using Elmetor.PosCore.Services.PosInfo;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Collections.SpecializedCollections;
 using Elmetor.Ops.Cache;
-using Elmetor.PosCore.Log;
 
 namespace Elmetor.Ops.ComboMeal
 {

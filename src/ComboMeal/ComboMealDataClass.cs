@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using ELMETOR.Utility.Fsf;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
@@ -14,7 +13,6 @@ using Elmetor.Ops.PosCoreText;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Plugins.DiningOption;
 using Elmetor.Ops.Service.Interaction.Workload;
-using Elmetor.Utilities.Metrics;
 using Elmetor.Ops.Kds;
 
 namespace Elmetor.Ops.ComboMeal

@@ -4,18 +4,13 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.Common;
 using Elmetor.Common;
-using KbScrnRefs = Elmetor.Ops.UI.KbScrnRefs;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Operations;
 using Elmetor.Ops.UI;
 using Elmetor.Ops.Posting;
 using Elmetor.Ops.State;
-using Elmetor.PosCore.Communications;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.Services;
-using Elmetor.PosCore.Security;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Logging;
 
 namespace Elmetor.Ops.ComboMeal
 {

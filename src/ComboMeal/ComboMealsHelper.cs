@@ -118,7 +118,7 @@ namespace Elmetor.Ops.ComboMeal
         /// <returns>The result of the order operation.</returns>
         internal static CommandResult OrderComboParentPlusMainItem(OpsProcessor OP, DbComboGroup comboGroup,
             DbComboGroupMenuItem comboMenuItem, DbKey.ComboSideID comboSideId, int comboParentObjNum,
-            DbMenuItemDetail miDtl, out DbMenuItemDetail comboParentMi, bool forceNewDetailLink)
+            DbMenuItemDetail miDtl, out DbMenuItemDetail comboParentMi, bool forceNewDetailLink = false)
         {
             // The combo state is captured before ordering because the state check below reads it
             // after the order has run.

@@ -2,13 +2,11 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Input;
-using Elmetor.PosCore.Controls.Common;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.Ops.Operations;
 
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
-using OpsUsability.Logging;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Elmetor.Ops.OpsText;
-using Elmetor.PosCore.TextDefs;
 using Elmetor.TotalsPosting;
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.Ops.Communications;
@@ -195,7 +194,7 @@ namespace Elmetor.Ops.CommandHandlers
             // The check is flushed before totals are posted, so the posted state matches what is
             // stored.
             FlushCheckToDatabase flushProc = new FlushCheckToDatabase();
-            result = flushProc.Execute(CS, OP, this, DS_UpdateCheck: true, DS_RemoveRvcTableCheck: false);
+            result = flushProc.Execute(CS, OP, this, true, false);
 
             if (result.IsFailed)
             {
@@ -841,7 +840,7 @@ namespace Elmetor.Ops.CommandHandlers
             // we do not want to allow them to add checks (from either transfer or pickup...they would lose items if we didn't stop them) where the pendingSeat would go beyond 64
             // when the seat numbers are maintained, resequenced or when there is a FPMExit.
             {
-                return new Elmetor.Ops.CommandHandlers.CommandResult(EErrorIds.ADDOUTOFSEATS); //so deny.
+                return new CommandResult(EErrorIds.ADDOUTOFSEATS); //so deny.
             }
 
 
@@ -878,7 +877,7 @@ namespace Elmetor.Ops.CommandHandlers
             AddAddedFromLineToOriginalCheckIfRoundByRound(addFromCheck);
          
             FlushCheckToDatabase flushProc = new FlushCheckToDatabase();
-            result = flushProc.Execute(CS, OP, this, DS_UpdateCheck: true, DS_RemoveRvcTableCheck: false);
+            result = flushProc.Execute(CS, OP, this, true, false);
 
             if (result.IsFailed)
             {
@@ -1158,7 +1157,7 @@ namespace Elmetor.Ops.CommandHandlers
         {
             CLogger mLogger;
 
-            CommandResult retVal = PickUpCheckUtils.GetCheckFromDatabase(chb, guid, out check, out overrideOpenOnSystem, out overrideOwnedByOfflineUws, out mLogger, overrideReentryDelay: true);
+            CommandResult retVal = PickUpCheckUtils.GetCheckFromDatabase(chb, guid, out check, out overrideOpenOnSystem, out overrideOwnedByOfflineUws, out mLogger, true);
             mLogger.End(retVal);
             return retVal;
         }

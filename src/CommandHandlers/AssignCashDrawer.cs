@@ -9,7 +9,6 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.JournalReports;
 
 namespace Elmetor.Ops.CommandHandlers
 {

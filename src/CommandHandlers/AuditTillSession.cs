@@ -1,13 +1,10 @@
 using Elmetor.CashManagement;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.CaptureState;
-using Elmetor.PBF;
 using Elmetor.Ops.CashManagement;
 using Elmetor.PosCore;
-using Elmetor.Admin.POSConfigManager;
 using Elmetor.Ops.UserInterface;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.LangUtility;
 using Elmetor.Ops.CashManagement.Properties.Resources;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using Elmetor.PosCore.AutoTest;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.State;

@@ -1,4 +1,3 @@
-using Elmetor.PosCore.Extensions;
 using Elmetor.Ops.DTO;
 using Elmetor.Ops.DTO.Utility;
 using Elmetor.Ops.OpsText;

@@ -2,15 +2,10 @@ using Elmetor.Ops.CommandValidators;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Void;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Common.Interfaces;
-using Elmetor.PosCore.Common.Printing;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.Extensibility.Payment;
-using Elmetor.PosCore.ExternalMedia;
-using Elmetor.PosCore.ExternalMedia.StoredValue;
-using Elmetor.ServiceInterface.DataStoreServiceInterface;
 using System;
 using System.Collections.Generic;
 

@@ -1,13 +1,7 @@
 using Elmetor.Ops.CommandValidators;
 using Elmetor.Ops.OpsText;
-using Elmetor.PosCore.Common.Interfaces;
-using Elmetor.PosCore.Common.Printing;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Extensibility.Payment;
-using Elmetor.PosCore.ExternalMedia;
-using Elmetor.PosCore.ExternalMedia.StoredValue;
-using Elmetor.ServiceInterface.DataStoreServiceInterface;
 using System;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -1,9 +1,7 @@
 using Elmetor.Ops.CommandValidators;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Common.Interfaces;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.ExternalMedia;
 using Elmetor.Ops.CashManagement;
 
 namespace Elmetor.Ops.CommandHandlers

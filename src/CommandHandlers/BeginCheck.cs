@@ -19,11 +19,9 @@ using Elmetor.PosCore.Printing;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;
-using SimphonyUtilities.Tracking.ApplicationProfiler;
 using Elmetor.PosCore.Common.Classes;
 using SimphonyUtilities.Common;
 using Elmetor.Ops.Common.Persistence.Backups;
-using SimphonyUtilities.Persistence;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -1,20 +1,13 @@
 using Elmetor.Ops.CommandValidators;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Common.Interfaces;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.Void;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Posting;
 using Elmetor.PosCore.Printing;
-using Elmetor.ServiceInterface.DataStoreServiceInterface;
-using Elmetor.PosCore.Common.Extensibility;
-using Elmetor.PosCore.Extensibility.Payment;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.ExternalMedia;
-using Elmetor.PosCore.ExternalMedia.StoredValue;
 using Elmetor.Ops.OpsText;
-using Elmetor.PosCore.Extensibility.Logging;
 
 namespace Elmetor.Ops.CommandHandlers
 {

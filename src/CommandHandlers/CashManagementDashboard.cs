@@ -1,11 +1,9 @@
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.CaptureState;
-using Elmetor.PBF;
 using Elmetor.PosCore;
 using Elmetor.Ops.CashManagement;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.CashManagement.Dashboard;
-using Elmetor.PosCore.LangUtility;
 
 namespace Elmetor.Ops.CommandHandlers
 {

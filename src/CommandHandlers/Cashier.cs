@@ -5,11 +5,9 @@ using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.DataCache.MenuItems;
 using Elmetor.Ops.Posting;
 
 using Elmetor.Ops.Communications;
-using Elmetor.PosCore.Common.Controls;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -5,7 +5,6 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Peripherals.PrintEngine;
 using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -1,13 +1,9 @@
-using Elmetor.PBF;
 using Elmetor.PosCore;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.DataStore.Definitions;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.LangUtility;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.UserInterface;
 using Elmetor.Ops.ScreenDetailDefinitions;
-using Elmetor.PosCore.Defines;
 using Elmetor.Ops.Operations;
 using Elmetor.PosCore.Text;
 
@@ -18,7 +14,7 @@ namespace Elmetor.Ops.CommandHandlers
     /// </summary>
     internal class ChangePriceMainLevel : ChangePriceMainLevelNLU
     {
-        protected override CommandResult GetMenuLevel(out int level, int ChangePrice)
+        protected override CommandResult GetMenuLevel(out int level)
         {
             // The number is used without a range check; the base command later indexes
             // MainMenuLevels with it.

@@ -44,8 +44,7 @@ namespace Elmetor.Ops.CommandHandlers
             }
 
             int newMainLevelIndex;
-            // The argument 1 marks this call as a price change.
-            CommandResult getLevelResult = GetMenuLevel(out newMainLevelIndex, 1/*'ChangePrice'*/);
+            CommandResult getLevelResult = GetMenuLevel(out newMainLevelIndex);
             if (getLevelResult.IsFailed)
                 return getLevelResult;
 
@@ -79,7 +78,7 @@ namespace Elmetor.Ops.CommandHandlers
                 }
             }
 
-            OP.LastAction = new State.Action(Elmetor.Ops.OpsText.EActionIds.MENU_LEVEL, CS.RvcDesc.MainMenuLevels[newMainLevelIndex].Name);
+            OP.LastAction = new State.Action(OP.Text, Elmetor.Ops.OpsText.EActionIds.MENU_LEVEL, CS.RvcDesc.MainMenuLevels[newMainLevelIndex].Name);
             // Set only after both level checks pass, so a failed switch leaves the override off.
             CS.TF_OVERRIDE_MENU_LVL = true;
 

@@ -9,7 +9,7 @@ namespace Elmetor.Ops.CommandHandlers
     /// </summary>
     internal class ChangePriceSubLevel : ChangePriceSubLevelNLU 
     {
-        protected override CommandResult GetMenuLevel(out int level, int ChangePrice)
+        protected override CommandResult GetMenuLevel(out int level)
         {
             level = (int)InitiatingCommand.Number;
 

@@ -5,7 +5,6 @@ using Elmetor.Ops.GuiModel;
 using Elmetor.Ops.Operations;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore.DbRecords;
-using ELMETOR.Logging;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
@@ -46,7 +45,7 @@ namespace Elmetor.Ops.CommandHandlers
             // negative result means the revert was handled and nothing else should run.
             if (newLevel != null && CS.ActiveSubLevel == menuLevel)
             {
-                menuLevel = Elmetor.Ops.CustomMenuLevel.CheckToRevertToDefault(this, newLevel, menuLevel, "ChangePriceSubMenuLevel");
+                menuLevel = CustomMenuLevel.CheckToRevertToDefault(this, newLevel, menuLevel, "ChangePriceSubMenuLevel");
                 if (menuLevel < 0)
                 {
                     return CommandResult.Success;
@@ -57,7 +56,7 @@ namespace Elmetor.Ops.CommandHandlers
             int prevActiveSubLevel = CS.ActiveSubLevel;
             CS.ActiveSubLevel = menuLevel;
 
-            Elmetor.Ops.CustomMenuLevel.SettingMenuLevel(this, newLevel, "ChangePriceSubMenuLevel", menuLevel);
+            CustomMenuLevel.SettingMenuLevel(this, newLevel, "ChangePriceSubMenuLevel", menuLevel);
             if (newLevel != null)
             {
                 cmdResult = MenuItemOrderer.CheckToSwitchParentByLevel(this, newLevel, menuLevel);
@@ -80,7 +79,7 @@ namespace Elmetor.Ops.CommandHandlers
                 cmdResult = MenuItemOrderer.CheckToOrderMasterGroupByLevel(this, newLevel, menuLevel);
                 if (cmdResult.IsFailed)
                 {
-                    Elmetor.Ops.CustomMenuLevel.LogMasterGroupFailure(this, newLevel, "ChangePriceSubMenuLevel", cmdResult);
+                    CustomMenuLevel.LogMasterGroupFailure(this, newLevel, "ChangePriceSubMenuLevel", cmdResult);
                     CS.ActiveSubLevel = prevActiveSubLevel;
                     return cmdResult;
                 }

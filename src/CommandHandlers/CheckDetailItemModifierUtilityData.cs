@@ -8,10 +8,8 @@ using Elmetor.Ops;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Void;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Core;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Extensibility.Core;
 using Elmetor.PosCore.Extensibility.Ops;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -8,10 +8,9 @@ using Elmetor.Ops;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Core;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Extensibility.Core;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility.Ops;
 using System.Text;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.LES.EGateway;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility.Ops;
 
 

@@ -1,4 +1,3 @@
-using Elmetor.HPS.PosOperations;
 using Elmetor.Ops.DTO;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common;

@@ -1,10 +1,8 @@
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Communications;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Diagnostics;
 using Elmetor.PosCore.Posting;
 using Elmetor.TotalsPosting;
 using Elmetor.Ops.Operations;

@@ -9,10 +9,8 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.Ops.OpsText;
-using Elmetor.PosCore.Hardware;
 using Elmetor.PosCore.Posting;
 using Elmetor.TotalsPosting;
-using Elmetor.PosCore.Communications;
 
 namespace Elmetor.Ops.CommandHandlers
 {

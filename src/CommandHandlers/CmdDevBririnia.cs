@@ -6,35 +6,22 @@ using System.Threading;
 
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Containers;
-using Elmetor.PosCore.Flags;
-using Elmetor.PosCore.Startup;
-using Elmetor.PosCore.Subscriber;
-using Elmetor.PosCore.Utilities;
-using Elmetor.PosCore.Translatables;
-using Elmetor.PosCore.Dispatcher.CommandModule;
-using Elmetor.PosCore.DataStore.SimphonyUtilities;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.CommandResults;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore.DbRecords;
 
-using Elmetor.ChargePayment;
-using Elmetor.ChargePayment.PaymentResult;
 
 using Elmetor.Ops.Common;
 using Elmetor.Ops.Access;
 using Elmetor.Ops.Meals;
 using Elmetor.Ops.Services;
-using CS = Elmetor.Ops.CheckState;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Common.Employee;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.CommandResults;
 using Elmetor.Ops.Operations;
 using Elmetor.Portability;
-using Elmetor.PosCore.Common.Configuration;
 using Elmetor.Ops.CommandHandlers;
 using Elmetor.LES.MWS.Utils;
 

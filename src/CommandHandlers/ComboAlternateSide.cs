@@ -2,7 +2,6 @@ using System;
 
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Common.Emc;
 using Elmetor.PosCore.FunctionLibrary;
 
 using Elmetor.Ops;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Common.Emc;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.FunctionLibrary;
 using Elmetor.PosCore.Text;
@@ -16,7 +15,6 @@ using Elmetor.Ops.Operations;
 
 using OpsProc = Elmetor.Ops.OpsProcessor;
 using Elmetor.PosCore.Checks;
-using Elmetor.PosCore.ClientSideTotaling;
 using System.Windows.Media.Converters;
 using EMC.Data.Constants;
 using Elmetor.Ops.UserControls;

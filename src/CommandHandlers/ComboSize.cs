@@ -8,8 +8,6 @@ using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Posting;
 using Elmetor.Ops.Operations;
-using Elmetor.PosCore.DataStore.DbEnums;
-using Elmetor.PosCore.Menus;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -18,7 +18,6 @@ using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Posting;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.RemoteService;
 
 using Elmetor.Ops.ComboMeal;
 using Elmetor.Ops.CheckID;
@@ -27,18 +26,10 @@ using Elmetor.LES.EGateway;
 using Elmetor.Ops.Common;
 using Elmetor.Ops.PassCodeSecurity;
 using Elmetor.Ops.FiscalSupport;
-using Elmetor.PosCore.CommandProcessor;
-using Elmetor.EGatewayHandlerCommon.GiftCard;
 using Elmetor.Ops.PosProcessor;
 using Elmetor.Ops.Common.Classes;
-using Elmetor.CashManagementCommon;
 using Elmetor.Ops.Reporting;
-using Elmetor.PosCore.Orders.Data;
-using SimphonyUtilities.Tracking.ApplicationProfiler;
 using Elmetor.EGatewayHandlerCommon;
-using Elmetor.PosCore.Orders;
-using Elmetor.PosCore.DataStore.DbRecords.Interfaces;
-using Elmetor.PosCore.CardPresent;
 using Elmetor.PosCore.Common.Classes;
 
 namespace Elmetor.Ops.CommandHandlers

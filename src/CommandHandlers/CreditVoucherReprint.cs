@@ -2,10 +2,7 @@ using System;
 
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Controls;
-using Elmetor.PosCore.Common.Emc;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Config;
 using Elmetor.Payment;
 
 using Elmetor.Ops;
@@ -57,7 +54,7 @@ namespace Elmetor.Ops.CommandHandlers
             PaymentVoucherData vData = null;
             PayableBase payData = null;
             DbExtensibilityDataDetail extDetail = null;
-            CommandResult retResult = CreditAuthorizationUtilities.GetCreditAuthorizationOnCheck(OP, CS, true, out vData, out payData, out extDetail);
+            CommandResult retResult = CreditAuthorizationUtilities.GetCreditAuthorizationOnCheck(OP, CS, true, out vData, out payData, out extDetail, false, false);
             if (retResult.IsFailed)
             {
                 return retResult;

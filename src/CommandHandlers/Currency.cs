@@ -1,6 +1,5 @@
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Common.Emc;
 using Elmetor.PosCore.Text;
 
 using Elmetor.Ops;

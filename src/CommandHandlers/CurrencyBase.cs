@@ -1,7 +1,6 @@
 using System;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Common.Emc;
 using Elmetor.PosCore.Text;
 
 using Elmetor.Ops;
@@ -105,7 +104,7 @@ namespace Elmetor.Ops.CommandHandlers
                                                            CS.CurrConv.Currency.Name,
                                                            CS.CurrConv.Currency.ScaleFactor,
                                                            false,
-                                                           out CS.CurrConv.ForeignAmount);
+                                                           ref CS.CurrConv.ForeignAmount);
             if (retResult.IsFailed)
             {
                 return retResult;
@@ -133,7 +132,7 @@ namespace Elmetor.Ops.CommandHandlers
             // match that total converted.
             CS.CurrConv.BaseCurrrencyAmount = CS.GuestCheck.TotalDue;
 
-            decimal convertedFromForeign = CS.ConvertCurrency(foreignAmount);
+            decimal convertedFromForeign = CS.ConvertCurrency(foreignAmount, false);
             decimal convertedFromBase = CS.ConvertCurrency(CS.GuestCheck.TotalDue, true);
 
             // If the amount entered by the user is different than the base currency that we are trying to 

@@ -1,6 +1,4 @@
-using Elmetor.PosCore.Common.Logging;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Common.Emc;
 using Elmetor.PosCore.FunctionLibrary;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.DataStore;

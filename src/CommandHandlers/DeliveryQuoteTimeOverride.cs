@@ -1,7 +1,6 @@
 using System;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Common.Emc;
 using Elmetor.PosCore.FunctionLibrary;
 using Elmetor.PosCore.Text;
 
@@ -11,7 +10,6 @@ using Elmetor.Ops.Operations.Check;
 using Elmetor.Ops.Operations;
 using EMC.Data.Constants;
 using Elmetor.PosCore.FulfillmentOrderTypes;
-using Elmetor.PosCore.Common.Logging;
 
 namespace Elmetor.Ops.CommandHandlers
 {

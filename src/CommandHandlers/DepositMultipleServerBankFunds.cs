@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.CaptureState;
-using Elmetor.PBF;
 using Elmetor.PosCore;
 using Elmetor.PosCore.DataStore;
-using Elmetor.Admin.POSConfigManager;
-using Elmetor.PosCore.LangUtility;
 
 namespace Elmetor.Ops.CommandHandlers
 {

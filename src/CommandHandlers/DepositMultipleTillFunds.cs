@@ -2,12 +2,9 @@ using System.Collections.Generic;
 using Elmetor.CashManagement;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.CaptureState;
-using Elmetor.PBF;
 using Elmetor.PosCore;
 using Elmetor.Ops.UserInterface;
 using Elmetor.PosCore.DataStore;
-using Elmetor.Admin.POSConfigManager;
-using Elmetor.PosCore.LangUtility;
 using Elmetor.Ops.CashManagement.Properties.Resources;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -1,13 +1,9 @@
 using System.Collections.Generic;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.CaptureState;
-using Elmetor.PBF;
 using Elmetor.PosCore;
 using Elmetor.Ops.CashManagement;
 using Elmetor.PosCore.DataStore;
-using Elmetor.Admin.POSConfigManager;
-using Elmetor.PosCore.LangUtility;
-using Elmetor.Labor;
 
 namespace Elmetor.Ops.CommandHandlers
 {

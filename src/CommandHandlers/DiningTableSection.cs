@@ -4,7 +4,6 @@ using System.Text;
 
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.Enums;
 using Elmetor.PosCore.DataStore;
 
 using Elmetor.Ops.OpsText;
@@ -13,14 +12,11 @@ using Elmetor.TotalsPosting;
 using Elmetor.Ops.HierarchyText;
 using Elmetor.Ops;
 using Elmetor.PosCore.EventNotifications;
-using RequestText = Elmetor.Ops.Input.RequestText;
-using SelectionListEntry = Elmetor.Ops.Input.SelectionListEntry;
 using MessageType = Elmetor.PosCore.Text.MessageType;
 using MessageLevel = Elmetor.PosCore.Text.MessageLevel;
 using SelectionRequest = Elmetor.Ops.Input.SelectionRequest;
 using NumericRequest = Elmetor.Ops.Input.NumericRequest;
 using Elmetor.Ops.Input;
-using Elmetor.PosCore.Interfaces;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.Ops.TableManagement;

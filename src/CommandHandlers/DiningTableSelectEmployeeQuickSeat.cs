@@ -1,6 +1,5 @@
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.Enums;
 using Elmetor.PosCore.DataStore;
 
 using Elmetor.Ops.TableManagement;
@@ -11,8 +10,6 @@ using System;
 using Elmetor.Ops.HierarchyText;
 using Elmetor.Ops;
 using Elmetor.PosCore.EventNotifications;
-using RequestText = Elmetor.Ops.Input.RequestText;
-using SelectionListEntry = Elmetor.Ops.Input.SelectionListEntry;
 using MessageType = Elmetor.PosCore.Text.MessageType;
 using MessageLevel = Elmetor.PosCore.Text.MessageLevel;
 using SelectionRequest = Elmetor.Ops.Input.SelectionRequest;

@@ -3,7 +3,6 @@ using Elmetor.PosCore.Common;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.EventNotifications;
 using Elmetor.Ops.Communications;
-using Elmetor.PosCore.RMSPoll;
 using Elmetor.TotalsPosting;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;

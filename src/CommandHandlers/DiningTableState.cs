@@ -10,8 +10,6 @@ using Elmetor.Ops;
 using Elmetor.Ops.Events;
 using Elmetor.PosCore.EventNotifications;
 using Elmetor.Ops.Posting;
-using RequestText = Elmetor.Ops.Input.RequestText;
-using SelectionListEntry = Elmetor.Ops.Input.SelectionListEntry;
 using MessageType = Elmetor.PosCore.Text.MessageType;
 using MessageLevel = Elmetor.PosCore.Text.MessageLevel;
 using SelectionRequest = Elmetor.Ops.Input.SelectionRequest;

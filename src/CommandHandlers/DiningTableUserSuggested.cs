@@ -6,8 +6,6 @@ using Elmetor.TableManagement.Common;
 using Elmetor.PosCore.EventNotifications;
 using Elmetor.Ops;
 using Elmetor.PosCore.Common.Classes;
-using RequestText = Elmetor.Ops.Input.RequestText;
-using SelectionListEntry = Elmetor.Ops.Input.SelectionListEntry;
 using MessageType = Elmetor.PosCore.Text.MessageType;
 using MessageLevel = Elmetor.PosCore.Text.MessageLevel;
 using SelectionRequest = Elmetor.Ops.Input.SelectionRequest;

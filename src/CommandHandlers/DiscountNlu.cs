@@ -5,8 +5,6 @@ using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.Storage.Common;
-using Elmetor.PosCore.Ops.Domain;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -1,7 +1,5 @@
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.Common.Emc;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Devices;
 
 using Elmetor.Ops;
 using Elmetor.Ops.Operations;

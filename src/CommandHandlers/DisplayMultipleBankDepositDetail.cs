@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.CaptureState;
-using Elmetor.PBF;
 using Elmetor.PosCore;
 using Elmetor.Ops.CashManagement;
 using Elmetor.PosCore.DataStore;
-using Elmetor.Admin.POSConfigManager;
 using Elmetor.Ops.Internationalization;
-using Elmetor.PosCore.LangUtility;
 using Elmetor.Ops.CashManagement.Properties.Resources;
 
 namespace Elmetor.Ops.CommandHandlers

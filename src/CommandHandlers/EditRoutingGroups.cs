@@ -1,5 +1,4 @@
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.Controls.Common;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Operations.EditRoutingGroups;
 using Elmetor.Ops.Operations;

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Diagnostics;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Posting;
 using Elmetor.TotalsPosting;

@@ -148,7 +148,7 @@ namespace Elmetor.Ops.CommandHandlers {
                         }
                         // Initialize is called after every entry, including the trailing "ended
                         // earlier" entry, has been added.
-                        opsRequest.Initialize();
+                        ((ICommandProcessor)opsRequest).Initialize();
                         cmd.OP.OpenRequest(opsRequest);
                     }
                     if (opsRequest.Success) {
@@ -425,7 +425,7 @@ namespace Elmetor.Ops.CommandHandlers {
             }
             opsRequest.OpsContext             = OP.OpsContext;
             opsRequest.ShowTranslateButton    = false;
-            opsRequest.Initialize();
+            ((ICommandProcessor)opsRequest).Initialize();
             OP.OpenRequest(opsRequest);
             if (opsRequest.Success) {
                 if (opsRequest.ResultingSelectedEntry == null) {

@@ -132,7 +132,7 @@ namespace Elmetor.Ops.CommandHandlers {
                 }
                 opsRequest.OpsContext           = OP.OpsContext;
                 opsRequest.ShowTranslateButton  = false;
-                opsRequest.Initialize();
+                ((ICommandProcessor)opsRequest).Initialize();
                 OP.OpenRequest(opsRequest);
                 if (opsRequest.Success) {
                     if (opsRequest.ResultingSelectedEntry == null) {

@@ -1,12 +1,10 @@
 using System;
 using DPUruNet;
 using Elmetor.Engage.Hosting.Messages;
-using Elmetor.Engage.Ops.Input;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore;
 using ELMETOR.ElmetorFingerPrintDeviceSupport;
-using static Elmetor.Ops.OpsText;
 
 namespace Elmetor.Ops.CommandHandlers {
     class FingerPrintReaderCommand : CommandHandlerBase {

@@ -2,7 +2,6 @@ using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Services;
 using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops.CommandHandlers

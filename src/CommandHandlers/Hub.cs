@@ -15,8 +15,6 @@ using Elmetor.Ops.Serializer.JSon;
 using Elmetor.Ops.OpsOAuth;
 using System.Security.Cryptography;
 using System.Web;
-using Elmetor.Payment.Framework.Common;
-using Elmetor.PosCore.DeviceAPI.Fire;
 
 namespace Elmetor.Ops.CommandHandlers
 {

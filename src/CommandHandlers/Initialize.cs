@@ -1,4 +1,3 @@
-using Elmetor.PosCore.Controls.Common;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -5,26 +5,16 @@ using System;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.Device;
-using Elmetor.PosCore.Menu;
-using Elmetor.PosCore.Payment;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Journals;
-using Elmetor.PosCore.Context;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.DataStore.Command.OfflineV2.Select;
 using System.Data.SqlClient;
-using Elmetor.PosCore.DataStore.Command.OfflineV2;
-using Elmetor.PosCore.DataStore.Command.OfflineV2.Release;
-using Elmetor.PosCore.Extensions;
 using EMC.Data.Constants;
-using EGateway.Common.WebServiceClientLib.EGatewaySecureWebService;
-using Elmetor.PosCore.DataStore.DTO;
 
 namespace Elmetor.Ops.CommandHandlers
 {
-    internal class IntendedPaymentMethod : Elmetor.Ops.CommandHandlerBase
+    internal class IntendedPaymentMethod : Elmetor.Ops.CommandHandlers.CommandHandlerBase
     {
         #region Overrides
 

@@ -1,4 +1,3 @@
-using Elmetor.ObjectModel;
 using Elmetor.Ops.Controls;
 using Elmetor.Ops.ObjectModel;
 using Elmetor.Ops.OpsText;
@@ -6,8 +5,6 @@ using Elmetor.Ops.Reporting;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Extensions;
-using Elmetor.PosCore.Reporting;
 using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops.CommandHandlers

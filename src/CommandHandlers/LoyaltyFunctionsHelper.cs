@@ -5,7 +5,6 @@ using System.Text;
 
 using Elmetor.CommandModule;
 using Elmetor.CommandModule.Loyalty;
-using Elmetor.CommandModule.Loyalty.StateMachine;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;

@@ -35,7 +35,7 @@ namespace Elmetor.Ops.CommandHandlers {
       if (track != null && OP.GetEngageDisplayed() && OP.IsHubPageDisplayed)
       {
           string tna = String.Empty;
-          if (MagCardUtils.IsElmetorEmplCard(track.Track2Data, ref tna))
+          if (MagCardUtils.IsElmetorEmplCard(track.Track2Data, out tna))
           {
               var myMessage = new DeviceDataMessage();
               myMessage.Status = true;
@@ -53,7 +53,7 @@ namespace Elmetor.Ops.CommandHandlers {
         return new CommandResult(EErrorIds.CANCELED);
 
       string tna2Card = String.Empty;
-      if (MagCardUtils.IsElmetorEmplCard(track.Track2Data, ref tna2Card)) {
+      if (MagCardUtils.IsElmetorEmplCard(track.Track2Data, out tna2Card)) {
         // An employee who is already signed in blocks a second sign-in, unless suspend/resume or
         // follow-me lets a different employee take over.
         if (CS.EmplSession.EmployeeSignedIn &&

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Elmetor.Ops.Input;
-using Elmetor.PosCore.Controls.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;

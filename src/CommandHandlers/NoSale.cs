@@ -4,8 +4,6 @@ using Elmetor.Ops.CashManagement;
 using Elmetor.Ops.Communications;
 using Elmetor.Ops.Hardware;
 using Elmetor.Ops.Input;
-using Elmetor.Operations.WcfApplicationServices;
-using Elmetor.PosCore.Bll;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Posting;
@@ -14,8 +12,6 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
-using Elmetor.POsCore.Extensibility.Security;
-using Elmetor.PosCore.Security;
 
 namespace Elmetor.Ops.CommandHandlers
 {

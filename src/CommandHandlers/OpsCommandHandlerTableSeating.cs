@@ -11,12 +11,8 @@ using Elmetor.GMSDataService;
 using Elmetor.Ops.Posting;
 using Elmetor.TableManagement;
 using Elmetor.TableManagement.Common;
-using Elmetor.POS.Event;
-using PosCommonClasses;
 using Elmetor.Ops.EventHandler;
 using Elmetor.PosCore;
-using Elmetor.PosCore.RdsClient;
-using CommandModule;
 using Elmetor.CommandModule.Loyalty;
 
 namespace Elmetor.Ops.CommandHandlers

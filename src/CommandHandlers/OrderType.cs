@@ -10,7 +10,6 @@ namespace Elmetor.Ops.CommandHandlers
     using Elmetor.PosCore.Common.Classes;
     using Elmetor.PosCore.DataStore;
     using Elmetor.PosCore.DataStore.DbRecords;
-    using Elmetor.PosCore.DataStore.DbRecords.GuestCheckExtension;
     using static Elmetor.PosCore.FulfillmentOrderTypes.CommonFulfillmentUtils;
     using static Elmetor.PosCore.Printing.KdsDom;
     using Elmetor.PosCore.Text;
@@ -294,7 +293,7 @@ namespace Elmetor.Ops.CommandHandlers
                 // The confirmation time is cleared so RefreshQuote re-quotes the order as
                 // unconfirmed. It is restored only on failure.
                 CS.GuestCheck.OrderConfirmedDateTime = DateTime.MinValue;
-                var quote = RefreshQuote(isSilent: true);
+                var quote = RefreshQuote();
 
                 if(quote.IsFailed)
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.CashManagement;
@@ -151,6 +152,32 @@ namespace Elmetor.Ops.CommandHandlers
             }
 
             return CommandResult.Success;
+        }
+
+        /// <summary>
+        /// The receptacle chosen on the cash management dashboard, passed in the command data.
+        /// </summary>
+        protected CGwReceptacleDetail GetSelectedReceptacle()
+        {
+            return InitiatingCommand.Data as CGwReceptacleDetail;
+        }
+
+        /// <summary>
+        /// The receptacles chosen on the cash management dashboard, passed in the command data;
+        /// empty when none were passed.
+        /// </summary>
+        protected List<CGwReceptacleDetail> GetMultipleReceptacles()
+        {
+            return InitiatingCommand.Data as List<CGwReceptacleDetail> ?? new List<CGwReceptacleDetail>();
+        }
+
+        /// <summary>
+        /// The dashboard rows chosen for display, passed in the command data; empty when none were
+        /// passed.
+        /// </summary>
+        protected List<DashboardReceptacleDetail> GetMultipleReceptaclesForDashboardDisplay()
+        {
+            return InitiatingCommand.Data as List<DashboardReceptacleDetail> ?? new List<DashboardReceptacleDetail>();
         }
     }
 

@@ -4,7 +4,7 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils;
-using Elmetor.Ops.Operations.LaborSupport;
+using Elmetor.Ops.Operations;
 using Elmetor.TotalsPosting;
 using Elmetor.PosCore.Common;
 using Elmetor.Ops.Communications;

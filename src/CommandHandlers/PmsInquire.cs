@@ -5,7 +5,6 @@ namespace Elmetor.Ops.CommandHandlers
     using System;
     using System.Text;
 
-    using Commands;
 
     using Elmetor.Ops.Common;
     using Elmetor.Ops.Config;

@@ -1,4 +1,3 @@
-using Elmetor.PosCore.AutoTest;
 
 namespace Elmetor.Ops.CommandHandlers
 {

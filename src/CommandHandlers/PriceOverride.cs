@@ -3,13 +3,11 @@ using Elmetor.Ops.Itemize;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Extensibility;
-using Elmetor.PosCore.Extensibility.Core;
-using Elmetor.PosCore.Extensibility.Paths;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.Ops.State;
-using Elmetor.PosCore.TouchMenu;
 using Elmetor.Ops.Void;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -15,9 +15,7 @@ using Elmetor.PosCore.Extensibility;
 using WorkstationOption = Elmetor.PosCore.DataStore.DbRecords.WorkstationOption;
 using System.Windows.Forms;
 using Elmetor.Ops.CashManagement.BillChanger;
-using Elmetor.PosCore.DataStore.DbRecords.Printing;
 using System;
-using TransState = Elmetor.Ops.TransactionState;
 using EditMode = Elmetor.Ops.OpsText.EditMode;
 
 namespace Elmetor.Ops.CommandHandlers

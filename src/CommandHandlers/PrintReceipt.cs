@@ -6,11 +6,8 @@ using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Printing;
-using Elmetor.PosCore.TouchMenu;
-using Elmetor.PosCore.Library;
 using Elmetor.PosCore.EventNotifications;
 using Elmetor.PosCore.Extensibility;
-using Elmetor.PosCore.Extensibility.Paths;
 using Elmetor.PosCore.Extensibility.Ops;
 
 namespace Elmetor.Ops.CommandHandlers
@@ -238,7 +235,7 @@ namespace Elmetor.Ops.CommandHandlers
             CS.TransactionVoidReason = voidReason;
             CS.TF_TRANS_RETURN = true;
 
-            OP.LastAction = new Action(OP.Text, EActionIds.TransactionReturnTurnedOn);
+            OP.LastAction = new State.Action(OP.Text, EActionIds.TransactionReturnTurnedOn);
             return CommandResult.Success;
         }
 
@@ -251,7 +248,7 @@ namespace Elmetor.Ops.CommandHandlers
 
             CS.TF_TRANS_RETURN = false;
 
-            OP.LastAction = new Action(OP.Text, EActionIds.TransactionReturnTurnedOff);
+            OP.LastAction = new State.Action(OP.Text, EActionIds.TransactionReturnTurnedOff);
             return CommandResult.Success;
         }
     }

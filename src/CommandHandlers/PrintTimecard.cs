@@ -3,7 +3,6 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.Printing.PosPrinterData;
 using Elmetor.PosCore.Printing;
 using Elmetor.Ops.Timeclock;
-using Elmetor.PosCore.Extensibility.Interfaces;
 using Elmetor.Ops.Reports;
 using Elmetor.Ops.Operations.Reports;
 

@@ -13,7 +13,7 @@ namespace Elmetor.Ops.CommandHandlers
 	/// Re-sends items held for later firing to the order devices, then closes the check without
 	/// ending it, so held items stay held afterwards.
 	/// </summary>
-	internal class ReFire : Elmetor.Ops.CommandHandlerBase
+	internal class ReFire : Elmetor.Ops.CommandHandlers.CommandHandlerBase
 	{
         private DbTenderMedia mTenderDef;
 

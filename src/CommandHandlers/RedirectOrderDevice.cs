@@ -12,7 +12,6 @@ namespace Elmetor.Ops.CommandHandlers
     using Elmetor.PosCore.DataStore;
     using Elmetor.PosCore.DataStore.DbRecords;
     using Elmetor.PosCore.Text;
-    using ElmetorLogger;
 
     /// <summary>
     /// RedirectOrderDevice Implementation

@@ -4,9 +4,6 @@ using Elmetor.Ops.Operations;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.EmplRights;
-using Elmetor.PosCore.OpsState;
-using Elmetor.PosCore.RevCenter;
 using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.RevCenter;
 using Elmetor.PosCore.Text;
 using Elmetor.Ops.State;
 

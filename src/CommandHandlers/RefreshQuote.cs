@@ -3,35 +3,24 @@ using System.Text;
 using Elmetor.Ops.Journals;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
-using Elmetor.Sps.DataMgr.Svc.Reader;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.FulfillmentOrderTypes;
-using Elmetor.PosCore.Menu;
-using Elmetor.PosCore.Payment;
-using Elmetor.PosCore.FiscalInvoice;
-using Elmetor.PosCore.pdUnicode.Classes;
-using Elmetor.PosCore.Classes;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.pdUnicode;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Extensibility;
-using Elmetor.PosCore.Extensions;
-using Elmetor.PosCore.Metrics;
 using Elmetor.Ops.Void;
-using Elmetor.PosCore.Common.Classes.DiscrepancyData;
-using Elmetor.PosCore.Shared.Orders;
 
 namespace Elmetor.Ops.CommandHandlers
 {
     /// <summary>
     /// Refreshes the pickup/delivery quote of the check and reapplies the fulfillment method fee.
     /// </summary>
-    internal class RefreshQuote : Elmetor.Ops.CommandHandlerBase
+    internal class RefreshQuote : Elmetor.Ops.CommandHandlers.CommandHandlerBase
     {
         /// <summary>
         /// When set, the fee is re-added even after it has been voided from the check.

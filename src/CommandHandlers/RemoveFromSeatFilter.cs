@@ -4,11 +4,10 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Extensions;
 
 namespace Elmetor.Ops.CommandHandlers
 {
-	internal class RemoveFromSeatFilter : Elmetor.Ops.CommandHandlerBase
+	internal class RemoveFromSeatFilter : Elmetor.Ops.CommandHandlers.CommandHandlerBase
 	{
 		/// <summary>
 		/// When set, the cashier and check state tests in AllowCommand are skipped.

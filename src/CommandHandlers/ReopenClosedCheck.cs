@@ -4,8 +4,6 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Elmetor.LES.Interface;
-using Elmetor.LES.MISILib;
-using Elmetor.LES.UpdateLesTransInfo;
 using Elmetor.Ops.Common.Localization;
 using Elmetor.Ops.Communications;
 using Elmetor.Ops.OpsText;
@@ -20,13 +18,8 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.Payment;
-using Elmetor.PosCore.Payment.ElectronicGiftCard;
-using Elmetor.PosCore.Payment.PaymentRequest;
-using Elmetor.PosCore.PMS;
 using Elmetor.PosCore.Posting;
 using Elmetor.PosCore.Printing;
-using Elmetor.PosCore.TableManagement;
 
 #endregion
 

@@ -14,7 +14,7 @@ namespace Elmetor.Ops.CommandHandlers
 	/// <summary>
 	/// Reprints the delivery or takeout chit for the current check.
 	/// </summary>
-	internal class ReprintChit : Elmetor.Ops.CommandHandlerBase
+	internal class ReprintChit : Elmetor.Ops.CommandHandlers.CommandHandlerBase
 	{
         #region Overrides
 		protected override CommandResult AllowCommand()

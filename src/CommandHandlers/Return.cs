@@ -64,7 +64,7 @@ namespace Elmetor.Ops.CommandHandlers
                 // return.
                 TransState = ETransState.AssembleLine;
             }
-            OP.LastAction = new Action(OP.Text, CS.TF_RETURN ? EActionIds.ReturnTurnedOn : EActionIds.ReturnTurnedOff);
+            OP.LastAction = new State.Action(OP.Text, CS.TF_RETURN ? EActionIds.ReturnTurnedOn : EActionIds.ReturnTurnedOff);
             return CommandResult.Success;
         }
     }

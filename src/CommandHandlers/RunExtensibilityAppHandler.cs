@@ -1,7 +1,5 @@
-using Elmetor.PosCore.Common.Controls;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Implementation;
-using Elmetor.PosCore.Resource;
 using Elmetor.Ops.OpsText;
 
 using System;

@@ -2,7 +2,6 @@ using System;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using System.Collections.Generic;
-using Elmetor.PosCore.Postimpl;
 using Elmetor.PosCore.Posting;
 using Elmetor.TotalsPosting;
 using Elmetor.Ops.Configuration;

@@ -3,14 +3,7 @@ using Elmetor.Ops.Communications;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.DataCache.MenuItems;
-using Elmetor.PosCore.DataCache;
-using Elmetor.PosCore.DataCache.HierarchyReportingUnits;
-using Elmetor.PosCore.MenuItems;
-using Elmetor.PosCore.Common.Utils;
-using EE.Entities.Configuration;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Common.Controls;
 
 
 namespace Elmetor.Ops.CommandHandlers

@@ -121,7 +121,7 @@ namespace Elmetor.Ops.CommandHandlers
 
 							// Every CRM link on the check must allow the move, not just the one
 							// being moved.
-							if (!Elmetor.Ops.LoyaltyFunctions.IsGuestMoveAllowed(i, OP, CommandProcessor))
+							if (!LoyaltyFunctions.IsGuestMoveAllowed(i, OP, CommandProcessor))
 							{
 								throw (new CommandResultException(new CommandResult(EErrorIds.NO_MEMBER_SEAT_CHANGE)));
 							}
@@ -142,7 +142,7 @@ namespace Elmetor.Ops.CommandHandlers
 					{
 						childItem.Seat = seatNum;
 					}
-					SplitCheck.UpdateKds(OP, DS);
+					Operations.Check.SplitCheck.UpdateKds(OP, DS);
 				}
 
 				// Seats are pruned first and the active seat is picked afterwards. That way the

@@ -163,7 +163,7 @@ namespace Elmetor.Ops.CommandHandlers
 
             if (!IsInTestMode)
             {
-                Operations.Check.SeatFilter seatFill = new Operations.Check.SeatFilter(OP, SplitType.SeatFilter, newStackRequestIsHandheldTerminal, CS.AutoDiscountsActive, false, out multValidationResult);
+                Operations.Check.SeatFilter seatFill = new Operations.Check.SeatFilter(OP, Operations.Check.SplitType.SeatFilter, newStackRequestIsHandheldTerminal, CS.AutoDiscountsActive, false, out multValidationResult);
 
                 if (multValidationResult == false)
                 {

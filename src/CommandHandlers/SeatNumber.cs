@@ -24,7 +24,7 @@ namespace Elmetor.Ops.CommandHandlers
 
             // All of these state tests must pass before the command runs; waste mode is rejected
             // earlier with its own error.
-            int testState = TestCashierActive | TestNotClosedCheckAdjust | TestNotCreditCardPosting | TestCondimentRequired | TestComboMealInactive;
+            ulong testState = TestCashierActive | TestNotClosedCheckAdjust | TestNotCreditCardPosting | TestCondimentRequired | TestComboMealInactive;
             return TestState(testState);
         }
         protected override CommandResult RunCommand()

@@ -6,20 +6,20 @@ using Elmetor.Ops.ManagedDevices;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.Email;
 using Elmetor.Ops.CashManagement;
-using Elmetor.Ops.Hardware.CashDrawers;
+using static Elmetor.Ops.Hardware.CashDrawers;
 using Elmetor.Ops.State.PalmPilot;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Extensibility.Ops;
+using Elmetor.PosCore.Extensibility;
 using Elmetor.Ops.Void;
 using Elmetor.CashManagement;
-using Elmetor.PosCore.DataStore.ObjectOperations;
 using Elmetor.TotalsPosting;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.Ops.Hardware.Models;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Logging;
 
 namespace Elmetor.Ops.CommandHandlers
 {
@@ -463,7 +463,7 @@ namespace Elmetor.Ops.CommandHandlers
             OpsText.EAuthorizationIds trnAuthId;
 
             // init status
-            Void.VoidParentStatus res = Void.VoidParentStatus.NotFound;
+            Void.VoidParentStatus res = Void.VoidParentStatus.NoVoidableParent;
 
             // find the parent
             res = Void.VerifyParentExistsForDirectVoid(new ServiceChargeVoidChecker(SvcChgInfo), CS.GuestCheck.Detail);
@@ -473,8 +473,8 @@ namespace Elmetor.Ops.CommandHandlers
             // printed.
             switch (res)
             {
-                case Void.VoidParentStatus.Found:
-                case Void.VoidParentStatus.VoidNotAuth:
+                case Void.VoidParentStatus.VoidableParentExistsInCurrentRound:
+                case Void.VoidParentStatus.VoidableParentExistsInPreviousRound:
                     tranVoidPriv = TransactionPrivileges.VoidReadyCheckDetail;
                     trnAuthId = OpsText.EAuthorizationIds.CHECK_DETAIL_VOID_AUTH;
                     if (!OP.CheckEmployeeTransAuth(tranVoidPriv, trnAuthId, out voidAuthEmplId))
@@ -485,7 +485,7 @@ namespace Elmetor.Ops.CommandHandlers
                     break;
 
                 // if the parent was not found flow though to void	    
-                case Void.VoidParentStatus.NotFound:
+                case Void.VoidParentStatus.NoVoidableParent:
                 default:
 
                     tranVoidPriv = TransactionPrivileges.SeatVoid | TransactionPrivileges.ImmediateFire | TransactionPrivileges.VoidItemMenuItem;
@@ -833,7 +833,7 @@ namespace Elmetor.Ops.CommandHandlers
                 throw new CommandResultException(new CommandResult(OpsText.EErrorIds.KEY_NOT_FOUND));
             }
 
-            SelectionRequestEntries Entries = new SelectionRequestEntries();
+            SelectionRequestEntryList Entries = new SelectionRequestEntryList();
             SelectionRequest Request = new SelectionRequest(Entries);
 
             Request.Init(OP.Text, OpsText.ETitlesIds.SERVICE_CHARGE, OpsText.EPromptsIds.SERVICECHARGE_NLUNUMBER);

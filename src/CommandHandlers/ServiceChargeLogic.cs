@@ -140,7 +140,7 @@ namespace Elmetor.Ops.CommandHandlers
                     IServiceCharge.PrivGrp - 1);
                 if (!IGlobals.CheckEmployeeTransAuth(priv, EAuthorizationIds.SVC_CHG_FAILED_PRIVILEGE_CHECK))
                 {
-                    throw new CommandResultException(Elmetor.Ops.CommandHandlers.CommandResult.Cancelled);
+                    throw new CommandResultException(CommandResult.Cancelled);
                 }
             }
         }
@@ -157,7 +157,7 @@ namespace Elmetor.Ops.CommandHandlers
             {
                 if (!IGlobals.CheckEmployeeTransAuth(Elmetor.PosCore.DataStore.TransactionPrivileges.SVC_CHG_OVER_HIGH_AMT, EAuthorizationIds.SVC_CHG_OVER_HIGH_AMT))
                 {
-                    throw new CommandResultException(Elmetor.Ops.CommandHandlers.CommandResult.Cancelled);
+                    throw new CommandResultException(CommandResult.Cancelled);
                 }
             }
         }

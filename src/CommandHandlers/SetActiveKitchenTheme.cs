@@ -8,7 +8,6 @@ using Elmetor.Ops.Operations;
 using Elmetor.Ops.PosText;
 using Elmetor.Ops.Offline;
 using Elmetor.Ops.OpsText;
-using Elmetor.PosCore.Common.Interface;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Extensibility.SIM;

@@ -2,7 +2,7 @@ using Elmetor.Ops.OpsText;
 
 namespace Elmetor.Ops.CommandHandlers
 { 
-    internal class ShowCheckItemsFailedToPrintOnOrderDevice : Elmetor.Ops.CommandHandlerBase
+    internal class ShowCheckItemsFailedToPrintOnOrderDevice : Elmetor.Ops.CommandHandlers.CommandHandlerBase
     {
         #region Overrides
         protected override bool AllowedWithNoEmployee()

@@ -1,6 +1,5 @@
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.CommandModule.Commands;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -62,7 +61,7 @@ namespace Elmetor.Ops.CommandHandlers
         public List<AlertData> AlertDataList;
     }
 
-    internal class ShowChecksFailedToPrintOnOrderDevice : Elmetor.Ops.CommandHandlerBase
+    internal class ShowChecksFailedToPrintOnOrderDevice : Elmetor.Ops.CommandHandlers.CommandHandlerBase
     {
         #region Overrides
 

@@ -1,6 +1,5 @@
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.OpsText;
-using Elmetor.PosCore.Logging;
 using Elmetor.Ops.Operations;
 using Elmetor.Ops.CommandRequests;
 

@@ -3,9 +3,7 @@ using Elmetor.Ops.Internal;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.PosCore;
-using Elmetor.PosCore.Common.DataObjects;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.Main;
 
 namespace Elmetor.Ops.CommandHandlers
 {

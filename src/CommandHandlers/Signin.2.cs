@@ -11,7 +11,6 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.Ops;
 using Elmetor.PosCore.Text;
 using Elmetor.TotalsPosting;
 using System;

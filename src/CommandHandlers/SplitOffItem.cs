@@ -4,10 +4,10 @@ using StringId = Elmetor.Ops.OpsText.EErrorIds;
 using static Elmetor.Ops.OpsText.EErrorIds;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.Ops.Operations;
-using CS = Elmetor.Ops.CommandServices;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -8,9 +8,6 @@ using System.Globalization;
 using Elmetor.LES.EGateway;
 using Elmetor.CommandModule;
 using Elmetor.CommandModule.StoredValue;
-using Elmetor.CommandModule.StoredValue.iCare;
-using Elmetor.CommandModule.StoredValue.StateMachine;
-using Elmetor.Engage.HAL.CommandModule.StoredValue;
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.Ops.Input;
 using Elmetor.Payment;
@@ -18,10 +15,6 @@ using Elmetor.PosCore;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.Queue;
-using Elmetor.PosCore.SimphonyToolkit.Receipt;
-using PosCommonClasses;
-using SystemServices.Logging;
 using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -1,4 +1,3 @@
-using CS = Elmetor.Ops.CommandServices;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
 

@@ -1,6 +1,4 @@
 using Elmetor.Ops.OpsText;
-using Elmetor.PosCore.Commands;
-using Elmetor.PosCore.Commands.CommandResults;
 using DS = Elmetor.PosCore.DataStore;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -1,8 +1,6 @@
 using System.Text;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Commands;
-using Elmetor.PosCore.Commands.CommandResults;
 using Elmetor.PosCore.Text;
 using DS = Elmetor.PosCore.DataStore;
 using Elmetor.Ops.PosCoreText;

@@ -1,7 +1,5 @@
-using Elmetor.Les.CommonDevices;
 using Elmetor.Les.PosDevices;
 using Elmetor.LES.MWS.Utils;
-using Elmetor.Les.UpgClientContract;
 using Elmetor.Ops.CommandHandlers.CashManagementHandlers.Interface;
 using Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils;
 using Elmetor.Ops.CommandHandlers.CashManagementHandlers.Operations;
@@ -15,10 +13,9 @@ using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.DataStore.Guid;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.Logging;
 using Elmetor.PosCore.Posting;
 using Elmetor.PosCore.Printing;
 using Elmetor.PosCore.Text;
@@ -30,16 +27,11 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using Elmetor.PosCore.UpdateModules.Framework.TMS;
 using Elmetor.Ops.Communications;
 using Elmetor.Ops.Printing;
-using Elmetor.TenderMedia.WIF;
-using Elmetor.PosCore.Interfaces.Messages;
-using Elmetor.PosCore.Common.MachineToMachineMessage;
-using Elmetor.PosCore.Extensibility.EventArguments;
 using Elmetor.Ops.Operations.BanquetCheckPrint;
 using Elmetor.Ops.Operations.CreditFirstCheck;
-using Elmetor.Ops.OpsContext;
+using static Elmetor.Ops.OpsContext;
 using SimphonyDataStore = Elmetor.PosCore.Extensibility.DataStore;
 using Elmetor.Ops.Reports;
 using Elmetor.Ops.Reports.Dealer;
@@ -47,24 +39,14 @@ using Elmetor.Ops.Reports.OpsReports.Reports;
 using Elmetor.Ops.Reports.PrintableReports;
 using Elmetor.Ops.Tours;
 using SimphonyDataStoreBase = Elmetor.PosCore.Extensibility.DataStore.DataStoreBase;
-using Elmetor.PosCore.DataStore.Models;
 using Elmetor.Ops.Operations.SetupTables;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.Ops.LogManagers;
 using System.IO.Ports;
 using System.Text;
-using Elmetor.Ops.Utility;
-using Elmetor.PosCore.ConfigurationBroker.BrokerUtilities;
-using Elmetor.PosCore.DataStore.DTO;
-using Elmetor.PosCore.EventProcessor.Events;
+using static Elmetor.Ops.Utility;
 using System.Threading;
-using Elmetor.PosCore.Common.Messaging;
 using ELMETOR.myLabor;
-using ELMETOR.myLabor.MyLaborInterfaces;
-using EmailLibrary;
-using Elmetor.PosCore.Configuration;
-using Elmetor.PosCore.DataStore.PosConfigurationData;
-using Elmetor.PosCore.EventProcessor.Processors;
 using Elmetor.Ops.AuthorityLibrary;
 using Elmetor.Ops.QuebecSRM;
 using Elmetor.Ops.TendersHelper;
@@ -72,32 +54,20 @@ using Elmetor.Ops.Guid;
 using Elmetor.Ops.Operations.DTOInputRequest;
 using Elmetor.Ops.OfflineManager.Mobile.OfflineOperations;
 using Elmetor.CashManagement;
-using Elmetor.PosCore.DataStore.DbRecords.Reports;
 using Elmetor.Ops.Operations.CreditFirstCheck.Mobile;
-using Elmetor.PaymentConsumer.Configuration;
-using Elmetor.PosCore.DataStore.EOD;
-using Elmetor.TotalsPosting.Tape;
 using Elmetor.Ops.Operations.CashManagement;
 using Elmetor.Ops.ImmediateReentry;
 using Elmetor.Ops.CommandHandlers.OpsReports;
 using Elmetor.Ops.UpdateModules.TMS;
 using Elmetor.Ops.TransactionJournal;
 using Elmetor.Ops.UpdateModules.OSCRS;
-using Elmetor.PosCore.WIF;
 using Elmetor.Ops.IssueHandlers;
-using EGatewayHandlerUtils;
-using GroupEventHandlerModule.GroupEventProcessing.OfflineEventHandling.EventServices;
 using Ionic.Zip;
 using Elmetor.Ops.Reports.ReportRequest;
-using PosFramework.CustomInformationManager;
 using Elmetor.Ops.DealerUtilities;
-using Elmetor.Payment.Gateway.DF.FingerPrintAuth;
-using Elmetor.PosCore.DataStore.DataContext;
 using Elmetor.PosCore.FulfillmentOrderTypes;
 using Elmetor.Ops.RimsCommunication;
 using Elmetor.Ops.Printing.MagTek;
-using Elmetor.PosCore.MWS.Framework.Commands;
-using ElmetorTapeTransmit.TapeTransmitController;
 using Elmetor.Ops.CommandHandlers.CashManagement.Interface;
 using Elmetor.Ops.DTO;
 using SimphonyUtilities.Common;
@@ -952,7 +922,7 @@ namespace Elmetor.Ops.CommandHandlers
             // record. KDS is not updated and, without interface args, void events are not fired.
             if (cancel)
             {
-                Elmetor.Ops.Void.Voider voider = new Void.Voider(this, OpsVoidReason.Tender);
+                Elmetor.Ops.Void.Voider voider = new Elmetor.Ops.Void.Voider(this, OpsVoidReason.Tender);
 
                 if (tmedArgs == null)
                 {
@@ -2845,7 +2815,7 @@ namespace Elmetor.Ops.CommandHandlers
                 // Only send Paid notification after final tender or Non-Suspend Order or Payment
                 if (!tmed.ChkPrntOnFinalTenderOnly || CS.GuestCheck.PaidInFull)
                 {
-                    checkUpdate.SendUpdate(tmed.PrmtToSendChkPrint ? TMSCheckStatusUpdate.StatusType.stCheckPrepromt : TMSCheckStatusUpdate.StatusType.stCheckPrintComplete);
+                    checkUpdate.SendUpdate(tmed.PrmtToSendChkPrint ? TMSCheckStatusUpdate.StatusType.stCheckPrintedPrompt : TMSCheckStatusUpdate.StatusType.stCheckPrinted);
                 }
             }
 
@@ -3155,10 +3125,6 @@ namespace Elmetor.Ops.CommandHandlers
             // Try to get auto-enter data prior to prompting the operator
             if (!KeyboardData.IsEmpty)
             {
-                KeyboardData.ConvertToAmount = true;
-                decimal tmp;
-                // The scripting result is discarded. The amount comes from the keyboard data.
-                TryGetAmountviaScripting(out tmp);
                 if (KeyboardData.ReadCurrency(out amount, CS.BaseCurrencyDp, OP.OpsNumberFormatInfo))
                 {
                     return CommandResult.Success;

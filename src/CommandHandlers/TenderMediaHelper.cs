@@ -1,6 +1,5 @@
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Creators;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Printing;

@@ -1214,7 +1214,7 @@ namespace Elmetor.Ops.CommandHandlers
         /// </summary>
         public bool TestStandSheetDialog()
         {
-            Ops.OpsCommands.OpsSVStandSheetRequest request = new Ops.OpsCommands.OpsSVStandSheetRequest();
+            OpsSVStandSheetRequest request = new OpsSVStandSheetRequest();
 
             request.EventID = "1";
             request.Title = "StandSheet Test Title";
@@ -1240,7 +1240,7 @@ namespace Elmetor.Ops.CommandHandlers
 
             // Only items the dialog marked as updated are reported. If none were changed, the
             // message is empty.
-            foreach (Ops.OpsCommands.SVStandSheetItem item in request.Items)
+            foreach (SVStandSheetItem item in request.Items)
             {
                 if (item.isUpdated)
                 {

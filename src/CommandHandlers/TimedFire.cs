@@ -73,8 +73,8 @@ namespace Elmetor.Ops.CommandHandlers
 
                 var request = new OpCheckDetailSelectionRequest(new TransTextString(EPromptsIds.TimedFire, OP.Text),
                                                                 new TransTextString(EPromptsIds.TimedFire2, OP.Text),
-                                                                GetSortedCheckDetail, OpsCommandType.None, 0,
-                                                                IsTimedFireArgumentsEnabled: false);
+                                                                GetSortedCheckDetail, OpsCommandType.None, 0)
+                                                                { IsTimedFireArgumentsEnabled = false };
 
                 // Timed fire arguments are offered unless the command carries its own arguments
                 // and the keyed time is zero or more.

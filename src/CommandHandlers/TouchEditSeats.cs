@@ -46,7 +46,7 @@ namespace Elmetor.Ops.CommandHandlers
             bool                            fSplitContinue;
             bool                            fIsHH = OP.IsHandheldTerminal;
 
-            SplitCheck                      splitChk = null;
+            Operations.Check.SplitCheck     splitChk = null;
             switch (InitiatingCommand.Arguments)
             {
                 case "EditTray":
@@ -55,7 +55,7 @@ namespace Elmetor.Ops.CommandHandlers
                     break;
 
                 default:
-                    splitChk = new SplitCheck(OP, SplitType.SplitBySeat,
+                    splitChk = new Operations.Check.SplitCheck(OP, SplitType.SplitBySeat,
                         fHasAutoDisc, out fSplitContinue, fIsHH);
                     break;
             }

@@ -82,7 +82,7 @@ namespace Elmetor.Ops.CommandHandlers
 
                 // Returns the detail links of the chosen items; the loop below adds one copy per
                 // link, in the order returned.
-                List<int> itemLinkList = OP.RunRequest<List<int>>(request);
+                List<int> itemLinkList = OP.RunRequest(request);
 
                 RepeatItemsCommon repeatLogic = new RepeatItemsCommon(DS, CS, OP);
 

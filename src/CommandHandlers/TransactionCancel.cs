@@ -13,12 +13,11 @@ using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Posting;
 using Elmetor.PosCore.Printing;
-using Elmetor.PosCore.Util;
-using Elmetor.PosCore.Utility;
 
 namespace Elmetor.Ops.CommandHandlers
 {

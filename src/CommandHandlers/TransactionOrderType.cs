@@ -1,7 +1,6 @@
 using Elmetor.Ops.CommandInput;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
-using Elmetor.PosCore.CommonTypes;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Printing;

@@ -1,6 +1,7 @@
 using Elmetor.Ops.Communications;
 using Elmetor.Ops.CommandHandlers;
 using Elmetor.PosCore.Common;
+using Elmetor.PosCore.Extensibility.Ops;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -2,7 +2,6 @@ using Elmetor.Ops.CashManagement;
 using Elmetor.Ops.CommandValidators;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.Extensibility.Logging;
 
 namespace Elmetor.Ops.CommandHandlers
 {

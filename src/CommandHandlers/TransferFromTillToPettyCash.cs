@@ -4,7 +4,6 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.PosCoreText;
 using Elmetor.Ops.CashManagement;
-using Elmetor.PosCore.Extensions;
 
 namespace Elmetor.Ops.CommandHandlers
 {

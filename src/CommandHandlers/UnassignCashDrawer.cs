@@ -3,8 +3,6 @@ using DS = Elmetor.PosCore.DataStore;
 
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.PosCoreText;
-using Elmetor.PosCore.Commands;
-using Elmetor.PosCore.Commands.CommandResults;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -2,16 +2,13 @@ using System;
 using Elmetor.Ops.Itemize;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.CreditCardInfo;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Checks;
-using Elmetor.PosCore.CreditCards;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Tendering;
 using Elmetor.Ops.ControlFactory;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.Library;
 
 namespace Elmetor.Ops.CommandHandlers
 {
@@ -42,7 +39,7 @@ namespace Elmetor.Ops.CommandHandlers
             CS.GuestCheck.ChkVip = !CS.GuestCheck.ChkVip;
 
             EActionIds id = CS.GuestCheck.ChkVip ? EActionIds.VipCheckTurnedOn : EActionIds.VipCheckTurnedOff;
-            OP.LastAction = new Action(OP.Text, id);
+            OP.LastAction = new State.Action(OP.Text, id);
             return CommandResult.Success;
         }
     }
@@ -61,7 +58,7 @@ namespace Elmetor.Ops.CommandHandlers
         {
             if (!CS.GuestCheck.IsWasteActive && CS.RvcParm.General.EnableDom)
             {
-                OP.LastAction = new Action(OP.Text, EActionIds.FlushOrder);
+                OP.LastAction = new State.Action(OP.Text, EActionIds.FlushOrder);
                 CS.KdsState.FlushOrder();
             }
             
@@ -84,7 +81,7 @@ namespace Elmetor.Ops.CommandHandlers
             CS.GuestCheck.TF_RUSH_ORDER = !CS.GuestCheck.TF_RUSH_ORDER;
 
             EActionIds id = CS.GuestCheck.TF_RUSH_ORDER ? EActionIds.RushOrderTurnedOn : EActionIds.RushOrderTurnedOff;
-            OP.LastAction = new Action(OP.Text, id);
+            OP.LastAction = new State.Action(OP.Text, id);
             return CommandResult.Success;
         }
     }

@@ -3,7 +3,6 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Extensibility;
-using Elmetor.PosCore.Extensibility.Core;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -6,6 +6,7 @@ using Elmetor.Ops.CommandHandlers;
 using Elmetor.Ops.Void;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Operations;

@@ -7,11 +7,7 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Extensibility;
-using Elmetor.PosCore.Extensibility.Core;
-using Elmetor.PosCore.Extensibility.Paths;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.FiscalVoidService;
-using Elmetor.PosCore.Library;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Void;
 
@@ -92,7 +88,7 @@ namespace Elmetor.Ops.CommandHandlers
             // Totals are recalculated only after a successful void; a failure returns before this
             // and leaves the flags unchanged.
             CS.SetFlagsToSortDetailAndCalcTotals();
-            OP.LastAction = new Action(OP.Text, EActionIds.VoidAllTenders);
+            OP.LastAction = new State.Action(OP.Text, EActionIds.VoidAllTenders);
             return CommandResult.Success;
         }
     }

@@ -4,6 +4,7 @@ using Elmetor.Ops.Void;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility.Ops;
 
 namespace Elmetor.Ops.CommandHandlers

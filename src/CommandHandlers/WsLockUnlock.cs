@@ -9,7 +9,6 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;
 using Elmetor.TotalsPosting;
-using OpsUsability.Logging;
 
 namespace Elmetor.Ops.CommandHandlers
 {

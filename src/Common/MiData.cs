@@ -1,5 +1,4 @@
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Extensions;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.Operations;

@@ -60,7 +60,7 @@ namespace Elmetor.Ops.Communications
                 // Only during performance testing. int.Parse throws on a non-numeric config value,
                 // and nothing here catches that.
                 _nc.mPingFrequencyMs = int.Parse(EGatewayEnvironment.Instance.GetConfigValue("Debug.PingFrequencyMs", "300000"));
-                _nc.mPingDurationMs = int.Parse(Elmetor.LES.EGateway.AppSettings.GetInstance().GetValue(AppSettingsKeyConstants.DEBUG_PING_TIMEOUT_MS, "60000"));
+                _nc.mPingDurationMs = int.Parse(AppSettings.GetInstance().GetValue(AppSettingsKeyConstants.DEBUG_PING_TIMEOUT_MS, "60000"));
             }
             OpsLogger.LogAlways("Initializing Comm Interface. Timeout: " + _nc.mdwInitialConnectionStatusWaitTimeInSec.ToString());
             // Called for its side effect of creating the client for these credentials. The same

@@ -295,7 +295,7 @@ namespace Elmetor.Ops.Communications
 
             // when Ping DB or ping Gateway success, try to load menu item availability;
             if (!OP.IsMenuItemStatusDownloadedFromCAPS)
-                Elmetor.Ops.State.MenuItemAvailabilityFunctions.GetUpdatedMenuItemStatusfromCAPS(OP);
+                Elmetor.Ops.MenuItemAvailabilityFunctions.GetUpdatedMenuItemStatusfromCAPS(OP);
             //! Guest Facing Order Entry and KDS Reconciliation
             OP.ReloadKitchenTheme();
 

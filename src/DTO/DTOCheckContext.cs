@@ -15,12 +15,8 @@ namespace Elmetor.Ops.DTO
 	using Elmetor.PosCore.Checks;
 	using Elmetor.PosCore.Common;
 	using Elmetor.PosCore.DataStore;
-	using Elmetor.PosCore.DataStore.DbData;
 	using Elmetor.PosCore.DataStore.DbRecords;
-	using Elmetor.PosCore.Guest;
 	using Elmetor.PosCore.GuestProfile;
-	using Elmetor.PosCore.MessageSupport;
-	using Elmetor.PosCore.UDF;
 	using Elmetor.PosCore.FulfillmentOrderTypes;
 	
 	#endregion	// using directives

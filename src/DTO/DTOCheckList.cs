@@ -436,8 +436,8 @@ namespace Elmetor.Ops.DTO
                 switch (this.WorkflowType)
                 {
                     case (int)DTOCheckListWorkflowType.Delivery:
-                    case (int)DTOCheckListWorkflowType.Pickup:
-                    case (int)DTOCheckListWorkflowType.Future:
+                    case (int)DTOCheckListWorkflowType.Takeout:
+                    case (int)DTOCheckListWorkflowType.Curbside:
                         return true;
                 }
 

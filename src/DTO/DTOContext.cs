@@ -1,6 +1,5 @@
 using Elmetor.Ops.DTO.ViewModels;
 using System;
-using Ops;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,8 +8,6 @@ using Elmetor.PosCore.CheckSharing;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.FulfillmentOrderTypes;
 using System.Collections.ObjectModel;
-using ELMETOR.Ops;
-using Elmetor.PosCore.DataStore.ReportGenerators;
 
 namespace Elmetor.Ops.DTO
 {

@@ -19,22 +19,13 @@ namespace Elmetor.Ops.DTO
     using Elmetor.Ops.State;
     using Elmetor.Ops.StoredValue;
     using Elmetor.Ops.TotalsCalculator;
-    using Elmetor.PosCore.Application;
     using Elmetor.PosCore.Common;
     using Elmetor.PosCore.DataStore;
     using Elmetor.PosCore.DataStore.DbRecords;
     using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-    using Elmetor.PosCore.Discounts;
-    using Elmetor.PosCore.EFTInterfaces;
-    using Elmetor.PosCore.Eod;
     using Elmetor.PosCore.GuestProfile;
-    using Elmetor.PosCore.IfcManifest;
-    using Elmetor.PosCore.Loyalty;
     using Elmetor.PosCore.Posting;
-    using Elmetor.PosCore.Tax;
     using Elmetor.PosCore.Text;
-    using Elmetor.PosCore.UserLock;
-    using Elmetor.PosCore.Version;
     using Elmetor.TotalsPosting;
 
     #endregion
@@ -266,7 +257,7 @@ namespace Elmetor.Ops.DTO
                 // Unassigned means available for delivery and not already on a dispatch check.
                 // Assigned means on a dispatch check, whatever the availability flag says. All is
                 // the union of the two.
-                if (listFilter == DTOCourierListFilter.All || listFilter == DTOCourierListFilter.Unassigned)
+                if (listFilter == DTOCourierListFilter.Any || listFilter == DTOCourierListFilter.Unassigned)
                 {
                     checkEmp = dbEmployees[i].AvailableForDelivery;
                     if (checkEmp && listFilter == DTOCourierListFilter.Unassigned)
@@ -278,7 +269,7 @@ namespace Elmetor.Ops.DTO
                     }
                 }
 
-                if (listFilter == DTOCourierListFilter.All || listFilter == DTOCourierListFilter.Assigned)
+                if (listFilter == DTOCourierListFilter.Any || listFilter == DTOCourierListFilter.Assigned)
                 {
                     // This runs only when the first test did not already include the employee.
                     // Under All, this adds assigned couriers who are not flagged available.

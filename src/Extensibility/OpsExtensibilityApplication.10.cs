@@ -4,11 +4,8 @@ using System.Security;
 using System.Reflection;
 using System.Security.Authentication;
 using Elmetor.PosCore;
-using Elmetor.PosCore.Helpers;
-using Elmetor.PosCore.Interfaces;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.Extensibility.Interfaces;
 using ServiceResultCode = Elmetor.PosCore.Extensibility.ServiceResultCode;
 
 namespace Elmetor.Ops.Extensibility
@@ -117,16 +114,6 @@ namespace Elmetor.Ops.Extensibility
         public delegate EventProcessingInstruction OpsDiscountEngineEventDelegate(object sender, OpsDiscountEngineEventArgs args);
         public delegate EventProcessingInstruction OpsDiscountEnginePreviewEventDelegate(object sender, OpsDiscountEngineEventArgs args);
         public delegate EventProcessingInstruction OpsDiscountOverrideEventDelegate(object sender, OpsDiscountOverrideEventArgs args);
-        /// <summary>
-        /// All discount delegates, whether cancelled, void or preview, take the same
-        /// OpsDiscountEventArgs.
-        /// </summary>
-        public delegate EventProcessingInstruction OpsDscCancelledEventDelegate(object sender, OpsDiscountEventArgs args);
-        public delegate EventProcessingInstruction OpsDscCancelledVoidEventDelegate(object sender, OpsDiscountEventArgs args);
-        public delegate EventProcessingInstruction OpsDscEventDelegate(object sender, OpsDiscountEventArgs args);
-        public delegate EventProcessingInstruction OpsDscPreviewEventDelegate(object sender, OpsDiscountEventArgs args);
-        public delegate EventProcessingInstruction OpsDscVoidEventDelegate(object sender, OpsDiscountEventArgs args);
-        public delegate EventProcessingInstruction OpsDscVoidPreviewEventDelegate(object sender, OpsDiscountEventArgs args);
         public delegate EventProcessingInstruction OpsErrorMessageEventDelegate(object sender, OpsErrorMessageEventArgs args);
         public delegate EventProcessingInstruction OpsEventsEndEventDelegate(object sender, OpsEventsEndEventArgs args);
         public delegate EventProcessingInstruction OpsEventsEndPreviewEventDelegate(object sender, OpsEventsEndEventArgs args);
@@ -159,14 +146,7 @@ namespace Elmetor.Ops.Extensibility
         /// Every menu item delegate, whether cancelled, return, void or preview, takes
         /// OpsMenuItemEventArgs.
         /// </summary>
-        public delegate EventProcessingInstruction OpsMiCancelledEventDelegate(object sender, OpsMenuItemEventArgs args);
-        public delegate EventProcessingInstruction OpsMiCancelledReturnEventDelegate(object sender, OpsMenuItemEventArgs args);
-        public delegate EventProcessingInstruction OpsMiCancelledVoidEventDelegate(object sender, OpsMenuItemEventArgs args);
-        public delegate EventProcessingInstruction OpsMiEventDelegate(object sender, OpsMenuItemEventArgs args);
-        public delegate EventProcessingInstruction OpsMiPreviewEventDelegate(object sender, OpsMenuItemEventArgs args);
-        public delegate EventProcessingInstruction OpsMiReturnEventDelegate(object sender, OpsMenuItemEventArgs args);
         public delegate EventProcessingInstruction OpsMiReturnPreviewEventDelegate(object sender, OpsMenuItemEventArgs args);
-        public delegate EventProcessingInstruction OpsMiVoidEventDelegate(object sender, OpsMenuItemEventArgs args);
         public delegate EventProcessingInstruction OpsMiVoidPreviewEventDelegate(object sender, OpsMenuItemEventArgs args);
         public delegate EventProcessingInstruction OpsNavigationItemSelectedEventDelegate(object sender, OpsNavigationItemSelectedArgs args);
         public delegate EventProcessingInstruction OpsNewTransactionEventDelegate(object sender, OpsNewTransactionEventArgs args);

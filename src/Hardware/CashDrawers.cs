@@ -300,7 +300,7 @@ namespace Elmetor.Ops.Hardware
                             // processed while this loop blocks the thread.
                             Dispatcher.CurrentDispatcher.Invoke(
                                             System.Windows.Threading.DispatcherPriority.Background,
-                                            new Action(
+                                            new System.Action(
                                                 delegate()
                                                 {
                                                 })

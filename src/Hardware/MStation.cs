@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using ELMETOR.Interfaces;
 using Elmetor.PosCore.Common;
 using Elmetor.LES.EGateway;
 using Elmetor.Les.PosDevices;

@@ -1,8 +1,6 @@
 using System;
 
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Common.Enums;
-using Elmetor.PosCore.Services;
 using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops.Input

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using Elmetor.PosCore.CfgMgr;
-using Elmetor.PosCore.Bll;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using System.Windows;
 using System.Windows.Forms;
-using Elmetor.PosCore.RealTimeProcessor;
-using Elmetor.PosCore.Query;
 
 namespace Elmetor.Ops.Input
 {

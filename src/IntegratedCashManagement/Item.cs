@@ -5,7 +5,6 @@ using System.Linq;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Log;
 using Elmetor.PosCore.Text;
 using Elmetor.LES.EGateway;
 

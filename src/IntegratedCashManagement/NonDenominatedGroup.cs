@@ -6,7 +6,6 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Text;
 using System.Collections.ObjectModel;
-using Elmetor.PosCore.Log;
 using System.Windows;
 
 namespace Elmetor.Ops.IntegratedCashManagement

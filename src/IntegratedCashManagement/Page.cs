@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Log;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 

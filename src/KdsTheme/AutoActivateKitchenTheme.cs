@@ -1,6 +1,4 @@
-using Elmetor.PosCore.Bll;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.DbRecords2_2;
 using System;
 using System.Collections.Generic;
 

@@ -6,7 +6,6 @@ using Elmetor.PosCore.Common.Classes;
 using Elmetor.Ops.Posting;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.LES.EGateway;
-using Elmetor.LES.Common.Definitions.EGateway;
 using Elmetor.PosCore.Common;
 
 namespace Elmetor.Ops.KdsTheme

@@ -6,7 +6,6 @@ using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Exceptions;
 using Elmetor.PosCore.Posting;
 using Elmetor.TotalsPosting;
 using CommandResult = Elmetor.Ops.CommandResult;

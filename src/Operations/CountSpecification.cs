@@ -3,77 +3,23 @@ using System.Globalization;
 using System.Timers;
 using System.Windows.Forms;
 
-using UsbBarcodeReader;
 
-using Elmetor.Ccs.EE;
-using Elmetor.Ccs.EE.Cfd;
-using Elmetor.Ccs.EE.TranDef;
 
-using Elmetor.Ccs.EGateway;
-using Elmetor.Ccs.EGateway.DB;
-using Elmetor.Ccs.EGateway.DB.Config;
-using Elmetor.Ccs.EGateway.DB.Elo;
-using Elmetor.Ccs.EGateway.DB.EventArgs;
-using Elmetor.Ccs.EGateway.DB.Pms;
-using Elmetor.Ccs.EGateway.Defs;
-using Elmetor.Ccs.EGateway.Defs.Elj;
-using Elmetor.Ccs.EGateway.Defs.Hs;
-using Elmetor.Ccs.EGateway.Defs.Loy;
-using Elmetor.Ccs.EGateway.Defs.Pay;
-using Elmetor.Ccs.EGateway.Defs.Pms;
-using Elmetor.Ccs.EGateway.Defs.Sv;
-using Elmetor.Ccs.EGateway.Handler;
-using Elmetor.Ccs.EGateway.Handler.Utils;
-using Elmetor.Ccs.EGateway.WS;
-using Elmetor.Ccs.TotalPosting;
-using Elmetor.Ccs.TotalPosting.Requests;
-using Elmetor.EE.Integration.Hsi;
 
-using Elmetor.HCP.Simphony.Core.Datastore;
-using Elmetor.HCP.Simphony.Core.Datastore.Events;
-using Elmetor.HCP.Simphony.Core.Datastore.Loyalty.Data.Definitions;
-using Elmetor.HCP.Simphony.Core.Datastore.MenuItems.Data;
-using Elmetor.HCP.Simphony.Core.Transfers.TransferObjects.WalletTokenizationProcessing.Microgateway;
-using Elmetor.HCP.Tokenization.HardwareManagement;
 using Elmetor.Ops.Cas;
 using Elmetor.Ops.Forms.Modal;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.Operations.ReopenLostCheckOps;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Performance;
-using Elmetor.OpsClassBase;
-using Elmetor.POSREST.Wrapper.Forms;
-using Elmetor.POSREST.Wrapper.PaymentResponse;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.EE;
-using Elmetor.PosCore.DpsControls;
-using Elmetor.PosCore.Editor;
-using Elmetor.PosCore.FormLib;
-using Elmetor.PosCore.Localization;
-using Elmetor.PosCore.PosDataEvents;
 using Elmetor.PosCore.Printing;
-using Elmetor.PosCore.Request;
-using Elmetor.PosCore.Request.Loyalty;
-using Elmetor.PosCore.Request.Payment;
-using Elmetor.PosCore.Request.Reservation;
-using Elmetor.PosCore.Requests.Cfd;
-using Elmetor.PosCore.TranDef;
-using Elmetor.PosCore.TranEditor;
 using Elmetor.Portability;
-using Elmetor.SE.BL;
-using Elmetor.SE.BL.eGift;
-using Elmetor.SE.DP;
-using Elmetor.SE.DP.DEFS;
-using Elmetor.SE.POSProcessor;
-using Elmetor.SE.Reservations;
-using Elmetor.Services.Ops.SimphonyWalletTokenization.Service;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Tsys.Activation.BAObjects;
-using Tsys.POS.Requests;
 
 namespace Elmetor.Ops.Operations
 {

@@ -8,11 +8,9 @@ using Elmetor.Ops.State;
 using Simphony.Customer;
 using Simphony.Customer.Data;
 using Elmetor.Common;
-using Elmetor.Common.Collections;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.GuestProfile;
-using Elmetor.PosCore.GuestProfile.DataContracts;
 using Person = Simphony.Customer.Data.Person;
 
 namespace Elmetor.Ops.Operations

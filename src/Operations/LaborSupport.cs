@@ -7,11 +7,9 @@ using System.Xml.Serialization;
 
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.Networking.BridgeResponseHandler;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.EventNotifications;
-using Elmetor.EGateway.Constants;
 using Elmetor.TotalsPosting;
 using Elmetor.LES.EGateway;
 using Elmetor.Ops.CommandHandlers;
@@ -21,10 +19,8 @@ using Elmetor.PosCore.Printing;
 
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.EGatewayHandlerUtils;
-using Elmetor.TotalsPosting.HandlerUtils;
 
 using ELMETOR.myLabor.Proxy.Parameters;
-using ELMETOR.myLabor.MyLaborInterfaces;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.CommandInputData;

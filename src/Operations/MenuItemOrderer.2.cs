@@ -10,6 +10,7 @@ using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility.Ops;
 
 namespace Elmetor.Ops.Operations

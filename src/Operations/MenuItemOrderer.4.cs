@@ -11,14 +11,12 @@ using Elmetor.Ops.OpsText;
 using Elmetor.Ops.PosCoreText;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Common;
-using Elmetor.PosCore.Context;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Error;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.Logging;
 using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops.Operations

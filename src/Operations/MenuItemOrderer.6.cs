@@ -4,14 +4,12 @@ using System.Linq;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using DG = Elmetor.PosCore.DataStore.DbGenerator.DbTableColumns;
-using Elmetor.PosCore.Classes.ServingPeriodExtensions;
 using Elmetor.Ops.Common;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.Ops.State.Command;
 using Elmetor.Ops.State.Command.CC;
 using Elmetor.Ops.State.Data.ParmConfig;
-using PosCmd;
 using EErrorIds = Elmetor.Ops.OpsText.EErrorIds;
 
 namespace Elmetor.Ops.Operations
@@ -435,7 +433,7 @@ namespace Elmetor.Ops.Operations
 
             if (detailToReplace != null)
             {
-                ReplaceCondiment(m_ParentMiDetail, detailToReplace, condDetail, sortCheckDetail: true);
+                ReplaceCondiment(m_ParentMiDetail, detailToReplace, condDetail, true);
             }
             else
             {
@@ -585,7 +583,7 @@ namespace Elmetor.Ops.Operations
             {
                 Log("ToggleRequiredCondiment replacing different item in condiment group");
                 DbMenuItemDetail oldCondDetail = reqCondBucket.Items[0];
-                ReplaceCondiment(m_ParentMiDetail, oldCondDetail, condDetail, sortCheckDetail: true);
+                ReplaceCondiment(m_ParentMiDetail, oldCondDetail, condDetail, true);
             }
             // reSort is cleared after either path, so the caller does not sort again after the
             // toggle or replacement.
@@ -794,7 +792,7 @@ namespace Elmetor.Ops.Operations
                 {
                     Log(oldPrefix + "replacing item whose condiment group intersects");
                 }
-                ReplaceCondiment(m_ParentMiDetail, oldCondDetail, newCondDetail, sortCheckDetail: true);
+                ReplaceCondiment(m_ParentMiDetail, oldCondDetail, newCondDetail, true);
                 return CommandResult.Success;
             }
             if (LogEnabled)

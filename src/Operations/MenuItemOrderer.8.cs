@@ -1,4 +1,3 @@
-using Elmetor.Analysis.MenuModifiers;
 using Elmetor.Common;
 using Elmetor.Ops.CommandHandlers;
 using SimphonyUtilities.Common;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Elmetor.Labor;
 using System.Security.Cryptography.X509Certificates;
 using Elmetor.PosCore.Common;
 

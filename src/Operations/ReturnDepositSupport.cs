@@ -5,6 +5,7 @@ using Elmetor.PosCore;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Extensibility.Ops;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.GroupEventHandler;
 using Elmetor.LES.EGateway;
-using Elmetor.LES.EGateway.EGatewayBaseClasses;
 using Elmetor.Ops.Communications;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore.DbRecords;

@@ -12,7 +12,6 @@ using Elmetor.PosCore.Text;
 using Elmetor.TotalsPosting;
 using Elmetor.LES.EGateway;
 using Elmetor.Ops.CashManagement;
-using Elmetor.LocalReporting.ReportingCommon;
 using Elmetor.PosCore.Common.Classes;
 using System;
 using Elmetor.Ops.OpsText;

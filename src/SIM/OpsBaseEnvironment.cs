@@ -1,9 +1,7 @@
 using System.Net.Sockets;
 using System.Windows.Forms;
-using Elmetor.EGateway.Definitions;
 using Elmetor.LES;
 using Elmetor.LES.EGateway;
-using Elmetor.LES.EGateway.TCP;
 using Elmetor.Ops;
 using Elmetor.PMS.PmsBase;
 using Elmetor.PosCore.Extensibility.SIM;

@@ -6,8 +6,6 @@ using System.Net.Sockets;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Elmetor.LES;
-using Elmetor.LES.Common;
-using Elmetor.PosCore.Lib;
 using Elmetor.PosCore.Extensibility.SIM;
 using Elmetor.Ops.SIM.Commands;
 using Elmetor.PosCore.DataStore.DbRecords;

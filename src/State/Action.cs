@@ -51,7 +51,7 @@ namespace Elmetor.Ops.State
             m_TranslatableString = new TranslatableFormatter(message, tt, args);
         }
 
-        public Action(TranslatedText tt, System.Enum message, object[] args)
+        public Action(TranslatedText tt, System.Enum message, params object[] args)
         {
             m_TranslatableString = new TranslatableFormatter(message, tt, args);
         }

@@ -18,7 +18,7 @@ namespace Elmetor.Ops.State
 	using Elmetor.PosCore.Common.Classes;
 	using Elmetor.PosCore.DataStore;
 	using Elmetor.PosCore.DataStore.DbRecords;
-	using Elmetor.PosCore.DiscountEngine;
+	using ExtensibilityDataInfo = Elmetor.PosCore.DataStore.DbRecords.ExtensibilityDataInfo;
 	using Elmetor.PosCore.Extensibility;
 	using Elmetor.PosCore.Extensibility.Ops;
 	using Elmetor.PosCore.Posting;
@@ -115,6 +115,7 @@ namespace Elmetor.Ops.State
 		internal bool DoAutoComboOnFly;
 		internal bool AddAutomaticDiscounts;
 		internal bool DoBakeryTax;
+		internal bool PriceLevelChangeActive;
 		private int m_ActiveMainLevel = 0;
 		private int m_ActiveSubLevel;
 		private int m_DefaultMainLevel = 0;
@@ -1075,6 +1076,17 @@ namespace Elmetor.Ops.State
 		{
 			DoSortCheckDetail = true;
 			DoCalculateTotals = true;
+		}
+
+		// Drops the pending sort and calculation flags when the processor clears the session.
+		internal void ClearCheckCalc(OpsProcessor op)
+		{
+			DoSortCheckDetail = false;
+			DoCalculateTotals = false;
+			DoBakeryTax = false;
+			DoAutoComboOnFly = false;
+			AddAutomaticDiscounts = false;
+			PriceLevelChangeActive = false;
 		}
 
 		internal bool RemoveCurrentRoundAutomaticDiscounts()

@@ -8,6 +8,10 @@ namespace Elmetor.Ops.State
 {
     class MenuItemNumberParameters
     {
+        public MenuItemNumberParameters()
+        {
+        }
+
         public MenuItemNumberParameters(int objectNumber)
         {
             ObjectNumber = objectNumber;

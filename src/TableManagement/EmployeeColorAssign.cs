@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elmetor.PosCore.BusinessLogic.DataAccess.Contexts;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.TableManagement.Common.TableManagement.GMS;
 
 namespace Elmetor.Ops.TableManagement
 {

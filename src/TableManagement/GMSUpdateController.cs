@@ -1,5 +1,4 @@
 using System;
-using Elmetor.PosCore.BusinessLogic.DataAccess.Model;
 
 namespace Elmetor.Ops.TableManagement
 {

@@ -1,9 +1,7 @@
 using System;
 
 using Elmetor.TableManagement.Common;
-using Elmetor.PosCore.DataStore.Common;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.BusinessLogic.DataAccess.Contexts;
 
 namespace Elmetor.Ops.TableManagement
 {

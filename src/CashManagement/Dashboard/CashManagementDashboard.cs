@@ -191,7 +191,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                 case OpsCommandType.ActivateSafe:
                 case OpsCommandType.ActivatePettyCash:
                 case OpsCommandType.OpenBankDeposit:
-                    result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command);
+                    result = this.OpsProcessor.ProcessCommandPriorProcessor(command);
 
                     if (result.IsSuccess)
                     {
@@ -211,7 +211,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                             // sent for that row.
                             command2 = command;
                             command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command2);
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
 
                             if (result.IsSuccess)
                             {
@@ -232,7 +232,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                         {
                             command2 = command;
                             command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command2);
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
 
                             if (result.IsSuccess)
                             {
@@ -251,7 +251,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                         {
                             command2 = command;
                             command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command2);
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
 
                             if (result.IsSuccess)
                             {
@@ -274,7 +274,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                         {
                             command2 = command;
                             command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command2);
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
 
                             if (result.IsSuccess)
                             {
@@ -312,7 +312,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
 
                     command2 = command;
                     command2.Data = dptsdCol;
-                    result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command2);
+                    result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
 
                     // Refreshes whatever the result, because part of a multi-till deposit may have
                     // been stored before a failure.
@@ -336,7 +336,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
 
                     command2 = command;
                     command2.Data = dptlCol;
-                    result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command2);
+                    result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
                     break;
 
 
@@ -352,7 +352,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                         {
                             command2 = command;
                             command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command2);
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
 
                             if (result.IsSuccess)
                             {
@@ -385,7 +385,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
 
                     command2 = command;
                     command2.Data = sbrdCol;
-                    result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command2);
+                    result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
 
                     // Refreshes whatever the result, as for the till deposit above.
                     callRefreshLists = true;
@@ -406,7 +406,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
 
                     command2 = command;
                     command2.Data = sbrlCol;
-                    result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command2);
+                    result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
                     break;
 
 
@@ -418,7 +418,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                         {
                             command2 = command;
                             command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command2);
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
 
                             if (result.IsSuccess)
                             {
@@ -442,7 +442,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
 
                     command2 = command;
                     command2.Data = bdlCol;
-                    result = this.OpsProcessor.ProcessDashboardCommandPriorProcessor(command2);
+                    result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
                     break;
             }
 

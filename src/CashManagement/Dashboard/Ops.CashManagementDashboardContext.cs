@@ -8,7 +8,6 @@ using Elmetor.CashManagement;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.Context;
 using Elmetor.PosCore.Common;
-using Elmetor.Common.Logging;
 using System.Diagnostics;
 using Elmetor.PosCore.Transaction;
 
@@ -462,7 +461,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                     long employeeID = cgwReceptacleDetail.mAssignedEmployeesCount != 0 ? cgwReceptacleDetail.mAssignedEmployees.First() : 0;
 
                     dashboardReceptacleDetail = new DashboardReceptacleDetail(cgwReceptacleDetail,
-                        ReceptacleHelper.GetReceptacleName(cgwReceptacleDetail, _opsProcessor, false, false, false).ToString(),
+                        ReceptacleHelper.GetReceptacleName(cgwReceptacleDetail, _opsProcessor, false, false).ToString(),
                         GetEmployeeName(employeeID), GetReceptacleState((CMReceptacleState)cgwReceptacleDetail.mState),
                         GetWorkstationName(cgwReceptacleDetail.mAssignedWorkstationID), selected,
                         _primaryCurrencyClass, _opsProcessor.TransactionState.BaseCurrencyDP,
@@ -475,7 +474,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                     // BusinessDateBankDeposit parameter is set.
                     bool showOpeningBusinessDate = (!_opsProcessor.CheckSession.RvcParm.CmParameter.BusinessDateBankDeposit);
                     dashboardReceptacleDetail = new DashboardReceptacleDetail(cgwReceptacleDetail,
-                        ReceptacleHelper.GetReceptacleName(cgwReceptacleDetail, _opsProcessor, showOpeningBusinessDate, false, false).ToString(),
+                        ReceptacleHelper.GetReceptacleName(cgwReceptacleDetail, _opsProcessor, showOpeningBusinessDate, false).ToString(),
                         GetEmployeeName(cgwReceptacleDetail.mOpeningEmployeeID), selected,
                         _primaryCurrencyClass, _opsProcessor.TransactionState.BaseCurrencyDP,
                         _opsProcessor.TransactionState.CurrencyParm.BaseCurrency.UseThousandChar,
@@ -484,7 +483,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                 else if (receptacleType == CMReceptacleType.ServerBank)
                 {
                     dashboardReceptacleDetail = new DashboardReceptacleDetail(cgwReceptacleDetail,
-                        ReceptacleHelper.GetReceptacleName(cgwReceptacleDetail, _opsProcessor, false, false, false).ToString(),
+                        ReceptacleHelper.GetReceptacleName(cgwReceptacleDetail, _opsProcessor, false, false).ToString(),
                         GetEmployeeName(0), selected,
                         _primaryCurrencyClass, _opsProcessor.TransactionState.BaseCurrencyDP,
                         _opsProcessor.TransactionState.CurrencyParm.BaseCurrency.UseThousandChar,
@@ -494,7 +493,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                 {
                     // Reached by Safe and PettyCash, which show the opening employee.
                     dashboardReceptacleDetail = new DashboardReceptacleDetail(cgwReceptacleDetail,
-                        ReceptacleHelper.GetReceptacleName(cgwReceptacleDetail, _opsProcessor, false, false, false).ToString(),
+                        ReceptacleHelper.GetReceptacleName(cgwReceptacleDetail, _opsProcessor, false, false).ToString(),
                         GetEmployeeName(cgwReceptacleDetail.mOpeningEmployeeID), selected,
                         _primaryCurrencyClass, _opsProcessor.TransactionState.BaseCurrencyDP,
                         _opsProcessor.TransactionState.CurrencyParm.BaseCurrency.UseThousandChar,

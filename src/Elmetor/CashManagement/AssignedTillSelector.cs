@@ -1,5 +1,6 @@
 using Elmetor.Ops;
 using Elmetor.Ops.CashManagement;
+using OpsText = Elmetor.Ops.OpsText;
 
 namespace Elmetor.CashManagement
 {

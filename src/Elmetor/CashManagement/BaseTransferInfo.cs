@@ -1,15 +1,12 @@
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Extensibility.Properties;
 namespace Elmetor.CashManagement {
     using Elmetor.Ops;
     using Elmetor.Ops.CashManagement;
     using Elmetor.Ops.OpsText;
     using Elmetor.PosCore;
     using Elmetor.PosCore.DataStore.DbRecords;
-    using Messages.Events;
     using Elmetor.PosCore.Text;
-    using Elmetor.PosCore.DataStore.DbViews;
     /// <summary>
     /// Holds one money transfer between two receptacles. Subclasses override the prompt, action,
     /// journal and confirmation ids and the transaction type for other kinds of movement.

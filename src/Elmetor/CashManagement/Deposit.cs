@@ -1,6 +1,5 @@
 using Elmetor.Ops;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.DataStore.Database;
 using Elmetor.PosCore.DataStore.DbRecords;
 using OpsText = Elmetor.Ops.OpsText;
 using PosCoreText = Elmetor.Ops.PosCoreText;

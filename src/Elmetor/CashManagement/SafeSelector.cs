@@ -2,16 +2,13 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Extensibility.Properties;
 namespace Elmetor.CashManagement {
     using Elmetor.Ops;
     using Elmetor.Ops.CashManagement;
     using Elmetor.Ops.OpsText;
     using Elmetor.PosCore;
     using Elmetor.PosCore.DataStore.DbRecords;
-    using Messages.Events;
     using Elmetor.PosCore.Text;
-    using Elmetor.PosCore.Services.Stub;
     /// <summary>
     /// Base for choosing a cash-management receptacle. A subclass fixes the receptacle type and the
     /// message ids, and Filter decides which receptacle details can be offered.

@@ -1,7 +1,6 @@
 using Elmetor.Ops.GuestProfile.Models;
 using Elmetor.Ops.Operations;
 using Elmetor.PosCore.GuestProfile;
-using Elmetor.PosCore.GuestProfile.MvvmTools;
 using Simphony.Customer;
 using Simphony.Customer.Data;
 using System;

@@ -1,8 +1,6 @@
 using Simphony.Customer.Data;
-using Elmetor.PosCore.GuestProfile.MvvmTools;
 using System.Windows;
 using Elmetor.Ops.GuestProfile.Models;
-using Elmetor.Common.GuestProfile.Logging;
 using Elmetor.Ops.Operations;
 
 namespace Elmetor.Ops.GuestProfile.ViewModels

@@ -1,7 +1,5 @@
 using System;
 using Elmetor.Ops.GuestProfile.Models;
-using Elmetor.PosCore.GuestProfile.MvvmTools;
-using Elmetor.Common.GuestProfile.Logging;
 using Elmetor.Ops.Operations;
 using Simphony.Customer.Data;
 using System.Collections.ObjectModel;

@@ -1,32 +1,19 @@
 using System;
 using System.Collections.Generic;
-using Elmetor.EGatewayDB.DataManager;
 using Elmetor.EGatewayHandlerCommon;
-using Elmetor.LoyaltyCommandModule;
 using Elmetor.Ops;
 using Elmetor.Ops.Communications;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Void;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.CheckSharing;
-using Elmetor.PosCore.ClientLayoutEngine.Common;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.DbRecords.CheckPrint;
 using Elmetor.PosCore.DataStore.DbRecords.GuestCheck;
-using Elmetor.PosCore.Extensibility.Events;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.PosCore.PosControls;
 using Elmetor.PosCore.Posting;
-using Elmetor.PosCore.ServiceFrameTransaction;
-using Elmetor.PosCore.StateDef;
-using Elmetor.PosCore.Totals;
 using Elmetor.PosCore.Transaction;
-using Elmetor.PosCore.Transaction.ServiceFrameXfer;
-using Elmetor.PosCore.Transaction.TransLog;
-using Elmetor.PosManagedDevices.FiscalPrinter;
-using Elmetor.StoredValueCommandModule;
 using Elmetor.TotalsPosting;
 using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 
@@ -117,7 +104,7 @@ namespace Elmetor.Ops.Operations.Check
                 // Display updates stay off until the finally block, so the swapped sessions never
                 // reach the screen.
                 OP.EnableUpdateDisplayProperties = false;
-                progressControl = OP.ApplicationContext.StartProgress(titleText, promptText);
+                progressControl = OP.ApplicationContext.StartProgress(titleText, promptText, 0);
 
                 foreach (string checkGuid in checkGuids)
                 {

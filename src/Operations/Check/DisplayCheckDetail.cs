@@ -1,13 +1,6 @@
 using Elmetor.Portability.Independent;
 using Elmetor.Ops.Operations.Check;
 using Elmetor.Ops.Update;
-using Elmetor.PosCore.ClientLayoutEngine.Common;
-using Elmetor.PosCore.ClientLayoutEngine.Common.ScreenDefinitions;
-using Elmetor.PosCore.ClientLayoutEngine.Common.StorageLocationDefinitions;
-using Elmetor.PosCore.ClientLayoutEngine.Common.StorageLocationDefinitions.PropertyNames;
-using Elmetor.PosCore.ClientLayoutEngine.OperationDefinitions;
-using Elmetor.PosCore.ContinuousState;
-using Elmetor.PosCore.Portability.Constants;
 
 namespace Elmetor.Ops.Operations.Check
 {

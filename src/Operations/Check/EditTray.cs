@@ -9,14 +9,9 @@ using Elmetor.PosCore;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Receipt;
-using Elmetor.PosCore.TransactionProcessing.DataStore;
-using Elmetor.PosCore.Extensions;
-using Elmetor.PosCore.Tracing;
 using Elmetor.PosCore.Transaction;
 using Elmetor.PosCore.Text;
 using Elmetor.Ops.Reporting.RDECommands;
-using Elmetor.PosCore.Transaction.Api;
 
 namespace Elmetor.Ops.Operations.Check
 {

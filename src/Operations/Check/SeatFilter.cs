@@ -4,15 +4,12 @@ using System.Linq;
 using System.Text;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.Persists;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Checks;
 using Elmetor.Ops.State;
 using Elmetor.Ops.UIModel;
-using Elmetor.Ops.OpsCommand;
+using static Elmetor.Ops.OpsCommand;
 using Elmetor.Portability.Independent;
-using Elmetor.PosCore.Authentication.CommandExecutors;
-using Elmetor.PosCore.Logging;
 
 namespace Elmetor.Ops.Operations.Check
 {
@@ -323,7 +320,7 @@ namespace Elmetor.Ops.Operations.Check
 
             return _detailByItemEntry;
         }
-        private CommandResult CancelOperation(OpsCommand.OpsCommand command)
+        private CommandResult CancelOperation(OpsCommand command)
         {
             if (!IsInTestMode)
             {
@@ -356,17 +353,17 @@ namespace Elmetor.Ops.Operations.Check
         
         private void SelectInitialMenuItems()
         {
-            var command = new OpsCommand.OpsCommand(OpsCommandType.DetailSelected) { Data = string.Empty };
+            var command = new OpsCommand(OpsCommandType.DetailSelected) { Data = string.Empty };
             command.Data = SelectedParents;
             OnCheckDetailItemSelection(command);
         }
 
-        internal override CommandResult OnCheckDetailAreaSelection(OpsCommand.OpsCommand command)
+        internal override CommandResult OnCheckDetailAreaSelection(OpsCommand command)
         {
             return CommandResult.Success;
         }
 
-        internal override void OnCheckDetailItemSelection(OpsCommand.OpsCommand command)
+        internal override void OnCheckDetailItemSelection(OpsCommand command)
         {
             var selectedMenuItem = string.Empty;
             
@@ -473,7 +470,7 @@ namespace Elmetor.Ops.Operations.Check
             get { return "Seat Filter"; }
         }
 
-        public override CommandResult ProcessCommand(OpsCommand.OpsCommand command)
+        public override CommandResult ProcessCommand(OpsCommand command)
         {
             if (command.Command == OpsCommandType.Timer)
             {

@@ -2,7 +2,6 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Checks;
-using Elmetor.PosCore.Conditions;
 using Elmetor.PosCore.Posting;
 using Elmetor.PosCore.Text;
 using Elmetor.Ops;
@@ -19,8 +18,6 @@ using System.Windows;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.Operations.Check;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.UI.WPFControls;
-using Elmetor.Popups;
 using System.Windows.Controls;
 using System.Windows.Input;
 

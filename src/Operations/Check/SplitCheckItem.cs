@@ -1,8 +1,5 @@
-using Elmetor.PosCore.Bll.Services;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Settings57.AppSettingsFiles.RestaurantSettings;
-using OpsExtensibility;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

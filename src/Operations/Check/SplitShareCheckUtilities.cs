@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Elmetor.EGatewayHandlerCommon;
-using Elmetor.Common.Framework.ErrorManagement;
-using Elmetor.Common.Framework.Logging;
-using Elmetor.Common.HelpTopic;
 using Elmetor.Ops.Common.EventAggregation;
 using Elmetor.Ops.Common.Resources;
 using Elmetor.Ops.Common.Support;
@@ -16,21 +13,10 @@ using Elmetor.Ops.OpsSettings.AppSettingsFiles.OpsSettings;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Studies;
-using Elmetor.PosCommonClasses.Common.PosException.ExceptionHandling;
 using Elmetor.PosCore;
-using Elmetor.PosCore.Bll.PosException.ExceptionHandling;
-using Elmetor.PosCore.Bll.Services;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.PosCore.DataStore.Constants;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.Device;
-using Elmetor.PosCore.Events;
-using Elmetor.PosCore.Operations;
-using Elmetor.PosCore.Rule;
-using Elmetor.PosCore.Settings57.AppSettingsFiles.RestaurantSettings;
-using Elmetor.PosCore.SettingsControlService;
-using Elmetor.PosCore.Studies;
 
 namespace Elmetor.Ops.Operations.Check
 {

@@ -2,7 +2,6 @@ using System.Text;
 using Elmetor.Ops.Input;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.Transactions;
 using Elmetor.PosCore.Text;
 using Elmetor.Ops.CommandHandlers;
 

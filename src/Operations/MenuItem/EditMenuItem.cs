@@ -5,13 +5,9 @@ namespace Elmetor.Ops.Operations.MenuItem
     using Elmetor.TotalsPosting;
     using Elmetor.LES.EGateway;
     using Elmetor.PosCore.Common;
-    using Elmetor.PosCore.Database;
     using Elmetor.PosCore.Common.Classes;
-    using Elmetor.PosCore.Database.Pos;
-    using Elmetor.PosCore.ManagedElmetorRes;
     using System.Collections.ObjectModel;
     using Elmetor.PosCore.DataStore.DbRecords;
-    using Elmetor.PosCore.Logging.TrackedCls;
     using System.Text;
     using Elmetor.Ops.Communications;
     using Elmetor.Ops.DbParser;
@@ -581,7 +577,7 @@ namespace Elmetor.Ops.Operations.MenuItem
 
                 m_MenuItemData.TareWeight = def.Tare;
                 // Tare may be negative; the surcharge uses the current currency's decimal places.
-                m_TareWeight = new Amount(def.Tare, allowNegative: true, numberFormatInfo: OP.OpsNumberFormatInfo);
+                m_TareWeight = new Amount(def.Tare, isWeight: true, numberFormatInfo: OP.OpsNumberFormatInfo);
 
                 m_MenuItemData.Surcharge = def.Surcharge;
                 m_Surcharge = new Amount(def.Surcharge, OP.OpsContext.CurrentCurrencyDp, OP.OpsNumberFormatInfo);

@@ -4,10 +4,8 @@ using Elmetor.Ops.Communications;
 using Elmetor.Ops.Hardware;
 using Elmetor.Ops.Input;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Common.Logging;
 using Elmetor.LES.EGateway;
 using Elmetor.EGatewayHandlerCommon;
-using Elmetor.MasterUI.UI.Interface;
 
 namespace Elmetor.Ops.PMC.Diagnostics
 {

@@ -1,6 +1,5 @@
 using System;
 using Elmetor.Ops.Input;
-using Elmetor.PosCore.Common.Logging;
 using Elmetor.PosCore.Text;
 using Elmetor.LES.EGateway;
 using Elmetor.EGatewayHandlerCommon;

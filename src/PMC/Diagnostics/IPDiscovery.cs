@@ -4,7 +4,6 @@ using Elmetor.Ops.Input;
 using System.Collections.Generic;
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Common.Logging;
 using Elmetor.LES.EGateway;
 
 namespace Elmetor.Ops.PMC.Diagnostics

@@ -6,7 +6,6 @@ using System.Text;
 using SimphonyUtilities;
 using SimphonyUtilities.Formatting;
 using Elmetor.EGatewayHandlerCommon;
-using Elmetor.Simphony.StatusControl;
 using Elmetor.LES.EGateway;
 using SimphonyUtilities.Tracking.Messaging;
 using Ionic.Zip;

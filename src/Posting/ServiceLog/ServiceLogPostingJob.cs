@@ -7,16 +7,12 @@ using System.Threading;
 
 using Elmetor.LES.MWS.SystemServices;
 using Elmetor.LES.EGateway;
-using Elmetor.Simphony.StatusControl;
 using Elmetor.TotalsPosting;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
-using OmniOffline.Classes;
 using Elmetor.Portability.Independent;
-using SimphonyDataStore;
 using SimphonyUtilities.Settings;
-using Elmetor.LES.EGateway.Objects;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.UxObjects;

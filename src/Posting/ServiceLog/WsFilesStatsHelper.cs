@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Elmetor.LES.EGateway;
-using Elmetor.LES.MWS.SystemServices.Utility;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore;
 using SimphonyUtilities.CPCPlatform;

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.Text;
 
 using Elmetor.PosCore;
-using Elmetor.PosCore.Environment;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Extensibility.SIM;
-using Elmetor.PosCore.MultiLanguage;
 
 namespace Elmetor.Ops.SIM.Commands
 {

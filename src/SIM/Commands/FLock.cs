@@ -1,4 +1,3 @@
-using OP;
 using Elmetor.Ops.SIM;
 using Elmetor.PosCore.Common;
 using Elmetor.Ops.Utilities;

@@ -1,5 +1,4 @@
 using System;
-using OP;
 using Elmetor.Ops.SIM;
 using Elmetor.PosCore.Common;
 using Elmetor.Ops.Utilities;

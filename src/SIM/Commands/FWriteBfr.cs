@@ -1,4 +1,3 @@
-using OP;
 using Elmetor.Ops.SIM;
 using System.Text;
 using Elmetor.PosCore.Common;

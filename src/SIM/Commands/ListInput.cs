@@ -1,7 +1,6 @@
 using System;
 
 
-using Elmetor.PosCore.Resources;
 using Elmetor.PosCore.Extensibility.SIM;
 using Elmetor.PosCore.Text;
 using Elmetor.Ops.Input;

@@ -1,11 +1,9 @@
 using System;
 using System.IO;
-using OP;
 using Elmetor.Ops.SIM;
 using System.Runtime.InteropServices;
 using Elmetor.PosCore.Common;
 using Elmetor.Ops.Utilities;
-using Elmetor.LES.SIM;
 using System.Text;
 using Elmetor.PosCore.Extensibility.SIM;
 
@@ -20,7 +18,7 @@ namespace Elmetor.Ops.SIM.Commands
     /// Base for the script file commands. Open files live in a shared ten-slot table; scripts use
     /// file numbers 1 to 10, and each slot index is that number minus one.
     /// </summary>
-    internal abstract class OpsFileCommand : Elmetor.Ops.SIM.OpsSimCommand
+    internal abstract class OpsFileCommand : Elmetor.Ops.SIM.Commands.OpsSimCommand
     {
         /// <summary>
         /// Reads the next script argument as a file number and turns it into a table index, e.g.

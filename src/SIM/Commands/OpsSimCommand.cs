@@ -1,5 +1,4 @@
 using Elmetor.PosCore;
-using Elmetor.PosCore.Environment;
 using Elmetor.PosCore.Extensibility.SIM;
 namespace Elmetor.Ops.SIM.Commands
 {

@@ -9,7 +9,6 @@ using Elmetor.LES.Interface;
 using Elmetor.Ops.SIM;
 using Elmetor.Ops.SIM.Commands;
 
-using Elmetor.LES.Functional;
 
 using Elmetor.PMS;
 using Elmetor.PMS.PmsBase;

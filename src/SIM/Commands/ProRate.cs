@@ -1,6 +1,5 @@
 using System;
 using Elmetor.PosCore;
-using Elmetor.PosCore.Environment;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.SIM;

@@ -2,19 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Elmetor.PosCore;
-using Elmetor.PosCore.Environment;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Extensibility.SIM;
-using Elmetor.PosCore.Hardware;
-using Elmetor.PosCore.MultiLanguage;
-using Elmetor.PosCore.ReportAttribute;
-using Elmetor.PosCore.Resources;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Version;
 
 using EExtensibilityErrorsIds = Elmetor.Ops.PosCoreText.EExtensibilityErrorsIds;
 

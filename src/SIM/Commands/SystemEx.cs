@@ -3,26 +3,14 @@ using Elmetor.PosCore;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
-using Elmetor.PosCore.EventMonitor;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Extensibility.SIM;
-using Elmetor.PosCore.Hardware;
-using Elmetor.PosCore.Interface;
-using Elmetor.PosCore.Interface.GenericTaskRunner;
-using Elmetor.PosCore.Logon;
-using Elmetor.PosCore.Menu;
 using Elmetor.PosCore.Printing;
-using Elmetor.PosCore.Resources;
-using Elmetor.PosCore.Services;
-using Elmetor.PosCore.Services.Reports;
 using Elmetor.PosCore.Text;
-using Elmetor.PosCore.Version;
 
-using Elmetor.LES.SIM;
 using Elmetor.LES.EGateway;
 using Elmetor.Ops.SIM.Input;
-using Elmetor.LES.Comm;
 
 namespace Elmetor.Ops.SIM.Commands
 {

@@ -7,7 +7,6 @@ using Elmetor.PosCore.Extensibility.SIM;
 using Elmetor.PosCore.Text;
 using Elmetor.Ops.SIM.Commands;
 
-using Elmetor.LES.SIM;
 using Elmetor.Ops.SIM;
 using Elmetor.Ops.PosCoreText;
 

@@ -8,7 +8,6 @@ using Elmetor.PosCore;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.SIM;
 using Elmetor.PosCore.Text;
-using SwipeCardHandler;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Common;
 
@@ -170,7 +169,7 @@ namespace Elmetor.Ops.SIM.Input
             // In InputKey mode, Clear returns before the buffer sees it, so the InputKey handler
             // closes with false. In other modes it becomes a cancel only when Text is non-null and
             // empty. A null Text lets Clear fall through to the buffer.
-            if (m_KeyboardBuffer.IsKeyboardCommand(command, recording: true) == true)
+            if (m_KeyboardBuffer.IsKeyboardCommand(command, true) == true)
             {
                 // don't pass control onto the rest if clear is pressed in all cases, or if the buffer is empty in some cases
                 if (command.Command == OpsCommandType.ClearKey)

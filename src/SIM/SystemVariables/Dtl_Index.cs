@@ -1,6 +1,5 @@
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.SIM;
-using Elmetor.PosRe.SIMLib.Extensions;
 
 namespace Elmetor.Ops.SIM.SystemVariables
 {

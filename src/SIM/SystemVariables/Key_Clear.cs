@@ -1,4 +1,3 @@
-using Elmetor.PosRe.SIMLib.Extensions;
 
 namespace Elmetor.Ops.SIM.SystemVariables
 {

@@ -1,6 +1,7 @@
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.Ops.SIM.Device;
 using Elmetor.PosCore.DataStore.DbRecords;
+using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.SIM;
 using Elmetor.PosCore.Printing;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Text;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Printing;
-using Elmetor.PosCore.SimphonyCommon;
-using Elmetor.PosRe.SIMLib.Extensions;
 
 namespace Elmetor.Ops.SIM.SystemVariables
 {

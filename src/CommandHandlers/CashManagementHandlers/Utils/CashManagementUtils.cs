@@ -40,7 +40,7 @@ namespace Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils
                 {
                     // tillReceptacleList is only written on this path. Under other accounting
                     // methods the caller's list is left as it was.
-                    realtimeResult = ReceptacleHelper.VerifyTillAssigned (OP, out tillReceptacleList, ignoreUnit: false);
+                    realtimeResult = ReceptacleHelper.VerifyTillAssigned (OP, out tillReceptacleList, getCashBalance: false);
 
                     if (realtimeResult.IsFailed)
                     {
@@ -121,8 +121,8 @@ namespace Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils
 
                 result = ReceptacleHelper.GetReceptacleCashBalance (OP, 
                         CMReceptacleType.CM_TILL, 
-                        realtime: false, 
-                        receptacle: selectedReceptacle, 
+                        serverBankOfflineAllowed: false, 
+                        receptacleDetail: selectedReceptacle, 
                         balance: out balance);
 
                 if (result.IsFailed)
@@ -158,9 +158,9 @@ namespace Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils
                 allowOfflineAccess,
                 CMReceptacleState.NEW_RECEPTACLE,
                 OP.EmplSession,
-                receptacleID: 0,
-                includeCashoutOnlyReceptacles: false,
-                originalReceptacleId: 0,
+                filteredWorkstationId: 0,
+                getCashBalance: false,
+                receptacleId: 0,
                 out serverBankList);
 
             if (result.IsFailed)
@@ -172,8 +172,8 @@ namespace Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils
 
                 result = ReceptacleHelper.GetReceptacleCashBalance (OP,
                     receptacleType: CMReceptacleType.CM_SERVER_BANK,
-                    realtime: false,
-                    receptacle: selectedReceptacle,
+                    serverBankOfflineAllowed: false,
+                    receptacleDetail: selectedReceptacle,
                     balance: out balance);
 
                 if (result.IsFailed)
@@ -273,7 +273,7 @@ namespace Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils
 
             var realtimeResult = ReceptacleHelper.VerifyTillAssigned (OP,
                 out tillReceptacleList,
-                ignoreUnit: true);
+                getCashBalance: true);
 
             bool tillAvailable = realtimeResult.IsSuccess;
             if (OP.EmplSession.Operator.CMAccountingMethodID == CMAccountingMethod.OPERATOR_ID_ACCOUNTING_METHOD && !tillAvailable)
@@ -361,7 +361,7 @@ namespace Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils
             IList<CGwReceptacleDetail> tillReceptacleList;
             var realtimeResult = ReceptacleHelper.VerifyTillAssigned (OP,
                 out tillReceptacleList,
-                ignoreUnit: true);
+                getCashBalance: true);
 
             bool tillAvailable = realtimeResult.IsSuccess;
             if (OP.EmplSession.Operator.CMAccountingMethodID == CMAccountingMethod.OPERATOR_ID_ACCOUNTING_METHOD && !tillAvailable)
@@ -379,9 +379,9 @@ namespace Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils
 
                 result = tillReceptacle.CheckCashPullThresholdLevels (tillReceptacleList, 
                     checkAllThresholdLevels, 
-                    amount: 0M, 
-                    originalReceptacleId: 0, 
-                    originalAmount: 0M);
+                    paidInAmount: 0M, 
+                    paidInClassId: 0, 
+                    prePaidInCashPullAmount: 0M);
 
                 if (result.IsFailed)
                     return result;
@@ -439,9 +439,9 @@ namespace Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils
                 allowedOffline,
                 CMReceptacleState.NEW_RECEPTACLE,
                 OP.EmplSession,
-                receptacleID: 0,
-                includeCashoutOnlyReceptacles: true,
-                originalReceptacleId: 0,
+                filteredWorkstationId: 0,
+                getCashBalance: true,
+                receptacleId: 0,
                 out serverBankList);
 
             if (result.IsFailed)
@@ -462,7 +462,7 @@ namespace Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils
                 ServerBankReceptacle serverBankHandle = 
                     new ServerBankReceptacle (OP, ETitlesIds.eCashManagement);
                 result = serverBankHandle.CheckCashPullThresholdLevels(serverBankList, 
-                    checkAllThresholdLevels, amount: 0M, originalReceptacleId: 0, originalAmount: 0M);
+                    checkAllThresholdLevels, paidInAmount: 0M, paidInClassId: 0, prePaidInCashPullAmount: 0M);
             }
             return result;
         }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SimphonyUtilities.Tracking.Messaging;
-using MWSCore.BusinessLayer.BLDefinitions;
 
 namespace Elmetor.Ops.PMC.Support.Network
 {

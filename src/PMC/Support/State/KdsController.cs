@@ -3,7 +3,6 @@ using System.Text;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.LES.EGateway;
-using Elmetor.LES.KDS;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Printing;
 using System.IO;

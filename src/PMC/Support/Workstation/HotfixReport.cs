@@ -10,7 +10,6 @@ using Elmetor.Ops.PMC.Support.Log;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops;
 using Elmetor.Portability;
-using SimphonyUtilities.IO;
 using System.Runtime.CompilerServices;
 
 namespace Elmetor.Ops.PMC.Support.Workstation

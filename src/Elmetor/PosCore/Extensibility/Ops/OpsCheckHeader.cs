@@ -9,7 +9,6 @@ using Elmetor.PosCore.Extensibility.DataStore.DbRecords;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Extensibility;
 using Newtonsoft.Json;
-using Elmetor.PosCore.Tools.Utilities;
 using Elmetor.PosCore.GuestProfile;
 namespace Elmetor.PosCore.Extensibility.Ops
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elmetor.PosCore.DataStore.DbInterface;
-using Elmetor.PosCore.DataStore.DbInterface.Transaction;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility;
 

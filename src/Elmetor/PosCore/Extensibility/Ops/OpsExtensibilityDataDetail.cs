@@ -1,5 +1,3 @@
-using Elmetor.PosCore.DataStore.DbInterface;
-using Elmetor.PosCore.DataStore.DbInterface.Transaction;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.DataStore.DbRecords.DbKey;
 using System;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Elmetor.PosCore.DataStore.DbInterface;
-using Elmetor.PosCore.DataStore.DbInterface.Transaction;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Extensibility;

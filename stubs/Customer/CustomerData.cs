@@ -1,0 +1,212 @@
+// Stand-in for the customer information library: guest records (name, locations, phones, vehicles), the provider that stores them (kept in memory here), and the view-model bases its screens use.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows.Input;
+using Elmetor.PosCore.DataStore.DbRecords;
+
+namespace Simphony.Customer.Data
+{
+    public class PersonName
+    {
+        public string First { get; set; }
+
+        public string Last { get; set; }
+    }
+
+    public class Address
+    {
+        public string AddressLine1 { get; set; }
+
+        public string AddressLine2 { get; set; }
+
+        public string Building { get; set; }
+
+        public string FloorLevel { get; set; }
+
+        public string City { get; set; }
+
+        public string StateProvince { get; set; }
+
+        public string PostalCode { get; set; }
+
+        public string CountryRegion { get; set; }
+    }
+
+    public class Location
+    {
+        public Location()
+        {
+            Address = new Address();
+        }
+
+        public Address Address { get; set; }
+
+        public string Notes { get; set; }
+    }
+
+    public class Phone
+    {
+        public string PhoneNumber { get; set; }
+    }
+
+    public class Vehicle
+    {
+        public string Description { get; set; }
+
+        public string LicensePlate { get; set; }
+    }
+
+    /// <summary>A guest: name, locations, phones, e-mail addresses and vehicles. ProviderId is empty until a provider stores it.</summary>
+    public class Person
+    {
+        public Person()
+        {
+            Name = new PersonName();
+            Locations = new List<Location>();
+            Phones = new List<Phone>();
+            Emails = new List<EmailAddress>();
+            Vehicles = new List<Vehicle>();
+        }
+
+        public string ProviderId { get; set; }
+
+        public PersonName Name { get; set; }
+
+        public List<Location> Locations { get; private set; }
+
+        public List<Phone> Phones { get; private set; }
+
+        public List<EmailAddress> Emails { get; private set; }
+
+        public List<Vehicle> Vehicles { get; private set; }
+    }
+
+    /// <summary>The short form of a guest found by a search.</summary>
+    public class PersonSummary
+    {
+        private readonly Person m_Person;
+
+        public PersonSummary(Person person)
+        {
+            m_Person = person;
+            ProviderId = person.ProviderId;
+            FirstName = person.Name.First;
+            LastName = person.Name.Last;
+            Phone = person.Phones.Select(p => p.PhoneNumber).FirstOrDefault();
+            Email = person.Emails.Select(e => e.Address).FirstOrDefault();
+        }
+
+        public string ProviderId { get; private set; }
+
+        public string FirstName { get; private set; }
+
+        public string LastName { get; private set; }
+
+        public string Phone { get; private set; }
+
+        public string Email { get; private set; }
+
+        /// <summary>The full record of the guest.</summary>
+        public Person GetDetails()
+        {
+            return m_Person;
+        }
+    }
+
+    /// <summary>How many addresses, phones and vehicles a provider keeps per guest.</summary>
+    public class ProviderMetadata
+    {
+        public int AddressCount { get; set; }
+
+        public int PhoneCount { get; set; }
+
+        public int VehicleCount { get; set; }
+    }
+
+    public interface ICustomerInformationProvider
+    {
+        ProviderMetadata Metadata { get; }
+
+        /// <summary>Stores the guest and returns the stored record (with its ProviderId).</summary>
+        Person Set(object context, Person person);
+    }
+
+    /// <summary>Keeps guests in memory on this workstation, keyed by ProviderId.</summary>
+    public class LocalCustomerInformationProvider : ICustomerInformationProvider
+    {
+        private readonly Dictionary<string, Person> m_People = new Dictionary<string, Person>();
+        private int m_NextId = 1;
+
+        public LocalCustomerInformationProvider()
+        {
+            Metadata = new ProviderMetadata { AddressCount = 3, PhoneCount = 3, VehicleCount = 3 };
+        }
+
+        public ProviderMetadata Metadata { get; private set; }
+
+        public Person Set(object context, Person person)
+        {
+            lock (m_People)
+            {
+                if (string.IsNullOrEmpty(person.ProviderId))
+                {
+                    person.ProviderId = (m_NextId++).ToString();
+                }
+                m_People[person.ProviderId] = person;
+                return person;
+            }
+        }
+    }
+
+    /// <summary>Base of view models: raises PropertyChanged when SetProperty changes a value.</summary>
+    public abstract class BaseViewModel : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+            {
+                return false;
+            }
+            field = value;
+            OnPropertyChanged(propertyName);
+            return true;
+        }
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+
+    /// <summary>Base of bindable items: raises PropertyChanged when SetProperty changes a value.</summary>
+    public abstract class BindableBase : BaseViewModel
+    {
+    }
+
+    /// <summary>One labelled entry field of a search form.</summary>
+    public class ValueEntryItem : BindableBase
+    {
+        private string m_Entry;
+
+        public string LabelText { get; set; }
+
+        public string Entry
+        {
+            get { return m_Entry; }
+            set { SetProperty(ref m_Entry, value); }
+        }
+
+        public ICommand EntryChangedCommand { get; set; }
+
+        public ICommand GotFocusCommand { get; set; }
+    }
+}

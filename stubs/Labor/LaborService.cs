@@ -1,0 +1,239 @@
+// Stand-in for the labor service behind the labor proxy: it records clock in/out punches and terminations per payroll id
+// (in memory and in Output/LaborPunches.log) and answers clock status and labor details from them. Jobs an employee may
+// clock in to come from setting "Labor.Jobs" ("id:name;id:name").
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using Elmetor.EGatewayHandlerCommon;
+using Elmetor.LES.EGateway;
+using Elmetor.TotalsPosting;
+using ELMETOR.myLabor.Proxy.Parameters;
+
+namespace ELMETOR.myLabor.Proxy
+{
+    public static class LaborService
+    {
+        private class EmployeeLabor
+        {
+            public bool ClockedIn;
+            public int JobCode;
+            public int RevenueCenter;
+            public DateTime LastStatusChange;
+            public bool Terminated;
+            public string AssignedId;
+            public readonly List<LaborDetails> Punches = new List<LaborDetails>();
+        }
+
+        private static readonly Dictionary<string, EmployeeLabor> sEmployees = new Dictionary<string, EmployeeLabor>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Answers one labor request (XML of its parameters) with the XML of its result.
+        /// </summary>
+        public static string Handle(CGwLaborMessageType messageType, string data, out CGwErrorCode rc)
+        {
+            rc = CGwErrorCode.OK;
+            lock (sEmployees)
+            {
+                switch (messageType)
+                {
+                    case CGwLaborMessageType.GetEmplInfo:
+                        return ToXml(GetEmployeeInfo(FromXml<EmployeeInfoRequestParams>(data)));
+                    case CGwLaborMessageType.eLaborEmployeeInfoMessage:
+                        return ToXml(GetClockInState(FromXml<EmployeeInfoRequestParams>(data)));
+                    case CGwLaborMessageType.PunchInEmployee:
+                    case CGwLaborMessageType.PunchOutEmployee:
+                        return Punch(messageType, FromXml<ClockInOutInfo>(data));
+                    case CGwLaborMessageType.GetEmplSummaryLabor:
+                    case CGwLaborMessageType.eLaborEmployeeLaborRequestMessage:
+                        return ToXml(GetLaborDetails(FromXml<EmployeeLaborRequestParams>(data)));
+                    case CGwLaborMessageType.EmployeeTermination:
+                        return ToXml(Terminate(FromXml<EmployeeTerminationInfo>(data)));
+                    case CGwLaborMessageType.mtLaborAssignIDToEmployee:
+                        return ToXml(AssignId(FromXml<AssignIDToAllEmployeeLocationsParams>(data)));
+                    default:
+                        rc = CGwErrorCode.CGwInvalidRequest;
+                        return null;
+                }
+            }
+        }
+
+        private static EmployeeLabor Employee(string payrollId)
+        {
+            EmployeeLabor labor;
+            string key = payrollId ?? string.Empty;
+            if (!sEmployees.TryGetValue(key, out labor))
+            {
+                labor = new EmployeeLabor();
+                sEmployees[key] = labor;
+            }
+            return labor;
+        }
+
+        private static JobCollection ConfiguredJobs()
+        {
+            JobCollection jobs = new JobCollection();
+            string text = EGatewayEnvironment.Instance.GetConfigValue("Labor.Jobs", string.Empty);
+            foreach (string entry in text.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] parts = entry.Split(new[] { ':' }, 2);
+                int id;
+                if (int.TryParse(parts[0].Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out id))
+                {
+                    jobs.Add(new Job { JobID = id, EntPosRef = id, JobName = parts.Length > 1 ? parts[1].Trim() : parts[0].Trim() });
+                }
+            }
+            return jobs;
+        }
+
+        private static ValidatedEmployeeInfoExt GetEmployeeInfo(EmployeeInfoRequestParams request)
+        {
+            EmployeeLabor labor = Employee(request == null ? null : request.EmpID);
+            ValidatedEmployeeInfo info = new ValidatedEmployeeInfo();
+            info.PayrollID = request == null ? null : request.EmpID;
+            info.ClockedIn = labor.ClockedIn;
+            info.ClockInOutStatus = labor.ClockedIn ? EmployeeClockInOutStatus.ON_DUTY : EmployeeClockInOutStatus.NOT_CLOCKED_IN;
+            info.LastStatusChange = labor.LastStatusChange;
+            info.Jobs = ConfiguredJobs();
+            info.SelectedJob = info.Jobs.FirstOrDefault(j => j.JobID == labor.JobCode);
+            info.Privileges = new EmployeePrivileges();
+            info.OtherStoresClockedIn = new System.Collections.ArrayList();
+            info.Status = labor.Terminated ? ValidateEmpIDStatus.Inactive
+                : info.Jobs.Count == 0 ? ValidateEmpIDStatus.NO_ACTIVE_JOBS
+                : labor.ClockedIn ? ValidateEmpIDStatus.CLOCKED_IN
+                : ValidateEmpIDStatus.ACTIVE_WITHOUT_REPORT;
+
+            ValidatedEmployeeInfoExt ext = new ValidatedEmployeeInfoExt();
+            ext.EmployeeInformation = info;
+            ext.TimeclockTimeUtc = DateTime.UtcNow;
+            ext.BreakConfig = new BreakConfig();
+            ext.BreakRules = new BreakRuleCollection();
+            return ext;
+        }
+
+        private static EmployeeClockInState GetClockInState(EmployeeInfoRequestParams request)
+        {
+            EmployeeLabor labor = Employee(request == null ? null : request.EmpID);
+            EmployeeClockInState state = new EmployeeClockInState();
+            state.ClockedIn = labor.ClockedIn;
+            state.JobCode = labor.JobCode;
+            state.RevenueCenter = labor.RevenueCenter;
+            state.Status = labor.ClockedIn ? ValidateEmpIDStatus.CLOCKED_IN
+                : ConfiguredJobs().Count == 0 ? ValidateEmpIDStatus.NO_ACTIVE_JOBS
+                : ValidateEmpIDStatus.ACTIVE_WITHOUT_REPORT;
+            return state;
+        }
+
+        private static string Punch(CGwLaborMessageType messageType, ClockInOutInfo info)
+        {
+            if (info == null)
+            {
+                return ToXml(new ClockResult(DateTime.UtcNow, ClockErrorCode.Technical));
+            }
+            EmployeeLabor labor = Employee(info.PayrollID);
+            DateTime time = info.Time == DateTime.MinValue ? DateTime.UtcNow : info.Time;
+            bool clockIn = messageType == CGwLaborMessageType.PunchInEmployee;
+            File.AppendAllText(Path.Combine(CheckAndPostingService.OutputFolder, "LaborPunches.log"),
+                string.Format(CultureInfo.InvariantCulture, "{0:o}\t{1}\t{2}\tjob {3}\trvc {4}\tshift {5}\tcash tips {6}\tindirect tips {7}{8}",
+                    time, info.PayrollID, clockIn ? "IN" : "OUT", info.JobCode, info.RevenueCenter, info.ShiftNumber,
+                    info.CashTips, info.IndirectTips, Environment.NewLine));
+            if (clockIn)
+            {
+                if (labor.ClockedIn)
+                {
+                    return ToXml(new ClockResult(time, ClockErrorCode.Logical));
+                }
+                labor.ClockedIn = true;
+                labor.JobCode = info.JobCode;
+                labor.RevenueCenter = info.RevenueCenter;
+                labor.LastStatusChange = time;
+                labor.Punches.Add(new LaborDetails { businessDate = time.Date, clockInDateTime = time, jobCode = info.JobCode });
+                return ToXml(new ClockResult(time, ClockErrorCode.Successful));
+            }
+            if (!labor.ClockedIn)
+            {
+                return ToXml(new ClockOutResult(time, 0m, false, ClockErrorCode.Logical));
+            }
+            labor.ClockedIn = false;
+            labor.LastStatusChange = time;
+            LaborDetails open = labor.Punches.LastOrDefault(p => p.clockOutDateTime == DateTime.MinValue);
+            if (open != null)
+            {
+                open.clockOutDateTime = time;
+            }
+            decimal hours = (decimal)labor.Punches.Where(p => p.clockOutDateTime != DateTime.MinValue && p.businessDate > time.Date.AddDays(-7))
+                .Sum(p => (p.clockOutDateTime - p.clockInDateTime).TotalHours);
+            return ToXml(new ClockOutResult(time, Math.Round(hours, 2), true, ClockErrorCode.Successful));
+        }
+
+        private static EmployeeLaborDetails GetLaborDetails(EmployeeLaborRequestParams request)
+        {
+            EmployeeLaborDetails details = new EmployeeLaborDetails();
+            EmployeeLabor labor = Employee(request == null ? null : request.payrollIdent);
+            details.details = labor.Punches
+                .Where(p => request == null || (p.businessDate >= request.startBusinessDate.Date && p.businessDate <= request.endBusinessDate.Date))
+                .ToList();
+            return details;
+        }
+
+        private static EmployeeTerminationResult Terminate(EmployeeTerminationInfo info)
+        {
+            EmployeeTerminationResult result = new EmployeeTerminationResult();
+            if (info == null)
+            {
+                return result;
+            }
+            EmployeeLabor labor = Employee(info.PayrollID);
+            labor.Terminated = true;
+            labor.ClockedIn = false;
+            labor.LastStatusChange = info.TerminationDate;
+            result.Successful = true;
+            return result;
+        }
+
+        private static AssignIDToEmployeeStatus AssignId(AssignIDToAllEmployeeLocationsParams parameters)
+        {
+            if (parameters == null || string.IsNullOrEmpty(parameters.PayrollID) || string.IsNullOrEmpty(parameters.IDToAssign))
+            {
+                return AssignIDToEmployeeStatus.InvalidParameters;
+            }
+            if (sEmployees.Values.Any(e => e.AssignedId == parameters.IDToAssign))
+            {
+                return AssignIDToEmployeeStatus.RecordExistsOnTimeclock;
+            }
+            Employee(parameters.PayrollID).AssignedId = parameters.IDToAssign;
+            return AssignIDToEmployeeStatus.Success;
+        }
+
+        private static T FromXml<T>(string xml) where T : class
+        {
+            if (string.IsNullOrEmpty(xml))
+            {
+                return null;
+            }
+            try
+            {
+                using (StringReader reader = new StringReader(xml))
+                {
+                    return new XmlSerializer(typeof(T)).Deserialize(reader) as T;
+                }
+            }
+            catch (InvalidOperationException ex)
+            {
+                LogUtils.LogException("Labor request of " + typeof(T).Name + " not readable", ex, ErrorCode.Exception);
+                return null;
+            }
+        }
+
+        private static string ToXml(object value)
+        {
+            using (StringWriter writer = new StringWriter(CultureInfo.InvariantCulture))
+            {
+                new XmlSerializer(value.GetType()).Serialize(writer, value);
+                return writer.ToString();
+            }
+        }
+    }
+}

@@ -1,0 +1,487 @@
+// Stand-in for the POS core posting interface: the link to the check and posting, enterprise, cash management,
+// group event and SIM file services. Every message sent is kept and written to the posting log; the services answer
+// locally from what this workstation sent them.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Elmetor.EGatewayHandlerCommon;
+using Elmetor.LES.EGateway;
+using Elmetor.LES.EGateway.EGatewayClient;
+using Elmetor.PosCore.DataStore;
+using Elmetor.PosCore.DataStore.DbRecords;
+using SimphonyUtilities.Settings;
+
+namespace Elmetor.PosCore.Common
+{
+    public class PostingInterface
+    {
+        public const string PostingLogFile = "Posting.log";
+        private const string SimFileFolder = "SimFiles";
+
+        private readonly object mLock = new object();
+        private readonly List<KeyValuePair<EMsgTypes, SerializeableBase>> mQueue = new List<KeyValuePair<EMsgTypes, SerializeableBase>>();
+        private readonly List<KeyValuePair<string, object>> mPosted = new List<KeyValuePair<string, object>>();
+        private readonly Dictionary<long, KeyValuePair<int, bool>> mMenuItemAvailability = new Dictionary<long, KeyValuePair<int, bool>>();
+        private static readonly Dictionary<uint, FileStream> sSimFiles = new Dictionary<uint, FileStream>();
+        private readonly Dictionary<int, int> mDefaultRvcByWorkstation = new Dictionary<int, int>();
+        private DataStoreClient mDataStore;
+        private int mWorkstationId;
+        private Action<string> mProgress;
+
+        /// <summary>
+        /// Raised for each notification to this workstation.
+        /// </summary>
+        public event Action<WorkstationNotificationInfo> NotificationCallback;
+
+        public void Init(EGatewayClientWS client, Func<int, EGatewayClientWS> getClient, DatabaseSettings settings, DataStoreClient dataStore,
+            int workstationId, int serviceId, Action<string> progress, List<long> saveToRvcIdList)
+        {
+            mDataStore = dataStore;
+            mWorkstationId = workstationId;
+            mProgress = progress;
+        }
+
+        public void UpdateStatusData()
+        {
+            Log("UpdateStatusData", null);
+        }
+
+        // ---- messages to the services
+
+        public PosCoreResult SendToCheckAndPosting(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, object offlineInfo)
+        {
+            return Post("CheckAndPosting", msgType, req);
+        }
+
+        public PosCoreResult SendToEnterprise(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp)
+        {
+            return Post("Enterprise", msgType, req);
+        }
+
+        public PosCoreResult SendMessage(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, object offlineInfo, out bool offline)
+        {
+            offline = false;
+            return Post("CheckAndPosting", msgType, req);
+        }
+
+        public PosCoreResult SendLocally(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp)
+        {
+            return Post("Local", msgType, req);
+        }
+
+        public PosCoreResult SendLocally(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, ref CGwErrorCode returnCode)
+        {
+            return Post("Local", msgType, req);
+        }
+
+        public PosCoreResult SendToCashManagementService(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, object offlineInfo, ref CGwErrorCode returnCode)
+        {
+            return Post("CashManagement", msgType, req);
+        }
+
+        public PosCoreResult SendToGroupEventService(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, object offlineInfo, ref CGwErrorCode returnCode)
+        {
+            return Post("GroupEvent", msgType, req);
+        }
+
+        public void SendEGatewayRequestLocal(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, out PosCoreResult result, out bool timedOut)
+        {
+            timedOut = false;
+            result = Post("Local", msgType, req);
+        }
+
+        /// <summary>
+        /// Sends a request to the service at url. The SIM file service is answered here, on the files of the SimFiles folder;
+        /// any other request is kept and written to the posting log.
+        /// </summary>
+        public void SendEGatewayRequestToService(string url, int function, SerializeableBase req, SerializeableBase rsp, out PosCoreResult result, out bool timedOut)
+        {
+            timedOut = false;
+            CSimRspBase simRsp = rsp as CSimRspBase;
+            if (simRsp != null)
+            {
+                SendEGatewayRequestToService(url, function, req, simRsp, out result, out timedOut);
+                return;
+            }
+            lock (mLock)
+            {
+                mPosted.Add(new KeyValuePair<string, object>(url, req));
+            }
+            Log("Service " + url + " " + function + " " + (req != null ? req.GetType().Name : "null"), req);
+            result = PosCoreResult.Success;
+        }
+
+        /// <summary>
+        /// A request to the SIM file service, answered here on the files of the SimFiles folder.
+        /// </summary>
+        public static void SendEGatewayRequestToService(string url, int function, SerializeableBase req, CSimRspBase rsp, out PosCoreResult result, out bool timedOut)
+        {
+            timedOut = false;
+            Console.WriteLine("[sim file service] " + url + " " + function + " " + (req != null ? req.GetType().Name : "null"));
+            result = SimFileService(req, rsp);
+        }
+
+        public void QueueMessage(EMsgTypes msgType, SerializeableBase req, bool persist)
+        {
+            lock (mLock)
+            {
+                mQueue.Add(new KeyValuePair<EMsgTypes, SerializeableBase>(msgType, req));
+            }
+        }
+
+        public void QueueMessage(EMsgTypes msgType, SerializeableBase req)
+        {
+            QueueMessage(msgType, req, false);
+        }
+
+        /// <summary>
+        /// Posts the queued messages in order; the error delegate gets each message that fails.
+        /// </summary>
+        public void PlayQueuedMessages(Action<EMsgTypes, global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC> errorDelegate)
+        {
+            List<KeyValuePair<EMsgTypes, SerializeableBase>> queued;
+            lock (mLock)
+            {
+                queued = new List<KeyValuePair<EMsgTypes, SerializeableBase>>(mQueue);
+                mQueue.Clear();
+            }
+            foreach (KeyValuePair<EMsgTypes, SerializeableBase> m in queued)
+            {
+                Post("CheckAndPosting", m.Key, m.Value);
+            }
+        }
+
+        public int GetPendingMRequestsByMessageType(List<long> msgTypes)
+        {
+            lock (mLock)
+            {
+                return mQueue.Count(m => msgTypes == null || msgTypes.Contains(Convert.ToInt64(m.Key)));
+            }
+        }
+
+        public global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC ProcessNotificationLocally(object msgType, object notificationType, SerializeableBase envelope)
+        {
+            Log("Notification " + msgType + " " + notificationType, envelope);
+            return global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC.EGATEWAY_SUCCESS;
+        }
+
+        /// <summary>
+        /// The check and posting service is this workstation's own store here, so it is always reachable.
+        /// </summary>
+        public bool PingCAPSTotalsPosting(object offlineInfo)
+        {
+            return true;
+        }
+
+        public static PosCoreResult GetOpenCheckCountEvents(object offlineInfo, PostingInterface posting, object groupEventDefId, out int count)
+        {
+            count = 0;
+            return PosCoreResult.Success;
+        }
+
+        /// <summary>
+        /// The guids of the orders posted more than the given minutes ago; none are kept open here.
+        /// </summary>
+        public List<string> GetOldOrders(int minutes)
+        {
+            return new List<string>();
+        }
+
+        public PosCoreResult ReadShiftNumberList(SerializeableBase req, out List<int> shifts)
+        {
+            shifts = new List<int>();
+            return Post("CheckAndPosting", null, req);
+        }
+
+        public PosCoreResult ReadCurrentShiftNumberList(SerializeableBase req, out List<int> shifts)
+        {
+            shifts = new List<int>();
+            return Post("CheckAndPosting", null, req);
+        }
+
+        // ---- menu item availability, kept here per menu item definition
+
+        public PosCoreResult UpdateMenuItemAvailability(long menuItemDbId, int specialCount, bool unavailable, bool checkAvailability, int workstationId)
+        {
+            lock (mLock)
+            {
+                mMenuItemAvailability[menuItemDbId] = new KeyValuePair<int, bool>(specialCount, unavailable);
+            }
+            Log("MenuItemAvailability " + menuItemDbId + " count " + specialCount + (unavailable ? " unavailable" : string.Empty), null);
+            return PosCoreResult.Success;
+        }
+
+        /// <summary>
+        /// The special count left of a menu item; fails when it is marked unavailable.
+        /// </summary>
+        public PosCoreResult CheckMenuItemAvailable(long menuItemDbId, int quantity, out int specialCount, int workstationId)
+        {
+            KeyValuePair<int, bool> state;
+            lock (mLock)
+            {
+                if (!mMenuItemAvailability.TryGetValue(menuItemDbId, out state))
+                {
+                    specialCount = 0;
+                    return PosCoreResult.Success;
+                }
+            }
+            specialCount = state.Key;
+            return state.Value ? PosCoreResult.Failed : PosCoreResult.Success;
+        }
+
+        public PosCoreResult ClearMenuItemAvailabilityStatus(object parameters)
+        {
+            lock (mLock)
+            {
+                mMenuItemAvailability.Clear();
+            }
+            return PosCoreResult.Success;
+        }
+
+        public PosCoreResult UpdateMenuItemDefinitionAndPrices(object menuItemData)
+        {
+            return Post("Enterprise", null, menuItemData);
+        }
+
+        public PosCoreResult UpdateActiveKitchenTheme(object req)
+        {
+            return Post("Enterprise", null, req);
+        }
+
+        public PosCoreResult UpdateWorkstationDefaultRevenueCenter(int workstationId, int revenueCenterId)
+        {
+            lock (mLock)
+            {
+                mDefaultRvcByWorkstation[workstationId] = revenueCenterId;
+            }
+            return Post("Enterprise", null, "Workstation " + workstationId + " default revenue center " + revenueCenterId);
+        }
+
+        // ---- employees, teams, barcodes go to the enterprise
+
+        public PosCoreResult AddEmployee(object employeeData)
+        {
+            return Post("Enterprise", null, employeeData);
+        }
+
+        public PosCoreResult AddEmployeeInstance(object req)
+        {
+            return Post("Enterprise", null, req);
+        }
+
+        public PosCoreResult WriteTeamMemberListEntry(object teamMember)
+        {
+            return Post("Local", null, teamMember);
+        }
+
+        public PosCoreResult UpdateTeamMemberListEntry(object teamMember)
+        {
+            return Post("Local", null, teamMember);
+        }
+
+        public PosCoreResult DeleteTeamsLocalDb(object teams)
+        {
+            return Post("Local", null, teams);
+        }
+
+        public PosCoreResult AddBarcode(object barcode)
+        {
+            return Post("Enterprise", null, barcode);
+        }
+
+        public PosCoreResult UpdateBarcode(object barcode)
+        {
+            return Post("Enterprise", null, barcode);
+        }
+
+        public PosCoreResult CheckIfBarcodeExistedInLocalDbIfNotInsert(object barcode)
+        {
+            return Post("Local", null, barcode);
+        }
+
+        // ---- keeping and logging
+
+        private PosCoreResult Post(string service, EMsgTypes? msgType, object req)
+        {
+            lock (mLock)
+            {
+                mPosted.Add(new KeyValuePair<string, object>(service, req));
+            }
+            Log(service + " " + (msgType.HasValue ? msgType.Value.ToString() : string.Empty) + " " + (req != null ? req.GetType().Name : "null"), req);
+            return PosCoreResult.Success;
+        }
+
+        private void Log(string what, object message)
+        {
+            string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + " " + what;
+            string xml = message is SerializeableBase ? global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(message) : null;
+            Console.WriteLine("[posting] " + what);
+            try
+            {
+                File.AppendAllText(PostingLogFile, line + global::System.Environment.NewLine + (xml != null ? xml + global::System.Environment.NewLine : string.Empty));
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+        }
+
+        // ---- the SIM file service: the scripts' files, in the SimFiles folder
+
+        private static PosCoreResult SimFileService(SerializeableBase req, CSimRspBase rsp)
+        {
+            CSimCommonRsp common = rsp.mCommonRsp;
+            common.mStatus = (int)CSimCommonRsp.SIM_EG_RESULT.SIM_SUCCESS;
+            try
+            {
+                Directory.CreateDirectory(SimFileFolder);
+                if (req is CSimFOpenReq)
+                {
+                    CSimFOpenReq r = (CSimFOpenReq)req;
+                    FileMode mode = (FileMode)r.mFileMode;
+                    FileStream fs = new FileStream(SimPath(r.mFileName), Enum.IsDefined(typeof(FileMode), mode) ? mode : FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                    lock (sSimFiles)
+                    {
+                        CloseSimFile(r.mFileId);
+                        sSimFiles[r.mFileId] = fs;
+                    }
+                    common.mResult = 1;
+                }
+                else if (req is CSimFCloseReq)
+                {
+                    common.mResult = CloseSimFile(((CSimFCloseReq)req).mFileId) ? 1u : 0u;
+                }
+                else if (req is CSimFEofReq)
+                {
+                    FileStream fs = SimFile(((CSimFEofReq)req).mFileId);
+                    common.mResult = fs.Position >= fs.Length ? 1u : 0u;
+                }
+                else if (req is CSimFTellReq)
+                {
+                    common.mResult = (uint)SimFile(((CSimFTellReq)req).mFileId).Position;
+                }
+                else if (req is CSimFSeekReq)
+                {
+                    CSimFSeekReq r = (CSimFSeekReq)req;
+                    SimFile(r.mFileId).Seek(r.mPosition, SeekOrigin.Begin);
+                    common.mResult = 1;
+                }
+                else if (req is CSimFGetsReq)
+                {
+                    CSimFGetsReq r = (CSimFGetsReq)req;
+                    CSimFGetsRsp o = (CSimFGetsRsp)rsp;
+                    FileStream fs = SimFile(r.mFileId);
+                    List<byte> line = new List<byte>();
+                    int b;
+                    while (line.Count < r.mMaxBytesToRead && (b = fs.ReadByte()) >= 0)
+                    {
+                        line.Add((byte)b);
+                        if (b == '\n')
+                        {
+                            break;
+                        }
+                    }
+                    o.mBuffer = line.ToArray();
+                    o.mNumOfBytes = o.mBuffer.Length;
+                    common.mResult = (uint)o.mNumOfBytes;
+                }
+                else if (req is CSimFReadReq)
+                {
+                    CSimFReadReq r = (CSimFReadReq)req;
+                    CSimFReadRsp o = (CSimFReadRsp)rsp;
+                    byte[] buffer = new byte[Math.Max(r.mMaxBytesToRead, 0)];
+                    int n = SimFile(r.mFileId).Read(buffer, 0, buffer.Length);
+                    Array.Resize(ref buffer, n);
+                    o.mBuffer = buffer;
+                    o.mNumOfBytes = n;
+                    common.mResult = (uint)n;
+                }
+                else if (req is CSimFWriteReq)
+                {
+                    CSimFWriteReq r = (CSimFWriteReq)req;
+                    int n = Math.Min(r.mNumOfBytes, r.mBuffer != null ? r.mBuffer.Length : 0);
+                    FileStream fs = SimFile(r.mFileId);
+                    fs.Write(r.mBuffer ?? new byte[0], 0, n);
+                    fs.Flush();
+                    common.mResult = (uint)n;
+                }
+                else if (req is CSimFLockReq)
+                {
+                    FileStream fs = SimFile(((CSimFLockReq)req).mFileId);
+                    fs.Lock(0, Math.Max(fs.Length, 1));
+                    common.mResult = 1;
+                }
+                else if (req is CSimFUnlockReq)
+                {
+                    FileStream fs = SimFile(((CSimFUnlockReq)req).mFileId);
+                    fs.Unlock(0, Math.Max(fs.Length, 1));
+                    common.mResult = 1;
+                }
+                else if (req is CSimFGetFileReq)
+                {
+                    CSimFGetFileReq r = (CSimFGetFileReq)req;
+                    CSimFGetFileRsp o = (CSimFGetFileRsp)rsp;
+                    o.mBuffer = File.ReadAllBytes(SimPath(r.mFileName));
+                    o.mNumOfBytes = o.mBuffer.Length;
+                    common.mResult = (uint)o.mNumOfBytes;
+                }
+                else if (req is CSimFPutFileReq)
+                {
+                    CSimFPutFileReq r = (CSimFPutFileReq)req;
+                    byte[] data = r.mBuffer ?? new byte[0];
+                    File.WriteAllBytes(SimPath(r.mFileName), data.Take(Math.Min(r.mNumOfBytes, data.Length)).ToArray());
+                    common.mResult = 1;
+                }
+                else
+                {
+                    // System commands are not run on behalf of scripts here.
+                    common.mStatus = (int)CSimCommonRsp.SIM_EG_RESULT.SIM_FAILURE;
+                }
+            }
+            catch (Exception ex)
+            {
+                if (!(ex is IOException || ex is UnauthorizedAccessException || ex is KeyNotFoundException || ex is ArgumentException || ex is NotSupportedException))
+                {
+                    throw;
+                }
+                common.mStatus = (int)CSimCommonRsp.SIM_EG_RESULT.SIM_FAILURE;
+                common.mErrorCode = ex is FileNotFoundException || ex is KeyNotFoundException ? 2 : ex is UnauthorizedAccessException ? 13 : 5;
+                common.mResult = 0;
+            }
+            return PosCoreResult.Success;
+        }
+
+        private static string SimPath(string name)
+        {
+            return Path.Combine(SimFileFolder, Path.GetFileName(name ?? string.Empty));
+        }
+
+        private static FileStream SimFile(uint id)
+        {
+            lock (sSimFiles)
+            {
+                return sSimFiles[id];
+            }
+        }
+
+        private static bool CloseSimFile(uint id)
+        {
+            lock (sSimFiles)
+            {
+                FileStream fs;
+                if (!sSimFiles.TryGetValue(id, out fs))
+                {
+                    return false;
+                }
+                fs.Dispose();
+                sSimFiles.Remove(id);
+                return true;
+            }
+        }
+    }
+}

@@ -1,0 +1,458 @@
+// Stand-in for the data store: privileges, journal types and the other enumerations and helpers beside the client.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace Elmetor.PosCore.DataStore
+{
+    public enum CMAccountingMethod
+    {
+        FollowGuest,
+        Machine,
+        MyBalance,
+        NONE_ACCOUNTING_METHOD,
+        NoCMTransaction,
+        None,
+        NotApplicable,
+        OPERATOR_ID_ACCOUNTING_METHOD,
+        PERSON_AT_SAME_PRICE,
+        Post_As_Items_Are_Added,
+        Post_When_Check_Closes,
+        Receptacle,
+        SERVER_BANK_ACCOUNTING_METHOD,
+        SingleWorkstation,
+        Till,
+        Unknown,
+    }
+
+    public partial class DataDistributionClient
+    {
+        public DataDistributionClient(int p0, global::SimphonyUtilities.Settings.DatabaseSettings p1, global::Elmetor.PosCore.DataStore.DataStoreClient p2, Dictionary<global::Elmetor.PosCore.DataStore.DbRecords.TransactionalDataType, global::Elmetor.PosCore.DataStore.DbRecords.IDistributionWriteDataAccess> p3) { }
+        public void RegisterForDataType(object p0, object p1, object p2, Delegate p3) { }
+    }
+
+    public partial class DataId<T0>
+    {
+    }
+
+    public enum GMSPrivileges
+    {
+        ALTMAXCOVERS,
+        GMS_TABLE_ASSIGN_EMPLOYEE,
+        GMS_TABLE_ASSIGN_SECTION,
+        GMS_TABLE_CHANGE_STATUS,
+        GMS_TABLE_SUGGEST,
+        MergeUnmergeTable,
+        TABLE_GUEST_SVC,
+    }
+
+    public partial class JournalEntry
+    {
+        public JournalEntry(global::Elmetor.PosCore.DataStore.DbRecords.Arguments p0) { }
+    }
+
+    public enum JournalType
+    {
+        AddFundsToSafe,
+        CashDrawerAssignedToEmployee,
+        CashManagementAdjustStartingAmountSlip,
+        CashManagementCashPullTransferSlip,
+        CashManagementDeposit,
+        CashManagementTransfer,
+        CashierAssign,
+        CashierUnassign,
+        ClockInChit,
+        ClockOutChit,
+        Drawer,
+        PaidInPetyCash,
+        PaidOutPetyCash,
+        PayIn,
+        PayInSrvBank,
+        PayOut,
+        PayOutSrvBank,
+        RemoveFundsFromSafe,
+        UnassignCashDrawer,
+        UnbalancedCashDrawerClosure,
+    }
+
+    public enum MenuLevelType
+    {
+        Custom,
+        Forced,
+        MEL_MENU_CLASS,
+        Main,
+        MenuItem,
+        OtherKey,
+        Sub,
+        SubMenu,
+    }
+
+    public partial class MenuRecordStruct
+    {
+    }
+
+    public enum PmcPrivileges
+    {
+        ASSIGN_CASH_DRAWER,
+        CHANGE_SHIFT_NUMBER,
+        ChangeDefaultRevenueCenter,
+        ChangeServingPeriod,
+        EditRoutingGroup,
+        INCREMENT_CASHIER_SHIFT,
+        MpsStartOfDay,
+        ORDER_DEVICES,
+        ORDER_DEVICES_ADMIN,
+        RunPMC,
+        SECURITY_CONFIGURATION,
+        SYSTEM_CONFIG,
+    }
+
+    public partial class ReportCommunications
+    {
+        public ReportCommunications(int p0, string p1) { }
+        public string ErrorString { get; set; }
+        public global::Elmetor.PosCore.DataStore.ReportMetaData RunRemoteReport(global::Elmetor.PosCore.DataStore.ReportMetaData p0, object p1, ref global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC p2) { return default(global::Elmetor.PosCore.DataStore.ReportMetaData); }
+    }
+
+    public partial class ReportDataMessage
+    {
+        public int AdHocReportID { get; set; }
+        public List<object> AdditionalReportParameters { get; set; }
+        public int CustomReportID { get; set; }
+        public string ReportOutput { get; set; }
+    }
+
+    public static partial class ReportHelper
+    {
+        public static void PrintCountSheetChit(object p0, object p1, global::Elmetor.PosCore.DataStore.DbRecords.CountSheetCollection p2, object p3, object p4, object p5, DateTime p6, string p7) { }
+    }
+
+    public partial class ReportMetaData
+    {
+        public ReportMetaData() { }
+        public bool CashManagementReport { get; set; }
+        public global::Elmetor.PosCore.DataStore.ReportMetaData Clone() { return default(global::Elmetor.PosCore.DataStore.ReportMetaData); }
+        public object CurrencyDecimalDigits { get; set; }
+        public object CurrencyDecimalSeparator { get; set; }
+        public List<long> CurrencyIds { get; set; }
+        public int CurrencyParameterId { get; set; }
+        public object CurrencySymbol { get; set; }
+        public object CurrencySymbolOnRight { get; set; }
+        public object CurrencyThousandSeparator { get; set; }
+        public object CurrencyUseThousandSeparator { get; set; }
+        public string DTFormat { get; set; }
+        public int DTFormatCode { get; set; }
+        public string DiagnosticMsg { get; set; }
+        public object Diagnostics { get; set; }
+        public string[] FortyColumnOutput { get; set; }
+        public void GetReportType(ref bool p0, ref bool p1, ref int p2, ref bool p3) { }
+        public string HtmlReportOutput { get; set; }
+        public short LocaleID { get; set; }
+        public bool Offline { get; set; }
+        public List<object> ParameterValues { get; set; }
+        public string ReportDefinition { get; set; }
+        public object ReportWidth { get; set; }
+        public void SetLangInfo(int p0, int p1, object p2) { }
+        public string StyleSheet { get; set; }
+        public string XmlReportOutput { get; set; }
+        public object this[string key] { get { return null; } set { } }
+    }
+
+    public partial class ReportParameter
+    {
+        public string Name { get; set; }
+        public string ParameterValues { get; set; }
+    }
+
+    public enum ReportPrivileges
+    {
+        EmployeeNotAllowedToSeeTenderMedia,
+        VIEW_ALL_BUSINESS_DATE,
+        VIEW_ALL_CASHIERS,
+        VIEW_ALL_EMPLOYEES,
+        VIEW_ALL_FAMILY_GROUPS,
+        VIEW_ALL_REVENUE_CENTERS,
+        runWithOpenChecks,
+    }
+
+    public enum SupervisorPrivileges
+    {
+        AppClose,
+        AppMinimize,
+        Tender_Edit_Close,
+        Tender_Edit_Open,
+        WorkstationLockUnlock,
+    }
+
+    public enum TransactionMessageType
+    {
+        Check,
+        CheckDailyItemCountReset,
+        PropertyDailyItemCountReset,
+    }
+
+    public enum TransactionPrivileges
+    {
+        AccessQuebecSRMEnablingControls,
+        AddIdToCheck,
+        AddToOtherEmplCheck,
+        AdjustClosedCheck,
+        AdjustCountSheet,
+        AdjustPreviousClosedCheck,
+        AdjustServerBankCount,
+        AdjustServerBankStartAmount,
+        AdjustTillCount,
+        AdjustTillStartAmount,
+        AllowEmplSignInAtDiffRevCtr,
+        AllowMenuLevelChangeMask,
+        AllowNegativeBalancePayment,
+        AllowReprint,
+        AllowSubLevelChangeMask,
+        AllowZeroBalPayment,
+        ApplyAutomaticDiscounts,
+        ApproveMinimumDiscountInCheck,
+        AuthorizationRequiresClockIn,
+        AuthorizeEmplSignInAtDiffRevCtr,
+        AutoServiceChargeExempt,
+        CASH_MANAGEMENT_ADJUST_BANK_DEPOSIT_AMOUNT,
+        CASH_MANAGEMENT_DASHBOARD,
+        CASH_MANAGEMENT_DISPLAY_RECEPTACLE_DETAIL,
+        CASH_MANAGEMENT_END_OF_DAY,
+        CASH_MANAGEMENT_SERVER_FUNDS_DEPOSIT,
+        CASH_MANAGEMENT_TILL_ACTIONS,
+        CASH_MANAGEMENT_TILL_TRANSACTION,
+        CCManualAuthOverride,
+        CCManualEntry,
+        CCRefundOverride,
+        CCVTOverride,
+        CHANGE_PRICE_LEVEL_MAIN,
+        CHANGE_PRICE_LEVEL_SUB,
+        CanReprintBypassSetting,
+        CanReprintCheck,
+        CanVoidClosedChecks,
+        CanVoidNaLdsItems,
+        CanVoidTransactions,
+        CashManagement_AdjustBankDepositReference,
+        CashManagement_AdjustCashDeposit,
+        CashManagement_Create_ChangeOrder,
+        CashManagement_Edit_ChangeOrder,
+        CashManagement_OpenBankDeposit,
+        CashManagement_ReconcileBankDeposit,
+        CashManagement_TransferFromBankDepositToPettyCash,
+        CashManagement_TransferFromBankDepositToSafe,
+        CashManagement_TransferFromBankDepositToTill,
+        CashPullServerBank,
+        CashierAssignment,
+        ChangeBegChkTeam,
+        ChangeCashierAssignment,
+        ChangeCoverCount,
+        ChangeMenu,
+        ChangeOrderRequest,
+        ChangeOrderReturn,
+        ChangeUncompletedCheck,
+        ClassExcludedFromTillAndServerBanking,
+        ClockInRequiredForAuthorization,
+        CloseServerBank,
+        CmSubmitChangeOrder,
+        Cm_AdjustTillCount,
+        Cm_AssignTillToCashDrawer,
+        Cm_AssignUserToTill,
+        Cm_CashPullTill,
+        Cm_CloseTill,
+        Cm_DepositTillFunds,
+        Cm_PayInTill,
+        Cm_QuickStartTill,
+        Cm_ReopenTill,
+        Cm_TransferTillFunds,
+        Cm_UnassignTillFromCashDrawer,
+        Cm_UnassignUserFromTill,
+        Cm_ViewReceptacleStatus,
+        ConsolidateServerBanks,
+        CountServerBank,
+        CountTill,
+        CourseControlForceGroup,
+        DELIVERY_EMPLOYEE_OVERRIDE,
+        DeclareTips,
+        DepositServerBankFunds,
+        DirectCondimentEntry,
+        DiscountOtherEmployeeCheck,
+        EODTender,
+        EditGuestProfile,
+        EmplSignIn,
+        EnableDisableAutomaticDiscounts,
+        EndStadiumEvent,
+        EntReprintChkTrans,
+        ExecuteNoSale,
+        GoOffline,
+        GoOnline,
+        ImmediateFire,
+        ImmediateReentry,
+        IssueAutosend,
+        LdsByPassPrivOverride,
+        LookupCheck,
+        LoyaltyCalculate,
+        LoyaltyCouponRedeem,
+        LoyaltyEarn,
+        LoyaltyEarnAndBalance,
+        LoyaltyPointsAccrue,
+        LoyaltyPointsAdjust,
+        LoyaltyPointsTransfer,
+        LoyaltyRedeem,
+        LoyaltyRedeemVoid,
+        LoyaltyRewardRedeem,
+        LoyaltySplit,
+        MSR_CAN_ENTER_EMPID_CMS_MENU,
+        ManualTransNum,
+        MatchingAuthorization,
+        ModifyCashManagement,
+        ModifyCheckDscOrItemDscLaterFromReopenedChkPrivilege,
+        ModifyCheckSvcChgOrItemSvcChgLaterFromReopenedChkPrivilege,
+        ModifyMenuItemsLaterFromReopenedChkPrivilege,
+        ModifyMenuItemsPreviousRoundsPrivilege,
+        NALDS_AUTH,
+        NegateCheckEventAssociation,
+        Nil,
+        NoPrivilege,
+        None,
+        ORDER_ENT,
+        OVERRIDE_ON_CHECK_ACTIVATED_AT_WS,
+        OVERRIDE_ON_CHECK_OPND_ON_PEER_WS,
+        OVERRIDE_ON_CHECK_OPND_ON_SYS,
+        OVERRIDE_ON_OFFLINE_WS,
+        OpenServerBank,
+        OverrideCountThresholdLimits,
+        OverridePostPaymentLockout,
+        OverridePricing,
+        OverrideTenderHalo,
+        OverrideTransLimit,
+        OverrideVoidWaste,
+        POS_PARM_ALLOW_VOID_PAYMENT_IN_PREV_RND,
+        PayInOutServerBank,
+        PerformCancellationTransaction,
+        PerformDirectVoidTransaction,
+        PerformLoseAlreadyPreparedItemsTransaction,
+        PerformModifyItemTransaction,
+        PerformNonTenderTransaction,
+        PettyCashAdjustCount,
+        PettyCashAdjustCountSheet,
+        PettyCashClearedFunds,
+        PettyCashCount,
+        PettyCashDeactivate,
+        PettyCashDepositFund,
+        PettyCashPayInOut,
+        PettyCashTransfer,
+        PickupAutofireChkOtherOper,
+        PickupChkOtherEmpl,
+        PriceOverride,
+        PrintCheck,
+        PrintReceipt,
+        PrivGrp1,
+        REOPENCLOSEDCHECK,
+        REQUIRE_CLOCK_IN,
+        RESTRICTED,
+        RecallAnyCheck,
+        RemoveAutomaticDiscounts,
+        ReopenServerBank,
+        ReprintClosedCheck,
+        SEARCH_FOR_GUESTPROFILE_OVERRIDE,
+        STARTEVENT,
+        SVC_CHG_OVER_HIGH_AMT,
+        SVC_CHG_PRIVGRP,
+        SafeAddFunds,
+        SafeAdjustCount,
+        SafeCheckIn,
+        SafeCheckOut,
+        SafeCount,
+        SafeDeposit,
+        SafePayInOut,
+        SafeRemoveFunds,
+        SeatVoid,
+        SelectStadiumEvent,
+        SelfServiceAuthorization,
+        ServiceCharge,
+        SetOrderType,
+        SmartModEmployeeMeals,
+        SmartModManagerMeals,
+        SmartModUnauthorized,
+        SplitCheck,
+        SplitCheckToExistingCheck,
+        SrvcTotalMemo,
+        SrvcTotalSeat,
+        StoredValueAddValue,
+        StoredValueAddValuePmt,
+        StoredValueAuthorize,
+        StoredValueBalanceTransfer,
+        StoredValueCheckBalance,
+        StoredValueDeactivate,
+        StoredValueLinkFromAddValue,
+        StoredValueManualRedemption,
+        StoredValuePointCheckBalance,
+        StoredValueRedeemValue,
+        StoredValueRefund,
+        StoredValueRefundNotOwner,
+        StoredValueReload,
+        StoredValueReloadNoAuth,
+        StoredValueReloadOther,
+        StoredValueSubtractValuePmt,
+        TRANS_CANCEL,
+        TeamService,
+        TeamServiceAdd,
+        TeamServiceDelete,
+        TeamServiceEdit,
+        TeamServicePrint,
+        TenderOnSeats,
+        TenderOtherEmplChecks,
+        TipTrackClaimTip,
+        TipTrackEditAllTips,
+        TipTrackEditMyTips,
+        TipsWitholding,
+        TmedGroup1,
+        TmedGroup2,
+        TmedGroup3,
+        TmedWithInsuffBev,
+        TransactionReturn,
+        TransfChkOtherEmpl,
+        TransfChkOtherUnit,
+        TransferFromSafe,
+        TransferFromServerBank,
+        TransferTips,
+        UnbalCashDrawer,
+        UpdateCustomerProfile,
+        UpdateTransactionOrderType,
+        Void,
+        VoidCheckDscOrItemDscPrivilege,
+        VoidCheckSvcChgOrItemSvcChgPrivilege,
+        VoidDiscountLevelTwoPrivilege,
+        VoidDiscountsOtherEmployeesPrivilege,
+        VoidDscTmedSrvFromOthChkPrivilege,
+        VoidEntireCheck,
+        VoidFeePrivilege,
+        VoidItemMenuItem,
+        VoidMenuItemLevelTwoPrivilege,
+        VoidMenuItemPrivilege,
+        VoidMenuItemsOtherEmployeesPrivilege,
+        VoidPart,
+        VoidPaymentLevelTwoPrivilege,
+        VoidPrevRoundItm,
+        VoidReadyCheckDetail,
+        VoidSvcCharge,
+        VoidSvcChgLevelTwoPrivilege,
+        VoidSvcChgOtherEmployeesPrivilege,
+        VoidTenderPaymentPrivilege,
+        VoidTendersOtherEmployeesPrivilege,
+        VoidableCouponAllowed,
+        addCheckFrom,
+        addCheckTo,
+        tpTaxExempt,
+        transferCheckFrom,
+        transferCheckTo,
+    }
+
+    public enum WorkstationPageTypes
+    {
+        CondimentGroup,
+    }
+}

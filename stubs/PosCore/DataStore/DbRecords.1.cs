@@ -1,0 +1,1144 @@
+// Stand-in for the data store records: the configuration and check records Ops reads and writes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace Elmetor.PosCore.DataStore.DbRecords
+{
+    public partial class AbbreviatedCheckItemDescriptors
+    {
+        public AbbreviatedCheckItemDescriptors() { }
+        public void AddCheckItems(object p0, object p1, object p2, object p3) { }
+    }
+
+    public partial class AccountLookupDetails
+    {
+        public int AccountNumber { get; set; }
+        public string GuestName { get; set; }
+        public int PhoneNumber { get; set; }
+        public string PostalCode { get; set; }
+    }
+
+    public enum AccountNumberContent
+    {
+        AlphaString,
+        GuestName,
+        NumberString,
+        PhoneNumber,
+    }
+
+    public enum AccountNumberEntryMethod
+    {
+        Manual,
+        Swiped,
+        Void,
+    }
+
+    public enum ActionConstants
+    {
+        BarcodeSaved,
+    }
+
+    public partial class ActiveKdsControllerChangedEvent
+    {
+        public ActiveKdsControllerChangedEvent(object p0, long p1, bool p2, bool p3, bool p4) { }
+    }
+
+    public partial class ActiveKdsThemeData
+    {
+        public ActiveKdsThemeData() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemeID KdsThemeID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemePeriodID KdsThemePeriodID { get; set; }
+        public DateTime LastUpdateTime { get; set; }
+    }
+
+    public partial class ActivityLog
+    {
+        public object UILog { get; set; }
+    }
+
+    public enum AmountLocationType
+    {
+        RegisterBanks,
+    }
+
+    public partial class ApplicationProfilerEvent
+    {
+        public ApplicationProfilerEvent(string p0, string p1) { }
+        public ApplicationProfilerEvent(string p0, string p1, bool p2) { }
+    }
+
+    public static partial class ApplicationProfilerLogger
+    {
+        public static List<string> GetFilesForInspection() { return default(List<string>); }
+        public static bool TimerLoggingEnabled { get; set; }
+    }
+
+    public enum ApplicationTextAppKey
+    {
+        OPSPRIMARY,
+        OPSSECONDARY,
+    }
+
+    public enum ArgKeys
+    {
+        DrawerNumber,
+        ReceptacleDetail,
+        ReceptacleName,
+        StartAmnt,
+    }
+
+    public partial class Arguments
+    {
+        public Arguments() { }
+        public void Add(object p0, int p1) { }
+    }
+
+    public enum AssemblyModuleType
+    {
+        Loyalty,
+        LoyaltyDriver,
+        StoredValue,
+        StoredValueDriver,
+    }
+
+    public partial class AutoFireOfflineInfo
+    {
+        public AutoFireOfflineInfo(bool p0) { }
+    }
+
+    public partial class AutoMenuLevel
+    {
+        public bool IsEnabled { get; set; }
+        public int MainLevelIndex { get; set; }
+        public bool PeriodValid(DateTime p0) { return default(bool); }
+        public int SubLevelIndex { get; set; }
+    }
+
+    public static partial class BTHelper
+    {
+        public static void Add(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.PrinterID p0, string p1) { }
+        public static void GetBluetoothNumberOfColumns(global::Elmetor.PosCore.DataStore.DbRecords.DbPrinter p0, int p1) { }
+    }
+
+    /// <summary>The names of the banquet check prompts, as the prompt titles carry them.</summary>
+    public static class BanquetPrompts
+    {
+        public const string Acct = "Acct";
+        public const string CustAddress1 = "CustAddress1";
+        public const string CustAddress2 = "CustAddress2";
+        public const string CustCity = "CustCity";
+        public const string CustName = "CustName";
+        public const string Date = "Date";
+        public const string Event = "Event";
+        public const string Guarantee = "Guarantee";
+        public const string Maitred = "Maitred";
+        public const string Organization = "Organization";
+        public const string Salesperson = "Salesperson";
+        public const string State = "State";
+        public const string Time = "Time";
+        public const string Zip = "Zip";
+    }
+
+    public partial class BarcodeData
+    {
+        public BarcodeData() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.BarcodeID BarcodeID { get; set; }
+        public long Code { get; set; }
+        public bool CreateAuditTrailEntry { get; set; }
+        public bool DontNotify { get; set; }
+        public long EmployeeId { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public bool IsAddBarcode { get; set; }
+        public int LeadingNumZeros { get; set; }
+        public int MiDefSeqNum { get; set; }
+        public int MiMasterObjNumber { get; set; }
+        public int MiPriceSeqNum { get; set; }
+        public int ObjectNumber { get; set; }
+        public decimal PrepCost { get; set; }
+        public decimal Price { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.WorkstationID WorkstationID { get; set; }
+    }
+
+    public partial class BaseTotals
+    {
+        public BaseTotals() { }
+        public int GuestCount { get; set; }
+        public decimal Payments { get; set; }
+        public object AutoSvcTaxable { get; set; }
+        public void Clone() { }
+        public object DiscountSalesItemizer { get; set; }
+        public decimal DiscountTotal { get; set; }
+        public bool HavePlaceholders { get; set; }
+        public decimal RoundingTotal { get; set; }
+        public object SalesItemizer { get; set; }
+        public decimal ServiceChargeTotal { get; set; }
+        public object ServiceChgItmzrTtls { get; set; }
+        public int SubtotalDiscount { get; set; }
+        public decimal[] Tax { get; set; }
+        public decimal TaxTotal { get; set; }
+        public decimal TaxableSales { get; set; }
+    }
+
+    public partial class BeginCheckByPrompt
+    {
+    }
+
+    public static partial class BeginCheckEvent
+    {
+        public static void GroupEventLink(object p0, bool p1) { }
+    }
+
+    public enum BeginTeamCheck
+    {
+        team,
+    }
+
+    public partial class BitList
+    {
+        public BitList(int p0) { }
+        public int Count { get; set; }
+        public void FormatToHex() { }
+        public bool GetOption(int p0) { return default(bool); }
+        public object this[int key] { get { return null; } set { } }
+    }
+
+    public static partial class BitUtils
+    {
+        public static bool CheckBit(object p0, int p1) { return default(bool); }
+        public static void SetBit(object p0, int p1) { }
+    }
+
+    public partial class Bits
+    {
+    }
+
+    public partial class BlockCheckTransfer
+    {
+        public BlockCheckTransfer() { }
+        public virtual object EmployeeFrom(long p0) { return default(object); }
+        public virtual object OP { get; set; }
+        public virtual object TransferCheckQuiet(long p0, int p1, List<object> p2, bool p3) { return default(object); }
+    }
+
+    public static partial class BusinessServicesHelper
+    {
+        public static void LogJournalEntry(object p0, global::Elmetor.PosCore.DataStore.JournalType p1, object p2, List<global::Elmetor.PosCore.DataStore.DbRecords.IJournalEntry> p3, object p4) { }
+    }
+
+    public partial class CBaseTotals
+    {
+    }
+
+    public enum CGWMessageTypes
+    {
+        kAssociateTillReq,
+        kDisssociateTillReq,
+        kGetEmployeeCMRevenueCentersReq,
+        kGuestCheckWithAuditTransNotif,
+        kGuestCheckWithDropTransNotif,
+        kPrepareTillForPrintingReq,
+        kPrintTillWorkSheetReq,
+        kServerBankReconcileReq,
+        kTenderArrayWithDropTransNotif,
+        kTillLoanReq,
+        kTillStatusReconcileReq,
+        kTillUnloanReq,
+    }
+
+    public partial class CGwGmsTableSuggestDetailReq
+    {
+        public CGwGmsTableSuggestDetailReq() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DiningTableID DiningTableID { get; set; }
+        public object EstimatedWait { get; set; }
+        public string RecordGuidString { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+        public int SuggestPosition { get; set; }
+        public long TblRequestDtlID { get; set; }
+        public bool UserTblSuggest { get; set; }
+        public object WaitQuote { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.WorkstationID WorkstationID { get; set; }
+    }
+
+    public partial class CGwTmsEmployeeWorkload
+    {
+        public CGwTmsEmployeeWorkload() { }
+        public int CheckCount { get; set; }
+        public int CoverCount { get; set; }
+        public DateTime LastAssignmentTime { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OperatorID OperatorID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.WorkstationID WorkstationID { get; set; }
+    }
+
+    public partial class CGwTmsUnseatTblRequestDtl
+    {
+        public string CheckGuid { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DiningTableID DiningTableID { get; set; }
+    }
+
+    public partial class CLRequest
+    {
+        public CLRequest() { }
+        public decimal Amount { get; set; }
+        public string CallingModuleName { get; set; }
+        public int CashClassObjectNumber { get; set; }
+        public DateTime CheckDate { get; set; }
+        public int ClassificationType { get; set; }
+        public long ReceptacleId { get; set; }
+        public int RvcObjectNumber { get; set; }
+        public long TenderReceptacleId { get; set; }
+        public object TranCurrency { get; set; }
+    }
+
+    public enum CM420
+    {
+        ACTIVE,
+        ALREADY_COUNTED,
+        CLOSED,
+        DRAWER_ASSIGNED,
+        NO_SESSION,
+    }
+
+    public static partial class CMAccrualHelper
+    {
+        public static bool IsAccrualRecordingEnabled(object p0, int p1) { return default(bool); }
+        public static void MakeInitialAccrualEntries(object p0, object p1, object p2) { }
+        public static void PrepareAccrualEntriesForDrop(object p0, object p1, object p2) { }
+        public static void PrepareAccrualEntriesForPayout(object p0, object p1, object p2) { }
+    }
+
+    public partial class CMAdjustCountInfo
+    {
+        public CMAdjustCountInfo() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem CmItem { get; set; }
+        public bool CountAdjusted { get; set; }
+        public int DecimalPlaces { get; set; }
+        public decimal NewCount { get; set; }
+        public string NewReference { get; set; }
+        public int PreviousCount { get; set; }
+        public string PreviousReference { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason { get; set; }
+        public global::Elmetor.PosCore.Text.ITranslatableString ReceptacleName { get; set; }
+        public bool ReferenceAdjusted { get; set; }
+    }
+
+    public partial class CMAdjustStartingAmountInfo
+    {
+        public CMAdjustStartingAmountInfo() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRecordBase AdjustedClass { get; set; }
+        public decimal AdjustmentAmount { get; set; }
+        public int DecimalPlaces { get; set; }
+        public int DrawerNumber { get; set; }
+        public bool HasStartingAmountSource { get; set; }
+        public decimal PreviousAmount { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason { get; set; }
+        public object ReceptacleDetail { get; set; }
+        public global::Elmetor.PosCore.Text.ITranslatableString ReceptacleName { get; set; }
+        public object SourceCmReceptacle { get; set; }
+        public object SourceDetail { get; set; }
+        public global::Elmetor.PosCore.Text.ITranslatableString SourceName { get; set; }
+        public decimal StartAmount { get; set; }
+    }
+
+    public enum CMChangeOrderMethod
+    {
+        AddToSack,
+        Bank,
+        None,
+        Safe,
+    }
+
+    public enum CMChangeOrderState
+    {
+        Submitted,
+    }
+
+    public enum CMCountType
+    {
+        StartAmount,
+    }
+
+    public partial class CMEGatewayFilter
+    {
+        public CMEGatewayFilter() { }
+        public object Add(object p0, object p1) { return default(object); }
+    }
+
+    public enum CMEGatewayStatusCode
+    {
+        Success,
+    }
+
+    public enum CMEGatewayTransactionType
+    {
+        CM,
+    }
+
+    public enum CMLocationType
+    {
+        LouLocation,
+    }
+
+    public enum CMObjectState
+    {
+        Active,
+    }
+
+    public enum CMResult
+    {
+        ClientRequestFailed,
+        InternalFailure,
+        Success,
+    }
+
+    public enum CMTransferType
+    {
+        AdjustStartingAmount,
+        CONSOLIDATE,
+        PartialCashDrop,
+        PartialCashPull,
+        Pull,
+        Transfer,
+    }
+
+    public partial class ChangeOrderData
+    {
+        public ChangeOrderData(object p0, object p1, object p2, object p3, DateTime p4, decimal p5) { }
+        public object CountingUnits { get; set; }
+        public int CurrencyDecimalPlaces { get; set; }
+        public string CurrencySymbol { get; set; }
+        public bool CurrencyTrailingSymbol { get; set; }
+        public bool CurrencyUseThousandsChar { get; set; }
+    }
+
+    public static partial class ChangeOrderPrinting
+    {
+        public static void Print(object p0, global::Elmetor.PosCore.Printing.ECMHeaderData p1, global::Elmetor.PosCore.DataStore.DbRecords.ChangeOrderData p2) { }
+    }
+
+    public partial class ChangeOrderUnit
+    {
+        public ChangeOrderUnit(global::Elmetor.PosCore.Text.ITranslatableString p0, long p1, decimal p2) { }
+    }
+
+    public partial class CheckDetailItem
+    {
+        public int AbsoluteSalesCount { get; set; }
+        public bool AuthProcessed { get; set; }
+        public bool AutoDiscount { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CheckDetailID CheckDetailID { get; set; }
+        public bool Cond1 { get; set; }
+        public bool Cond2 { get; set; }
+        public int CopiedFromLink { get; set; }
+        public int CopiedToLink { get; set; }
+        public bool CurrentRndVoid { get; set; }
+        public decimal DecimalSalesCount { get; set; }
+        public int Denominator { get; set; }
+        public int DetailIndex { get; set; }
+        public int DetailLink { get; set; }
+        public DateTime DetailPostingTime { get; set; }
+        private global::Elmetor.PosCore.DataStore.DbRecords.DtlType? mDetailType;
+
+        /// <summary>The kind of line: given when stored, else that of the record class.</summary>
+        public global::Elmetor.PosCore.DataStore.DbRecords.DtlType DetailType
+        {
+            get
+            {
+                if (mDetailType.HasValue)
+                {
+                    return mDetailType.Value;
+                }
+                if (this is global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail) return global::Elmetor.PosCore.DataStore.DbRecords.DtlType.MenuItem;
+                if (this is global::Elmetor.PosCore.DataStore.DbRecords.DbDiscountDetail) return global::Elmetor.PosCore.DataStore.DbRecords.DtlType.Discount;
+                if (this is global::Elmetor.PosCore.DataStore.DbRecords.DbServiceChargeDetail) return global::Elmetor.PosCore.DataStore.DbRecords.DtlType.ServiceCharge;
+                if (this is global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMediaDetail) return global::Elmetor.PosCore.DataStore.DbRecords.DtlType.TenderMedia;
+                if (this is global::Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail) return global::Elmetor.PosCore.DataStore.DbRecords.DtlType.Reference;
+                if (this is global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail) return global::Elmetor.PosCore.DataStore.DbRecords.DtlType.ExtensibilityData;
+                return global::Elmetor.PosCore.DataStore.DbRecords.DtlType.None;
+            }
+            set
+            {
+                mDetailType = value;
+            }
+        }
+
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID EmployeeID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetailList ExtensibilityData { get; set; }
+        public bool ExtensibilityReference { get; set; }
+        public int FireNowTenderMediaID { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail> GetFlattenedCondiments() { return default(List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail>); }
+        public List<object> GetFlattenedList() { return default(List<object>); }
+        public List<object> GetFlattenedListOfComboSidesCondimentsAndFees() { return default(List<object>); }
+        public object GetTopLevelParent() { return default(object); }
+        public decimal InclusiveTax { get; set; }
+        public bool InclusiveTaxesChanged { get; set; }
+        public bool IsDsc { get; set; }
+        public bool IsMi { get; set; }
+        public bool IsParentItem { get; set; }
+        public bool IsSeatChanged { get; set; }
+        public bool IsSharable { get; set; }
+        public bool IsSvc { get; set; }
+        public bool ItemDsc { get; set; }
+        public long ItemObjectNumber { get; set; }
+        public int KDSDetailLink { get; set; }
+        public bool LiVoidNotAllowed { get; set; }
+        public bool LineNumVoid { get; set; }
+        public bool Locked { get; set; }
+        public bool ManEntered { get; set; }
+        public bool MiHold { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public bool NonTaxable { get; set; }
+        public int Numerator { get; set; }
+        public decimal OriginalInclusiveTax { get; set; }
+        public int OriginalSeat { get; set; }
+        public decimal OriginalVat { get; set; }
+        public decimal OriginalVatExt { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem Parent { get; set; }
+        public int ParentDetailLink { get; set; }
+        public bool PartialVoidRemainder { get; set; }
+        public bool Preset { get; set; }
+        public bool PrevRnd { get; set; }
+        public string PrintOptionBits { get; set; }
+        public int Quantity { get; set; }
+        public int ReasonID { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail> ReferenceEntries { get; set; }
+        public bool Reprocess { get; set; }
+        public bool Return { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+        public int SalesCount { get; set; }
+        public int Seat { get; set; }
+        public void SetChildVoidLinks() { }
+        public void SetVoidEditFlags() { }
+        public bool Shared { get; set; }
+        public int SortIndex { get; set; }
+        public object Status { get; set; }
+        public int StatusExtraValue { get; set; }
+        public string StatusString { get; set; }
+        public enum StatusValue
+        {
+            NewRecord,
+            NoStatus,
+            Normal,
+            OK,
+            ServiceTransactionTotal,
+            System,
+        }
+        public int StoredValueCardID { get; set; }
+        public int StoredValueCardType { get; set; }
+        public decimal TaxDataPerRate { get; set; }
+        public bool TaxExempt { get; set; }
+        public decimal TaxForgivenTotal { get; set; }
+        public decimal Total { get; set; }
+        public bool TreatAsPreviousRound { get; set; }
+        public bool Void { get; set; }
+        public int VoidLink { get; set; }
+        public bool VoidRequiresPreviousRoundVoidPrivilege { get; set; }
+        public bool alreadyPostedLastSuspend { get; set; }
+        public bool LastRnd { get; set; }
+        public int OwnerDetailLink { get; set; }
+        public bool IsTnd { get; set; }
+    }
+
+    public enum CheckListSections
+    {
+        EDTO_CHECKLIST_ACTIVE,
+        EDTO_CHECKLIST_FUTURE,
+    }
+
+    public partial class CheckSharingLogEntry
+    {
+        public long MessageId { get; set; }
+        public string Text { get; set; }
+        public long ThreadId { get; set; }
+        public DateTime Time { get; set; }
+    }
+
+    public enum CheckStatusBits
+    {
+        cidPaidAndStored,
+    }
+
+    public partial class ChitExtraData
+    {
+        public ChitExtraData() { }
+        public decimal AccumulatedHours { get; set; }
+        public bool OfflineOperation { get; set; }
+        public decimal TotalOverTimeHours { get; set; }
+        public decimal TotalRegHours { get; set; }
+        public TimeSpan span { get; set; }
+    }
+
+    public partial class ClassTotal
+    {
+        public ClassTotal(global::Elmetor.PosCore.Text.ITranslatableString p0, decimal p1, decimal p2, decimal p3, decimal p4, global::Elmetor.PosCore.Text.FixedString p5) { }
+        public int CurrencyDecimalPlaces { get; set; }
+        public string CurrencySymbol { get; set; }
+        public bool CurrencyTrailingSymbol { get; set; }
+        public bool CurrencyUseThousandsChar { get; set; }
+    }
+
+    public enum ClassificationType
+    {
+        Cashier,
+        Count,
+        Miscellaneous,
+        Routing,
+        Server,
+    }
+
+    public partial class ClockInChitParameters
+    {
+        public ClockInChitParameters(global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee p0, global::Elmetor.PosCore.DataStore.DbRecords.DbJobCode p1, global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry p2, DateTime p3) { }
+        public int JobCodeNumber { get; set; }
+        public string JobName { get; set; }
+    }
+
+    public partial class ClsPosMoney
+    {
+    }
+
+    public partial class CommonCreditCardModuleConfigBase
+    {
+        public bool IncrementalAuthorizations { get; set; }
+    }
+
+    public partial class CondimentGroup
+    {
+        public bool GroupsIntersect(object p0, object p1) { return default(bool); }
+    }
+
+    public enum CondimentOrderingType
+    {
+        CondimentGroup,
+        Increment,
+        Master,
+        ReplaceMaster,
+        Replacement,
+        SalesCount,
+        Stacking,
+        Toggle,
+    }
+
+    public partial class ConfigurablePrompt
+    {
+        public ConfigurablePrompt() { }
+        public object List { get; set; }
+        public void WriteToXmlString(global::Elmetor.PosCore.DataStore.DbRecords.ConfigurablePrompt p0) { }
+        public string dialogType { get; set; }
+        public string promptText { get; set; }
+        public string returnValue { get; set; }
+        public string title { get; set; }
+    }
+
+    public enum ConsumerPayMethod
+    {
+        Demo,
+    }
+
+    public partial class ConsumerTenderMedia
+    {
+        public ConsumerTenderMedia() { }
+        public string CommandText { get; set; }
+        public bool IsEnabled { get; set; }
+        public object PayMethod { get; set; }
+    }
+
+    public static partial class ConvertCheck
+    {
+        public static void CopyCheckDetail(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, global::Elmetor.TotalsPosting.CGwCheck p1) { }
+        public static void CopyCheckTotals(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, object p1) { }
+    }
+
+    public partial class CopyItemParameters
+    {
+        public CopyItemParameters() { }
+        public bool CopyCondiments { get; set; }
+        public bool CopyFees { get; set; }
+        public bool KeepDetailLink { get; set; }
+        public bool KeepHoldAndFireState { get; set; }
+        public bool KeepPostingTime { get; set; }
+        public bool KeepRoundInformation { get; set; }
+        public void SetForVoid(object p0, object p1, object p2) { }
+        public bool keepOriginalInclusiveTaxes { get; set; }
+    }
+
+    public enum CountDisplayType
+    {
+        Actual,
+        CountSelling,
+    }
+
+    public enum CountEntryType
+    {
+        Disabled,
+        DoesNotPrompt,
+        OneEntryFlipsFraction,
+        RoundsUpOnEntry,
+        WeighItem,
+    }
+
+    public partial class CountSheetChitData
+    {
+        public CountSheetChitData(object p0, object p1, global::Elmetor.PosCore.Text.ITranslatableString p2, global::Elmetor.PosCore.DataStore.DbRecords.CountTotal p3) { }
+        public object ClassTotals { get; set; }
+        public object Pages { get; set; }
+    }
+
+    public static partial class CountSheetChitPrinting
+    {
+        public static void Print(object p0, global::Elmetor.PosCore.Printing.ECMHeaderData p1, global::Elmetor.PosCore.DataStore.DbRecords.CountSheetChitData p2) { }
+    }
+
+    public partial class CountSheetCollection
+    {
+        public CountSheetCollection() { }
+        public void Add(object p0) { }
+    }
+
+    public partial class CountSheetGroup
+    {
+        public CountSheetGroup(global::Elmetor.PosCore.Text.ITranslatableString p0, decimal p1, bool p2, global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem p3) { }
+        public int CurrencyDecimalPlaces { get; set; }
+        public string CurrencySymbol { get; set; }
+        public bool CurrencyTrailingSymbol { get; set; }
+        public bool CurrencyUseThousandsChar { get; set; }
+        public object UnitTotals { get; set; }
+    }
+
+    public partial class CountSheetPage
+    {
+        public CountSheetPage(object p0, decimal p1) { }
+        public object Groups { get; set; }
+    }
+
+    public partial class CountTotal
+    {
+        public CountTotal(decimal p0, decimal p1, long p2, bool p3, global::Elmetor.PosCore.Text.ITranslatableString p4) { }
+    }
+
+    public enum CreditDetailTypes
+    {
+        OpiPaymentObject,
+    }
+
+    public partial class CurrentServingPeriod
+    {
+        public CurrentServingPeriod() { }
+        public void ApplyTaxMask(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
+        public int DbId { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbServingPeriod Def { get; set; }
+        public bool IsValid { get; set; }
+        public int Number { get; set; }
+        public bool PeriodValid(ref bool p0, ref bool p1) { return default(bool); }
+        public void Set(global::Elmetor.PosCore.DataStore.DbRecords.DbServingPeriod p0) { }
+        public void SetAutomatic(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { }
+    }
+
+    public enum DBRecords
+    {
+        DbCmReceptacle,
+        DbCmReceptacleDetail,
+        ColCmReceptacleStatus,
+        ColCreationObjectNum,
+        ColReceptacleType,
+    }
+
+    public static partial class DEDatabase
+    {
+        public static bool IsDiscountAllowedInRvc(object p0, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration p1) { return default(bool); }
+        public static bool IsDiscountEffective(DateTime p0, object p1) { return default(bool); }
+        public static bool MenuItemAndCondimentInTriggerMenuItemGroup(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, object p1, global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemGroup p2, global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemGroup p3, ref decimal p4) { return default(bool); }
+    }
+
+    public partial class DEDiscountSpecification
+    {
+        public object DiscountDef { get; set; }
+        public object MenuItems { get; set; }
+    }
+
+    public partial class DEProcessor
+    {
+        public DEProcessor(global::Elmetor.PosCore.DataStore.DbRecords.DEProcessorInput p0) { }
+        public object Log { get; set; }
+        public object Results { get; set; }
+        public void Run(int p0, object p1) { }
+        public void SetLog(object p0) { }
+    }
+
+    public partial class DEProcessorInput
+    {
+        public DEProcessorInput() { }
+        public int ActiveMainLevel { get; set; }
+        public int ActiveSubLevel { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbDiscount> AutoDiscounts { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck Check { get; set; }
+        public object CheckDetail { get; set; }
+        public System.Globalization.CultureInfo DEProcCultureInfo { get; set; }
+        public global::Elmetor.PosCore.DataStore.DataStoreClient DS { get; set; }
+        public int DecimalPlaces { get; set; }
+        public int LangId { get; set; }
+        public int MaxTimeToRun { get; set; }
+        public bool ReturnedOrDirectVoidedItemsOnly { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration RvcConfig { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter RvcParm { get; set; }
+    }
+
+    public static partial class DETransactionMenuItem
+    {
+        public static bool DiscountAppliesToCondiments(object p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1) { return default(bool); }
+    }
+
+    public enum DISPLAY_OPTION
+    {
+        BOTH,
+        BY_COUNT,
+        OUT_OF_MENUITEM,
+    }
+
+    public partial class DTOCourierInfo
+    {
+        public DTOCourierInfo(object p0, global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee p1) { }
+    }
+
+    public partial class DTOCourierList
+    {
+        public DTOCourierList(object p0, int p1, object p2) { }
+        public object CurrentListFilter { get; set; }
+        public object FullList { get; set; }
+        public int Key { get; set; }
+    }
+
+    public enum DTOOrderConfimationType
+    {
+        CustomerVerbal,
+        Payment,
+        PreAuthPreBill,
+        PrePayPreBill,
+    }
+
+    public enum DTOPaymentMethodType
+    {
+        Cash,
+        CreditCard,
+        NOT_SET,
+        PAY_AT_DESK,
+        POP_OUT_TERMINAL,
+        PreAuth,
+        Prepay,
+    }
+
+    public partial class DataEncryptorDelegate
+    {
+        public DataEncryptorDelegate(Delegate p0) { }
+    }
+
+    public partial class DatabaseTableData
+    {
+        public DatabaseTableData(object p0, object p1) { }
+    }
+
+    public partial class DateEvent
+    {
+        public DateEvent(object p0, DateTime p1) { }
+    }
+
+    public enum DateEventColumnName
+    {
+        ActualPickupDateTime,
+        DeliveryDateTime,
+        PickupPersonArrivalDateTime,
+    }
+
+    public partial class DbAccount : DbRecordBase
+    {
+    }
+
+    public partial class DbActiveKdsTheme : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemeID KdsThemeID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemePeriodID KdsThemePeriodID { get; set; }
+        public DateTime LastChangeTime { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ActiveKdsThemeID ActiveKdsThemeID { get; set; }
+    }
+
+    public partial class DbAddTransferRevenueCenter : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+        public int XferIndex { get; set; }
+    }
+
+    public partial class DbApplicationText : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Text { get; set; }
+        public byte AppKey { get; set; }
+        public string Name { get; set; }
+    }
+
+    public partial class DbAssemblyConfig : DbRecordBase
+    {
+        public long AssemblyConfigID { get; set; }
+        public string AssemblyName { get; set; }
+        public object ContentData { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public int ObjectNumber { get; set; }
+        public long Type { get; set; }
+    }
+
+    public partial class DbBarcode : DbRecordBase
+    {
+        public DbBarcode() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.BarcodeID BarcodeID { get; set; }
+        public long Code { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public object LeadNumZeros { get; set; }
+        public int MiDefSeqNum { get; set; }
+        public int MiMasterObjNum { get; set; }
+        public int MiPriceSeqNum { get; set; }
+        public int ObjectNumber { get; set; }
+        public decimal PrepCost { get; set; }
+        public decimal Price { get; set; }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+    }
+
+    public partial class DbBarcodeFormat : DbRecordBase
+    {
+        public int Length { get; set; }
+        public int ReturnedLength { get; set; }
+        public int StartPosition { get; set; }
+    }
+
+    public partial class DbBarcodeFormatSet : DbRecordBase
+    {
+        public List<object> BarcodeFormats { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbCashier : DbRecordBase
+    {
+        public DbCashier() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CashierID CashierID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public int ShiftNumber { get; set; }
+    }
+
+    public partial class DbCmAccount : DbRecordBase
+    {
+        public bool ExcludeOnPaidIn { get; set; }
+        public bool ExcludeOnPaidOut { get; set; }
+        public string Name { get; set; }
+        public bool Deactivated { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmAccountID CmAccountID { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbCmCashCountThreshold : DbRecordBase
+    {
+        public List<object> CashCountThresholdClasses { get; set; }
+        public byte MaxCountAttempts { get; set; }
+        public decimal MaxThreshold { get; set; }
+        public decimal MinThreshold { get; set; }
+        public long NameID { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbCmCashCountThresholdClass : DbRecordBase
+    {
+        public int CmItemObjNum { get; set; }
+        public decimal MaxThreshold { get; set; }
+        public decimal MinThreshold { get; set; }
+    }
+
+    public partial class DbCmCashPullThreshold : DbRecordBase
+    {
+        public int ChitQuantity { get; set; }
+        public object ThresholdLevels { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbCmItem : DbRecordBase
+    {
+        public DbCmItem() { }
+        public int Classification { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CmItemID { get; set; }
+        public int CurrencyObjNum { get; set; }
+        public object CurrencySymbol(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { return default(object); }
+        public bool CurrencySymbolAfter(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { return default(bool); }
+        public int DecimalPlaces(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { return default(int); }
+        public bool DisplayItemOnStatus(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { return default(bool); }
+        public object GetName() { return default(object); }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public bool ThousandsSeperator(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { return default(bool); }
+    }
+
+    public partial class DbCmItemItem : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CmItemID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemUnitID CmItemUnitID { get; set; }
+        public int Denominator { get; set; }
+        public void GetName() { }
+        public bool IsDenominated { get; set; }
+        public string Name { get; set; }
+        public int Numerator { get; set; }
+        public int ObjectNumber { get; set; }
+        public long CmItemItemID { get; set; }
+    }
+
+    public partial class DbCmParLevel : DbRecordBase
+    {
+        public int CmItemObjNum { get; set; }
+        public void GetName() { }
+        public object ParLevelItems { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbCmParLevelItem : DbRecordBase
+    {
+        public int CmItemUnitObjNum { get; set; }
+        public int Value { get; set; }
+    }
+
+    public partial class DbCmReceptacle : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmReceptacleID CmReceptacleID { get; set; }
+        public int CmReceptacleTemplateObjNum { get; set; }
+        public byte CmReceptacleType { get; set; }
+        public bool Deactivated { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry GetName() { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry); }
+        public int Location { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public decimal StartAmount { get; set; }
+    }
+
+    public static partial class DbCmReceptacleTable
+    {
+        public static bool IsTillOrCashDrawer(object p0) { return default(bool); }
+    }
+
+    public partial class DbCmReceptacleTemplate : DbRecordBase
+    {
+        public DbCmReceptacleTemplate() { }
+        public int CashCountThresholdObjNum { get; set; }
+        public int CashDepositRoutingObjNum { get; set; }
+        public bool CloseOnCountCompletion { get; set; }
+        public int CmCashPullThresholdObjNum { get; set; }
+        public int CmCountSheetObjNum { get; set; }
+        public int CmParLevelObjNum { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmReceptacleTemplateID CmReceptacleTemplateID { get; set; }
+        public int DesignatedCashPullReceptObjNum { get; set; }
+        public bool IncludeStartAmountInCount { get; set; }
+        public object LocRef { get; set; }
+        public decimal Maximum { get; set; }
+        public decimal Minimum { get; set; }
+        public decimal PromptForStartingAmount { get; set; }
+        public object ReceptacleType { get; set; }
+        public decimal StartAmount { get; set; }
+        public int StartAmtSourceReceptacleObjNum { get; set; }
+        public List<object> TemplateClassExclusions { get; set; }
+        public List<object> TemplateClasses { get; set; }
+        public List<object> TemplatePARLevels { get; set; }
+        public byte TemplateType { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbCmTemplateClass : DbRecordBase
+    {
+        public int CashDepositRoutingObjNum { get; set; }
+        public int CmCashPullThresholdObjNum { get; set; }
+        public int CmItemObjNum { get; set; }
+        public decimal Maximum { get; set; }
+        public decimal Minimum { get; set; }
+        public decimal PromptForStartingAmount { get; set; }
+        public decimal StartAmount { get; set; }
+        public int StartAmtSourceReceptacleObjNum { get; set; }
+    }
+
+    public partial class DbCmTemplateClassExclusion : DbRecordBase
+    {
+        public int CmItemObjNum { get; set; }
+    }
+
+    public partial class DbCmTemplatePARLevel : DbRecordBase
+    {
+        public int CmParLevelObjNum { get; set; }
+    }
+
+    public partial class DbCmVendor : DbRecordBase
+    {
+        public int CmAccObjNum { get; set; }
+        public string Name { get; set; }
+        public bool Deactivated { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmVendorID CmVendorID { get; set; }
+    }
+
+    public partial class DbCollection<T0> : List<T0>
+    {
+    }
+
+    public partial class DbCombo : DbRecordBase
+    {
+        public decimal AddSidePricesToMealPrice { get; set; }
+        public bool AllowIndividualSidesToBeResized { get; set; }
+        public bool AllowPrevRoundAutoCombo { get; set; }
+        public object AutoComboAlgorithm { get; set; }
+        public long ComboID { get; set; }
+        public object CondimentsFree { get; set; }
+        public bool DefinedComboMeal { get; set; }
+        public bool ExcludeFromComboMealChoices { get; set; }
+        public bool KeepLastItemSelectedWhenOrderComplete { get; set; }
+        public int MainItemComboGroupObjNum { get; set; }
+        public int MenuItemMasterObjNum { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public bool NoAutoCombo { get; set; }
+        public bool NoBulkWithQuantityOrder { get; set; }
+        public int ObjectNumber { get; set; }
+        public object PrintPricedSidesOnlyOnGuestCheck { get; set; }
+        public int Priority { get; set; }
+        public bool SizedComboMeal { get; set; }
+    }
+
+    public partial class DbComboGroup : DbRecordBase
+    {
+        public DbComboGroup() { }
+        public bool AlternatePriceIsSidePrice { get; set; }
+        public long ComboGroupID { get; set; }
+        public object Discountable { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public List<object> SubstituteGroups { get; set; }
+    }
+
+    public partial class DbComboGroupMenuItem : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ComboGroupDetailID ComboGroupDetailID { get; set; }
+        public bool DefaultForOrderType1 { get; set; }
+        public bool DefaultForOrderType2 { get; set; }
+        public bool DefaultForOrderType3 { get; set; }
+        public bool DefaultForOrderType4 { get; set; }
+        public bool DefaultForOrderType5 { get; set; }
+        public bool DefaultForOrderType6 { get; set; }
+        public bool DefaultForOrderType7 { get; set; }
+        public bool DefaultForOrderType8 { get; set; }
+        public bool DefaultIfNoOrderType { get; set; }
+        public int MenuItemMasterObjNum { get; set; }
+        public int Quantity { get; set; }
+        public long Size1ComboGroupDetailID { get; set; }
+        public int Size1MenuLvlIndex { get; set; }
+        public long Size2ComboGroupDetailID { get; set; }
+        public int Size2MenuLvlIndex { get; set; }
+        public long Size3ComboGroupDetailID { get; set; }
+        public int Size3MenuLvlIndex { get; set; }
+        public long Size4ComboGroupDetailID { get; set; }
+        public int Size4MenuLvlIndex { get; set; }
+        public bool AutoFill { get; set; }
+        public long ComboGroupID { get; set; }
+    }
+}

@@ -1,0 +1,1622 @@
+// Stand-in for the data store records: the configuration and check records Ops reads and writes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace Elmetor.PosCore.DataStore.DbRecords
+{
+    public partial class DbComboGroupMenuItemPrice : DbRecordBase
+    {
+        public int MenuLvlIndex { get; set; }
+        public decimal PrepCost { get; set; }
+        public decimal Price { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ComboGroupDetailID ComboGroupDetailID { get; set; }
+    }
+
+    public partial class DbComboSide : DbRecordBase
+    {
+        public int ComboGroupObjNum { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ComboSideID ComboSideID { get; set; }
+        public int SideCount { get; set; }
+        public short SideNumber { get; set; }
+        public long ComboID { get; set; }
+    }
+
+    public partial class DbComboSidePrice : DbRecordBase
+    {
+        public int MenuLvlIndex { get; set; }
+        public decimal PrepCost { get; set; }
+        public decimal Price { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ComboSideID ComboSideID { get; set; }
+    }
+
+    public partial class DbCondimentSetCondiment : DbRecordBase
+    {
+        public bool ChargeForEntireSalesCount { get; set; }
+        public int DefLevel { get; set; }
+        public decimal DefaultCount { get; set; }
+        public object DisplayWhenInDefaultState { get; set; }
+        public int MenuItemMasterObjNum { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemDefID MenuItemDefID { get; set; }
+    }
+
+    public partial class DbContentData : DbRecordBase
+    {
+        public string Configuration { get; set; }
+        public byte[] DataBlob { get; set; }
+        public byte[] EncConfiguration { get; set; }
+        public string FileNameOrigin { get; set; }
+        public bool IsCurrentPlatformCompatible { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ContentDataID ContentDataID { get; set; }
+    }
+
+    public partial class DbCountsheet : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmCountSheetID CmCountSheetID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbCountsheetGroup : DbRecordBase
+    {
+        public bool AllowMultipleEntries { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmCountsheetGroupID CmCountsheetGroupID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CmItemID { get; set; }
+        public void GetName() { }
+        public bool ReferenceRequired { get; set; }
+        public int SortOrder { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmCountsheetPageID CmCountsheetPageID { get; set; }
+    }
+
+    public partial class DbCountsheetGroupItems : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemUnitID CmItemUnitID { get; set; }
+        public string Name { get; set; }
+        public object SortOrder { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmCountsheetGroupID CmCountsheetGroupID { get; set; }
+    }
+
+    public partial class DbCountsheetPage : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmCountsheetPageID CmCountsheetPageID { get; set; }
+        public void GetName() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmCountSheetID CmCountSheetID { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbCurrency : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID CurrencyID { get; set; }
+        public void GetObjectNumber() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ScaleFactor { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Symbol { get; set; }
+        public bool TrailingSymbol { get; set; }
+        public bool UseThousandChar { get; set; }
+        public int SmallestAvailableBill { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbCurrencyConversion : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID CurrencyID { get; set; }
+        public int DestCurrencyID { get; set; }
+        public int Rate { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID FromCurrencyID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID ToCurrencyID { get; set; }
+    }
+
+    public partial class DbCurrencyInstance : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID CurrencyID { get; set; }
+        public bool IssueChangeInOther { get; set; }
+        public bool PromptForIssingChange { get; set; }
+        public bool Round { get; set; }
+        public bool RoundToNearest0 { get; set; }
+        public bool RoundToSecondLeastSignificant { get; set; }
+        public int Index { get; set; }
+    }
+
+    public partial class DbCurrencyParameters : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbCurrency BaseCurrency { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrParamID CurrParamID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID CurrencyID { get; set; }
+        public bool Round { get; set; }
+        public bool RoundToNearest0 { get; set; }
+        public bool RoundToSecondLeastSignificant { get; set; }
+    }
+
+    public partial class DbCustomReport : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbContentData ContentData { get; set; }
+        public string Definition { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public string Style { get; set; }
+    }
+
+    public partial class DbDepositDetail : CheckDetailItem
+    {
+        public DbDepositDetail() { }
+        public global::Elmetor.TotalsPosting.CGwDepositInfo Data { get; set; }
+        public int Denominator { get; set; }
+        public bool LineNumVoid { get; set; }
+        public int Numerator { get; set; }
+        public int SalesCount { get; set; }
+    }
+
+    public partial class DbDepositDetailData : global::Elmetor.TotalsPosting.CGwDepositInfo
+    {
+    }
+
+    public partial class DbDiningCourse : DbRecordBase
+    {
+        public object CourseColor { get; set; }
+        public string CourseImageName { get; set; }
+        public string Name { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbDiningTable : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DiningTableID DiningTableID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public object MergeableAssignments { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public int MaximumCovers { get; set; }
+        public object MinimumCovers { get; set; }
+    }
+
+    public static partial class DbDiningTableStatusDef
+    {
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+    }
+
+    public partial class DbDiscount : DbRecordBase
+    {
+        public object ActivationType { get; set; }
+        public bool AffectsCashManagement { get; set; }
+        public bool AreItemExclusive(global::Elmetor.PosCore.DataStore.DbRecords.DbDiscount p0) { return default(bool); }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; }
+        public decimal MinAmount { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int Nlu { get; set; }
+        public int ObjectNumber { get; set; }
+        public int SluIndex { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; }
+        public bool EmplMeal { get; set; }
+        public long Activation { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntID DscntID { get; set; }
+        public int NluNumber { get; set; }
+    }
+
+    public partial class DbDiscountDetail : CheckDetailItem
+    {
+        public DbDiscountDetail() { }
+        public DbDiscountDetail(global::Elmetor.PosCore.DataStore.DbRecords.DiscountInfo p0) { }
+        public bool Amt { get; set; }
+        public bool ApprovedAtMinAmountCheck { get; set; }
+        public long AuthVoidEmployeeID { get; set; }
+        public bool AutoDiscount { get; set; }
+        public bool CouponApplicableToFilteredSeatsOnly { get; set; }
+        public int DetailLink { get; set; }
+        public List<object> DiscAllocations { get; set; }
+        public bool DiscountCoupon { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntDtlID DscntDtlID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntID DscntID { get; set; }
+        public long EmployeeMealObjectNumber { get; set; }
+        public bool FilteringActive { get; set; }
+        public bool IsMatch(object p0, object p1) { return default(bool); }
+        public bool ItemDsc { get; set; }
+        public bool LineNumVoid { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public long ObjectNumber { get; set; }
+        public bool Open { get; set; }
+        public object OptionBits { get; set; }
+        public decimal Percentage { get; set; }
+        public bool Preset { get; set; }
+        public bool PrevRnd { get; set; }
+        public int PrivilegeLevel { get; set; }
+        public int SalesCount { get; set; }
+        public int Seat { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates Taxes { get; set; }
+        public string TempAllocation { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.TillDetailID TillDetailID { get; set; }
+        public decimal Total { get; set; }
+    }
+
+    public partial class DbEmployee : DbRecordBase
+    {
+        public DbEmployee() { }
+        public bool AvailableForDelivery { get; set; }
+        public string CheckNameOrFirstNameOrLastName { get; set; }
+        public string CheckNameOrLastNameCommaFirstName { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmpClassID EmpClassID { get; set; }
+        public int EmpLevel { get; set; }
+        public int EmplGroup { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID EmployeeID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeInstanceID EmployeeInstanceID { get; set; }
+        public byte[] FingerPrintNewTemplate1 { get; set; }
+        public byte[] FingerPrintNewTemplate2 { get; set; }
+        public byte[] FingerPrintNewTemplate3 { get; set; }
+        public object FingerPrintTemplate1 { get; set; }
+        public object FingerPrintTemplate2 { get; set; }
+        public object FingerPrintTemplate3 { get; set; }
+        public string FirstName { get; set; }
+        public string FirstNamePlusLastName { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry FullName { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public long IdNumber { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.LangID LangID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry LastName { get; set; }
+        public string Name { get; set; }
+        public long NewIdNumber { get; set; }
+        public int ObjectNumber { get; set; }
+        public int OldIdNumber { get; set; }
+        public string PayrollID { get; set; }
+        public string PcFuncID { get; set; }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadInstance(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+        public int ShiftNumber { get; set; }
+        public object TimeclockPrivilege { get; set; }
+        public bool Training { get; set; }
+        public bool UwsClockInLimits { get; set; }
+        public bool UwsClockOutLimits { get; set; }
+        public Dictionary<int,decimal> CurrentCashPullThresholdValues { get; set; }
+        public bool DisableOnlinePrompt { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; }
+        public bool BankDeclared { get; set; }
+        public string CheckName { get; set; }
+        public long AlternateIdNumber { get; set; }
+        public List<long> RoleIDs { get; set; }
+    }
+
+    public partial class DbEmployeeClass : DbRecordBase
+    {
+        public long CMAccountingMethodID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmpClassID EmpClassID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits IslOptionBits { get; set; }
+        public int ObjectNumber { get; set; }
+        public int ServerBankingTemplateObjNum { get; set; }
+        public bool TrainingMode { get; set; }
+        public long EmployeeClassID { get; set; }
+    }
+
+    public partial class DbEmployeeClassOperator : DbRecordBase
+    {
+        public object OptionBits { get; set; }
+        public long EmployeeClassOperatorID { get; set; }
+    }
+
+    public partial class DbExtensibilityDataDetail : CheckDetailItem
+    {
+        public DbExtensibilityDataDetail() { }
+        public DbExtensibilityDataDetail(global::Elmetor.PosCore.DataStore.DbRecords.ExtensibilityDataInfo p0) { }
+        public DbExtensibilityDataDetail(global::Elmetor.PosCore.DataStore.DbRecords.ExtensibilityDataInfo p0, object p1, object p2, Delegate p3) { }
+        public bool AuthReversed { get; set; }
+        public byte[] BinaryData { get; set; }
+        public bool ConfigurableDetail { get; set; }
+        public string DisplayName { get; set; }
+        public string ExtensibilityAppName { get; set; }
+        public object ExtensibilityData { get; set; }
+        public string ExtensibilityDataName { get; set; }
+        public string ExtensibilityDataType { get; set; }
+        public bool IncludeInBatch { get; set; }
+        public bool IsDTOExtensibilityDetail { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public object ParentDetailLink { get; set; }
+        public bool PaymentExecuted { get; set; }
+        public string PrintOptionBits { get; set; }
+        public bool PrintsOnThisDevice(object p0) { return default(bool); }
+        public string StringData { get; set; }
+        public bool VoucherUsedForPayment { get; set; }
+        public long WsKeyId { get; set; }
+    }
+
+    public partial class DbExtensibilityDataDetailList : List<DbExtensibilityDataDetail>
+    {
+        public DbExtensibilityDataDetailList() { }
+    }
+
+    public partial class DbExtensionApplication : DbRecordBase
+    {
+        public bool AllowReloadOfScriptsWithDlls { get; set; }
+        public List<object> ContentList { get; set; }
+        public bool DisableApplication { get; set; }
+        public long ExtensionApplicationID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.InterfaceID InterfaceID { get; set; }
+        public string Name { get; set; }
+    }
+
+    public partial class DbExtensionApplicationContent : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbContentData ContentData { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ContentDataID ContentDataID { get; set; }
+        public bool DoNotLoadDLL { get; set; }
+        public bool MainSIMContent { get; set; }
+        public object WriteDLLIntoHandlersDirectory { get; set; }
+        public object[] ZoneableKey { get; set; }
+    }
+
+    public partial class DbFamilyGroup : DbRecordBase
+    {
+        public long FamGrpID { get; set; }
+        public string Name { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbGMSReason : DbRecordBase
+    {
+        public DbGMSReason() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int GMSReasonIndex { get; set; }
+    }
+
+    public partial class DbGMSSuggestionFactor : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.PartyMatcherFactors SuggestionFactor { get; set; }
+        public object Weight { get; set; }
+    }
+
+    public partial class DbGMSTablePreferenceAttribute : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Code { get; set; }
+        public long PreferenceAttrDefID { get; set; }
+    }
+
+    public partial class DbGroupEventArea : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventAreaID GroupEventAreaID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public string Name { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbGroupEventDef : DbRecordBase
+    {
+        public List<object> Detail { get; set; }
+        public DateTime EndDateTime { get; set; }
+        public string EventCode { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventSubTypeID GroupEventSubTypeID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventTypeID GroupEventTypeID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public long NextGroupEventDefID { get; set; }
+        public int ObjectNumber { get; set; }
+        public DateTime StartDateTime { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventDefID GroupEventDefID { get; set; }
+    }
+
+    public partial class DbGroupEventDefDtl : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventAreaID GroupEventAreaID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventDefDtlID GroupEventDefDtlID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventDefID GroupEventDefID { get; set; }
+    }
+
+    public static partial class DbGroupEventStatus
+    {
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+    }
+
+    public partial class DbGroupEventSubType : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventSubTypeID GroupEventSubTypeID { get; set; }
+    }
+
+    public partial class DbGroupEventType : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventTypeID GroupEventTypeID { get; set; }
+        public int MenuLvlIndex { get; set; }
+        public int SubMenuLvlIndex { get; set; }
+    }
+
+    public partial class DbGuestInformationDetail : CheckDetailItem
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CheckDetailID CheckDetailID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GuestInfoDtlID GuestInfoDtlID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GuestInfoID GuestInfoID { get; set; }
+    }
+
+    public partial class DbInterface : DbRecordBase
+    {
+        public int BackupInterfaceNumber { get; set; }
+        public object EncodingType { get; set; }
+        public bool IF_INQ_WO_SIGN_IN { get; set; }
+        public bool IF_TBD_8 { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.InterfaceID InterfaceID { get; set; }
+        public int InterfaceType { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public object NameInternal { get; set; }
+        public int ObjectNumber { get; set; }
+        public int OfflineInterfaceNumber { get; set; }
+        public object OptionBits { get; set; }
+        public object PingFrequency { get; set; }
+        public string ScriptName { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceID ServiceID { get; set; }
+        public int ServiceType { get; set; }
+        public object SimDbDll { get; set; }
+        public int SimDbInterfaceNumber { get; set; }
+        public object SimDbSync { get; set; }
+        public object TcpHost { get; set; }
+        public object TcpPort { get; set; }
+        public int Timeout { get; set; }
+        public decimal TtyBaudRate { get; set; }
+        public object TtyDevice { get; set; }
+        public object TtyOptionBits { get; set; }
+        public object TtyWordLength { get; set; }
+        public int Index { get; set; }
+    }
+
+    public partial class DbInterfaceLink : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.InterfaceID InterfaceID { get; set; }
+        public int LinkIndex { get; set; }
+    }
+
+    public partial class DbJobCode : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmpClassID EmpClassID { get; set; }
+        public string Name { get; set; }
+        public bool PromptForRvc { get; set; }
+        public int RoleID { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbKdsController : DbRecordBase
+    {
+        public bool BackupIsActive { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceID BackupServiceID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsControllerID KdsControllerID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceID ServiceID { get; set; }
+    }
+
+    public partial class DbKdsRevenueCenter : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsControllerID KdsControllerID { get; set; }
+        public long RvcHierStrucID { get; set; }
+        public long HierStrucID { get; set; }
+    }
+
+    public partial class DbKdsTheme : DbRecordBase
+    {
+        public DbKdsTheme() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemeID KdsThemeID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public object RvcGroupMask { get; set; }
+    }
+
+    public partial class DbKdsThemePeriod : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbEffectivity Effectivity { get; set; }
+        public int EffectivityID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemeID KdsThemeID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemePeriodID KdsThemePeriodID { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbLanguage : DbRecordBase
+    {
+        public static int GetLangIdForLocaleId(int p0) { return default(int); }
+        public int Id { get; set; }
+        public string TextLocaleName { get; set; }
+    }
+
+    public partial class DbLanguageInformation : DbRecordBase
+    {
+        public string AltTrnFile { get; set; }
+        public string Digits { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.LangID LangID { get; set; }
+        public int LocaleID { get; set; }
+        public string LocaleString { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public bool RightToLeft { get; set; }
+        public object TranslatedTexts { get; set; }
+        public string WsReportsLanguage { get; set; }
+        public long LanguageInformationID { get; set; }
+    }
+
+    public partial class DbLanguageProperty : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.LangID LangID { get; set; }
+        public int LangIndex { get; set; }
+    }
+
+    public partial class DbLanguageText : DbRecordBase
+    {
+        public string Description { get; set; }
+        public string TextFile { get; set; }
+        public object TextType { get; set; }
+    }
+
+    public partial class DbLanguages : Dictionary<int, DbLanguageInformation>
+    {
+    }
+
+    public partial class DbLocaleInformation : DbRecordBase
+    {
+        public string DecimalSeparator { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.LocaleInfoID LocaleInfoID { get; set; }
+        public string ThousandsSeparator { get; set; }
+    }
+
+    public partial class DbLoyaltySettings : DbRecordBase
+    {
+        public object AlwaysPrintLoyaltyResults { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.LoyaltyConfigID LoyaltyConfigID { get; set; }
+        public object NeverDisplayLoyaltyResults { get; set; }
+        public object RemoveGuestNameLookupButton { get; set; }
+        public object RemoveLoyaltyResultsPrintButton { get; set; }
+        public object RemovePhoneNumberLookupButton { get; set; }
+        public object ShowVoidOnGuestCheck { get; set; }
+        public object SupportOfflineTransactions { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbMacro : DbRecordBase
+    {
+        public List<object> Steps { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbMainMenuLevel : DbRecordBase
+    {
+        public bool Default { get; set; }
+        public int MenuLvlIndex { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MainMenuLvlID MainMenuLvlID { get; set; }
+    }
+
+    public partial class DbMajorGroup : DbRecordBase
+    {
+        public long MajGrpID { get; set; }
+        public string Name { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbMenuClass : DbRecordBase
+    {
+    }
+
+    public partial class DbMenuInstance : DbRecordBase
+    {
+    }
+
+    public partial class DbMenuItem : DbRecordBase
+    {
+    }
+
+    public partial class DbMenuItemClass : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits AllowedCondiments { get; set; }
+        public bool AnyRequiredCondiments() { return default(bool); }
+        public bool Cndmnt { get; set; }
+        public bool CndmntQty { get; set; }
+        public bool CondimentEntryAssumesParentCount { get; set; }
+        public object CountEntryType { get; set; }
+        public bool DisableNavigation { get; set; }
+        public bool DisableTransDtl { get; set; }
+        public long DscntItmzrIndex { get; set; }
+        public bool EnhancedPrefixSupport { get; set; }
+        public int Halo { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public bool IsAnonymousItem { get; set; }
+        public bool ItemMustBeComplete { get; set; }
+        public bool MapPriceToSublvl { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MemberOfCondiments { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemClassID MenuItemClassID { get; set; }
+        public string Name { get; set; }
+        public bool Name2OnTs { get; set; }
+        public bool Name3OnTs { get; set; }
+        public bool Negative { get; set; }
+        public int NextPage { get; set; }
+        public object NextPanel { get; set; }
+        public int ObjectNumber { get; set; }
+        public bool Open { get; set; }
+        public bool ParticipatesInMasterSwitching { get; set; }
+        public int PopupCondEditPageObjNum { get; set; }
+        public int PopupCondOrderPageObjNum { get; set; }
+        public object PricingCalculation { get; set; }
+        public bool PromptIfIncomplete { get; set; }
+        public bool RemoveOnSubsequentPress { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits RequiredCondiments { get; set; }
+        public int ServiceChargeGroupObjNum { get; set; }
+        public long SlsItmzrIndex { get; set; }
+        public long SvcChgItmzrIndex { get; set; }
+        public bool WeighedItem { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.PrefixCategory PrefixType { get; set; }
+        public long TaxClassObjNum { get; set; }
+    }
+
+    public partial class DbMenuItemDefinition : DbRecordBase
+    {
+        public bool CheckAvailability { get; set; }
+        public bool ContainsMenuLevel(object p0, int p1) { return default(bool); }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry LongDescriptor { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; }
+        public int MenuItemClassObjNum { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemDefID MenuItemDefID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemMasterID MenuItemMasterID { get; set; }
+        public List<object> MenuLevelEntries { get; set; }
+        public int MiMasterObjNum { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name1 { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name2 { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name3 { get; set; }
+        public object NameOptions { get; set; }
+        public int NluGroupIndex { get; set; }
+        public long NluNumber { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; }
+        public bool OutOfMenuItem { get; set; }
+        public int PrepTime { get; set; }
+        public int PrintClassObjNum { get; set; }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public int SequenceNum { get; set; }
+        public int SluIndex { get; set; }
+        public object SluSort { get; set; }
+        public int SpecialCount { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; }
+        public decimal Surcharge { get; set; }
+        public decimal Tare { get; set; }
+        public object DefaultCondiments { get; set; }
+        public int GuestCount { get; set; }
+        public int MenuItemMasterObjNum { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+    }
+
+    public partial class DbMenuItemDetail : CheckDetailItem
+    {
+        public DbMenuItemDetail() { }
+        public DbMenuItemDetail(global::Elmetor.PosCore.DataStore.DbRecords.MenuItemInstanceData p0, object p1) { }
+        public int AbsoluteSalesCount { get; set; }
+        public bool AffectsServiceCharge(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0) { return default(bool); }
+        public bool AllowIncompleteBasedOnRole { get; set; }
+        public bool AllowItmDsc { get; set; }
+        public bool AnyManualDiscounts() { return default(bool); }
+        public void ApplyAutoFireTimeSpan() { }
+        public bool AtDefaultSettings { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID AuthEmployeeID { get; set; }
+        public bool AutoComboOnTheFly { get; set; }
+        public DateTime AutoFireTime { get; set; }
+        public bool Autofill { get; set; }
+        public bool Autogenerated { get; set; }
+        public bool BarcodeEntry { get; set; }
+        public bool BvgAftPrompt { get; set; }
+        public bool CanBeSplit() { return default(bool); }
+        public bool CanBeUsedInAutoComboMeal { get; set; }
+        public bool CanBeUsedInComboMeal { get; set; }
+        public bool CheckMiAvail { get; set; }
+        public bool CheckMiAvailability { get; set; }
+        public bool Cndmnt { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ComboGroupDetailID ComboGroupDetailID { get; set; }
+        public bool ComboItemsMayConsolidate(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(bool); }
+        public int ComboMealAltGroupNumber { get; set; }
+        public int ComboMealGroupNumber { get; set; }
+        public short ComboMealNumber { get; set; }
+        public object ComboMealPriceRollup { get; set; }
+        public object ComboMealPricedSidesOnlyOnGuestCheck { get; set; }
+        public int ComboMealSideId { get; set; }
+        public short ComboMealSideNumber { get; set; }
+        public decimal ComboMealSidePrepCost { get; set; }
+        public short ComboMealSize { get; set; }
+        public bool ComboSideDiscountable { get; set; }
+        public bool ComboSideResizable { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail> ComboSides { get; set; }
+        public bool Cond1 { get; set; }
+        public bool CondimentEntryAssumesParentCount { get; set; }
+        public int CondimentGroup { get; set; }
+        public bool CondimentVoidable { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail> Condiments { get; set; }
+        public bool CondimentsFree { get; set; }
+        public object CopiedFromLink { get; set; }
+        public object CopiedToLink { get; set; }
+        public void CopyFrom(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CopyItemParameters p1) { }
+        public bool CountManuallyEntered { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.CustomLevelStateList CustomLevels { get; set; }
+        public long DbKeyMenuItemDefID { get; set; }
+        public int DecimalSalesCount { get; set; }
+        public decimal DefaultCount { get; set; }
+        public int Denominator { get; set; }
+        public int DetailLink { get; set; }
+        public object DisplayWhenInDefaultState { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntItmzrID DscntItmzrID { get; set; }
+        public short DscntItmzrIndex { get; set; }
+        public bool EnhancedPrefixSupport { get; set; }
+        public string ExpandedName { get; set; }
+        public object ExpandedName1 { get; set; }
+        public int FamGrpObjNum { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbServiceChargeDetail> Fees { get; set; }
+        public bool FixedPriceMeal { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail GetComboMealParent() { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail); }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail GetComboSide() { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail); }
+        public object GetCondimentOwner() { return default(object); }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail> GetCondimentsList() { return default(List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail>); }
+        public string GetExpandedName(int p0, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor p1, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration p2, global::Elmetor.PosCore.DataStore.DataStoreClient p3, bool p4, bool p5) { return default(string); }
+        public List<object> GetFlattenedComboMealMenuItemsIncludingParent() { return default(List<object>); }
+        public IEnumerable<global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem> GetFlattenedCondiments() { return default(IEnumerable<global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem>); }
+        public List<object> GetFlattenedList() { return default(List<object>); }
+        public List<object> GetFlattenedListOfComboSidesAndCondiments() { return default(List<object>); }
+        public List<object> GetFlattenedListOfComboSidesCondimentsAndFees() { return default(List<object>); }
+        public List<object> GetFlattenedListWithNoCondiments() { return default(List<object>); }
+        public object GetTopLevelParent() { return default(object); }
+        public bool HasAnyDiscount { get; set; }
+        public bool HasCondiments { get; set; }
+        public bool HasManualDiscount { get; set; }
+        public object HoldAndFireStatus { get; set; }
+        public decimal InclusiveTax { get; set; }
+        public decimal InclusiveTaxRate { get; set; }
+        public bool IsACondiment { get; set; }
+        public bool IsAllowedCondiment { get; set; }
+        public bool IsAnonymousItem { get; set; }
+        public bool IsComboMealAllowedCondiment { get; set; }
+        public bool IsComboMealMain { get; set; }
+        public bool IsComboMealMainOrSide { get; set; }
+        public bool IsComboMealParent { get; set; }
+        public bool IsComboMealSide { get; set; }
+        public bool IsDefault { get; set; }
+        public bool IsDefaultReplacement { get; set; }
+        public bool IsMatch(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, object p1, object p2) { return default(bool); }
+        public bool IsNegativePriced { get; set; }
+        public bool IsOrderingModuleItem { get; set; }
+        public bool IsParentItem { get; set; }
+        public bool IsPartOfComboMeal { get; set; }
+        public bool IsRemovableOnTheFlyComboMeal { get; set; }
+        public bool IsSelectable { get; set; }
+        public bool IsSharable { get; set; }
+        public bool IsSizedComboMeal { get; set; }
+        public bool IsTimedFireItem { get; set; }
+        public int ItemObjectNumber { get; set; }
+        public decimal ItemWeight { get; set; }
+        public object KDSDetailLink { get; set; }
+        public int KdsCourseNum { get; set; }
+        public void KeepHeldItemHistory() { }
+        public bool KeepMainLevelWithRepeatRounds { get; set; }
+        public bool KeepSubLevelWithRepeatRounds { get; set; }
+        public object LastRnd { get; set; }
+        public bool LiVoidNotAllowed { get; set; }
+        public bool LineNumVoid { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry LongDescriptor { get; set; }
+        public short MainMenuLvlIndex { get; set; }
+        public int MajGrpObjNum { get; set; }
+        public bool ManEntered { get; set; }
+        public bool ManualCondimentEntry { get; set; }
+        public bool MapPriceToSublvl { get; set; }
+        public int MaxRefillCount { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemDefID MenuItemDefID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemPriceID MenuItemPriceID { get; set; }
+        public int MiDefMasterId { get; set; }
+        public int MiDefSeq { get; set; }
+        public bool MiHold { get; set; }
+        public int MiObjNum { get; set; }
+        public bool MiOverideParentKdsCourse { get; set; }
+        public bool ModifiedByTheNoPrefix { get; set; }
+        public bool ModifiedByThePlainPrefix { get; set; }
+        public bool ModifiedByTheSubPrefix { get; set; }
+        public bool NaLdsItem { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name2 { get; set; }
+        public bool Name2OnOCB { get; set; }
+        public object Name2OnTs { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name3 { get; set; }
+        public bool Name3OnOCB { get; set; }
+        public object Name3OnTs { get; set; }
+        public decimal NetWeight { get; set; }
+        public short NluIndex { get; set; }
+        public long NluNumber { get; set; }
+        public bool NonTaxable { get; set; }
+        public int Numerator { get; set; }
+        public bool OnHold { get; set; }
+        public bool Open { get; set; }
+        public object OptionBits { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrdTypeID OrderTypeID { get; set; }
+        public decimal OriginalInclusiveTax { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates OriginalTaxRates { get; set; }
+        public decimal OriginalVat { get; set; }
+        public decimal OriginalVatExt { get; set; }
+        public bool OutOfMenuItem { get; set; }
+        public bool OverideParentKdsCourse { get; set; }
+        public object Parent { get; set; }
+        public int ParentDetailLink { get; set; }
+        public bool Placeholder { get; set; }
+        public bool PrefixCondiment { get; set; }
+        public int PrefixLevelOverride { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPrefixType PrefixType { get; set; }
+        public decimal PrepCost { get; set; }
+        public int PrepTime { get; set; }
+        public bool PrevRnd { get; set; }
+        public bool PreventHold { get; set; }
+        public bool PreventMenuItemsFromBeingHeld { get; set; }
+        public bool PriceOverride { get; set; }
+        public int PriceSeqNum { get; set; }
+        public short PrintGroup { get; set; }
+        public string PrintOptionBits { get; set; }
+        public int PrivilegeLevel { get; set; }
+        public bool PromptToLookUpDefinitionWithRepeat { get; set; }
+        public long ReasonID { get; set; }
+        public int RecipeNameID { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail> ReferenceEntries { get; set; }
+        public bool RefillAllowed { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry RefillDescriptor { get; set; }
+        public int RefillDetailId { get; set; }
+        public decimal RelativeCount { get; set; }
+        public bool RentalDeposit { get; set; }
+        public bool Repeatable { get; set; }
+        public bool RequiredCondiment { get; set; }
+        public void ResetComboMealInfo(bool p0) { }
+        public bool Return { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+        public string SafeExpandedName { get; set; }
+        public int SalesCount { get; set; }
+        public int SalesCountTrueCount { get; set; }
+        public int Seat { get; set; }
+        public bool SendInChkdtlTmsMsg { get; set; }
+        public int ServiceChargeGrpNum { get; set; }
+        public void Set(object p0) { }
+        public void SetComboMealInformationFromParent(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
+        public void SetCount(int p0) { }
+        public void SetExpandedName(int p0, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor p1, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration p2, global::Elmetor.PosCore.DataStore.DataStoreClient p3, object p4, object p5) { }
+        public void SetHoldAndFireStatus(object p0) { }
+        public void SetItemHoldStatus(bool p0) { }
+        public void SetItemTemporaryHold(bool p0) { }
+        public void SetItemizerIndexesAndOriginalTaxRates(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
+        public void SetMasterIDsAndObjNums(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { }
+        public void SetOrderType(global::Elmetor.PosCore.DataStore.DbRecords.RvcOrderType p0) { }
+        public bool Shared { get; set; }
+        public bool SkipDisplayConsolidationThisRound { get; set; }
+        public bool SkuEntry { get; set; }
+        public short SlsItmzrIndex { get; set; }
+        public int SortIndex { get; set; }
+        public int SpecialCount { get; set; }
+        public object StoredValueCardType { get; set; }
+        public short SubMenuLvlIndex { get; set; }
+        public bool Substituted { get; set; }
+        public decimal Surcharge { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.SvcChgItmzrID SvcChgItmzrID { get; set; }
+        public short SvcChgItmzrIndex { get; set; }
+        public decimal TareWeight { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates TaxEnabled { get; set; }
+        public bool TaxExempt { get; set; }
+        public TimeSpan TimedFireTimeSpan { get; set; }
+        public decimal Total { get; set; }
+        public bool TreatAsPreviousRound { get; set; }
+        public bool TypeIsVoidable() { return default(bool); }
+        public void UpdateFromMiData(global::Elmetor.PosCore.DataStore.DbRecords.MenuItemInstanceData p0, object p1) { }
+        public void UpdateKDSLink(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
+        public bool Void { get; set; }
+        public int VoidLink { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.VoidReasonID VoidReasonID { get; set; }
+        public int VoidReasonIndex { get; set; }
+        public bool WeighedItem { get; set; }
+        public decimal WeighedItemsUnitPrice { get; set; }
+        public string barcode { get; set; }
+        public object disablePriceForWasteCheck { get; set; }
+        public bool isWasteItem { get; set; }
+        public bool AutoDiscount { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DtlType DetailType { get; set; }
+        public bool ModifiedByTheDescriptorPrefix { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.PrefixCategory PrefixedBy { get; set; }
+    }
+
+    public partial class DbMenuItemGroup : DbRecordBase
+    {
+        public bool Contains(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(bool); }
+        public List<object> Detail { get; set; }
+        public int GroupType { get; set; }
+        public int ObjectNumber { get; set; }
+        public int TaxClassObjNum { get; set; }
+        public int Threshold { get; set; }
+    }
+
+    public partial class DbMenuItemGroupDetail : DbRecordBase
+    {
+        public bool Contains(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(bool); }
+        public bool Exclude { get; set; }
+    }
+
+    public partial class DbMenuItemMaster : DbRecordBase
+    {
+        public int FamGrpObjNum { get; set; }
+        public void GetObjectNumber() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public int MajGrpObjNum { get; set; }
+        public int MasterGrpObjNum { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemMasterID MenuItemMasterID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public bool DisableDisplayOrEditInPmc { get; set; }
+        public int MasterGroupObjNum { get; set; }
+    }
+
+    public partial class DbMenuItemMasterGroup : DbRecordBase
+    {
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbMenuItemMenuLevelEntry : DbRecordBase
+    {
+        public string MenuLevelObjNum { get; set; }
+        public int MenuLvlEntryIndex { get; set; }
+    }
+
+    public partial class DbMenuItemPrice : DbRecordBase
+    {
+        public DbMenuItemPrice() { }
+        public bool BakeryTaxHasPrecedence { get; set; }
+        public bool ExcludeFromBakeryCount { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemPriceID MenuItemPriceID { get; set; }
+        public int MenuLvlIndex { get; set; }
+        public int ParentTaxClassOvrdObjNmbr { get; set; }
+        public decimal PrepCost { get; set; }
+        public decimal Price { get; set; }
+        public int SequenceNum { get; set; }
+        public int ServiceChargeGroupObjNum { get; set; }
+        public int TaxClassObjNum { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemDefID MenuItemDefID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+    }
+
+    public partial class DbMenuLevel : DbRecordBase
+    {
+        public bool BoundToParent { get; set; }
+        public int DefaultMasterGroupObjNum { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuLevelEntry> MenuLevelEntries { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuLevelID MenuLevelID { get; set; }
+        public object MenuLevelType { get; set; }
+        public string Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public bool RePressRevertsToDefault { get; set; }
+    }
+
+    public partial class DbMenuLevelEntry : DbRecordBase
+    {
+        public bool Anonymous { get; set; }
+        public bool Default { get; set; }
+        public int MenuLvlIndex { get; set; }
+        public string Name { get; set; }
+        public int Index { get; set; }
+        public bool IsDefault { get; set; }
+    }
+
+    public partial class DbMultiMedia : DbRecordBase
+    {
+        public List<object> Data { get; set; }
+        public global::EMC.Data.Constants.MultimediaType MediaType { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbMultiMediaData : DbRecordBase
+    {
+        public byte[] MediaData { get; set; }
+    }
+
+    public partial class DbNumberLookup : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry GetName() { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry); }
+        public int NluIndex { get; set; }
+    }
+
+    public partial class DbOperator : DbRecordBase
+    {
+        public DbOperator() { }
+        public global::Elmetor.PosCore.DataStore.CMAccountingMethod CMAccountingMethodID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CashierID CashierID { get; set; }
+        public int CheckCount { get; set; }
+        public int CoverCount { get; set; }
+        public int EmployeeColor { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID EmployeeID { get; set; }
+        public DateTime LastPartyAssignment { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OperatorID OperatorID { get; set; }
+        public object OptionBits { get; set; }
+        public bool OverrideEmpClassOptions { get; set; }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public int ServerEfficiency { get; set; }
+        public DateTime ServerNextAvailableTime { get; set; }
+        public bool TableEntryReqd { get; set; }
+        public bool AllowAssignedReceptacleAccess { get; set; }
+        public bool AutoSignout { get; set; }
+        public bool CoversEntryReqd { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventDefDtlID GroupEventDefDtlID { get; set; }
+        public bool PopUp { get; set; }
+        public int ServerBankingTemplateObjNum { get; set; }
+        public bool ViewBlindTotals { get; set; }
+        public int CashDrawer { get; set; }
+        public bool ChkPickupReqd { get; set; }
+        public bool EmplNumOtherChk { get; set; }
+        public bool OnDemand { get; set; }
+        public bool ReqGuestChkId { get; set; }
+        public bool RoundbyRound { get; set; }
+        public bool SeatReqd { get; set; }
+        public bool SpecialOnDemand { get; set; }
+        public bool StartCheckForAnotherEmployee { get; set; }
+        public bool TempOnDemand { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+    }
+
+    public partial class DbOrderDevice : DbRecordBase
+    {
+        public enum DomType
+        {
+            N_LEVEL,
+            None,
+            OrderDevice,
+            PrintAndCreateOnNextPrinterOrder,
+            PrintAndCreateOnTenderPrinterOrder,
+            PrintAndCreateOnTheFlyPrinterOrder,
+        }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Header { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public int OrdDvcIndex { get; set; }
+        public int OrdDvcType { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrderDeviceID OrderDeviceID { get; set; }
+        public object PmcOptionBits { get; set; }
+        public int PmcRedirectOrderDeviceID { get; set; }
+        public int PrimaryID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrderDeviceID RedirectOrderDeviceID { get; set; }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public int SecondaryBackupID { get; set; }
+        public bool TempRedirectActive { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbOrderDevices : Dictionary<int, DbOrderDevice>
+    {
+    }
+
+    public partial class DbOrderMethod : DbRecordBase
+    {
+        public bool Curbside { get; set; }
+        public bool Delivery { get; set; }
+        public bool Takeout { get; set; }
+        public int DefaultDeliveryQuoteTime { get; set; }
+        public bool RequireDeliveryFailureReason { get; set; }
+        public double UnpickedOrderAlertTime { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbOrderType : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrdTypeID OrdTypeID { get; set; }
+        public int OrdTypeIndex { get; set; }
+    }
+
+    public static partial class DbOrderTypeParameter
+    {
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+    }
+
+    public partial class DbPage : DbRecordBase
+    {
+        public string Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.PageID PageID { get; set; }
+    }
+
+    public partial class DbPageAssignment : DbRecordBase
+    {
+        public int DefaultHubPageObjNum { get; set; }
+        public int DefaultInTransactionPageObjNum { get; set; }
+        public int DefaultSignInPageObjNum { get; set; }
+        public int DefaultTrainingPageObjNum { get; set; }
+        public int DefaultTrainingTransPageObjNum { get; set; }
+        public int DefaultTransactionPageObjNum { get; set; }
+        public int DefaultWelcomePageObjNum { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+    }
+
+    public partial class DbPageAssignmentCondition : DbRecordBase
+    {
+        public string ConditionField { get; set; }
+        public string ConditionValue { get; set; }
+        public int PageNum { get; set; }
+        public static List<global::Elmetor.PosCore.DataStore.DbRecords.DbPageAssignmentCondition> ReadPageAssignmentCondition(global::Elmetor.PosCore.DataStore.DataStoreClient p0, object p1, int p2) { return default(List<global::Elmetor.PosCore.DataStore.DbRecords.DbPageAssignmentCondition>); }
+    }
+
+    public partial class DbPrintClass : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public long PrintClassID { get; set; }
+    }
+
+    public partial class DbPrinter : DbRecordBase
+    {
+        public string ConfigurationString { get; set; }
+        public string ConnectionString { get; set; }
+        public bool IsBlueToothPrinter { get; set; }
+        public object LocalOptionBits { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.PrinterID PrinterID { get; set; }
+        public bool QuebecSRM { get; set; }
+        public bool QuebecSRMDisabled { get; set; }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbServiceHost ServiceHost { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceID ServiceID { get; set; }
+    }
+
+    public partial class DbProperty : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbLocaleInformation LocaleInfo { get; set; }
+        public int TZIndex { get; set; }
+        public long PropertyID { get; set; }
+        public long HierStrucID { get; set; }
+        public string EnterpriseOptionBits { get; set; }
+    }
+
+    public partial class DbPropertyDescriptor : DbRecordBase
+    {
+        public object DiscountItemizers { get; set; }
+        public object ServiceChargeItemizers { get; set; }
+    }
+
+    public partial class DbPropertyParameter : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyGeneralParameter General { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyOrderTypes OrderTypes { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyReportParameter Report { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyTimeclockParameter Timeclock { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbHierUnit HierUnit { get; set; }
+        public int ObjectNumber { get; set; }
+        public long ParentHierStrucID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyPostingParameter Posting { get; set; }
+    }
+
+    public partial class DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CmItemID { get; set; }
+        public string Name { get; set; }
+    }
+
+    public partial class DbReferenceDetail : CheckDetailItem
+    {
+        public DbReferenceDetail() { }
+        public DbReferenceDetail(string p0, object p1, object p2) { }
+        public string Descriptor { get; set; }
+        public object DetailType { get; set; }
+        public object ParentDetailLink { get; set; }
+        public int SubTypeNum { get; set; }
+        public enum RefSubType
+        {
+            AccessTaxExemptRef,
+            ChargeTipPercent,
+            CheckTaxExemptRef,
+            CustomerTaxExemptNumber,
+            CustomerTaxExemption,
+            Line1,
+            Normal,
+            PriceOverReason,
+            TenderReference,
+        }
+    }
+
+    public partial class DbReportGroup : DbRecordBase
+    {
+        public bool Deposit { get; set; }
+        public int RptGrpType { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbRequiredCondiment : DbRecordBase
+    {
+        public DbRequiredCondiment() { }
+        public int MaximumValue { get; set; }
+        public int MinimumValue { get; set; }
+        public int Number { get; set; }
+        public int SluIndex { get; set; }
+        public int Threshold1 { get; set; }
+        public int Threshold1Level { get; set; }
+        public int Threshold2 { get; set; }
+        public int Threshold2Level { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemClassID MenuItemClassID { get; set; }
+    }
+
+    public partial class DbRevCtrTouchscreen : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+        public int WkstaRvcTscrnIndex { get; set; }
+    }
+
+    public partial class DbRevenueCenter : DbRecordBase
+    {
+        public object ChargeTender { get; set; }
+    }
+
+    public partial class DbRevenueCenterDescriptor : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors MainMenuLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonDeliveryFailure { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderLoan { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderPay { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderPickup { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderService { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors SubMenuLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors TransactionCancelReason { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors VoidReturnWasteReason { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors AdjustBankDepositReference { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors AdjustCashDeposit { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors AdjustCount { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors AdjustStartingAmount { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Discount { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors NoSaleReason { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Other { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors OverShort { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors PayIn { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors PayOut { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Payment { get; set; }
+        public List<object> SalesItemizers { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Subtotal { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Tax { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors Transfer { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+    }
+
+    public partial class DbRevenueCenterParameter : DbRecordBase
+    {
+        public List<object> AutoMenuLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcAutofireParameter Autofire { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcChargeTenderParameter ChargeTender { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCheckNumberParameter CheckNumber { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCmParameter CmParameter { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfirmParameter Confirm { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCreditParameter Credit { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcFormatParameter Format { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGmsParameter GMS { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGeneralParameter General { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public object InterfaceLinks { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcOrderTypes OrderTypes { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcPostingParameter Posting { get; set; }
+        public static void ReloadServingPeriod(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTaxParameter Tax { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTmsParameter Tms { get; set; }
+        public List<object> AddTransferRevenueCenters { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+    }
+
+    public partial class DbRole : DbRecordBase
+    {
+        public string Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public List<object> Privileges { get; set; }
+        public long RoleID { get; set; }
+    }
+
+    public partial class DbRolePrivilege : DbRecordBase
+    {
+        public int PrivilegeNumber { get; set; }
+        public object PrivilegeType { get; set; }
+    }
+
+    public partial class DbRolePrivilegeSet : DbRecordBase
+    {
+        public DbRolePrivilegeSet() { }
+        public bool AllowAsDeliveryEmployee { get; set; }
+        public bool ChangeMenuItemAvailability { get; set; }
+        public bool EditBarcode { get; set; }
+        public bool EditMenuItemDefinition { get; set; }
+        public bool EditMenuItemPrepCost { get; set; }
+        public bool EditMenuItemPrice { get; set; }
+        public bool EditMiDefNamesClass { get; set; }
+        public bool EditOriginalBarcode { get; set; }
+        public bool EditOriginalMenuItemDefinition { get; set; }
+        public bool GetPrivilege(Enum p0) { return default(bool); }
+        public bool IncrementCashierShiftWhenChangingJob { get; set; }
+        public bool IncrementCashierShiftWhenClockingIn { get; set; }
+        public bool IncrementCashierShiftWhenClockingOut { get; set; }
+        public bool IncrementEmployeeShiftWhenChangingJob { get; set; }
+        public bool IncrementEmployeeShiftWhenClockingIn { get; set; }
+        public bool IncrementEmployeeShiftWhenClockingOut { get; set; }
+        public bool PromptBeforeIncrementingCashierShift { get; set; }
+        public bool PromptBeforeIncrementingEmployeeShift { get; set; }
+        public bool RunDiagnostics { get; set; }
+        public bool RunSupportDiagnostics { get; set; }
+        public bool RunSupportUpload { get; set; }
+        public bool SingleSignIn { get; set; }
+        public bool TipTrackClaimTip { get; set; }
+        public bool AllowAssignNonCourier { get; set; }
+        public bool AllowEditOfGuestProfile { get; set; }
+        public bool AllowSearchForGuestProfile { get; set; }
+        public bool AllowSelectionNoDefaultArea { get; set; }
+        public bool AllowUnassignedChecks { get; set; }
+        public bool AuthOverrideMandatoryEventRule { get; set; }
+        public bool AvailableAsTeamSrvTeamMbr { get; set; }
+        public bool BeginChk { get; set; }
+        public bool EmplSignIn { get; set; }
+        public bool EndStadiumEvent { get; set; }
+        public bool ManageSelfAvailability { get; set; }
+        public bool PickupAutofireChkOtherOper { get; set; }
+        public bool PkupOtherEmplChk { get; set; }
+        public bool SelectStadiumEvent { get; set; }
+        public bool StartStadiumEvent { get; set; }
+        public bool UwsPowerCycle { get; set; }
+        public bool AllowAssignDeliveryEmployee { get; set; }
+        public bool AllowIncompleteItem { get; set; }
+        public bool AssignCashDrawer { get; set; }
+        public long AuthDirectVoid { get; set; }
+        public bool AuthEditDateTimeAutofireChk { get; set; }
+        public bool AuthMenuItemRefills { get; set; }
+        public bool AuthTmedInsuffBev { get; set; }
+        public bool AuthorizeForWasteCheck { get; set; }
+        public bool BackupRestoreKdsController { get; set; }
+        public bool BeginAutofireChk { get; set; }
+        public bool ChangeDefaultRevenueCenter { get; set; }
+        public bool ChangeEmplTrainingStatus { get; set; }
+        public bool DoNotAllowSODWithOpenChecks { get; set; }
+        public bool IncrementCashierShift { get; set; }
+        public bool IncrementCashierShiftWhenChangingRevenueCenter { get; set; }
+        public bool IncrementCurrentCashierShift { get; set; }
+        public bool IncrementCurrentEmplShift { get; set; }
+        public bool IncrementEmployeeShift { get; set; }
+        public bool IncrementEmployeeShiftWhenChangingRevenueCenter { get; set; }
+        public bool MultipleGroups { get; set; }
+        public bool PmcReplayCheck { get; set; }
+        public bool RunPmc { get; set; }
+        public bool SetActiveKitchenTheme { get; set; }
+        public object TenderOverHalo { get; set; }
+        public bool TenderPartyChk { get; set; }
+        public bool ViewMenuItems { get; set; }
+        public bool XferChkSameRvc { get; set; }
+        public long RoleID { get; set; }
+    }
+
+    public partial class DbRoutingGroup : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RoutingGroupID RoutingGroupID { get; set; }
+    }
+
+    public partial class DbRvcConfiguration : DbRecordBase
+    {
+        public int ObjectNumber { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+        public object RvcGroupMask { get; set; }
+        public long RvcConfigurationID { get; set; }
+        public long HierStrucID { get; set; }
+    }
+
+    public partial class DbRvcFormatParameter : DbRecordBase
+    {
+        public int CheckSort { get; set; }
+        public int HelpSort { get; set; }
+        public int ReceiptSort { get; set; }
+        public int ScreenSort { get; set; }
+        public bool DetailViewByCourse { get; set; }
+        public bool DetailViewBySeat { get; set; }
+        public bool DisablePriceDataForWasteCheck { get; set; }
+        public bool EnableCapsLockOnStart { get; set; }
+        public int InformationLines { get; set; }
+        public bool PrintSecondaryLanguage { get; set; }
+        public bool SortCurrentRound { get; set; }
+        public bool UseTeamInfo { get; set; }
+    }
+
+    public partial class DbSalesItemizer : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+    }
+
+    public partial class DbScreenLookup : DbRecordBase
+    {
+        public enum DbScreenLookupType
+        {
+            eMenuItem,
+        }
+        public int DeviceType { get; set; }
+        public static object LOOKUP_CONDIMENT { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int SluIndex { get; set; }
+        public int LookupType { get; set; }
+    }
+
+    public partial class DbService : DbRecordBase
+    {
+        public DbService() { }
+        /// <summary>Where the service is reached: this record's port and name as the address path.</summary>
+        public global::EGatewayDB.Services.ServiceDefinition GetServiceDefinition()
+        {
+            return new global::EGatewayDB.Services.ServiceDefinition { Port = Port, URL = Name == null ? string.Empty : Name.Text };
+        }
+
+        /// <summary>The kind of service, as its protocol names it.</summary>
+        public string GetTypeDescriptor()
+        {
+            return Convert.ToString(Protocol);
+        }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int Port { get; set; }
+        public object Protocol { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceHostID ServiceHostID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceID ServiceID { get; set; }
+        public string ServiceType { get; set; }
+        public string Url { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbServiceChareGroup : DbRecordBase
+    {
+        public List<object> Detail { get; set; }
+        public int ObjectNumber { get; set; }
+    }
+
+    public partial class DbServiceCharge : DbRecordBase
+    {
+        public bool AffectsCashManagement { get; set; }
+        public decimal Amount { get; set; }
+        public bool Amt { get; set; }
+        public bool ChgTip { get; set; }
+        public object Halo { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public object Nlu { get; set; }
+        public int ObjectNum { get; set; }
+        public int ObjectNumber { get; set; }
+        public object Percentage { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; }
+        public int SluIndex { get; set; }
+        public int NluNumber { get; set; }
+    }
+
+    public partial class DbServiceChargeDetail : CheckDetailItem
+    {
+        public DbServiceChargeDetail() { }
+        public DbServiceChargeDetail(global::Elmetor.PosCore.DataStore.DbRecords.ServiceChargeInfo p0) { }
+        public bool AllowProrate { get; set; }
+        public bool Amt { get; set; }
+        public bool CrdtCardPosting { get; set; }
+        public int Denominator { get; set; }
+        public bool FilteringActive { get; set; }
+        public bool FulfillmentMethodFee { get; set; }
+        public bool GiftCert { get; set; }
+        public decimal InclusiveTax { get; set; }
+        public bool IsMatch(object p0, object p1) { return default(bool); }
+        public bool IsSvcChgFee { get; set; }
+        public bool ItemShareable { get; set; }
+        public object LastRnd { get; set; }
+        public bool LineNumVoid { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int Numerator { get; set; }
+        public int ObjectNumber { get; set; }
+        public bool Open { get; set; }
+        public object OptionBits { get; set; }
+        public decimal OriginalInclusiveTax { get; set; }
+        public decimal OriginalTotal { get; set; }
+        public decimal OriginalVat { get; set; }
+        public decimal OriginalVatExt { get; set; }
+        public decimal Percentage { get; set; }
+        public bool Preset { get; set; }
+        public bool PrevRnd { get; set; }
+        public string PrintOptionBits { get; set; }
+        public int PrivilegeLevel { get; set; }
+        public bool RentalDeposit { get; set; }
+        public int SalesCount { get; set; }
+        public int Seat { get; set; }
+        public bool Shared { get; set; }
+        public bool StoredValue { get; set; }
+        public object StoredValueCardType { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.SvcChgDtlID SvcChgDtlID { get; set; }
+        public int SvcChgID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.ServiceChargeItemizerBits SvcItemizers { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates Taxes { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.TillDetailID TillDetailID { get; set; }
+        public decimal Total { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.VoidReasonID VoidReasonID { get; set; }
+    }
+
+    public partial class DbServiceChargeGroupDetail : DbRecordBase
+    {
+        public int ServiceChargeObjNum { get; set; }
+    }
+
+    public partial class DbServiceChargeItemizer : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+    }
+
+    public partial class DbServiceHost : DbRecordBase
+    {
+        public object DefaultGateway { get; set; }
+        public string HostName { get; set; }
+        public object IsConnectionless { get; set; }
+        public object NetMask { get; set; }
+        public object OptionBits { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceHostID ServiceHostID { get; set; }
+        public object ServiceType { get; set; }
+        public object SimphonyPlatform { get; set; }
+    }
+
+    public partial class DbServingPeriod : DbRecordBase
+    {
+        public DbServingPeriod() { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPeriod Period { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServingPeriodID ServingPeriodID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits TaxRatesMask { get; set; }
+    }
+
+    public partial class DbStoredValueSettings : DbRecordBase
+    {
+        public object AlwaysPrintStoredValueResults { get; set; }
+        public object NeverDisplayStoredValueResults { get; set; }
+        public object RemoveGuestNameLookupButton { get; set; }
+        public object RemovePhoneNumberLookupButton { get; set; }
+        public object RemoveStoredValueResultsPrintButton { get; set; }
+        public object ShowVoidOnGuestCheck { get; set; }
+        public object SupportOfflineTransactions { get; set; }
+        public long StoredValueSettingsID { get; set; }
+    }
+
+    public partial class DbStringEntry : DbRecordBase
+    {
+    }
+
+    public partial class DbSubMenuLevel : DbRecordBase
+    {
+        public bool Default { get; set; }
+        public int MenuLvlIndex { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.SubMenuLvlID SubMenuLvlID { get; set; }
+    }
+
+    public partial class DbSubstitutionGroup : DbRecordBase
+    {
+        public object AlternateComboGroup { get; set; }
+    }
+
+    public static partial class DbTEAM_DEF
+    {
+        public static void ReloadFile(object p0) { }
+    }
+
+    public static partial class DbTEAM_MEMBER_DEF
+    {
+        public static void ReloadFile(object p0) { }
+    }
+
+    public partial class DbTMSAcceptanceLimit : DbRecordBase
+    {
+    }
+
+    public partial class DbTMSOccupancyLimit : DbRecordBase
+    {
+    }
+
+    public partial class DbTMSSeatingLimit : DbRecordBase
+    {
+    }
+
+    public partial class DbTMSSection : DbRecordBase
+    {
+        public string Name { get; set; }
+        public int ObjectNumber { get; set; }
+        public int SectionColor { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.SectionID SectionID { get; set; }
+    }
+
+    public partial class DbTMSTargetTurnTime : DbRecordBase
+    {
+        public int CoverCnt { get; set; }
+        public int Minutes { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbReservationPeriod ReservationPeriod { get; set; }
+        public int TimeBegin { get; set; }
+        public int TimeEnd { get; set; }
+    }
+}

@@ -1,0 +1,241 @@
+// Stand-in for the data store records: the members of the configuration and check records that the parameter groups and detail lines read.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Elmetor.PosCore.DataStore.DbRecords
+{
+    public partial class DbDiscount
+    {
+        public bool Allocate { get; set; }
+        public bool AllowComboSideDiscount { get; set; }
+        public decimal Amount { get; set; }
+        public bool Amt { get; set; }
+        /// <summary>The most this discount may take (0: no limit).</summary>
+        public decimal LimitAmount { get; set; }
+
+        /// <summary>Caps the amount (either sign) at the limit when the discount is limited; true when it was capped.</summary>
+        public bool ApplyLimit(ref decimal amount)
+        {
+            if (!Limit || LimitAmount <= 0 || Math.Abs(amount) <= LimitAmount)
+            {
+                return false;
+            }
+            amount = Math.Sign(amount) * LimitAmount;
+            return true;
+        }
+
+        /// <summary>The exclusivity group of the discount (0: combines with any).</summary>
+        public int ExclusivityGroup { get; set; }
+
+        /// <summary>Whether this discount and the other may not both be on one transaction.</summary>
+        public bool AreTransactionExclusive(DbDiscount other)
+        {
+            return other != null && ExclusivityGroup != 0 && ExclusivityGroup == other.ExclusivityGroup;
+        }
+        public bool AssumeEntireAmt { get; set; }
+        public DiscountAwardAllocation AwardAllocation { get; set; }
+        public DiscountAutoAward AwardType { get; set; }
+        public DiscountItemizers DiscItemizers { get; set; }
+        public bool Enabled { get; set; }
+        public bool ItmDsc { get; set; }
+        public bool Limit { get; set; }
+        public int MainMenuLvlIndex { get; set; }
+        public int MaxCountPerCheck { get; set; }
+        public bool NotWFilter { get; set; }
+        public bool Open { get; set; }
+        public decimal Percentage { get; set; }
+        public TransactionPrivileges PrivilegeGrp { get; set; }
+        public bool RefDhcChksum { get; set; }
+        public bool RefReqd { get; set; }
+        public int SubMenuLvlIndex { get; set; }
+        public bool TenderReqd { get; set; }
+        public int TrggrCndmntMenuItmGrpObjNum { get; set; }
+        public int TriggerMenuItemGroupObjNum { get; set; }
+    }
+
+    public partial class DbMenuItemClass
+    {
+        public bool AllowNonPriced { get; set; }
+        public bool BeverageItem { get; set; }
+        public bool CanBeUsedInComboMeal { get; set; }
+        public CondimentOrderingType CondimentOrderingType { get; set; }
+        public CountDisplayType CountDisplayType { get; set; }
+        public long DefaultMasterGroupObjNum { get; set; }
+        public bool IsACondimentPrefix { get; set; }
+        public bool LdsItem { get; set; }
+        public int MainMenuLvlIndex { get; set; }
+        public bool Placeholder { get; set; }
+        public bool PostToCovers { get; set; }
+        public int PrivilegeGroup { get; set; }
+        public bool PromptForSeat { get; set; }
+        public bool RefReqd { get; set; }
+        public bool RentalDeposit { get; set; }
+        public int SubMenuLvlIndex { get; set; }
+        public bool TransDfltMain { get; set; }
+        public bool TransDfltSub { get; set; }
+    }
+
+    public partial class DbServiceCharge
+    {
+        public bool AllowProrate { get; set; }
+        public int MainMenuLvlIndex { get; set; }
+        public bool Open { get; set; }
+        public bool PostToCovers { get; set; }
+        public bool RentalDeposit { get; set; }
+        public int SubMenuLvlIndex { get; set; }
+        public long SvcChgID { get; set; }
+        public ServiceChargeItemizerBits SvcItemizers { get; set; } = new ServiceChargeItemizerBits();
+        public long TaxClassObjNum { get; set; }
+        public int TipsPaidTendMedNumber { get; set; }
+    }
+
+    public partial class DbContentData
+    {
+        public int ContentTypeID { get; set; }
+        public string WriteToDiskFileName { get; set; }
+    }
+
+    public partial class CheckDetailItem
+    {
+        public string ExpandedName1 { get; set; }
+        public int RefillDetailId { get; set; }
+        public bool RefilledThisRound { get; set; }
+    }
+
+    public partial class DbMenuItemDetail
+    {
+        public bool HasFired { get; set; }
+        public bool WantsToBeFired { get; set; }
+        public bool WasHeldItem { get; set; }
+        public bool WasTimedFireItem { get; set; }
+    }
+
+    public partial class DbRvcFormatParameter
+    {
+        public decimal CustInfoThreshold { get; set; }
+        public decimal InvoiceThreshold { get; set; }
+    }
+
+    public partial class DbOrderMethod
+    {
+        public short FutureOrderMaxDays { get; set; }
+        public int ServiceChargeObjNum { get; set; }
+    }
+
+    public partial class RvcOrderType
+    {
+        public bool ExemptInclusiveTax { get; set; }
+        public DbStringEntry Name { get; set; }
+    }
+
+    public partial class UIData
+    {
+        public string[] Arguments { get; set; }
+    }
+
+    public partial class TaxRates
+    {
+        /// <summary>Whether the other set has any bit set that this one has not.</summary>
+        public bool LookForAdditionalSetBits(TaxRates other)
+        {
+            if (other == null)
+            {
+                return false;
+            }
+            for (int bit = 1; bit <= other.Count; bit++)
+            {
+                if (other.CheckBit(bit) && !CheckBit(bit))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>Sets every tax rate bit.</summary>
+        public void SetAll()
+        {
+            for (int bit = 1; bit <= Math.Max(Count, NumTaxRates); bit++)
+            {
+                SetBit(bit);
+            }
+        }
+
+        /// <summary>How many tax rates there are.</summary>
+        public const int NumTaxRates = 64;
+
+        /// <summary>The tax rates configured as active (all when not given).</summary>
+        public Bits ActiveRates { get; set; }
+
+        public bool RateIsActive(int rate)
+        {
+            return rate >= 1 && (ActiveRates == null || ActiveRates.CheckBit(rate));
+        }
+
+        public void ToggleBit(int bit)
+        {
+            if (CheckBit(bit))
+            {
+                ResetBit(bit);
+            }
+            else
+            {
+                SetBit(bit);
+            }
+        }
+    }
+
+    public partial class DbServingPeriod
+    {
+        public int MainLevelIndex { get; set; }
+        public int SubLevelIndex { get; set; }
+    }
+
+    public partial class DbTenderMediaDetail
+    {
+        public bool AddToCashPullAccumulator { get; set; }
+        public bool AffectsCashManagement { get; set; }
+        public Bits ConfiguredExemptTaxes { get; set; }
+    }
+
+    public partial class DbServiceChargeDetail
+    {
+        public bool ChgTip { get; set; }
+    }
+
+    public partial class BaseTotals
+    {
+        public decimal AllChargedReceipts { get; set; }
+        public decimal ChargedReceipts { get; set; }
+        public decimal GrossReceipts { get; set; }
+    }
+
+    public partial class GuestCheckDetail
+    {
+        public bool Void { get; set; }
+        public int VoidLink { get; set; }
+    }
+
+
+    /// <summary>The tax rates of the tax parameters, by rate index.</summary>
+    public partial class DbTaxRates
+    {
+        public TaxRateDef[] TaxRate { get; set; } = new TaxRateDef[0];
+    }
+
+    public partial class TaxRateDef
+    {
+        public int Index { get; set; }
+    }
+
+    /// <summary>The service charge itemizers a charge applies to.</summary>
+    public partial class ServiceChargeItemizerBits : Bits
+    {
+        /// <summary>Whether itemizer index (0-based) is one the charge applies to.</summary>
+        public bool ItemizerIndexActive(int index)
+        {
+            return CheckBit(index + 1);
+        }
+    }
+}

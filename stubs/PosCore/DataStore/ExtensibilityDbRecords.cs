@@ -1,0 +1,103 @@
+// Stand-in for the extension-side records (tax class, tender media).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace Elmetor.PosCore.Extensibility.DataStore.DbRecords
+{
+    public partial class DbTaxClass : global::Elmetor.PosCore.DataStore.DbRecords.DbRecordBase
+    {
+        public DbTaxClass() { }
+        public int ObjectNumber { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates Taxes { get; set; }
+    }
+
+    public partial class DbTenderMedia : global::Elmetor.PosCore.DataStore.DbRecords.DbRecordBase
+    {
+        public DbTenderMedia() { }
+        public bool AffectsCashManagement { get; set; }
+        public bool AllowHaloAmountEntry { get; set; }
+        public object AllowPartialAuthorization { get; set; }
+        public bool AllowQuickpay { get; set; }
+        public object AllowUseWCurCnv { get; set; }
+        public bool AmtReqd { get; set; }
+        public bool AssumePaidInFull { get; set; }
+        public string AvsIsFullAddress { get; set; }
+        public bool AvsOnAutoSwipe { get; set; }
+        public bool AvsOnManualEntry { get; set; }
+        public object BaseFloor { get; set; }
+        public bool CallIsl { get; set; }
+        public int ChargedTipNumber { get; set; }
+        public int ChargedTipSvcChgNumber { get; set; }
+        public bool ChgTipReqd { get; set; }
+        public DateTime ChkExpDate { get; set; }
+        public bool ChkPrntOnFinalTenderOnly { get; set; }
+        public bool CvvOnAutoSwipe { get; set; }
+        public bool CvvOnManualEntry { get; set; }
+        public object DoNotNetPmtWChng { get; set; }
+        public decimal EstimatedTip { get; set; }
+        public decimal Halo { get; set; }
+        public bool HaloEnabled { get; set; }
+        public bool IncSingleFilter { get; set; }
+        public object InitialAuth { get; set; }
+        public bool IsTaxExemptCoupon { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; }
+        public int MaskAcctNum { get; set; }
+        public object Mod10Chksum { get; set; }
+        public object MustPayInFull { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public int Nlu { get; set; }
+        public bool NoCaVoucher { get; set; }
+        public long ObjectNumber { get; set; }
+        public object OfflineLimit { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; }
+        public bool PersistAutomaticDiscounts { get; set; }
+        public int Pms19RefNum { get; set; }
+        public bool PmsPostZeroTtl { get; set; }
+        public bool PostTokenInfo { get; set; }
+        public bool PrintBanquetCheck { get; set; }
+        public bool PrintCheckOnDemand { get; set; }
+        public bool PrintCustRcpt { get; set; }
+        public bool PrintMemoChk { get; set; }
+        public object PrivilegeGrp { get; set; }
+        public int PrmptForIssueNum { get; set; }
+        public DateTime PrmptForStartDate { get; set; }
+        public bool PrmtToSendChkPrint { get; set; }
+        public object QuickServiceLimit { get; set; }
+        public object RefReqd { get; set; }
+        public object ReversePmsItmzrs { get; set; }
+        public int RptGrpObjNum { get; set; }
+        public bool SendOrder { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates TaxExempt { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.TendMedID TendMedID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TenderTypes TendMedType { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TenderMediaHoldType TenderMediaHoldType { get; set; }
+        public object TipLessThanPayment { get; set; }
+        public bool AllowReprintCheck { get; set; }
+        public bool AutoSvcExmpt { get; set; }
+        public bool ChangeMustBeRounded { get; set; }
+        public bool EmplMealTip { get; set; }
+        public bool HoldStatPrevItem { get; set; }
+        public long InterfaceIndex { get; set; }
+        public bool NotAllowedWithPlaceholders { get; set; }
+        public bool OpenCashDwr { get; set; }
+        public bool PostChrgdRcpts { get; set; }
+        public bool PrintVatSttl { get; set; }
+        public bool PromptForReason { get; set; }
+        public bool RndToNextHighestDollar { get; set; }
+        public object Round2ndLeastSignificantDigit { get; set; }
+        public object RoundChangeDueDown { get; set; }
+        public object RoundToTens { get; set; }
+        public int SRMPayType { get; set; }
+        public int SluIndex { get; set; }
+        public bool SuspendOrder { get; set; }
+        public bool SwitchOnPmsFailure { get; set; }
+        public bool TenderMustBeRounded { get; set; }
+        public bool TipPaid { get; set; }
+        public int NluNumber { get; set; }
+    }
+}

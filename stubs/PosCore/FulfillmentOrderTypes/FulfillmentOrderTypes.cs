@@ -1,0 +1,132 @@
+// Stand-in for the POS core fulfillment (delivery / take-out) order type library: checks of the order's
+// information, business times and the quoting of pickup and delivery times.
+using System;
+using System.Globalization;
+using EMC.Data.Constants;
+using Elmetor.PosCore.Common;
+using Elmetor.PosCore.DataStore;
+using Elmetor.PosCore.DataStore.DbRecords;
+using Elmetor.PosCore.Transaction;
+
+namespace Elmetor.PosCore.FulfillmentOrderTypes
+{
+    /// <summary>
+    /// Checks a delivery / take-out check before it is paid.
+    /// </summary>
+    public class DTOCheckValidator
+    {
+        /// <summary>
+        /// A delivery or take-out order needs the guest's name and phone before payment.
+        /// </summary>
+        public PosCoreResult ValidatePaymentMethodRequirements(GuestCheck check, bool tendering)
+        {
+            return CommonFulfillmentUtils.CheckForMandatoryDTOInformation(check, tendering);
+        }
+    }
+
+    public static class CommonFulfillmentUtils
+    {
+        /// <summary>
+        /// Success when the check has its guest's name and phone, else failed.
+        /// </summary>
+        public static PosCoreResult CheckForMandatoryDTOInformation(GuestCheck check, bool tendering)
+        {
+            if (check == null)
+            {
+                return PosCoreResult.Failed;
+            }
+            global::Elmetor.PosCore.GuestProfile.Customer customer = check.CustomerDetails as global::Elmetor.PosCore.GuestProfile.Customer;
+            if (customer == null || string.IsNullOrWhiteSpace(customer.LastName + customer.FirstName) || string.IsNullOrWhiteSpace(customer.Phone))
+            {
+                return PosCoreResult.Failed;
+            }
+            return PosCoreResult.Success;
+        }
+
+        public static DTOCheckValidator GetDTOCheckValidator(GuestCheck check)
+        {
+            return new DTOCheckValidator();
+        }
+
+        /// <summary>
+        /// The business date and time now at the location.
+        /// </summary>
+        public static FinancialCalendarData GetCurrentBusinessDateTime(object hierStrucId, DbProperty property, DataStoreClient dataStore, out FinancialCalendarData workstationTime)
+        {
+            FinancialCalendarData now = new FinancialCalendarData(dataStore);
+            now.BusinessDate = DateTime.Now;
+            workstationTime = new FinancialCalendarData(dataStore);
+            workstationTime.BusinessDate = DateTime.Now;
+            return now;
+        }
+
+        /// <summary>
+        /// A pickup or delivery time may not be in the past.
+        /// </summary>
+        public static PosCoreResult AllowPickupOrDeliveryDateTime(DataStoreClient dataStore, object hierStrucId, DbProperty property, DateTime dateTimeLocal, GuestCheck check, CultureInfo culture)
+        {
+            return dateTimeLocal >= DateTime.Now.AddMinutes(-1) ? PosCoreResult.Success : PosCoreResult.Failed;
+        }
+
+        /// <summary>
+        /// The next production status of a delivery / take-out order: ordered, then prepared.
+        /// </summary>
+        public static ProductionEvent GetNextDTOOrderStatus(GuestCheck check)
+        {
+            return ProductionEvent.ORDER_PREPARED;
+        }
+
+        /// <summary>
+        /// Asks the employee for a quote time in minutes; cancelled when none is entered.
+        /// </summary>
+        public static PosCoreResult GetDTODeliveryQuoteTimeOverride(Enum title, Enum prompt, out int minutes, out DTODeliveryQuoteType quoteType, EmployeeSession employee, Func<Enum, Enum, long, long, int> getNumber)
+        {
+            quoteType = DTODeliveryQuoteType.UserEntered;
+            minutes = getNumber != null ? getNumber(title, prompt, 0, 1440) : -1;
+            return minutes < 0 ? PosCoreResult.Cancelled : PosCoreResult.Success;
+        }
+
+        /// <summary>
+        /// The quote time of a delivery: the time re-entered when one was, else asked of the employee.
+        /// </summary>
+        public static PosCoreResult GetDTODeliveryQuoteTimeAndFee(object orderMethod, bool withFee, int reEnteredTime, out int promisedTime, out DTODeliveryQuoteType quoteType,
+            EmployeeSession employee, Func<Enum, Enum, long, long, int> getNumber, Func<Enum, int> askYesNoCancel)
+        {
+            quoteType = DTODeliveryQuoteType.UserEntered;
+            promisedTime = reEnteredTime;
+            return promisedTime >= 0 ? PosCoreResult.Success : PosCoreResult.Cancelled;
+        }
+
+        public static PosCoreResult RefreshQuoteCheckWithPickupDateTime(GuestCheck check, DataStoreClient dataStore, TransactionState state, Delegate checkAuth, Delegate getNumber,
+            Delegate askYesNoCancel, bool offline, Delegate getText, Delegate log, ref DTOQuotingResultCode result)
+        {
+            return RefreshQuote(check, offline, ref result);
+        }
+
+        public static PosCoreResult RefreshQuoteCheckWithNoPickupOrDeliveryDateTime(GuestCheck check, DataStoreClient dataStore, TransactionState state, Delegate checkAuth, Delegate getNumber,
+            Delegate askYesNoCancel, ref DTOQuotingResultCode result)
+        {
+            return RefreshQuote(check, false, ref result);
+        }
+
+        public static PosCoreResult RefreshQuoteCheckWithDeliveryDateTime(GuestCheck check, DataStoreClient dataStore, TransactionState state, Delegate checkAuth, Delegate getNumber,
+            Delegate askYesNoCancel, ref DTOQuotingResultCode result, bool offline, Delegate getText, Delegate log)
+        {
+            return RefreshQuote(check, offline, ref result);
+        }
+
+        /// <summary>
+        /// The quote is made here at the workstation, so it stands as the check has it; offline it cannot be refreshed.
+        /// </summary>
+        private static PosCoreResult RefreshQuote(GuestCheck check, bool offline, ref DTOQuotingResultCode result)
+        {
+            if (check == null || offline)
+            {
+                result = DTOQuotingResultCode.None;
+                return PosCoreResult.Failed;
+            }
+            result = DTOQuotingResultCode.Success;
+            return PosCoreResult.Success;
+        }
+    }
+}

@@ -1,0 +1,773 @@
+// Stand-in for the POS core posting library: the transaction journal, and the posting of checks and totals.
+// Journal entries are formatted from what they are given and written to the console and Journal.log;
+// checks posted are kept and can be read back.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Elmetor.PosCore.Common;
+using Elmetor.PosCore.DataStore;
+using Elmetor.PosCore.DataStore.DbRecords;
+using Elmetor.PosCore.Text;
+using Elmetor.PosCore.Transaction;
+using Elmetor.TotalsPosting;
+using Key = Elmetor.PosCore.DataStore.DbRecords.DbKey;
+
+namespace Elmetor.PosCore.Posting
+{
+    /// <summary>
+    /// Formats journal entries and writes them to the journal (console and Journal.log). Whoever subscribes to
+    /// Intercept gets each entry's text as the sender.
+    /// </summary>
+    public class JournalFormatter
+    {
+        public const string JournalFile = "Journal.log";
+
+        private readonly TransactionState mState;
+        private bool mLogging = true;
+
+        public JournalFormatter(TransactionState state)
+        {
+            mState = state;
+        }
+
+        public event EventHandler Intercept;
+
+        public DbPrinter JournalPrinter { get; set; }
+
+        public void StartLogging(bool flag)
+        {
+            mLogging = true;
+        }
+
+        /// <summary>
+        /// A journal entry: its kind, then each value given (translatable values in the journal's language).
+        /// </summary>
+        private string Write(string entry, params object[] values)
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.Append(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)).Append(' ').Append(entry);
+            foreach (object v in values)
+            {
+                if (v == null)
+                {
+                    continue;
+                }
+                ITranslatableString t = v as ITranslatableString;
+                sb.Append(" | ").Append(t != null ? t.Translate() : Convert.ToString(v, CultureInfo.InvariantCulture));
+            }
+            string text = sb.ToString();
+            EventHandler h = Intercept;
+            if (h != null)
+            {
+                h(text, EventArgs.Empty);
+                return text;
+            }
+            if (mLogging)
+            {
+                Console.WriteLine("[journal] " + text);
+                try
+                {
+                    File.AppendAllText(JournalFile, text + global::System.Environment.NewLine);
+                }
+                catch (IOException)
+                {
+                }
+            }
+            return text;
+        }
+
+        public void AddICMClassBalances(object text, object value, int number)
+        {
+            Write("AddICMClassBalances", text, value, number);
+        }
+
+        public void AddICMStartingAmount(object value, decimal amount, int number)
+        {
+            Write("AddICMStartingAmount", value, amount, number);
+        }
+
+        public void BuildICMActivateReceptacle(object text, string text2, object value, bool flag)
+        {
+            Write("BuildICMActivateReceptacle", text, text2, value, flag);
+        }
+
+        public void BuildICMAssignToTill(object text, int number)
+        {
+            Write("BuildICMAssignToTill", text, number);
+        }
+
+        public void GetNoOpenReceptacleEntry(ref CGwCMJournalLogEntry entry, object detail)
+        {
+            if (entry == null)
+            {
+                entry = new CGwCMJournalLogEntry();
+            }
+            Write("GetNoOpenReceptacleEntry", detail);
+        }
+
+        public void LogAuthorizationType(object check, object employee, object text, string text2, object employee2, out string text3)
+        {
+            text3 = Write("LogAuthorizationType", check, employee, text, text2, employee2);
+        }
+
+        public void LogCaVoucherJournal(object check, object value, object voucher)
+        {
+            Write("LogCaVoucherJournal", check, value, voucher);
+        }
+
+        public void LogCashDrawerJournal(object offlineInfo, int number, object value, object value2, object value3)
+        {
+            Write("LogCashDrawerJournal", offlineInfo, number, value, value2, value3);
+        }
+
+        public void LogCashierJournal(object cashier, object value, object value2)
+        {
+            Write("LogCashierJournal", cashier, value, value2);
+        }
+
+        public void LogCashierShiftChange(object rvcParm, object shift, object cashier)
+        {
+            Write("LogCashierShiftChange", rvcParm, shift, cashier);
+        }
+
+        public void LogCheckAddTransferJournal(object check, object check2, object employee, object value, object state)
+        {
+            Write("LogCheckAddTransferJournal", check, check2, employee, value, state);
+        }
+
+        public void LogCheckPrepQuoteOverrideJournal(object check, object value, int number)
+        {
+            Write("LogCheckPrepQuoteOverrideJournal", check, value, number);
+        }
+
+        public void LogCheckSuspendResume(object check, bool flag)
+        {
+            Write("LogCheckSuspendResume", check, flag);
+        }
+
+        public void LogClockJournal(object value, object job)
+        {
+            Write("LogClockJournal", value, job);
+        }
+
+        public void LogConfirmOrderJournal(object check, object value)
+        {
+            Write("LogConfirmOrderJournal", check, value);
+        }
+
+        public void LogDeclareTipJournal(object employee, decimal amount, object value, object value2, object employee2)
+        {
+            Write("LogDeclareTipJournal", employee, amount, value, value2, employee2);
+        }
+
+        public void LogDeclareTipJournal(object employee, object value, object journalId, object employee2, object employee3, decimal? amount)
+        {
+            Write("LogDeclareTipJournal", employee, value, journalId, employee2, employee3, amount);
+        }
+
+        public void LogDeliveryDateTimeChangeJournal(object check, DateTime time, object value)
+        {
+            Write("LogDeliveryDateTimeChangeJournal", check, time, value);
+        }
+
+        public void LogEmployeeShiftChange(object rvcParm, object shift, object employee)
+        {
+            Write("LogEmployeeShiftChange", rvcParm, shift, employee);
+        }
+
+        public void LogEventBeginNoEvent(object value, object check, bool flag)
+        {
+            Write("LogEventBeginNoEvent", value, check, flag);
+        }
+
+        public void LogEventDefault(object eventDef, object value, object eventArea)
+        {
+            Write("LogEventDefault", eventDef, value, eventArea);
+        }
+
+        public void LogEventEnd(object eventDef, object value)
+        {
+            Write("LogEventEnd", eventDef, value);
+        }
+
+        public void LogEventStart(object eventDef, object value)
+        {
+            Write("LogEventStart", eventDef, value);
+        }
+
+        public void LogGuestCountChangedJournal(object check)
+        {
+            Write("LogGuestCountChangedJournal", check);
+        }
+
+        public void LogICMActivateReceptacle()
+        {
+            Write("LogICMActivateReceptacle");
+        }
+
+        public void LogICMAssignUnassignTillOrUser(object journalId, object journalType)
+        {
+            Write("LogICMAssignUnassignTillOrUser", journalId, journalType);
+        }
+
+        public void LogICMAssignUserToTill(object tillData)
+        {
+            Write("LogICMAssignUserToTill", tillData);
+        }
+
+        public void LogICMDeactivateReceptacle(object text)
+        {
+            Write("LogICMDeactivateReceptacle", text);
+        }
+
+        public void LogICMTransferFunds(object transferData)
+        {
+            Write("LogICMTransferFunds", transferData);
+        }
+
+        public void LogLoyaltyJournal(object check, string text)
+        {
+            Write("LogLoyaltyJournal", check, text);
+        }
+
+        public void LogMTabletState(object value, string text)
+        {
+            Write("LogMTabletState", value, text);
+        }
+
+        public void LogOrderStatusChangeJournal(object status, object status2)
+        {
+            Write("LogOrderStatusChangeJournal", status, status2);
+        }
+
+        public void LogOrderTypeChangeJournal(object check, object value, object orderType)
+        {
+            Write("LogOrderTypeChangeJournal", check, value, orderType);
+        }
+
+        public void LogPickupDateTimeChangeJournal(object check, DateTime time, object value)
+        {
+            Write("LogPickupDateTimeChangeJournal", check, time, value);
+        }
+
+        public void LogPowerCycleJournal()
+        {
+            Write("LogPowerCycleJournal");
+        }
+
+        public void LogRoundCancelJournal(object check, decimal amount)
+        {
+            Write("LogRoundCancelJournal", check, amount);
+        }
+
+        public void LogSeatChangedJournal(object check)
+        {
+            Write("LogSeatChangedJournal", check);
+        }
+
+        public void LogServingPeriodChange(object rvcParm, object servingPeriod)
+        {
+            Write("LogServingPeriodChange", rvcParm, servingPeriod);
+        }
+
+        public void LogSetActiveKitchenThemeJournal(object theme)
+        {
+            Write("LogSetActiveKitchenThemeJournal", theme);
+        }
+
+        public void LogSplitCheckJournal(object check, object check2, object value, object session)
+        {
+            Write("LogSplitCheckJournal", check, check2, value, session);
+        }
+
+        public void LogStartOfDayFromOps(object value)
+        {
+            Write("LogStartOfDayFromOps", value);
+        }
+
+        public void LogTransactionJournal(object check, object value, object session, object tenderMedia)
+        {
+            Write("LogTransactionJournal", check, value, session, tenderMedia);
+        }
+
+        public void LogTransactionJournal(object check, object value, object session, object tenderMedia, object items)
+        {
+            Write("LogTransactionJournal", check, value, session, tenderMedia, items);
+        }
+
+        public void LogTransactionJournal(object value, object value2, object value3, object value4, object value5, object value6)
+        {
+            Write("LogTransactionJournal", value, value2, value3, value4, value5, value6);
+        }
+
+        public void LogUpdateActiveKdsJournal(object controller, bool flag, bool flag2)
+        {
+            Write("LogUpdateActiveKdsJournal", controller, flag, flag2);
+        }
+
+        public void LogWorkstationControlFromOps(object value)
+        {
+            Write("LogWorkstationControlFromOps", value);
+        }
+
+        public void LogWorkstationReportsExecuted(string text)
+        {
+            Write("LogWorkstationReportsExecuted", text);
+        }
+
+        public void AddICMBankDepositsClass(string text)
+        {
+            Write("AddICMBankDepositsClass", text);
+        }
+
+        public void LogICMAdjustCashDepositAmount(string text, string text2, string text3)
+        {
+            Write("LogICMAdjustCashDepositAmount", text, text2, text3);
+        }
+
+        public void LogICMAdjustCountJournal(object value)
+        {
+            Write("LogICMAdjustCountJournal", value);
+        }
+
+        public void LogICMAdjustCountSheet(object value, long value2, long value3, int number, long value4)
+        {
+            Write("LogICMAdjustCountSheet", value, value2, value3, number, value4);
+        }
+
+        public void LogICMAdjustReceptacleReference(object value)
+        {
+            Write("LogICMAdjustReceptacleReference", value);
+        }
+
+        public void LogICMAdjustReceptacleStartingAmount(object value)
+        {
+            Write("LogICMAdjustReceptacleStartingAmount", value);
+        }
+
+        public void LogICMCashPull(object value, object value2, decimal amount, int number, long value3, int number2)
+        {
+            Write("LogICMCashPull", value, value2, amount, number, value3, number2);
+        }
+
+        public void LogICMChangeOrder(object value)
+        {
+            Write("LogICMChangeOrder", value);
+        }
+
+        public void LogICMCountJournal(object value)
+        {
+            Write("LogICMCountJournal", value);
+        }
+
+        public void LogICMFailedCountJournal(object value)
+        {
+            Write("LogICMFailedCountJournal", value);
+        }
+
+        public void LogICMPaidInOut(object value, object value2, object value3)
+        {
+            Write("LogICMPaidInOut", value, value2, value3);
+        }
+
+        public void LogICMQuickStart(object value)
+        {
+            Write("LogICMQuickStart", value);
+        }
+
+        public void LogICMReopenedReceptacle(object value)
+        {
+            Write("LogICMReopenedReceptacle", value);
+        }
+
+        public void LogReFire(object value, object value2)
+        {
+            Write("LogReFire", value, value2);
+        }
+
+        public void LogTeamServiceTeamMemberJournal(object value, object value2, object value3, object value4, object value5)
+        {
+            Write("LogTeamServiceTeamMemberJournal", value, value2, value3, value4, value5);
+        }
+
+        public void PrintliststaydownTeams(object value, object value2, object value3, object value4)
+        {
+            Write("PrintliststaydownTeams", value, value2, value3, value4);
+        }
+
+        public class ICMAdjustReceptacle
+        {
+            public object AdjustmentDetail { get; set; }
+            public object FromReceptacleDetail { get; set; }
+            public ITranslatableString ReceptacleName { get; set; }
+            public Descriptor Reason { get; set; }
+        }
+
+        public class ICMTillCountData
+        {
+            public object RecepacleDetail { get; set; }
+            public ITranslatableString ReceptacleName { get; set; }
+            public string Reference { get; set; }
+            public ITranslatableString Reason { get; set; }
+            public object AssignedToEmployee { get; set; }
+            public int MaxAttemptCount { get; set; }
+            public byte DrawerNumber { get; set; }
+            public List<ICMCountClassDetail> ClassDetails { get; set; }
+            public List<ICMCountUnitDetail> UnitDetails { get; set; }
+        }
+
+        public class ICMTillTransactionData
+        {
+            public object RecepacleDetail { get; set; }
+            public ITranslatableString ReceptacleName { get; set; }
+            public int AssignedToWorkstationID { get; set; }
+            public int DrawerNumber { get; set; }
+            public List<DbEmployee> AssignedToEmployees { get; set; }
+        }
+    }
+
+    /// <summary>
+    /// What a check read or list asks for.
+    /// </summary>
+    public class ReadCheckParameters
+    {
+        public Key.WorkstationID WorkstationId { get; set; }
+        public Key.RevCtrID RvcDbId { get; set; }
+        public Key.DiningTableID TableDbId { get; set; }
+        public int CheckNumber { get; set; }
+        public bool IsOpenCheck { get; set; }
+        public bool IncludeVoidedChecks { get; set; }
+        public bool LocalOnly { get; set; }
+        public bool GetExtendedInfo { get; set; }
+        public short ClosedCheckDays { get; set; }
+        public DateTime EndingCheckCloseTime { get; set; }
+        public int LangId { get; set; }
+        public int PageNum { get; set; }
+        public int ChecksPerPage { get; set; }
+        public int LastPageChecks { get; set; }
+        public bool bLastPage { get; set; }
+        public string SortColumnName { get; set; }
+        public ListSortDirection SortDirection { get; set; }
+    }
+
+    /// <summary>
+    /// How a check is written when posted.
+    /// </summary>
+    public class PostSaleWriteCheckParameters
+    {
+        public JournalFormatter Journal { get; set; }
+        public bool AppendDetail { get; set; }
+        public bool NoSales { get; set; }
+        public bool KeepCheckOpen { get; set; }
+        public bool SplitCheckOperation { get; set; }
+        public List<CGwMenuItem> ListMi { get; set; }
+        public List<CGwServiceCharge> ListSvcChg { get; set; }
+    }
+
+    public class PostTransactionResult
+    {
+        public PostTransactionResult(PosCoreResult result)
+        {
+            Result = result;
+        }
+
+        public PosCoreResult Result { get; private set; }
+
+        public bool IsFailed
+        {
+            get { return Result == null || Result.IsFailed; }
+        }
+    }
+
+    public static class PostSaleTotals
+    {
+        /// <summary>
+        /// The server's time: this workstation is its own server here.
+        /// </summary>
+        public static DateTime ServerDateTime
+        {
+            get { return DateTime.Now; }
+        }
+
+        public static bool IsWorkstationTimeValid
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// The posting form of a menu item.
+        /// </summary>
+        public static CGwMenuItem GetPostableMenuItemTotal(DbMenuItemDetail item, object parent, bool postVatNet)
+        {
+            return new CGwMenuItem();
+        }
+    }
+
+    /// <summary>
+    /// Posts checks and totals. Checks written are kept by their guid (the check's own object, and the
+    /// posting form where one is given) and can be read back; every posting is written to the journal file.
+    /// </summary>
+    public static class PostTotals
+    {
+        private static readonly object sLock = new object();
+        private static readonly Dictionary<string, GuestCheck> sChecks = new Dictionary<string, GuestCheck>();
+        private static readonly Dictionary<string, CGwCheck> sPostedChecks = new Dictionary<string, CGwCheck>();
+        private static readonly HashSet<string> sOpenOnSystem = new HashSet<string>();
+        private static readonly HashSet<string> sBatched = new HashSet<string>();
+
+        /// <summary>
+        /// The key a check is kept by: its guid in the one textual form.
+        /// </summary>
+        public static string CheckKey(string guid)
+        {
+            Guid g;
+            return global::System.Guid.TryParse(guid ?? string.Empty, out g) ? g.ToString("D") : (guid ?? string.Empty);
+        }
+
+        /// <summary>
+        /// The posting form of a check: its guid, number and totals.
+        /// </summary>
+        private static CGwCheck ToPosted(GuestCheck check)
+        {
+            CGwCheck posted = new CGwCheck();
+            Guid g;
+            if (global::System.Guid.TryParse(check.Guid ?? string.Empty, out g))
+            {
+                posted.total.Guid = new global::Elmetor.LES.EGateway.CGwDruid(g);
+            }
+            posted.total.CheckNumber = check.CheckNumber;
+            posted.total.Due = check.TotalDue;
+            posted.total.Payment = check.Payment;
+            posted.total.Covers = check.Covers;
+            posted.total.CheckOpenTime = check.CheckOpenTime;
+            posted.total.CheckCloseTime = check.CheckCloseTime;
+            return posted;
+        }
+
+        private static PosCoreResult Keep(string what, GuestCheck check, CGwCheck posted)
+        {
+            if (check != null)
+            {
+                string guid = CheckKey(check.Guid);
+                lock (sLock)
+                {
+                    sChecks[guid] = check;
+                    sPostedChecks[guid] = posted ?? ToPosted(check);
+                }
+            }
+            Log(what + (check != null ? " check " + check.CheckNumber + " " + check.Guid : string.Empty));
+            return PosCoreResult.Success;
+        }
+
+        private static void Log(string text)
+        {
+            string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + " [posting] " + text;
+            Console.WriteLine(line);
+            try
+            {
+                File.AppendAllText(PostingInterface.PostingLogFile, line + global::System.Environment.NewLine);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// The posting form of a check kept, by its guid; null when none is kept.
+        /// </summary>
+        public static CGwCheck FindPostedCheck(string guid)
+        {
+            lock (sLock)
+            {
+                CGwCheck check;
+                return guid != null && sPostedChecks.TryGetValue(CheckKey(guid), out check) ? check : null;
+            }
+        }
+
+        public static PosCoreResult PostSaleWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, JournalFormatter journal)
+        {
+            return Keep("PostSaleWriteCheck", check, null);
+        }
+
+        public static PosCoreResult PostSaleWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, PostSaleWriteCheckParameters parameters)
+        {
+            return Keep("PostSaleWriteCheck" + (parameters != null && parameters.KeepCheckOpen ? " (open)" : string.Empty), check, null);
+        }
+
+        public static PosCoreResult PostCancelOrderAndWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, JournalFormatter journal, decimal total, int decimalPlaces)
+        {
+            return Keep("PostCancelOrderAndWriteCheck " + total.ToString(CultureInfo.InvariantCulture), check, null);
+        }
+
+        public static PosCoreResult PostTransCancelAndWriteCheck(object offlineInfo, TransactionState state, GuestCheck check, JournalFormatter journal, decimal total, int decimalPlaces,
+            long reasonId, bool cancelOrder, bool keepOpen)
+        {
+            return Keep("PostTransCancelAndWriteCheck " + total.ToString(CultureInfo.InvariantCulture), check, null);
+        }
+
+        public static PosCoreResult PostNoSaleTotals(GuestCheck check, TransactionState state, JournalFormatter journal, object reason, int drawer, object offlineInfo,
+            object icmDetail, object till, string reference)
+        {
+            return Keep("PostNoSaleTotals drawer " + drawer, check, null);
+        }
+
+        public static PosCoreResult PostPickupLoanTotals(GuestCheck check, object offlineInfo, DbTenderMediaDetail tender, object till, JournalFormatter journal, string reference, DbEmployee employee)
+        {
+            return Keep("PostPickupLoanTotals", check, null);
+        }
+
+        public static PosCoreResult PostTransferCheck(CGwCheck posted, GuestCheck check, TransactionState state, object offlineInfo, DataStoreClient dataStore, bool isAddCheck)
+        {
+            return Keep(isAddCheck ? "PostAddCheck" : "PostTransferCheck", check, posted);
+        }
+
+        public static PosCoreResult CloseAddFromCheck(CGwCheck posted, GuestCheck check, TransactionState state, object offlineInfo)
+        {
+            return Keep("CloseAddFromCheck", check, posted);
+        }
+
+        public static PosCoreResult PosTipDeclared(object offlineInfo, object tip, PostingInterface posting, bool edit)
+        {
+            Log("PosTipDeclared " + tip + (edit ? " (edit)" : string.Empty));
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult CancelCheckOpenOnSystem(object offlineInfo, PostingInterface posting, GuestCheck check, bool force, object workstationId)
+        {
+            return CancelCheckOpenOnSystem(offlineInfo, posting, check != null ? Convert.ToString(check.Guid) : null, force, workstationId);
+        }
+
+        public static PosCoreResult CancelCheckOpenOnSystem(object offlineInfo, PostingInterface posting, CGwCheck check, bool force, object workstationId)
+        {
+            Log("CancelCheckOpenOnSystem");
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult CancelCheckOpenOnSystem(object offlineInfo, PostingInterface posting, object revenueCenter, string guid, bool force, object workstationId)
+        {
+            return CancelCheckOpenOnSystem(offlineInfo, posting, guid, force, workstationId);
+        }
+
+        private static PosCoreResult CancelCheckOpenOnSystem(object offlineInfo, PostingInterface posting, string guid, bool force, object workstationId)
+        {
+            lock (sLock)
+            {
+                if (guid != null)
+                {
+                    sOpenOnSystem.Remove(guid);
+                }
+            }
+            Log("CancelCheckOpenOnSystem " + guid);
+            return PosCoreResult.Success;
+        }
+
+        /// <summary>
+        /// Marks the check open at this workstation; both workstations given are this one.
+        /// </summary>
+        public static PosCoreResult GetCheckOpenOnSystemWorkstation(PostingInterface posting, Key.RevCtrID revenueCenter, string guid, bool closedCheckEdit, bool force,
+            Key.WorkstationID workstationId, out Key.WorkstationID openOn, out Key.WorkstationID ownedBy)
+        {
+            lock (sLock)
+            {
+                sOpenOnSystem.Add(guid);
+            }
+            openOn = workstationId;
+            ownedBy = workstationId;
+            return PosCoreResult.Success;
+        }
+
+        /// <summary>
+        /// The number of checks kept open (not closed) for the employee, revenue center and table.
+        /// </summary>
+        public static PosCoreResult GetOpenCheckCount(object offlineInfo, PostingInterface posting, object employeeId, object revenueCenter, object diningTableId, out int count)
+        {
+            lock (sLock)
+            {
+                count = sChecks.Values.Count(c => c.CheckCloseTime == DateTime.MinValue);
+            }
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult CheckBatched(object guid, PostingInterface posting)
+        {
+            lock (sLock)
+            {
+                return sBatched.Contains(Convert.ToString(guid)) ? PosCoreResult.Failed : PosCoreResult.Success;
+            }
+        }
+
+        public static PosCoreResult UpdateBatchForReopenCheck(object guid, PostingInterface posting)
+        {
+            lock (sLock)
+            {
+                sBatched.Remove(Convert.ToString(guid));
+            }
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult GetChecks(object offlineInfo, PostingInterface posting, ReadCheckParameters parameters, out CGwReadCheckTotalsRsp checks, out PosCoreResult result)
+        {
+            checks = new CGwReadCheckTotalsRsp();
+            result = PosCoreResult.Success;
+            return result;
+        }
+
+        public static PosCoreResult ReadCheckTotals(object offlineInfo, PostingInterface posting, ReadCheckParameters parameters, out List<CGwCheckTotal> totals)
+        {
+            totals = new List<CGwCheckTotal>();
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult ReadFilteredCheckTotals(object offlineInfo, PostingInterface posting, ReadCheckParameters parameters, CheckFilterParameters filter, out List<CGwCheckTotal> totals)
+        {
+            totals = new List<CGwCheckTotal>();
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult ReadLocalCheckSummaries(PostingInterface posting, CGwGetCheckSummaryReq req, out CGwGetCheckSummaryRsp rsp)
+        {
+            rsp = new CGwGetCheckSummaryRsp();
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult FindDeposits(CGwFindDepositReq req, CGwFindDepositRsp rsp, TransactionState state, object offlineInfo)
+        {
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult AddTableToCheck(object offlineInfo, PostingInterface posting, CGwAddTableToCheckReq req, out CGwAddTableToCheckRsp rsp)
+        {
+            rsp = new CGwAddTableToCheckRsp();
+            Log("AddTableToCheck");
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult UpdateCheckHeaderOwnerEmployeeId(object offlineInfo, TransactionState state, string guid, long employeeId)
+        {
+            Log("UpdateCheckHeaderOwnerEmployeeId " + guid + " " + employeeId);
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult UpdateCheckHeaderTransferFlag(object offlineInfo, TransactionState state, string guid, long employeeId)
+        {
+            Log("UpdateCheckHeaderTransferFlag " + guid + " " + employeeId);
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult UpdateCheckHeaderPrintedCount(object offlineInfo, PostingInterface posting, TransactionState state, object guid, object printCount, object status)
+        {
+            Log("UpdateCheckHeaderPrintedCount " + guid + " " + printCount);
+            return PosCoreResult.Success;
+        }
+
+        public static PosCoreResult UpdateCheckHeaderReopenedTo(object offlineInfo, PostingInterface posting, TransactionState state, object fromGuid, object toGuid, object checkNumber)
+        {
+            Log("UpdateCheckHeaderReopenedTo " + fromGuid + " " + toGuid + " " + checkNumber);
+            return PosCoreResult.Success;
+        }
+    }
+}

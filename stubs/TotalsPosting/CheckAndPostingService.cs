@@ -1,0 +1,767 @@
+// Stand-in for the check and posting service (and the enterprise behind the gateway): it answers locally from what
+// this workstation posted. Checks are kept in memory and in Output/Checks.json and can be read back by guid, number or
+// table; every request is appended to Output/Posted.log; dining table states, sign-in ids, shifts, pending
+// terminations, menu item counts, tips and group events are kept and given back.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Elmetor.EGatewayHandlerCommon;
+using Elmetor.LES.EGateway;
+using Newtonsoft.Json;
+
+namespace Elmetor.TotalsPosting
+{
+    public static class CheckAndPostingService
+    {
+        private static readonly object sLock = new object();
+        private static Dictionary<Guid, CGwCheck> sChecks;
+        private static readonly Dictionary<int, CGwDiningTableStatus> sTables = new Dictionary<int, CGwDiningTableStatus>();
+        private static readonly Dictionary<long, int> sSignInWorkstation = new Dictionary<long, int>();
+        private static readonly Dictionary<string, bool> sPendingTermination = new Dictionary<string, bool>();
+        private static readonly Dictionary<string, CGwUpdateShiftRsp> sShifts = new Dictionary<string, CGwUpdateShiftRsp>();
+        private static readonly Dictionary<long, int> sMenuItemCounts = new Dictionary<long, int>();
+        private static readonly Dictionary<long, CGwEmployeeInformationRsp> sEmployees = new Dictionary<long, CGwEmployeeInformationRsp>();
+        private static readonly Dictionary<long, long> sEmployeeEvent = new Dictionary<long, long>();
+        private static readonly HashSet<int> sAuthenticatedServices = new HashSet<int>();
+        private static readonly List<CGwTipDeclared> sTips = new List<CGwTipDeclared>();
+
+        public static DateTime LastPostingTimeUtc { get; private set; }
+
+        /// <summary>Requests queued and not yet answered (this service answers each at once).</summary>
+        public static int PendingCount { get; private set; }
+
+        /// <summary>Setting "OutputFolder", else the folder Output beside the running assembly.</summary>
+        public static string OutputFolder
+        {
+            get
+            {
+                string folder = EGatewayEnvironment.Instance.GetConfigValue("OutputFolder", null)
+                    ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Output");
+                Directory.CreateDirectory(folder);
+                return folder;
+            }
+        }
+
+        private static string ChecksFile
+        {
+            get { return Path.Combine(OutputFolder, "Checks.json"); }
+        }
+
+        private static Dictionary<Guid, CGwCheck> Checks
+        {
+            get
+            {
+                if (sChecks == null)
+                {
+                    sChecks = new Dictionary<Guid, CGwCheck>();
+                    if (File.Exists(ChecksFile))
+                    {
+                        List<CGwCheck> saved = JsonConvert.DeserializeObject<List<CGwCheck>>(File.ReadAllText(ChecksFile));
+                        foreach (CGwCheck check in saved ?? new List<CGwCheck>())
+                        {
+                            sChecks[check.total.Guid.ToGuid()] = check;
+                        }
+                    }
+                }
+                return sChecks;
+            }
+        }
+
+        private static void SaveChecks()
+        {
+            File.WriteAllText(ChecksFile, JsonConvert.SerializeObject(Checks.Values.ToList(), Formatting.Indented));
+        }
+
+        // ---- checks ----
+
+        /// <summary>
+        /// Keeps a posted check (a later post of the same guid replaces it).
+        /// </summary>
+        public static void PostCheck(CGwCheck check)
+        {
+            lock (sLock)
+            {
+                if (check.total.Guid == null || check.total.Guid.ToGuid() == Guid.Empty)
+                {
+                    check.total.Guid = new CGwDruid(Guid.NewGuid());
+                }
+                if (check.total.CheckNumber == 0)
+                {
+                    check.total.CheckNumber = Checks.Values.Select(c => c.total.CheckNumber).DefaultIfEmpty(0).Max() + 1;
+                }
+                Checks[check.total.Guid.ToGuid()] = check;
+                SaveChecks();
+                Record("PostCheck", check);
+            }
+        }
+
+        public static CGwCheck ReadCheck(string guid)
+        {
+            return ReadCheck(ConvertUtils.StringToCGwDruid(guid));
+        }
+
+        public static CGwCheck ReadCheck(CGwDruid guid)
+        {
+            lock (sLock)
+            {
+                CGwCheck check;
+                return guid != null && Checks.TryGetValue(guid.ToGuid(), out check) ? check : null;
+            }
+        }
+
+        public static CGwCheck ReadCheckByNumber(int rvcDbId, int checkNumber)
+        {
+            lock (sLock)
+            {
+                return OpenChecks().FirstOrDefault(c => c.total.CheckNumber == checkNumber && (rvcDbId == 0 || c.total.RevCtrDbId == rvcDbId));
+            }
+        }
+
+        public static List<CGwCheck> ReadChecksByTable(int rvcDbId, int diningTableId)
+        {
+            lock (sLock)
+            {
+                return OpenChecks().Where(c => c.total.DiningTableID == diningTableId && (rvcDbId == 0 || c.total.RevCtrDbId == rvcDbId)).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The totals of the open checks that pass the filter (revenue center, employee, number, table, ignored guid).
+        /// </summary>
+        public static List<CGwCheckTotal> ReadCheckTotals(CheckListFilter filter)
+        {
+            lock (sLock)
+            {
+                IEnumerable<CGwCheck> checks = OpenChecks();
+                if (filter != null)
+                {
+                    if (filter.mRevCtrDbId != 0)
+                    {
+                        checks = checks.Where(c => c.total.RevCtrDbId == filter.mRevCtrDbId);
+                    }
+                    if (filter.mCheckNumber != 0)
+                    {
+                        checks = checks.Where(c => c.total.CheckNumber == filter.mCheckNumber);
+                    }
+                    if (filter.mTableNumber != 0)
+                    {
+                        checks = checks.Where(c => c.total.DiningTableID == filter.mTableNumber);
+                    }
+                    if (filter.mGuidToIgnore != null)
+                    {
+                        checks = checks.Where(c => !c.total.Guid.Equals(filter.mGuidToIgnore));
+                    }
+                    checks = checks.Where(c => EmployeeMatches(c.total, filter));
+                }
+                return checks.Select(c => c.total).ToList();
+            }
+        }
+
+        public static List<CGwCheckSummary> ReadCheckSummaries(CheckListFilter filter)
+        {
+            return ReadCheckTotals(filter).Select(ToSummary).ToList();
+        }
+
+        public static CGwCheckSummary ToSummary(CGwCheckTotal t)
+        {
+            CGwCheckSummary s = new CGwCheckSummary();
+            s.mGuid = t.Guid;
+            s.mCheckNumber = t.CheckNumber;
+            s.mCheckId = t.AlternateID;
+            s.mCheckTime = t.CheckOpenTime;
+            s.mCheckCloseTime = t.CheckCloseTime;
+            s.mAmountDueTotal = t.Due + t.PendingAutoDiscount;
+            s.mPaymentTotal = t.Payment;
+            s.mPendingAutoDiscount = t.PendingAutoDiscount;
+            s.mGroup = t.GroupNum;
+            s.mChkOwnerWsDbId = t.LastWorkstationID;
+            s.mWorkstationDbId = t.WorkstationID;
+            s.mOrderTypeDbId = t.OrderTypeID;
+            s.mRevCtrDbId = t.RevCtrDbId;
+            s.mEmployeeDbId = t.EmployeeID;
+            s.mEmployeeObj = t.EmployeeObjNum;
+            s.mTransferToEmployee = t.TransferToEmployeeID;
+            s.mCovers = t.Covers;
+            s.mTeamID = t.TeamID;
+            s.mRoundNumber = t.RoundNumber;
+            s.mRoundGuid = t.RoundGuid;
+            s.mCheckVersion = t.version;
+            s.mFirstPrintTime = t.FirstPrintTime;
+            s.mAutofireTime = t.FireTime;
+            s.mIsAutofireCheck = t.FireTime != DateTime.MinValue;
+            s.mServiceTotalTime = t.ServiceTotalTime;
+            s.mDeliveryEmployeeID = t.DeliveryEmployeeID;
+            s.mCheckIsUnassigned = t.EmployeeID == 0;
+            return s;
+        }
+
+        private static IEnumerable<CGwCheck> OpenChecks()
+        {
+            return Checks.Values.Where(c => c.total.CheckCloseTime == DateTime.MinValue);
+        }
+
+        private static bool EmployeeMatches(CGwCheckTotal t, CheckListFilter filter)
+        {
+            if (t.EmployeeID == 0)
+            {
+                return filter.mUnassignedChecksAllowed || (!filter.mCurrentEmployee && !filter.mNotCurrentEmployee);
+            }
+            bool current = filter.mEmployeeDbId != 0 && t.EmployeeID == filter.mEmployeeDbId;
+            if (!filter.mCurrentEmployee && !filter.mNotCurrentEmployee)
+            {
+                return true;
+            }
+            return (current && filter.mCurrentEmployee) || (!current && filter.mNotCurrentEmployee);
+        }
+
+        // ---- authentication ----
+
+        /// <summary>
+        /// A service is authenticated once it gave the credentials of setting "ServiceCredentials" (or at once when none is set).
+        /// </summary>
+        public static bool Authenticate(int serviceId, string credentials)
+        {
+            lock (sLock)
+            {
+                string expected = EGatewayEnvironment.Instance.GetConfigValue("ServiceCredentials", null);
+                if (expected == null || (!string.IsNullOrEmpty(credentials) && credentials == expected))
+                {
+                    sAuthenticatedServices.Add(serviceId);
+                }
+                return sAuthenticatedServices.Contains(serviceId);
+            }
+        }
+
+        // ---- requests ----
+
+        /// <summary>
+        /// Answers one request: the response is filled from what was posted before; the request is kept in the posting log.
+        /// </summary>
+        public static CGwErrorCode Handle(EMsgTypes msgType, object request, object response)
+        {
+            lock (sLock)
+            {
+                PendingCount++;
+                try
+                {
+                    Record(msgType.ToString(), request);
+                    CGwErrorCode rc = Answer(request, response);
+                    SetReturnCode(response, rc);
+                    return rc;
+                }
+                finally
+                {
+                    PendingCount--;
+                    LastPostingTimeUtc = DateTime.UtcNow;
+                }
+            }
+        }
+
+        private static CGwErrorCode Answer(object request, object response)
+        {
+            if (request is CGwCheck)
+            {
+                PostCheck((CGwCheck)request);
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwCountChecksReq && response is CGwCountChecksRsp)
+            {
+                ((CGwCountChecksRsp)response).mCount = OpenChecks().Count();
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwAddIdToCheckReq)
+            {
+                CGwAddIdToCheckReq req = (CGwAddIdToCheckReq)request;
+                CGwCheck check = ReadCheck(req.Guid);
+                if (check == null)
+                {
+                    return CGwErrorCode.GWERR_GUEST_CHK_NOT_FOUND;
+                }
+                check.total.AlternateID = req.AlternateID;
+                SaveChecks();
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwAddTableToCheckReq)
+            {
+                return AddTableToCheck((CGwAddTableToCheckReq)request, response as CGwAddTableToCheckRsp);
+            }
+            if (request is CGwUpdateCheckHeaderReq)
+            {
+                CGwUpdateCheckHeaderReq req = (CGwUpdateCheckHeaderReq)request;
+                CGwCheck check = ReadCheck(req.mGuid);
+                if (check == null)
+                {
+                    return CGwErrorCode.GWERR_GUEST_CHK_NOT_FOUND;
+                }
+                if (req.mUpdateStatus && req.mStatus != null)
+                {
+                    check.total.Status = req.mStatus;
+                }
+                if (req.mUpdateLastWorkstationID)
+                {
+                    check.total.LastWorkstationID = req.mLastWorkstationID;
+                }
+                SaveChecks();
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwXfer)
+            {
+                CGwXfer req = (CGwXfer)request;
+                CGwCheck check = ReadCheck(req.mGuid);
+                if (check == null)
+                {
+                    return CGwErrorCode.GWERR_GUEST_CHK_NOT_FOUND;
+                }
+                check.total.EmployeeID = req.mToEmployeeDbId;
+                check.total.RevCtrDbId = req.mToRvcDbId;
+                SaveChecks();
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwGetCheckSummaryReq && response is CGwGetCheckSummaryRsp)
+            {
+                CGwGetCheckSummaryReq req = (CGwGetCheckSummaryReq)request;
+                CheckListFilter filter = new CheckListFilter();
+                filter.mRevCtrDbId = req.mRevCtrDbId;
+                filter.mCheckNumber = req.mCheckNumber;
+                filter.mEmployeeDbId = req.mEmployeeDbId;
+                filter.mCurrentEmployee = req.mCurrentEmployee;
+                filter.mNotCurrentEmployee = req.mNotCurrentEmployee;
+                filter.mUnassignedChecksAllowed = req.mUnassignedChecksAllowed;
+                ((CGwGetCheckSummaryRsp)response).mSummaries = ReadCheckSummaries(filter).ToArray();
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwListAutofireReq && response is CGwListAutofireRsp)
+            {
+                CGwListAutofireReq req = (CGwListAutofireReq)request;
+                CGwAutofireInfo[] infos = OpenChecks()
+                    .Where(c => c.total.FireTime != DateTime.MinValue && (req.mRevCtrDbId == 0 || c.total.RevCtrDbId == req.mRevCtrDbId)
+                        && c.total.FireTime <= DateTime.UtcNow.AddMinutes(req.mDelayMinutes))
+                    .Select(c => new CGwAutofireInfo
+                    {
+                        mGuid = c.total.Guid,
+                        mCheckId = c.total.CheckNumber,
+                        mRevCtrDbId = c.total.RevCtrDbId,
+                        mAutofireUwsDbId = req.mOwnerWorkstationDbId,
+                        mFireTimeUTC = c.total.FireTime,
+                        mCheckCloseTime = c.total.CheckCloseTime
+                    }).ToArray();
+                ((CGwListAutofireRsp)response).mChecks = infos;
+                ((CGwListAutofireRsp)response).mCheckCount = infos.Length;
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwReadDiningTableStatusReq && response is CGwReadDiningTableStatusRsp)
+            {
+                ((CGwReadDiningTableStatusRsp)response).mDiningTableStatusList = sTables.Values.ToList();
+                return CGwErrorCode.OK;
+            }
+            if (UpdateDiningTable(request))
+            {
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwAddEmployeeSignInid)
+            {
+                CGwAddEmployeeSignInid req = (CGwAddEmployeeSignInid)request;
+                sSignInWorkstation[ToLong(req.mEmployeeDbId)] = (int)ToLong(req.mWorkstationDbId);
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwRemoveSignInId)
+            {
+                sSignInWorkstation.Remove(ToLong(((CGwRemoveSignInId)request).mEmployeeDbId));
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwResetSignInWSId)
+            {
+                int ws = ((CGwResetSignInWSId)request).mWSDbId;
+                foreach (long employee in sSignInWorkstation.Where(p => p.Value == ws).Select(p => p.Key).ToList())
+                {
+                    sSignInWorkstation.Remove(employee);
+                }
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwQueryEmployeeSignInidReq && response is CGwQueryEmployeeSignInidRsp)
+            {
+                int ws;
+                sSignInWorkstation.TryGetValue(ToLong(((CGwQueryEmployeeSignInidReq)request).mEmployeeDbId), out ws);
+                ((CGwQueryEmployeeSignInidRsp)response).mQueryEmpSignInDb_IdWorkStationDbId = ws;
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwUpdatePendingTerminationReq)
+            {
+                CGwUpdatePendingTerminationReq req = (CGwUpdatePendingTerminationReq)request;
+                sPendingTermination[req.mEmployeePayrollId ?? string.Empty] = req.mPendingTermination;
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwQueryPendingTerminationReq && response is CGwQueryPendingTerminationRsp)
+            {
+                bool pending;
+                sPendingTermination.TryGetValue(((CGwQueryPendingTerminationReq)request).mEmployeePayrollId ?? string.Empty, out pending);
+                ((CGwQueryPendingTerminationRsp)response).mPendingTermination = pending;
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwUpdateEmployeeShiftReq)
+            {
+                CGwUpdateEmployeeShiftReq req = (CGwUpdateEmployeeShiftReq)request;
+                return UpdateShift("E" + ToLong(req.mEmployeeInstanceID), req.mIncrement, req.mQueryOnly, ToLong(req.mShiftNumber),
+                    ToLong(req.mJobID), ToLong(req.mRevCtrID), response as CGwUpdateShiftRsp);
+            }
+            if (request is CGwUpdateCashierShiftReq)
+            {
+                CGwUpdateCashierShiftReq req = (CGwUpdateCashierShiftReq)request;
+                return UpdateShift("C" + req.mCashierID, req.mIncrement, req.mQueryOnly, ToLong(req.mShiftNumber),
+                    ToLong(req.mJobID), ToLong(req.mRevCtrID), response as CGwUpdateShiftRsp);
+            }
+            if (request is CGwReadEmployeeShiftsReq && response is CGwReadEmployeeShiftsRsp)
+            {
+                ((CGwReadEmployeeShiftsRsp)response).mEmplShiftData = sShifts.Where(p => p.Key.StartsWith("E", StringComparison.Ordinal))
+                    .Select(p => new CGwEmplShiftData { mEmplInstanceId = long.Parse(p.Key.Substring(1), CultureInfo.InvariantCulture), mShiftNumber = p.Value.mShiftNumber })
+                    .ToList();
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwReadShiftNumberListReq && response is CGwReadShiftNumberListRsp)
+            {
+                CGwReadShiftNumberListReq req = (CGwReadShiftNumberListReq)request;
+                string key = req.mCashierID != 0 ? "C" + req.mCashierID : "E" + req.mEmployeeID;
+                CGwUpdateShiftRsp shift;
+                ((CGwReadShiftNumberListRsp)response).mShiftNumberList = sShifts.TryGetValue(key, out shift)
+                    ? Enumerable.Range(1, Math.Max(1, shift.mShiftNumber)).ToArray()
+                    : new int[0];
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwReadCurrentShiftNumberListReq && response is CGwReadCurrentShiftNumberListRsp)
+            {
+                ((CGwReadCurrentShiftNumberListRsp)response).mCurrentShiftNumberList = sShifts.Values.Select(s => s.mShiftNumber).Distinct().OrderBy(n => n).ToArray();
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwCheckMenuItemAvailableReq)
+            {
+                CGwCheckMenuItemAvailableReq req = (CGwCheckMenuItemAvailableReq)request;
+                long item = req.mMenuItemDbId;
+                int count;
+                if (!sMenuItemCounts.TryGetValue(item, out count))
+                {
+                    count = req.mOrderCount;
+                }
+                else
+                {
+                    count -= req.mOrderCount;
+                }
+                sMenuItemCounts[item] = count;
+                CGwCheckMenuItemAvailableRsp rsp = response as CGwCheckMenuItemAvailableRsp;
+                if (rsp != null)
+                {
+                    rsp.mRemainingCount = count;
+                }
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwTipDeclared)
+            {
+                sTips.Add((CGwTipDeclared)request);
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwAddEmployeeReq && response is CGwAddEmployeeRsp)
+            {
+                CGwAddEmployeeReq req = (CGwAddEmployeeReq)request;
+                CGwAddEmployeeRsp rsp = (CGwAddEmployeeRsp)response;
+                rsp.mEmployeeInstanceID = req.mEmployeeID;
+                rsp.mOperatorID = req.mEmployeeID;
+                rsp.IsDone = true;
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwStartEventReq)
+            {
+                CGwStartEventReq req = (CGwStartEventReq)request;
+                sEmployeeEvent[ToLong(req.mEmployeeID)] = req.mGroupEventDefID;
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwEndEventReq)
+            {
+                CGwEndEventReq req = (CGwEndEventReq)request;
+                sEmployeeEvent[ToLong(req.mEmployeeID)] = req.mNextEventDefID;
+                CGwEndEventRsp rsp = response as CGwEndEventRsp;
+                if (rsp != null)
+                {
+                    rsp.mNextEventDefID = req.mNextEventDefID;
+                }
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwSelectEmplCurrentEventReq)
+            {
+                CGwSelectEmplCurrentEventReq req = (CGwSelectEmplCurrentEventReq)request;
+                sEmployeeEvent[ToLong(req.mEmployeeID)] = req.mGroupEventDefDtlID;
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwFindDepositReq)
+            {
+                CGwFindDepositRsp rsp = response as CGwFindDepositRsp;
+                if (rsp != null)
+                {
+                    rsp.List = new List<CGwDepositInfo>();
+                    rsp.ReturnCode = CGwErrorCode.NO_DATA;
+                }
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwGetDatatbaseProviderReq && response is CGwGetDatatbaseProviderRsp)
+            {
+                CGwGetDatatbaseProviderRsp rsp = (CGwGetDatatbaseProviderRsp)response;
+                rsp.mProvider = EGatewayEnvironment.Instance.GetConfigValue("DatabaseProvider", "SQLite");
+                rsp.mProviderTypeAsInt = EGatewayEnvironment.Instance.GetIntConfigValue("DatabaseProviderType", 0);
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwLaborGenericReq && response is CGwLaborGenericResp)
+            {
+                CGwLaborGenericReq req = (CGwLaborGenericReq)request;
+                CGwLaborGenericResp rsp = (CGwLaborGenericResp)response;
+                CGwErrorCode rc;
+                rsp.mData = ELMETOR.myLabor.Proxy.LaborService.Handle(req.mMessageType, req.mData, out rc);
+                return rc;
+            }
+            return CGwErrorCode.OK;
+        }
+
+        private static CGwErrorCode AddTableToCheck(CGwAddTableToCheckReq req, CGwAddTableToCheckRsp rsp)
+        {
+            CGwCheck check = ReadCheck(req.Guid);
+            if (check == null)
+            {
+                return CGwErrorCode.GWERR_GUEST_CHK_NOT_FOUND;
+            }
+            if (req.RvcDbId != 0 && check.total.RevCtrDbId != 0 && req.RvcDbId != check.total.RevCtrDbId)
+            {
+                return CGwErrorCode.CGW_DIFFERENT_REVENUE_CENTERS;
+            }
+            List<CGwCheck> atTable = ReadChecksByTable(0, req.DiningTableDbId).Where(c => c != check).ToList();
+            if (atTable.Count > 0 && !req.CanCreateMultipleGroups)
+            {
+                return CGwErrorCode.CGW_NO_GROUP_AVAILABLE;
+            }
+            check.total.DiningTableID = req.DiningTableDbId;
+            check.total.GroupNum = atTable.Select(c => c.total.GroupNum).DefaultIfEmpty(0).Max() + 1;
+            SaveChecks();
+            if (rsp != null)
+            {
+                rsp.GroupNum = check.total.GroupNum;
+            }
+            return CGwErrorCode.OK;
+        }
+
+        private static CGwErrorCode UpdateShift(string key, bool increment, bool queryOnly, long shiftNumber, long jobId, long rvcId, CGwUpdateShiftRsp rsp)
+        {
+            CGwUpdateShiftRsp shift;
+            if (!sShifts.TryGetValue(key, out shift))
+            {
+                shift = new CGwUpdateShiftRsp();
+                shift.mShiftNumber = 1;
+                shift.mLastIncUTC = DateTime.UtcNow;
+                sShifts[key] = shift;
+            }
+            if (!queryOnly)
+            {
+                if (increment)
+                {
+                    shift.mShiftNumber++;
+                    shift.mLastIncUTC = DateTime.UtcNow;
+                }
+                else if (shiftNumber > 0)
+                {
+                    shift.mShiftNumber = (int)shiftNumber;
+                }
+                shift.mJobID = (int)jobId;
+                shift.mRevCtrID = (int)rvcId;
+            }
+            if (rsp != null)
+            {
+                rsp.mShiftNumber = shift.mShiftNumber;
+                rsp.mLastIncUTC = shift.mLastIncUTC;
+                rsp.mJobID = shift.mJobID;
+                rsp.mRevCtrID = shift.mRevCtrID;
+            }
+            return CGwErrorCode.OK;
+        }
+
+        private static CGwDiningTableStatus Table(object diningTableDbId)
+        {
+            int id = (int)ToLong(diningTableDbId);
+            CGwDiningTableStatus status;
+            if (!sTables.TryGetValue(id, out status))
+            {
+                status = new CGwDiningTableStatus();
+                status.mDiningTableDbId = id;
+                sTables[id] = status;
+            }
+            return status;
+        }
+
+        private static bool UpdateDiningTable(object request)
+        {
+            if (request is CGwUpdateDiningTableProgressReq)
+            {
+                CGwUpdateDiningTableProgressReq req = (CGwUpdateDiningTableProgressReq)request;
+                CGwDiningTableStatus t = Table(req.mDiningTableDbId);
+                t.mProgress = req.mProgress;
+                t.mCheckOpenTime = req.mCheckOpenTime;
+                t.mLastServiceTime = req.mLastServiceTime;
+                return true;
+            }
+            if (request is CGwUpdateDiningTableCourseNumReq)
+            {
+                CGwUpdateDiningTableCourseNumReq req = (CGwUpdateDiningTableCourseNumReq)request;
+                Table(req.mDiningTableDbId).mCourseNum = (int)ToLong(req.mCourseNum);
+                return true;
+            }
+            if (request is CGwUpdateDiningTableDirtyReq)
+            {
+                CGwUpdateDiningTableDirtyReq req = (CGwUpdateDiningTableDirtyReq)request;
+                Table(req.mDiningTableDbId).mIsDirty = req.mIsDirty;
+                return true;
+            }
+            if (request is CGwUpdateDiningTableEmployeeIDReq)
+            {
+                CGwUpdateDiningTableEmployeeIDReq req = (CGwUpdateDiningTableEmployeeIDReq)request;
+                Table(req.mDiningTableDbId).mEmployeeID = (int)ToLong(req.mEmployeeID);
+                return true;
+            }
+            if (request is CGwUpdateDiningTableSectionIDReq)
+            {
+                CGwUpdateDiningTableSectionIDReq req = (CGwUpdateDiningTableSectionIDReq)request;
+                Table(req.mDiningTableDbId).mSectionID = (int)ToLong(req.mSectionID);
+                return true;
+            }
+            if (request is CGwUpdateDiningTableStateReq)
+            {
+                CGwUpdateDiningTableStateReq req = (CGwUpdateDiningTableStateReq)request;
+                Table(req.mDiningTableDbId).mState = req.mState;
+                return true;
+            }
+            if (request is CGwUpdateDiningTableStatusReq)
+            {
+                CGwUpdateDiningTableStatusReq req = (CGwUpdateDiningTableStatusReq)request;
+                CGwDiningTableStatus t = Table(req.mDiningTableDbId);
+                t.mStatusDefIndex = req.mStatusDefIndex;
+                t.mStatusDefSetNumber = req.mStatusDefSetNumber;
+                return true;
+            }
+            if (request is CGwUpdateDiningTableMergeReq)
+            {
+                CGwUpdateDiningTableMergeReq req = (CGwUpdateDiningTableMergeReq)request;
+                CGwDiningTableStatus t = Table(req.mDiningTableDbId);
+                t.mMergedWithDiningTableID = req.mMergedWithDiningTableID;
+                t.mMergeParentTableCount = req.mMergeParentTableCount;
+                t.mMergedByEmployeeID = (int)ToLong(req.mMergedByEmployeeID);
+                t.mMergedByWorkstationID = (int)ToLong(req.mMergedByWorkstationID);
+                return true;
+            }
+            if (request is CGwUpdateDiningTableGMSAltMaxCoverReqList)
+            {
+                CGwUpdateDiningTableGMSAltMaxCoverReqList req = (CGwUpdateDiningTableGMSAltMaxCoverReqList)request;
+                Table(req.mDiningTableDbId).mGMSAltMaximumCovers = req.mGMSAltMaximumCovers;
+                return true;
+            }
+            if (request is CGwUpdateDiningTableGMSCurrentCoverCountReqList)
+            {
+                CGwUpdateDiningTableGMSCurrentCoverCountReqList req = (CGwUpdateDiningTableGMSCurrentCoverCountReqList)request;
+                Table(req.mDiningTableDbId).mCurrentCoverCount = req.mGMSCurrentCoverCount;
+                return true;
+            }
+            return false;
+        }
+
+        private static void SetReturnCode(object response, CGwErrorCode rc)
+        {
+            if (response == null)
+            {
+                return;
+            }
+            System.Reflection.FieldInfo field = response.GetType().GetField("mReturnCode");
+            if (field != null && field.FieldType == typeof(CGwErrorCode))
+            {
+                field.SetValue(response, rc);
+            }
+            System.Reflection.PropertyInfo property = response.GetType().GetProperty("ReturnCode");
+            if (property != null && property.PropertyType == typeof(CGwErrorCode) && property.CanWrite && rc != CGwErrorCode.OK)
+            {
+                property.SetValue(response, rc, null);
+            }
+        }
+
+        private static long ToLong(object value)
+        {
+            if (value == null)
+            {
+                return 0;
+            }
+            if (value is IConvertible)
+            {
+                return Convert.ToInt64(value, CultureInfo.InvariantCulture);
+            }
+            long parsed;
+            return long.TryParse(value.ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
+        }
+
+        private static void Record(string what, object request)
+        {
+            string line = string.Format(CultureInfo.InvariantCulture, "{0:o}\t{1}\t{2}\t{3}", DateTime.UtcNow, what,
+                request == null ? string.Empty : request.GetType().Name,
+                JsonConvert.SerializeObject(request, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
+            File.AppendAllText(Path.Combine(OutputFolder, "Posted.log"), line + Environment.NewLine);
+        }
+
+        // ---- datagrams ----
+
+        /// <summary>
+        /// Answers a gateway datagram: a ping is echoed, an employee information request is answered from the
+        /// employees added through this service, anything else is refused as an unknown command.
+        /// </summary>
+        public static NetDatagram HandleDatagram(NetDatagram request)
+        {
+            lock (sLock)
+            {
+                Record("Datagram " + request.mMsgType, request.GetPayload().Length + " bytes");
+                if (request.mMsgType == 0)
+                {
+                    return Reply(request, request.GetPayload(), global::EGatewayDefs.EGatewayRC.EGATEWAY_RC_SUCCESS);
+                }
+                if (request.mMsgType == (int)EMsgTypes.EGW_GET_EMPLOYEE_INFO_REQ)
+                {
+                    CGwEmployeeInformationReq req = new CGwEmployeeInformationReq();
+                    using (MemoryStream ms = new MemoryStream(request.GetPayload()))
+                    {
+                        req.Deserialize(ms);
+                    }
+                    CGwEmployeeInformationRsp found = sEmployees.Values.FirstOrDefault(e => e.mIdNumber == req.mIDNumber);
+                    if (found == null)
+                    {
+                        NetDatagram error = Reply(request, new byte[0], global::EGatewayDefs.EGatewayRC.EGATEWAY_RC_SUCCESS);
+                        error.mMsgType = (int)EMsgTypes.EGW_APPERROR;
+                        return error;
+                    }
+                    using (MemoryStream ms = new MemoryStream())
+                    {
+                        found.Serialize(ms);
+                        return Reply(request, ms.ToArray(), global::EGatewayDefs.EGatewayRC.EGATEWAY_RC_SUCCESS);
+                    }
+                }
+                return Reply(request, new byte[0], global::EGatewayDefs.EGatewayRC.ERC_InvalidCmd);
+            }
+        }
+
+        /// <summary>
+        /// Keeps an employee sent to the enterprise, so that its information can be asked for again.
+        /// </summary>
+        public static void AddEmployee(CGwEmployeeInformationRsp employee)
+        {
+            lock (sLock)
+            {
+                sEmployees[employee.mEmployeeID] = employee;
+            }
+        }
+
+        private static NetDatagram Reply(NetDatagram request, byte[] data, global::EGatewayDefs.EGatewayRC rc)
+        {
+            NetDatagram reply = new NetDatagram(request.mMsgType, request.mTarget, request.mServiceClass, data, 0, data.Length);
+            reply.mRC = rc;
+            return reply;
+        }
+    }
+}
