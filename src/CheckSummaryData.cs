@@ -17,7 +17,6 @@ using g = Elmetor.LES.TerminalActions.Globals;
 using Elmetor.PosCore.Text;
 using SimphonyUtilities.Common;
 using EMC.Data.Constants;
-using Elmetor.Ops.Classes;
 using Elmetor.LES.EGateway;
 
 namespace Elmetor.Ops

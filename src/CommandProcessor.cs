@@ -22,7 +22,7 @@ using Elmetor.Ops.Posting;
 using Elmetor.PosCore.Common;
 using Elmetor.Ops.KdsTheme;
 using Elmetor.Ops.Operations.Check;
-using Elmetor.Ops.Utilities;
+using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops
 {
@@ -1104,7 +1104,7 @@ namespace Elmetor.Ops
                 OP.CheckSession.GuestCheck.AccountingMethod = CMAccountingMethod.PERSON_AT_SAME_PRICE;
             }
 
-            CLogger eventNewTransaction = new CLogger("Event: OpsNewTransactionEvent", ELogLevel.SBSL_ERROR);
+            CLogger eventNewTransaction = new CLogger("Event: OpsNewTransactionEvent", ELogLevel.SBSL_ERROR, ELogLevel.SBSL_ERROR);
             // This event was moved down from OP.NewTransState() due to the need
             // to have the EmplSession set up correctly for third party system's to
             // to check for training mode etc.

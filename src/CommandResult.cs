@@ -72,6 +72,12 @@ namespace Elmetor.Ops
             Data = data;
         }
 
+        public CommandResult( EErrorIds id, params object[] data )
+        {
+            Id = id;
+            Data = data;
+        }
+
         public CommandResult( EErrorIds id, object data, PosCoreResult posCoreRslt )
         {
             Id = id;

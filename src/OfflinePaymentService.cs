@@ -13,6 +13,7 @@ using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Printing;
 using Elmetor.PosCore.Text;
+using Elmetor.Ops.State;
 
 namespace Elmetor.Ops
 {

@@ -2,9 +2,6 @@ using System;
 using System.Diagnostics;
 
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Extensions;
-using Elmetor.Ops.UI.Framework;
-using Elmetor.Ops.Xml;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Text;

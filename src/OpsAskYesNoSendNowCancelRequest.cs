@@ -1,6 +1,5 @@
 using System;
 using Elmetor.PosCore.Text;
-using Elmetor.Ops.Templates;
 
 namespace Elmetor.Ops
 {

@@ -2,7 +2,6 @@ using Elmetor.Ops.OpsText;
 using Elmetor.PosCore;
 using Elmetor.Admin.ClientWorkstation;
 using CommandHandler;
-using Elmetor.Ops.UserInterface;
 
 namespace Elmetor.Ops
 {

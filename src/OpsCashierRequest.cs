@@ -1,8 +1,6 @@
 using System.Data;
 
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Extensions;
-using Elmetor.Ops.UI.Framework;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Text;

@@ -1,4 +1,3 @@
-using Elmetor.Ops.Internal.Commanding;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore.DbRecords;
 using System;

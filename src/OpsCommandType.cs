@@ -1,4 +1,3 @@
-using Elmetor.Ops.PosCommand;
 
 namespace Elmetor.Ops
 {

@@ -8,7 +8,6 @@ using Elmetor.CashManagement;
 using Elmetor.Ops.CashManagement;
 using Elmetor.Ops.Communications;
 using Elmetor.Ops.IntegratedCashManagement;
-using Elmetor.Ops.Journal;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;

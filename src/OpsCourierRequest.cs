@@ -73,7 +73,7 @@ namespace Elmetor.Ops
             {
                 // Removal needs a yes answer. Any other answer returns Cancelled and keeps the
                 // dialog open.
-                if (OpsContext.OpsProcessor.AskYesNoQuestion(OpsText.EDeliveryTakeoutDialogIds.RemoveCourierMessage) == OpsProcessor.YESNOCANCELResult.YES)
+                if (OpsContext.OpsProcessor.AskYesNoQuestion(OpsText.EDeliveryTakeoutDialogIds.RemoveCourierMessage) == Elmetor.Ops.Result.YES)
                 {
                     Success = true;
                     RemoveCourierFlag = true;

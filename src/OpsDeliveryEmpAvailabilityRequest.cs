@@ -4,8 +4,6 @@ using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Common.Classes;
 using System.Threading;
 using Elmetor.CashManagement;
-using Elmetor.Ops.Reports.ReportResultProcessors;
-using Elmetor.Ops.Delivery.Builders;
 
 namespace Elmetor.Ops
 {

@@ -10,6 +10,7 @@ using ELMETOR.ElmetorFingerPrintDeviceSupport;
 using DPUruNet;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Operations;
+using Elmetor.PosCore.Common.Classes;
 
 namespace Elmetor.Ops
 {
@@ -95,7 +96,7 @@ namespace Elmetor.Ops
             return true;
         }
 
-        protected override PosCore.Bll.CommandResult OnProcessCommand(OpsCommand command)
+        protected override CommandResult OnProcessCommand(OpsCommand command)
         {
             if (command.Command == OpsCommandType.FingerPrintReaderCommand)
             {

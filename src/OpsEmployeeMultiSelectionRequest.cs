@@ -1,4 +1,3 @@
-using Elmetor.Ops.TeamMember;
 using System;
 using Elmetor.Ops;
 using Elmetor.PosCore.Text;

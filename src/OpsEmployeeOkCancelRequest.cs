@@ -3,6 +3,7 @@ using Elmetor.PosCore.Text;
 using Elmetor.PosCore;
 
 using System.Windows.Forms;
+using Elmetor.PosCore.Common.Classes;
 
 
 namespace Elmetor.Ops

@@ -4,6 +4,7 @@ using Elmetor.PosCore;
 
 using System.Windows.Forms;
 using Elmetor.Ops.State;
+using Elmetor.PosCore.Common.Classes;
 
 
 namespace Elmetor.Ops

@@ -6,7 +6,6 @@ namespace Elmetor.Ops
 
     using Elmetor.PosCore.Common.Classes;
     using Elmetor.Ops.OpsText;
-    using Elmetor.Ops.Raising;
     using Elmetor.LES.EGateway;
     using Newtonsoft.Json;
     using Elmetor.CommandModule;

@@ -2,26 +2,12 @@
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.Engage.Hosting;
 using Elmetor.LES.MWS.Utils;
-using Elmetor.Ops.Accounting;
 using Elmetor.Ops.Communications;
-using Elmetor.Ops.Controls;
-using Elmetor.Ops.Customers;
-using Elmetor.Ops.EODWizard;
-using Elmetor.Ops.ExternalApp;
 using Elmetor.Ops.Hardware;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Internal;
 using Elmetor.Ops.KdsTheme;
-using Elmetor.Ops.Localization;
-using Elmetor.Ops.Macros.Operations;
-using Elmetor.Ops.ManagerOverrides;
-using Elmetor.Ops.Pos;
 using Elmetor.Ops.Posting;
 using Elmetor.Ops.Reports;
-using Elmetor.Ops.Scales;
-using Elmetor.Ops.Security;
-using Elmetor.Ops.Tenders;
-using Elmetor.Ops.Transactions;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
@@ -50,7 +36,6 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using Task = System.Threading.Tasks.Task;
-using Elmetor.Ops.Pos;
 #endregion
 
 namespace Elmetor.Ops

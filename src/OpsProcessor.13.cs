@@ -1,18 +1,7 @@
 using System.Security;
 using System.Security.Permissions;
 using Elmetor.LES.EGateway;
-using Elmetor.Ops.ExecutableProcesses;
-using Elmetor.Ops.ExecutableProcesses.Common.Exceptions;
-using Elmetor.Ops.ExecutableProcesses.Common.Interfaces;
-using Elmetor.Ops.ExecutableProcesses.Exceptions;
-using Elmetor.Ops.ExecutableProcesses.Interfaces;
-using Elmetor.Ops.ExecutableProcesses.ReadChequeTotal;
-using Elmetor.Ops.ExecutableProcesses.ReadSpecificChequeTotal;
-using Elmetor.Ops.ExecutableProcesses.Utilities;
-using Elmetor.Ops.ExecutableProcessUtils;
 using SimphonyUtilities.Common;
-using Elmetor.Ops.CommandProcessors.UpdateSalesTax;
-using Elmetor.Ops.CommandProcessors.Signature;
 using SimphonyUtilities.CPCPlatform;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common.Classes;
@@ -24,7 +13,6 @@ using Elmetor.Engage.Hosting;
 namespace Elmetor.Ops
 {
     using Elmetor.PosCore.DataStore;
-    using Elmetor.Ops.Messaging;
     
     partial class OpsProcessor : IOpsProcessor, IPrintStateProvider, IHostApplication
     {

@@ -8,46 +8,11 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using Elmetor.Ops.Comp.CFDPayStation;
-using Elmetor.Ops.Comp.CfdPayStationCommands;
-using Elmetor.Ops.Comp.EmployeeClock;
-using Elmetor.Ops.Comp.OrderMessaging;
-using Elmetor.Ops.Comp.TimedMessagingFileExport;
-using Elmetor.Ops.Comp.Along;
-using Elmetor.Ops.Comp.Customer;
-using Elmetor.Ops.Comp.DataCapture;
-using Elmetor.Ops.Comp.Entertainment;
-using Elmetor.Ops.Comp.GiftCardCommands;
-using Elmetor.Ops.Comp.GiftCardInterface;
-using Elmetor.Ops.Comp.Loyalty;
-using Elmetor.Ops.Comp.Loyalty.KDS;
-using Elmetor.Ops.Comp.Loyalty.Kiosk;
-using Elmetor.Ops.Comp.Elmetor;
-using Elmetor.Ops.Comp.Elmetor.Enums;
-using Elmetor.Ops.Posting.MessageInjection;
-using Elmetor.Ops.Comp.OpsCashManagement;
-using Elmetor.Ops.Comp.StoredValueCommands;
-using Elmetor.Ops.Comp.StoreForwardMonitor;
-using Elmetor.Ops.Comp.TotalPosting;
-using Elmetor.Ops.Commands.TransferTable;
-using Elmetor.Ops.DTO.Commands;
 using Elmetor.Ops.DTO.ViewModels;
 using Elmetor.Ops.Extensibility;
-using Elmetor.Ops.Extensibility.Builtin;
-using Elmetor.Ops.Extensibility.Script;
-using Elmetor.Ops.Extensibility.Simulator;
-using Elmetor.Ops.Extensibility.UI;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Native;
-using Elmetor.Ops.Orders.VIPCustomers;
-using Elmetor.Ops.PanelControl;
-using Elmetor.Ops.PanelControl.Data;
 using Elmetor.Ops.Posting;
 using Elmetor.Ops.Posting.ServiceLog;
-using Elmetor.Ops.Posting.TotalPosting;
-using Elmetor.Ops.PowerController;
-using Elmetor.Ops.Templates;
-using Elmetor.Ops.WasteManagement;
 using Elmetor.Engage.Hosting;
 using Elmetor.LES.EGateway;
 using Elmetor.Portability;
@@ -1349,7 +1314,7 @@ namespace Elmetor.Ops
 
             if (!RaiseSimEvent(args))
             {
-                this.OpsLogger.LogAlways(args.Description + " Cancelled by SIM Script");
+                OpsLogger.LogAlways(args.Description + " Cancelled by SIM Script");
                 return false;
             }
 

@@ -13,8 +13,6 @@ namespace Elmetor.Ops {
     using Elmetor.PosCore.Common.Classes;
     using Elmetor.PosCore.Transaction;
     using Elmetor.PosCore.Extensibility;
-    using Elmetor.Ops.Conditions;
-    using Elmetor.Ops.Actions;
     using Elmetor.Ops.State;
     using System.Management;
     using Elmetor.EGatewayHandlerCommon;
@@ -26,12 +24,9 @@ namespace Elmetor.Ops {
     using SimphonyUtilities.Tracking.Messaging;
 
     using Elmetor.Ops.AutomatedTesting;
-    using Elmetor.Ops.MacroExecution;
-    using Elmetor.Ops.RestrictionCondition;
 
 
     using Elmetor.Engage.Hosting;
-    using Elmetor.Ops.OpsRctMessage;
 
     using EventUtil = Elmetor.PosCore.Extensibility.SIM.EventUtil;
     using CreditCard = Elmetor.PosCore.Transaction.CreditCard;
@@ -888,6 +883,13 @@ namespace Elmetor.Ops {
         {
             ITranslatableString ts = new TransTextString(e, Text);
             object[] args = { i };
+
+            return AskQuestion(new TranslatableFormatter(ts, args));
+        }
+        internal bool AskQuestion(System.Enum e, int i, ITranslatableString s)
+        {
+            ITranslatableString ts = new TransTextString(e, Text);
+            object[] args = { i, s };
 
             return AskQuestion(new TranslatableFormatter(ts, args));
         }

@@ -12,10 +12,7 @@ using Elmetor.LES.EGateway;
 using Elmetor.Ops.Common;
 using Elmetor.Ops.Extensibility;
 using Elmetor.Ops.DetailedTiming;
-using Elmetor.Ops.Configuration;
 using Elmetor.Ops.Hardware;
-using Elmetor.Ops.Hardware.Parts;
-using Elmetor.Ops.Payment;
 using Elmetor.PosCore.Common;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Common.Classes;
@@ -33,7 +30,6 @@ using Elmetor.PosCore.Transaction;
 
 
 
-using Elmetor.Ops.Modules;
 
 namespace Elmetor.Ops
 {
@@ -357,7 +353,7 @@ namespace Elmetor.Ops
                 // rather than throwing.
                 engageMessage.ConfigData.OrganizationCode = (RevenueCenterParm != null) ? RevenueCenterParm.General.EngageOrgCode : string.Empty;
                 engageMessage.ConfigData.EngageAPIUrl = (RevenueCenterParm != null) ? RevenueCenterParm.General.EngageURL : string.Empty;
-                engageMessage.ConfigData.Culture = GetEngagementCulture();
+                engageMessage.ConfigData.Culture = GetEngagementCulture().Name;
             }
             EngageClientApplication.PostMessage(engageMessage);
             ApplicationContext.DisplayPageContainer("Engage");

@@ -15,16 +15,9 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 
 using Elmetor.Ops;
-using Elmetor.Ops.CustomerSignature;
 using Elmetor.Ops.DetailedTiming;
-using Elmetor.Ops.OpsSurcharge;
-using Elmetor.Ops.Plugins;
-using Elmetor.Ops.Keyboard;
 using Elmetor.Ops.SIM;
-using Elmetor.Ops.Transactions;
 using Elmetor.Ops.State;
-using Elmetor.Ops.TranslationMgr;
-using Elmetor.Ops.OpsCustomerDisplayRegistry;
 using Elmetor.Payment;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common.Classes;
@@ -37,7 +30,6 @@ using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Extensibility.SIM;
 using Elmetor.PosCore.Extensibility.Implementation;
 using Elmetor.LES.EGateway;
-using Elmetor.Ops.EventDispatcher;
 using SimphonyUtilities;
 using SimphonyUtilities.CPCPlatform;
 using SimphonyUtilities.Security;
@@ -48,6 +40,7 @@ using Elmetor.CommandModule.StoredValue;
 using System.Text;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security;
+using Elmetor.Engage.Hosting;
 
 namespace Elmetor.Ops
 {

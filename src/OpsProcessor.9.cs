@@ -250,6 +250,10 @@ namespace Elmetor.Ops
             }
         }
 
+        private void m_PaymentRouter_RegisterExtensibility(object sender, EventArgs e)
+        {
+        }
+
         private void InitCashManagementLite(DbKey.ServiceHostID localServiceHostId)
         {
             long cashManagementPostingServiceObjNum;

@@ -2,24 +2,9 @@ using ELMETOR.ElmetorFingerPrintDeviceSupport;
 using Elmetor.Engage.Hosting;
 using Elmetor.Ops.CommandHandlers;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.JournalEvents;
-using Elmetor.Ops.LineItems;
 using Elmetor.Ops.OpsRequests;
-using Elmetor.Ops.OpsRequests.CheckUtils;
-using Elmetor.Ops.OpsRequests.ComboSelection;
-using Elmetor.Ops.OpsRequests.Deposit;
-using Elmetor.Ops.OpsRequests.EmployeeRequests;
-using Elmetor.Ops.OpsRequests.EmployeeRequests.MPL;
-using Elmetor.Ops.OpsRequests.EncCardRequest;
-using Elmetor.Ops.OpsRequests.OpsCouponInputRequests;
-using Elmetor.Ops.OpsRequests.Payment;
-using Elmetor.Ops.OpsRequests.QuebecSrm;
-using Elmetor.Ops.OpsRequests.ReceptacleStatusRequest;
-using Elmetor.Ops.OpsRequests.TimeManagement;
-using Elmetor.Ops.PayProcess.EncPayProc;
 using Elmetor.Ops.SIM.Input;
 using Elmetor.Ops.State;
-using Elmetor.Ops.Timers.Templates;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore;
@@ -188,7 +173,7 @@ namespace Elmetor.Ops
                     // The fingerprint is matched against both template formats before the login ID
                     // is validated. A failure at either step shows the error and prompts again
                     // rather than returning.
-                    CommandResult commandResult = FingerPrintReaderUtils.LookupFPInBothNewAndOldTemplates(opsRequest.FingerPrintData, out empLoginID, this);
+                    CommandResult commandResult = FingerPrintReaderUtils.LookupFPInBothNewAndOldTemplates(opsRequest.FingerPrintData, ref empLoginID, this);
                     if (commandResult.IsFailed)
                     {
                         ShowError(commandResult);
@@ -1130,6 +1115,13 @@ namespace Elmetor.Ops
             return request.DialogResult;
         }
         #endregion
+        internal DbLanguage GetEmployeeLanguage(int employeeId)
+        {
+            DbKey.LangID langId = GetEmployeeLanguage(DataStore.ReadEmployeeByID(new DbKey.EmployeeID(employeeId)));
+            DbLanguageInformation langInfo = DataStore.ReadLanguageInformationByID(langId);
+            return new DbLanguage { Id = langId.Value, TextLocaleName = langInfo == null ? string.Empty : langInfo.LocaleString };
+        }
+
         internal DbKey.LangID GetEmployeeLanguage(DbEmployee employee)
         {
             // The employee's configured language is used directly when a language property exists

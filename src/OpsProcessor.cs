@@ -12,9 +12,7 @@ using System.Windows.Forms;
 using Ionic.Zip;
 using Elmetor.Engage.Hosting;
 using Elmetor.Ops.AutomatedTesting;
-using Elmetor.Ops.CashDrawerUsers;
 using Elmetor.Ops.DetailedTiming;
-using Elmetor.Ops.Eod;
 using Elmetor.Ops.Operations;
 using Elmetor.Payment;
 using Elmetor.PosCore;
@@ -112,6 +110,7 @@ namespace Elmetor.Ops
         internal bool ReloadUserExPending;
         internal int m_DefaultUserExp;
         internal bool PmcHomePageActivated;
+        internal bool CashManagementDashboardPageActivated;
         internal bool mDocked;
         internal bool mDockedStatusChanged;
         internal bool mDockedDeviceInitialized;
@@ -1027,7 +1026,7 @@ namespace Elmetor.Ops
                 }
             }
 
-            this.EntryArea = Text.GetString((int)OpsText.EOpsProcessorErrorsIds.NEEDS_INITIALIZATION);    // displayed on the design time click screen
+            this.EntryArea = Text.GetString(OpsText.EOpsProcessorErrorsIds.NEEDS_INITIALIZATION);    // displayed on the design time click screen
 
             // Journal must already be set; it starts null, so calling this before it is assigned
             // throws.

@@ -225,7 +225,7 @@ namespace Elmetor.Ops
                        // The looked-up id comes back base64-encoded. It is used as it stands for
                        // both validation and the range check.
                        var result = FingerPrintReaderUtils.LookupFPInBothNewAndOldTemplates(Nrequest.FingerPrintData,
-                            out base64IDStr, this);
+                            ref base64IDStr, this);
                         if (result.IsFailed)
                         {
                             ShowError(result);
@@ -903,7 +903,7 @@ namespace Elmetor.Ops
                         request.EnteredMethod = ResponseEntryMethod.FingerPrint;
                         string base64IDStr = string.Empty;
                         var result = FingerPrintReaderUtils.LookupFPInBothNewAndOldTemplates(Nrequest.FingerPrintData,
-                            out base64IDStr, this);
+                            ref base64IDStr, this);
                         if (result.IsFailed)
                         {
                             ShowError(result);
@@ -1044,7 +1044,7 @@ namespace Elmetor.Ops
                         request.EnteredMethod = ResponseEntryMethod.FingerPrint;
                         string base64IDStr = string.Empty;
                         var result = FingerPrintReaderUtils.LookupFPInBothNewAndOldTemplates(Nrequest.FingerPrintData,
-                            out base64IDStr, this);
+                            ref base64IDStr, this);
                         if (result.IsFailed)
                         {
                             ShowError(result);

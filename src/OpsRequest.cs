@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Elmetor.Ops.Raising.BdsRequests;
 using Newtonsoft.Json;
 
 namespace Elmetor.Ops

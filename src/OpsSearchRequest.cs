@@ -271,7 +271,7 @@ namespace Elmetor.Ops
                     UpdateEntries();
                 }
             }
-            return Elmetor.PosCore.Common.CommandResult.Success;
+            return CommandResult.Success;
         }
 
         /// <summary>

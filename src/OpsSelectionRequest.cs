@@ -249,7 +249,7 @@ namespace Elmetor.Ops
                     UpdateEntries();
                 }
             }
-            return Elmetor.PosCore.Common.CommandResult.Success;
+            return CommandResult.Success;
         }
 
         private void UpdateEntries()

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Text;
 using System.Threading;
-using Elmetor.Ops.CommandTranslation;
 using Elmetor.Ops.CashManagement;
 
 namespace Elmetor.Ops

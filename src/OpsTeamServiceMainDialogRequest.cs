@@ -13,6 +13,7 @@ using Elmetor.Ops.Communications;
 using Elmetor.Ops.Reports;
 using Elmetor.Ops.State;
 using Elmetor.TotalsPosting;
+using Elmetor.PosCore.DataStore;
 using Action = Elmetor.Ops.State.Action;
 
 

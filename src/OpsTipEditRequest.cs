@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using ELMETOR.ElmetorFingerPrintDeviceSupport;
 using DPUruNet;
 using Elmetor.Ops;
+using Elmetor.PosCore.Common.Classes;
 
 
 namespace Elmetor.Ops

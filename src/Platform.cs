@@ -1,5 +1,5 @@
 using SimphonyUtilities.CPCPlatform;
-using SimphonyUtilities.CPCPlatform.SimphonyEnvironment;
+using static SimphonyUtilities.CPCPlatform.SimphonyEnvironment;
 
 namespace Elmetor.Ops
 {

@@ -283,7 +283,7 @@ namespace Elmetor.Ops
             bool isSupevisor = OpsProcessor.CheckEmployeeSupervisorPriv(new SupervisorPrivileges[]{SupervisorPrivileges.Tender_Edit_Close
                                                                                                 , SupervisorPrivileges.Tender_Edit_Open}
                                                                              , OpsText.EAuthorizationIds.AuthorizationBieldForOrderingMode
-                                                                             , out employee);
+                                                                             , out employee, OpsText.EErrorIds.ACCESS_DENIED);
             return isSupevisor;
         }
 

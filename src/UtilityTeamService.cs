@@ -1,5 +1,6 @@
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
+using Classes = Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.TotalsPosting;
 using System;

@@ -10,7 +10,6 @@ using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Posting;
 using Elmetor.TotalsPosting;
 using Elmetor.CashManagement;
-using Elmetor.Ops.CashDrawer;
 
 namespace Elmetor.Ops.CashManagement
 {

@@ -12,11 +12,8 @@ using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Printing;
 
 using Elmetor.Ops.Hardware;
-using Elmetor.Ops.UIModes;
-using Elmetor.Ops.EventHandler;
 using Elmetor.Ops.State;
 using Elmetor.LES.EGateway;
-using Elmetor.Ops.Enums;
 
 namespace Elmetor.Ops.CashManagement
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 
 using Elmetor.Ops;
-using Elmetor.Ops.Cfd;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils;
@@ -12,6 +11,7 @@ using Elmetor.Ops.Hardware;
 using Elmetor.PosCore.Text;
 using Elmetor.CashManagement;
 using Elmetor.PosCore;
+using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Printing;

@@ -10,7 +10,7 @@ namespace Elmetor.Ops.CashManagement
     using Elmetor.Ops.State;
     using Elmetor.PosCore.DataStore;
     using Elmetor.PosCore.DataStore.DbRecords;
-    using Elmetor.PosCore.Posting.JournalFormatter;
+    using static Elmetor.PosCore.Posting.JournalFormatter;
     using Elmetor.PosCore.Text;
     using Elmetor.PosCore.Transaction;
     using Elmetor.TotalsPosting;

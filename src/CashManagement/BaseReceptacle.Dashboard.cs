@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Elmetor.CashManagement;
 using Elmetor.Ops.OpsText;
+using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops.CashManagement
 {
@@ -64,6 +65,40 @@ namespace Elmetor.Ops.CashManagement
                     break;
             }
             return result;
+        }
+
+        /// <summary>
+        /// Shows the detail of each receptacle chosen on the dashboard in turn: its name, status,
+        /// expected, counted and over/short amounts, then the transactions of its session.
+        /// Closing a detail screen without a choice stops the rest.
+        /// </summary>
+        internal CommandResult DisplayReceptacelDetail(List<DashboardReceptacleDetail> receptacles)
+        {
+            CMLogger.BufferDumpsLog(() => "BaseReceptacle.DisplayReceptacelDetail()");
+            foreach (DashboardReceptacleDetail receptacle in receptacles)
+            {
+                IList<CGwICMTransactionDetail> transactions;
+                CommandResult result = ReceptacleHelper.GetTransactionDetails(receptacle.Guid, mReceptacleType, CMTransactionType.UnKnown, mOP, out transactions);
+                // A session without transactions still shows its amounts.
+                if (result.IsFailed && result.Id != EErrorIds.EeiCmNoTransactions)
+                    return result;
+
+                Input.SelectionRequest detailView = new Input.SelectionRequest();
+                detailView.Init(mOP.Text, OpParameters.TitleId);
+                int lineNumber = 1;
+                foreach (string line in new[] { receptacle.ReceptacleName, receptacle.EmployeeName, receptacle.Status, receptacle.Workstation,
+                                                receptacle.ExpectedAmount, receptacle.CountedAmount, receptacle.OverShort })
+                {
+                    detailView.AddIfNotBlank(lineNumber++, new FixedString(line), mOP.TransactionState.Languages.DefaultLangID);
+                }
+                foreach (CGwICMTransactionDetail transaction in transactions)
+                {
+                    detailView.Add(lineNumber++, ReceptacleHelper.GetTransactionName(transaction, mOP));
+                }
+                if (!mOP.RunRequest(detailView))
+                    return CommandResult.Cancelled;
+            }
+            return CommandResult.Success;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Elmetor.CashManagement;
 using Elmetor.PosCore.DataStore.DbRecords;
+using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops.CashManagement
 {
@@ -33,5 +34,33 @@ namespace Elmetor.Ops.CashManagement
         internal bool ServerBankOfflineSupported;
         internal OpsText.ETitlesIds TitleId;
         internal OpsText.ETitlesIds TransferID;
+    }
+
+    /// <summary>
+    /// What an adjustment of a session's starting amount works on: the session, the class and the
+    /// amounts, the source receptacle the difference comes from (if any) and the reason.
+    /// </summary>
+    internal class CMAdjustStartingAmountInfo
+    {
+        internal CGwReceptacleDetail ReceptacleDetail;
+        internal ITranslatableString ReceptacleName;
+        internal int DrawerNumber;
+        internal DbCmItem AdjustedClass;
+        internal int DecimalPlaces;
+        internal decimal PreviousAmount;
+        internal decimal StartAmount;
+        internal decimal AdjustmentAmount;
+        internal DbCmReceptacle SourceCmReceptacle;
+        internal CGwReceptacleDetail SourceDetail;
+        internal ITranslatableString SourceName;
+        internal Descriptor Reason;
+
+        /// <summary>
+        /// Whether the session's starting amount came from a source receptacle, so the adjustment is a transfer with it.
+        /// </summary>
+        internal bool HasStartingAmountSource
+        {
+            get { return SourceCmReceptacle != null; }
+        }
     }
 }

@@ -1,15 +1,11 @@
 using System.Windows;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.EGateway;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Text;
-using Elmetor.Ops.OpsReports.CashMgmtReports;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.CashManagement;
 using Ionic.Zip;
 using Elmetor.Ops.Hardware;
-using Elmetor.Ops.CashManagement.Responses.ExtendedParameters;
-using Elmetor.Ops.CashManagement.Utilities;
 
 namespace Elmetor.Ops.CashManagement
 {

@@ -330,7 +330,7 @@ namespace Elmetor.Ops.CashManagement
                 case CMTransactionType.Close:
                     // Closing sets both the state and a UTC close time. Both update flags are
                     // raised so that neither field is left stale on the receiver.
-                    receptacleDetail.mState = Convert.ToInt16(CMReceptacleState.Closed);
+                    receptacleDetail.mState = Convert.ToByte(CMReceptacleState.Closed);
                     receptacleDetail.mCloseTimeUtc = DateTime.UtcNow;
                     setReceptacleDetailReq.mUpdateState = true;
                     setReceptacleDetailReq.mUpdateCloseTime = true;

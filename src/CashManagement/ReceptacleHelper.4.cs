@@ -6,7 +6,7 @@ using Elmetor.Ops.Hardware;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Posting;
-using Elmetor.PosCore.Posting.JournalFormatter;
+using static Elmetor.PosCore.Posting.JournalFormatter;
 using Elmetor.PosCore.Text;
 using Elmetor.TotalsPosting;
 using Elmetor.LES.EGateway;

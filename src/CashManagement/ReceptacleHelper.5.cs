@@ -1,22 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elmetor.Ops.OpsCashManagement;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Posting;
-using Elmetor.PosCore.Posting.JournalFormatter;
+using static Elmetor.PosCore.Posting.JournalFormatter;
 using Elmetor.PosCore.Common;
 using Elmetor.LES.EGateway;
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.CashManagement;
-using Elmetor.Ops.OpsTasks;
-using Elmetor.Ops.OpsApps;
 using Elmetor.PosCore.Text;
-using Elmetor.Ops.OpsMessage;
-using Elmetor.CashManagement.CmService;
-using Elmetor.CashManagement.CmService.DbRecords;
 
 namespace Elmetor.Ops.CashManagement
 {

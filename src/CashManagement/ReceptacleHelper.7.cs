@@ -5,16 +5,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Elmetor.CashManagement.Gateway;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Transaction;
-using Elmetor.Ops.SecurityMonitoring;
-using Elmetor.Ops.OperatorTransfer;
 using System.ComponentModel;
 using Elmetor.CashManagement;
-using Elmetor.Ops.Logging;
 using Elmetor.LES.EGateway;
 
 namespace Elmetor.Ops.CashManagement

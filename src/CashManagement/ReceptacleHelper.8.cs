@@ -1,9 +1,6 @@
 using Elmetor.CashManagement;
 using Elmetor.Ops.CashManagement;
-using Elmetor.Ops.CommandModule.CashManagement;
-using Elmetor.Ops.CommandObjects.Context;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.Ops.CommandObjects.CMCommands.Bank;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using System;
@@ -11,14 +8,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading;
-using Elmetor.Ops.CommandObjects.Context.Target;
 using Elmetor.PosCore.Text;
-using Elmetor.Ops.CommandObjects.CMCommands.Drop;
 using Elmetor.PosCore.Common;
 using Elmetor.Ops.PosCoreText;
-using Elmetor.Ops.CommandObjects.Context.Source;
-using Elmetor.Ops.Dependencies;
-using Elmetor.Ops.CashMgmt;
 using System.Windows.Forms;
 
 namespace Elmetor.Ops.CashManagement

@@ -5,21 +5,18 @@ using System.Linq;
 
 using Elmetor.CashManagement;
 
-using Elmetor.Ops.WSCommunication.MessageHandle;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Transaction;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.Ops.WSCommunication;
 using Elmetor.LES.EGateway;
 using System.Windows.Forms.VisualStyles;
 using Ionic.Zip;
 using Elmetor.TotalsPosting;
 using Elmetor.Ops;
 using Elmetor.Ops.CashManagement;
-using Elmetor.Ops.Reporting;
 
 namespace Elmetor.Ops.CashManagement
 {

@@ -7,7 +7,7 @@ using Elmetor.LES.EGateway;
 using Elmetor.Ops.PosCoreText;
 using Elmetor.Ops.IntegratedCashManagement;
 using Elmetor.PosCore.Printing;
-using Elmetor.PosCore.Posting.JournalFormatter;
+using static Elmetor.PosCore.Posting.JournalFormatter;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.PosCore.DataStore.DbRecords;

@@ -7,8 +7,8 @@ using Elmetor.Ops.Hardware;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.JournalType;
-using Elmetor.PosCore.Posting.JournalFormatter;
+using static Elmetor.PosCore.DataStore.JournalType;
+using static Elmetor.PosCore.Posting.JournalFormatter;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Transaction;
 using Elmetor.TotalsPosting;
@@ -1371,6 +1371,57 @@ namespace Elmetor.Ops.CashManagement
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Audits a till session (the one given, else the one the user selects): each employee
+        /// assigned to it is asked in turn for the tips they declare outside a tender, and each
+        /// amount is posted as that employee's direct tips with its chit and journal. A zero amount
+        /// posts nothing; cancelling an entry stops the audit.
+        /// </summary>
+        internal CommandResult TillAudit(CGwReceptacleDetail tillDetail)
+        {
+            CMLogger.BufferDumpsLog(() => "TillReceptacle.TillAudit()");
+            CommandResult result = ReceptacleHelper.CheckLocalMRequestsProcessed(mOP, mReceptacleType);
+            if (result.IsFailed)
+                return result;
+
+            if (tillDetail == null)
+            {
+                result = GetOpenReceptacleSelection(ref tillDetail, true);
+                if (result.IsFailed)
+                    return result;
+            }
+
+            if (tillDetail.mAssignedEmployees == null || tillDetail.mAssignedEmployeesCount == 0)
+                return new CommandResult(EErrorIds.AssignedToNoUser);
+
+            foreach (long employeeId in tillDetail.mAssignedEmployees.Take(tillDetail.mAssignedEmployeesCount))
+            {
+                DbEmployee employee = mOP.DataStore.ReadEmployeeByID(new Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID(employeeId));
+                if (employee == null)
+                    continue;
+
+                decimal amount = 0;
+                result = mOP.GetAmountFromKeyboardAreaOrUser(new Input.KeyboardData(), OpParameters.TitleId,
+                    new TranslatableFormatter(EPromptsIds.EnterDirectAmount, mOP.Text, employee.FullName), ref amount);
+                if (result.IsFailed)
+                    return result;
+
+                try
+                {
+                    Operations.TipSupport tip = new Operations.TipSupport(mOP, new Input.KeyboardData(), Operations.TipSupport.TipType.Direct, Operations.TipSupport.EmployeeType.SignedInUser);
+                    tip.mTipTotal = amount;
+                    tip.mTransEmplDbId = employeeId;
+                    tip.PostTipTotals();
+                }
+                catch (CommandResultException ex)
+                {
+                    return ex.CmdResult;
+                }
+                Operations.TipSupport.PrintTipChitAndJournal(mOP, employee, true, amount, mOP.EmplSession.Employee);
+            }
+            return CommandResult.Success;
         }
     }
 }

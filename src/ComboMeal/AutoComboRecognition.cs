@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.Settings;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Operations;
 using Elmetor.PosCore.Common;

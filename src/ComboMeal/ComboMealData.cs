@@ -4,11 +4,8 @@ using System.ComponentModel;
 using System.Text;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.Ops.CheckCalculation;
-using Elmetor.Ops.Forms;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Common;
-using Elmetor.Ops.Cache;
 
 namespace Elmetor.Ops.ComboMeal
 {

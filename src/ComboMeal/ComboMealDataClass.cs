@@ -11,9 +11,6 @@ using Elmetor.Ops;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.PosCoreText;
 using Elmetor.Ops.State;
-using Elmetor.Ops.Plugins.DiningOption;
-using Elmetor.Ops.Service.Interaction.Workload;
-using Elmetor.Ops.Kds;
 
 namespace Elmetor.Ops.ComboMeal
 {

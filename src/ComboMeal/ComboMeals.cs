@@ -6,7 +6,6 @@ using Elmetor.Ops.Common;
 using Elmetor.Common;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Operations;
-using Elmetor.Ops.UI;
 using Elmetor.Ops.Posting;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore;

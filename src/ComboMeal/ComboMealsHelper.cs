@@ -10,8 +10,6 @@ using Elmetor.Ops.Operations;
 using Logger = Elmetor.Ops.OpsLogger;
 using OpsText = Elmetor.Ops.OpsText;
 using Elmetor.Ops.Common;
-using Elmetor.Ops.Discount;
-using Elmetor.Ops.TaxService;
 using Elmetor.Ops.ComboMeal;
 using Elmetor.PosCore;
 using Elmetor.Ops.Input;

@@ -1,4 +1,3 @@
-using Elmetor.Ops.DTO.Seats;
 using Elmetor.Ops.TableManagement;
 using Elmetor.PosCore.DataStore;
 

@@ -1,8 +1,6 @@
 using Elmetor.CashManagement;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.CaptureState;
 using Elmetor.PosCore;
-using Elmetor.Ops.UserInterface;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.CashManagement.Properties.Resources;
 

@@ -1,5 +1,4 @@
 using System;
-using Elmetor.Ops.CashManagementHandlers;
 using Elmetor.Ops.Hardware;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
@@ -8,6 +7,7 @@ using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using SimphonyUtilities.CPCPlatform;
+using Elmetor.PosCore.Common;
 
 namespace Elmetor.Ops.CommandHandlers
 {
@@ -51,7 +51,7 @@ namespace Elmetor.Ops.CommandHandlers
 
             #endregion
 
-            PosCoreResult startCMResult;
+            CMResult startCMResult;
             // The session is started with the ID number of the signed-in employee, and if it
             // fails, nothing is ended.
             startCMResult = OP.CashManagement.StartCMSession(empl.IdNumber.ToString(), false);

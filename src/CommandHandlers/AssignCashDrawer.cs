@@ -4,7 +4,6 @@ using Elmetor.Ops.Hardware;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.PosCoreText;
 using Elmetor.Ops.State;
-using Elmetor.Ops.StringHelper;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;

@@ -1,9 +1,7 @@
 using Elmetor.CashManagement;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.CaptureState;
 using Elmetor.Ops.CashManagement;
 using Elmetor.PosCore;
-using Elmetor.Ops.UserInterface;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.CashManagement.Properties.Resources;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.Shared;
-using Elmetor.Ops.Tools;
 using Elmetor.PosCore.DataStore.DbRecords;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -1,4 +1,3 @@
-using Elmetor.Ops.CommandValidators;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Extensibility.Ops;

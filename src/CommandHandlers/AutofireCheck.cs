@@ -1,5 +1,4 @@
 using Elmetor.Ops.DTO;
-using Elmetor.Ops.DTO.Utility;
 using Elmetor.Ops.OpsText;
 using System;
 using Elmetor.PosCore.DataStore.DbRecords;

@@ -21,7 +21,6 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Common.Classes;
 using SimphonyUtilities.Common;
-using Elmetor.Ops.Common.Persistence.Backups;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -1,4 +1,3 @@
-using Elmetor.Ops.CommandValidators;
 using Elmetor.Ops.Communications;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Void;

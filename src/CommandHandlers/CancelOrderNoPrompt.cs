@@ -1,4 +1,3 @@
-using Elmetor.Ops.CommandValidators;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;

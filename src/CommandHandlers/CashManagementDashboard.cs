@@ -1,5 +1,4 @@
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.CaptureState;
 using Elmetor.PosCore;
 using Elmetor.Ops.CashManagement;
 using Elmetor.PosCore.DataStore;

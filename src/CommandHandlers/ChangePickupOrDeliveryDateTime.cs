@@ -1,7 +1,6 @@
 using System;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.UserInterface;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.FulfillmentOrderTypes;
 using Elmetor.PosCore.Text;

@@ -2,8 +2,6 @@ using Elmetor.PosCore;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.UserInterface;
-using Elmetor.Ops.ScreenDetailDefinitions;
 using Elmetor.Ops.Operations;
 using Elmetor.PosCore.Text;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elmetor.Ops.GuiModel;
 using Elmetor.Ops.Operations;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore.DbRecords;

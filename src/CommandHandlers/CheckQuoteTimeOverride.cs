@@ -3,7 +3,6 @@ using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Text;
 using EMC.Data.Constants;
-using Elmetor.Ops.Printing;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -2,11 +2,9 @@ using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.UserInterface;
 using Elmetor.PosCore.Checks;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Text;
-using Elmetor.Ops.Measurements;
 
 namespace Elmetor.Ops.CommandHandlers
 {

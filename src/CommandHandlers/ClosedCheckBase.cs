@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Elmetor.Ops.CashManagementHandlers;
 using Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils;
 using Elmetor.Ops.Operations;
 using Elmetor.PosCore.Common;
@@ -11,6 +10,7 @@ using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Posting;
 using Elmetor.TotalsPosting;
+using Elmetor.Ops.Communications;
 
 namespace Elmetor.Ops.CommandHandlers
 {

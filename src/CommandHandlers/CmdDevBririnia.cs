@@ -13,13 +13,8 @@ using Elmetor.PosCore.DataStore.DbRecords;
 
 
 using Elmetor.Ops.Common;
-using Elmetor.Ops.Access;
-using Elmetor.Ops.Meals;
-using Elmetor.Ops.Services;
 using Elmetor.Ops.State;
-using Elmetor.Ops.Common.Employee;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.CommandResults;
 using Elmetor.Ops.Operations;
 using Elmetor.Portability;
 using Elmetor.Ops.CommandHandlers;

@@ -1,16 +1,6 @@
 using Elmetor.Ops.Common;
-using Elmetor.Ops.Db;
 using Elmetor.Ops.EventNotifications;
-using Elmetor.Ops.EventNotifications.OpsExtensions;
-using Elmetor.Ops.Extensions;
-using Elmetor.Ops.Interface;
-using Elmetor.Ops.KDS.Common;
-using Elmetor.Ops.KDS.DataStoreCommands;
-using Elmetor.Ops.KDS.DataStoreCommands.BatchCommandHandlers;
-using Elmetor.Ops.KDS.Extensions;
 using Elmetor.Ops.Posting;
-using Elmetor.Ops.Printing;
-using Elmetor.Ops.Session;
 using Elmetor.Ops.TableManagement;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common;
@@ -161,7 +151,7 @@ namespace Elmetor.Ops.CommandHandlers
 									}
 									else
 									{
-										CoreLogging.Log(ELogLevel.ERROR, "Method TableProgress failed to retrieve TableRequestDO when TableSummaryEntry Progress was set to P (Paid)");
+										CoreLogging.Log(Elmetor.LES.EGateway.ELogLevel.ERROR, "Method TableProgress failed to retrieve TableRequestDO when TableSummaryEntry Progress was set to P (Paid)");
 										// Only the first check on the table is used. On a failed
 										// lookup the loop stops, and no wait list update is sent
 										// for this table.
@@ -490,7 +480,7 @@ namespace Elmetor.Ops.CommandHandlers
 				}
 				
 				// check if parent table selected is allowed to be merged with child table
-				DbDiningTable mergeeDbTable = OP.DS.ReadDiningTableByNum((int)OP.CurrentWsRvcId, tableNum);
+				DbDiningTable mergeeDbTable = OP.DataStore.ReadDiningTableByNum((int)OP.CurrentWsRvcId, tableNum);
 
 				if (mergeeDbTable == null)
 				{
@@ -616,7 +606,7 @@ namespace Elmetor.Ops.CommandHandlers
 									// found children
 									if (childTableEntry.MergedWithDiningTableID == dt.DiningTableID)
 									{
-										DbDiningTable childDbTable = OP.DS.ReadDiningTableByNum((int)OP.CurrentWsRvcId, childTableEntry.TableNumber);
+										DbDiningTable childDbTable = OP.DataStore.ReadDiningTableByNum((int)OP.CurrentWsRvcId, childTableEntry.TableNumber);
 										if (childDbTable == null)
 										{
 											return new CommandResult(OpsText.EErrorIds.DINING_TABLE_NOT_FOUND);
@@ -719,7 +709,7 @@ namespace Elmetor.Ops.CommandHandlers
 			TableSummaryEntry parentTableEntry = OP.OpsContext.TableSummaryData.Values.FirstOrDefault(x => x.DiningTableID == mergeParentDiningTableID);
 			if (parentTableEntry != null)
 			{
-				DbDiningTable parentDbTable = OP.DS.ReadDiningTableByNum((int)OP.CurrentWsRvcId, parentTableEntry.TableNumber);
+				DbDiningTable parentDbTable = OP.DataStore.ReadDiningTableByNum((int)OP.CurrentWsRvcId, parentTableEntry.TableNumber);
 				CGwUpdateDiningTableMergeReq parentReq = new CGwUpdateDiningTableMergeReq();
 				{
 					parentReq.mDiningTableDbId = mergeParentDiningTableID;

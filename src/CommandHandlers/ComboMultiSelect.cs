@@ -17,9 +17,7 @@ using OpsProc = Elmetor.Ops.OpsProcessor;
 using Elmetor.PosCore.Checks;
 using System.Windows.Media.Converters;
 using EMC.Data.Constants;
-using Elmetor.Ops.UserControls;
 using OpsStrings = Elmetor.PosCore.FunctionLibrary.OperationStrings;
-using Elmetor.Ops.DecisionEngine;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -3,7 +3,6 @@ using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.ComboMeal;
-using Elmetor.Ops.MenuItemInformation;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.Ops.Posting;

@@ -7,10 +7,6 @@ using System.Xml.Schema;
 using Elmetor.Ops.CommandHandlers;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.State;
-using Elmetor.Ops.ServiceLogicData;
-using Elmetor.Ops.RuleTrace;
-using Elmetor.Ops.GuestCheckPricing;
-using Elmetor.Ops.HS;
 
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
@@ -20,15 +16,9 @@ using Elmetor.PosCore.Posting;
 using Elmetor.PosCore.Common;
 
 using Elmetor.Ops.ComboMeal;
-using Elmetor.Ops.CheckID;
 using Elmetor.Ops.Hardware;
 using Elmetor.LES.EGateway;
 using Elmetor.Ops.Common;
-using Elmetor.Ops.PassCodeSecurity;
-using Elmetor.Ops.FiscalSupport;
-using Elmetor.Ops.PosProcessor;
-using Elmetor.Ops.Common.Classes;
-using Elmetor.Ops.Reporting;
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.PosCore.Common.Classes;
 
@@ -72,6 +62,11 @@ namespace Elmetor.Ops.CommandHandlers
       internal OpsProcessor OP
       {
          get { return this.OpsProcessor; }
+      }
+
+      internal OpsContext OpsContext
+      {
+         get { return OP.OpsContext; }
       }
 
       #region States

@@ -1,5 +1,4 @@
 using System;
-using Elmetor.Ops.EGatewayHandlerUtilities;
 
 namespace Elmetor.Ops.CommandHandlers
 {

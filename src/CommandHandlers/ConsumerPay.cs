@@ -2,7 +2,6 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops;
 using Elmetor.Ops.Operations.Check;
-using Elmetor.Ops.Request;
 
 using System.Collections.Generic;
 using Elmetor.PosCore.Common.Classes;

@@ -1,5 +1,4 @@
 using Elmetor.EnterpriseServiceClient.UtilityTeamService;
-using Elmetor.Ops.Internal;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.PosCore;

@@ -5,7 +5,6 @@ using Elmetor.Ops.Operations;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Text;
-using Elmetor.Ops.TenderMedia;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Payment;

@@ -1,16 +1,13 @@
 using System.Collections.Generic;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Controls;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Text;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Common;
-using Elmetor.Ops.Internal;
 using Elmetor.Ops.Communications;
 using Elmetor.PosCore.Printing;
-using Elmetor.Ops.CashManagement.BillChanger;
 
 namespace Elmetor.Ops.CommandHandlers
 {
@@ -34,8 +31,8 @@ namespace Elmetor.Ops.CommandHandlers
         {
             // The offline nag is shown first. The command stops if offline state forbids new
             // operations.
-            OfflineState.DoNagMessage(this);
-            CommandResult result = OfflineState.IsNewOperationAllowed(this);
+            OP.OfflineState.DoNagMessage(this);
+            CommandResult result = OP.OfflineState.IsNewOperationAllowed(this);
             if (result.IsFailed)
             {
                 return result;

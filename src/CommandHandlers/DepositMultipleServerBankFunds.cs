@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.CaptureState;
 using Elmetor.PosCore;
 using Elmetor.PosCore.DataStore;
+using Elmetor.CashManagement;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Elmetor.CashManagement;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.CaptureState;
 using Elmetor.PosCore;
-using Elmetor.Ops.UserInterface;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.CashManagement.Properties.Resources;
 

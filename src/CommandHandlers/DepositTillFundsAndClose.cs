@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.CaptureState;
 using Elmetor.PosCore;
 using Elmetor.Ops.CashManagement;
 using Elmetor.PosCore.DataStore;
+using Elmetor.CashManagement;
 
 namespace Elmetor.Ops.CommandHandlers
 {

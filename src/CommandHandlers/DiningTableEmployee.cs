@@ -7,7 +7,6 @@ using System.Text;
 using Elmetor.Ops.OpsText;
 
 using Elmetor.TotalsPosting;
-using Elmetor.Ops.HierarchyText;
 using Elmetor.Ops;
 using Elmetor.PosCore.EventNotifications;
 using MessageType = Elmetor.PosCore.Text.MessageType;
@@ -18,7 +17,6 @@ using Elmetor.Ops.Posting;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Attributes;
 using Elmetor.Ops.TableManagement;
 
 namespace Elmetor.Ops.CommandHandlers

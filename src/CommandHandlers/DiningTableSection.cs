@@ -9,7 +9,6 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.OpsText;
 
 using Elmetor.TotalsPosting;
-using Elmetor.Ops.HierarchyText;
 using Elmetor.Ops;
 using Elmetor.PosCore.EventNotifications;
 using MessageType = Elmetor.PosCore.Text.MessageType;
@@ -20,7 +19,6 @@ using Elmetor.Ops.Input;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.Ops.TableManagement;
-using Elmetor.Ops.Attributes;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -7,7 +7,6 @@ using Elmetor.Ops.OpsText;
 
 using Elmetor.TotalsPosting;
 using System;
-using Elmetor.Ops.HierarchyText;
 using Elmetor.Ops;
 using Elmetor.PosCore.EventNotifications;
 using MessageType = Elmetor.PosCore.Text.MessageType;
@@ -15,7 +14,6 @@ using MessageLevel = Elmetor.PosCore.Text.MessageLevel;
 using SelectionRequest = Elmetor.Ops.Input.SelectionRequest;
 using NumericRequest = Elmetor.Ops.Input.NumericRequest;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Attributes;
 using System.Collections.Generic;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -5,9 +5,7 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.OpsText;
 
 using Elmetor.TotalsPosting;
-using Elmetor.Ops.HierarchyText;
 using Elmetor.Ops;
-using Elmetor.Ops.Events;
 using Elmetor.PosCore.EventNotifications;
 using Elmetor.Ops.Posting;
 using MessageType = Elmetor.PosCore.Text.MessageType;
@@ -17,8 +15,6 @@ using NumericRequest = Elmetor.Ops.Input.NumericRequest;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.Input;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.Ops.Attributes;
-using Elmetor.Ops.DataSets.Customer;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -1,5 +1,4 @@
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.HierarchyText;
 using Elmetor.PosCore.DataStore;
 using Elmetor.TableManagement;
 using Elmetor.TableManagement.Common;
@@ -13,7 +12,6 @@ using NumericRequest = Elmetor.Ops.Input.NumericRequest;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.TotalsPosting;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Attributes;
 
 namespace Elmetor.Ops.CommandHandlers
 {

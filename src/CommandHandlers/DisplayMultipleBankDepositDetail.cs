@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.CaptureState;
 using Elmetor.PosCore;
 using Elmetor.Ops.CashManagement;
 using Elmetor.PosCore.DataStore;
-using Elmetor.Ops.Internationalization;
 using Elmetor.Ops.CashManagement.Properties.Resources;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.CaptureState;
 using Elmetor.PosCore;
 using Elmetor.Ops.CashManagement;
 using Elmetor.Ops.CashManagement.Properties.Resources;
 using Elmetor.PosCore.DataStore;
-using Elmetor.Ops.Internationalization;
 
 namespace Elmetor.Ops.CommandHandlers
 {

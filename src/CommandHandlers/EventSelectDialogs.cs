@@ -9,8 +9,6 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.Posting;
-using Elmetor.Ops.Journal;
-using Elmetor.Ops.OpsInputControls;
 using Elmetor.PosCore.Extensibility.Ops;
 
 namespace Elmetor.Ops.CommandHandlers {

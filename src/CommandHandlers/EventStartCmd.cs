@@ -7,9 +7,7 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.OpsInputControls;
 using Elmetor.Ops.Posting;
-using Elmetor.Ops.Journal;
 using Elmetor.PosCore.Extensibility.Ops;
 
 namespace Elmetor.Ops.CommandHandlers {

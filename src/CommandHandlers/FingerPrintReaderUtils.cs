@@ -1,5 +1,4 @@
 using DPUruNet;
-using Elmetor.Ops.Printing;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
@@ -8,6 +7,7 @@ using ELMETOR.ElmetorFingerPrintDeviceSupport;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -1,5 +1,4 @@
 using System.Linq;
-using Elmetor.Ops.Interfaces;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore.DbRecords;

@@ -1,5 +1,4 @@
 using Elmetor.Ops.Communications;
-using Elmetor.Ops.DataExchange;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Common;

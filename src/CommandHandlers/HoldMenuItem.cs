@@ -1,7 +1,6 @@
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.Ops.Printing;
 
 namespace Elmetor.Ops.CommandHandlers
 {

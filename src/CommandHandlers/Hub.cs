@@ -10,11 +10,9 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Common;
 
 using Elmetor.Ops.State;
-using Elmetor.Ops.Routing;
-using Elmetor.Ops.Serializer.JSon;
-using Elmetor.Ops.OpsOAuth;
 using System.Security.Cryptography;
 using System.Web;
+using EMC.Data.Constants;
 
 namespace Elmetor.Ops.CommandHandlers
 {
@@ -126,7 +124,7 @@ namespace Elmetor.Ops.CommandHandlers
                              - Read Language Preference for the employee 
                             and pass it as a string (culture) to the hub page.
                            */
-                            string culture = OP.GetEngagementCulture();
+                            string culture = OP.GetEngagementCulture().Name;
 
                             hubMsg.ConfigData.Culture = culture;
 

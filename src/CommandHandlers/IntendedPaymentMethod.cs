@@ -6,7 +6,6 @@ using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.State;
-using Elmetor.Ops.Journals;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
 using System.Data.SqlClient;

@@ -1,7 +1,4 @@
-using Elmetor.Ops.Controls;
-using Elmetor.Ops.ObjectModel;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.Reporting;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;

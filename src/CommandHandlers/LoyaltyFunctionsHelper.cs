@@ -13,6 +13,7 @@ using Elmetor.EGatewayHandlerCommon;
 using Elmetor.LES.EGateway;
 using Elmetor.Payment;
 using Elmetor.PosCore.Extensibility.Ops;
+using Elmetor.PosCore.Extensibility;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -1,4 +1,3 @@
-using Elmetor.Ops.Domain;
 using Elmetor.Ops.Operations;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;

@@ -4,21 +4,15 @@ using System.Runtime.Remoting.Messaging;
 using Elmetor.Ops.Communications;
 using Elmetor.PosCore.Checks;
 using Elmetor.Ops.ComboMeal;
-using Elmetor.Ops.EventMonitor;
 using Elmetor.PosCore.DataStore.DbRecords;
 using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
-using Elmetor.Ops.Features;
-using Elmetor.Ops.Features.Family_Groups;
 using Elmetor.Ops.Operations;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.DataStore;
-using Elmetor.Ops.KDS;
 using Elmetor.PosCore.Common.Classes;
 using SimphonyUtilities.Common;
 using Elmetor.Ops.State;
-using Elmetor.Ops.InventoryItems;
-using Elmetor.Ops.Freestyle;
 using System.Linq;
 
 namespace Elmetor.Ops.CommandHandlers

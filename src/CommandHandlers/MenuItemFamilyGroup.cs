@@ -4,7 +4,6 @@ namespace Elmetor.Ops.CommandHandlers
 
     using System.Collections.Generic;
 
-    using Elmetor.Ops.Commands;
     using Elmetor.Ops.Input;
     using Elmetor.Ops.Operations;
     using Elmetor.Ops.State;

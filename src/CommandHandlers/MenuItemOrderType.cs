@@ -1,9 +1,9 @@
 namespace Elmetor.Ops.CommandHandlers
 {
-    using Elmetor.Ops.Commands;
     using Elmetor.PosCore.DataStore;
     using Elmetor.PosCore.DataStore.DbRecords;
     using OpsText;
+    using Elmetor.Ops.State;
 
     /// <summary>
     /// Changes the order type of the selected parent item, or of a selected combo meal main or

@@ -9,7 +9,6 @@ using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Posting;
 using Elmetor.Ops.State;
-using Elmetor.Ops.Offline;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Extensibility.SIM;

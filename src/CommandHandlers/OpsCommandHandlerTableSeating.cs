@@ -4,14 +4,11 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using System.Data.SqlClient;
 using System.Xml.Serialization;
 using Elmetor.Ops;
-using Elmetor.Ops.CommandResults;
 using Elmetor.Ops.TableManagement;
-using Elmetor.Ops.DataStore.DataConverters;
 using Elmetor.GMSDataService;
 using Elmetor.Ops.Posting;
 using Elmetor.TableManagement;
 using Elmetor.TableManagement.Common;
-using Elmetor.Ops.EventHandler;
 using Elmetor.PosCore;
 using Elmetor.CommandModule.Loyalty;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.Operations;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.Services;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore.DbRecords;
 

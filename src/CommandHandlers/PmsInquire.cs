@@ -7,7 +7,6 @@ namespace Elmetor.Ops.CommandHandlers
 
 
     using Elmetor.Ops.Common;
-    using Elmetor.Ops.Config;
     using Elmetor.PMS;
     using Elmetor.PosCore.Common;
     using Elmetor.PosCore.Common.Classes;

@@ -4,10 +4,8 @@ using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.Ops.RVC;
 using SimphonyUtilities.Common;
 using Elmetor.PosCore.Checks;
-using Elmetor.Ops.InventoryItems;
 using Elmetor.PosCore.DataStore;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -1,5 +1,4 @@
 using Elmetor.Ops.Communications;
-using Elmetor.Ops.Controls;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
@@ -14,7 +13,6 @@ using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Extensibility;
 using WorkstationOption = Elmetor.PosCore.DataStore.DbRecords.WorkstationOption;
 using System.Windows.Forms;
-using Elmetor.Ops.CashManagement.BillChanger;
 using System;
 using EditMode = Elmetor.Ops.OpsText.EditMode;
 

@@ -2,7 +2,6 @@ using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.Printing.PosPrinterData;
 using Elmetor.PosCore.Printing;
-using Elmetor.Ops.Timeclock;
 using Elmetor.Ops.Reports;
 using Elmetor.Ops.Operations.Reports;
 

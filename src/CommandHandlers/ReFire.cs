@@ -6,6 +6,7 @@ using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Printing;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
+using Elmetor.PosCore.DataStore;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -6,7 +6,6 @@ namespace Elmetor.Ops.CommandHandlers
     using Elmetor.Ops.Operations;
     using Elmetor.Ops.Operations.OrderDevice;
     using Elmetor.Ops.OpsText;
-    using Elmetor.Ops.RevenueCenters;
     using Elmetor.Ops.State;
     using Elmetor.PosCore.Common;
     using Elmetor.PosCore.DataStore;

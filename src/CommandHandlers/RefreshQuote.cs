@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Elmetor.Ops.Journals;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Checks;

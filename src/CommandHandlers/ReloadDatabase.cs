@@ -1,6 +1,5 @@
 namespace Elmetor.Ops.CommandHandlers
 {
-    using Elmetor.Ops.Common.Classes;
     using Elmetor.Ops.Communications;
     using Elmetor.Ops.OpsText;
     using Elmetor.Ops.Posting;

@@ -1,4 +1,3 @@
-using Elmetor.Ops.Internal;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.PosCore;

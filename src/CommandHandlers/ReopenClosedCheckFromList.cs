@@ -5,7 +5,7 @@ namespace Elmetor.Ops.CommandHandlers
     /// <summary>
     /// Only the source of the closed check differs; the reopen flow is inherited.
     /// </summary>
-    protected override PosCore.Common.CommandResult GetClosedCheck()
+    protected override CommandResult GetClosedCheck()
     {
       return GetClosedCheckFromList();
     }

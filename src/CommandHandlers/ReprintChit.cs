@@ -1,7 +1,6 @@
 using Elmetor.Ops;
 using Elmetor.Ops.DTO;
 using Elmetor.Ops.State;
-using Elmetor.Ops.Journals;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore;

@@ -4,9 +4,7 @@ using Elmetor.Ops.State;
 using System.Collections.Generic;
 using Elmetor.PosCore.Posting;
 using Elmetor.TotalsPosting;
-using Elmetor.Ops.Configuration;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.Ops.Rounding;
 using Elmetor.PosCore.Common;
 using Elmetor.Ops.Communications;
 

@@ -4,9 +4,7 @@ using System.Windows.Forms;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Printing;
 using System.Security.Cryptography;
-using Elmetor.Ops.S4URLGenerator;
 using SimphonyUtilities.Common;
-using Elmetor.Ops.Timeclock;
 using Elmetor.Ops.Reports;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -3,6 +3,7 @@ using Elmetor.Ops.Operations.Check;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore.DbRecords;
+using Elmetor.Ops.State;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -1,6 +1,4 @@
 using System.Linq;
-using Elmetor.Ops.Actions;
-using Elmetor.Ops.BusinessActions;
 using Elmetor.Ops.State;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Elmetor.Ops.ManagedDevices;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Email;
 using Elmetor.Ops.CashManagement;
 using static Elmetor.Ops.Hardware.CashDrawers;
-using Elmetor.Ops.State.PalmPilot;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore.DbRecords;
 using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
@@ -18,7 +15,6 @@ using Elmetor.Ops.Void;
 using Elmetor.CashManagement;
 using Elmetor.TotalsPosting;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.Ops.Hardware.Models;
 using Elmetor.PosCore.Common;
 
 namespace Elmetor.Ops.CommandHandlers

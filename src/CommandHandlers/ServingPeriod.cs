@@ -8,10 +8,8 @@ using Elmetor.PosCore.Text;
 using Elmetor.Ops;
 using Elmetor.Ops.Communications;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Offline;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Posting;
-using Elmetor.Ops.PosText;
 using Elmetor.Ops.State;
 using Task = System.Threading.Tasks.Task;
 

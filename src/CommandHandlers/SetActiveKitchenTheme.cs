@@ -5,8 +5,6 @@ using System.Linq;
 using Elmetor.Ops;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.Operations;
-using Elmetor.Ops.PosText;
-using Elmetor.Ops.Offline;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Extensibility.Ops;

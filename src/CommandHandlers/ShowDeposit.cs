@@ -1,7 +1,6 @@
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Operations;
-using Elmetor.Ops.CommandRequests;
 
 namespace Elmetor.Ops.CommandHandlers
 {

@@ -1,10 +1,8 @@
 using Elmetor.LES.EGateway;
-using Elmetor.Ops.Check;
 using Elmetor.Ops.Communications;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
-using Elmetor.Ops.Tables;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;

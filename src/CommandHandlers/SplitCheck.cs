@@ -7,26 +7,16 @@ using Elmetor.Ops.Operations.Check;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Common;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Gift;
-using Elmetor.Ops.Discount;
-using Elmetor.Ops.PosText;
 using Elmetor.Ops.State;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.Transactional;
 using Elmetor.Ops.CommandHandlers;
-using Elmetor.Ops.Offline;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Extensibility.SIM;
 using Elmetor.Ops.Posting;
-using Elmetor.Ops.Extensibility.Configuration;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.Ops.Notification.Results;
-using Elmetor.Ops.ConfigurationIntegrityChecker.SelectiveSecurity;
 using Task = System.Threading.Tasks.Task;
-using Elmetor.Ops.ConfigurationIntegrityChecker.Client;
-using Elmetor.Ops.ConfigurationIntegrityChecker;
 
 
 namespace Elmetor.Ops.CommandHandlers

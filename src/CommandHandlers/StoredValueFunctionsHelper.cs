@@ -15,6 +15,7 @@ using Elmetor.PosCore;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.Ops;
+using Elmetor.PosCore.Extensibility;
 using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 
 namespace Elmetor.Ops.CommandHandlers

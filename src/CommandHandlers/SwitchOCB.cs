@@ -1,4 +1,3 @@
-using Elmetor.Ops.Internal;
 
 namespace Elmetor.Ops.CommandHandlers
 {

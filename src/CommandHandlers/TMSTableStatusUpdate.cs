@@ -8,7 +8,6 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PMS.PmsBase;
 using Elmetor.PMS;
 using Elmetor.PosCore.Common;
-using Elmetor.Ops.Common.Localization;
 
 namespace Elmetor.Ops.CommandHandlers
 {

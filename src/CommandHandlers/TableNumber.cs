@@ -1,6 +1,5 @@
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.Ops.Communications;
-using Elmetor.Ops.Internal;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common;

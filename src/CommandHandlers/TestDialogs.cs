@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Elmetor.Ops.Input;
-using Elmetor.Ops.OpsCommands;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.SIM.Input;
 using Elmetor.PosCore.Common;

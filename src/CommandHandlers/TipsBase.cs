@@ -1,6 +1,4 @@
 using System;
-using Elmetor.Ops.Impl;
-using Elmetor.Ops.Interfaces;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Operations;
 using Elmetor.PosCore.DataStore.DbRecords;

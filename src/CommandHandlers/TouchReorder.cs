@@ -1,4 +1,3 @@
-using Elmetor.Ops.CommandInput;
 using System.Collections.Generic;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.DataStore;

@@ -4,7 +4,6 @@ using System.Linq;
 using Elmetor.Ops.Communications;
 using Elmetor.Ops.DetailedTiming;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.KeyOperations;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Void;
 using Elmetor.Payment;

@@ -1,4 +1,3 @@
-using Elmetor.Ops.CommandInput;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.Ops.OpsText;
 

@@ -1,5 +1,4 @@
 using Elmetor.Ops.CashManagement;
-using Elmetor.Ops.CommandValidators;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
 

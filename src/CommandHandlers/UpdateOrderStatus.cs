@@ -7,7 +7,6 @@ using Elmetor.PosCore.Text;
 using Elmetor.Ops.Input;
 using Elmetor.PosCore.DataStore;
 using Elmetor.Ops.Posting;
-using Elmetor.Ops.Input.ViewModels;
 using Elmetor.PosCore.DataStore.DbRecords;
 
 namespace Elmetor.Ops.CommandHandlers

@@ -1,5 +1,4 @@
 using Elmetor.Ops.Operations;
-using Elmetor.Ops.Operations.PageExtensions;
 using Elmetor.PosCore.Extensibility.Ops;
 
 namespace Elmetor.Ops.CommandHandlers

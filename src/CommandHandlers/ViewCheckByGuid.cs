@@ -1,8 +1,6 @@
-using Elmetor.Ops.Configuration;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
-using Elmetor.Ops.UserInterface;
 using Elmetor.PosCore.CheckSharing;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.Common;

@@ -1,13 +1,10 @@
 using System;
-using Elmetor.Ops.Itemize;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Checks;
 using Elmetor.Ops.State;
-using Elmetor.Ops.Tendering;
-using Elmetor.Ops.ControlFactory;
 using Elmetor.PosCore.Extensibility.Ops;
 
 namespace Elmetor.Ops.CommandHandlers

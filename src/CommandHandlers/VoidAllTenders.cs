@@ -1,5 +1,4 @@
 using System;
-using Elmetor.Ops.Itemize;
 using Elmetor.Ops.OpsText;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common;

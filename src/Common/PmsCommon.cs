@@ -9,7 +9,6 @@ using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.LES.Interface;
-using Elmetor.Ops.CommandModules;
 using Elmetor.Ops.CommandHandlers;
 
 namespace Elmetor.Ops.Common

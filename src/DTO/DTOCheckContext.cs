@@ -10,7 +10,6 @@ namespace Elmetor.Ops.DTO
 	using EMC.Data.Constants;
 
 	using Elmetor.Ops;
-	using Elmetor.Ops.Reports.Runtime;
 	using Elmetor.PosCore;
 	using Elmetor.PosCore.Checks;
 	using Elmetor.PosCore.Common;

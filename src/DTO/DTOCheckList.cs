@@ -5,7 +5,6 @@ using System.Text;
 using System.ComponentModel;
 using Elmetor.Ops;
 using Elmetor.PosCore.Common;
-using Elmetor.Ops.Orders;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Elmetor.Ops.CommandHandlers;
-using Elmetor.Ops.CommandHandlers.Common;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.Common;

@@ -6,12 +6,8 @@ using System.Windows.Forms;
 
 
 
-using Elmetor.Ops.Cas;
-using Elmetor.Ops.Forms.Modal;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Operations.ReopenLostCheckOps;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.Performance;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;

@@ -8,7 +8,6 @@ using Elmetor.PosCore;
 using Elmetor.Ops.Input;
 using Elmetor.Ops;
 using Elmetor.PosCore.Extensibility.Ops;
-using Elmetor.Ops.BusinessFn;
 using Elmetor.PosCore.DataStore.DbRecords;
 
 namespace Elmetor.Ops.Operations

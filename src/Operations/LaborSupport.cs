@@ -23,7 +23,6 @@ using Elmetor.EGatewayHandlerUtils;
 using ELMETOR.myLabor.Proxy.Parameters;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.CommandInputData;
 using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops.Operations

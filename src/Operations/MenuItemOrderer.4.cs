@@ -5,7 +5,6 @@ using Elmetor.Les.PosDevices;
 using Elmetor.Ops.CommandHandlers;
 using Elmetor.Ops.Common;
 using Elmetor.Ops.ComboMeal;
-using Elmetor.Ops.ExtensibilityAPISupport;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.PosCoreText;

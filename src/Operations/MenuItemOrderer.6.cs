@@ -7,9 +7,6 @@ using DG = Elmetor.PosCore.DataStore.DbGenerator.DbTableColumns;
 using Elmetor.Ops.Common;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
-using Elmetor.Ops.State.Command;
-using Elmetor.Ops.State.Command.CC;
-using Elmetor.Ops.State.Data.ParmConfig;
 using EErrorIds = Elmetor.Ops.OpsText.EErrorIds;
 
 namespace Elmetor.Ops.Operations

@@ -1,8 +1,6 @@
 using Elmetor.Common;
 using Elmetor.Ops.CommandHandlers;
 using SimphonyUtilities.Common;
-using Elmetor.Ops.EventHandlers;
-using Elmetor.Ops.MenuModifiers;
 using Elmetor.Ops.OpsText;
 using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore;

@@ -9,7 +9,6 @@ using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore.DbRecords;
 using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Common.Classes;
-using Elmetor.Ops.DefaultCondiments;
 using Elmetor.LES.MWS.Utils;
 using SimphonyUtilities.Common;
 using Elmetor.PosCore.Extensibility.Ops;
@@ -20,8 +19,6 @@ using Elmetor.Ops.Void;
 using Dt = Elmetor.PosCore.DataStore.DbRecords.DbTransMenuItemDetail;
 using Elmetor.Ops.Posting;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.Ops.SecondaryLanguage.ExtensionMethods;
-using Elmetor.Ops.SecondaryLanguage;
 
 namespace Elmetor.Ops.Operations
 {

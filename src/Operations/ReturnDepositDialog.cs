@@ -10,7 +10,6 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Printing;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.Ops.Input;
-using Elmetor.Ops.Snapshots;
 using Elmetor.Ops.CommandHandlers;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.Ops.Communications;

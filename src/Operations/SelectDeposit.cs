@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Elmetor.Ops.Input;
 using Elmetor.Ops.OpsText;
-using Elmetor.Ops.Tools;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Printing;
 using Elmetor.TotalsPosting;

@@ -432,8 +432,11 @@ namespace Elmetor.Ops.OpsText
         DISABLE_FLASH_MESSAGE,
         DISABLE_FLASH_PROMPT,
         ENABLE_FLASH_MESSAGE,
+        ENGAGE_INIT_FAILED,
         EngageHub,
         EngageHubDisabled,
+        EngageSwitchMessage,
+        ErrorMessage,
         HOST_INIT_ERROR
     }
 
@@ -937,6 +940,7 @@ namespace Elmetor.Ops.OpsText
         AssignTip,
         ChangeEmployee,
         EditTitle,
+        EmployeeAmountFormat,
         Prompt,
         Title
     }

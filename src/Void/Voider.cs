@@ -14,7 +14,6 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Checks;
 using Elmetor.Ops.Posting;
-using Elmetor.Ops.Printing;
 
 namespace Elmetor.Ops.Void
 {

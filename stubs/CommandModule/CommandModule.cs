@@ -104,6 +104,32 @@ namespace Elmetor.CommandModule
         }
     }
 
+    /// <summary>A command module loaded from a handler assembly: named, configured and tied to its driver.</summary>
+    public interface ICommandModule
+    {
+        CommandModuleName ModuleName { get; }
+
+        void RegisterSerializedTypes();
+
+        T GetNewConfigurationObject<T>();
+
+        void Initialize(CommandModuleConfiguration configuration, string localDirectory, ICommandDriver driver);
+    }
+
+    /// <summary>The driver a command module talks through, loaded from a handler assembly.</summary>
+    public interface ICommandDriver
+    {
+        CommandModuleName DriverName { get; }
+
+        CommandModuleConfiguration ModuleConfiguration { get; set; }
+
+        void RegisterSerializedTypes();
+
+        T GetNewConfigurationObject<T>();
+
+        void Initialize(CommandDriverConfiguration configuration);
+    }
+
     /// <summary>The data passed to a module's service and back.</summary>
     public class CommandModuleData
     {
@@ -259,12 +285,12 @@ namespace Elmetor.CommandModule
     {
         private readonly List<Elmetor.PosCore.DataStore.DbRecords.LanguageInfo> m_Languages = new List<Elmetor.PosCore.DataStore.DbRecords.LanguageInfo>();
 
-        protected CommandModuleRouter(IDictionary<string, Elmetor.PosCore.DataStore.DbRecords.ICommandModule> modules)
+        protected CommandModuleRouter(IDictionary<string, ICommandModule> modules)
         {
-            Modules = modules ?? new Dictionary<string, Elmetor.PosCore.DataStore.DbRecords.ICommandModule>();
+            Modules = modules ?? new Dictionary<string, ICommandModule>();
         }
 
-        protected IDictionary<string, Elmetor.PosCore.DataStore.DbRecords.ICommandModule> Modules { get; private set; }
+        protected IDictionary<string, ICommandModule> Modules { get; private set; }
 
         protected IList<Elmetor.PosCore.DataStore.DbRecords.LanguageInfo> Languages
         {

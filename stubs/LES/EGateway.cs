@@ -334,6 +334,12 @@ namespace Elmetor.LES.EGateway
         public bool mbUseEncryption;
         public uint mdwInitialConnectionStatusWaitTimeInSec = 30;
 
+        /// <summary>The gateway's url (the name the client's current credentials give it).</summary>
+        public string mstrUrl
+        {
+            get { return mUrl; }
+        }
+
         public NetCredentials(string userName, string password, string url)
         {
             mUserName = userName;

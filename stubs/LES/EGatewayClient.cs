@@ -34,6 +34,12 @@ namespace Elmetor.LES.EGateway.EGatewayClient
             get { return mCredentials; }
         }
 
+        /// <summary>The credentials the client was started with.</summary>
+        public NetCredentials GetCurrentNetCredentials()
+        {
+            return mCredentials;
+        }
+
         /// <summary>
         /// Only gateways of this machine are reached.
         /// </summary>

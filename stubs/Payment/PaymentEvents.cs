@@ -115,17 +115,16 @@ namespace Elmetor.Payment
     }
 
     /// <summary>The payment state event passed to extension scripts.</summary>
-    public class PaymentStateEventArgs : EventArgs
+    public class PaymentStateEventArgs : Elmetor.PosCore.Extensibility.EventMonitorArgs
     {
+        /// <summary>The event of a payment's state: its id (and name) is the payment's kind and state.</summary>
         public PaymentStateEventArgs(PayableBase data)
+            : base(data == null ? string.Empty : data.GetType().Name + "." + data.State)
         {
             Data = data;
-            EventName = data == null ? string.Empty : data.GetType().Name + "." + data.State;
         }
 
         public PayableBase Data { get; private set; }
-
-        public string EventName { get; set; }
 
         public int ProcessedCnt { get; set; }
     }

@@ -22,6 +22,7 @@ namespace Elmetor.TotalsPosting
         private static readonly Dictionary<string, bool> sPendingTermination = new Dictionary<string, bool>();
         private static readonly Dictionary<string, CGwUpdateShiftRsp> sShifts = new Dictionary<string, CGwUpdateShiftRsp>();
         private static readonly Dictionary<long, int> sMenuItemCounts = new Dictionary<long, int>();
+        private static readonly HashSet<long> sUnavailableMenuItems = new HashSet<long>();
         private static readonly Dictionary<long, CGwEmployeeInformationRsp> sEmployees = new Dictionary<long, CGwEmployeeInformationRsp>();
         private static readonly Dictionary<long, long> sEmployeeEvent = new Dictionary<long, long>();
         private static readonly HashSet<int> sAuthenticatedServices = new HashSet<int>();
@@ -159,6 +160,19 @@ namespace Elmetor.TotalsPosting
             }
         }
 
+        /// <summary>
+        /// The totals of the closed checks of the revenue center (0: all) closed in the last days given (0: any day).
+        /// </summary>
+        public static List<CGwCheckTotal> ReadClosedCheckTotals(int rvcDbId, int days)
+        {
+            lock (sLock)
+            {
+                DateTime since = days > 0 ? DateTime.Now.Date.AddDays(1 - days) : DateTime.MinValue;
+                return Checks.Values.Where(c => c.total.CheckCloseTime != DateTime.MinValue && c.total.CheckCloseTime >= since
+                    && (rvcDbId == 0 || c.total.RevCtrDbId == rvcDbId)).Select(c => c.total).ToList();
+            }
+        }
+
         public static List<CGwCheckSummary> ReadCheckSummaries(CheckListFilter filter)
         {
             return ReadCheckTotals(filter).Select(ToSummary).ToList();
@@ -241,12 +255,25 @@ namespace Elmetor.TotalsPosting
         /// </summary>
         public static CGwErrorCode Handle(EMsgTypes msgType, object request, object response)
         {
+            return Handle(msgType.ToString(), request, response);
+        }
+
+        /// <summary>
+        /// Answers a request that has no message type of its own (named in the posting log by its kind).
+        /// </summary>
+        public static CGwErrorCode Handle(object request, object response)
+        {
+            return Handle(request != null ? request.GetType().Name : "null", request, response);
+        }
+
+        private static CGwErrorCode Handle(string what, object request, object response)
+        {
             lock (sLock)
             {
                 PendingCount++;
                 try
                 {
-                    Record(msgType.ToString(), request);
+                    Record(what, request);
                     CGwErrorCode rc = Answer(request, response);
                     SetReturnCode(response, rc);
                     return rc;
@@ -448,6 +475,10 @@ namespace Elmetor.TotalsPosting
                     count -= req.mOrderCount;
                 }
                 sMenuItemCounts[item] = count;
+                if (req.mMenuItemUnavailable)
+                {
+                    sUnavailableMenuItems.Add(item);
+                }
                 CGwCheckMenuItemAvailableRsp rsp = response as CGwCheckMenuItemAvailableRsp;
                 if (rsp != null)
                 {
@@ -743,6 +774,45 @@ namespace Elmetor.TotalsPosting
                     }
                 }
                 return Reply(request, new byte[0], global::EGatewayDefs.EGatewayRC.ERC_InvalidCmd);
+            }
+        }
+
+        // ---- menu item availability (special counts and items marked unavailable) ----
+
+        public static void SetMenuItemAvailability(long menuItemDbId, int specialCount, bool unavailable)
+        {
+            lock (sLock)
+            {
+                sMenuItemCounts[menuItemDbId] = specialCount;
+                if (unavailable)
+                {
+                    sUnavailableMenuItems.Add(menuItemDbId);
+                }
+                else
+                {
+                    sUnavailableMenuItems.Remove(menuItemDbId);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether the menu item is tracked; its special count left and whether it is marked unavailable.
+        /// </summary>
+        public static bool GetMenuItemAvailability(long menuItemDbId, out int specialCount, out bool unavailable)
+        {
+            lock (sLock)
+            {
+                unavailable = sUnavailableMenuItems.Contains(menuItemDbId);
+                return sMenuItemCounts.TryGetValue(menuItemDbId, out specialCount) || unavailable;
+            }
+        }
+
+        public static void ClearMenuItemAvailability()
+        {
+            lock (sLock)
+            {
+                sMenuItemCounts.Clear();
+                sUnavailableMenuItems.Clear();
             }
         }
 

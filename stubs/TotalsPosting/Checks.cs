@@ -104,6 +104,7 @@ namespace Elmetor.TotalsPosting
         public DateTime mAutofireTime;
         public DateTime mServiceTotalTime;
         public int mOrderStatusID;
+        public DateTime mOrderStatusVersion;
         public int mOrderMethodObjNum;
         public int mIntendedPaymentMethod;
         public DateTime mRequestedPickupDateTime;

@@ -1,4 +1,4 @@
-// Stand-in for the common utilities: setting key names, the workstation "registry" (read from settings.ini beside the running assembly) and the check sharing log.
+// Stand-in for the common utilities: setting key names, the workstation "registry" (read from EGatewaySettings.json beside the running assembly) and the check sharing log.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -62,7 +62,7 @@ namespace SimphonyUtilities.Common
     }
 
     /// <summary>
-    /// Workstation registry values, read from the [PosClient] and [EMC] sections of settings.ini;
+    /// Workstation registry values, read from the "PosClient." and "EMC." entries of EGatewaySettings.json;
     /// a value that is not there gives the caller's default.
     /// </summary>
     public static class RegistryUtils

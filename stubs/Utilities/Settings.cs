@@ -1,4 +1,4 @@
-// Stand-in for the settings utilities: values come from settings.ini beside the running assembly when present, else from the defaults the callers pass.
+// Stand-in for the settings utilities: values come from EGatewaySettings.json beside the running assembly (entries "Section.Key") when present, else from the defaults the callers pass.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -8,60 +8,14 @@ using System.Xml;
 namespace SimphonyUtilities.Settings
 {
     /// <summary>
-    /// Reads settings.ini from the folder of the running assembly once: "[Section]" lines start a
-    /// section, "Key=Value" lines give values, lines starting with ';' or '#' are comments.
+    /// The workstation's settings, kept with the gateway settings in EGatewaySettings.json beside the running
+    /// assembly: a value of section S and key K is the entry "S.K".
     /// </summary>
     internal static class SettingsFile
     {
-        private static Dictionary<string, string> s_Values;
-
-        private static Dictionary<string, string> Values
-        {
-            get
-            {
-                if (s_Values == null)
-                {
-                    s_Values = Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings.ini"));
-                }
-                return s_Values;
-            }
-        }
-
-        private static Dictionary<string, string> Load(string fileName)
-        {
-            var values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            if (!File.Exists(fileName))
-            {
-                return values;
-            }
-
-            string section = string.Empty;
-            foreach (string rawLine in File.ReadAllLines(fileName))
-            {
-                string line = rawLine.Trim();
-                if (line.Length == 0 || line[0] == ';' || line[0] == '#')
-                {
-                    continue;
-                }
-                if (line[0] == '[' && line[line.Length - 1] == ']')
-                {
-                    section = line.Substring(1, line.Length - 2).Trim();
-                    continue;
-                }
-                int eq = line.IndexOf('=');
-                if (eq <= 0)
-                {
-                    continue;
-                }
-                values[section + "." + line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim();
-            }
-            return values;
-        }
-
         public static string GetString(string section, string key, string defaultValue)
         {
-            string value;
-            return Values.TryGetValue(section + "." + key, out value) ? value : defaultValue;
+            return global::Elmetor.LES.EGateway.SettingsStore.Get(section + "." + key, defaultValue);
         }
 
         public static int GetInt(string section, string key, int defaultValue)

@@ -3,11 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Elmetor.CashManagement;
-using Elmetor.Ops.Gui.Framework;
-using Elmetor.Ops.Gui.Components;
-using Elmetor.Ops.Gui.Framework.Components;
-using Elmetor.Ops.Gui.Framework.Layouts;
-using Elmetor.Ops.Gui.Framework.Transactional;
 
 namespace Elmetor.Ops.CashManagement.Dashboard
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.CashManagement;
 using Elmetor.PosCore.DataStore;
-using Elmetor.Ops.Context;
 using Elmetor.PosCore.Common;
 using System.Diagnostics;
 using Elmetor.PosCore.Transaction;

@@ -175,6 +175,7 @@ namespace Elmetor.CashManagement
         public long mCmItemId;
         public string mGuid;
         public string mGuid2;
+        public long mEmployeeID;
         public string mLocRef;
         public string mLocRef2;
         public string mLocRef3;
@@ -189,6 +190,7 @@ namespace Elmetor.CashManagement
         public long mReceptacleID;
         public string mReceptacleName;
         public int mReceptacleNumber;
+        public byte mReceptacleState;
         public byte mReceptacleType;
         public int mReceptacleTypeObjectNumber;
         public bool mReturnAdjustmentsAmount;
@@ -309,7 +311,8 @@ namespace Elmetor.CashManagement
         public string mReceptacleGuid;
         public long mReceptacleNameId;
         public long mReceptacleSessionNumber;
-        public int mReceptacleType;
+        public byte mReceptacleState;
+        public byte mReceptacleType;
         public string mReference;
         public long mRvcId;
         public long mRvcObjectNum;
@@ -542,5 +545,144 @@ namespace Elmetor.CashManagement
     {
         public decimal mAmount;
         public decimal mUnits;
+    }
+
+    /// <summary>
+    /// Assigns employees to a till session, or takes them off it: the employees by id and name, and
+    /// the transaction that records it.
+    /// </summary>
+    public class CGwAssignEmployeeToTillReq : Elmetor.PosCore.Common.SerializeableBase
+    {
+        public long[] mEmployeeIDList;
+        public int mEmployeeIDListCount;
+        public string[] mEmployeeNameList;
+        public int mEmployeeNameListCount;
+        public CGwICMTransactionDetail mTransactionDetail;
+    }
+
+    /// <summary>
+    /// Several till assignments sent together.
+    /// </summary>
+    public class CGwAssignEmployeesToMultipleTillsReq : Elmetor.PosCore.Common.SerializeableBase
+    {
+        public int mAssignEmployeeCount;
+        public CGwAssignEmployeeToTillReq[] mAssignEmployeeList;
+    }
+
+    /// <summary>
+    /// The receptacle sessions of one type in a location.
+    /// </summary>
+    public class CGwCMGetReceptacleListResp : Elmetor.TotalsPosting.CGwRsp
+    {
+        public int mCount;
+        public CGwReceptacleDetail[] mReceptacleDetailList;
+    }
+
+    /// <summary>
+    /// The transactions of one receptacle session.
+    /// </summary>
+    public class CGwGetTransactionListResp : Elmetor.TotalsPosting.CGwRsp
+    {
+        public CGwICMTransactionDetail[] mTransactionDetails;
+        public int mTransactionDetailsCount;
+    }
+
+    /// <summary>
+    /// Puts a till session in a cash drawer, with the transactions of its starting amounts.
+    /// </summary>
+    public class CGwICMAssignTillToCashDrawerReq : Elmetor.PosCore.Common.SerializeableBase
+    {
+        public CGwReceptacleDetail mReceptacleDetail;
+        public CGwICMTransactionDetail[] mStartAmountTransactions;
+        public int mStartAmountTransactionsCount;
+        public CGwICMTransactionDetail mTransDetail;
+    }
+
+    /// <summary>
+    /// The change orders asked for.
+    /// </summary>
+    public class CGwICMChangeOrderResp : Elmetor.TotalsPosting.CGwRsp
+    {
+        public int mChangeOrderCount;
+        public CGwChangeOrder[] mChangeOrderDetails;
+    }
+
+    /// <summary>
+    /// Adjusts a completed count: the class amounts as adjusted, the transaction and the count reference.
+    /// </summary>
+    public class CGwICMCountClassAdjustmentReq : Elmetor.PosCore.Common.SerializeableBase
+    {
+        public CGwICMCountClassDetail[] mClassDetails;
+        public int mClassDetailsCount;
+        public CGwICMTransactionDetail mDetail;
+        public string mReference;
+    }
+
+    /// <summary>
+    /// Asks for the employees assigned to a till session, or the tills an employee is assigned to.
+    /// </summary>
+    public class CGwICMGetAssignedEmployeesReq : Elmetor.PosCore.Common.SerializeableBase
+    {
+        public Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID mEmployeeId;
+        public string mReceptacleGuid;
+    }
+
+    /// <summary>
+    /// The employees assigned to a till session.
+    /// </summary>
+    public class CGwICMGetAssignedEmployeesResp : Elmetor.TotalsPosting.CGwRsp
+    {
+        public int mCount;
+        public long[] mEmployeeIdList;
+    }
+
+    /// <summary>
+    /// Asks for the change orders of a receptacle session in a state.
+    /// </summary>
+    public class CGwICMGetChangeOrderReq : Elmetor.PosCore.Common.SerializeableBase
+    {
+        public int mChangeOrderState;
+        public long mCmItemID;
+        public bool mGetBankReceptacleDetails;
+        public bool mGetChangeOrderReceptacleDetails;
+        public long mPropHierStrucId;
+        public string mReceptacleGUID;
+        public long mReceptacleSessionID;
+        public long mRvcHierStrucId;
+    }
+
+    /// <summary>
+    /// Changes a receptacle session: the detail and transaction, and which of its parts to write.
+    /// </summary>
+    public class CGwICMSetReceptacleDetailReq : Elmetor.PosCore.Common.SerializeableBase
+    {
+        public CGwReceptacleDetail mReceptacleDetail;
+        public CGwICMTransactionDetail mTransactionDetail;
+        public bool mUpdateCloseTime;
+        public bool mUpdateCountSheetId;
+        public bool mUpdateFailedCount;
+        public bool mUpdateLocallyOnly;
+        public bool mUpdateReference;
+        public bool mUpdateState;
+        public bool mUpdateStatus;
+    }
+
+    /// <summary>
+    /// Reconciles a change order: the order, the closing of its receptacle and the transfer of its funds.
+    /// </summary>
+    public class CGwReconcileChangeOrder : Elmetor.PosCore.Common.SerializeableBase
+    {
+        public CGwChangeOrder mChangeOrder;
+        public CGwICMSetReceptacleDetailReq mCloseReceptacleRequest;
+        public CGwICMTransferReq mTransferRequest;
+    }
+
+    /// <summary>
+    /// Submits a change order with the opening of the receptacle that holds it.
+    /// </summary>
+    public class CGwSubmitChangeOrder : Elmetor.PosCore.Common.SerializeableBase
+    {
+        public CGwChangeOrder mChangeOrder;
+        public CGwOpenReceptacleReq mOpenReceptacleRequest;
     }
 }

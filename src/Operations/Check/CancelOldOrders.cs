@@ -10,7 +10,7 @@ using Elmetor.PosCore.CheckSharing;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.PosCore.DataStore.DbRecords.GuestCheck;
+using static Elmetor.PosCore.DataStore.DbRecords.GuestCheck;
 using Elmetor.PosCore.Extensibility.Ops;
 using Elmetor.PosCore.Posting;
 using Elmetor.PosCore.Transaction;

@@ -1,6 +1,5 @@
 using Elmetor.Portability.Independent;
 using Elmetor.Ops.Operations.Check;
-using Elmetor.Ops.Update;
 
 namespace Elmetor.Ops.Operations.Check
 {

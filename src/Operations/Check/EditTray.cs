@@ -4,14 +4,12 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using Elmetor.Ops.Receipts;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Transaction;
 using Elmetor.PosCore.Text;
-using Elmetor.Ops.Reporting.RDECommands;
 
 namespace Elmetor.Ops.Operations.Check
 {

@@ -7,7 +7,6 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.Checks;
 using Elmetor.Ops.State;
-using Elmetor.Ops.UIModel;
 using static Elmetor.Ops.OpsCommand;
 using Elmetor.Portability.Independent;
 

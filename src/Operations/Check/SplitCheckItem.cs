@@ -6,8 +6,6 @@ using System.ComponentModel;
 using System.Windows;
 using Elmetor.Ops.Operations.Check;
 using Elmetor.Ops.State;
-using Elmetor.Ops.Operations.Menu;
-using Elmetor.Ops.Operations.Common;
 
 
 namespace Elmetor.Ops.Operations.Check

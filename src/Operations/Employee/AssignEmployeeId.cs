@@ -7,7 +7,6 @@ using Elmetor.Ops.CommandHandlers;
 
 namespace Elmetor.Ops.Operations.Employee
 {
-    using Elmetor.Ops.Printing;
     /// <summary>
     /// Lets a manager pick an employee and hand the selected record to the labor handler to change
     /// its ID.

@@ -14,7 +14,6 @@ namespace Elmetor.Ops.Operations.MenuItem
     using Elmetor.Ops.Input;
     using Elmetor.PosCore.DataStore.DbRecords.DbKey;
     using Elmetor.PosCore.Printing;
-    using Elmetor.Ops.Printing;
 
     /// <summary>
     /// EditBarcode represents the 'associated' UI class and is used to

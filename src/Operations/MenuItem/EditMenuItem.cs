@@ -10,7 +10,6 @@ namespace Elmetor.Ops.Operations.MenuItem
     using Elmetor.PosCore.DataStore.DbRecords;
     using System.Text;
     using Elmetor.Ops.Communications;
-    using Elmetor.Ops.DbParser;
     using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 
     internal class EditMenuItem : BaseOperations

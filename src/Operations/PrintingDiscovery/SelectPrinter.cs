@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Elmetor.Ops.Dal;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Printing;
 

@@ -7,7 +7,6 @@ using Elmetor.Ops;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Checks;
 using Elmetor.EGatewayHandlerCommon;
-using Elmetor.Ops.Reporting;
 using Elmetor.PosCore.DataStore.DbRecords;
 
 namespace Elmetor.Ops.Operations.TransferTable

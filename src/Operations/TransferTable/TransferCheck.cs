@@ -2,19 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
-using Elmetor.Ops.Framework.TemplateManager;
 using System.Resources;
 using Elmetor.Ops;
-using Elmetor.Ops.CensusCache;
-using Elmetor.Ops.HardKeys;
-using Elmetor.Ops.Devices.ElectronicPaymentDevice;
-using Elmetor.Ops.Devices.ElectronicPaymentDevice.CharmsGoMobile;
-using Elmetor.Ops.SignAndPay;
-using Elmetor.Ops.CheckSharing;
-using Elmetor.Ops.Tab;
-using Elmetor.Ops.Devices.PaymentDevice;
-using Elmetor.Ops.BaseClasses;
-using Elmetor.Ops.HardKeys.Translation;
 
 namespace Elmetor.Ops.Operations.TransferTable
 {

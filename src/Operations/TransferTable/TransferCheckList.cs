@@ -6,20 +6,10 @@ using System.Text;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
-using Elmetor.Ops.Framework.TemplateManager;
 using System.Resources;
 using Elmetor.Ops;
-using Elmetor.Ops.CensusCache;
-using Elmetor.Ops.HardKeys;
-using Elmetor.Ops.Devices.ElectronicPaymentDevice;
-using Elmetor.Ops.Devices.ElectronicPaymentDevice.CharmsGoMobile;
-using Elmetor.Ops.SignAndPay;
 using Elmetor.PosCore.Text;
 using Elmetor.EGatewayHandlerCommon;
-using Elmetor.Ops.Tab;
-using Elmetor.Ops.Devices.PaymentDevice;
-using Elmetor.Ops.BaseClasses;
-using Elmetor.Ops.HardKeys.Translation;
 
 
 

@@ -6,7 +6,6 @@ namespace Elmetor.Ops.PMC.Functions
     using System.Text;
 
     using Elmetor.Ops.Input;
-    using Elmetor.Ops.LongRunningOps;
     using Elmetor.Ops.State;
     using Elmetor.Ops.Communications;
     using Elmetor.PosCore.Common;

@@ -14,7 +14,6 @@ using Elmetor.LES.EGateway;
 using SimphonyUtilities;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.Ops.UxObjects;
 using SimphonyUtilities.Formatting;
 using SimphonyUtilities.CPCPlatform;
 using Elmetor.Payment;

@@ -15,7 +15,6 @@ using Elmetor.Portability.Independent;
 using SimphonyUtilities.Settings;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
-using Elmetor.Ops.UxObjects;
 
 using SystemInfo = Elmetor.Portability.Independent.SystemInfo;
 using Elmetor.LES.MWS.SystemServices.Jobs;

@@ -1,7 +1,6 @@
 using System;
 using Elmetor.Ops.SIM;
 using Elmetor.PosCore.Common;
-using Elmetor.Ops.Utilities;
 
 namespace Elmetor.Ops.SIM.Commands
 {

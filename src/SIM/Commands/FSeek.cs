@@ -1,6 +1,5 @@
 using Elmetor.Ops.SIM;
 using Elmetor.PosCore.Common;
-using Elmetor.Ops.Utilities;
 
 namespace Elmetor.Ops.SIM.Commands
 {

@@ -1,7 +1,6 @@
 using Elmetor.Ops.SIM;
 using System.Text;
 using Elmetor.PosCore.Common;
-using Elmetor.Ops.Utilities;
 
 namespace Elmetor.Ops.SIM.Commands
 {

@@ -3,7 +3,6 @@ using System.IO;
 using Elmetor.Ops.SIM;
 using System.Runtime.InteropServices;
 using Elmetor.PosCore.Common;
-using Elmetor.Ops.Utilities;
 using System.Text;
 using Elmetor.PosCore.Extensibility.SIM;
 
@@ -12,7 +11,6 @@ using Elmetor.LES.EGateway;
 namespace Elmetor.Ops.SIM.Commands
 {
     using SIM = Elmetor.PosCore.Extensibility.SIM;
-    using LES = Elmetor.LES.SIM;
 
     /// <summary>
     /// Base for the script file commands. Open files live in a shared ten-slot table; scripts use

@@ -13,6 +13,7 @@ using Elmetor.Ops.SIM.Commands;
 using Elmetor.PMS;
 using Elmetor.PMS.PmsBase;
 using Elmetor.Ops.PosCoreText;
+using Elmetor.PosCore.Extensibility;
 
 namespace Elmetor.Ops.SIM.Commands
 {

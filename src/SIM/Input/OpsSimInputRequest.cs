@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 
 using Elmetor.Ops;
-using Elmetor.Ops.Haddon;
 using Elmetor.PosCore;
 using Elmetor.PosCore.Extensibility;
 using Elmetor.PosCore.Extensibility.SIM;

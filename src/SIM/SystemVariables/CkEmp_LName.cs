@@ -1,4 +1,3 @@
-using Elmetor.Ops.HelperObjects;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Extensibility.SIM;
 

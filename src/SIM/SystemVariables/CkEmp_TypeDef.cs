@@ -1,4 +1,3 @@
-using Elmetor.Ops.HelperObjects;
 using Elmetor.PosCore.Extensibility.SIM;
 
 namespace Elmetor.Ops.SIM.SystemVariables

@@ -1,3 +1,4 @@
+using Elmetor.PosCore.Extensibility.SIM;
 
 namespace Elmetor.Ops.SIM.SystemVariables
 {

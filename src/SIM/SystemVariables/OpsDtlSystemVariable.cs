@@ -1,5 +1,4 @@
 using Elmetor.EGatewayHandlerCommon;
-using Elmetor.Ops.SIM.Device;
 using Elmetor.PosCore.DataStore.DbRecords;
 using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
 using Elmetor.PosCore.Extensibility;

@@ -1,5 +1,5 @@
-// Stand-in for the POS core check sharing library: the workstation's view of the open checks of its peers.
-// No peer workstation is reached from here, so the checks known are the ones this workstation reports.
+// Stand-in for the POS core check sharing library: the workstation's view of the open checks of the system.
+// No peer workstation is reached from here: the checks known are the ones posted to the local check and posting service.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -20,8 +20,6 @@ namespace Elmetor.PosCore.CheckSharing
         private const string LogFile = "CheckSharing.log";
         private static readonly P2PCheckInfoRepository sInstance = new P2PCheckInfoRepository();
 
-        private readonly Dictionary<string, GuestCheck> mOwnChecks = new Dictionary<string, GuestCheck>();
-        private readonly List<CGwCheckSummary> mOtherChecks = new List<CGwCheckSummary>();
         private DataStoreClient mDataStore;
         private PostingInterface mPosting;
         private RvcEventNotifyWsSet mWsSet;
@@ -37,17 +35,11 @@ namespace Elmetor.PosCore.CheckSharing
         public int MyWorkstationId { get; set; }
 
         /// <summary>
-        /// The check summaries the peers sent.
+        /// The summaries of the open checks posted to the check and posting service.
         /// </summary>
         public List<CGwCheckSummary> AllChecks
         {
-            get
-            {
-                lock (mOwnChecks)
-                {
-                    return new List<CGwCheckSummary>(mOtherChecks);
-                }
-            }
+            get { return CheckAndPostingService.ReadCheckSummaries(null); }
         }
 
         public List<CGwCheckSummary> Checks
@@ -56,17 +48,11 @@ namespace Elmetor.PosCore.CheckSharing
         }
 
         /// <summary>
-        /// The checks of the peer workstations.
+        /// The open checks owned by other workstations.
         /// </summary>
         public List<CGwCheckSummary> OtherCheckSummaries
         {
-            get
-            {
-                lock (mOwnChecks)
-                {
-                    return new List<CGwCheckSummary>(mOtherChecks);
-                }
-            }
+            get { return AllChecks.Where(c => c.mChkOwnerWsDbId != 0 && c.mChkOwnerWsDbId != MyWorkstationId).ToList(); }
         }
 
         public RvcEventNotify Initialize(int workstationId, DataStoreClient dataStore, PostingInterface posting)
@@ -86,25 +72,21 @@ namespace Elmetor.PosCore.CheckSharing
         }
 
         /// <summary>
-        /// The peer check summaries for the filter's list.
+        /// The summaries of the open checks that pass the filter.
         /// </summary>
         public List<CGwCheckSummary> GetFilteredList(CheckListFilter filter)
         {
-            return AllChecks;
+            return CheckAndPostingService.ReadCheckSummaries(filter);
         }
 
         /// <summary>
-        /// Reports a check of this workstation to the repository: it is known to the peers from now on.
+        /// A check of this workstation changed: it is posted already, so the lists are told to read again.
         /// </summary>
         public void UpdateP2PCheckInfoAllRvcs(GuestCheck check)
         {
             if (check == null)
             {
                 return;
-            }
-            lock (mOwnChecks)
-            {
-                mOwnChecks[Convert.ToString(check.Guid)] = check;
             }
             RaisePropertyChanged("Checks");
         }
@@ -114,10 +96,7 @@ namespace Elmetor.PosCore.CheckSharing
         /// </summary>
         public bool UpdateP2POpenCheckSluData(out bool anySluExists)
         {
-            lock (mOwnChecks)
-            {
-                anySluExists = mOwnChecks.Count + mOtherChecks.Count > 0;
-            }
+            anySluExists = AllChecks.Count > 0;
             return mRunning;
         }
 
@@ -131,16 +110,34 @@ namespace Elmetor.PosCore.CheckSharing
         }
 
         /// <summary>
-        /// Reads a check by the parameters: from the posted checks of this workstation.
+        /// Reads a posted check by the parameters: by its guid, else the open check of that number, else the open
+        /// check at that table (of the revenue center given).
         /// </summary>
         public PosCoreResult ReadCheck(IAppOfflineMgr offlineMgr, ReadPickupCheckParameters parameters, ReadCheckPermissions permissions, out CGwCheck check, ref long ownerWorkstationId)
         {
-            check = parameters != null ? PostTotals.FindPostedCheck(Convert.ToString(parameters.CheckGuid)) : null;
+            check = null;
+            if (parameters != null)
+            {
+                int rvc = parameters.RvcDbId;
+                int table = parameters.TableDbId;
+                if (!string.IsNullOrEmpty(parameters.CheckGuid))
+                {
+                    check = PostTotals.FindPostedCheck(parameters.CheckGuid);
+                }
+                else if (parameters.CheckNumber != 0)
+                {
+                    check = CheckAndPostingService.ReadCheckByNumber(rvc, parameters.CheckNumber);
+                }
+                else if (table != 0)
+                {
+                    check = CheckAndPostingService.ReadChecksByTable(rvc, table).FirstOrDefault();
+                }
+            }
             if (check == null)
             {
                 return PosCoreResult.Failed;
             }
-            ownerWorkstationId = MyWorkstationId;
+            ownerWorkstationId = check.total.LastWorkstationID != 0 ? check.total.LastWorkstationID : MyWorkstationId;
             return PosCoreResult.Success;
         }
 
@@ -149,12 +146,12 @@ namespace Elmetor.PosCore.CheckSharing
         /// </summary>
         public PosCoreResult ReadOwnCheck(IAppOfflineMgr offlineMgr, CGwDruid guid, object workstationId, object revenueCenterId, bool forPickup, out CGwCheck check, ref long ownerWorkstationId)
         {
-            check = guid != null ? PostTotals.FindPostedCheck(guid.ToGuid().ToString("D")) : null;
+            check = guid != null ? CheckAndPostingService.ReadCheck(guid) : null;
             if (check == null)
             {
                 return PosCoreResult.Failed;
             }
-            ownerWorkstationId = MyWorkstationId;
+            ownerWorkstationId = check.total.LastWorkstationID != 0 ? check.total.LastWorkstationID : MyWorkstationId;
             return PosCoreResult.Success;
         }
 
@@ -169,7 +166,8 @@ namespace Elmetor.PosCore.CheckSharing
 
         public void DumpState()
         {
-            AddToCSLog("Workstation " + MyWorkstationId + (mRunning ? " running" : " stopped") + ", own checks " + mOwnChecks.Count + ", peer checks " + mOtherChecks.Count);
+            List<CGwCheckSummary> all = AllChecks;
+            AddToCSLog("Workstation " + MyWorkstationId + (mRunning ? " running" : " stopped") + ", open checks " + all.Count + ", of other workstations " + all.Count(c => c.mChkOwnerWsDbId != 0 && c.mChkOwnerWsDbId != MyWorkstationId));
         }
 
         public static void AddToCSLog(string message)

@@ -16,6 +16,16 @@ namespace Elmetor.PosCore.Checks
     public delegate void CheckDetailChangedHandler();
 
     /// <summary>
+    /// Values of a detail line's StatusExtraValue: the change given back (a system line), and lines error corrected or voided by line number.
+    /// </summary>
+    public static class checkDtlStatus
+    {
+        public const int CHECK_DTL_STATUS_CHANGE = (int)CheckDetailItem.StatusValue.System;
+        public const int CHECK_DTL_STATUS_ECRTED = 7;
+        public const int CHECK_DTL_STATUS_LINE_NUM_VOIDED = 8;
+    }
+
+    /// <summary>
     /// Lets the caller format a sorted entry itself; true when it did.
     /// </summary>
     public delegate bool CheckDetailFormatOverride(CheckDetailItem item, SortedDetailBase sortedItem);
@@ -773,7 +783,7 @@ namespace Elmetor.PosCore.Checks
         private DataStoreClient mDataStore;
         private int mDecimalPlaces = 2;
 
-        public event CheckDetailFormatOverride CheckDetailFormatOverride;
+        public CheckDetailFormatOverride CheckDetailFormatOverride { get; set; }
 
         public SortedCheckDetail(NumberFormatInfo numberFormat)
         {

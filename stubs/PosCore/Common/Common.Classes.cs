@@ -91,29 +91,34 @@ namespace Elmetor.PosCore.Common.Classes
         }
 
         /// <summary>
-        /// Takes the state of the same alert from elsewhere: its items' states and, when all of them are acknowledged, its own.
+        /// Takes the state of the same alert from elsewhere: its items' states and its own, where acknowledged there.
+        /// True when a state changed.
         /// </summary>
-        public void Merge(AlertData other)
+        public bool Merge(AlertData other)
         {
             if (other == null || other.Ident != Ident)
             {
-                return;
+                return false;
             }
+            bool changed = false;
             if (Data != null && other.Data != null)
             {
                 foreach (FailedOrderDevicePrintItems item in Data)
                 {
                     FailedOrderDevicePrintItems o = other.Data.FirstOrDefault(x => x.Ident == item.Ident);
-                    if (o != null && o.AlertState != AlertState.Unacknowledged)
+                    if (o != null && o.AlertState != AlertState.Unacknowledged && item.AlertState != o.AlertState)
                     {
                         item.AlertState = o.AlertState;
+                        changed = true;
                     }
                 }
             }
-            if (other.AlertState != AlertState.Unacknowledged)
+            if (other.AlertState != AlertState.Unacknowledged && AlertState != other.AlertState)
             {
                 AlertState = other.AlertState;
+                changed = true;
             }
+            return changed;
         }
 
         /// <summary>
@@ -281,6 +286,37 @@ namespace Elmetor.PosCore.Common.Classes
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// The object in the XML, of the type its root element names (a type of a loaded assembly); null when
+        /// the XML is empty or names no such type.
+        /// </summary>
+        public static object XmlToObject(this string xml)
+        {
+            string name = GetTypeInformation(xml);
+            if (name == null)
+            {
+                return null;
+            }
+            foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (System.Reflection.ReflectionTypeLoadException ex)
+                {
+                    types = ex.Types.Where(t => t != null).ToArray();
+                }
+                Type type = types.FirstOrDefault(t => t.Name == name && !t.IsAbstract && !t.IsGenericTypeDefinition);
+                if (type != null)
+                {
+                    return XmlToObject(xml, type);
+                }
+            }
+            return null;
         }
 
         /// <summary>

@@ -340,19 +340,6 @@ namespace Elmetor.PosCore.Common
         }
     }
 
-    /// <summary>
-    /// A button press passed on by the POS core: the command and its arguments; Result is set by whoever handles it.
-    /// </summary>
-    public interface PosCommand
-    {
-        object Command { get; }
-        string Text { get; }
-        long Number { get; }
-        string Arguments { get; }
-        long Index { get; }
-        int Result { get; set; }
-    }
-
     public class Printer
     {
     }
@@ -613,14 +600,14 @@ namespace Elmetor.PosCore.Common
     {
         private static LazyPlaybackJob sInstance = new LazyPlaybackJob();
         private PostingInterface mPosting;
-        private Action<global::Elmetor.LES.EGateway.EMsgTypes, global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC> mErrorDelegate;
+        private Action<global::Elmetor.LES.EGateway.EMsgTypes, global::EGatewayDefs.EGatewayRC> mErrorDelegate;
 
         public static LazyPlaybackJob Instance
         {
             get { return sInstance; }
         }
 
-        public static LazyPlaybackJob StartJob(PostingInterface posting, Action<global::Elmetor.LES.EGateway.EMsgTypes, global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC> errorDelegate)
+        public static LazyPlaybackJob StartJob(PostingInterface posting, Action<global::Elmetor.LES.EGateway.EMsgTypes, global::EGatewayDefs.EGatewayRC> errorDelegate)
         {
             sInstance.StopJob();
             sInstance.mPosting = posting;

@@ -1,6 +1,6 @@
 // Stand-in for the POS core posting interface: the link to the check and posting, enterprise, cash management,
-// group event and SIM file services. Every message sent is kept and written to the posting log; the services answer
-// locally from what this workstation sent them.
+// group event and SIM file services. Every message goes to the local check and posting service, which keeps what is
+// posted and answers from it; each is also written to the posting log.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,6 +12,7 @@ using Elmetor.LES.EGateway;
 using Elmetor.LES.EGateway.EGatewayClient;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
+using Elmetor.TotalsPosting;
 using SimphonyUtilities.Settings;
 
 namespace Elmetor.PosCore.Common
@@ -23,8 +24,6 @@ namespace Elmetor.PosCore.Common
 
         private readonly object mLock = new object();
         private readonly List<KeyValuePair<EMsgTypes, SerializeableBase>> mQueue = new List<KeyValuePair<EMsgTypes, SerializeableBase>>();
-        private readonly List<KeyValuePair<string, object>> mPosted = new List<KeyValuePair<string, object>>();
-        private readonly Dictionary<long, KeyValuePair<int, bool>> mMenuItemAvailability = new Dictionary<long, KeyValuePair<int, bool>>();
         private static readonly Dictionary<uint, FileStream> sSimFiles = new Dictionary<uint, FileStream>();
         private readonly Dictionary<int, int> mDefaultRvcByWorkstation = new Dictionary<int, int>();
         private DataStoreClient mDataStore;
@@ -53,44 +52,61 @@ namespace Elmetor.PosCore.Common
 
         public PosCoreResult SendToCheckAndPosting(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, object offlineInfo)
         {
-            return Post("CheckAndPosting", msgType, req);
+            CGwErrorCode rc;
+            return Send("CheckAndPosting", msgType, req, rsp, out rc);
+        }
+
+        /// <summary>
+        /// Sends a message named by its check and posting message type to the check and posting service.
+        /// </summary>
+        public PosCoreResult SendToCheckAndPosting(CGwMsgType msgType, SerializeableBase req, SerializeableBase rsp, object offlineInfo)
+        {
+            Log("CheckAndPosting " + msgType + " " + (req != null ? req.GetType().Name : "null"), req);
+            return PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(req, rsp));
         }
 
         public PosCoreResult SendToEnterprise(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp)
         {
-            return Post("Enterprise", msgType, req);
+            CGwErrorCode rc;
+            return Send("Enterprise", msgType, req, rsp, out rc);
         }
 
+        /// <summary>
+        /// Sends to the check and posting service; it is this workstation's own, so never offline.
+        /// </summary>
         public PosCoreResult SendMessage(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, object offlineInfo, out bool offline)
         {
             offline = false;
-            return Post("CheckAndPosting", msgType, req);
+            CGwErrorCode rc;
+            return Send("CheckAndPosting", msgType, req, rsp, out rc);
         }
 
         public PosCoreResult SendLocally(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp)
         {
-            return Post("Local", msgType, req);
+            CGwErrorCode rc;
+            return Send("Local", msgType, req, rsp, out rc);
         }
 
         public PosCoreResult SendLocally(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, ref CGwErrorCode returnCode)
         {
-            return Post("Local", msgType, req);
+            return Send("Local", msgType, req, rsp, out returnCode);
         }
 
         public PosCoreResult SendToCashManagementService(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, object offlineInfo, ref CGwErrorCode returnCode)
         {
-            return Post("CashManagement", msgType, req);
+            return Send("CashManagement", msgType, req, rsp, out returnCode);
         }
 
         public PosCoreResult SendToGroupEventService(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, object offlineInfo, ref CGwErrorCode returnCode)
         {
-            return Post("GroupEvent", msgType, req);
+            return Send("GroupEvent", msgType, req, rsp, out returnCode);
         }
 
         public void SendEGatewayRequestLocal(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, out PosCoreResult result, out bool timedOut)
         {
             timedOut = false;
-            result = Post("Local", msgType, req);
+            CGwErrorCode rc;
+            result = Send("Local", msgType, req, rsp, out rc);
         }
 
         /// <summary>
@@ -106,12 +122,8 @@ namespace Elmetor.PosCore.Common
                 SendEGatewayRequestToService(url, function, req, simRsp, out result, out timedOut);
                 return;
             }
-            lock (mLock)
-            {
-                mPosted.Add(new KeyValuePair<string, object>(url, req));
-            }
             Log("Service " + url + " " + function + " " + (req != null ? req.GetType().Name : "null"), req);
-            result = PosCoreResult.Success;
+            result = PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(req, rsp));
         }
 
         /// <summary>
@@ -140,7 +152,7 @@ namespace Elmetor.PosCore.Common
         /// <summary>
         /// Posts the queued messages in order; the error delegate gets each message that fails.
         /// </summary>
-        public void PlayQueuedMessages(Action<EMsgTypes, global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC> errorDelegate)
+        public void PlayQueuedMessages(Action<EMsgTypes, global::EGatewayDefs.EGatewayRC> errorDelegate)
         {
             List<KeyValuePair<EMsgTypes, SerializeableBase>> queued;
             lock (mLock)
@@ -150,7 +162,11 @@ namespace Elmetor.PosCore.Common
             }
             foreach (KeyValuePair<EMsgTypes, SerializeableBase> m in queued)
             {
-                Post("CheckAndPosting", m.Key, m.Value);
+                CGwErrorCode rc;
+                if (Send("CheckAndPosting", m.Key, m.Value, null, out rc).IsFailed && errorDelegate != null)
+                {
+                    errorDelegate(m.Key, global::EGatewayDefs.EGatewayRC.EGATEWAY_DB_OPERATION_FAILED);
+                }
             }
         }
 
@@ -183,61 +199,61 @@ namespace Elmetor.PosCore.Common
         }
 
         /// <summary>
-        /// The guids of the orders posted more than the given minutes ago; none are kept open here.
+        /// The guids of the open orders posted to the check and posting service that were opened more than the given minutes ago.
         /// </summary>
         public List<string> GetOldOrders(int minutes)
         {
-            return new List<string>();
+            DateTime before = DateTime.Now.AddMinutes(-minutes);
+            return CheckAndPostingService.ReadCheckTotals(null)
+                .Where(t => t.CheckOpenTime != DateTime.MinValue && t.CheckOpenTime < before)
+                .Select(t => t.Guid.ToGuid().ToString("D"))
+                .ToList();
         }
 
+        /// <summary>The shift numbers of the employee or cashier, as the check and posting service keeps them.</summary>
         public PosCoreResult ReadShiftNumberList(SerializeableBase req, out List<int> shifts)
         {
-            shifts = new List<int>();
-            return Post("CheckAndPosting", null, req);
+            CGwReadShiftNumberListRsp rsp = new CGwReadShiftNumberListRsp();
+            PosCoreResult result = PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(req, rsp));
+            shifts = new List<int>(rsp.mShiftNumberList ?? new int[0]);
+            return result;
         }
 
+        /// <summary>The current shift numbers, as the check and posting service keeps them.</summary>
         public PosCoreResult ReadCurrentShiftNumberList(SerializeableBase req, out List<int> shifts)
         {
-            shifts = new List<int>();
-            return Post("CheckAndPosting", null, req);
+            CGwReadCurrentShiftNumberListRsp rsp = new CGwReadCurrentShiftNumberListRsp();
+            PosCoreResult result = PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(req, rsp));
+            shifts = new List<int>(rsp.mCurrentShiftNumberList ?? new int[0]);
+            return result;
         }
 
         // ---- menu item availability, kept here per menu item definition
 
         public PosCoreResult UpdateMenuItemAvailability(long menuItemDbId, int specialCount, bool unavailable, bool checkAvailability, int workstationId)
         {
-            lock (mLock)
-            {
-                mMenuItemAvailability[menuItemDbId] = new KeyValuePair<int, bool>(specialCount, unavailable);
-            }
+            CheckAndPostingService.SetMenuItemAvailability(menuItemDbId, specialCount, unavailable);
             Log("MenuItemAvailability " + menuItemDbId + " count " + specialCount + (unavailable ? " unavailable" : string.Empty), null);
             return PosCoreResult.Success;
         }
 
         /// <summary>
-        /// The special count left of a menu item; fails when it is marked unavailable.
+        /// The special count left of a menu item (0 when it is not counted); fails when it is marked unavailable.
         /// </summary>
         public PosCoreResult CheckMenuItemAvailable(long menuItemDbId, int quantity, out int specialCount, int workstationId)
         {
-            KeyValuePair<int, bool> state;
-            lock (mLock)
+            bool unavailable;
+            if (!CheckAndPostingService.GetMenuItemAvailability(menuItemDbId, out specialCount, out unavailable))
             {
-                if (!mMenuItemAvailability.TryGetValue(menuItemDbId, out state))
-                {
-                    specialCount = 0;
-                    return PosCoreResult.Success;
-                }
+                specialCount = 0;
+                return PosCoreResult.Success;
             }
-            specialCount = state.Key;
-            return state.Value ? PosCoreResult.Failed : PosCoreResult.Success;
+            return unavailable ? PosCoreResult.Failed : PosCoreResult.Success;
         }
 
         public PosCoreResult ClearMenuItemAvailabilityStatus(object parameters)
         {
-            lock (mLock)
-            {
-                mMenuItemAvailability.Clear();
-            }
+            CheckAndPostingService.ClearMenuItemAvailability();
             return PosCoreResult.Success;
         }
 
@@ -262,9 +278,53 @@ namespace Elmetor.PosCore.Common
 
         // ---- employees, teams, barcodes go to the enterprise
 
-        public PosCoreResult AddEmployee(object employeeData)
+        /// <summary>
+        /// Adds the employee to the enterprise (the check and posting service here), from where its information can be read again.
+        /// </summary>
+        public PosCoreResult AddEmployee(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeData employeeData)
         {
-            return Post("Enterprise", null, employeeData);
+            if (employeeData == null)
+            {
+                return PosCoreResult.Failed;
+            }
+            CGwEmployeeInformationRsp employee = new CGwEmployeeInformationRsp();
+            employee.mEmployeeID = employeeData.EmployeeID;
+            employee.mCheckName = employeeData.CheckName;
+            employee.mCheckNameID = Convert.ToString(employeeData.CheckNameID, CultureInfo.InvariantCulture);
+            employee.mEMCPreferences = Convert.ToString(employeeData.EMCPreferences, CultureInfo.InvariantCulture);
+            employee.mEmpLevel = employeeData.EmpLevel;
+            employee.mEmplGroup = ToInt(employeeData.EmplGroup);
+            employee.mFirstName = employeeData.FirstName;
+            employee.mFirstNameID = Convert.ToString(employeeData.FirstNameID, CultureInfo.InvariantCulture);
+            employee.mLastName = employeeData.LastName;
+            employee.mLastNameID = Convert.ToString(employeeData.LastNameID, CultureInfo.InvariantCulture);
+            employee.mEmployeeName = (employeeData.FirstName + " " + employeeData.LastName).Trim();
+            employee.mEmployeeObjectNumber = employeeData.ObjectNumber;
+            employee.mHierStrucID = Convert.ToString(((global::Elmetor.PosCore.DataStore.DbRecords.DbKey.IDbKey)employeeData.HierStrucID).Value, CultureInfo.InvariantCulture);
+            employee.mIdNumber = employeeData.IdNumber;
+            employee.mNewIdNumber = employeeData.NewIdNumber;
+            employee.mOldIdNumber = employeeData.OldIdNumber;
+            employee.mLangID = (int)((global::Elmetor.PosCore.DataStore.DbRecords.DbKey.IDbKey)employeeData.LangID).Value;
+            employee.mLocaleInfoID = (int)((global::Elmetor.PosCore.DataStore.DbRecords.DbKey.IDbKey)employeeData.LocaleInfoID).Value;
+            employee.mLocked = employeeData.Locked ? 1 : 0;
+            employee.mPIN = Convert.ToString(employeeData.PIN, CultureInfo.InvariantCulture);
+            employee.mNewPIN = Convert.ToString(employeeData.NewPIN, CultureInfo.InvariantCulture);
+            employee.mOldPIN = Convert.ToString(employeeData.OldPIN, CultureInfo.InvariantCulture);
+            employee.mNumFailedLogins = ToInt(employeeData.NumFailedLogins);
+            employee.mPasswordChanged = employeeData.PasswordChanged;
+            employee.mPayrollID = (int)employeeData.PayrollID;
+            employee.mPcFuncID = (int)employeeData.PcFuncID;
+            employee.mUsername = employeeData.Username;
+            CheckAndPostingService.AddEmployee(employee);
+            Log("Enterprise AddEmployee " + employee.mEmployeeID, null);
+            return PosCoreResult.Success;
+        }
+
+        private static int ToInt(object value)
+        {
+            int parsed;
+            return value is IConvertible ? Convert.ToInt32(value, CultureInfo.InvariantCulture)
+                : int.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
         }
 
         public PosCoreResult AddEmployeeInstance(object req)
@@ -304,14 +364,24 @@ namespace Elmetor.PosCore.Common
 
         // ---- keeping and logging
 
+        /// <summary>
+        /// Hands the message to the check and posting service, which answers it into the response; its return code
+        /// is the result.
+        /// </summary>
+        private PosCoreResult Send(string service, EMsgTypes msgType, object req, object rsp, out CGwErrorCode returnCode)
+        {
+            Log(service + " " + msgType + " " + (req != null ? req.GetType().Name : "null"), req);
+            returnCode = CheckAndPostingService.Handle(msgType, req, rsp);
+            return PosCoreResult.GwErrorToResult(returnCode);
+        }
+
+        /// <summary>
+        /// A request without a message type: handed to the check and posting service by its kind.
+        /// </summary>
         private PosCoreResult Post(string service, EMsgTypes? msgType, object req)
         {
-            lock (mLock)
-            {
-                mPosted.Add(new KeyValuePair<string, object>(service, req));
-            }
-            Log(service + " " + (msgType.HasValue ? msgType.Value.ToString() : string.Empty) + " " + (req != null ? req.GetType().Name : "null"), req);
-            return PosCoreResult.Success;
+            Log(service + " " + (req != null ? req.GetType().Name : "null"), req);
+            return PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(req, null));
         }
 
         private void Log(string what, object message)

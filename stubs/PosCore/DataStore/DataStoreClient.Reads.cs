@@ -139,9 +139,9 @@ namespace Elmetor.PosCore.DataStore
             return AllIn<DbMenuItemMaster>(null);
         }
 
-        public List<DbMultiMedia> ReadAllMultiMedia()
+        public DbCollection<DbMultiMedia> ReadAllMultiMedia()
         {
-            return AllIn<DbMultiMedia>(null);
+            return new DbCollection<DbMultiMedia>(AllIn<DbMultiMedia>(null));
         }
 
         public List<DbNumberLookup> ReadAllNumberLookups(long rvcId)
@@ -431,7 +431,7 @@ namespace Elmetor.PosCore.DataStore
 
         public DbEmployeeClass ReadEmployeeClassByID(object value)
         {
-            return First<DbEmployeeClass>(null, "EmployeeClassID", value);
+            return First<DbEmployeeClass>(null, "EmpClassID", value);
         }
 
         public DbEmployeeClassOperator ReadEmployeeClassOperatorByID(long rvcId, object value)
@@ -594,9 +594,9 @@ namespace Elmetor.PosCore.DataStore
             return Where<DbMenuItemPrice>(rvcId, "MenuItemDefID", value);
         }
 
-        public List<DbMenuItemPrice> ReadMenuItemPricesByDefCached(long rvcId, MenuItemDefID value)
+        public DbCollection<DbMenuItemPrice> ReadMenuItemPricesByDefCached(long rvcId, MenuItemDefID value)
         {
-            return Where<DbMenuItemPrice>(rvcId, "MenuItemDefID", value);
+            return new DbCollection<DbMenuItemPrice>(Where<DbMenuItemPrice>(rvcId, "MenuItemDefID", value));
         }
 
         public DbOperator ReadOperatorByEmployeeID(long rvcId, EmployeeID value)

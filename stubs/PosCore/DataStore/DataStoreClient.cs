@@ -188,9 +188,9 @@ namespace Elmetor.PosCore.DataStore
         private static Type RecordType(string name)
         {
             Assembly asm = typeof(DataStoreClient).Assembly;
-            return asm.GetType("global::Elmetor.PosCore.DataStore.DbRecords." + name)
-                ?? asm.GetType("global::Elmetor.PosCore.DataStore." + name)
-                ?? asm.GetType("global::Elmetor.PosCore.Extensibility.DataStore.DbRecords." + name);
+            return asm.GetType("Elmetor.PosCore.DataStore.DbRecords." + name)
+                ?? asm.GetType("Elmetor.PosCore.DataStore." + name)
+                ?? asm.GetType("Elmetor.PosCore.Extensibility.DataStore.DbRecords." + name);
         }
 
         private void LoadFile(string file)
@@ -341,12 +341,21 @@ namespace Elmetor.PosCore.DataStore
 
         internal static object FieldValue(object record, string field)
         {
-            PropertyInfo p = record.GetType().GetProperty(field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-            if (p == null || p.GetIndexParameters().Length > 0)
+            // The most derived declaration wins where a record class redeclares a member of its base.
+            for (Type t = record.GetType(); t != null; t = t.BaseType)
             {
-                return null;
+                PropertyInfo p = t.GetProperty(field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase | BindingFlags.DeclaredOnly);
+                if (p != null && p.GetIndexParameters().Length == 0)
+                {
+                    return p.GetValue(record, null);
+                }
+                FieldInfo f = t.GetField(field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    return f.GetValue(record);
+                }
             }
-            return p.GetValue(record, null);
+            return null;
         }
 
         internal static bool FieldEquals(object record, string field, object value)
@@ -481,16 +490,19 @@ namespace Elmetor.PosCore.DataStore
             return result;
         }
 
-        public long GetWorkstationID()
+        /// <summary>The record id of this workstation (in the client opened last).</summary>
+        public static long GetWorkstationID()
         {
-            DbWorkstation ws = Table<DbWorkstation>().FirstOrDefault(w => w.ObjectNumber == WorkstationID);
+            DataStoreClient client = Current;
+            DbWorkstation ws = client == null ? null : client.Table<DbWorkstation>().FirstOrDefault(w => w.ObjectNumber == client.WorkstationID);
             return ws == null ? 0 : ws.WorkstationID.Value;
         }
 
-        public long GetWorkstationServiceID(object workstationId)
+        /// <summary>The service id of this workstation (in the client opened last).</summary>
+        public static long GetWorkstationServiceID(object databaseSettings)
         {
-            long id = AsNumber(workstationId) ?? 0;
-            DbWorkstation ws = Table<DbWorkstation>().FirstOrDefault(w => w.WorkstationID.Value == id);
+            DataStoreClient client = Current;
+            DbWorkstation ws = client == null ? null : client.Table<DbWorkstation>().FirstOrDefault(w => w.ObjectNumber == client.WorkstationID);
             return ws == null ? 0 : ws.ServiceID.Value;
         }
 
@@ -588,22 +600,27 @@ namespace Elmetor.PosCore.DataStore
             return service == null ? mUrl : service.Url;
         }
 
+        /// <summary>The service types of the configured services this client looks up.</summary>
+        public const short PostingServiceType = 1;
+        public const short BackupPostingServiceType = 2;
+        public const short CashManagementServiceType = 3;
+
         public string GetPostingServiceUrl(out long postingServiceObjNum, object serviceHostId)
         {
-            DbService service = Table<DbService>().FirstOrDefault(s => s.ServiceType == "Posting");
+            DbService service = Table<DbService>().FirstOrDefault(s => s.ServiceType == PostingServiceType);
             postingServiceObjNum = service == null ? 0 : service.ObjectNumber;
             return service == null ? mUrl : service.Url;
         }
 
         public string GetBackupPostingServiceUrl(object serviceHostId)
         {
-            DbService service = Table<DbService>().FirstOrDefault(s => s.ServiceType == "BackupPosting");
+            DbService service = Table<DbService>().FirstOrDefault(s => s.ServiceType == BackupPostingServiceType);
             return service == null ? null : service.Url;
         }
 
         public string GetCashManagementUrl(out long cashManagementServiceObjNum, object serviceHostId)
         {
-            DbService service = Table<DbService>().FirstOrDefault(s => s.ServiceType == "CashManagement");
+            DbService service = Table<DbService>().FirstOrDefault(s => s.ServiceType == CashManagementServiceType);
             cashManagementServiceObjNum = service == null ? 0 : service.ObjectNumber;
             return service == null ? mUrl : service.Url;
         }

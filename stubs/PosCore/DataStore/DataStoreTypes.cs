@@ -117,14 +117,6 @@ namespace Elmetor.PosCore.DataStore
         public global::Elmetor.PosCore.DataStore.ReportMetaData RunRemoteReport(global::Elmetor.PosCore.DataStore.ReportMetaData p0, object p1, ref global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC p2) { return default(global::Elmetor.PosCore.DataStore.ReportMetaData); }
     }
 
-    public partial class ReportDataMessage
-    {
-        public int AdHocReportID { get; set; }
-        public List<object> AdditionalReportParameters { get; set; }
-        public int CustomReportID { get; set; }
-        public string ReportOutput { get; set; }
-    }
-
     public static partial class ReportHelper
     {
         public static void PrintCountSheetChit(object p0, object p1, global::Elmetor.PosCore.DataStore.DbRecords.CountSheetCollection p2, object p3, object p4, object p5, DateTime p6, string p7) { }
@@ -134,7 +126,31 @@ namespace Elmetor.PosCore.DataStore
     {
         public ReportMetaData() { }
         public bool CashManagementReport { get; set; }
-        public global::Elmetor.PosCore.DataStore.ReportMetaData Clone() { return default(global::Elmetor.PosCore.DataStore.ReportMetaData); }
+        /// <summary>A copy to run the report with (its parameter values and languages copied too).</summary>
+        public global::Elmetor.PosCore.DataStore.ReportMetaData Clone()
+        {
+            ReportMetaData copy = (ReportMetaData)MemberwiseClone();
+            copy.mNamedValues = new Dictionary<string, object>(mNamedValues, StringComparer.OrdinalIgnoreCase);
+            copy.mLanguages = new SortedDictionary<int, KeyValuePair<int, object>>(mLanguages);
+            copy.CurrencyIds = CurrencyIds == null ? null : new List<long>(CurrencyIds);
+            copy.ParameterValues = ParameterValues == null ? null : new List<object>(ParameterValues);
+            return copy;
+        }
+
+        private Dictionary<string, object> mNamedValues = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private SortedDictionary<int, KeyValuePair<int, object>> mLanguages = new SortedDictionary<int, KeyValuePair<int, object>>();
+
+        /// <summary>The languages the report may be shown in: by position, the language id and its translation file.</summary>
+        public IDictionary<int, KeyValuePair<int, object>> Languages
+        {
+            get { return mLanguages; }
+        }
+
+        /// <summary>How the report is put out: printable, for the kiosk, its type code, as XML.</summary>
+        public bool Printable { get; set; }
+        public bool Kiosk { get; set; }
+        public int ReportTypeCode { get; set; }
+        public bool Xml { get; set; }
         public object CurrencyDecimalDigits { get; set; }
         public object CurrencyDecimalSeparator { get; set; }
         public List<long> CurrencyIds { get; set; }
@@ -148,17 +164,38 @@ namespace Elmetor.PosCore.DataStore
         public string DiagnosticMsg { get; set; }
         public object Diagnostics { get; set; }
         public string[] FortyColumnOutput { get; set; }
-        public void GetReportType(ref bool p0, ref bool p1, ref int p2, ref bool p3) { }
+        public void GetReportType(ref bool printable, ref bool kiosk, ref int reportTypeCode, ref bool xml)
+        {
+            printable = Printable;
+            kiosk = Kiosk;
+            reportTypeCode = ReportTypeCode;
+            xml = Xml;
+        }
         public string HtmlReportOutput { get; set; }
-        public short LocaleID { get; set; }
+        public int LocaleID { get; set; }
         public bool Offline { get; set; }
         public List<object> ParameterValues { get; set; }
         public string ReportDefinition { get; set; }
         public object ReportWidth { get; set; }
-        public void SetLangInfo(int p0, int p1, object p2) { }
+        public void SetLangInfo(int position, int langId, object translationFile)
+        {
+            mLanguages[position] = new KeyValuePair<int, object>(langId, translationFile);
+        }
         public string StyleSheet { get; set; }
         public string XmlReportOutput { get; set; }
-        public object this[string key] { get { return null; } set { } }
+        /// <summary>A named parameter value of the report.</summary>
+        public object this[string key]
+        {
+            get
+            {
+                object value;
+                return key != null && mNamedValues.TryGetValue(key, out value) ? value : null;
+            }
+            set
+            {
+                mNamedValues[key] = value;
+            }
+        }
     }
 
     public partial class ReportParameter

@@ -1282,7 +1282,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             mValue = value;
         }
 
-        public long Value { get { return (long)mValue; } }
+        public int Value { get { return (int)mValue; } }
 
         // A key is valid once it holds a record id; a default key holds none.
         public bool Valid { get { return mValue > 0; } }
@@ -1607,7 +1607,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             mValue = value;
         }
 
-        public long Value { get { return (long)mValue; } }
+        public int Value { get { return (int)mValue; } }
 
         // A key is valid once it holds a record id; a default key holds none.
         public bool Valid { get { return mValue > 0; } }
@@ -2322,7 +2322,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             mValue = value;
         }
 
-        public long Value { get { return (long)mValue; } }
+        public int Value { get { return (int)mValue; } }
 
         // A key is valid once it holds a record id; a default key holds none.
         public bool Valid { get { return mValue > 0; } }
@@ -3427,7 +3427,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             mValue = value;
         }
 
-        public long Value { get { return (long)mValue; } }
+        public int Value { get { return (int)mValue; } }
 
         // A key is valid once it holds a record id; a default key holds none.
         public bool Valid { get { return mValue > 0; } }
@@ -3752,7 +3752,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             mValue = value;
         }
 
-        public long Value { get { return (long)mValue; } }
+        public int Value { get { return (int)mValue; } }
 
         // A key is valid once it holds a record id; a default key holds none.
         public bool Valid { get { return mValue > 0; } }
@@ -3817,7 +3817,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             mValue = value;
         }
 
-        public long Value { get { return (long)mValue; } }
+        public int Value { get { return (int)mValue; } }
 
         // A key is valid once it holds a record id; a default key holds none.
         public bool Valid { get { return mValue > 0; } }
@@ -4012,7 +4012,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             mValue = value;
         }
 
-        public long Value { get { return (long)mValue; } }
+        public int Value { get { return (int)mValue; } }
 
         // A key is valid once it holds a record id; a default key holds none.
         public bool Valid { get { return mValue > 0; } }
@@ -4532,7 +4532,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             mValue = value;
         }
 
-        public long Value { get { return (long)mValue; } }
+        public int Value { get { return (int)mValue; } }
 
         // A key is valid once it holds a record id; a default key holds none.
         public bool Valid { get { return mValue > 0; } }
@@ -4597,7 +4597,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             mValue = value;
         }
 
-        public long Value { get { return (long)mValue; } }
+        public int Value { get { return (int)mValue; } }
 
         // A key is valid once it holds a record id; a default key holds none.
         public bool Valid { get { return mValue > 0; } }
@@ -4850,9 +4850,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
         public string RecordGuid { get; set; }
     }
 
-    public enum ServiceChargeItemizers
+    /// <summary>The service charge itemizers.</summary>
+    public static class ServiceChargeItemizers
     {
-        NumSvcItemizers,
+        public const int NumSvcItemizers = 16;
     }
 
 }

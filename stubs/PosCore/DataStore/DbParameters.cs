@@ -52,17 +52,27 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int StartMinute { get; set; }
     }
 
-    public partial class DbPrefixType
+    /// <summary>What a prefix put on a menu item does.</summary>
+    public static class PrefixCategoryExtensions
     {
-        /// <summary>The prefix number (0 when the item has no prefix).</summary>
-        public int PrefixIndex { get; set; }
+        /// <summary>A prefix that changes the item as ordered (no, add, extra, less).</summary>
+        public static bool StandardPrefix(this PrefixCategory category)
+        {
+            return category == PrefixCategory.Add || category == PrefixCategory.Extra || category == PrefixCategory.LESS
+                || category == PrefixCategory.NO || category == PrefixCategory.No;
+        }
 
-        /// <summary>Whether the prefix is a function prefix rather than a printed one.</summary>
-        public bool IsFunction { get; set; }
+        /// <summary>A prefix that works on the item's line (descriptor, sub prefix, plain).</summary>
+        public static bool FunctionPrefixType(this PrefixCategory category)
+        {
+            return category == PrefixCategory.DESCRIPTOR || category == PrefixCategory.SUBPREFIX
+                || category == PrefixCategory.PLAIN || category == PrefixCategory.Plain;
+        }
 
-        public bool AnyDefinedPrefixType() { return PrefixIndex != 0; }
-        public bool FunctionPrefixType() { return PrefixIndex != 0 && IsFunction; }
-        public bool StandardPrefix() { return PrefixIndex != 0 && !IsFunction; }
+        public static bool AnyDefinedPrefixType(this PrefixCategory category)
+        {
+            return category.StandardPrefix() || category.FunctionPrefixType();
+        }
     }
 
     public partial class DbPropertyGeneralParameter

@@ -119,10 +119,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int SubLevelIndex { get; set; }
     }
 
+    /// <summary>The Bluetooth printers paired here: each printer's address and pin ("address,pin").</summary>
     public static partial class BTHelper
     {
-        public static void Add(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.PrinterID p0, string p1) { }
-        public static void GetBluetoothNumberOfColumns(global::Elmetor.PosCore.DataStore.DbRecords.DbPrinter p0, int p1) { }
+        private static readonly Dictionary<long, string> sPaired = new Dictionary<long, string>();
+
+        public static void Add(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.PrinterID printerId, string addressAndPin)
+        {
+            lock (sPaired)
+            {
+                sPaired[printerId.Value] = addressAndPin;
+            }
+        }
+
+        /// <summary>The columns a report takes on the printer: the printer's configured column count when it has one, else the given number.</summary>
+        public static int GetBluetoothNumberOfColumns(global::Elmetor.PosCore.DataStore.DbRecords.DbPrinter printer, int columns)
+        {
+            return printer != null && printer.Columns > 0 ? printer.Columns : columns;
+        }
     }
 
     /// <summary>The names of the banquet check prompts, as the prompt titles carry them.</summary>
@@ -170,14 +184,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int GuestCount { get; set; }
         public decimal Payments { get; set; }
         public object AutoSvcTaxable { get; set; }
-        public void Clone() { }
-        public object DiscountSalesItemizer { get; set; }
+        public decimal[] DiscountSalesItemizer { get; set; } = new decimal[0];
         public decimal DiscountTotal { get; set; }
         public bool HavePlaceholders { get; set; }
         public decimal RoundingTotal { get; set; }
-        public object SalesItemizer { get; set; }
+        public decimal[] SalesItemizer { get; set; } = new decimal[0];
         public decimal ServiceChargeTotal { get; set; }
-        public object ServiceChgItmzrTtls { get; set; }
+        public decimal[] ServiceChgItmzrTtls { get; set; } = new decimal[0];
         public int SubtotalDiscount { get; set; }
         public decimal[] Tax { get; set; }
         public decimal TaxTotal { get; set; }
@@ -209,8 +222,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class BitUtils
     {
-        public static bool CheckBit(object p0, int p1) { return default(bool); }
-        public static void SetBit(object p0, int p1) { }
     }
 
     public partial class Bits
@@ -314,14 +325,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class CMAdjustCountInfo
     {
         public CMAdjustCountInfo() { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem CmItem { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem CmItem;
         public bool CountAdjusted { get; set; }
         public int DecimalPlaces { get; set; }
-        public decimal NewCount { get; set; }
-        public string NewReference { get; set; }
+        public decimal NewCount;
+        public string NewReference;
         public int PreviousCount { get; set; }
         public string PreviousReference { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason;
         public global::Elmetor.PosCore.Text.ITranslatableString ReceptacleName { get; set; }
         public bool ReferenceAdjusted { get; set; }
     }
@@ -329,19 +340,19 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class CMAdjustStartingAmountInfo
     {
         public CMAdjustStartingAmountInfo() { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRecordBase AdjustedClass { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRecordBase AdjustedClass;
         public decimal AdjustmentAmount { get; set; }
         public int DecimalPlaces { get; set; }
         public int DrawerNumber { get; set; }
         public bool HasStartingAmountSource { get; set; }
         public decimal PreviousAmount { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason { get; set; }
-        public object ReceptacleDetail { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason;
+        public object ReceptacleDetail;
         public global::Elmetor.PosCore.Text.ITranslatableString ReceptacleName { get; set; }
         public object SourceCmReceptacle { get; set; }
-        public object SourceDetail { get; set; }
+        public object SourceDetail;
         public global::Elmetor.PosCore.Text.ITranslatableString SourceName { get; set; }
-        public decimal StartAmount { get; set; }
+        public decimal StartAmount;
     }
 
     public enum CMChangeOrderMethod
@@ -409,10 +420,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public ChangeOrderData(object p0, object p1, object p2, object p3, DateTime p4, decimal p5) { }
         public object CountingUnits { get; set; }
-        public int CurrencyDecimalPlaces { get; set; }
-        public string CurrencySymbol { get; set; }
-        public bool CurrencyTrailingSymbol { get; set; }
-        public bool CurrencyUseThousandsChar { get; set; }
+        public int CurrencyDecimalPlaces;
+        public string CurrencySymbol;
+        public bool CurrencyTrailingSymbol;
+        public bool CurrencyUseThousandsChar;
     }
 
     public static partial class ChangeOrderPrinting
@@ -437,7 +448,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int CopiedToLink { get; set; }
         public bool CurrentRndVoid { get; set; }
         public decimal DecimalSalesCount { get; set; }
-        public int Denominator { get; set; }
+        public int Denominator;
         public int DetailIndex { get; set; }
         public int DetailLink { get; set; }
         public DateTime DetailPostingTime { get; set; }
@@ -467,21 +478,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
 
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID EmployeeID { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetailList ExtensibilityData { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetailList ExtensibilityData { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetailList();
         public bool ExtensibilityReference { get; set; }
         public int FireNowTenderMediaID { get; set; }
-        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail> GetFlattenedCondiments() { return default(List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail>); }
-        public List<object> GetFlattenedList() { return default(List<object>); }
-        public List<object> GetFlattenedListOfComboSidesCondimentsAndFees() { return default(List<object>); }
-        public object GetTopLevelParent() { return default(object); }
         public decimal InclusiveTax { get; set; }
         public bool InclusiveTaxesChanged { get; set; }
-        public bool IsDsc { get; set; }
-        public bool IsMi { get; set; }
         public bool IsParentItem { get; set; }
         public bool IsSeatChanged { get; set; }
         public bool IsSharable { get; set; }
-        public bool IsSvc { get; set; }
         public bool ItemDsc { get; set; }
         public long ItemObjectNumber { get; set; }
         public int KDSDetailLink { get; set; }
@@ -492,26 +496,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool MiHold { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public bool NonTaxable { get; set; }
-        public int Numerator { get; set; }
+        public int Numerator;
         public decimal OriginalInclusiveTax { get; set; }
         public int OriginalSeat { get; set; }
         public decimal OriginalVat { get; set; }
         public decimal OriginalVatExt { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem Parent { get; set; }
         public int ParentDetailLink { get; set; }
         public bool PartialVoidRemainder { get; set; }
         public bool Preset { get; set; }
         public bool PrevRnd { get; set; }
         public string PrintOptionBits { get; set; }
         public int Quantity { get; set; }
-        public int ReasonID { get; set; }
-        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail> ReferenceEntries { get; set; }
+        public int ReasonID;
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail> ReferenceEntries { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail>();
         public bool Reprocess { get; set; }
         public bool Return { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
         public int SalesCount { get; set; }
         public int Seat { get; set; }
-        public void SetChildVoidLinks() { }
         public void SetVoidEditFlags() { }
         public bool Shared { get; set; }
         public int SortIndex { get; set; }
@@ -529,7 +531,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
         public int StoredValueCardID { get; set; }
         public int StoredValueCardType { get; set; }
-        public decimal TaxDataPerRate { get; set; }
         public bool TaxExempt { get; set; }
         public decimal TaxForgivenTotal { get; set; }
         public decimal Total { get; set; }
@@ -540,7 +541,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool alreadyPostedLastSuspend { get; set; }
         public bool LastRnd { get; set; }
         public int OwnerDetailLink { get; set; }
-        public bool IsTnd { get; set; }
     }
 
     public enum CheckListSections
@@ -575,10 +575,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class ClassTotal
     {
         public ClassTotal(global::Elmetor.PosCore.Text.ITranslatableString p0, decimal p1, decimal p2, decimal p3, decimal p4, global::Elmetor.PosCore.Text.FixedString p5) { }
-        public int CurrencyDecimalPlaces { get; set; }
-        public string CurrencySymbol { get; set; }
-        public bool CurrencyTrailingSymbol { get; set; }
-        public bool CurrencyUseThousandsChar { get; set; }
+        public int CurrencyDecimalPlaces;
+        public string CurrencySymbol;
+        public bool CurrencyTrailingSymbol;
+        public bool CurrencyUseThousandsChar;
     }
 
     public enum ClassificationType
@@ -601,14 +601,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
     }
 
-    public partial class CommonCreditCardModuleConfigBase
-    {
-        public bool IncrementalAuthorizations { get; set; }
-    }
-
     public partial class CondimentGroup
     {
-        public bool GroupsIntersect(object p0, object p1) { return default(bool); }
+        /// <summary>Whether the two condiment group sets share a group.</summary>
+        public static bool GroupsIntersect(Bits groups, Bits otherGroups)
+        {
+            if (groups == null || otherGroups == null)
+            {
+                return false;
+            }
+            for (int bit = 1; bit <= Math.Min(groups.Count, otherGroups.Count); bit++)
+            {
+                if (groups.CheckBit(bit) && otherGroups.CheckBit(bit))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
     }
 
     public enum CondimentOrderingType
@@ -653,6 +663,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public static void CopyCheckTotals(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, object p1) { }
     }
 
+    public partial class DbPrinter
+    {
+        /// <summary>Characters per line (0: the printer's default).</summary>
+        public int Columns { get; set; }
+    }
+
     public partial class CopyItemParameters
     {
         public CopyItemParameters() { }
@@ -662,7 +678,19 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool KeepHoldAndFireState { get; set; }
         public bool KeepPostingTime { get; set; }
         public bool KeepRoundInformation { get; set; }
-        public void SetForVoid(object p0, object p1, object p2) { }
+        /// <summary>Set for a copy that voids the original: counts, links and round information carried over, moved to this round.</summary>
+        public void SetForVoid()
+        {
+            CopyCondiments = true;
+            CopyFees = true;
+            KeepHoldAndFireState = true;
+            KeepPostingTime = true;
+            keepOriginalInclusiveTaxes = true;
+            KeepRoundInformation = false;
+            ForVoid = true;
+        }
+
+        public bool ForVoid { get; set; }
         public bool keepOriginalInclusiveTaxes { get; set; }
     }
 
@@ -702,10 +730,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class CountSheetGroup
     {
         public CountSheetGroup(global::Elmetor.PosCore.Text.ITranslatableString p0, decimal p1, bool p2, global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem p3) { }
-        public int CurrencyDecimalPlaces { get; set; }
-        public string CurrencySymbol { get; set; }
-        public bool CurrencyTrailingSymbol { get; set; }
-        public bool CurrencyUseThousandsChar { get; set; }
+        public int CurrencyDecimalPlaces;
+        public string CurrencySymbol;
+        public bool CurrencyTrailingSymbol;
+        public bool CurrencyUseThousandsChar;
         public object UnitTotals { get; set; }
     }
 
@@ -728,14 +756,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class CurrentServingPeriod
     {
         public CurrentServingPeriod() { }
-        public void ApplyTaxMask(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
         public int DbId { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbServingPeriod Def { get; set; }
         public bool IsValid { get; set; }
         public int Number { get; set; }
-        public bool PeriodValid(ref bool p0, ref bool p1) { return default(bool); }
-        public void Set(global::Elmetor.PosCore.DataStore.DbRecords.DbServingPeriod p0) { }
-        public void SetAutomatic(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { }
     }
 
     public enum DBRecords
@@ -756,16 +780,79 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DEDiscountSpecification
     {
-        public object DiscountDef { get; set; }
-        public object MenuItems { get; set; }
+        public DbDiscount DiscountDef { get; set; }
+        public List<DiscountAllocation> MenuItems { get; set; } = new List<DiscountAllocation>();
+        public decimal DiscountTotal { get; set; }
+        public DEDiscountRunTimeData RunTimeData { get; set; } = new DEDiscountRunTimeData();
+    }
+
+    /// <summary>What the engine found out about a discount while applying it.</summary>
+    public partial class DEDiscountRunTimeData
+    {
+        public long MealEmplId { get; set; }
+        public int MealEmplObjNum { get; set; }
+        public string RefNum { get; set; }
+        public int DetailLink { get; set; }
+    }
+
+    /// <summary>The discounts the engine found for the check.</summary>
+    public partial class DEResults
+    {
+        public List<DEDiscountSpecification> Discount { get; set; } = new List<DEDiscountSpecification>();
     }
 
     public partial class DEProcessor
     {
-        public DEProcessor(global::Elmetor.PosCore.DataStore.DbRecords.DEProcessorInput p0) { }
-        public object Log { get; set; }
-        public object Results { get; set; }
-        public void Run(int p0, object p1) { }
+        private readonly DEProcessorInput mInput;
+
+        public DEProcessor(DEProcessorInput input)
+        {
+            mInput = input;
+        }
+
+        public List<string> Log { get; set; }
+        public DEResults Results { get; set; } = new DEResults();
+
+        /// <summary>
+        /// Finds the automatic discounts the check earns: each enabled discount whose trigger group holds
+        /// active menu items of the check, over those items (a percentage of their total, else its amount).
+        /// </summary>
+        public void Run(int maxMilliseconds = 0, object checkOpenTime = null)
+        {
+            Results = new DEResults();
+            if (mInput == null || mInput.Check == null || mInput.Check.Detail == null || mInput.AutoDiscounts == null)
+            {
+                return;
+            }
+            List<DbMenuItemDetail> items = mInput.Check.Detail.Items.OfType<DbMenuItemDetail>()
+                .Where(m => !m.Void && m.VoidLink == 0 && (!mInput.ReturnedOrDirectVoidedItemsOnly || m.Return)).ToList();
+            foreach (DbDiscount def in mInput.AutoDiscounts.Where(d => d != null))
+            {
+                DbMenuItemGroup group = mInput.DS == null || def.TriggerMenuItemGroupObjNum == 0 ? null : mInput.DS.ReadMenuItemGroupByNum(def.TriggerMenuItemGroupObjNum);
+                List<DbMenuItemDetail> triggered = items.Where(m => group == null || group.Contains(m)).ToList();
+                if (triggered.Count == 0)
+                {
+                    continue;
+                }
+                DEDiscountSpecification spec = new DEDiscountSpecification { DiscountDef = def };
+                decimal itemsTotal = triggered.Sum(m => m.Total);
+                spec.DiscountTotal = def.Percentage != 0m
+                    ? Math.Round(itemsTotal * def.Percentage / 100m, mInput.DecimalPlaces == 0 ? 2 : mInput.DecimalPlaces)
+                    : Math.Min(def.Amount, itemsTotal);
+                foreach (DbMenuItemDetail m in triggered)
+                {
+                    spec.MenuItems.Add(new DiscountAllocation
+                    {
+                        MenuItemDetail = m,
+                        MenuItemDetailLink = m.DetailLink,
+                        Total = itemsTotal == 0m ? 0m : spec.DiscountTotal * m.Total / itemsTotal,
+                        UnitPrice = m.SalesCount == 0 ? m.Total : m.Total / m.SalesCount,
+                    });
+                }
+                spec.RunTimeData.DetailLink = triggered[0].DetailLink;
+                Results.Discount.Add(spec);
+            }
+        }
         public void SetLog(object p0) { }
     }
 
@@ -831,10 +918,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         Prepay,
     }
 
-    public partial class DataEncryptorDelegate
-    {
-        public DataEncryptorDelegate(Delegate p0) { }
-    }
+    /// <summary>Encrypts data with the workstation's session key; false when it could not.</summary>
+    public delegate bool DataEncryptorDelegate(byte[] plainData, out byte[] encryptedData);
 
     public partial class DatabaseTableData
     {
@@ -883,7 +968,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public long AssemblyConfigID { get; set; }
         public string AssemblyName { get; set; }
-        public object ContentData { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbContentData ContentData { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public int ObjectNumber { get; set; }
         public long Type { get; set; }
@@ -958,7 +1043,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbCmCashPullThreshold : DbRecordBase
     {
         public int ChitQuantity { get; set; }
-        public object ThresholdLevels { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbCmCashPullThresholdLevel> ThresholdLevels { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbCmCashPullThresholdLevel>();
         public int ObjectNumber { get; set; }
     }
 
@@ -968,14 +1053,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int Classification { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CmItemID { get; set; }
         public int CurrencyObjNum { get; set; }
-        public object CurrencySymbol(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { return default(object); }
-        public bool CurrencySymbolAfter(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { return default(bool); }
-        public int DecimalPlaces(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { return default(int); }
-        public bool DisplayItemOnStatus(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { return default(bool); }
-        public object GetName() { return default(object); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
-        public bool ThousandsSeperator(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { return default(bool); }
     }
 
     public partial class DbCmItemItem : DbRecordBase
@@ -983,7 +1062,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CmItemID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemUnitID CmItemUnitID { get; set; }
         public int Denominator { get; set; }
-        public void GetName() { }
         public bool IsDenominated { get; set; }
         public string Name { get; set; }
         public int Numerator { get; set; }
@@ -994,7 +1072,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbCmParLevel : DbRecordBase
     {
         public int CmItemObjNum { get; set; }
-        public void GetName() { }
         public object ParLevelItems { get; set; }
         public int ObjectNumber { get; set; }
     }
@@ -1011,7 +1088,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int CmReceptacleTemplateObjNum { get; set; }
         public byte CmReceptacleType { get; set; }
         public bool Deactivated { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry GetName() { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry); }
         public int Location { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
@@ -1081,6 +1157,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbCollection<T0> : List<T0>
     {
+        public DbCollection()
+        {
+        }
+
+        public DbCollection(IEnumerable<T0> items)
+            : base(items ?? new T0[0])
+        {
+        }
+
     }
 
     public partial class DbCombo : DbRecordBase

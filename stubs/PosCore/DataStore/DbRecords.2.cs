@@ -65,7 +65,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool AllowMultipleEntries { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmCountsheetGroupID CmCountsheetGroupID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CmItemID { get; set; }
-        public void GetName() { }
         public bool ReferenceRequired { get; set; }
         public int SortOrder { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmCountsheetPageID CmCountsheetPageID { get; set; }
@@ -82,7 +81,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbCountsheetPage : DbRecordBase
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmCountsheetPageID CmCountsheetPageID { get; set; }
-        public void GetName() { }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmCountSheetID CmCountSheetID { get; set; }
         public int ObjectNumber { get; set; }
     }
@@ -90,7 +88,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbCurrency : DbRecordBase
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID CurrencyID { get; set; }
-        public void GetObjectNumber() { }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ScaleFactor { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Symbol { get; set; }
@@ -122,7 +119,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbCurrencyParameters : DbRecordBase
     {
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbCurrency BaseCurrency { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbCurrency BaseCurrency { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbCurrency();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrParamID CurrParamID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID CurrencyID { get; set; }
         public bool Round { get; set; }
@@ -143,10 +140,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public DbDepositDetail() { }
         public global::Elmetor.TotalsPosting.CGwDepositInfo Data { get; set; }
-        public int Denominator { get; set; }
-        public bool LineNumVoid { get; set; }
-        public int Numerator { get; set; }
-        public int SalesCount { get; set; }
     }
 
     public partial class DbDepositDetailData : global::Elmetor.TotalsPosting.CGwDepositInfo
@@ -182,13 +175,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public object ActivationType { get; set; }
         public bool AffectsCashManagement { get; set; }
         public bool AreItemExclusive(global::Elmetor.PosCore.DataStore.DbRecords.DbDiscount p0) { return default(bool); }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public decimal MinAmount { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int Nlu { get; set; }
         public int ObjectNumber { get; set; }
         public int SluIndex { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public bool EmplMeal { get; set; }
         public long Activation { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntID DscntID { get; set; }
@@ -197,37 +190,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbDiscountDetail : CheckDetailItem
     {
-        public DbDiscountDetail() { }
-        public DbDiscountDetail(global::Elmetor.PosCore.DataStore.DbRecords.DiscountInfo p0) { }
         public bool Amt { get; set; }
         public bool ApprovedAtMinAmountCheck { get; set; }
         public long AuthVoidEmployeeID { get; set; }
-        public bool AutoDiscount { get; set; }
         public bool CouponApplicableToFilteredSeatsOnly { get; set; }
-        public int DetailLink { get; set; }
         public List<object> DiscAllocations { get; set; }
         public bool DiscountCoupon { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntDtlID DscntDtlID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntID DscntID { get; set; }
         public long EmployeeMealObjectNumber { get; set; }
         public bool FilteringActive { get; set; }
-        public bool IsMatch(object p0, object p1) { return default(bool); }
-        public bool ItemDsc { get; set; }
-        public bool LineNumVoid { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public long ObjectNumber { get; set; }
         public bool Open { get; set; }
         public object OptionBits { get; set; }
         public decimal Percentage { get; set; }
-        public bool Preset { get; set; }
-        public bool PrevRnd { get; set; }
         public int PrivilegeLevel { get; set; }
-        public int SalesCount { get; set; }
-        public int Seat { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates Taxes { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates Taxes { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
         public string TempAllocation { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.TillDetailID TillDetailID { get; set; }
-        public decimal Total { get; set; }
     }
 
     public partial class DbEmployee : DbRecordBase
@@ -239,7 +219,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmpClassID EmpClassID { get; set; }
         public int EmpLevel { get; set; }
         public int EmplGroup { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID EmployeeID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID EmployeeID;
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeInstanceID EmployeeInstanceID { get; set; }
         public byte[] FingerPrintNewTemplate1 { get; set; }
         public byte[] FingerPrintNewTemplate2 { get; set; }
@@ -270,7 +250,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool UwsClockOutLimits { get; set; }
         public Dictionary<int,decimal> CurrentCashPullThresholdValues { get; set; }
         public bool DisableOnlinePrompt { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public bool BankDeclared { get; set; }
         public string CheckName { get; set; }
         public long AlternateIdNumber { get; set; }
@@ -281,7 +261,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public long CMAccountingMethodID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmpClassID EmpClassID { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits IslOptionBits { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits IslOptionBits { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public int ObjectNumber { get; set; }
         public int ServerBankingTemplateObjNum { get; set; }
         public bool TrainingMode { get; set; }
@@ -297,22 +277,16 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbExtensibilityDataDetail : CheckDetailItem
     {
         public DbExtensibilityDataDetail() { }
-        public DbExtensibilityDataDetail(global::Elmetor.PosCore.DataStore.DbRecords.ExtensibilityDataInfo p0) { }
-        public DbExtensibilityDataDetail(global::Elmetor.PosCore.DataStore.DbRecords.ExtensibilityDataInfo p0, object p1, object p2, Delegate p3) { }
         public bool AuthReversed { get; set; }
         public byte[] BinaryData { get; set; }
         public bool ConfigurableDetail { get; set; }
         public string DisplayName { get; set; }
         public string ExtensibilityAppName { get; set; }
-        public object ExtensibilityData { get; set; }
         public string ExtensibilityDataName { get; set; }
         public string ExtensibilityDataType { get; set; }
         public bool IncludeInBatch { get; set; }
         public bool IsDTOExtensibilityDetail { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
-        public object ParentDetailLink { get; set; }
         public bool PaymentExecuted { get; set; }
-        public string PrintOptionBits { get; set; }
         public bool PrintsOnThisDevice(object p0) { return default(bool); }
         public string StringData { get; set; }
         public bool VoucherUsedForPayment { get; set; }
@@ -322,6 +296,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbExtensibilityDataDetailList : List<DbExtensibilityDataDetail>
     {
         public DbExtensibilityDataDetailList() { }
+
+        /// <summary>The entries that match.</summary>
+        public IEnumerable<DbExtensibilityDataDetail> Filter(Func<DbExtensibilityDataDetail, bool> match)
+        {
+            return this.Where(match).ToList();
+        }
     }
 
     public partial class DbExtensionApplication : DbRecordBase
@@ -420,7 +400,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbGuestInformationDetail : CheckDetailItem
     {
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CheckDetailID CheckDetailID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GuestInfoDtlID GuestInfoDtlID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GuestInfoID GuestInfoID { get; set; }
     }
@@ -499,7 +478,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbKdsThemePeriod : DbRecordBase
     {
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbEffectivity Effectivity { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbEffectivity Effectivity { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbEffectivity();
         public int EffectivityID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemeID KdsThemeID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemePeriodID KdsThemePeriodID { get; set; }
@@ -523,7 +502,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
         public bool RightToLeft { get; set; }
-        public object TranslatedTexts { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbLanguageText> TranslatedTexts { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbLanguageText>();
         public string WsReportsLanguage { get; set; }
         public long LanguageInformationID { get; set; }
     }
@@ -537,8 +516,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbLanguageText : DbRecordBase
     {
         public string Description { get; set; }
-        public string TextFile { get; set; }
-        public object TextType { get; set; }
+        public byte[] TextFile { get; set; }
+        public string TextType { get; set; }
     }
 
     public partial class DbLanguages : Dictionary<int, DbLanguageInformation>
@@ -599,12 +578,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbMenuItemClass : DbRecordBase
     {
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits AllowedCondiments { get; set; }
-        public bool AnyRequiredCondiments() { return default(bool); }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits AllowedCondiments { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public bool Cndmnt { get; set; }
         public bool CndmntQty { get; set; }
         public bool CondimentEntryAssumesParentCount { get; set; }
-        public object CountEntryType { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.CountEntryType CountEntryType { get; set; }
         public bool DisableNavigation { get; set; }
         public bool DisableTransDtl { get; set; }
         public long DscntItmzrIndex { get; set; }
@@ -614,29 +592,29 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool IsAnonymousItem { get; set; }
         public bool ItemMustBeComplete { get; set; }
         public bool MapPriceToSublvl { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MemberOfCondiments { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MemberOfCondiments { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemClassID MenuItemClassID { get; set; }
         public string Name { get; set; }
         public bool Name2OnTs { get; set; }
         public bool Name3OnTs { get; set; }
         public bool Negative { get; set; }
         public int NextPage { get; set; }
-        public object NextPanel { get; set; }
+        public string NextPanel { get; set; }
         public int ObjectNumber { get; set; }
         public bool Open { get; set; }
         public bool ParticipatesInMasterSwitching { get; set; }
         public int PopupCondEditPageObjNum { get; set; }
         public int PopupCondOrderPageObjNum { get; set; }
-        public object PricingCalculation { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.PricingCalculation PricingCalculation { get; set; }
         public bool PromptIfIncomplete { get; set; }
         public bool RemoveOnSubsequentPress { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits RequiredCondiments { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits RequiredCondiments { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public int ServiceChargeGroupObjNum { get; set; }
-        public long SlsItmzrIndex { get; set; }
+        public int SlsItmzrIndex { get; set; }
         public long SvcChgItmzrIndex { get; set; }
         public bool WeighedItem { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.PrefixCategory PrefixType { get; set; }
-        public long TaxClassObjNum { get; set; }
+        public int TaxClassObjNum { get; set; }
     }
 
     public partial class DbMenuItemDefinition : DbRecordBase
@@ -645,7 +623,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool ContainsMenuLevel(object p0, int p1) { return default(bool); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry LongDescriptor { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public int MenuItemClassObjNum { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemDefID MenuItemDefID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemMasterID MenuItemMasterID { get; set; }
@@ -654,10 +632,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name1 { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name2 { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name3 { get; set; }
-        public object NameOptions { get; set; }
+        public object NameOptions;
         public int NluGroupIndex { get; set; }
         public long NluNumber { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public bool OutOfMenuItem { get; set; }
         public int PrepTime { get; set; }
         public int PrintClassObjNum { get; set; }
@@ -666,7 +644,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int SluIndex { get; set; }
         public object SluSort { get; set; }
         public int SpecialCount { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public decimal Surcharge { get; set; }
         public decimal Tare { get; set; }
         public object DefaultCondiments { get; set; }
@@ -677,13 +655,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbMenuItemDetail : CheckDetailItem
     {
-        public DbMenuItemDetail() { }
-        public DbMenuItemDetail(global::Elmetor.PosCore.DataStore.DbRecords.MenuItemInstanceData p0, object p1) { }
-        public int AbsoluteSalesCount { get; set; }
         public bool AffectsServiceCharge(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0) { return default(bool); }
         public bool AllowIncompleteBasedOnRole { get; set; }
         public bool AllowItmDsc { get; set; }
-        public bool AnyManualDiscounts() { return default(bool); }
         public void ApplyAutoFireTimeSpan() { }
         public bool AtDefaultSettings { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID AuthEmployeeID { get; set; }
@@ -693,7 +667,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool Autogenerated { get; set; }
         public bool BarcodeEntry { get; set; }
         public bool BvgAftPrompt { get; set; }
-        public bool CanBeSplit() { return default(bool); }
         public bool CanBeUsedInAutoComboMeal { get; set; }
         public bool CanBeUsedInComboMeal { get; set; }
         public bool CheckMiAvail { get; set; }
@@ -708,53 +681,30 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public object ComboMealPricedSidesOnlyOnGuestCheck { get; set; }
         public int ComboMealSideId { get; set; }
         public short ComboMealSideNumber { get; set; }
-        public decimal ComboMealSidePrepCost { get; set; }
+        public decimal ComboMealSidePrepCost;
         public short ComboMealSize { get; set; }
         public bool ComboSideDiscountable { get; set; }
         public bool ComboSideResizable { get; set; }
-        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail> ComboSides { get; set; }
-        public bool Cond1 { get; set; }
         public bool CondimentEntryAssumesParentCount { get; set; }
         public int CondimentGroup { get; set; }
         public bool CondimentVoidable { get; set; }
-        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail> Condiments { get; set; }
         public bool CondimentsFree { get; set; }
-        public object CopiedFromLink { get; set; }
-        public object CopiedToLink { get; set; }
-        public void CopyFrom(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CopyItemParameters p1) { }
         public bool CountManuallyEntered { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.CustomLevelStateList CustomLevels { get; set; }
         public long DbKeyMenuItemDefID { get; set; }
-        public int DecimalSalesCount { get; set; }
         public decimal DefaultCount { get; set; }
-        public int Denominator { get; set; }
-        public int DetailLink { get; set; }
         public object DisplayWhenInDefaultState { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntItmzrID DscntItmzrID { get; set; }
         public short DscntItmzrIndex { get; set; }
         public bool EnhancedPrefixSupport { get; set; }
         public string ExpandedName { get; set; }
-        public object ExpandedName1 { get; set; }
         public int FamGrpObjNum { get; set; }
-        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbServiceChargeDetail> Fees { get; set; }
         public bool FixedPriceMeal { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail GetComboMealParent() { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail GetComboSide() { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail); }
-        public object GetCondimentOwner() { return default(object); }
-        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail> GetCondimentsList() { return default(List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail>); }
         public string GetExpandedName(int p0, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor p1, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration p2, global::Elmetor.PosCore.DataStore.DataStoreClient p3, bool p4, bool p5) { return default(string); }
-        public List<object> GetFlattenedComboMealMenuItemsIncludingParent() { return default(List<object>); }
-        public IEnumerable<global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem> GetFlattenedCondiments() { return default(IEnumerable<global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem>); }
-        public List<object> GetFlattenedList() { return default(List<object>); }
-        public List<object> GetFlattenedListOfComboSidesAndCondiments() { return default(List<object>); }
-        public List<object> GetFlattenedListOfComboSidesCondimentsAndFees() { return default(List<object>); }
-        public List<object> GetFlattenedListWithNoCondiments() { return default(List<object>); }
-        public object GetTopLevelParent() { return default(object); }
         public bool HasAnyDiscount { get; set; }
         public bool HasCondiments { get; set; }
         public bool HasManualDiscount { get; set; }
-        public object HoldAndFireStatus { get; set; }
-        public decimal InclusiveTax { get; set; }
         public decimal InclusiveTaxRate { get; set; }
         public bool IsACondiment { get; set; }
         public bool IsAllowedCondiment { get; set; }
@@ -766,30 +716,21 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool IsComboMealSide { get; set; }
         public bool IsDefault { get; set; }
         public bool IsDefaultReplacement { get; set; }
-        public bool IsMatch(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, object p1, object p2) { return default(bool); }
         public bool IsNegativePriced { get; set; }
         public bool IsOrderingModuleItem { get; set; }
-        public bool IsParentItem { get; set; }
         public bool IsPartOfComboMeal { get; set; }
         public bool IsRemovableOnTheFlyComboMeal { get; set; }
         public bool IsSelectable { get; set; }
-        public bool IsSharable { get; set; }
         public bool IsSizedComboMeal { get; set; }
         public bool IsTimedFireItem { get; set; }
-        public int ItemObjectNumber { get; set; }
         public decimal ItemWeight { get; set; }
-        public object KDSDetailLink { get; set; }
         public int KdsCourseNum { get; set; }
         public void KeepHeldItemHistory() { }
         public bool KeepMainLevelWithRepeatRounds { get; set; }
         public bool KeepSubLevelWithRepeatRounds { get; set; }
-        public object LastRnd { get; set; }
-        public bool LiVoidNotAllowed { get; set; }
-        public bool LineNumVoid { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry LongDescriptor { get; set; }
         public short MainMenuLvlIndex { get; set; }
         public int MajGrpObjNum { get; set; }
-        public bool ManEntered { get; set; }
         public bool ManualCondimentEntry { get; set; }
         public bool MapPriceToSublvl { get; set; }
         public int MaxRefillCount { get; set; }
@@ -797,14 +738,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemPriceID MenuItemPriceID { get; set; }
         public int MiDefMasterId { get; set; }
         public int MiDefSeq { get; set; }
-        public bool MiHold { get; set; }
         public int MiObjNum { get; set; }
         public bool MiOverideParentKdsCourse { get; set; }
         public bool ModifiedByTheNoPrefix { get; set; }
         public bool ModifiedByThePlainPrefix { get; set; }
         public bool ModifiedByTheSubPrefix { get; set; }
         public bool NaLdsItem { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name2 { get; set; }
         public bool Name2OnOCB { get; set; }
         public object Name2OnTs { get; set; }
@@ -814,87 +753,55 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal NetWeight { get; set; }
         public short NluIndex { get; set; }
         public long NluNumber { get; set; }
-        public bool NonTaxable { get; set; }
-        public int Numerator { get; set; }
         public bool OnHold { get; set; }
         public bool Open { get; set; }
         public object OptionBits { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrdTypeID OrderTypeID { get; set; }
-        public decimal OriginalInclusiveTax { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates OriginalTaxRates { get; set; }
-        public decimal OriginalVat { get; set; }
-        public decimal OriginalVatExt { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates OriginalTaxRates { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
         public bool OutOfMenuItem { get; set; }
         public bool OverideParentKdsCourse { get; set; }
-        public object Parent { get; set; }
-        public int ParentDetailLink { get; set; }
         public bool Placeholder { get; set; }
         public bool PrefixCondiment { get; set; }
-        public int PrefixLevelOverride { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbPrefixType PrefixType { get; set; }
+        public short PrefixLevelOverride { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.PrefixCategory PrefixType { get; set; }
         public decimal PrepCost { get; set; }
         public int PrepTime { get; set; }
-        public bool PrevRnd { get; set; }
         public bool PreventHold { get; set; }
         public bool PreventMenuItemsFromBeingHeld { get; set; }
         public bool PriceOverride { get; set; }
         public int PriceSeqNum { get; set; }
         public short PrintGroup { get; set; }
-        public string PrintOptionBits { get; set; }
         public int PrivilegeLevel { get; set; }
         public bool PromptToLookUpDefinitionWithRepeat { get; set; }
-        public long ReasonID { get; set; }
         public int RecipeNameID { get; set; }
-        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail> ReferenceEntries { get; set; }
         public bool RefillAllowed { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry RefillDescriptor { get; set; }
-        public int RefillDetailId { get; set; }
         public decimal RelativeCount { get; set; }
         public bool RentalDeposit { get; set; }
         public bool Repeatable { get; set; }
         public bool RequiredCondiment { get; set; }
         public void ResetComboMealInfo(bool p0) { }
-        public bool Return { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
         public string SafeExpandedName { get; set; }
-        public int SalesCount { get; set; }
         public int SalesCountTrueCount { get; set; }
-        public int Seat { get; set; }
         public bool SendInChkdtlTmsMsg { get; set; }
         public int ServiceChargeGrpNum { get; set; }
-        public void Set(object p0) { }
         public void SetComboMealInformationFromParent(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
-        public void SetCount(int p0) { }
         public void SetExpandedName(int p0, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor p1, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration p2, global::Elmetor.PosCore.DataStore.DataStoreClient p3, object p4, object p5) { }
-        public void SetHoldAndFireStatus(object p0) { }
-        public void SetItemHoldStatus(bool p0) { }
-        public void SetItemTemporaryHold(bool p0) { }
         public void SetItemizerIndexesAndOriginalTaxRates(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
         public void SetMasterIDsAndObjNums(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { }
-        public void SetOrderType(global::Elmetor.PosCore.DataStore.DbRecords.RvcOrderType p0) { }
-        public bool Shared { get; set; }
         public bool SkipDisplayConsolidationThisRound { get; set; }
         public bool SkuEntry { get; set; }
         public short SlsItmzrIndex { get; set; }
-        public int SortIndex { get; set; }
         public int SpecialCount { get; set; }
-        public object StoredValueCardType { get; set; }
         public short SubMenuLvlIndex { get; set; }
         public bool Substituted { get; set; }
         public decimal Surcharge { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.SvcChgItmzrID SvcChgItmzrID { get; set; }
         public short SvcChgItmzrIndex { get; set; }
         public decimal TareWeight { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates TaxEnabled { get; set; }
-        public bool TaxExempt { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates TaxEnabled { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
         public TimeSpan TimedFireTimeSpan { get; set; }
-        public decimal Total { get; set; }
-        public bool TreatAsPreviousRound { get; set; }
-        public bool TypeIsVoidable() { return default(bool); }
-        public void UpdateFromMiData(global::Elmetor.PosCore.DataStore.DbRecords.MenuItemInstanceData p0, object p1) { }
         public void UpdateKDSLink(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
-        public bool Void { get; set; }
-        public int VoidLink { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.VoidReasonID VoidReasonID { get; set; }
         public int VoidReasonIndex { get; set; }
         public bool WeighedItem { get; set; }
@@ -902,7 +809,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string barcode { get; set; }
         public object disablePriceForWasteCheck { get; set; }
         public bool isWasteItem { get; set; }
-        public bool AutoDiscount { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DtlType DetailType { get; set; }
         public bool ModifiedByTheDescriptorPrefix { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.PrefixCategory PrefixedBy { get; set; }
@@ -910,8 +816,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbMenuItemGroup : DbRecordBase
     {
-        public bool Contains(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(bool); }
-        public List<object> Detail { get; set; }
         public int GroupType { get; set; }
         public int ObjectNumber { get; set; }
         public int TaxClassObjNum { get; set; }
@@ -920,14 +824,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbMenuItemGroupDetail : DbRecordBase
     {
-        public bool Contains(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(bool); }
         public bool Exclude { get; set; }
     }
 
     public partial class DbMenuItemMaster : DbRecordBase
     {
         public int FamGrpObjNum { get; set; }
-        public void GetObjectNumber() { }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public int MajGrpObjNum { get; set; }
         public int MasterGrpObjNum { get; set; }
@@ -945,7 +847,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbMenuItemMenuLevelEntry : DbRecordBase
     {
-        public string MenuLevelObjNum { get; set; }
+        public int MenuLevelObjNum { get; set; }
         public int MenuLvlEntryIndex { get; set; }
     }
 
@@ -974,7 +876,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuLevelEntry> MenuLevelEntries { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuLevelID MenuLevelID { get; set; }
-        public object MenuLevelType { get; set; }
+        public global::Elmetor.PosCore.DataStore.MenuLevelType MenuLevelType { get; set; }
         public string Name { get; set; }
         public int ObjectNumber { get; set; }
         public bool RePressRevertsToDefault { get; set; }
@@ -1004,7 +906,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbNumberLookup : DbRecordBase
     {
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry GetName() { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry); }
         public int NluIndex { get; set; }
     }
 
@@ -1165,15 +1066,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbPropertyParameter : DbRecordBase
     {
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyGeneralParameter General { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyGeneralParameter General { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyGeneralParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyOrderTypes OrderTypes { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyReportParameter Report { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyTimeclockParameter Timeclock { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbHierUnit HierUnit { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyOrderTypes OrderTypes { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyOrderTypes();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyReportParameter Report { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyReportParameter();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyTimeclockParameter Timeclock { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyTimeclockParameter();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbHierUnit HierUnit { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbHierUnit();
         public int ObjectNumber { get; set; }
         public long ParentHierStrucID { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyPostingParameter Posting { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyPostingParameter Posting { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyPostingParameter();
     }
 
     public partial class DbRecordBase
@@ -1187,8 +1088,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public DbReferenceDetail() { }
         public DbReferenceDetail(string p0, object p1, object p2) { }
         public string Descriptor { get; set; }
-        public object DetailType { get; set; }
-        public object ParentDetailLink { get; set; }
         public int SubTypeNum { get; set; }
         public enum RefSubType
         {
@@ -1268,24 +1167,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbRevenueCenterParameter : DbRecordBase
     {
         public List<object> AutoMenuLevels { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcAutofireParameter Autofire { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcChargeTenderParameter ChargeTender { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCheckNumberParameter CheckNumber { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCmParameter CmParameter { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfirmParameter Confirm { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCreditParameter Credit { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcFormatParameter Format { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGmsParameter GMS { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGeneralParameter General { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcAutofireParameter Autofire { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcAutofireParameter();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcChargeTenderParameter ChargeTender { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcChargeTenderParameter();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCheckNumberParameter CheckNumber { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCheckNumberParameter();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCmParameter CmParameter { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCmParameter();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfirmParameter Confirm { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfirmParameter();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCreditParameter Credit { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCreditParameter();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcFormatParameter Format { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcFormatParameter();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGmsParameter GMS { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGmsParameter();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGeneralParameter General { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGeneralParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public object InterfaceLinks { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcOrderTypes OrderTypes { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcPostingParameter Posting { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcOrderTypes OrderTypes { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcOrderTypes();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcPostingParameter Posting { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcPostingParameter();
         public static void ReloadServingPeriod(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTaxParameter Tax { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTmsParameter Tms { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTaxParameter Tax { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTaxParameter();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTmsParameter Tms { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTmsParameter();
         public List<object> AddTransferRevenueCenters { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
     }
@@ -1316,7 +1215,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool EditMiDefNamesClass { get; set; }
         public bool EditOriginalBarcode { get; set; }
         public bool EditOriginalMenuItemDefinition { get; set; }
-        public bool GetPrivilege(Enum p0) { return default(bool); }
         public bool IncrementCashierShiftWhenChangingJob { get; set; }
         public bool IncrementCashierShiftWhenClockingIn { get; set; }
         public bool IncrementCashierShiftWhenClockingOut { get; set; }
@@ -1446,7 +1344,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public object Protocol { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceHostID ServiceHostID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceID ServiceID { get; set; }
-        public string ServiceType { get; set; }
+        public short ServiceType { get; set; }
         public string Url { get; set; }
         public int ObjectNumber { get; set; }
     }
@@ -1464,60 +1362,40 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool Amt { get; set; }
         public bool ChgTip { get; set; }
         public object Halo { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
-        public object Nlu { get; set; }
+        public int Nlu { get; set; }
         public int ObjectNum { get; set; }
         public int ObjectNumber { get; set; }
-        public object Percentage { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; }
+        public decimal Percentage { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public int SluIndex { get; set; }
         public int NluNumber { get; set; }
     }
 
     public partial class DbServiceChargeDetail : CheckDetailItem
     {
-        public DbServiceChargeDetail() { }
-        public DbServiceChargeDetail(global::Elmetor.PosCore.DataStore.DbRecords.ServiceChargeInfo p0) { }
         public bool AllowProrate { get; set; }
         public bool Amt { get; set; }
         public bool CrdtCardPosting { get; set; }
-        public int Denominator { get; set; }
         public bool FilteringActive { get; set; }
         public bool FulfillmentMethodFee { get; set; }
         public bool GiftCert { get; set; }
-        public decimal InclusiveTax { get; set; }
-        public bool IsMatch(object p0, object p1) { return default(bool); }
         public bool IsSvcChgFee { get; set; }
         public bool ItemShareable { get; set; }
-        public object LastRnd { get; set; }
-        public bool LineNumVoid { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
-        public int Numerator { get; set; }
         public int ObjectNumber { get; set; }
         public bool Open { get; set; }
         public object OptionBits { get; set; }
-        public decimal OriginalInclusiveTax { get; set; }
         public decimal OriginalTotal { get; set; }
-        public decimal OriginalVat { get; set; }
-        public decimal OriginalVatExt { get; set; }
         public decimal Percentage { get; set; }
-        public bool Preset { get; set; }
-        public bool PrevRnd { get; set; }
-        public string PrintOptionBits { get; set; }
         public int PrivilegeLevel { get; set; }
         public bool RentalDeposit { get; set; }
-        public int SalesCount { get; set; }
-        public int Seat { get; set; }
-        public bool Shared { get; set; }
         public bool StoredValue { get; set; }
-        public object StoredValueCardType { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.SvcChgDtlID SvcChgDtlID { get; set; }
         public int SvcChgID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.ServiceChargeItemizerBits SvcItemizers { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates Taxes { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates Taxes { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.TillDetailID TillDetailID { get; set; }
-        public decimal Total { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.VoidReasonID VoidReasonID { get; set; }
     }
 
@@ -1548,20 +1426,20 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public DbServingPeriod() { }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbPeriod Period { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbPeriod Period { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbPeriod();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServingPeriodID ServingPeriodID { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits TaxRatesMask { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits TaxRatesMask { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
     }
 
     public partial class DbStoredValueSettings : DbRecordBase
     {
-        public object AlwaysPrintStoredValueResults { get; set; }
-        public object NeverDisplayStoredValueResults { get; set; }
-        public object RemoveGuestNameLookupButton { get; set; }
-        public object RemovePhoneNumberLookupButton { get; set; }
-        public object RemoveStoredValueResultsPrintButton { get; set; }
-        public object ShowVoidOnGuestCheck { get; set; }
-        public object SupportOfflineTransactions { get; set; }
+        public bool AlwaysPrintStoredValueResults { get; set; }
+        public bool NeverDisplayStoredValueResults { get; set; }
+        public bool RemoveGuestNameLookupButton { get; set; }
+        public bool RemovePhoneNumberLookupButton { get; set; }
+        public bool RemoveStoredValueResultsPrintButton { get; set; }
+        public bool ShowVoidOnGuestCheck { get; set; }
+        public bool SupportOfflineTransactions { get; set; }
         public long StoredValueSettingsID { get; set; }
     }
 

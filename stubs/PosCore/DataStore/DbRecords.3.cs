@@ -11,7 +11,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbTaxParameters : DbRecordBase
     {
         public bool EnableCanadaGst { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits ForeignOptionBits { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits ForeignOptionBits { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public bool JapanTruncateFlag { get; set; }
         public bool TaxOpAddOn { get; set; }
         public bool TaxOpVat { get; set; }
@@ -41,9 +41,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbTenderMediaDetail : CheckDetailItem
     {
-        public DbTenderMediaDetail() { }
-        public DbTenderMediaDetail(global::Elmetor.PosCore.DataStore.DbRecords.TenderInfo p0) { }
-        public bool AuthProcessed { get; set; }
         public long AuthVoidEmployeeID { get; set; }
         public bool CallIsl { get; set; }
         public bool CanDisplay { get; set; }
@@ -53,55 +50,33 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal ChargeTip { get; set; }
         public object ChargeTipServiceDef { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CmItemId { get; set; }
-        public decimal CurrencyAmount { get; set; }
+        public decimal CurrencyAmount;
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID CurrencyID { get; set; }
         public decimal Deposit { get; set; }
-        public int DetailLink { get; set; }
         public int DrawerNumber { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates ExemptTaxes { get; set; }
-        public List<object> ExtensibilityData { get; set; }
-        public void GetChargeTipPercentage(out decimal p0) { p0 = default(decimal); }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates ExemptTaxes { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
         public int InterfaceIndex { get; set; }
-        public bool IsActivePayment() { return default(bool); }
         public object IsCashBalancingClass { get; set; }
-        public bool IsChange() { return default(bool); }
-        public bool IsMatch(object p0, object p1) { return default(bool); }
         public bool IsPayment { get; set; }
-        public bool IsServiceTotal() { return default(bool); }
         public bool IsTaxExemptCoupon { get; set; }
-        public int ItemObjectNumber { get; set; }
-        public bool LineNumVoid { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public long ObjectNumber { get; set; }
         public bool OpenCashDwr { get; set; }
         public object OptionBits { get; set; }
         public bool Pms2RefLines { get; set; }
         public int PrivilegeLevel { get; set; }
-        public long ReasonID { get; set; }
-        public string ReasonString { get; set; }
-        public List<object> ReferenceEntries { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
+        public string ReasonString;
         public int SRMPayType { get; set; }
-        public int SalesCount { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServingPeriodID ServingPeriodID { get; set; }
-        public void SetAutoSvcExempt(bool p0) { }
-        public void SetReferenceRequired(bool p0) { }
         public string SignatureGuid { get; set; }
-        public byte StatusExtraValue { get; set; }
-        public object StoredValueCardType { get; set; }
-        public bool TaxExempt { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.TendMedDtlID TendMedDtlID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.TendMedID TendMedID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.TillDetailID TillDetailID { get; set; }
         public long TillSessionID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee TipsPaidToEmployee { get; set; }
-        public decimal Total { get; set; }
-        public bool Void { get; set; }
     }
 
     public partial class DbTextDetail : CheckDetailItem
     {
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CheckDetailID CheckDetailID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.LangID LangID { get; set; }
         public string Text { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.TextDtlID TextDtlID { get; set; }
@@ -155,8 +130,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID CashDrwrEmpl2ID { get; set; }
         public int CashDrwrNotifyTimeout { get; set; }
         public int CashierNumber { get; set; }
-        public void ClearCashDrawerAndTillAssignments() { }
-        public void ClearTillAssignments() { }
         public bool CloseDrawer { get; set; }
         public bool CustDispEnable { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID DefaultRevCtrID { get; set; }
@@ -164,13 +137,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool DisplayNonRoundedTotalDueAmountOnRearDisplay { get; set; }
         public bool DrawerAvailableForTill { get; set; }
         public bool DrawerOneHasTillAssigned { get; set; }
-        public string DrawerOneTillGuid { get; set; }
+        public string DrawerOneTillGuid;
         public bool DrawerTwoHasTillAssigned { get; set; }
-        public string DrawerTwoTillGuid { get; set; }
+        public string DrawerTwoTillGuid;
         public bool EmplMagReqd { get; set; }
         public bool FloatingTablet { get; set; }
-        public void GetPrintOptionBits(object p0) { }
-        public string GetTillSessionGuid(int p0) { return default(string); }
         public bool HasTillAssigned { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public string HostName { get; set; }
@@ -189,7 +160,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int OrdTypeIndex { get; set; }
         public bool OtherDrwrIfCc { get; set; }
         public int OverrideDefaultRevCtrID { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbWorkstationPrinters Printers { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbWorkstationPrinters Printers { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbWorkstationPrinters();
         public bool PromptForDestPrtWhenDocked { get; set; }
         public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
         public global::Elmetor.PosCore.DataStore.DbRecords.WsRevenueCenters RevenueCenters { get; set; }
@@ -230,18 +201,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public int ConfigValue { get; set; }
         public string Name { get; set; }
-    }
-
-    public partial class DeactivationMessage
-    {
-        public DateTime DeactivationDate { get; set; }
-        public string ErrorCode { get; set; }
-        public string PayrollId { get; set; }
-        public bool Status { get; set; }
-        public enum Error
-        {
-            success,
-        }
     }
 
     /// <summary>A heading line of the sorted detail (seat, course, group) that the lines below it fall under.</summary>
@@ -316,7 +275,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string GetString(int langId) { return GetText(langId); }
         public string GetText(int langId) { return Name == null ? string.Empty : Name.GetText(langId); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
-        public object OptionBits { get; set; }
+        public int OptionBits { get; set; }
         public int ReasonIndex { get; set; }
     }
 
@@ -352,7 +311,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DiscountAllocationPlus
     {
-        public object Allocation { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DiscountAllocation Allocation { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntID DscntID { get; set; }
     }
 
@@ -381,32 +340,27 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DiscountInfo
     {
-        public DiscountInfo() { }
-        public DiscountInfo(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID AuthorizingEmployeeId { get; set; }
         public int Count { get; set; }
-        public decimal CouponTotal { get; set; }
+        public decimal CouponTotal;
         public global::Elmetor.PosCore.DataStore.DbRecords.DbDiscount Def { get; set; }
         public int DrawerNumber { get; set; }
         public long EmplMealId { get; set; }
         public int EmployeeMealObjectNumber { get; set; }
-        public void FixupDiscountSigns(decimal p0) { }
-        public void Initialize(global::Elmetor.PosCore.DataStore.DbRecords.DbDiscount p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
         public object OwnerDetailLink { get; set; }
         public decimal Percent { get; set; }
-        public string Reference { get; set; }
+        public string Reference;
         public bool Return { get; set; }
         public int Seat { get; set; }
         public object Taxes { get; set; }
         public long TillSessionID { get; set; }
-        public decimal Total { get; set; }
+        public decimal Total;
         public bool Void { get; set; }
         public object VoidDetailLink { get; set; }
     }
 
-    public partial class DiscountItemizers
+    public partial class DiscountItemizers : Bits
     {
-        public bool CheckBit(int p0) { return default(bool); }
     }
 
     public partial class DisplayEvent
@@ -458,13 +412,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         TenderMedia,
     }
 
-    public partial class ECMCashOnHandMessage
-    {
-        public bool IsCAPSOffline { get; set; }
-        public void PopulateOutput(string p0) { }
-        public object ReceptacleTypeDetails { get; set; }
-    }
-
     public enum ECMChangeOrderMethod
     {
         CMChangeOrderMethodBank,
@@ -482,14 +429,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public enum ECMGetChangeOrderState
     {
         CMGetChangeOrderStateSaved,
-    }
-
-    public partial class ECMSessionDetailMessage
-    {
-        public long ClassID { get; set; }
-        public void PopulateOutput(string p0) { }
-        public object ReceptacleDetails { get; set; }
-        public long ReceptacleTypeID { get; set; }
     }
 
     public enum ECoinDispenserIds
@@ -749,12 +688,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public void Serialize(MemoryStream p0) { }
     }
 
-    public partial class EventSummaryDetailMessage
-    {
-        public bool IsCAPSOffline { get; set; }
-        public void PopulateOutput(string p0) { }
-    }
-
     public partial class ExecutionResult
     {
         public bool IsSuccess { get; set; }
@@ -785,7 +718,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class ExtensibilityDataInfo
     {
         public ExtensibilityDataInfo() { }
-        public ExtensibilityDataInfo(object p0, string p1, string p2) { }
         public string DisplayName { get; set; }
         public bool Encrypt { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DataEncryptorDelegate Encryptor { get; set; }
@@ -812,12 +744,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool StartOfDayIsPastNoon(DateTime p0) { return default(bool); }
     }
 
-    public partial class FingerprintDataVerifyMessage
-    {
-        public object FingerFeature { get; set; }
-        public bool IsFeatureExist { get; set; }
-    }
-
     public partial class Fraction
     {
         public Fraction(int p0, int p1) { }
@@ -825,7 +751,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int Numerator { get; set; }
     }
 
-    public partial class GMSDistributionWriteDataAccess
+    public partial class GMSDistributionWriteDataAccess : IDistributionWriteDataAccess
     {
         public GMSDistributionWriteDataAccess(global::SimphonyUtilities.Settings.DatabaseSettings p0) { }
     }
@@ -864,11 +790,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public static void Zip(object p0, object p1) { }
     }
 
-    public partial class GetGeneralizedFingerFeatureMessage
-    {
-        public List<object> FeatureSet { get; set; }
-    }
-
     public partial class GmsReservationAvailabilityDetail
     {
     }
@@ -891,23 +812,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class GuestCheck
     {
-        public GuestCheck() { }
-        public GuestCheck(global::Elmetor.PosCore.Transaction.TransactionState p0) { }
         public global::Elmetor.PosCore.DataStore.CMAccountingMethod AccountingMethod { get; set; }
         public void AddCheck(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter p1, global::Elmetor.PosCore.DataStore.DataStoreClient p2, global::Elmetor.PosCore.DataStore.DbRecords.DbCurrencyParameters p3, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters p4, int p5, bool p6, bool p7) { }
-        public object AddCopyOfParentItem(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(object); }
         public void AddDiscountAllocation(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, int p1) { }
         public void AddErrorCorrectMenuItem(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, ref decimal p1) { }
         public void AddErrorCorrectServiceCharge(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, ref decimal p1) { }
-        public void AddNewComboSide(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1) { }
-        public int AddNewCondiment(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1) { return default(int); }
-        public global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem AddNewExtensibilityData(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1) { return default(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem); }
-        public void AddNewFee(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1) { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMediaDetail AddNewParentItem(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMediaDetail); }
-        public void AddNewReference(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1) { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem AddParentItem(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem); }
-        public void AddReference(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1) { }
-        public void AddServiceCharge(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
         public List<global::Elmetor.PosCore.DataStore.DbRecords.DbDiscountDetail> AddSubtotalDetailItem(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1, global::Elmetor.PosCore.DataStore.DbRecords.CopyItemParameters p2) { return default(List<global::Elmetor.PosCore.DataStore.DbRecords.DbDiscountDetail>); }
         public int AddedInCheckCount { get; set; }
         public int AddedToCheckNum { get; set; }
@@ -927,19 +836,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool BegunAsFastTransaction { get; set; }
         public bool CaOutstanding { get; set; }
         public void CalcFoodAndBeveragePercent() { }
-        public decimal CalculateDetailTaxTotal(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, bool p1) { return default(decimal); }
-        public int CalculateGuestCount { get; set; }
         public void CalculateManualSubtotalDiscountsForSplitCheck() { }
         public bool CalculateTransTotalsPending { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CashierID CashierID { get; set; }
         public decimal ChangeDue { get; set; }
-        public void ChangeOrderType(global::Elmetor.PosCore.DataStore.DbRecords.RvcOrderType p0) { }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbCashier CheckCashier { get; set; }
         public DateTime CheckCloseTime { get; set; }
         public global::Elmetor.PosCore.Checks.CheckDetailChangedHandler CheckDetailChanged { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee CheckEmployee { get; set; }
-        public void CheckForChangeOnCheck() { }
-        public void CheckForPaymentOnCheck() { }
         public decimal CheckInclusiveTaxTotal { get; set; }
         public List<global::Elmetor.PosCore.DataStore.DbRecords.DbTextDetail> CheckInfoLines { get; set; }
         public int CheckNumber { get; set; }
@@ -959,12 +863,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool ClosedCheckVoid { get; set; }
         public bool ClosedChkAdj { get; set; }
         public void ComputeTipTotals(out object p0, out object p1, out object p2, bool p3) { p0 = default(object); p1 = default(object); p2 = default(object); }
-        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates ConfiguredTenderMediaTaxExemptStatus { get; set; }
-        public static global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck ConvertCGwCheckToGuestCheck(global::Elmetor.TotalsPosting.CGwCheck p0, global::Elmetor.PosCore.Transaction.TransactionState p1) { return default(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck); }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates ConfiguredTenderMediaTaxExemptStatus { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
         public void CopyForTotalCalculationsFromSource(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0) { }
         public int Covers { get; set; }
-        public void CreateAndAddNewReference(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, string p1) { }
-        public void CreateAndInitializeNewCheck(object p0, object p1, object p2, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p3, object p4, bool p5) { }
         public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals CurrentBaseTotals { get; set; }
         public int CurrentWorkstationId { get; set; }
         public global::Elmetor.PosCore.GuestProfile.Customer CustomerDetails { get; set; }
@@ -973,20 +874,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int DeliveryQuoteTime { get; set; }
         public global::EMC.Data.Constants.DTODeliveryQuoteType DeliveryQuoteType { get; set; }
         public global::Elmetor.PosCore.Checks.CheckDetail Detail { get; set; }
-        public void DetailChanged() { }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DiningTableID DiningTableID { get; set; }
         public string DiningTableName { get; set; }
         public int DiningTableNum { get; set; }
-        public void DisableAutogratuity() { }
         public decimal Discount { get; set; }
         public bool DoNotPostTtl { get; set; }
         public bool DoNotResetPreviousBalance { get; set; }
-        public void DoPartialVoid(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, int p1, object p2) { }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID EmployeeID { get; set; }
-        public long EncryptWithSessionKey { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DataEncryptorDelegate EncryptWithSessionKey { get; set; }
         public int EventAreaObjNum { get; set; }
         public bool EventDataLoaded { get; set; }
-        public int EventDefDtlID { get; set; }
+        public long EventDefDtlID { get; set; }
         public int EventDefObjNum { get; set; }
         public int EventMainMenuLevel { get; set; }
         public int EventSubMenuLevel { get; set; }
@@ -1000,31 +898,19 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal ForeignChangeDue { get; set; }
         public bool FulfillmentMethodFeeVoided { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.GeneralTtls GeneralTotals { get; set; }
-        public void GetALocalCheckNumber(global::Elmetor.PosCore.Common.PostingInterface p0, object p1, object p2, object p3, object p4, object p5) { }
-        public void GetCashBalancingClass(global::Elmetor.PosCore.DataStore.DataStoreClient p0, global::Elmetor.PosCore.Transaction.TransactionState p1) { }
         public object GetCheckDetail(object p0, global::Elmetor.LES.EGateway.CGwDruid p1, object p2, global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID p3, bool p4, global::Elmetor.PosCore.DataStore.DataStoreClient p5, int p6, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter p7, global::Elmetor.PosCore.DataStore.DbRecords.DbCurrencyParameters p8, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters p9, object p10, int p11) { return default(object); }
-        public void GetCmItemId(global::Elmetor.PosCore.DataStore.DataStoreClient p0, object p1, object p2) { }
-        public void GetPmsPrevPmt(ref decimal p0, ref decimal p1, ref int p2) { }
-        public decimal GetRentalItemTotal() { return default(decimal); }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail GetTaxExemptReference(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail); }
         public int GroupNum { get; set; }
         public List<global::Elmetor.PosCore.DataStore.DbRecords.DbGuestInformationDetail> GuestInformation { get; set; }
         public string Guid { get; set; }
         public bool HasActiveDeposit { get; set; }
-        public bool HasAnyInclusiveTaxExemptedItems() { return default(bool); }
-        public bool HasTaxExemptReference(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(bool); }
         public void InitFoodAndBeveragePercent() { }
-        public void InitNewSplitCheck(object p0, object p1, object p2, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p3, object p4) { }
-        public void InitializeBeforeCreatingNewCheck(global::Elmetor.PosCore.Transaction.EmployeeSession p0) { }
         public void InitializeBeforeCreatingNewCheckTeam(global::Elmetor.PosCore.Transaction.EmployeeSession p0, object p1, global::Elmetor.PosCore.DataStore.DataStoreClient p2) { }
-        public void InitializeFulfillmentMethodDetail(object p0) { }
         public void InsertCondiment(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p2) { }
         public object IntendedPaymentMethod { get; set; }
         public bool IsConfirmed { get; set; }
         public bool IsCurbsideCheck { get; set; }
         public bool IsDTOCheck { get; set; }
         public bool IsDeliveryCheck { get; set; }
-        public bool IsFireTimeCurrentBusinessDate(global::Elmetor.PosCore.DataStore.DataStoreClient p0, object p1, DateTime p2) { return default(bool); }
         public bool IsMemoSplit { get; set; }
         public bool IsPickup { get; set; }
         public bool IsSendAndStay { get; set; }
@@ -1044,7 +930,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool NeedsRecordInDatabase { get; set; }
         public decimal NonRoundedAmountDue { get; set; }
         public bool OpnOnSysOverride { get; set; }
-        public object OrderConfirmationType { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DTOOrderConfimationType OrderConfirmationType { get; set; }
         public DateTime OrderConfirmedDateTime { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbOrderMethod OrderMethod { get; set; }
         public long OrderMethodConfirmOrderTenderObjNum { get; set; }
@@ -1059,12 +945,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool PaidInFull { get; set; }
         public decimal Payment { get; set; }
         public decimal PendingAutoDiscount { get; set; }
-        public void PickUpCheck(object p0, global::Elmetor.TotalsPosting.CGwCheck p1, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter p2, global::Elmetor.PosCore.DataStore.DataStoreClient p3, global::Elmetor.PosCore.DataStore.DbRecords.DbCurrencyParameters p4, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters p5, global::Elmetor.PosCore.DataStore.DbRecords.DbServingPeriod p6, int p7) { }
         public int PickupQuoteTime { get; set; }
         public global::EMC.Data.Constants.DTOPreparationQuoteType PickupQuoteType { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServingPeriodID PostingServingPeriodID { get; set; }
         public decimal PreviousBalance { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals PreviousBaseTotals { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals PreviousBaseTotals;
         public int PrimaryCheckManualCovers { get; set; }
         public int PrintCount { get; set; }
         public int PrintedRoundNumber { get; set; }
@@ -1075,13 +960,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public DateTime QuotedPickupDateTime { get; set; }
         public DateTime QuotedPickupDateTimeLocal { get; set; }
         public void RecalculateManualDiscountsForMemoCheck() { }
-        public void RemoveCondiment(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1) { }
-        public bool RemoveCurrentRoundAutomaticDiscounts() { return default(bool); }
         public void RemoveDiscountAllocationsForMemoChecks(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
-        public void RemoveFee(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1) { }
-        public void RemoveTaxExemptReference(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
-        public bool ReopenedCheckHasChanged() { return default(bool); }
-        public void ReopenedCheckSaveState() { }
         public string ReopenedFromCheckGuid { get; set; }
         public int ReopenedFromCheckNum { get; set; }
         public int ReopenedToCheckNum { get; set; }
@@ -1091,11 +970,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public object RequestedDeliveryDateTimeLocal { get; set; }
         public DateTime RequestedPickupDateTime { get; set; }
         public object RequestedPickupDateTimeLocal { get; set; }
-        public void ResetAutoFireFields() { }
-        public void ResetLineItemState() { }
-        public void ResetPreviousTotals() { }
         public void RestoreTeamOnReopenOrAdjust() { }
-        public string ReturnOverriddenOrderTypeName(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, int p1, bool p2) { return default(string); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevenueCenterID { get; set; }
         public int RoundNumber { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration RvcCfg { get; set; }
@@ -1103,32 +978,22 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool SalesDisabled { get; set; }
         public SortedList<int, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck.TaxByRateMap> SalesItemizerByTaxRateMap { get; set; } = new SortedList<int, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck.TaxByRateMap>();
         public decimal SalesTotal { get; set; }
-        public void SanitizeCustomerDetails(global::Elmetor.PosCore.GuestProfile.Customer p0) { }
-        public void SaveReopenedCheck(global::Elmetor.PosCore.Common.IAppOfflineInfo p0) { }
         public void SaveTeamAtFinalTender() { }
         public int Seat { get; set; }
         public int SeatFilterWithGuestCount { get; set; }
         public string ServerBankName { get; set; }
         public string ServerBankReceptacleGuid { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbServingPeriod ServingPeriod { get; set; }
-        public void SetAutofireFields(DateTime p0, object p1) { }
         public void SetAutogratuity(object p0, object p1) { }
         public void SetAutogratuityFromTransState() { }
         public void SetCashManagementData(global::Elmetor.PosCore.DataStore.DataStoreClient p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1, global::Elmetor.PosCore.Transaction.TransactionState p2) { }
         public void SetCheckTeam(global::Elmetor.PosCore.DataStore.DbRecords.DbTeamDef p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
-        public void SetCurrentRoundSeat(object p0) { }
-        public void SetDefaultSeat(object p0) { }
-        public void SetDiningTable(global::Elmetor.PosCore.DataStore.DataStoreClient p0, global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID p1, int p2, int p3) { }
         public void SetFulfillmentMethodDetail(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
-        public void SetHoldCheckStatusBit() { }
-        public void SetOrderDeviceSentTimeOnDetail() { }
-        public void SetOrderStatusAndOrderStatusHistory(object p0, int p1) { }
         public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals SplitBaseTotals { get; set; }
         public bool SplitCheckAdded { get; set; }
         public int SplitFromCheckNum { get; set; }
         public int SplitFromRevCtrID { get; set; }
         public int SplitOutCheckCount { get; set; }
-        public void StartNewCheck(object p0, object p1, bool p2, object p3) { }
         public byte[] Status { get; set; }
         public decimal Subtotal { get; set; }
         public bool SumTtlsPrinted { get; set; }
@@ -1170,8 +1035,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool TF_TRANSACTION_VOID { get; set; }
         public DateTime TableOpenTime { get; set; }
         public decimal Tax { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates TaxExempt { get; set; }
-        public bool TaxRateActive(int p0) { return default(bool); }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates TaxExempt { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
         public List<object> TeamInformation { get; set; }
         public int TeamObjectNum { get; set; }
         public int TempPrimaryCheckManualCovers { get; set; }
@@ -1183,10 +1047,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee TransactionEmployee { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.RvcOrderType TransactionOrderType { get; set; }
         public long TransferToEmployeeId { get; set; }
-        public void UpdateAfterFlush() { }
         public void UpdateCRMLink(global::Elmetor.PosCore.Checks.CRMLink p0) { }
         public void UpdateCRMLinkSeat(global::Elmetor.PosCore.Checks.CRMLink p0, short p1) { }
-        public void UpdateCheckPrepayMade() { }
         public void UpdateDTOExtDetailDisplayStatus() { }
         public void UpdateManualServiceCharges() { }
         public void UpdatePickupDateTime() { }
@@ -1195,15 +1057,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool VoidedCheck { get; set; }
         public bool WasAutoFireCheck { get; set; }
         public bool WasSeatFilterActive { get; set; }
-        public bool WasTaxApplied(int p0) { return default(bool); }
         public bool WasTaxExemptStateChange { get; set; }
         public object chkImageBlock { get; set; }
         public bool OrderMethodConfirmationServiceExempt(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { return default(bool); }
         public void RemoveFulfillmentMethodFee(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
-        public partial class RecalculateGuestCount
-        {
-            public RecalculateGuestCount(Delegate p0) { }
-        }
         /// <summary>Tax by tax rate index, of one sales itemizer.</summary>
         public partial class TaxByRateMap : SortedList<int, decimal>
         {
@@ -1234,7 +1091,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool MemoCheckReprint { get; set; }
         public bool NeedToPrintGuestCheck(object p0, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p1, global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMedia p2) { return default(bool); }
         public static bool PretendPrinterIsASlipPrinter { get; set; }
-        public object PrintInfo { get; set; }
+        public global::Elmetor.PosCore.Printing.PrintInfo PrintInfo { get; set; }
         public bool PrintKdsGuestCheck { get; set; }
         public bool Reprint { get; set; }
         public bool RoundByRound { get; set; }
@@ -1278,7 +1135,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public object ChangeOrder { get; set; }
         public object ChangeOrderReceptacleDetail { get; set; }
         public global::Elmetor.PosCore.Text.FixedString ChangeOrderReceptacleName { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem CmClass { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem CmClass;
         public string DayOfWeek { get; set; }
         public int DecimalPlaces { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason { get; set; }
@@ -1331,28 +1188,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.JournalType journalType { get; set; }
     }
 
-    public interface IClientApplication
-    {
-        void PostMessage(object p0);
-    }
-
-    public interface ICommandDriver
-    {
-        string DriverName { get; set; }
-        void GetNewConfigurationObject<T0>();
-        void Initialize(global::Elmetor.CommandModule.CommandDriverConfiguration p0);
-        global::Elmetor.CommandModule.CommandModuleConfiguration ModuleConfiguration { get; set; }
-        void RegisterSerializedTypes();
-    }
-
-    public interface ICommandModule
-    {
-        void GetNewConfigurationObject<T0>();
-        void Initialize(global::Elmetor.CommandModule.CommandModuleConfiguration p0, string p1, global::Elmetor.PosCore.DataStore.DbRecords.ICommandDriver p2);
-        string ModuleName { get; set; }
-        void RegisterSerializedTypes();
-    }
-
     public interface IDataStore
     {
         object ReadWorkstationByID(object p0);
@@ -1385,29 +1220,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
     }
 
-    public interface IPayment
-    {
-        void AbortPayment(Guid p0);
-        global::Elmetor.Payment.PaymentStateChangedEventHandler AfterPaymentStateChange { get; set; }
-        global::Elmetor.Payment.PaymentStateChangingEventHandler BeforePaymentStateChange { get; set; }
-        void BeginPayment(object p0, string[] p1, out Guid p2, out global::Elmetor.PosCore.DataStore.DbRecords.ModuleStateList p3);
-        bool CanPerformPaymentAction(global::Elmetor.Payment.PaymentActionType p0, global::Elmetor.Payment.PayableBase p1);
-        void ContinuePayment(object p0, global::Elmetor.Payment.PayableBase p1);
-        int DefaultLangId { get; set; }
-        global::Elmetor.Payment.PaymentUIEventHandler DisplayPaymentUI { get; set; }
-        object GetConfiguration(object p0, Guid p1);
-        void GetPaymentConfig(string[] p0);
-        global::Elmetor.Payment.PaymentErrorEventHandler PaymentError { get; set; }
-        global::Elmetor.Payment.PaymentStateStatusEventHandler PaymentStateStatusChanged { get; set; }
-    }
-
+    /// <summary>What gives the printing library the state of the workstation it prints for (registered with the printers).</summary>
     public interface IPrintStateProvider
     {
-        object EmplInfoHelper { get; set; }
-        global::Elmetor.PosCore.DataStore.JournalType? JournalType { get; set; }
-        void SendWorkstationOfflineLaborPunches();
-        object Serializer { get; set; }
-        object WorkstationPrinters { get; set; }
     }
 
     public enum Ids

@@ -27,12 +27,44 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         Left,
     }
 
+    /// <summary>Builds a display line of a fixed width: texts placed from the left, others flush with the right edge.</summary>
     public partial class LineBuilder
     {
-        public LineBuilder(int p0) { }
-        public void Add(string p0, object p1, int p2) { }
-        public void AddRight(string p0, object p1, int p2) { }
-        public string Get() { return default(string); }
+        private readonly char[] mLine;
+
+        public LineBuilder(int width)
+        {
+            mLine = new string(' ', Math.Max(0, width)).ToCharArray();
+        }
+
+        private int mNext;
+
+        /// <summary>Places the text after what is already on the line (cut to the given width).</summary>
+        public void Add(string text, LineAlignment alignment, int width)
+        {
+            text = Fit(text, width);
+            Array.Copy(text.ToCharArray(), 0, mLine, Math.Min(mNext, mLine.Length - text.Length), text.Length);
+            mNext = Math.Min(mLine.Length, mNext + text.Length);
+        }
+
+        /// <summary>Places the text against the right edge of the line.</summary>
+        public void AddRight(string text, LineAlignment alignment, int width)
+        {
+            text = Fit(text, width);
+            Array.Copy(text.ToCharArray(), 0, mLine, mLine.Length - text.Length, text.Length);
+        }
+
+        private string Fit(string text, int width)
+        {
+            text = text ?? string.Empty;
+            int max = Math.Min(Math.Max(0, width), mLine.Length);
+            return text.Length > max ? text.Substring(0, max) : text;
+        }
+
+        public string Get()
+        {
+            return new string(mLine);
+        }
     }
 
     public partial class ListOfQuebecSRMReferences
@@ -50,12 +82,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         Net,
         Python,
         Sim,
-    }
-
-    public partial class LogMessage
-    {
-        public global::Elmetor.LES.EGateway.ELogLevel LogLevel { get; set; }
-        public string Text { get; set; }
     }
 
     public partial class LookUpItemEventArgs
@@ -168,16 +194,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public MenuItemInstanceData() { }
         public MenuItemInstanceData(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyDescriptor p1, global::Elmetor.PosCore.DataStore.DataStoreClient p2, int p3) { }
-        public int ComboMainOrSubLevel { get; set; }
-        public decimal ComboMealSidePrepCost { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbComboGroupMenuItem ComboMenuItem { get; set; }
+        public int ComboMainOrSubLevel;
+        public decimal ComboMealSidePrepCost;
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbComboGroupMenuItem ComboMenuItem;
         public int Count { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.CustomLevelStateList CustomLevels { get; set; }
         public int Denominator { get; set; }
         public long DiscItmzrID { get; set; }
         public short DiscItmzrIndex { get; set; }
         public int FamGrpID { get; set; }
-        public void GetPrintClass(global::Elmetor.PosCore.DataStore.DataStoreClient p0, global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID p1) { }
         public decimal ItemWeight { get; set; }
         public short MainLevelIndex { get; set; }
         public int MajGrpID { get; set; }
@@ -188,8 +213,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbTaxClass MiTaxClass { get; set; }
         public short NluIndex { get; set; }
         public int Numerator { get; set; }
-        public int OverrideSeat { get; set; }
-        public string Reference { get; set; }
+        public int? OverrideSeat { get; set; }
+        public string Reference;
         public bool Return { get; set; }
         public bool SalesCountTrueCount { get; set; }
         public int ServiceChargeGrpNum { get; set; }
@@ -272,15 +297,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             set { DetailItem = value; }
         }
 
-        public object NumFmtinfo { get; set; }
+        public System.Globalization.NumberFormatInfo NumFmtinfo { get; set; }
         public List<global::Elmetor.PosCore.DataStore.DbRecords.MiSortedDetail> Prefixs { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.MiSortedDetail>();
         public string UserInterfaceName { get; set; }
-    }
-
-    public partial class ModuleStateList
-    {
-        public int GetNum(string p0) { return default(int); }
-        public object StateByNum(object p0) { return default(object); }
     }
 
     public partial class MyLaborLogger
@@ -342,26 +361,26 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class PaidInPaidOutData
     {
         public PaidInPaidOutData() { }
-        public int Account { get; set; }
-        public decimal Amount { get; set; }
+        public int Account;
+        public decimal Amount;
         public long ChitNamePrintingId { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem CmClass { get; set; }
-        public int CurrencyDecimalPlaces { get; set; }
-        public string CurrencySymbol { get; set; }
-        public bool CurrencyTrailingSymbol { get; set; }
-        public bool CurrencyUseThousandsChar { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem CmClass;
+        public int CurrencyDecimalPlaces;
+        public string CurrencySymbol;
+        public bool CurrencyTrailingSymbol;
+        public bool CurrencyUseThousandsChar;
         public int DrawerNumber { get; set; }
         public object Employee { get; set; }
-        public object InvoiceDateLocal { get; set; }
+        public object InvoiceDateLocal;
         public DateTime InvoiceDateUtc { get; set; }
-        public string InvoiceDescription { get; set; }
-        public int InvoiceNumber { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason { get; set; }
+        public string InvoiceDescription;
+        public int InvoiceNumber;
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason;
         public global::Elmetor.PosCore.Text.ITranslatableString ReceptacleName { get; set; }
-        public string Reference { get; set; }
+        public string Reference;
         public long SessionId { get; set; }
-        public object Vendor { get; set; }
-        public string VendorReference { get; set; }
+        public object Vendor;
+        public string VendorReference;
     }
 
     public static partial class PaidInPaidOutPrinting
@@ -420,50 +439,19 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class PmsTotals
     {
         public PmsTotals() { }
-        public void Add(global::Elmetor.PosCore.DataStore.DbRecords.PmsTotals p0) { }
-        public object AutoServiceCharge { get; set; }
         public decimal ChargedTip { get; set; }
         public int CoverCount { get; set; }
-        public int Discount { get; set; }
-        public object Discounts { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.PmsTotals FromExtensibility(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(global::Elmetor.PosCore.DataStore.DbRecords.PmsTotals); }
-        public void GetCurrent(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters p1) { }
-        public void GetCurrentStandardInterface(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters p1) { }
-        public object PostedServiceCharge { get; set; }
-        public decimal Sales { get; set; }
-        public object ServiceCharge { get; set; }
-        public object Taxes { get; set; }
         public int CoverCountRemaining { get; set; }
-        public decimal GetDiscounts(int p0) { return default(decimal); }
-        public decimal GetSales(int p0) { return default(decimal); }
-        public decimal GetTaxes(int p0) { return default(decimal); }
-        public void SubtractForFinalPayment(global::Elmetor.PosCore.DataStore.DbRecords.PmsTotals p0) { }
-        public void SubtractForVoid(object p0) { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail ToExtensibility() { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail); }
-    }
-
-    public enum PosPrinterData
-    {
-        TextAlignment,
-        TextAttribute,
-        TextSize,
-        Center,
-        Double,
-        Emphasized,
-        Left,
-        None,
-        Normal,
-        Reversed,
     }
 
     public enum PrefixCategory
     {
+        NONE = 0,
         Add,
         DESCRIPTOR,
         Extra,
         LESS,
         NO,
-        NONE,
         NORMAL,
         No,
         PLAIN,
@@ -535,29 +523,53 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public object Data { get; set; }
     }
 
-    public partial class ProductionEvent
+    /// <summary>The production statuses of an order, in the order it goes through them.</summary>
+    public enum ProductionEvent
     {
-        public static bool DeliveryEmployeeAssigned { get; set; }
-        public static long Dispatched { get; set; }
-        public bool FinishedState() { return default(bool); }
-        public static bool Fired { get; set; }
-        public bool InTheKitchen() { return default(bool); }
-        public bool NotFullyDelivered() { return default(bool); }
-        public static bool ORDER_CANCELLED { get; set; }
-        public static bool ORDER_VOIDED { get; set; }
-        public static long OnRouteToDelivery { get; set; }
-        public static long OrderCanceled { get; set; }
-        public static object OrderComplete { get; set; }
-        public static int OrderConfirmed { get; set; }
-        public static long OrderDeliveryFailure { get; set; }
-        public static long OrderFilledAndNotPaid { get; set; }
-        public static int OrderFilledAndPaidAndCheckedIn { get; set; }
-        public static long OrderFilledAndPaidAndNotCheckedIn { get; set; }
-        public static int OrderInKitchen { get; set; }
-        public static long OrderOnRouteToOffice { get; set; }
-        public static int OrderPlaced { get; set; }
-        public static long OrderReady { get; set; }
-        public static global::Elmetor.PosCore.DataStore.DbRecords.ProductionEvent ORDER_PREPARED { get; set; }
+        None = 0,
+        OrderPlaced = 1,
+        OrderConfirmed = 2,
+        Fired = 3,
+        OrderInKitchen = 4,
+        ORDER_PREPARED = 5,
+        OrderReady = 6,
+        DeliveryEmployeeAssigned = 7,
+        Dispatched = 8,
+        OnRouteToDelivery = 9,
+        OrderFilledAndNotPaid = 10,
+        OrderFilledAndPaidAndNotCheckedIn = 11,
+        OrderOnRouteToOffice = 12,
+        OrderFilledAndPaidAndCheckedIn = 13,
+        OrderDeliveryFailure = 14,
+        OrderComplete = 15,
+        OrderCanceled = 16,
+        ORDER_CANCELLED = 16,
+        ORDER_VOIDED = 17,
+    }
+
+    /// <summary>What a production status says about the order.</summary>
+    public static class ProductionEventExtensions
+    {
+        /// <summary>The order is done with: delivered and checked in, complete, cancelled or voided.</summary>
+        public static bool FinishedState(this ProductionEvent status)
+        {
+            return status == ProductionEvent.OrderFilledAndPaidAndCheckedIn || status == ProductionEvent.OrderComplete
+                || status == ProductionEvent.OrderCanceled || status == ProductionEvent.ORDER_VOIDED;
+        }
+
+        /// <summary>The order has been sent to the kitchen and is not ready yet.</summary>
+        public static bool InTheKitchen(this ProductionEvent status)
+        {
+            return status == ProductionEvent.Fired || status == ProductionEvent.OrderInKitchen || status == ProductionEvent.ORDER_PREPARED;
+        }
+
+        /// <summary>The order left for delivery but has not been handed over and paid.</summary>
+        public static bool NotFullyDelivered(this ProductionEvent status)
+        {
+            return status == ProductionEvent.DeliveryEmployeeAssigned || status == ProductionEvent.Dispatched
+                || status == ProductionEvent.OnRouteToDelivery || status == ProductionEvent.OrderFilledAndNotPaid
+                || status == ProductionEvent.OrderDeliveryFailure;
+        }
     }
 
     public partial class ProductionStatus
@@ -601,17 +613,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public List<object> mUniqueWsChecks { get; set; }
     }
 
-    public enum ReasonOptions
+    /// <summary>The option bits of a reason descriptor.</summary>
+    public static class ReasonOptions
     {
-        PROMPT_FOR_RSN_ON_POST,
-        PreviousRound,
-        RefundReason,
-        WasteReason,
-    }
-
-    public partial class RegisterExtensibilityEventHandler
-    {
-        public RegisterExtensibilityEventHandler(object p0) { }
+        public const int PROMPT_FOR_RSN_ON_POST = 1;
+        public const int PreviousRound = 2;
+        public const int RefundReason = 3;
+        public const int WasteReason = 4;
     }
 
     public static partial class ReportingCommon
@@ -624,7 +632,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public ReviewModel() { }
         public object ActiveTransaction { get; set; }
-        public object ChargeItems { get; set; }
+        public System.Collections.ObjectModel.ObservableCollection<object> ChargeItems { get; set; }
         public string CheckInfoLeft { get; set; }
         public string CheckInfoRight { get; set; }
         public string CheckNumber { get; set; }
@@ -636,7 +644,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string HeaderPrice { get; set; }
         public object NextPanel { get; set; }
         public object OpsContext { get; set; }
-        public object OrderItems { get; set; }
+        public System.Collections.ObjectModel.ObservableCollection<object> OrderItems { get; set; }
         public bool Paid { get; set; }
         public bool ShowShareButton { get; set; }
         public bool TippingActive { get; set; }
@@ -699,32 +707,55 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public object NextPanel { get; set; }
         public object OpsContext { get; set; }
         public bool PaymentItemPressed { get; set; }
-        public object PaymentItems { get; set; }
+        public System.Collections.ObjectModel.ObservableCollection<object> PaymentItems { get; set; }
         public object PreviousPanel { get; set; }
         public object SelectedItem { get; set; }
         public string TransText { get; set; }
     }
 
-    public partial class SerializableDictionary<T0, T1>
+    /// <summary>Named values passed to and from an interface (text values; lists are joined with '|').</summary>
+    public partial class SerializableDictionary<T0, T1> : Dictionary<T0, T1>
     {
         public SerializableDictionary() { }
-        public void Add(object p0, object p1) { }
-        public object ToBoolean(string p0) { return default(object); }
-        public void ToDecimalArray(string p0) { }
-        public object this[string key] { get { return null; } set { } }
+
+        private string Text(T0 key)
+        {
+            T1 value;
+            return TryGetValue(key, out value) && value != null ? value.ToString() : null;
+        }
+
+        /// <summary>The value as a flag (false when absent or not a flag).</summary>
+        public bool ToBoolean(T0 key)
+        {
+            bool result;
+            string text = Text(key);
+            return text != null && (bool.TryParse(text, out result) ? result : text == "1");
+        }
+
+        /// <summary>The '|'-joined amounts of the value.</summary>
+        public decimal[] ToDecimalArray(T0 key)
+        {
+            string text = Text(key);
+            return string.IsNullOrEmpty(text)
+                ? new decimal[0]
+                : text.Split('|').Select(t => decimal.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        }
+
+        /// <summary>The '|'-joined texts of the value.</summary>
+        public List<string> ToStringList(T0 key)
+        {
+            string text = Text(key);
+            return string.IsNullOrEmpty(text) ? new List<string>() : text.Split('|').ToList();
+        }
     }
 
     public partial class ServiceChargeInfo
     {
-        public ServiceChargeInfo() { }
-        public ServiceChargeInfo(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
         public int Count { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbServiceCharge Def { get; set; }
         public int DrawerNumber { get; set; }
-        public void Initialize(global::Elmetor.PosCore.DataStore.DbRecords.DbServiceCharge p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
         public decimal Percent { get; set; }
-        public string Reference { get; set; }
-        public void SetVoidAuthEmplId(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID p0) { }
+        public string Reference;
         public global::Elmetor.PosCore.DataStore.DbRecords.DbTaxClass TaxClass { get; set; }
         public long TillSessionID { get; set; }
         public object TipsPaidTendMediaDef { get; set; }
@@ -752,7 +783,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public object PreviousPanel { get; set; }
         public object SelectedItem { get; set; }
         public object SelectedShareItem { get; set; }
-        public object ShareTotals { get; set; }
+        public System.Collections.ObjectModel.ObservableCollection<object> ShareTotals { get; set; }
         public string TotalDueText { get; set; }
         public string TransText { get; set; }
         public void UpdateTotalsOnButtons() { }
@@ -773,9 +804,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         Ind_ServerBank_Offline,
     }
 
-    public enum SluScreenId
+    /// <summary>The screen lookups the code opens by number.</summary>
+    public static class SluScreenId
     {
-        EditItem,
+        public const long EditItem = 1;
     }
 
     public enum SluType
@@ -786,10 +818,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class SortAndConsolidateParameters
     {
         public SortAndConsolidateParameters() { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.SortConsolidationParameters Consolidation { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.SortMaskingParameters Masking { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.SortConsolidationParameters Consolidation { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.SortConsolidationParameters();
+        public global::Elmetor.PosCore.DataStore.DbRecords.SortMaskingParameters Masking { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.SortMaskingParameters();
         public void SetForDisplay(global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter p0, bool p1, bool p2) { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.SortSortingParameters Sorting { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.SortSortingParameters Sorting { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.SortSortingParameters();
         public bool ViewByCourse { get; set; }
         public bool ViewBySeat { get; set; }
     }
@@ -880,7 +912,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string CourseImageName { get; set; }
         public int CourseNum { get; set; }
         public int CoverCount { get; set; }
-        public object CustomStates { get; set; }
+        public global::Elmetor.TotalsPosting.CGwCustomState[] CustomStates { get; set; }
         public bool DataChanged { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DiningTableID DiningTableID { get; set; }
         public string EmployeeCheckName { get; set; }
@@ -969,12 +1001,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool isOffline { get; set; }
     }
 
-    public partial class TeamMemberDataList
+    /// <summary>The members of a team.</summary>
+    public partial class TeamMemberDataList : List<global::Elmetor.PosCore.DataStore.DbRecords.TeamMemberData>
     {
         public TeamMemberDataList() { }
-        public void Add(global::Elmetor.PosCore.DataStore.DbRecords.TeamMemberData p0) { }
-        public int Count { get; set; }
-        public void RemoveAll(Delegate p0) { }
     }
 
     public enum TenderAmountAction
@@ -986,20 +1016,18 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class TenderInfo
     {
-        public TenderInfo() { }
-        public TenderInfo(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID AuthorizingEmployeeId { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CashCmItemId { get; set; }
-        public int ChangeDrawerNumber { get; set; }
+        public int ChangeDrawerNumber;
         public decimal ChangeDue { get; set; }
         public object ChargeTipPercentage { get; set; }
         public int ChargeTipSvcChgNum { get; set; }
         public decimal ChgTipTotal { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CmItemId { get; set; }
         public int Count { get; set; }
-        public decimal CurrencyAmount { get; set; }
+        public decimal CurrencyAmount;
         public long CurrencyId { get; set; }
-        public int DrawerNumber { get; set; }
+        public int DrawerNumber;
         public bool IsCashBalancingClass { get; set; }
         public long MealEmployeeID { get; set; }
         public int MealEmployeeObjectNumber { get; set; }
@@ -1007,11 +1035,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal OriginallyTenderedAmount { get; set; }
         public global::Elmetor.Payment.PayableBase PaymentData { get; set; }
         public bool PromptForMissingPlaceholders { get; set; }
-        public long ReasonID { get; set; }
-        public void SetCashCmItemId(object p0) { }
+        public long ReasonID;
         public void SetChargeTipServiceDef(object p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
-        public void SetCmItemId(object p0) { }
-        public void SetCurrencyId(object p0) { }
         public long TillSessionID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMedia TmedDef { get; set; }
         public decimal Total { get; set; }
@@ -1116,9 +1141,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class VoidDataBase
     {
-        public virtual global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID AuthorizingEmployeeId { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID AuthorizingEmployeeId;
         public virtual int AuthorizingEmployeeObjectNumber { get; set; }
-        public virtual object VoidReason { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbVoidReason VoidReason;
     }
 
     public partial class VoucherOutput
@@ -1156,14 +1181,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         RetainerCopy,
         TenderVoucher,
-    }
-
-    public partial class WidgetActiveStatusMessage
-    {
-        public DateTime HubPageLastActivityTime { get; set; }
-        public bool IsEmcWidget { get; set; }
-        public bool IsEmcWidgetInUse { get; set; }
-        public bool IsIdleWidget { get; set; }
     }
 
     public partial class WorkstationNotificationInfo

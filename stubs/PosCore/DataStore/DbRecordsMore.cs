@@ -5,8 +5,20 @@ using System.Linq;
 
 namespace Elmetor.PosCore.DataStore.DbRecords
 {
+    public partial class DiscountAllocation
+    {
+        /// <summary>The discount taken off the item so far.</summary>
+        public decimal DiscountTotal { get; set; }
+    }
+
     public partial class DbDiscount
     {
+        public int TaxClassObjNum { get; set; }
+        public global::Elmetor.PosCore.Common.DiscountAutoRule RuleType { get; set; }
+        public int TriggerMenuItemGroupObjNum2 { get; set; }
+        public int TriggerMenuItemGroupObjNum3 { get; set; }
+        public int TriggerMenuItemGroupObjNum4 { get; set; }
+        public List<int> TriggerGroups { get; set; } = new List<int>();
         public bool Allocate { get; set; }
         public bool AllowComboSideDiscount { get; set; }
         public decimal Amount { get; set; }
@@ -206,9 +218,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class BaseTotals
     {
-        public decimal AllChargedReceipts { get; set; }
-        public decimal ChargedReceipts { get; set; }
-        public decimal GrossReceipts { get; set; }
+        public decimal AllChargedReceipts;
+        public decimal ChargedReceipts;
+        public decimal GrossReceipts;
     }
 
     public partial class GuestCheckDetail
@@ -227,6 +239,30 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class TaxRateDef
     {
         public int Index { get; set; }
+
+        /// <summary>A rate included in the price (not added on).</summary>
+        public bool IsInclusiveTax
+        {
+            get { return !IsAddOn; }
+        }
+    }
+
+    public partial class DbExtensibilityDataDetail
+    {
+        /// <summary>Whether the data is kept encrypted.</summary>
+        public bool Encrypt
+        {
+            get { return BinaryData != null && BinaryData.Length > 0; }
+        }
+    }
+
+    public partial class Descriptors
+    {
+        /// <summary>One more than the highest index (the size of the list when read as an array).</summary>
+        public int Length
+        {
+            get { return Count == 0 ? 0 : Keys.Max() + 1; }
+        }
     }
 
     /// <summary>The service charge itemizers a charge applies to.</summary>
@@ -237,5 +273,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         {
             return CheckBit(index + 1);
         }
+    }
+
+    /// <summary>One level of a cash pull threshold: the amount at which it warns.</summary>
+    public partial class DbCmCashPullThresholdLevel
+    {
+        public decimal Amount { get; set; }
+        public int Level { get; set; }
+        public DbStringEntry Name { get; set; } = new DbStringEntry();
+        public bool NeedApproval { get; set; }
     }
 }

@@ -12,7 +12,7 @@ namespace Elmetor.PosCore.Extensibility.DataStore.DbRecords
     {
         public DbTaxClass() { }
         public int ObjectNumber { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates Taxes { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates Taxes { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
     }
 
     public partial class DbTenderMedia : global::Elmetor.PosCore.DataStore.DbRecords.DbRecordBase
@@ -44,16 +44,16 @@ namespace Elmetor.PosCore.Extensibility.DataStore.DbRecords
         public bool IncSingleFilter { get; set; }
         public object InitialAuth { get; set; }
         public bool IsTaxExemptCoupon { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public int MaskAcctNum { get; set; }
         public object Mod10Chksum { get; set; }
         public object MustPayInFull { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int Nlu { get; set; }
         public bool NoCaVoucher { get; set; }
-        public long ObjectNumber { get; set; }
+        public int ObjectNumber { get; set; }
         public object OfflineLimit { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public bool PersistAutomaticDiscounts { get; set; }
         public int Pms19RefNum { get; set; }
         public bool PmsPostZeroTtl { get; set; }
@@ -67,12 +67,12 @@ namespace Elmetor.PosCore.Extensibility.DataStore.DbRecords
         public DateTime PrmptForStartDate { get; set; }
         public bool PrmtToSendChkPrint { get; set; }
         public object QuickServiceLimit { get; set; }
-        public object RefReqd { get; set; }
+        public bool RefReqd { get; set; }
         public object ReversePmsItmzrs { get; set; }
         public int RptGrpObjNum { get; set; }
         public bool SendOrder { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates TaxExempt { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates TaxExempt { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.TendMedID TendMedID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.TenderTypes TendMedType { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.TenderMediaHoldType TenderMediaHoldType { get; set; }

@@ -9,10 +9,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     /// <summary>What every configuration record offers: its name and object number.</summary>
     public partial class DbRecordBase
     {
-        public object GetName()
+        public DbStringEntry GetName()
         {
             object name = DataStoreClient.FieldValue(this, "Name");
-            return name ?? string.Empty;
+            return name as DbStringEntry ?? new DbStringEntry(name == null ? string.Empty : name.ToString());
         }
 
         public int GetObjectNumber()
@@ -56,6 +56,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool HasTranslation
         {
             get { return Translations.Count > 0; }
+        }
+
+        /// <summary>The text in the default language.</summary>
+        public string GetText()
+        {
+            return Text;
         }
 
         public string GetText(long langId)
@@ -239,7 +245,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             return mSeatFilter.Count == 0 ? 1 : mSeatFilter.Max() + 1;
         }
 
-        public IList<int> GetOpenSeats()
+        public List<int> GetOpenSeats()
         {
             return ActiveLines.Select(l => l.Seat).Where(s => s > 0 && !mClosedSeats.Contains(s)).Distinct().OrderBy(s => s).ToList();
         }
@@ -374,7 +380,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
 
         /// <summary>Sums the active lines: sales, discounts, service charges, payments; the amount due follows.</summary>
-        public void CalculateTotals(DbCurrencyParameters currency, DbTaxParameters tax)
+        public void CalculateTotals(DbCurrencyParameters currency = null, DbTaxParameters tax = null)
         {
             SalesTotal = ActiveLines.Where(l => l.IsMi).Sum(l => (decimal)l.Total);
             Discount = ActiveLines.Where(l => l.IsDsc).Sum(l => (decimal)l.Total);
@@ -402,7 +408,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             return ActiveLines.Any(l => l.IsDsc && l.AutoDiscount);
         }
 
-        public void SetCheckEmployee(DbEmployee employee, bool setTransactionEmployee)
+        public void SetCheckEmployee(DbEmployee employee, bool setTransactionEmployee = false)
         {
             CheckEmployee = employee;
             if (employee != null)

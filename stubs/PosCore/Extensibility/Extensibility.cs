@@ -78,7 +78,7 @@ namespace Elmetor.PosCore.Extensibility
 
         public string EventID { get; set; }
 
-        public string EventName
+        public virtual string EventName
         {
             get { return EventID; }
         }
@@ -111,7 +111,7 @@ namespace Elmetor.PosCore.Extensibility
             return EventID;
         }
 
-        public void SetVoidEvent()
+        public virtual void SetVoidEvent()
         {
             mVoidEvent = true;
         }
@@ -522,8 +522,4 @@ namespace Elmetor.PosCore.Extensibility
     public class ServiceResultCode
     {
     }
-
-
-    public abstract class CheckDetailItem
-    {
-    }}
+}

@@ -49,15 +49,17 @@ namespace Elmetor.PosCore.FulfillmentOrderTypes
         }
 
         /// <summary>
-        /// The business date and time now at the location.
+        /// The business date and time now at the location (the business day ends at midnight), and the calendar data of the workstation's day.
         /// </summary>
-        public static FinancialCalendarData GetCurrentBusinessDateTime(object hierStrucId, DbProperty property, DataStoreClient dataStore, out FinancialCalendarData workstationTime)
+        public static global::Elmetor.EGatewayHandlerCommon.BusinessDateTimes GetCurrentBusinessDateTime(object hierStrucId, DbProperty property, DataStoreClient dataStore, out FinancialCalendarData workstationTime)
         {
-            FinancialCalendarData now = new FinancialCalendarData(dataStore);
-            now.BusinessDate = DateTime.Now;
+            DateTime now = DateTime.Now;
             workstationTime = new FinancialCalendarData(dataStore);
-            workstationTime.BusinessDate = DateTime.Now;
-            return now;
+            workstationTime.BusinessDate = now.Date;
+            global::Elmetor.EGatewayHandlerCommon.BusinessDateTimes times = new global::Elmetor.EGatewayHandlerCommon.BusinessDateTimes();
+            times.BusinessDate = now.Date;
+            times.LocalEndTime = now.Date.AddDays(1);
+            return times;
         }
 
         /// <summary>

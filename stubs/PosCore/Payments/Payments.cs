@@ -1,11 +1,11 @@
-// Stand-in for the POS core payments library: net payment methods.
+// Stand-in for the POS core payments library: net payment method codes (kept as the numbers posted with a check).
 namespace Elmetor.PosCore.Payments
 {
     public static class NetPayment
     {
-        public enum NET_PAYMENT_METHOD
+        public static class NET_PAYMENT_METHOD
         {
-            kPaymentMethodOffline
+            public const int kPaymentMethodOffline = 0;
         }
     }
 }

@@ -409,7 +409,8 @@ namespace Elmetor.PosCore.Posting
 
         public class ICMTillCountData
         {
-            public object RecepacleDetail { get; set; }
+            /// <summary>The cash management service's detail of the receptacle counted (its fields are read and set by the caller).</summary>
+            public dynamic RecepacleDetail { get; set; }
             public ITranslatableString ReceptacleName { get; set; }
             public string Reference { get; set; }
             public ITranslatableString Reason { get; set; }
@@ -452,6 +453,15 @@ namespace Elmetor.PosCore.Posting
         public bool bLastPage { get; set; }
         public string SortColumnName { get; set; }
         public ListSortDirection SortDirection { get; set; }
+    }
+
+    /// <summary>
+    /// One page of a check list: the totals of the page's checks and the number of checks in the whole list.
+    /// </summary>
+    public class CheckTotalListContext
+    {
+        public int TotalCheckCount { get; set; }
+        public List<CGwCheckTotal> vCheckTotals { get; set; } = new List<CGwCheckTotal>();
     }
 
     /// <summary>
@@ -508,14 +518,13 @@ namespace Elmetor.PosCore.Posting
     }
 
     /// <summary>
-    /// Posts checks and totals. Checks written are kept by their guid (the check's own object, and the
-    /// posting form where one is given) and can be read back; every posting is written to the journal file.
+    /// Posts checks and totals. Each check written goes to the check and posting service, which keeps it by its guid
+    /// (and gives it its number); it can be read back from there by guid, number or table. Every posting is also
+    /// written to the posting log.
     /// </summary>
     public static class PostTotals
     {
         private static readonly object sLock = new object();
-        private static readonly Dictionary<string, GuestCheck> sChecks = new Dictionary<string, GuestCheck>();
-        private static readonly Dictionary<string, CGwCheck> sPostedChecks = new Dictionary<string, CGwCheck>();
         private static readonly HashSet<string> sOpenOnSystem = new HashSet<string>();
         private static readonly HashSet<string> sBatched = new HashSet<string>();
 
@@ -529,37 +538,74 @@ namespace Elmetor.PosCore.Posting
         }
 
         /// <summary>
-        /// The posting form of a check: its guid, number and totals.
+        /// The posting form of a check: its header and totals.
         /// </summary>
         private static CGwCheck ToPosted(GuestCheck check)
         {
             CGwCheck posted = new CGwCheck();
+            CGwCheckTotal t = posted.total;
             Guid g;
             if (global::System.Guid.TryParse(check.Guid ?? string.Empty, out g))
             {
-                posted.total.Guid = new global::Elmetor.LES.EGateway.CGwDruid(g);
+                t.Guid = new global::Elmetor.LES.EGateway.CGwDruid(g);
             }
-            posted.total.CheckNumber = check.CheckNumber;
-            posted.total.Due = check.TotalDue;
-            posted.total.Payment = check.Payment;
-            posted.total.Covers = check.Covers;
-            posted.total.CheckOpenTime = check.CheckOpenTime;
-            posted.total.CheckCloseTime = check.CheckCloseTime;
+            t.CheckNumber = check.CheckNumber;
+            t.AlternateID = check.AlternateId;
+            if (check.Status != null)
+            {
+                t.Status = check.Status;
+            }
+            t.RevCtrDbId = check.RevenueCenterID;
+            t.WorkstationID = check.LastWorkstationID;
+            t.LastWorkstationID = check.LastWorkstationID;
+            t.EmployeeID = check.EmployeeID;
+            t.TransferToEmployeeID = check.TransferToEmployeeId;
+            t.DeliveryEmployeeID = check.DeliveryEmployeeID;
+            t.OrderTypeID = check.OrderTypeID;
+            t.DiningTableID = check.DiningTableID;
+            t.GroupNum = check.GroupNum;
+            t.Covers = check.Covers;
+            t.RoundNumber = check.RoundNumber;
+            t.Due = check.TotalDue;
+            t.Payment = check.Payment;
+            t.PendingAutoDiscount = check.PendingAutoDiscount;
+            t.VoidedCheck = check.VoidedCheck;
+            t.AddedToCheckNum = check.AddedToCheckNum;
+            t.ReopenedToCheckNum = check.ReopenedToCheckNum;
+            t.CheckOpenTime = check.CheckOpenTime;
+            t.CheckCloseTime = check.CheckCloseTime;
+            t.FirstPrintTime = check.FirstPrintTime;
+            t.FireTime = check.TimeToFire;
+            t.OrderStatusID = check.OrderStatusID;
+            t.RequestedPickupDateTime = check.RequestedPickupDateTime;
+            t.QuotedPickupDateTime = check.QuotedPickupDateTime;
+            t.PickupQuoteTime = check.PickupQuoteTime;
+            t.RequestedDeliveryDateTime = check.RequestedDeliveryDateTime;
+            t.QuotedDeliveryDateTime = check.QuotedDeliveryDateTime;
+            t.DeliveryQuoteTime = check.DeliveryQuoteTime;
+            t.OrderConfirmedDateTime = check.OrderConfirmedDateTime;
+            posted.rvcDbId = t.RevCtrDbId;
+            posted.workstationDbId = t.WorkstationID;
             return posted;
         }
 
+        /// <summary>
+        /// Posts the check (its posting form, else the one given) to the check and posting service; the guid and
+        /// number the service gave a new check are taken back into the check.
+        /// </summary>
         private static PosCoreResult Keep(string what, GuestCheck check, CGwCheck posted)
         {
-            if (check != null)
+            CGwCheck toPost = check != null ? ToPosted(check) : posted;
+            if (toPost != null)
             {
-                string guid = CheckKey(check.Guid);
-                lock (sLock)
+                CheckAndPostingService.PostCheck(toPost);
+                if (check != null)
                 {
-                    sChecks[guid] = check;
-                    sPostedChecks[guid] = posted ?? ToPosted(check);
+                    check.Guid = toPost.total.Guid.ToGuid().ToString("D");
+                    check.CheckNumber = toPost.total.CheckNumber;
                 }
             }
-            Log(what + (check != null ? " check " + check.CheckNumber + " " + check.Guid : string.Empty));
+            Log(what + (toPost != null ? " check " + toPost.total.CheckNumber + " " + toPost.total.Guid : string.Empty));
             return PosCoreResult.Success;
         }
 
@@ -576,16 +622,35 @@ namespace Elmetor.PosCore.Posting
             }
         }
 
+        private static long ToLong(object value)
+        {
+            if (value == null)
+            {
+                return 0;
+            }
+            if (value is Key.IDbKey)
+            {
+                return ((Key.IDbKey)value).Value;
+            }
+            if (value is IConvertible)
+            {
+                return Convert.ToInt64(value, CultureInfo.InvariantCulture);
+            }
+            long parsed;
+            return long.TryParse(value.ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
+        }
+
         /// <summary>
-        /// The posting form of a check kept, by its guid; null when none is kept.
+        /// A check posted to the service, by its guid; null when there is none.
         /// </summary>
         public static CGwCheck FindPostedCheck(string guid)
         {
-            lock (sLock)
+            Guid g;
+            if (!global::System.Guid.TryParse(guid ?? string.Empty, out g))
             {
-                CGwCheck check;
-                return guid != null && sPostedChecks.TryGetValue(CheckKey(guid), out check) ? check : null;
+                return null;
             }
+            return CheckAndPostingService.ReadCheck(new global::Elmetor.LES.EGateway.CGwDruid(g));
         }
 
         public static PosCoreResult PostSaleWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, JournalFormatter journal)
@@ -632,8 +697,8 @@ namespace Elmetor.PosCore.Posting
 
         public static PosCoreResult PosTipDeclared(object offlineInfo, object tip, PostingInterface posting, bool edit)
         {
-            Log("PosTipDeclared " + tip + (edit ? " (edit)" : string.Empty));
-            return PosCoreResult.Success;
+            Log("PosTipDeclared" + (edit ? " (edit)" : string.Empty));
+            return PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(tip, null));
         }
 
         public static PosCoreResult CancelCheckOpenOnSystem(object offlineInfo, PostingInterface posting, GuestCheck check, bool force, object workstationId)
@@ -685,10 +750,12 @@ namespace Elmetor.PosCore.Posting
         /// </summary>
         public static PosCoreResult GetOpenCheckCount(object offlineInfo, PostingInterface posting, object employeeId, object revenueCenter, object diningTableId, out int count)
         {
-            lock (sLock)
-            {
-                count = sChecks.Values.Count(c => c.CheckCloseTime == DateTime.MinValue);
-            }
+            CheckListFilter filter = new CheckListFilter();
+            filter.mEmployeeDbId = ToLong(employeeId);
+            filter.mCurrentEmployee = filter.mEmployeeDbId != 0;
+            filter.mRevCtrDbId = (int)ToLong(revenueCenter);
+            filter.mTableNumber = (int)ToLong(diningTableId);
+            count = CheckAndPostingService.ReadCheckTotals(filter).Count;
             return PosCoreResult.Success;
         }
 
@@ -709,41 +776,105 @@ namespace Elmetor.PosCore.Posting
             return PosCoreResult.Success;
         }
 
+        /// <summary>
+        /// The totals of the checks posted to the service that the parameters ask for: the open checks of the revenue
+        /// center, table and number, or the closed checks of the last ClosedCheckDays days.
+        /// </summary>
+        private static List<CGwCheckTotal> ReadTotals(ReadCheckParameters parameters)
+        {
+            if (parameters == null)
+            {
+                return CheckAndPostingService.ReadCheckTotals(null);
+            }
+            int rvc = parameters.RvcDbId;
+            if (!parameters.IsOpenCheck)
+            {
+                return CheckAndPostingService.ReadClosedCheckTotals(rvc, parameters.ClosedCheckDays)
+                    .Where(t => (parameters.CheckNumber == 0 || t.CheckNumber == parameters.CheckNumber)
+                        && (parameters.IncludeVoidedChecks || !t.VoidedCheck)
+                        && (parameters.EndingCheckCloseTime == DateTime.MinValue || t.CheckCloseTime <= parameters.EndingCheckCloseTime))
+                    .ToList();
+            }
+            CheckListFilter filter = new CheckListFilter();
+            filter.mRevCtrDbId = rvc;
+            filter.mCheckNumber = parameters.CheckNumber;
+            filter.mTableNumber = parameters.TableDbId;
+            return CheckAndPostingService.ReadCheckTotals(filter);
+        }
+
         public static PosCoreResult GetChecks(object offlineInfo, PostingInterface posting, ReadCheckParameters parameters, out CGwReadCheckTotalsRsp checks, out PosCoreResult result)
         {
             checks = new CGwReadCheckTotalsRsp();
+            checks.mTotals = ReadTotals(parameters).ToArray();
             result = PosCoreResult.Success;
             return result;
         }
 
         public static PosCoreResult ReadCheckTotals(object offlineInfo, PostingInterface posting, ReadCheckParameters parameters, out List<CGwCheckTotal> totals)
         {
-            totals = new List<CGwCheckTotal>();
+            totals = ReadTotals(parameters);
+            return PosCoreResult.Success;
+        }
+
+        /// <summary>
+        /// The page the parameters ask for (PageNum of ChecksPerPage checks; the last page holds the last ChecksPerPage)
+        /// of the check list, in check number order (reversed for a descending sort), and the list's size.
+        /// </summary>
+        public static PosCoreResult ReadCheckTotals(object offlineInfo, PostingInterface posting, ReadCheckParameters parameters, out CheckTotalListContext totals)
+        {
+            List<CGwCheckTotal> all = ReadTotals(parameters).OrderBy(t => t.CheckNumber).ToList();
+            if (parameters != null && parameters.SortDirection == ListSortDirection.Descending)
+            {
+                all.Reverse();
+            }
+            totals = new CheckTotalListContext();
+            totals.TotalCheckCount = all.Count;
+            int size = parameters != null ? parameters.ChecksPerPage : 0;
+            if (size <= 0)
+            {
+                totals.vCheckTotals = all;
+                return PosCoreResult.Success;
+            }
+            int start = parameters.bLastPage ? Math.Max(0, all.Count - size) : Math.Max(0, parameters.PageNum - 1) * size;
+            totals.vCheckTotals = all.Skip(start).Take(size).ToList();
             return PosCoreResult.Success;
         }
 
         public static PosCoreResult ReadFilteredCheckTotals(object offlineInfo, PostingInterface posting, ReadCheckParameters parameters, CheckFilterParameters filter, out List<CGwCheckTotal> totals)
         {
-            totals = new List<CGwCheckTotal>();
+            totals = ReadTotals(parameters);
             return PosCoreResult.Success;
         }
 
         public static PosCoreResult ReadLocalCheckSummaries(PostingInterface posting, CGwGetCheckSummaryReq req, out CGwGetCheckSummaryRsp rsp)
         {
+            CheckListFilter filter = new CheckListFilter();
+            if (req != null)
+            {
+                filter.mCheckNumber = req.mCheckNumber;
+                filter.mCurrentEmployee = req.mCurrentEmployee;
+                filter.mEmployeeDbId = req.mEmployeeDbId;
+                filter.mNotCurrentEmployee = req.mNotCurrentEmployee;
+                filter.mRequestingWsDbId = req.mRequestingWsDbId;
+                filter.mRevCtrDbId = req.mRevCtrDbId;
+                filter.mTmsEmployeeDbId = req.mTmsEmployeeDbId;
+                filter.mUnassignedChecksAllowed = req.mUnassignedChecksAllowed;
+                filter.mUsingTeamService = req.mUsingTeamService;
+            }
             rsp = new CGwGetCheckSummaryRsp();
+            rsp.mSummaries = CheckAndPostingService.ReadCheckSummaries(filter).ToArray();
             return PosCoreResult.Success;
         }
 
         public static PosCoreResult FindDeposits(CGwFindDepositReq req, CGwFindDepositRsp rsp, TransactionState state, object offlineInfo)
         {
-            return PosCoreResult.Success;
+            return PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(req, rsp));
         }
 
         public static PosCoreResult AddTableToCheck(object offlineInfo, PostingInterface posting, CGwAddTableToCheckReq req, out CGwAddTableToCheckRsp rsp)
         {
             rsp = new CGwAddTableToCheckRsp();
-            Log("AddTableToCheck");
-            return PosCoreResult.Success;
+            return PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(req, rsp));
         }
 
         public static PosCoreResult UpdateCheckHeaderOwnerEmployeeId(object offlineInfo, TransactionState state, string guid, long employeeId)

@@ -25,7 +25,18 @@ namespace Elmetor.PosCore.Printing
     /// </summary>
     public interface IPrintInfo
     {
+        /// <summary>The language the guest check and customer display are shown in (0: the operator's).</summary>
+        int GuestCheckAndCustomerDisplayLangId { get; }
+
+        /// <summary>Fills what a print of the check needs to know, in the language given.</summary>
+        void InitPrinterDefinitions(PrintDefinitions defs, int langId);
+
+        /// <summary>Adds the extension applications' data to the sorted detail being printed.</summary>
+        void AddPrinterExtensibilityData(List<SortedDetailBase> list, DeviceType deviceType, int langId);
     }
+
+    /// <summary>Lets the caller add to the sorted detail of a print.</summary>
+    public delegate void DelegateModifyDetailData(List<SortedDetailBase> list, DeviceType deviceType, int langId);
 
     /// <summary>
     /// The lines of a print job.
@@ -174,6 +185,39 @@ namespace Elmetor.PosCore.Printing
         public GuestCheck GuestChk { get; set; }
         public NumberFormatInfo NumberFormat { get; private set; }
 
+        public int GuestCheckAndCustomerDisplayLangId
+        {
+            get { return CustomerLangId; }
+        }
+
+        public void InitPrinterDefinitions(PrintDefinitions defs, int langId)
+        {
+            defs.Check = GuestChk;
+            defs.DS = DataStore;
+            defs.LangId = langId;
+            defs.NumberFormatting = NumberFormat;
+            defs.TimeUtc = DateTime.UtcNow;
+            if (TransState != null)
+            {
+                defs.Employee = TransState.EmployeeSession != null ? TransState.EmployeeSession.Employee : null;
+                defs.Workstation = TransState.UwsDef;
+                defs.PropertyParameter = TransState.PropertyParm;
+                defs.RvcParm = TransState.RvcParm;
+                defs.RvcDesc = TransState.RvcDesc;
+                defs.RvcConfig = TransState.RvcConfig;
+                defs.TaxParameters = TransState.TaxParm;
+                defs.CurrencyParameters = TransState.CurrencyParm;
+                defs.BaseCurrencyDp = TransState.BaseCurrencyDP;
+            }
+        }
+
+        /// <summary>
+        /// A print made from a print info has no extension application data to add.
+        /// </summary>
+        public void AddPrinterExtensibilityData(List<SortedDetailBase> list, DeviceType deviceType, int langId)
+        {
+        }
+
         /// <summary>
         /// Takes the decimal and thousands separators of the locale into the number format.
         /// </summary>
@@ -274,6 +318,16 @@ namespace Elmetor.PosCore.Printing
             {
                 mCurrentLine.Append(ch);
             }
+        }
+
+        public void Add(string line, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextAttribute attribute, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextAlignment alignment, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextSize size)
+        {
+            Add(line, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.ToLineAttribute(attribute), global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.ToLineAlignment(alignment), global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.ToLineSize(size));
+        }
+
+        public void Add(bool doubleSize, char ch, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextAttribute attribute, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextAlignment alignment)
+        {
+            Add(doubleSize, ch, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.ToLineAttribute(attribute), global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.ToLineAlignment(alignment));
         }
 
         public void AddBlankLines(int count)
@@ -464,6 +518,33 @@ namespace Elmetor.PosCore.Printing
             SubmitUnsupervisedJob(print, false);
         }
 
+        public static void SubmitUnsupervisedJob(PrintJob job)
+        {
+            Print(job);
+        }
+
+        /// <summary>
+        /// Prints a report; its HTML form (when there is one) is kept beside the printer's file as Printers/&lt;printer&gt;.html.
+        /// </summary>
+        public static void SubmitUnsupervisedJob(PrintGeneric print, string htmlOutput, string reportUrl)
+        {
+            PrintJob job;
+            print.Finish(out job);
+            Print(job);
+            if (!string.IsNullOrEmpty(htmlOutput) && job != null)
+            {
+                string printer = PrinterName(job.Printers.Count > 0 ? job.Printers[0].Printer : null);
+                try
+                {
+                    Directory.CreateDirectory(PrinterFolder);
+                    File.WriteAllText(Path.Combine(PrinterFolder, string.Concat(printer.Split(Path.GetInvalidFileNameChars())) + ".html"), htmlOutput);
+                }
+                catch (IOException)
+                {
+                }
+            }
+        }
+
         public static void WaitForPrintJobToComplete(GuestCheckPrintParameters parameters, PrintJob job)
         {
         }
@@ -514,7 +595,16 @@ namespace Elmetor.PosCore.Printing
         /// </summary>
         public static bool PokePrinter(DbPrinter printer, DbWorkstation workstation)
         {
-            return Write(printer != null ? printer.Name : "Default", new string[0]);
+            return Write(PrinterName(printer), new string[0]);
+        }
+
+        /// <summary>
+        /// The name of the printer's file: the printer's name, "Default" when there is none.
+        /// </summary>
+        internal static string PrinterName(DbPrinter printer)
+        {
+            string name = printer != null && printer.Name != null ? printer.Name.ToString() : null;
+            return string.IsNullOrEmpty(name) ? "Default" : name;
         }
 
         private static void Print(PrintJob job)
@@ -523,7 +613,7 @@ namespace Elmetor.PosCore.Printing
             {
                 return;
             }
-            string printer = job.Printers.Count > 0 && job.Printers[0].Printer != null ? job.Printers[0].Printer.Name : "Default";
+            string printer = PrinterName(job.Printers.Count > 0 ? job.Printers[0].Printer : null);
             bool ok = Write(printer, new[] { "==== " + job.Title + " " + DateTime.Now.ToString("g", CultureInfo.CurrentCulture) }.Concat(job.PrintData.Lines).ToArray());
             lock (sLock)
             {
@@ -847,7 +937,7 @@ namespace Elmetor.PosCore.Printing
                     lines.AddRange(s.Values.Select(v => "  " + v.Name + " " + v.Value));
                 }
             }
-            PrintManager.PrintLines(printer != null ? printer.Name : "Default", lines);
+            PrintManager.PrintLines(PrintManager.PrinterName(printer), lines);
         }
     }
 }

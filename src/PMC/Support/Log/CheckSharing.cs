@@ -51,7 +51,7 @@ namespace Elmetor.Ops.PMC.Support.Log
                     OnPropertyChanged("LogWithHeaders");
                     break;
                 case OpsCommandType.Save:
-                    LogUtils.WriteLog(this, "CheckSharingLog", SimphonyUtilities.Common.CheckSharingLog.CSLog.FormatAsText(true));
+                    Elmetor.EGatewayHandlerCommon.LogUtils.WriteLog(this, "CheckSharingLog", SimphonyUtilities.Common.CheckSharingLog.CSLog.FormatAsText(true));
                     break;
 
                 case OpsCommandType.Upload:

@@ -3,7 +3,6 @@ using System.Text;
 using System.Threading;
 using System.ComponentModel.Design;
 using SimphonyUtilities;
-using Elmetor.Ops.Schedule;
 using Elmetor.Ops.Posting;
 
 namespace Elmetor.Ops.PMC.Support.State

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Elmetor.Ops.OC;
 using System.IO;
 using System.Reflection;
 using Elmetor.Ops.Posting.ServiceLog;
@@ -11,6 +10,7 @@ using Elmetor.Ops.OpsText;
 using Elmetor.Ops;
 using Elmetor.Portability;
 using System.Runtime.CompilerServices;
+using Elmetor.EGatewayHandlerCommon;
 
 namespace Elmetor.Ops.PMC.Support.Workstation
 {

@@ -53,9 +53,9 @@ namespace Elmetor.PosCore.Extensibility.Ops
             {
                 return new OpsDepositDetail(b as DbDepositDetail, context as GuestCheck);
             }
-            else if(b is CheckDetailItem)
+            else if(b is Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem)
             {
-                return new OpsCheckDetailItem(b as CheckDetailItem, context as GuestCheck);
+                return new OpsCheckDetailItem(b as Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem, context as GuestCheck);
             }
 
             return null;
@@ -79,9 +79,9 @@ namespace Elmetor.PosCore.Extensibility.Ops
             {
                 return (b as DbTextDetail).TextDtlID.Value; 
             }
-            else if (b is CheckDetailItem)
+            else if (b is Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem)
             {
-                return (b as CheckDetailItem).DetailLink;
+                return (b as Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem).DetailLink;
             }
             return 0;
         }
@@ -92,7 +92,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
         /// </summary>
         public override bool IsItemChanged(object oBase, object oEncapsulated)
         {
-            if (oBase is CheckDetailItem && !(oBase as CheckDetailItem).ExtensibilityReference)
+            if (oBase is Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem && !(oBase as Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem).ExtensibilityReference)
             {
                 return true;
             }
@@ -101,9 +101,9 @@ namespace Elmetor.PosCore.Extensibility.Ops
 
         public override void SetItemNotChanged(object oBase, object oEncapsulated)
         {
-            if (oBase is CheckDetailItem)
+            if (oBase is Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem)
             {
-                (oBase as CheckDetailItem).ExtensibilityReference = true;
+                (oBase as Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem).ExtensibilityReference = true;
             }
         }
     }

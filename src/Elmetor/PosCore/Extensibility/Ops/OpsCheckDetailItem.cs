@@ -129,7 +129,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
         /// Caches the key once the base detail has a valid one; until then each read checks the
         /// base detail again and may return an invalid key.
         /// </summary>
-        public override DbKey.CheckDetailID CheckDetailID {
+        public override Elmetor.PosCore.Extensibility.DataStore.DbRecords.DbKey.CheckDetailID CheckDetailID {
             get {
                 if (mCheckDetailID.Valid == true)
                 {
@@ -137,7 +137,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
                 }
                 else if (mBaseDtl.CheckDetailID.Valid == true)
                 {
-                    mCheckDetailID = DbKey.CheckDetailID.FromValue(mBaseDtl.CheckDetailID.Value);
+                    mCheckDetailID = Elmetor.PosCore.Extensibility.DataStore.DbRecords.DbKey.CheckDetailID.FromValue(mBaseDtl.CheckDetailID.Value);
                 }
                 return mCheckDetailID;
             }

@@ -14,8 +14,8 @@ namespace Elmetor.PosCore.Extensibility.Ops
     public class OpsDiscountDetail : DiscountDetail
     {
         private CheckDetailItem mParent;
-        private OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail, Elmetor.PosCore.Extensibility.DataStore.ReferenceEntry, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> mReferenceEntry;
-        private OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail, Elmetor.PosCore.Extensibility.DataStore.ExtensibilityDataDetail, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> mExtensibilityData;
+        private OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail, ReferenceEntry, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> mReferenceEntry;
+        private OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail, ExtensibilityDataDetail, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> mExtensibilityData;
 
         private Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem mDtl;
         private Elmetor.PosCore.DataStore.DbRecords.GuestCheck mGuestCheck;
@@ -239,25 +239,25 @@ namespace Elmetor.PosCore.Extensibility.Ops
             set { mDtl.Reprocess = value; }
         }
 
-        public override ArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail, Elmetor.PosCore.Extensibility.DataStore.ReferenceEntry, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> ReferenceEntries
+        public override ArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail, ReferenceEntry, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> ReferenceEntries
         {
             get
             {
                 // The wrapper is cached, but on each get it is pointed at the record's current
                 // list.
                 if (mReferenceEntry == null)
-                    mReferenceEntry = new OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail, Elmetor.PosCore.Extensibility.DataStore.ReferenceEntry, Elmetor.PosCore.DataStore.DbRecords.GuestCheck>(mDtl.ReferenceEntries, mGuestCheck);
+                    mReferenceEntry = new OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbReferenceDetail, ReferenceEntry, Elmetor.PosCore.DataStore.DbRecords.GuestCheck>(mDtl.ReferenceEntries, mGuestCheck);
                 mReferenceEntry.SetList(mDtl.ReferenceEntries);
                 return mReferenceEntry;
             }
         }
 
-        public override ArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail, Elmetor.PosCore.Extensibility.DataStore.ExtensibilityDataDetail, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> ExtensibilityData
+        public override ArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail, ExtensibilityDataDetail, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> ExtensibilityData
         {
             get
             {
                 if (mExtensibilityData == null)
-                    mExtensibilityData = new OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail, Elmetor.PosCore.Extensibility.DataStore.ExtensibilityDataDetail, Elmetor.PosCore.DataStore.DbRecords.GuestCheck>(mDtl.ExtensibilityData, mGuestCheck);
+                    mExtensibilityData = new OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail, ExtensibilityDataDetail, Elmetor.PosCore.DataStore.DbRecords.GuestCheck>(mDtl.ExtensibilityData, mGuestCheck);
                 mExtensibilityData.SetList(mDtl.ExtensibilityData);
                 return mExtensibilityData;
             }

@@ -9,7 +9,6 @@ namespace Elmetor.PosCore.Extensibility.Ops
     using Elmetor.PosCore.DataStore.Peer;
     using Elmetor.PosCore.Common.Classes;
 
-    using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
     using DataStore = Elmetor.PosCore.Extensibility.DataStore;
     using Elmetor.PosCore.Common;
 
@@ -21,7 +20,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
     [APIIgnoreClassAttribute]
     public class OpsMenuItemDetail : MenuItemDetail
     {
-        private Elmetor.PosCore.Extensibility.CheckDetailItem mParent;
+        private CheckDetailItem mParent;
 
         /// <summary>
         /// Cached key, filled on first read once the record has a valid detail ID. It stays invalid
@@ -33,7 +32,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
 
         private OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail, ExtensibilityDataDetail, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> mExtensibilityData = null;
 
-        private CheckDetailItem mDtl;
+        private Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem mDtl;
 
         private OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail, MenuItemDetail, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> mCondiments = null;
 
@@ -692,7 +691,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
             }
         }
 
-        public override Elmetor.PosCore.Extensibility.CheckDetailItem Parent
+        public override CheckDetailItem Parent
         {
             get
             {

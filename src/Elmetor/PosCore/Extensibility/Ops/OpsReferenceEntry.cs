@@ -8,7 +8,6 @@ namespace Elmetor.PosCore.Extensibility.Ops
     using Elmetor.PosCore.DataStore.DbRecords;
     using Elmetor.PosCore.DataStore.Peer;
 
-    using CheckDetailItem = Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem;
     using DataStore = Elmetor.PosCore.Extensibility.DataStore;
 
     /// <summary>
@@ -18,7 +17,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
     [APIIgnoreClassAttribute]
     public class OpsReferenceEntry : ReferenceEntry
     {
-        private Elmetor.PosCore.Extensibility.CheckDetailItem mParent;
+        private CheckDetailItem mParent;
 
         CheckDetailID mCheckDetailID = new Elmetor.PosCore.Extensibility.DataStore.DbRecords.DbKey.CheckDetailID();
 
@@ -26,7 +25,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
 
         private OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail, ExtensibilityDataDetail, Elmetor.PosCore.DataStore.DbRecords.GuestCheck> mExtensibilityData = null;
 
-        private CheckDetailItem mDtl;
+        private Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem mDtl;
 
         private GuestCheck mGuestCheck;
 
@@ -240,7 +239,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
             }
         }
 
-        public override Elmetor.PosCore.Extensibility.CheckDetailItem Parent
+        public override CheckDetailItem Parent
         {
             get
             {
