@@ -404,7 +404,7 @@ namespace Elmetor.Ops
         /// </summary>
         internal String FormatWeightLines(DbMenuItemDetail item)
         {
-            PosCoreText.EPrintingIds unitAbrevId = Elmetor.PosCore.Printing.PrintGuestCheck.GetWeightUnitPrintingId(TransactionState.PropertyParm);
+            PosCoreText.EPrintingIds unitAbrevId = (PosCoreText.EPrintingIds)Enum.Parse(typeof(PosCoreText.EPrintingIds), Elmetor.PosCore.Printing.PrintGuestCheck.GetWeightUnitPrintingId(TransactionState.PropertyParm).ToString());
             // mUnitDesc is also passed by ref to FormatWeight below. The unit text in the last
             // line is whatever value it holds after the net weight is formatted.
             mUnitDesc = PosCoreTransText.Text.GetString(unitAbrevId, CurrentLangId);

@@ -29,7 +29,7 @@ namespace Elmetor.Ops.CommandHandlers
         /// </summary>
         public static void Start(OpsProcessor OP)
         {
-            if (!OP.CheckEmployeePmcPriv(PmcPrivileges.EditRoutingGroup, OpsText.EAuthorizationIds.PMC_EDIT_KDS_SEND_LOC))
+            if (!OP.CheckEmployeePmcPriv(new[] { PmcPrivileges.EditRoutingGroup }, OpsText.EAuthorizationIds.PMC_EDIT_KDS_SEND_LOC))
             {
                 // A denied privilege returns quietly, and RunCommand still reports Success.
                 return;

@@ -117,7 +117,7 @@ namespace Elmetor.Ops.CommandHandlers
                         {
                             itemAdded = AddCopyOfParentItem(item, menuItemDefinition, cntItemsAllowed);
                             //Make sure the new menu item's price is the same at the current/new selected menu/submenu level
-                            DbMenuItemDefinition menuDef = MenuItemOrderer.ReadPrice(OP, item.MenuItemDefID, item.MapPriceToSublvl ? subLevel : mainLevel);
+                            DbMenuItemPrice menuDef = MenuItemOrderer.ReadPrice(OP, item.MenuItemDefID, item.MapPriceToSublvl ? subLevel : mainLevel);
                             if (menuDef == null)
                             {
                                 OP.ShowError(new CommandResult(EErrorIds.MENUITEM_PRICE_NOT_AVAILABLE_AT_LEVEL, item.Name));

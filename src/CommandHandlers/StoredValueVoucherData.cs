@@ -15,7 +15,7 @@ namespace Elmetor.Ops.CommandHandlers
         public StoredValueVoucherData(StoredValueModuleData storedValueModuleData, OpsProcessor opsProc)
         {
             TimeStamp = storedValueModuleData.BusinessDate;
-            ManualEntry = storedValueModuleData.AccountNumberEntry == Payment.AccountNumberEntryMethod.Manual;
+            ManualEntry = storedValueModuleData.AccountNumberEntry == Elmetor.Payment.AccountNumberEntryMethod.Manual;
             ManualAuth = storedValueModuleData.IsManualAuthorization;
             // True only for a strictly positive balance; a zero or negative balance prints as
             // having none.

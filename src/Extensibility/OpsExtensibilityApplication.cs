@@ -171,6 +171,17 @@ namespace Elmetor.Ops.Extensibility
         }
 
         /// <summary>
+        /// Tracks each of the given subscribers as SubscribeToEvent above does for one.
+        /// </summary>
+        void SubscribeToEvent(OpsEventType event_type, EventMonitorDelegate extensionDelegate, Delegate[] wrapperDelegates)
+        {
+            foreach (Delegate wrapperDelegate in wrapperDelegates)
+            {
+                SubscribeToEvent(event_type, extensionDelegate, wrapperDelegate);
+            }
+        }
+
+        /// <summary>
         /// Is used internally to track unsubscriptions
         /// </summary>
         void UnsubscribeFromEvent(Delegate wrapperDelegate)

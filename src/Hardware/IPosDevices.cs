@@ -16,7 +16,7 @@ namespace Elmetor.Ops.Hardware
         int GetCustomerDisplayRows();
         int GetCustomerDisplayColumns();
         void ClearCustomerDisplay();
-        void SetCustomerDisplay(string[] lines, bool clear);
+        void SetCustomerDisplay(string[] lines, bool clear = false);
         void SetCustomerDisplayFont(int langId);
         /// <summary>
         /// The intensity comes back through the out parameter, and the bool return reports the

@@ -42,6 +42,12 @@ namespace Elmetor.Ops.Operations
                     return 0;
                 }
             }
+            set
+            {
+                // A whole count, as the count constructor makes it.
+                Numerator = value;
+                Denominator = 1;
+            }
         }
         public bool IsWhole // true if denominator is 1
         {

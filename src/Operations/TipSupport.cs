@@ -572,7 +572,7 @@ namespace Elmetor.Ops.Operations
         ///           the amount.
         /// NOTE: This method needs to be called only after the amounts are confirmed for edit.
         /// </summary>
-        public void ReversePosting(TipTrackData tipTotalSelected, decimal newTotal, bool printChits, long xferToEmployeeID)
+        public void ReversePosting(TipTrackData tipTotalSelected, decimal newTotal, bool printChits, long xferToEmployeeID = 0)
         {
             // Posts a reversal of the selected record by negating its amount, then puts the
             // original amount back so the caller still holds it. Example: a 25.00 record posts
@@ -585,7 +585,7 @@ namespace Elmetor.Ops.Operations
                 // old is new here, since we are printing old, temporarily set this, but reset immediately
                 decimal? stash = mAdjustedTipTotal;
                 mAdjustedTipTotal = newTotal;
-                DbEmployee xferToEmployee = OP.DataStore.ReadEmployeeByID(new EmployeeID(xferToEmployeeID));
+                DbEmployee xferToEmployee = xferToEmployeeID == 0 ? null : OP.DataStore.ReadEmployeeByID(new EmployeeID(xferToEmployeeID));
                 this.PrintChitsAndJournal(tipTotalSelected, xferToEmployee);  // print the old amount
                 mAdjustedTipTotal = stash; // it is expected after this method to print old chits then new, so stash it
             }

@@ -1251,6 +1251,9 @@ namespace Elmetor.Ops.OpsText
         svcTtlClsdChk,
         tmedNoLargeFonts,
         trnsctionDidNotChange,
-        unableToApplyFollowMeTotalToFireHold
+        unableToApplyFollowMeTotalToFireHold,
+        ERROR_120_ACTIVATE_BACKUP,
+        ERROR_123_RESTORE_PRIMARY,
+        ERROR_36_NO_PRIV
     }
 }

@@ -331,6 +331,7 @@ namespace Elmetor.Ops.OpsText
         selectCountAdjustOptions,
         selectReason,
         tmedWithInsuffBevs,
-        tmedWithInsuffCovs
+        tmedWithInsuffCovs,
+        PROMPT_88_SYNC_RESTART
     }
 }

@@ -27,4 +27,16 @@ namespace Elmetor.Ops.OpsText
     public enum EditMode
     {
     }
+
+    /// <summary>
+    /// The numbered text ids of the backup kitchen controller commands, each the id of its own
+    /// text list.
+    /// </summary>
+    public static class Ids
+    {
+        public const EErrorIds ERROR_36_NO_PRIV = EErrorIds.ERROR_36_NO_PRIV;
+        public const EErrorIds ERROR_120_ACTIVATE_BACKUP = EErrorIds.ERROR_120_ACTIVATE_BACKUP;
+        public const EErrorIds ERROR_123_RESTORE_PRIMARY = EErrorIds.ERROR_123_RESTORE_PRIMARY;
+        public const EPromptsIds PROMPT_88_SYNC_RESTART = EPromptsIds.PROMPT_88_SYNC_RESTART;
+    }
 }

@@ -43,7 +43,12 @@ namespace Elmetor.EGatewayHandlerCommon
 
     public class CGwExtensibilityApplicationMessageRsp : Elmetor.PosCore.Common.SerializeableBase
     {
-        public int Status { get; set; }
+        public CGwExtensibilityApplicationMessageStatus Status { get; set; }
+    }
+
+    public enum CGwExtensibilityApplicationMessageStatus
+    {
+        kNoError,
     }
 
     public static class StartofDay
@@ -100,7 +105,7 @@ namespace Elmetor.EGatewayHandlerCommon
             return druid == null ? string.Empty : druid.ToString();
         }
 
-        public static CGwDruid StringToCGwDruid(string text)
+        public static CGwDruid StringToCGwDruid(this string text)
         {
             Guid guid;
             if (string.IsNullOrEmpty(text) || !Guid.TryParse(text, out guid))

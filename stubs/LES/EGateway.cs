@@ -135,7 +135,19 @@ namespace Elmetor.LES.EGateway
         mtADD_EMPLOYEE_SIGNINID,
         mtQUERY_EMPLOYEE_SIGNINID_REQ,
         mtQUERY_PENDING_TERMINATION_REQ,
-        mtREMOVE_SIGN_IN_ID
+        mtREMOVE_SIGN_IN_ID,
+        kAssociateTillReq,
+        kDisssociateTillReq,
+        kGetEmployeeCMRevenueCentersReq,
+        kGuestCheckWithAuditTransNotif,
+        kGuestCheckWithDropTransNotif,
+        kPrepareTillForPrintingReq,
+        kPrintTillWorkSheetReq,
+        kServerBankReconcileReq,
+        kTenderArrayWithDropTransNotif,
+        kTillLoanReq,
+        kTillStatusReconcileReq,
+        kTillUnloanReq,
     }
 
     public enum ELogLevel

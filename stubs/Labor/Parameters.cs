@@ -9,7 +9,7 @@ namespace ELMETOR.myLabor.Proxy.Parameters
     {
         public string IDToAssign { get; set; }
         public string PayrollID { get; set; }
-        public int posID { get; set; }
+        public string posID { get; set; }
     }
 
     public enum AssignIDToEmployeeStatus
@@ -197,7 +197,7 @@ namespace ELMETOR.myLabor.Proxy.Parameters
     {
         public DateTime endBusinessDate { get; set; }
         public string payPeriod { get; set; }
-        public string payrollIdent { get; set; }
+        public string payrollIdent;
         public int revenueCenterPOSRef { get; set; }
         public DateTime startBusinessDate { get; set; }
     }

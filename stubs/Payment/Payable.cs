@@ -121,7 +121,7 @@ namespace Elmetor.Payment
 
         public PaymentActionType PaymentAction { get; set; }
 
-        public int ConfigurationId { get; set; }
+        public long ConfigurationId { get; set; }
 
         public string ConfigurationName { get; set; }
 
@@ -439,7 +439,7 @@ namespace Elmetor.Payment
         /// <summary>The text the user entered in the card entry area.</summary>
         public string EntryArea { get; set; }
 
-        public bool PrintableAccountNumberMasked { get; set; }
+        public string PrintableAccountNumberMasked { get; set; }
 
         public byte[] SignatureImage { get; set; }
 

@@ -145,7 +145,7 @@ namespace Elmetor.Payment
             AuthAmount = payment.TenderedAmount;
             MaskedCardNumber = payment.AccountNumberMasked;
             ExpDate = payment.ExpirationDate == DateTime.MinValue ? 0 : payment.ExpirationDate.Month * 100 + payment.ExpirationDate.Year % 100;
-            TenderMediaId = payment.ConfigurationId;
+            TenderMediaId = (int)payment.ConfigurationId;
             TenderMediaName = payment.ConfigurationName;
             VoucherPrintStatus = payment.VoucherPrintStatus;
             DriverData = new string[] { string.Empty };
@@ -166,7 +166,7 @@ namespace Elmetor.Payment
             CardName = payment.ConfigurationName;
             AuthAmount = payment.Amount;
             MaskedCardNumber = payment.RoomNumber;
-            TenderMediaId = payment.ConfigurationId;
+            TenderMediaId = (int)payment.ConfigurationId;
             TenderMediaName = payment.ConfigurationName;
             VoucherPrintStatus = payment.VoucherPrintStatus;
             CustomerLastName = payment.GuestName;

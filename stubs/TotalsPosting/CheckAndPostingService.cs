@@ -371,7 +371,7 @@ namespace Elmetor.TotalsPosting
                         mCheckId = c.total.CheckNumber,
                         mRevCtrDbId = c.total.RevCtrDbId,
                         mAutofireUwsDbId = req.mOwnerWorkstationDbId,
-                        mFireTimeUTC = c.total.FireTime,
+                        mFireTimeUTC = global::SimphonyUtilities.Common.TimeTExtensions.DateTimeToTimeT(c.total.FireTime),
                         mCheckCloseTime = c.total.CheckCloseTime
                     }).ToArray();
                 ((CGwListAutofireRsp)response).mChecks = infos;

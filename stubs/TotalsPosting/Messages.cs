@@ -64,7 +64,7 @@ namespace Elmetor.TotalsPosting
         public int mAutofireUwsDbId;
         public DateTime mCheckCloseTime;
         public int mCheckId;
-        public DateTime mFireTimeUTC;
+        public long mFireTimeUTC;
         public CGwDruid mGuid;
         public int mRevCtrDbId;
     }
@@ -181,22 +181,22 @@ namespace Elmetor.TotalsPosting
     {
         // METHOD Deserialize: call(1)x1  (MemoryStream)
         public string mCheckName;
-        public string mCheckNameID;
+        public long mCheckNameID;
         public string mEMCPreferences;
         public int mEmpLevel;
         public int mEmplGroup;
         public long mEmployeeID;
         public string mEmployeeName;
-        public long mEmployeeObjectNumber;
+        public int mEmployeeObjectNumber;
         public string mFirstName;
-        public string mFirstNameID;
-        public string mHierStrucID;
+        public long mFirstNameID;
+        public long mHierStrucID;
         public int mIdNumber;
         public int mLangID;
         public string mLastName;
-        public string mLastNameID;
+        public long mLastNameID;
         public int mLocaleInfoID;
-        public int mLocked;
+        public bool mLocked;
         public int mNewIdNumber;
         public string mNewPIN;
         public int mNumFailedLogins;
@@ -213,7 +213,7 @@ namespace Elmetor.TotalsPosting
     {
         public DateTime mActualEndDateTimeUtc;
         public bool mAutoTriggered;
-        public int mEmployeeID;
+        public long mEmployeeID;
         public long mGroupEventDefID;
         public long mHierStrucID;
         public DateTime mLastChangeDateTimeUtc;
@@ -378,8 +378,8 @@ namespace Elmetor.TotalsPosting
 
     public class CGwNotification : Elmetor.PosCore.Common.SerializeableBase
     {
-        public bool mByteArrayData;
-        public bool mByteArrayLength;
+        public byte[] mByteArrayData;
+        public int mByteArrayLength;
         public CGwWksNotificationType mNotificationType;
         public CGwErrorCode mReturnCode;
     }
@@ -550,7 +550,7 @@ namespace Elmetor.TotalsPosting
     {
         public DateTime mActualStartDateTimeUtc;
         public bool mAutoTriggered;
-        public int mEmployeeID;
+        public long mEmployeeID;
         public long mGroupEventDefID;
         public long mHierStrucID;
         public DateTime mLastChangeDateTimeUtc;

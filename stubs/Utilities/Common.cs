@@ -105,6 +105,12 @@ namespace SimphonyUtilities.Common.CheckSharingLog
     {
         private static readonly Dictionary<long, string> s_WsNames = new Dictionary<long, string>();
 
+        /// <summary>The entries of the log, oldest first.</summary>
+        public static System.Collections.ICollection Entries
+        {
+            get { return global::SimphonyUtilities.CheckSharingLog.CSLog; }
+        }
+
         public static void Add(string text)
         {
             global::SimphonyUtilities.CheckSharingLog.Add(text);
@@ -194,6 +200,58 @@ namespace SimphonyUtilities
             {
                 CSLog.Clear();
             }
+        }
+    }
+}
+
+namespace SimphonyUtilities.Common
+{
+    public static class NameExtensions
+    {
+        /// <summary>The identifier made readable (as TranslatedText.FixifyName).</summary>
+        public static string FixifyName(this string name)
+        {
+            return global::Elmetor.PosCore.Common.Classes.TranslatedText.FixifyName(name);
+        }
+    }
+}
+
+namespace SimphonyUtilities.Common
+{
+    /// <summary>time_t values: seconds since 1970-01-01 UTC.</summary>
+    public static class TimeTExtensions
+    {
+        private static readonly DateTime sEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+        public static DateTime TimeTToDateTime(this long timeT)
+        {
+            return sEpoch.AddSeconds(timeT);
+        }
+
+        public static long DateTimeToTimeT(this DateTime time)
+        {
+            return (long)(time.ToUniversalTime() - sEpoch).TotalSeconds;
+        }
+    }
+}
+
+namespace SimphonyUtilities.Common
+{
+    public static class StopwatchTiming
+    {
+        /// <summary>Times the action: starts the watch, runs it, stops the watch and gives the watch back.</summary>
+        public static System.Diagnostics.Stopwatch Time(this System.Diagnostics.Stopwatch watch, Action action)
+        {
+            watch.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                watch.Stop();
+            }
+            return watch;
         }
     }
 }

@@ -266,7 +266,7 @@ namespace Elmetor.CashManagement
     /// </summary>
     public class CGwICMTransactionDetail : Elmetor.PosCore.Common.SerializeableBase
     {
-        public int mAccountId;
+        public long mAccountId;
         public string mAccountName;
         public string mActivityInfo;
         public long mActivityInfoID;
@@ -331,7 +331,7 @@ namespace Elmetor.CashManagement
         public int mTransTypeObjNum;
         public int mTransactionType;
         public byte mTransferType;
-        public int mVendorId;
+        public long mVendorId;
         public string mVendorName;
         public long mWorkstationID;
         public string mWorkstationName;
@@ -675,6 +675,16 @@ namespace Elmetor.CashManagement
         public CGwChangeOrder mChangeOrder;
         public CGwICMSetReceptacleDetailReq mCloseReceptacleRequest;
         public CGwICMTransferReq mTransferRequest;
+    }
+
+    /// <summary>
+    /// After a reload: the till sessions in the two cash drawers of a workstation.
+    /// </summary>
+    public class CGwICMUpdateUwsAfterReload : Elmetor.PosCore.Common.SerializeableBase
+    {
+        public string mDrawer1Guid;
+        public string mDrawer2Guid;
+        public long mWorkstationId;
     }
 
     /// <summary>

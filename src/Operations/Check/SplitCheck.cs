@@ -2169,7 +2169,7 @@ namespace Elmetor.Ops.Operations.Check
             GetListOfInclTaxChangedItems(miInclTaxChangedList, svcChgInclTaxChangedList);
             // The primary check is written to the database with the inclusive-tax changes of the
             // new checks. That happens before round-by-round "split to" lines are printed on it.
-            if (_splitType == PosCore.Checks.SplitType.SplitCheck)
+            if (_splitType == SplitType.SplitCheck)
             {
                 // convert Original Inclusive Tax for the primarry check
                 new FlushCheckToDatabase { MiInclTaxChangeList = miInclTaxChangedList, SvcChgInclTaxChangeList = svcChgInclTaxChangedList }.Execute(CS, OP, GetDummyCommandHandler(), true, true);

@@ -36,7 +36,7 @@ namespace Elmetor.Ops.SIM.SystemVariables
 							// than its own ID.
 							if (odt.OrdDvcIndex == index - 1)
 							{
-								orderDeviceId = odt.RedirectOrderDeviceID.Value;
+								orderDeviceId = (int)odt.RedirectOrderDeviceID.Value;
 								break;
 							}
 						}

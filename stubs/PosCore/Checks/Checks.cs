@@ -13,6 +13,43 @@ using Elmetor.PosCore.Text;
 
 namespace Elmetor.PosCore.Checks
 {
+    /// <summary>
+    /// The menu item lines of a check; a selection made from it (Where) lists them as check detail items too.
+    /// </summary>
+    public class MenuItemDetailList : List<DbMenuItemDetail>
+    {
+        public MenuItemDetailSelection Where(Func<DbMenuItemDetail, bool> predicate)
+        {
+            return new MenuItemDetailSelection(Enumerable.Where(this, predicate).ToList());
+        }
+    }
+
+    /// <summary>The menu item lines that passed a test.</summary>
+    public class MenuItemDetailSelection : IEnumerable<DbMenuItemDetail>
+    {
+        private readonly List<DbMenuItemDetail> mItems;
+
+        public MenuItemDetailSelection(List<DbMenuItemDetail> items)
+        {
+            mItems = items;
+        }
+
+        public List<CheckDetailItem> ToList()
+        {
+            return mItems.Cast<CheckDetailItem>().ToList();
+        }
+
+        public IEnumerator<DbMenuItemDetail> GetEnumerator()
+        {
+            return mItems.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return mItems.GetEnumerator();
+        }
+    }
+
     public delegate void CheckDetailChangedHandler();
 
     /// <summary>
@@ -54,11 +91,6 @@ namespace Elmetor.PosCore.Checks
         public const int ownedOnSystem = 1;
         public const int training = 2;
         public const int checkOnHold = 3;
-    }
-
-    public enum SplitType
-    {
-        SplitCheck
     }
 
     /// <summary>
@@ -228,14 +260,14 @@ namespace Elmetor.PosCore.Checks
             return Filtered().Where(i => IsParent(i) && !i.PrevRnd && Active(i)).ToList();
         }
 
-        public IEnumerable GetCurrentRoundParentMenuItemList()
+        public List<DbMenuItemDetail> GetCurrentRoundParentMenuItemList()
         {
-            return mItems.Where(i => IsParent(i) && !i.PrevRnd && i is DbMenuItemDetail).ToList();
+            return mItems.OfType<DbMenuItemDetail>().Where(i => IsParent(i) && !i.PrevRnd).ToList();
         }
 
-        public IEnumerable GetPreviousRoundParentMenuItemList()
+        public List<DbMenuItemDetail> GetPreviousRoundParentMenuItemList()
         {
-            return mItems.Where(i => IsParent(i) && i.PrevRnd && i is DbMenuItemDetail).ToList();
+            return mItems.OfType<DbMenuItemDetail>().Where(i => IsParent(i) && i.PrevRnd).ToList();
         }
 
         public List<DbMenuItemDetail> GetMenuItemList()
@@ -243,12 +275,14 @@ namespace Elmetor.PosCore.Checks
             return Filtered().OfType<DbMenuItemDetail>().ToList();
         }
 
-        public List<DbMenuItemDetail> GetFlattenedMenuItemList()
+        public MenuItemDetailList GetFlattenedMenuItemList()
         {
-            return mItems.OfType<DbMenuItemDetail>().ToList();
+            MenuItemDetailList list = new MenuItemDetailList();
+            list.AddRange(mItems.OfType<DbMenuItemDetail>());
+            return list;
         }
 
-        public List<DbMenuItemDetail> GetActiveMenuItemList()
+        public IEnumerable<DbMenuItemDetail> GetActiveMenuItemList()
         {
             return Filtered().OfType<DbMenuItemDetail>().Where(Active).ToList();
         }
@@ -309,12 +343,12 @@ namespace Elmetor.PosCore.Checks
             return mItems.OfType<DbDiscountDetail>().Where(d => Active(d) && !d.AutoDiscount).ToList();
         }
 
-        public IEnumerable GetCurrentRoundDiscountList()
+        public List<DbDiscountDetail> GetCurrentRoundDiscountList()
         {
             return mItems.OfType<DbDiscountDetail>().Where(d => !d.PrevRnd).ToList();
         }
 
-        public IEnumerable GetPreviousRoundDiscountList()
+        public List<DbDiscountDetail> GetPreviousRoundDiscountList()
         {
             return mItems.OfType<DbDiscountDetail>().Where(d => d.PrevRnd).ToList();
         }
@@ -334,12 +368,12 @@ namespace Elmetor.PosCore.Checks
             return mItems.OfType<DbServiceChargeDetail>().ToList();
         }
 
-        public IEnumerable GetCurrentRoundServiceChargeList()
+        public List<DbServiceChargeDetail> GetCurrentRoundServiceChargeList()
         {
             return mItems.OfType<DbServiceChargeDetail>().Where(d => !d.PrevRnd).ToList();
         }
 
-        public IEnumerable GetPreviousRoundServiceChargeList()
+        public List<DbServiceChargeDetail> GetPreviousRoundServiceChargeList()
         {
             return mItems.OfType<DbServiceChargeDetail>().Where(d => d.PrevRnd).ToList();
         }
@@ -389,7 +423,7 @@ namespace Elmetor.PosCore.Checks
         /// </summary>
         public List<GuestCheckDetail> GetDetailList()
         {
-            return mItems.Select(i => new GuestCheckDetail()).ToList();
+            return mItems.Cast<GuestCheckDetail>().ToList();
         }
 
         public CheckDetailItem GetItemFromDetailLink(int detailLink)
@@ -471,6 +505,20 @@ namespace Elmetor.PosCore.Checks
             OnParentDetailChanged(ParentDetailChangedEventArgs.ActionType.Add, item);
         }
 
+        /// <summary>
+        /// Makes a line of the item (a side of a combo meal being broken up) a parent of its own, placed
+        /// after the item's family.
+        /// </summary>
+        public void InsertParentItem(CheckDetailItem existing, CheckDetailItem newParent, bool postComboTransition)
+        {
+            mItems.Remove(newParent);
+            newParent.ParentDetailLink = 0;
+            newParent.Parent = null;
+            int index = existing != null && mItems.Contains(existing) ? EndOfFamily(existing) : mItems.Count;
+            mItems.Insert(index, newParent);
+            OnParentDetailChanged(ParentDetailChangedEventArgs.ActionType.Add, newParent);
+        }
+
         private int EndOfFamily(CheckDetailItem parent)
         {
             int index = mItems.IndexOf(parent) + 1;
@@ -539,9 +587,9 @@ namespace Elmetor.PosCore.Checks
         /// <summary>
         /// Adds a copy of the item (with its children) as a new parent; the copy is returned.
         /// </summary>
-        public CheckDetailItem AddCopyOfParentItem(CheckDetailItem item, GuestCheck check, CopyItemParameters parameters)
+        public T AddCopyOfParentItem<T>(T item, GuestCheck check, CopyItemParameters parameters) where T : CheckDetailItem
         {
-            CheckDetailItem copy = Copy(item, parameters);
+            T copy = (T)Copy(item, parameters);
             AddParentItem(copy);
             foreach (CheckDetailItem child in mItems.Where(i => i.ParentDetailLink == item.DetailLink && !(i is DbExtensibilityDataDetail) && !(i is DbReferenceDetail)).ToList())
             {
@@ -602,12 +650,12 @@ namespace Elmetor.PosCore.Checks
 
         // ---- rounds
 
-        public CheckDetailItem MoveToCurrentRound(DbMenuItemDetail item, GuestCheck check)
+        public CheckDetailItem MoveToCurrentRound(CheckDetailItem item, GuestCheck check)
         {
             return MoveToCurrentRound(item, check, null, true, true, 0);
         }
 
-        public CheckDetailItem MoveToCurrentRound(DbMenuItemDetail item, GuestCheck check, CopyItemParameters parameters, bool withChildren, bool keepLink)
+        public CheckDetailItem MoveToCurrentRound(CheckDetailItem item, GuestCheck check, CopyItemParameters parameters, bool withChildren, bool keepLink)
         {
             return MoveToCurrentRound(item, check, parameters, withChildren, keepLink, 0);
         }
@@ -615,7 +663,7 @@ namespace Elmetor.PosCore.Checks
         /// <summary>
         /// Makes the item (and, when asked, its children) part of the current round.
         /// </summary>
-        public CheckDetailItem MoveToCurrentRound(DbMenuItemDetail item, GuestCheck check, CopyItemParameters parameters, bool withChildren, bool keepLink, int count)
+        public CheckDetailItem MoveToCurrentRound(CheckDetailItem item, GuestCheck check, CopyItemParameters parameters, bool withChildren, bool keepLink, int count)
         {
             item.PrevRnd = false;
             if (withChildren)
@@ -628,7 +676,8 @@ namespace Elmetor.PosCore.Checks
             return item;
         }
 
-        public void MoveToCurrentRoundIfPreviousRoundItem(CheckDetailItem item, GuestCheck check)
+        /// <summary>Brings the item (with its children) into the current round when it is on a previous one; the item is returned.</summary>
+        public CheckDetailItem MoveToCurrentRoundIfPreviousRoundItem(CheckDetailItem item, GuestCheck check)
         {
             if (item != null && item.PrevRnd)
             {
@@ -638,6 +687,7 @@ namespace Elmetor.PosCore.Checks
                     child.PrevRnd = false;
                 }
             }
+            return item;
         }
 
         public void SetAllDtlCurrentRound()
@@ -671,7 +721,7 @@ namespace Elmetor.PosCore.Checks
         /// <summary>
         /// Removes the item and, when asked, its children.
         /// </summary>
-        public void RemoveParentItem(CheckDetailItem item, bool withChildren)
+        public void RemoveParentItem(CheckDetailItem item, bool withChildren = true, bool postComboTransition = false)
         {
             if (withChildren)
             {
@@ -750,8 +800,9 @@ namespace Elmetor.PosCore.Checks
         public bool Consolidated { get; set; }
         public string FormattedAmount { get; set; }
         public string FormattedCount { get; set; }
-        public string FormattedName { get; set; }
-        public object DecorationType { get; set; }
+        /// <summary>True once the name was replaced by a formatted one (an extension changed its text).</summary>
+        public bool FormattedName { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DecorationType DecorationType { get; set; }
         public int DecorationKey { get; set; }
         public int DetailTypeSortOrder { get; set; }
         public object ExtensibilityData { get; set; }
@@ -937,7 +988,6 @@ namespace Elmetor.PosCore.Checks
             }
             line.FormattedCount = line.Count > 1 ? line.Count.ToString(CultureInfo.InvariantCulture) : string.Empty;
             line.FormattedAmount = global::Elmetor.PosCore.Common.MathUtils.CurrencyToString(line.Amount, mDecimalPlaces, numberFormat);
-            line.FormattedName = line.Name != null ? line.Name.GetString(CurrentLangId) : string.Empty;
         }
 
         public SortedDetailBase FindEntry(CheckDetailItem item)

@@ -391,7 +391,8 @@ namespace Elmetor.PosCore.Common.Classes
     public enum ConsumerPayType
     {
         PremTender,
-        RoomCharge
+        RoomCharge,
+        Demo
     }
 
     /// <summary>
@@ -559,13 +560,6 @@ namespace Elmetor.PosCore.Common.Classes
 
         public string BarcodeString { get; set; }
         public bool ManuallyEntered { get; set; }
-    }
-
-    /// <summary>
-    /// An employee entry of a selection request.
-    /// </summary>
-    public interface EmployeeSelectionRequestEntry
-    {
     }
 
     public class Glyph

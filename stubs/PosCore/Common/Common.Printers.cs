@@ -9,7 +9,7 @@ using Elmetor.PosCore.Printing;
 namespace Elmetor.PosCore.Common
 {
     /// <summary>Asks the user which printer of a group to print to; the choice is returned in the selection.</summary>
-    public delegate void RequestPrinterFromGroupHandler(PrinterType printerType, List<DbPrinter> printers, DbKey.PrinterID definedPrinter, PrinterGroupSelection selection);
+    public delegate void RequestPrinterFromGroupHandler(PrinterType printerType, List<DbPrinter> printers, global::Elmetor.PosCore.DataStore.DbRecords.DbKey.PrinterID definedPrinter, PrinterGroupSelection selection);
 
     /// <summary>
     /// The workstation's printers: who gives the state printing depends on (business date, employee) and who

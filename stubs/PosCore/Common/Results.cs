@@ -22,7 +22,7 @@ namespace Elmetor.PosCore.Common
     /// The outcome of an operation: its type, the id of its message and the result it came from.
     /// A result is a failure until its type is set.
     /// </summary>
-    public abstract class ResultBase
+    public abstract class ResultBase : global::Elmetor.PosCore.DataStore.DbRecords.ExecutionResult
     {
         private ResultType mResultType = ResultType.NotOK;
 
@@ -43,7 +43,7 @@ namespace Elmetor.PosCore.Common
             get { return IdEnum != null; }
         }
 
-        public bool IsSuccess
+        public override bool IsSuccess
         {
             get { return mResultType == ResultType.OK; }
         }

@@ -15,7 +15,7 @@ namespace Elmetor.PosCore.Common
 {
     public static class StringUtils
     {
-        public static bool IsBlank(string s)
+        public static bool IsBlank(this string s)
         {
             return string.IsNullOrWhiteSpace(s);
         }

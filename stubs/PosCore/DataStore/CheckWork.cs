@@ -69,7 +69,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
 
         /// <summary>Tax of the line by tax rate index.</summary>
-        public Dictionary<int, decimal> TaxDataPerRate { get; set; } = new Dictionary<int, decimal>();
+        /// <summary>The line's tax by rate index: the tax, what it was figured on, and whether it is included in the price.</summary>
+        public Dictionary<int, DetailTaxDataPerRateItem> TaxDataPerRate { get; set; } = new Dictionary<int, DetailTaxDataPerRateItem>();
 
         /// <summary>This line and every line under it, depth first.</summary>
         public List<CheckDetailItem> GetFlattenedList()
@@ -248,6 +249,46 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             copy.Tax = Tax == null ? null : (decimal[])Tax.Clone();
             return copy;
         }
+
+        /// <summary>The two totals added: every amount and every amount by itemizer (or rate) index.</summary>
+        public static BaseTotals operator +(BaseTotals a, BaseTotals b)
+        {
+            if (a == null || b == null)
+            {
+                return (a ?? b) == null ? null : (a ?? b).Clone();
+            }
+            BaseTotals sum = a.Clone();
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance;
+            foreach (System.Reflection.PropertyInfo p in typeof(BaseTotals).GetProperties(flags).Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
+            {
+                p.SetValue(sum, Add(p.PropertyType, p.GetValue(a, null), p.GetValue(b, null)) ?? p.GetValue(sum, null), null);
+            }
+            foreach (System.Reflection.FieldInfo f in typeof(BaseTotals).GetFields(flags).Where(f => !f.IsInitOnly))
+            {
+                f.SetValue(sum, Add(f.FieldType, f.GetValue(a), f.GetValue(b)) ?? f.GetValue(sum));
+            }
+            return sum;
+        }
+
+        private static object Add(Type type, object x, object y)
+        {
+            if (type == typeof(decimal))
+            {
+                return (decimal)x + (decimal)y;
+            }
+            if (type == typeof(decimal[]))
+            {
+                decimal[] xs = (decimal[])x ?? new decimal[0];
+                decimal[] ys = (decimal[])y ?? new decimal[0];
+                decimal[] r = new decimal[Math.Max(xs.Length, ys.Length)];
+                for (int i = 0; i < r.Length; i++)
+                {
+                    r[i] = (i < xs.Length ? xs[i] : 0m) + (i < ys.Length ? ys[i] : 0m);
+                }
+                return r;
+            }
+            return null;
+        }
     }
 
     /// <summary>Amounts by itemizer (or tax rate) index, in index order.</summary>
@@ -363,9 +404,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                         ServiceCharge += line.Total;
                     }
                 }
-                foreach (KeyValuePair<int, decimal> tax in line.TaxDataPerRate)
+                foreach (KeyValuePair<int, DetailTaxDataPerRateItem> tax in line.TaxDataPerRate)
                 {
-                    AddTo(Taxes, tax.Key, tax.Value);
+                    AddTo(Taxes, tax.Key, tax.Value == null ? 0m : tax.Value.Tax);
                 }
             }
         }

@@ -649,6 +649,13 @@ namespace Elmetor.PosCore.DataStore
             return First<DbInterface>(rvcId, "Index", value);
         }
 
+        /// <summary>The interface the revenue center links at the index given (null when none is linked there).</summary>
+        public DbInterface ReadPmsInterfaceByIndex(List<DbInterfaceLink> links, long index)
+        {
+            DbInterfaceLink link = links == null ? null : links.Find(l => l.LinkIndex == index);
+            return link == null ? null : First<DbInterface>(null, "InterfaceID", link.InterfaceID);
+        }
+
         public DbPrinter ReadPrinterByID(PrinterID value)
         {
             return First<DbPrinter>(null, "PrinterID", value);

@@ -61,7 +61,7 @@ namespace Elmetor.PosCore.DataStore
         }
     }
 
-    public partial class DataStoreClient
+    public partial class DataStoreClient : global::Elmetor.PosCore.DataStore.DbRecords.IDataStore
     {
         public delegate StdDlgButtonType ShowErrorMessage(string formCaption, string errorMessage, StdDlgButtonType buttonType, StdDlgIconType iconType);
 
@@ -225,7 +225,7 @@ namespace Elmetor.PosCore.DataStore
             RaiseReload(mTables.Keys.Select(t => new global::Elmetor.DataStore.SubscribeFileEventArgsElement(t.Name, Property_HierStrucID())).ToArray());
         }
 
-        public void RefreshDatabase(bool force, bool notify = true)
+        public void RefreshDatabase(bool force, bool ApplyPendingUpdates = true)
         {
             ReloadDatabase();
         }

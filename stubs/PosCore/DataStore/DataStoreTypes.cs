@@ -130,14 +130,14 @@ namespace Elmetor.PosCore.DataStore
         public global::Elmetor.PosCore.DataStore.ReportMetaData Clone()
         {
             ReportMetaData copy = (ReportMetaData)MemberwiseClone();
-            copy.mNamedValues = new Dictionary<string, object>(mNamedValues, StringComparer.OrdinalIgnoreCase);
+            copy.mNamedValues = new Dictionary<string, string>(mNamedValues, StringComparer.OrdinalIgnoreCase);
             copy.mLanguages = new SortedDictionary<int, KeyValuePair<int, object>>(mLanguages);
             copy.CurrencyIds = CurrencyIds == null ? null : new List<long>(CurrencyIds);
             copy.ParameterValues = ParameterValues == null ? null : new List<object>(ParameterValues);
             return copy;
         }
 
-        private Dictionary<string, object> mNamedValues = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private Dictionary<string, string> mNamedValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private SortedDictionary<int, KeyValuePair<int, object>> mLanguages = new SortedDictionary<int, KeyValuePair<int, object>>();
 
         /// <summary>The languages the report may be shown in: by position, the language id and its translation file.</summary>
@@ -154,7 +154,7 @@ namespace Elmetor.PosCore.DataStore
         public object CurrencyDecimalDigits { get; set; }
         public object CurrencyDecimalSeparator { get; set; }
         public List<long> CurrencyIds { get; set; }
-        public int CurrencyParameterId { get; set; }
+        public long CurrencyParameterId { get; set; }
         public object CurrencySymbol { get; set; }
         public object CurrencySymbolOnRight { get; set; }
         public object CurrencyThousandSeparator { get; set; }
@@ -183,12 +183,12 @@ namespace Elmetor.PosCore.DataStore
         }
         public string StyleSheet { get; set; }
         public string XmlReportOutput { get; set; }
-        /// <summary>A named parameter value of the report.</summary>
-        public object this[string key]
+        /// <summary>A named parameter value of the report (as text).</summary>
+        public string this[string key]
         {
             get
             {
-                object value;
+                string value;
                 return key != null && mNamedValues.TryGetValue(key, out value) ? value : null;
             }
             set

@@ -2972,7 +2972,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             mValue = value;
         }
 
-        public long Value { get { return (long)mValue; } }
+        public int Value { get { return (int)mValue; } }
 
         // A key is valid once it holds a record id; a default key holds none.
         public bool Valid { get { return mValue > 0; } }
@@ -3687,7 +3687,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             mValue = value;
         }
 
-        public long Value { get { return (long)mValue; } }
+        public int Value { get { return (int)mValue; } }
 
         // A key is valid once it holds a record id; a default key holds none.
         public bool Valid { get { return mValue > 0; } }
@@ -4660,7 +4660,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
     public partial class CurrencyDataEventArgs
     {
         public decimal Amount { get; set; }
-        public object Data { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.StoredValueItemData Data { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.StoredValueItemData();
     }
 
     public partial class EmployeeData
@@ -4835,7 +4835,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
         public void Deserialize(MemoryStream p0) { }
         public string mControllerIP { get; set; }
         public bool mIsActive { get; set; }
-        public object mKdsRC { get; set; }
+        public global::Elmetor.PosCore.Printing.KdsRC mKdsRC { get; set; }
     }
 
     public enum OrderPriority

@@ -89,9 +89,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool ItemWeightsInLbs { get; set; }
         public bool ItemWeightsInOunces { get; set; }
         public bool PrintStartOfDayOPS { get; set; }
-        public long SIMServiceID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceID SIMServiceID { get; set; }
         public bool UpdateTimecardWhenChangingRevenueCenters { get; set; }
         public bool _24HrTimeFmt { get; set; }
+        /// <summary>The unit the property's scales weigh in.</summary>
+        public global::Elmetor.PosCore.Printing.WeightUnitPrintingId WeightUnit { get; set; }
     }
 
     public partial class DbPropertyOrderTypes
@@ -248,7 +250,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool SvcVoid { get; set; }
         public bool TmedVoid { get; set; }
         public bool UpdateCacheWhenSignedOut { get; set; }
-        public int WorkstationReportsDefaultView { get; set; }
+        public string WorkstationReportsDefaultView { get; set; }
     }
 
     public partial class DbRvcCreditParameter
@@ -273,7 +275,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool ChkSeatWCovCnt { get; set; }
         public bool ComboSubstitueWithoutComboOrderer { get; set; }
         public int DefltSeat1 { get; set; }
-        public long DepositMenuItemObjNum { get; set; }
+        public int DepositMenuItemObjNum { get; set; }
         public bool DisableTmedChgTip { get; set; }
         public bool EnableAutoDscCalc { get; set; }
         public bool EnableDom { get; set; }

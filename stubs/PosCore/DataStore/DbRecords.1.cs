@@ -16,7 +16,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class AccountLookupDetails
     {
-        public int AccountNumber { get; set; }
+        public global::Elmetor.PosCore.Common.Classes.SafeByteArray AccountNumber { get; set; }
         public string GuestName { get; set; }
         public int PhoneNumber { get; set; }
         public string PostalCode { get; set; }
@@ -42,9 +42,23 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         BarcodeSaved,
     }
 
+    /// <summary>Tells the workstations that a KDS controller's backup became (or stopped being) the active one.</summary>
     public partial class ActiveKdsControllerChangedEvent
     {
-        public ActiveKdsControllerChangedEvent(object p0, long p1, bool p2, bool p3, bool p4) { }
+        public ActiveKdsControllerChangedEvent(object requestingWorkstationId, long kdsControllerId, bool backupIsActive, bool autoActivated, bool notify)
+        {
+            RequestingWorkstationId = requestingWorkstationId;
+            KdsControllerId = kdsControllerId;
+            BackupIsActive = backupIsActive;
+            AutoActivated = autoActivated;
+            Notify = notify;
+        }
+
+        public object RequestingWorkstationId { get; set; }
+        public long KdsControllerId { get; set; }
+        public bool BackupIsActive { get; set; }
+        public bool AutoActivated { get; set; }
+        public bool Notify { get; set; }
     }
 
     public partial class ActiveKdsThemeData
@@ -56,9 +70,36 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public DateTime LastUpdateTime { get; set; }
     }
 
+    /// <summary>A log of activity entries kept in memory (the UI log: what the user did on the screens).</summary>
     public partial class ActivityLog
     {
-        public object UILog { get; set; }
+        private readonly List<string> mEntries = new List<string>();
+
+        public static ActivityLog UILog { get; } = new ActivityLog();
+
+        public void Add(string text)
+        {
+            lock (mEntries)
+            {
+                mEntries.Add(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + text);
+            }
+        }
+
+        public void Reset()
+        {
+            lock (mEntries)
+            {
+                mEntries.Clear();
+            }
+        }
+
+        public string FormatAsText()
+        {
+            lock (mEntries)
+            {
+                return string.Join(Environment.NewLine, mEntries);
+            }
+        }
     }
 
     public enum AmountLocationType
@@ -66,16 +107,74 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         RegisterBanks,
     }
 
-    public partial class ApplicationProfilerEvent
+    /// <summary>A timed event: started when made, ended (and its elapsed time logged) when disposed.</summary>
+    public partial class ApplicationProfilerEvent : IDisposable
     {
-        public ApplicationProfilerEvent(string p0, string p1) { }
-        public ApplicationProfilerEvent(string p0, string p1, bool p2) { }
+        private readonly string mCategory;
+        private readonly string mName;
+        private readonly bool mDisabled;
+        private readonly System.Diagnostics.Stopwatch mWatch = System.Diagnostics.Stopwatch.StartNew();
+        private bool mEnded;
+
+        public ApplicationProfilerEvent(string category, string name)
+            : this(category, name, false)
+        {
+        }
+
+        public ApplicationProfilerEvent(string category, string name, bool disableLogging)
+        {
+            mCategory = category;
+            mName = name;
+            mDisabled = disableLogging;
+        }
+
+        public void Dispose()
+        {
+            if (mEnded)
+            {
+                return;
+            }
+            mEnded = true;
+            mWatch.Stop();
+            if (!mDisabled)
+            {
+                ApplicationProfilerLogger.Log(mCategory, mName, mWatch.Elapsed);
+            }
+        }
     }
 
+    /// <summary>Writes the elapsed times of timed events to the profiler log file (when timer logging is on).</summary>
     public static partial class ApplicationProfilerLogger
     {
-        public static List<string> GetFilesForInspection() { return default(List<string>); }
+        private static readonly object sLock = new object();
+
         public static bool TimerLoggingEnabled { get; set; }
+
+        public static string LogFile { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "OpsProfiler.log");
+
+        public static void Log(string category, string name, TimeSpan elapsed)
+        {
+            if (!TimerLoggingEnabled)
+            {
+                return;
+            }
+            string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + category + (name == null ? string.Empty : " " + name) + " " + elapsed.TotalMilliseconds.ToString("0.0") + " ms";
+            lock (sLock)
+            {
+                System.IO.File.AppendAllText(LogFile, line + Environment.NewLine);
+            }
+        }
+
+        /// <summary>The profiler log files there are to inspect.</summary>
+        public static List<string> GetFilesForInspection()
+        {
+            List<string> files = new List<string>();
+            if (System.IO.File.Exists(LogFile))
+            {
+                files.Add(LogFile);
+            }
+            return files;
+        }
     }
 
     public enum ApplicationTextAppKey
@@ -111,12 +210,32 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public AutoFireOfflineInfo(bool p0) { }
     }
 
+    /// <summary>A menu level the revenue center selects by itself during its period of the day.</summary>
     public partial class AutoMenuLevel
     {
         public bool IsEnabled { get; set; }
         public int MainLevelIndex { get; set; }
-        public bool PeriodValid(DateTime p0) { return default(bool); }
         public int SubLevelIndex { get; set; }
+
+        /// <summary>Start of the period (time of day).</summary>
+        public TimeSpan StartTime { get; set; }
+
+        /// <summary>End of the period (time of day); an end not after the start runs past midnight, an equal one all day.</summary>
+        public TimeSpan EndTime { get; set; }
+
+        public bool PeriodValid(DateTime now)
+        {
+            TimeSpan time = now.TimeOfDay;
+            if (StartTime == EndTime)
+            {
+                return true;
+            }
+            if (StartTime < EndTime)
+            {
+                return time >= StartTime && time < EndTime;
+            }
+            return time >= StartTime || time < EndTime;
+        }
     }
 
     /// <summary>The Bluetooth printers paired here: each printer's address and pin ("address,pin").</summary>
@@ -183,7 +302,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public BaseTotals() { }
         public int GuestCount { get; set; }
         public decimal Payments { get; set; }
-        public object AutoSvcTaxable { get; set; }
+        public decimal[] AutoSvcTaxable { get; set; } = new decimal[0];
         public decimal[] DiscountSalesItemizer { get; set; } = new decimal[0];
         public decimal DiscountTotal { get; set; }
         public bool HavePlaceholders { get; set; }
@@ -191,33 +310,74 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal[] SalesItemizer { get; set; } = new decimal[0];
         public decimal ServiceChargeTotal { get; set; }
         public decimal[] ServiceChgItmzrTtls { get; set; } = new decimal[0];
-        public int SubtotalDiscount { get; set; }
+        /// <summary>The subtotal discounts' totals (by sales itemizer); null when the check has none.</summary>
+        public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals SubtotalDiscount { get; set; }
         public decimal[] Tax { get; set; }
         public decimal TaxTotal { get; set; }
-        public decimal TaxableSales { get; set; }
+        public decimal[] TaxableSales { get; set; } = new decimal[0];
     }
 
     public partial class BeginCheckByPrompt
     {
     }
 
-    public static partial class BeginCheckEvent
-    {
-        public static void GroupEventLink(object p0, bool p1) { }
-    }
-
-    public enum BeginTeamCheck
-    {
-        team,
-    }
-
+    /// <summary>A list of option bits ('1'/'0' text, bit 1 first); options are numbered from 1.</summary>
     public partial class BitList
     {
-        public BitList(int p0) { }
-        public int Count { get; set; }
-        public void FormatToHex() { }
-        public bool GetOption(int p0) { return default(bool); }
-        public object this[int key] { get { return null; } set { } }
+        private readonly bool[] mBits;
+
+        public BitList(int count)
+        {
+            mBits = new bool[Math.Max(count, 0)];
+        }
+
+        public BitList(string bits)
+        {
+            bits = bits ?? string.Empty;
+            mBits = new bool[bits.Length];
+            for (int i = 0; i < bits.Length; i++)
+            {
+                mBits[i] = bits[i] == '1';
+            }
+        }
+
+        public int Count
+        {
+            get { return mBits.Length; }
+        }
+
+        /// <summary>The bit at the (0-based) position.</summary>
+        public bool this[int index]
+        {
+            get { return index >= 0 && index < mBits.Length && mBits[index]; }
+            set { mBits[index] = value; }
+        }
+
+        public bool GetOption(int option)
+        {
+            return this[option - 1];
+        }
+
+        public bool GetOption(Enum option)
+        {
+            return GetOption(Convert.ToInt32(option));
+        }
+
+        /// <summary>The bits as hex digits, four bits a digit, the first bit the highest of the first digit.</summary>
+        public string FormatToHex()
+        {
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < mBits.Length; i += 4)
+            {
+                int nibble = 0;
+                for (int b = 0; b < 4; b++)
+                {
+                    nibble = (nibble << 1) | (this[i + b] ? 1 : 0);
+                }
+                sb.Append(nibble.ToString("X"));
+            }
+            return sb.ToString();
+        }
     }
 
     public static partial class BitUtils
@@ -228,40 +388,34 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
     }
 
-    public partial class BlockCheckTransfer
-    {
-        public BlockCheckTransfer() { }
-        public virtual object EmployeeFrom(long p0) { return default(object); }
-        public virtual object OP { get; set; }
-        public virtual object TransferCheckQuiet(long p0, int p1, List<object> p2, bool p3) { return default(object); }
-    }
-
     public static partial class BusinessServicesHelper
     {
         public static void LogJournalEntry(object p0, global::Elmetor.PosCore.DataStore.JournalType p1, object p2, List<global::Elmetor.PosCore.DataStore.DbRecords.IJournalEntry> p3, object p4) { }
     }
 
-    public partial class CBaseTotals
+    /// <summary>The base totals a check keeps (current, previous and split); the same amounts as BaseTotals.</summary>
+    public partial class CBaseTotals : BaseTotals
     {
     }
 
-    public enum CGWMessageTypes
+    /// <summary>The cash management message types by their gateway names.</summary>
+    public static class CGWMessageTypes
     {
-        kAssociateTillReq,
-        kDisssociateTillReq,
-        kGetEmployeeCMRevenueCentersReq,
-        kGuestCheckWithAuditTransNotif,
-        kGuestCheckWithDropTransNotif,
-        kPrepareTillForPrintingReq,
-        kPrintTillWorkSheetReq,
-        kServerBankReconcileReq,
-        kTenderArrayWithDropTransNotif,
-        kTillLoanReq,
-        kTillStatusReconcileReq,
-        kTillUnloanReq,
+        public const global::Elmetor.LES.EGateway.EMsgTypes kAssociateTillReq = global::Elmetor.LES.EGateway.EMsgTypes.kAssociateTillReq;
+        public const global::Elmetor.LES.EGateway.EMsgTypes kDisssociateTillReq = global::Elmetor.LES.EGateway.EMsgTypes.kDisssociateTillReq;
+        public const global::Elmetor.LES.EGateway.EMsgTypes kGetEmployeeCMRevenueCentersReq = global::Elmetor.LES.EGateway.EMsgTypes.kGetEmployeeCMRevenueCentersReq;
+        public const global::Elmetor.LES.EGateway.EMsgTypes kGuestCheckWithAuditTransNotif = global::Elmetor.LES.EGateway.EMsgTypes.kGuestCheckWithAuditTransNotif;
+        public const global::Elmetor.LES.EGateway.EMsgTypes kGuestCheckWithDropTransNotif = global::Elmetor.LES.EGateway.EMsgTypes.kGuestCheckWithDropTransNotif;
+        public const global::Elmetor.LES.EGateway.EMsgTypes kPrepareTillForPrintingReq = global::Elmetor.LES.EGateway.EMsgTypes.kPrepareTillForPrintingReq;
+        public const global::Elmetor.LES.EGateway.EMsgTypes kPrintTillWorkSheetReq = global::Elmetor.LES.EGateway.EMsgTypes.kPrintTillWorkSheetReq;
+        public const global::Elmetor.LES.EGateway.EMsgTypes kServerBankReconcileReq = global::Elmetor.LES.EGateway.EMsgTypes.kServerBankReconcileReq;
+        public const global::Elmetor.LES.EGateway.EMsgTypes kTenderArrayWithDropTransNotif = global::Elmetor.LES.EGateway.EMsgTypes.kTenderArrayWithDropTransNotif;
+        public const global::Elmetor.LES.EGateway.EMsgTypes kTillLoanReq = global::Elmetor.LES.EGateway.EMsgTypes.kTillLoanReq;
+        public const global::Elmetor.LES.EGateway.EMsgTypes kTillStatusReconcileReq = global::Elmetor.LES.EGateway.EMsgTypes.kTillStatusReconcileReq;
+        public const global::Elmetor.LES.EGateway.EMsgTypes kTillUnloanReq = global::Elmetor.LES.EGateway.EMsgTypes.kTillUnloanReq;
     }
 
-    public partial class CGwGmsTableSuggestDetailReq
+    public partial class CGwGmsTableSuggestDetailReq : global::Elmetor.PosCore.Common.SerializeableBase
     {
         public CGwGmsTableSuggestDetailReq() { }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DiningTableID DiningTableID { get; set; }
@@ -275,7 +429,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.WorkstationID WorkstationID { get; set; }
     }
 
-    public partial class CGwTmsEmployeeWorkload
+    public partial class CGwTmsEmployeeWorkload : global::Elmetor.PosCore.Common.SerializeableBase
     {
         public CGwTmsEmployeeWorkload() { }
         public int CheckCount { get; set; }
@@ -330,29 +484,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int DecimalPlaces { get; set; }
         public decimal NewCount;
         public string NewReference;
-        public int PreviousCount { get; set; }
+        public decimal PreviousCount;
         public string PreviousReference { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason;
         public global::Elmetor.PosCore.Text.ITranslatableString ReceptacleName { get; set; }
         public bool ReferenceAdjusted { get; set; }
-    }
-
-    public partial class CMAdjustStartingAmountInfo
-    {
-        public CMAdjustStartingAmountInfo() { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRecordBase AdjustedClass;
-        public decimal AdjustmentAmount { get; set; }
-        public int DecimalPlaces { get; set; }
-        public int DrawerNumber { get; set; }
-        public bool HasStartingAmountSource { get; set; }
-        public decimal PreviousAmount { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason;
-        public object ReceptacleDetail;
-        public global::Elmetor.PosCore.Text.ITranslatableString ReceptacleName { get; set; }
-        public object SourceCmReceptacle { get; set; }
-        public object SourceDetail;
-        public global::Elmetor.PosCore.Text.ITranslatableString SourceName { get; set; }
-        public decimal StartAmount;
     }
 
     public enum CMChangeOrderMethod
@@ -389,9 +525,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         CM,
     }
 
-    public enum CMLocationType
+    /// <summary>Where a cash management receptacle is kept (DbCmReceptacle.Location).</summary>
+    public static class CMLocationType
     {
-        LouLocation,
+        /// <summary>At the workstation's own location.</summary>
+        public const int LouLocation = 0;
     }
 
     public enum CMObjectState
@@ -419,7 +557,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class ChangeOrderData
     {
         public ChangeOrderData(object p0, object p1, object p2, object p3, DateTime p4, decimal p5) { }
-        public object CountingUnits { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.ChangeOrderUnit> CountingUnits { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.ChangeOrderUnit>();
         public int CurrencyDecimalPlaces;
         public string CurrencySymbol;
         public bool CurrencyTrailingSymbol;
@@ -431,12 +569,22 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public static void Print(object p0, global::Elmetor.PosCore.Printing.ECMHeaderData p1, global::Elmetor.PosCore.DataStore.DbRecords.ChangeOrderData p2) { }
     }
 
+    /// <summary>A unit of a change order: its name, count and amount.</summary>
     public partial class ChangeOrderUnit
     {
-        public ChangeOrderUnit(global::Elmetor.PosCore.Text.ITranslatableString p0, long p1, decimal p2) { }
+        public ChangeOrderUnit(global::Elmetor.PosCore.Text.ITranslatableString name, long count, decimal amount)
+        {
+            Name = name;
+            Count = count;
+            Amount = amount;
+        }
+
+        public global::Elmetor.PosCore.Text.ITranslatableString Name { get; set; }
+        public long Count { get; set; }
+        public decimal Amount { get; set; }
     }
 
-    public partial class CheckDetailItem
+    public partial class CheckDetailItem : global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckDetail
     {
         public int AbsoluteSalesCount { get; set; }
         public bool AuthProcessed { get; set; }
@@ -517,7 +665,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public void SetVoidEditFlags() { }
         public bool Shared { get; set; }
         public int SortIndex { get; set; }
-        public object Status { get; set; }
+        public byte[] Status { get; set; }
         public int StatusExtraValue { get; set; }
         public string StatusString { get; set; }
         public enum StatusValue
@@ -535,8 +683,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal TaxForgivenTotal { get; set; }
         public decimal Total { get; set; }
         public bool TreatAsPreviousRound { get; set; }
-        public bool Void { get; set; }
-        public int VoidLink { get; set; }
         public bool VoidRequiresPreviousRoundVoidPrivilege { get; set; }
         public bool alreadyPostedLastSuspend { get; set; }
         public bool LastRnd { get; set; }
@@ -572,9 +718,25 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public TimeSpan span { get; set; }
     }
 
+    /// <summary>The totals of one cash management class on a count sheet.</summary>
     public partial class ClassTotal
     {
-        public ClassTotal(global::Elmetor.PosCore.Text.ITranslatableString p0, decimal p1, decimal p2, decimal p3, decimal p4, global::Elmetor.PosCore.Text.FixedString p5) { }
+        public ClassTotal(global::Elmetor.PosCore.Text.ITranslatableString name, decimal amount, decimal counted, decimal expected, decimal variance, global::Elmetor.PosCore.Text.FixedString reason)
+        {
+            Name = name;
+            Amount = amount;
+            Counted = counted;
+            Expected = expected;
+            Variance = variance;
+            Reason = reason;
+        }
+
+        public global::Elmetor.PosCore.Text.ITranslatableString Name { get; set; }
+        public decimal Amount { get; set; }
+        public decimal Counted { get; set; }
+        public decimal Expected { get; set; }
+        public decimal Variance { get; set; }
+        public global::Elmetor.PosCore.Text.FixedString Reason { get; set; }
         public int CurrencyDecimalPlaces;
         public string CurrencySymbol;
         public bool CurrencyTrailingSymbol;
@@ -633,20 +795,38 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         Toggle,
     }
 
+    /// <summary>A prompt configured for a check: its dialog type, title, text, list entries and the answer given.</summary>
     public partial class ConfigurablePrompt
     {
         public ConfigurablePrompt() { }
-        public object List { get; set; }
-        public void WriteToXmlString(global::Elmetor.PosCore.DataStore.DbRecords.ConfigurablePrompt p0) { }
+        public global::Elmetor.PosCore.DataStore.DbRecords.ConfigurablePromptList List { get; set; }
         public string dialogType { get; set; }
         public string promptText { get; set; }
         public string returnValue { get; set; }
         public string title { get; set; }
+
+        /// <summary>The prompt (with its answer) as XML.</summary>
+        public string WriteToXmlString(global::Elmetor.PosCore.DataStore.DbRecords.ConfigurablePrompt prompt)
+        {
+            System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(global::Elmetor.PosCore.DataStore.DbRecords.ConfigurablePrompt));
+            using (StringWriter writer = new StringWriter())
+            {
+                serializer.Serialize(writer, prompt ?? this);
+                return writer.ToString();
+            }
+        }
     }
 
-    public enum ConsumerPayMethod
+    /// <summary>The entries a list prompt offers.</summary>
+    public partial class ConfigurablePromptList
     {
-        Demo,
+        public List<string> Items { get; set; } = new List<string>();
+    }
+
+    /// <summary>The consumer pay methods by their tender names.</summary>
+    public static class ConsumerPayMethod
+    {
+        public const global::Elmetor.PosCore.Common.Classes.ConsumerPayType Demo = global::Elmetor.PosCore.Common.Classes.ConsumerPayType.Demo;
     }
 
     public partial class ConsumerTenderMedia
@@ -654,7 +834,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public ConsumerTenderMedia() { }
         public string CommandText { get; set; }
         public bool IsEnabled { get; set; }
-        public object PayMethod { get; set; }
+        public global::Elmetor.PosCore.Common.Classes.ConsumerPayType PayMethod { get; set; }
     }
 
     public static partial class ConvertCheck
@@ -690,8 +870,20 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             ForVoid = true;
         }
 
+        /// <summary>Set for a copy that voids the original, authorized by the employee given, for the reason given.</summary>
+        public void SetForVoid(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID authorizingEmployeeId, int authorizingEmployeeObjectNumber, global::Elmetor.PosCore.DataStore.DbRecords.DbVoidReason voidReason)
+        {
+            SetForVoid();
+            AuthorizingEmployeeId = authorizingEmployeeId;
+            AuthorizingEmployeeObjectNumber = authorizingEmployeeObjectNumber;
+            VoidReason = voidReason;
+        }
+
         public bool ForVoid { get; set; }
         public bool keepOriginalInclusiveTaxes { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID AuthorizingEmployeeId { get; set; }
+        public int AuthorizingEmployeeObjectNumber { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbVoidReason VoidReason { get; set; }
     }
 
     public enum CountDisplayType
@@ -709,11 +901,23 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         WeighItem,
     }
 
+    /// <summary>What a count sheet chit prints: session, employee, title, totals, pages and class totals.</summary>
     public partial class CountSheetChitData
     {
-        public CountSheetChitData(object p0, object p1, global::Elmetor.PosCore.Text.ITranslatableString p2, global::Elmetor.PosCore.DataStore.DbRecords.CountTotal p3) { }
-        public object ClassTotals { get; set; }
-        public object Pages { get; set; }
+        public CountSheetChitData(object session, object employee, global::Elmetor.PosCore.Text.ITranslatableString title, global::Elmetor.PosCore.DataStore.DbRecords.CountTotal total)
+        {
+            Session = session;
+            Employee = employee;
+            Title = title;
+            Total = total;
+        }
+
+        public object Session { get; set; }
+        public object Employee { get; set; }
+        public global::Elmetor.PosCore.Text.ITranslatableString Title { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.CountTotal Total { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.ClassTotal> ClassTotals { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.ClassTotal>();
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.CountSheetPage> Pages { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.CountSheetPage>();
     }
 
     public static partial class CountSheetChitPrinting
@@ -727,25 +931,59 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public void Add(object p0) { }
     }
 
+    /// <summary>A group of a count sheet page: a class with its total and its unit lines.</summary>
     public partial class CountSheetGroup
     {
-        public CountSheetGroup(global::Elmetor.PosCore.Text.ITranslatableString p0, decimal p1, bool p2, global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem p3) { }
+        public CountSheetGroup(global::Elmetor.PosCore.Text.ITranslatableString name, decimal total, bool denominated, global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem item)
+        {
+            Name = name;
+            Total = total;
+            Denominated = denominated;
+            Item = item;
+        }
+
+        public global::Elmetor.PosCore.Text.ITranslatableString Name { get; set; }
+        public decimal Total { get; set; }
+        public bool Denominated { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem Item { get; set; }
         public int CurrencyDecimalPlaces;
         public string CurrencySymbol;
         public bool CurrencyTrailingSymbol;
         public bool CurrencyUseThousandsChar;
-        public object UnitTotals { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.UnitTotal> UnitTotals { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.UnitTotal>();
     }
 
+    /// <summary>A page of a count sheet: its title, total and groups.</summary>
     public partial class CountSheetPage
     {
-        public CountSheetPage(object p0, decimal p1) { }
-        public object Groups { get; set; }
+        public CountSheetPage(object title, decimal total)
+        {
+            Title = title;
+            Total = total;
+        }
+
+        public object Title { get; set; }
+        public decimal Total { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.CountSheetGroup> Groups { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.CountSheetGroup>();
     }
 
+    /// <summary>The totals of a count: counted, expected and variance, whether they are hidden (blind count), and the reason.</summary>
     public partial class CountTotal
     {
-        public CountTotal(decimal p0, decimal p1, long p2, bool p3, global::Elmetor.PosCore.Text.ITranslatableString p4) { }
+        public CountTotal(decimal counted, decimal expected, long variance, bool blind, global::Elmetor.PosCore.Text.ITranslatableString reason)
+        {
+            Counted = counted;
+            Expected = expected;
+            Variance = variance;
+            Blind = blind;
+            Reason = reason;
+        }
+
+        public decimal Counted { get; set; }
+        public decimal Expected { get; set; }
+        public long Variance { get; set; }
+        public bool Blind { get; set; }
+        public global::Elmetor.PosCore.Text.ITranslatableString Reason { get; set; }
     }
 
     public enum CreditDetailTypes
@@ -886,19 +1124,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         OUT_OF_MENUITEM,
     }
 
-    public partial class DTOCourierInfo
-    {
-        public DTOCourierInfo(object p0, global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee p1) { }
-    }
-
-    public partial class DTOCourierList
-    {
-        public DTOCourierList(object p0, int p1, object p2) { }
-        public object CurrentListFilter { get; set; }
-        public object FullList { get; set; }
-        public int Key { get; set; }
-    }
-
     public enum DTOOrderConfimationType
     {
         CustomerVerbal,
@@ -980,7 +1205,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.BarcodeID BarcodeID { get; set; }
         public long Code { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
-        public object LeadNumZeros { get; set; }
+        public int LeadNumZeros { get; set; }
         public int MiDefSeqNum { get; set; }
         public int MiMasterObjNum { get; set; }
         public int MiPriceSeqNum { get; set; }
@@ -1017,7 +1242,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public bool ExcludeOnPaidIn { get; set; }
         public bool ExcludeOnPaidOut { get; set; }
-        public string Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public bool Deactivated { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmAccountID CmAccountID { get; set; }
         public int ObjectNumber { get; set; }
@@ -1063,7 +1288,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemUnitID CmItemUnitID { get; set; }
         public int Denominator { get; set; }
         public bool IsDenominated { get; set; }
-        public string Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int Numerator { get; set; }
         public int ObjectNumber { get; set; }
         public long CmItemItemID { get; set; }
@@ -1072,7 +1297,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbCmParLevel : DbRecordBase
     {
         public int CmItemObjNum { get; set; }
-        public object ParLevelItems { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbCmParLevelItem> ParLevelItems { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbCmParLevelItem>();
         public int ObjectNumber { get; set; }
     }
 
@@ -1080,6 +1305,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public int CmItemUnitObjNum { get; set; }
         public int Value { get; set; }
+        /// <summary>The day of the week the par level applies to (its number; 7 for every day).</summary>
+        public int DayOfWeek { get; set; }
     }
 
     public partial class DbCmReceptacle : DbRecordBase
@@ -1114,13 +1341,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public object LocRef { get; set; }
         public decimal Maximum { get; set; }
         public decimal Minimum { get; set; }
-        public decimal PromptForStartingAmount { get; set; }
+        public bool PromptForStartingAmount { get; set; }
         public object ReceptacleType { get; set; }
         public decimal StartAmount { get; set; }
         public int StartAmtSourceReceptacleObjNum { get; set; }
-        public List<object> TemplateClassExclusions { get; set; }
-        public List<object> TemplateClasses { get; set; }
-        public List<object> TemplatePARLevels { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbCmTemplateClassExclusion> TemplateClassExclusions { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbCmTemplateClassExclusion>();
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbCmTemplateClass> TemplateClasses { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbCmTemplateClass>();
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbCmTemplatePARLevel> TemplatePARLevels { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbCmTemplatePARLevel>();
         public byte TemplateType { get; set; }
         public int ObjectNumber { get; set; }
     }
@@ -1132,9 +1359,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int CmItemObjNum { get; set; }
         public decimal Maximum { get; set; }
         public decimal Minimum { get; set; }
-        public decimal PromptForStartingAmount { get; set; }
+        public bool PromptForStartingAmount { get; set; }
         public decimal StartAmount { get; set; }
         public int StartAmtSourceReceptacleObjNum { get; set; }
+        public int DesignatedCashPullReceptObjNum { get; set; }
     }
 
     public partial class DbCmTemplateClassExclusion : DbRecordBase
@@ -1145,14 +1373,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbCmTemplatePARLevel : DbRecordBase
     {
         public int CmParLevelObjNum { get; set; }
+        public int CmItemObjNum { get; set; }
     }
 
     public partial class DbCmVendor : DbRecordBase
     {
         public int CmAccObjNum { get; set; }
-        public string Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public bool Deactivated { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmVendorID CmVendorID { get; set; }
+        public bool InvoiceDataRequired { get; set; }
+        public bool ReferenceRequired { get; set; }
     }
 
     public partial class DbCollection<T0> : List<T0>
@@ -1173,9 +1404,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal AddSidePricesToMealPrice { get; set; }
         public bool AllowIndividualSidesToBeResized { get; set; }
         public bool AllowPrevRoundAutoCombo { get; set; }
-        public object AutoComboAlgorithm { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ComboAlgorithm AutoComboAlgorithm { get; set; }
         public long ComboID { get; set; }
-        public object CondimentsFree { get; set; }
+        public bool CondimentsFree { get; set; }
         public bool DefinedComboMeal { get; set; }
         public bool ExcludeFromComboMealChoices { get; set; }
         public bool KeepLastItemSelectedWhenOrderComplete { get; set; }
@@ -1195,7 +1426,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public DbComboGroup() { }
         public bool AlternatePriceIsSidePrice { get; set; }
         public long ComboGroupID { get; set; }
-        public object Discountable { get; set; }
+        public bool Discountable { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
         public List<object> SubstituteGroups { get; set; }

@@ -37,7 +37,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public bool ChargeForEntireSalesCount { get; set; }
         public int DefLevel { get; set; }
-        public decimal DefaultCount { get; set; }
+        public int DefaultCount { get; set; }
         public object DisplayWhenInDefaultState { get; set; }
         public int MenuItemMasterObjNum { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemDefID MenuItemDefID { get; set; }
@@ -89,7 +89,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID CurrencyID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
-        public int ScaleFactor { get; set; }
+        public short ScaleFactor { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Symbol { get; set; }
         public bool TrailingSymbol { get; set; }
         public bool UseThousandChar { get; set; }
@@ -154,15 +154,21 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int ObjectNumber { get; set; }
     }
 
+    /// <summary>A table another dining table may be merged with.</summary>
+    public partial class DbMergeableAssignment
+    {
+        public int MergeableTableObjNum { get; set; }
+    }
+
     public partial class DbDiningTable : DbRecordBase
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DiningTableID DiningTableID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
-        public object MergeableAssignments { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMergeableAssignment> MergeableAssignments { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbMergeableAssignment>();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
         public int MaximumCovers { get; set; }
-        public object MinimumCovers { get; set; }
+        public int MinimumCovers { get; set; }
     }
 
     public static partial class DbDiningTableStatusDef
@@ -172,7 +178,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbDiscount : DbRecordBase
     {
-        public object ActivationType { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DiscountAutoActivitation ActivationType { get; set; }
         public bool AffectsCashManagement { get; set; }
         public bool AreItemExclusive(global::Elmetor.PosCore.DataStore.DbRecords.DbDiscount p0) { return default(bool); }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
@@ -194,7 +200,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool ApprovedAtMinAmountCheck { get; set; }
         public long AuthVoidEmployeeID { get; set; }
         public bool CouponApplicableToFilteredSeatsOnly { get; set; }
-        public List<object> DiscAllocations { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DiscountAllocation> DiscAllocations { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DiscountAllocation>();
         public bool DiscountCoupon { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntDtlID DscntDtlID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntID DscntID { get; set; }
@@ -224,31 +230,31 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public byte[] FingerPrintNewTemplate1 { get; set; }
         public byte[] FingerPrintNewTemplate2 { get; set; }
         public byte[] FingerPrintNewTemplate3 { get; set; }
-        public object FingerPrintTemplate1 { get; set; }
-        public object FingerPrintTemplate2 { get; set; }
-        public object FingerPrintTemplate3 { get; set; }
+        public byte[] FingerPrintTemplate1 { get; set; }
+        public byte[] FingerPrintTemplate2 { get; set; }
+        public byte[] FingerPrintTemplate3 { get; set; }
         public string FirstName { get; set; }
         public string FirstNamePlusLastName { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry FullName { get; set; }
+        public string FullName { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public long IdNumber { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.LangID LangID { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry LastName { get; set; }
+        public string LastName { get; set; }
         public string Name { get; set; }
         public long NewIdNumber { get; set; }
         public int ObjectNumber { get; set; }
-        public int OldIdNumber { get; set; }
+        public long OldIdNumber { get; set; }
         public string PayrollID { get; set; }
-        public string PcFuncID { get; set; }
+        public long PcFuncID { get; set; }
         public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
         public static void ReloadInstance(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
         public int ShiftNumber { get; set; }
-        public object TimeclockPrivilege { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.TimeclockPrivileges TimeclockPrivilege { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TimeclockPrivileges();
         public bool Training { get; set; }
         public bool UwsClockInLimits { get; set; }
         public bool UwsClockOutLimits { get; set; }
-        public Dictionary<int,decimal> CurrentCashPullThresholdValues { get; set; }
+        public Dictionary<global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmReceptacleTemplateID, Dictionary<global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID, decimal>> CurrentCashPullThresholdValues { get; set; } = new Dictionary<global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmReceptacleTemplateID, Dictionary<global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID, decimal>>();
         public bool DisableOnlinePrompt { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public bool BankDeclared { get; set; }
@@ -259,7 +265,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbEmployeeClass : DbRecordBase
     {
-        public long CMAccountingMethodID { get; set; }
+        public global::Elmetor.PosCore.DataStore.CMAccountingMethod CMAccountingMethodID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmpClassID EmpClassID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits IslOptionBits { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public int ObjectNumber { get; set; }
@@ -321,14 +327,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ContentDataID ContentDataID { get; set; }
         public bool DoNotLoadDLL { get; set; }
         public bool MainSIMContent { get; set; }
-        public object WriteDLLIntoHandlersDirectory { get; set; }
+        public bool WriteDLLIntoHandlersDirectory { get; set; }
         public object[] ZoneableKey { get; set; }
     }
 
     public partial class DbFamilyGroup : DbRecordBase
     {
         public long FamGrpID { get; set; }
-        public string Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
     }
 
@@ -342,7 +348,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbGMSSuggestionFactor : DbRecordBase
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.PartyMatcherFactors SuggestionFactor { get; set; }
-        public object Weight { get; set; }
+        public int Weight { get; set; }
     }
 
     public partial class DbGMSTablePreferenceAttribute : DbRecordBase
@@ -355,13 +361,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventAreaID GroupEventAreaID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
-        public string Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
     }
 
     public partial class DbGroupEventDef : DbRecordBase
     {
-        public List<object> Detail { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbGroupEventDefDtl> Detail { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbGroupEventDefDtl>();
         public DateTime EndDateTime { get; set; }
         public string EventCode { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventSubTypeID GroupEventSubTypeID { get; set; }
@@ -407,30 +413,30 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbInterface : DbRecordBase
     {
         public int BackupInterfaceNumber { get; set; }
-        public object EncodingType { get; set; }
+        public short EncodingType { get; set; }
         public bool IF_INQ_WO_SIGN_IN { get; set; }
         public bool IF_TBD_8 { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.InterfaceID InterfaceID { get; set; }
-        public int InterfaceType { get; set; }
+        public short InterfaceType { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
-        public object NameInternal { get; set; }
+        public string NameInternal { get; set; }
         public int ObjectNumber { get; set; }
         public int OfflineInterfaceNumber { get; set; }
         public object OptionBits { get; set; }
-        public object PingFrequency { get; set; }
+        public int PingFrequency { get; set; }
         public string ScriptName { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceID ServiceID { get; set; }
-        public int ServiceType { get; set; }
-        public object SimDbDll { get; set; }
+        public short ServiceType { get; set; }
+        public string SimDbDll { get; set; }
         public int SimDbInterfaceNumber { get; set; }
-        public object SimDbSync { get; set; }
-        public object TcpHost { get; set; }
-        public object TcpPort { get; set; }
+        public int SimDbSync { get; set; }
+        public string TcpHost { get; set; }
+        public int TcpPort { get; set; }
         public int Timeout { get; set; }
-        public decimal TtyBaudRate { get; set; }
-        public object TtyDevice { get; set; }
-        public object TtyOptionBits { get; set; }
-        public object TtyWordLength { get; set; }
+        public short TtyBaudRate { get; set; }
+        public string TtyDevice { get; set; }
+        public string TtyOptionBits { get; set; }
+        public short TtyWordLength { get; set; }
         public int Index { get; set; }
     }
 
@@ -443,7 +449,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbJobCode : DbRecordBase
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmpClassID EmpClassID { get; set; }
-        public string Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public bool PromptForRvc { get; set; }
         public int RoleID { get; set; }
         public int ObjectNumber { get; set; }
@@ -473,7 +479,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemeID KdsThemeID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
-        public object RvcGroupMask { get; set; }
+        public string RvcGroupMask { get; set; }
     }
 
     public partial class DbKdsThemePeriod : DbRecordBase
@@ -507,6 +513,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public long LanguageInformationID { get; set; }
     }
 
+    /// <summary>The kinds of translated text files a language carries, as stored in DbLanguageText.TextType.</summary>
+    public enum TranslatedTextType
+    {
+        MainLibrary,
+        MainSira,
+    }
+
     public partial class DbLanguageProperty : DbRecordBase
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.LangID LangID { get; set; }
@@ -520,7 +533,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string TextType { get; set; }
     }
 
-    public partial class DbLanguages : Dictionary<int, DbLanguageInformation>
+    public partial class DbLanguages : SortedList<int, DbLanguageInformation>
     {
     }
 
@@ -533,20 +546,27 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbLoyaltySettings : DbRecordBase
     {
-        public object AlwaysPrintLoyaltyResults { get; set; }
+        public bool AlwaysPrintLoyaltyResults { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.LoyaltyConfigID LoyaltyConfigID { get; set; }
-        public object NeverDisplayLoyaltyResults { get; set; }
-        public object RemoveGuestNameLookupButton { get; set; }
-        public object RemoveLoyaltyResultsPrintButton { get; set; }
-        public object RemovePhoneNumberLookupButton { get; set; }
-        public object ShowVoidOnGuestCheck { get; set; }
-        public object SupportOfflineTransactions { get; set; }
+        public bool NeverDisplayLoyaltyResults { get; set; }
+        public bool RemoveGuestNameLookupButton { get; set; }
+        public bool RemoveLoyaltyResultsPrintButton { get; set; }
+        public bool RemovePhoneNumberLookupButton { get; set; }
+        public bool ShowVoidOnGuestCheck { get; set; }
+        public bool SupportOfflineTransactions { get; set; }
         public int ObjectNumber { get; set; }
+    }
+
+    /// <summary>A step of a macro: the key it presses (type and number; both 0 end the macro).</summary>
+    public partial class DbMacroStep
+    {
+        public int KeyType { get; set; }
+        public int KeyNumber { get; set; }
     }
 
     public partial class DbMacro : DbRecordBase
     {
-        public List<object> Steps { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbMacroStep> Steps { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbMacroStep>();
         public int ObjectNumber { get; set; }
     }
 
@@ -560,7 +580,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbMajorGroup : DbRecordBase
     {
         public long MajGrpID { get; set; }
-        public string Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
     }
 
@@ -594,7 +614,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool MapPriceToSublvl { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits MemberOfCondiments { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemClassID MenuItemClassID { get; set; }
-        public string Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public bool Name2OnTs { get; set; }
         public bool Name3OnTs { get; set; }
         public bool Negative { get; set; }
@@ -632,7 +652,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name1 { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name2 { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name3 { get; set; }
-        public object NameOptions;
+        public string NameOptions;
         public int NluGroupIndex { get; set; }
         public long NluNumber { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
@@ -642,12 +662,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
         public int SequenceNum { get; set; }
         public int SluIndex { get; set; }
-        public object SluSort { get; set; }
+        public int SluSort { get; set; }
         public int SpecialCount { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public decimal Surcharge { get; set; }
         public decimal Tare { get; set; }
-        public object DefaultCondiments { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbCondimentSetCondiment> DefaultCondiments { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbCondimentSetCondiment>();
         public int GuestCount { get; set; }
         public int MenuItemMasterObjNum { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
@@ -692,7 +712,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool CountManuallyEntered { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.CustomLevelStateList CustomLevels { get; set; }
         public long DbKeyMenuItemDefID { get; set; }
-        public decimal DefaultCount { get; set; }
+        public int DefaultCount { get; set; }
         public object DisplayWhenInDefaultState { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntItmzrID DscntItmzrID { get; set; }
         public short DscntItmzrIndex { get; set; }
@@ -705,7 +725,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool HasAnyDiscount { get; set; }
         public bool HasCondiments { get; set; }
         public bool HasManualDiscount { get; set; }
-        public decimal InclusiveTaxRate { get; set; }
+        public int InclusiveTaxRate { get; set; }
         public bool IsACondiment { get; set; }
         public bool IsAllowedCondiment { get; set; }
         public bool IsAnonymousItem { get; set; }
@@ -780,13 +800,30 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool RentalDeposit { get; set; }
         public bool Repeatable { get; set; }
         public bool RequiredCondiment { get; set; }
-        public void ResetComboMealInfo(bool p0) { }
+        /// <summary>When asked, clears the item's combo meal membership (meal, side, group and size).</summary>
+        public void ResetComboMealInfo(bool reset)
+        {
+            if (!reset)
+            {
+                return;
+            }
+            ComboMealNumber = 0;
+            ComboMealSideNumber = 0;
+            ComboMealGroupNumber = 0;
+            ComboMealAltGroupNumber = 0;
+            ComboMealSideId = 0;
+            ComboMealSize = 0;
+        }
         public string SafeExpandedName { get; set; }
         public int SalesCountTrueCount { get; set; }
         public bool SendInChkdtlTmsMsg { get; set; }
         public int ServiceChargeGrpNum { get; set; }
         public void SetComboMealInformationFromParent(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
-        public void SetExpandedName(int p0, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor p1, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration p2, global::Elmetor.PosCore.DataStore.DataStoreClient p3, object p4, object p5) { }
+        /// <summary>The item's expanded name in the language given (its name as the screen shows it).</summary>
+        public void SetExpandedName(int langId, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor rvcDesc, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration rvcConfig, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, object name2OnTs, object name3OnTs)
+        {
+            ExpandedName1 = Name == null ? null : Name.GetString(langId);
+        }
         public void SetItemizerIndexesAndOriginalTaxRates(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
         public void SetMasterIDsAndObjNums(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { }
         public bool SkipDisplayConsolidationThisRound { get; set; }
@@ -806,7 +843,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int VoidReasonIndex { get; set; }
         public bool WeighedItem { get; set; }
         public decimal WeighedItemsUnitPrice { get; set; }
-        public string barcode { get; set; }
+        public long barcode { get; set; }
         public object disablePriceForWasteCheck { get; set; }
         public bool isWasteItem { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DtlType DetailType { get; set; }
@@ -1060,8 +1097,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbPropertyDescriptor : DbRecordBase
     {
-        public object DiscountItemizers { get; set; }
-        public object ServiceChargeItemizers { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbDiscountItemizers DiscountItemizers { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbDiscountItemizers();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbServiceChargeItemizers ServiceChargeItemizers { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbServiceChargeItemizers();
     }
 
     public partial class DbPropertyParameter : DbRecordBase
@@ -1073,7 +1110,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyTimeclockParameter Timeclock { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyTimeclockParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbHierUnit HierUnit { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbHierUnit();
         public int ObjectNumber { get; set; }
-        public long ParentHierStrucID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID ParentHierStrucID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyPostingParameter Posting { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyPostingParameter();
     }
 
@@ -1166,7 +1203,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbRevenueCenterParameter : DbRecordBase
     {
-        public List<object> AutoMenuLevels { get; set; }
+        /// <summary>The automatic menu levels by their number, walked in order.</summary>
+        public SortedDictionary<int, global::Elmetor.PosCore.DataStore.DbRecords.AutoMenuLevel> AutoMenuLevels { get; set; } = new SortedDictionary<int, global::Elmetor.PosCore.DataStore.DbRecords.AutoMenuLevel>();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcAutofireParameter Autofire { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcAutofireParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcChargeTenderParameter ChargeTender { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcChargeTenderParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCheckNumberParameter CheckNumber { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCheckNumberParameter();
@@ -1177,7 +1215,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGmsParameter GMS { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGmsParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGeneralParameter General { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcGeneralParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
-        public object InterfaceLinks { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbInterfaceLink> InterfaceLinks { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbInterfaceLink>();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcOrderTypes OrderTypes { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcOrderTypes();
@@ -1200,7 +1238,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbRolePrivilege : DbRecordBase
     {
         public int PrivilegeNumber { get; set; }
-        public object PrivilegeType { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.RolePrivilegeTypes PrivilegeType { get; set; }
     }
 
     public partial class DbRolePrivilegeSet : DbRecordBase
@@ -1247,7 +1285,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool AllowAssignDeliveryEmployee { get; set; }
         public bool AllowIncompleteItem { get; set; }
         public bool AssignCashDrawer { get; set; }
-        public long AuthDirectVoid { get; set; }
+        public bool AuthDirectVoid { get; set; }
         public bool AuthEditDateTimeAutofireChk { get; set; }
         public bool AuthMenuItemRefills { get; set; }
         public bool AuthTmedInsuffBev { get; set; }
@@ -1267,7 +1305,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool PmcReplayCheck { get; set; }
         public bool RunPmc { get; set; }
         public bool SetActiveKitchenTheme { get; set; }
-        public object TenderOverHalo { get; set; }
+        public bool TenderOverHalo { get; set; }
         public bool TenderPartyChk { get; set; }
         public bool ViewMenuItems { get; set; }
         public bool XferChkSameRvc { get; set; }
@@ -1285,7 +1323,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public int ObjectNumber { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
-        public object RvcGroupMask { get; set; }
+        public string RvcGroupMask { get; set; }
         public long RvcConfigurationID { get; set; }
         public long HierStrucID { get; set; }
     }
@@ -1318,7 +1356,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             eMenuItem,
         }
         public int DeviceType { get; set; }
-        public static object LOOKUP_CONDIMENT { get; set; }
+        /// <summary>The lookup type of condiment screens (menu item screens are eMenuItem, 0).</summary>
+        public const long LOOKUP_CONDIMENT = 1;
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int SluIndex { get; set; }
         public int LookupType { get; set; }
@@ -1341,7 +1380,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int Port { get; set; }
-        public object Protocol { get; set; }
+        public string Protocol { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceHostID ServiceHostID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceID ServiceID { get; set; }
         public short ServiceType { get; set; }
@@ -1361,7 +1400,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal Amount { get; set; }
         public bool Amt { get; set; }
         public bool ChgTip { get; set; }
-        public object Halo { get; set; }
+        public bool Halo { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int Nlu { get; set; }
@@ -1404,9 +1443,35 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int ServiceChargeObjNum { get; set; }
     }
 
+    /// <summary>A discount itemizer of the property.</summary>
+    public partial class DbDiscountItemizer : DbRecordBase
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntItmzrID DscntItmzrID { get; set; }
+    }
+
+    /// <summary>The property's discount itemizers in index order (index 1 first).</summary>
+    public partial class DbDiscountItemizers : List<DbDiscountItemizer>
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntItmzrID IndexToId(short index)
+        {
+            return index >= 1 && index <= Count ? this[index - 1].DscntItmzrID : new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntItmzrID();
+        }
+    }
+
+    /// <summary>The property's service charge itemizers in index order (index 1 first).</summary>
+    public partial class DbServiceChargeItemizers : List<DbServiceChargeItemizer>
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.SvcChgItmzrID IndexToId(short index)
+        {
+            return index >= 1 && index <= Count ? this[index - 1].SvcChgItmzrID : new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.SvcChgItmzrID();
+        }
+    }
+
     public partial class DbServiceChargeItemizer : DbRecordBase
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.SvcChgItmzrID SvcChgItmzrID { get; set; }
     }
 
     public partial class DbServiceHost : DbRecordBase

@@ -37,6 +37,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public long EmployeeID { get; set; }
         public int TeamObjectNumber { get; set; }
+        /// <summary>The team the member belongs to (as the team definition gives it).</summary>
+        public int TeamID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public int TeamNumber { get; set; }
+        public string TeamName { get; set; }
+        public int ObjectNumber { get; set; }
     }
 
     public partial class DbTenderMediaDetail : CheckDetailItem
@@ -48,7 +54,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CashierID CashierID { get; set; }
         public int ChangeDrawerNumber { get; set; }
         public decimal ChargeTip { get; set; }
-        public object ChargeTipServiceDef { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbServiceCharge ChargeTipServiceDef { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CmItemId { get; set; }
         public decimal CurrencyAmount;
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID CurrencyID { get; set; }
@@ -230,11 +236,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
     }
 
-    public partial class DelegateModifyDetailData
-    {
-        public DelegateModifyDetailData(object p0) { }
-    }
-
     public partial class DeliveryEmpAvailabilityData
     {
         public DeliveryEmpAvailabilityData() { }
@@ -275,7 +276,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string GetString(int langId) { return GetText(langId); }
         public string GetText(int langId) { return Name == null ? string.Empty : Name.GetText(langId); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
-        public int OptionBits { get; set; }
+        public string OptionBits { get; set; }
         public int ReasonIndex { get; set; }
     }
 
@@ -374,11 +375,32 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string Message { get; set; }
     }
 
-    public partial class DllEntryList
+    /// <summary>An extension application DLL: its file name, bytes and content id, and where it was written.</summary>
+    public class DllEntry
+    {
+        public string FileName { get; set; }
+        public byte[] Data { get; set; }
+        public int ContentDataID { get; set; }
+        public bool WriteIntoHandlersDirectory { get; set; }
+
+        /// <summary>The full path the DLL was written to (empty until written).</summary>
+        public string FinalDiskFilename { get; set; }
+    }
+
+    /// <summary>The DLLs of an extension application, written to disk before any of them loads.</summary>
+    public partial class DllEntryList : List<DllEntry>
     {
         public DllEntryList() { }
-        public void Add(object p0, object p1, int p2, object p3) { }
-        public object FindByContentDataID(int p0) { return default(object); }
+
+        public void Add(string fileName, byte[] data, int contentDataId, bool writeIntoHandlersDirectory)
+        {
+            Add(new DllEntry { FileName = fileName, Data = data, ContentDataID = contentDataId, WriteIntoHandlersDirectory = writeIntoHandlersDirectory });
+        }
+
+        public DllEntry FindByContentDataID(int contentDataId)
+        {
+            return Find(e => e.ContentDataID == contentDataId);
+        }
     }
 
     public partial class Druid
@@ -396,20 +418,21 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
     }
 
+    /// <summary>The kinds of check detail lines; the numbers match Extensibility.CheckDetailType for the same names.</summary>
     public enum DtlType
     {
-        None,
-        Discount,
-        Extensibility,
-        ExtensibilityData,
-        MenuItem,
-        MenuItemDetail,
-        PMED_DTL_TYPE,
-        REF_WASTE,
-        Reference,
-        ServiceCharge,
-        Tender,
-        TenderMedia,
+        None = 0,
+        MenuItem = 1,
+        MenuItemDetail = MenuItem,
+        Discount = 2,
+        ServiceCharge = 3,
+        Tender = 4,
+        TenderMedia = Tender,
+        ExtensibilityData = 6,
+        Extensibility = ExtensibilityData,
+        Reference = 7,
+        PMED_DTL_TYPE = 8,
+        REF_WASTE = 9,
     }
 
     public enum ECMChangeOrderMethod
@@ -564,10 +587,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         Retry,
     }
 
-    public enum EReceptacleState
+    /// <summary>The states of a receptacle, as its detail's byte mState holds them.</summary>
+    public static class EReceptacleState
     {
-        Closed,
-        PendingCountWork,
+        public const byte Closed = 0;
+        public const byte PendingCountWork = 1;
     }
 
     public enum EReceptacleTransactionType
@@ -659,18 +683,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public object SmtpConfig { get; set; }
     }
 
-    public partial class EmailRequestModel
-    {
-        public EmailRequestModel() { }
-        public object ActiveTransaction { get; set; }
-        public event EventHandler ControlComplete;
-        public string EmailAddress { get; set; }
-        public object NextPanel { get; set; }
-        public object OpsContext { get; set; }
-        public object PreviousPanel { get; set; }
-        public string TransText { get; set; }
-    }
-
     public partial class EmailSender
     {
         public EmailSender(object p0, global::Elmetor.PosCore.DataStore.DbRecords.EmailMessage p1) { }
@@ -688,9 +700,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public void Serialize(MemoryStream p0) { }
     }
 
-    public partial class ExecutionResult
+    /// <summary>The outcome of carrying something out; every POS core result is one.</summary>
+    public abstract partial class ExecutionResult
     {
-        public bool IsSuccess { get; set; }
+        public abstract bool IsSuccess { get; }
     }
 
     public enum ExperienceType
@@ -702,9 +715,20 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         Rose,
     }
 
+    /// <summary>Who reports an export reliability status.</summary>
+    public enum ERStatus
+    {
+        OPS,
+    }
+
     public partial class ExportReliabilityStatus
     {
-        public ExportReliabilityStatus(object p0) { }
+        public ExportReliabilityStatus(ERStatus source)
+        {
+            Source = source;
+        }
+
+        public ERStatus Source { get; set; }
         public bool CapsAgg { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public object MinUtcTimeStamp { get; set; }
@@ -737,18 +761,92 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public FinancialCalendarData(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
         public DateTime BusinessDate { get; set; }
         public static string FormatDateTime(DateTime p0) { return default(string); }
-        public void GetBusinessDateTime(object p0) { }
+        /// <summary>The business day a time falls in: its date, ending at the start of the next day.</summary>
+        public global::Elmetor.EGatewayHandlerCommon.BusinessDateTimes GetBusinessDateTime(DateTime time)
+        {
+            return new global::Elmetor.EGatewayHandlerCommon.BusinessDateTimes { BusinessDate = time.Date, LocalEndTime = time.Date.AddDays(1) };
+        }
         public int GetStartTimeForDate(DateTime p0, int p1) { return default(int); }
         public void InitHierStrucIDs(long p0, long p1, int p2) { }
         public static DateTime MergeDateTime(DateTime p0, int p1) { return default(DateTime); }
         public bool StartOfDayIsPastNoon(DateTime p0) { return default(bool); }
     }
 
+    /// <summary>A share of an item (numerator over denominator), kept reduced.</summary>
     public partial class Fraction
     {
-        public Fraction(int p0, int p1) { }
+        public Fraction(int numerator, int denominator)
+        {
+            if (denominator == 0)
+            {
+                throw new DivideByZeroException();
+            }
+            if (denominator < 0)
+            {
+                numerator = -numerator;
+                denominator = -denominator;
+            }
+            int gcd = Gcd(Math.Abs(numerator), denominator);
+            Numerator = gcd == 0 ? numerator : numerator / gcd;
+            Denominator = gcd == 0 ? denominator : denominator / gcd;
+        }
+
         public int Denominator { get; set; }
         public int Numerator { get; set; }
+
+        private static int Gcd(int a, int b)
+        {
+            while (b != 0)
+            {
+                int t = a % b;
+                a = b;
+                b = t;
+            }
+            return a;
+        }
+
+        public static explicit operator Fraction(int value)
+        {
+            return new Fraction(value, 1);
+        }
+
+        public static Fraction operator +(Fraction a, Fraction b)
+        {
+            return new Fraction(a.Numerator * b.Denominator + b.Numerator * a.Denominator, a.Denominator * b.Denominator);
+        }
+
+        public static Fraction operator /(Fraction a, int divisor)
+        {
+            return new Fraction(a.Numerator, a.Denominator * divisor);
+        }
+
+        public static bool operator ==(Fraction a, Fraction b)
+        {
+            if (ReferenceEquals(a, b))
+            {
+                return true;
+            }
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+            {
+                return false;
+            }
+            return a.Numerator == b.Numerator && a.Denominator == b.Denominator;
+        }
+
+        public static bool operator !=(Fraction a, Fraction b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return this == obj as Fraction;
+        }
+
+        public override int GetHashCode()
+        {
+            return Numerator * 397 ^ Denominator;
+        }
     }
 
     public partial class GMSDistributionWriteDataAccess : IDistributionWriteDataAccess
@@ -763,11 +861,48 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool OneorMoreGMSEnabled { get; set; }
     }
 
+    /// <summary>
+    /// Packs table management data into an envelope for the enterprise: the operation name, the workstation id
+    /// and the data as JSON, written one after the other.
+    /// </summary>
     public static partial class GMSSerialize
     {
-        public static BinaryReader GetPackageBinaryReader(object p0) { return default(BinaryReader); }
-        public static void ToGMSEnvelope(string p0, object p1, object p2) { }
-        public static void Unpack(object p0, ref global::Elmetor.TableManagement.Common.SectionLayoutTable p1) { }
+        public static BinaryReader GetPackageBinaryReader(byte[] package)
+        {
+            return new BinaryReader(new MemoryStream(package ?? new byte[0]));
+        }
+
+        public static global::Elmetor.TotalsPosting.CGwGMSEnvelope ToGMSEnvelope<T>(string operation, T data, long workstationId)
+        {
+            MemoryStream stream = new MemoryStream();
+            using (BinaryWriter writer = new BinaryWriter(stream))
+            {
+                writer.Write(operation ?? string.Empty);
+                writer.Write(workstationId);
+                writer.Write(Newtonsoft.Json.JsonConvert.SerializeObject(data));
+            }
+            return new global::Elmetor.TotalsPosting.CGwGMSEnvelope { Package = stream.ToArray() };
+        }
+
+        /// <summary>Reads the data of a package made by ToGMSEnvelope into the table given.</summary>
+        public static void Unpack(byte[] package, ref global::Elmetor.TableManagement.Common.SectionLayoutTable table)
+        {
+            if (package == null || package.Length == 0)
+            {
+                return;
+            }
+            using (BinaryReader reader = GetPackageBinaryReader(package))
+            {
+                reader.ReadString();
+                reader.ReadInt64();
+                string json = reader.ReadString();
+                if (table == null)
+                {
+                    table = new global::Elmetor.TableManagement.Common.SectionLayoutTable();
+                }
+                Newtonsoft.Json.JsonConvert.PopulateObject(json, table);
+            }
+        }
     }
 
     public enum GWReturnCodes
@@ -787,7 +922,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class GenericContainerUtils
     {
-        public static void Zip(object p0, object p1) { }
+        /// <summary>The two lists paired by position (as far as the shorter one goes).</summary>
+        public static IEnumerable<KeyValuePair<T, T>> Zip<T>(IEnumerable<T> first, IEnumerable<T> second)
+        {
+            return first.Zip(second, (a, b) => new KeyValuePair<T, T>(a, b)).ToList();
+        }
     }
 
     public partial class GmsReservationAvailabilityDetail
@@ -862,11 +1001,44 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool ClosedCheckReprint { get; set; }
         public bool ClosedCheckVoid { get; set; }
         public bool ClosedChkAdj { get; set; }
-        public void ComputeTipTotals(out object p0, out object p1, out object p2, bool p3) { p0 = default(object); p1 = default(object); p2 = default(object); }
+        /// <summary>
+        /// The receipts tips are figured on: all payments (gross), the payments on tenders that charge a tip, and
+        /// those including the payments of previous rounds (or only this round's when not asked).
+        /// </summary>
+        public void ComputeTipTotals(out decimal grossReceipts, out decimal chargedReceipts, out decimal allChargedReceipts, bool includePreviousRounds)
+        {
+            grossReceipts = 0m;
+            chargedReceipts = 0m;
+            allChargedReceipts = 0m;
+            if (Detail == null)
+            {
+                return;
+            }
+            foreach (global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMediaDetail tender in Detail.GetTenderMediaList())
+            {
+                if (tender.Void || tender.VoidLink != 0 || !tender.IsPayment)
+                {
+                    continue;
+                }
+                bool charged = tender.ChargeTipServiceDef != null;
+                if (includePreviousRounds || !tender.PrevRnd)
+                {
+                    grossReceipts += tender.Total;
+                    if (charged)
+                    {
+                        chargedReceipts += tender.Total;
+                    }
+                }
+                if (charged)
+                {
+                    allChargedReceipts += tender.Total;
+                }
+            }
+        }
         public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates ConfiguredTenderMediaTaxExemptStatus { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
         public void CopyForTotalCalculationsFromSource(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0) { }
         public int Covers { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals CurrentBaseTotals { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals CurrentBaseTotals { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.CBaseTotals();
         public int CurrentWorkstationId { get; set; }
         public global::Elmetor.PosCore.GuestProfile.Customer CustomerDetails { get; set; }
         public long DeliveryEmployeeID { get; set; }
@@ -898,7 +1070,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal ForeignChangeDue { get; set; }
         public bool FulfillmentMethodFeeVoided { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.GeneralTtls GeneralTotals { get; set; }
-        public object GetCheckDetail(object p0, global::Elmetor.LES.EGateway.CGwDruid p1, object p2, global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID p3, bool p4, global::Elmetor.PosCore.DataStore.DataStoreClient p5, int p6, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter p7, global::Elmetor.PosCore.DataStore.DbRecords.DbCurrencyParameters p8, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters p9, object p10, int p11) { return default(object); }
+        /// <summary>Reads the posted check of the guid into this check (its header and totals) without taking it up.</summary>
+        public global::Elmetor.PosCore.Common.PosCoreResult GetCheckDetail(object offlineInfo, global::Elmetor.LES.EGateway.CGwDruid checkGuid, object workstationId, global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID rvcId, bool isOpenCheck, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, int decimalPlaces, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter rvcParameter, global::Elmetor.PosCore.DataStore.DbRecords.DbCurrencyParameters currencyParameter, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters taxParameter, object servingPeriod, int langId)
+        {
+            global::Elmetor.TotalsPosting.CGwCheck posted = checkGuid == null ? null : global::Elmetor.TotalsPosting.CheckAndPostingService.ReadCheck(checkGuid);
+            return PickUpCheck(offlineInfo, posted, rvcParameter, dataStore, currencyParameter, taxParameter, servingPeriod as global::Elmetor.PosCore.DataStore.DbRecords.DbServingPeriod, langId);
+        }
         public int GroupNum { get; set; }
         public List<global::Elmetor.PosCore.DataStore.DbRecords.DbGuestInformationDetail> GuestInformation { get; set; }
         public string Guid { get; set; }
@@ -980,7 +1157,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal SalesTotal { get; set; }
         public void SaveTeamAtFinalTender() { }
         public int Seat { get; set; }
-        public int SeatFilterWithGuestCount { get; set; }
+        public Dictionary<int, int> SeatFilterWithGuestCount { get; set; } = new Dictionary<int, int>();
         public string ServerBankName { get; set; }
         public string ServerBankReceptacleGuid { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbServingPeriod ServingPeriod { get; set; }
@@ -989,7 +1166,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public void SetCashManagementData(global::Elmetor.PosCore.DataStore.DataStoreClient p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1, global::Elmetor.PosCore.Transaction.TransactionState p2) { }
         public void SetCheckTeam(global::Elmetor.PosCore.DataStore.DbRecords.DbTeamDef p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
         public void SetFulfillmentMethodDetail(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals SplitBaseTotals { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals SplitBaseTotals { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.CBaseTotals();
         public bool SplitCheckAdded { get; set; }
         public int SplitFromCheckNum { get; set; }
         public int SplitFromRevCtrID { get; set; }
@@ -1036,7 +1213,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public DateTime TableOpenTime { get; set; }
         public decimal Tax { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates TaxExempt { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
-        public List<object> TeamInformation { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbTeamMemberDef> TeamInformation { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbTeamMemberDef>();
         public int TeamObjectNum { get; set; }
         public int TempPrimaryCheckManualCovers { get; set; }
         public DateTime TimeToFire { get; set; }
@@ -1071,10 +1248,31 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
     }
 
+    /// <summary>Raises an extension application event; true when a handler dealt with it.</summary>
+    public delegate bool DelegateRaiseEvent(global::Elmetor.PosCore.Extensibility.EventMonitorArgs args);
+
+    /// <summary>Raises a SIM script event; true when a script dealt with it.</summary>
+    public delegate bool DelegateRaiseSimEvent(global::Elmetor.PosCore.Extensibility.EventMonitorArgs args);
+
+    /// <summary>What a guest check print is made of: the check's print info, the tender it is printed for, the drawer and the event raisers.</summary>
     public partial class GuestCheckPrintParameters
     {
-        public GuestCheckPrintParameters(global::Elmetor.PosCore.Printing.PrintInfo p0, global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMedia p1, int p2, Delegate p3) { }
-        public GuestCheckPrintParameters(object p0, global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMedia p1, int p2, Delegate p3, Delegate p4) { }
+        public GuestCheckPrintParameters(global::Elmetor.PosCore.Printing.IPrintInfo printInfo, global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMedia tender, int cashDrawer, global::Elmetor.PosCore.DataStore.DbRecords.DelegateRaiseEvent raiseEvent)
+            : this(printInfo, tender, cashDrawer, raiseEvent, null)
+        {
+        }
+
+        public GuestCheckPrintParameters(global::Elmetor.PosCore.Printing.IPrintInfo printInfo, global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMedia tender, int cashDrawer, global::Elmetor.PosCore.DataStore.DbRecords.DelegateRaiseEvent raiseEvent, global::Elmetor.PosCore.DataStore.DbRecords.DelegateRaiseSimEvent raiseSimEvent)
+        {
+            PrintInfo = printInfo;
+            Tender = tender;
+            CashDrawer = cashDrawer;
+            ExtensibilityEvent = raiseEvent;
+            SimEvent = raiseSimEvent;
+        }
+
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMedia Tender { get; set; }
+        public int CashDrawer { get; set; }
         public int AddedFromCheckNumber { get; set; }
         public int AddedToCheckNumber { get; set; }
         public bool AppendingRoundByRoundLinesOnly { get; set; }
@@ -1082,36 +1280,141 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool AutofireMissedPrint { get; set; }
         public bool Duplicata { get; set; }
         public int EndRoundNumber { get; set; }
-        public object ExtensibilityEvent { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DelegateRaiseEvent ExtensibilityEvent { get; set; }
         public bool ForceAsCustomeReceipt { get; set; }
         public bool FormatForJournal { get; set; }
         public bool FormatOnly { get; set; }
-        public object FormattedJob { get; set; }
+        public global::Elmetor.PosCore.Printing.PrintJob FormattedJob { get; set; }
         public bool MemoCheckPrint { get; set; }
         public bool MemoCheckReprint { get; set; }
-        public bool NeedToPrintGuestCheck(object p0, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p1, global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMedia p2) { return default(bool); }
         public static bool PretendPrinterIsASlipPrinter { get; set; }
-        public global::Elmetor.PosCore.Printing.PrintInfo PrintInfo { get; set; }
+        public global::Elmetor.PosCore.Printing.IPrintInfo PrintInfo { get; set; }
         public bool PrintKdsGuestCheck { get; set; }
         public bool Reprint { get; set; }
         public bool RoundByRound { get; set; }
-        public void SetToPrintFullCheck(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0) { }
-        public object SimEvent { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DelegateRaiseSimEvent SimEvent { get; set; }
         public bool SplitCheckPrint { get; set; }
         public global::Elmetor.PosCore.Checks.SplitCheckData[] SplitChecksList { get; set; }
         public int StartRoundNumber { get; set; }
+
+        /// <summary>
+        /// Whether the tender prints the guest check now: not a print-on-demand tender, not before the final
+        /// tender when it prints only on the final one, and only when it prints a memo check or a receipt.
+        /// </summary>
+        public bool NeedToPrintGuestCheck(object operatorDef, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck check, global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMedia tender)
+        {
+            if (tender == null || check == null || tender.PrintCheckOnDemand)
+            {
+                return false;
+            }
+            if (tender.ChkPrntOnFinalTenderOnly && !check.PaidInFull)
+            {
+                return false;
+            }
+            return tender.PrintMemoChk || tender.PrintCustRcpt;
+        }
+
+        /// <summary>Prints every round of the check, not just the ones since the last print.</summary>
+        public void SetToPrintFullCheck(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck check)
+        {
+            RoundByRound = false;
+            AppendingRoundByRoundLinesOnly = false;
+            StartRoundNumber = 1;
+            EndRoundNumber = check == null ? 0 : check.RoundNumber;
+        }
     }
 
+    /// <summary>
+    /// Prints guest checks: the check's lines and totals, formatted from its print definitions, go to the
+    /// printer (a text file per printer), to the journal, or back as text.
+    /// </summary>
     public static partial class GuestCheckPrinting
     {
-        public static void ForcePrint(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters p0) { }
-        public static string GetCheckImage(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters p0, int p1, bool p2) { return default(string); }
-        public static void GetPrintDefinitions(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters p0) { }
-        public static bool Print(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters p0, out global::Elmetor.PosCore.Printing.PrintJob p1, Delegate p2, object p3, bool p4) { p1 = default(global::Elmetor.PosCore.Printing.PrintJob); return default(bool); }
-        public static void SendCheckImageToJournal(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters p0, global::Elmetor.PosCore.Posting.JournalFormatter p1) { }
-        public partial class Print2ndCheckQuestion
+        /// <summary>Asks the user a yes/no question by its prompt id (here: whether to print a second copy).</summary>
+        public delegate bool Print2ndCheckQuestion(Enum promptId);
+
+        public static global::Elmetor.PosCore.Printing.PrintDefinitions GetPrintDefinitions(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters parameters)
         {
-            public Print2ndCheckQuestion(Delegate p0) { }
+            global::Elmetor.PosCore.Printing.PrintDefinitions defs = new global::Elmetor.PosCore.Printing.PrintDefinitions();
+            if (parameters != null && parameters.PrintInfo != null)
+            {
+                int langId = parameters.PrintInfo.GuestCheckAndCustomerDisplayLangId;
+                parameters.PrintInfo.InitPrinterDefinitions(defs, langId);
+                if (langId != 0)
+                {
+                    defs.LangId = langId;
+                }
+                defs.ExtensibilityEvent = parameters.ExtensibilityEvent;
+                defs.SimEvent = parameters.SimEvent;
+                defs.ExtensibilityModifyDetailData = parameters.PrintInfo.AddPrinterExtensibilityData;
+            }
+            return defs;
+        }
+
+        /// <summary>Formats the guest check into a print job (its lines and totals).</summary>
+        private static global::Elmetor.PosCore.Printing.PrintJob Format(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters parameters)
+        {
+            global::Elmetor.PosCore.Printing.PrintDefinitions defs = GetPrintDefinitions(parameters);
+            global::Elmetor.PosCore.Printing.PrintJob job = defs.NewJob(parameters.Reprint ? "Guest Check (reprint)" : "Guest Check");
+            if (defs.Workstation != null)
+            {
+                job.Workstation = defs.Workstation;
+            }
+            defs.AddCheckLines(job);
+            return job;
+        }
+
+        /// <summary>Prints the guest check whatever the tender's print options are.</summary>
+        public static void ForcePrint(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters parameters)
+        {
+            global::Elmetor.PosCore.Printing.PrintJob job;
+            Print(parameters, out job, null, null, false);
+        }
+
+        /// <summary>
+        /// Prints the guest check (or, when only formatting, keeps the job in the parameters); when a question
+        /// is given it is asked afterwards and a yes prints a second copy.
+        /// </summary>
+        public static bool Print(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters parameters, out global::Elmetor.PosCore.Printing.PrintJob job, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrinting.Print2ndCheckQuestion ask, Enum promptId, bool currencyConversionActive)
+        {
+            job = null;
+            if (parameters == null)
+            {
+                return false;
+            }
+            job = Format(parameters);
+            if (parameters.FormatOnly)
+            {
+                parameters.FormattedJob = job;
+                return true;
+            }
+            global::Elmetor.PosCore.Printing.PrintManager.SubmitUnsupervisedJob(job, false);
+            if (ask != null && promptId != null && ask(promptId))
+            {
+                global::Elmetor.PosCore.Printing.PrintManager.SubmitUnsupervisedJob(job, false);
+            }
+            return true;
+        }
+
+        /// <summary>The guest check as text, one line each.</summary>
+        public static string GetCheckImage(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters parameters, int langId, bool checkTransactionIsActive)
+        {
+            if (parameters == null)
+            {
+                return string.Empty;
+            }
+            global::Elmetor.PosCore.Printing.PrintJob job = Format(parameters);
+            return string.Join(global::System.Environment.NewLine, job.PrintData.Lines);
+        }
+
+        /// <summary>Writes the guest check's text to the journal.</summary>
+        public static void SendCheckImageToJournal(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters parameters, global::Elmetor.PosCore.Posting.JournalFormatter journal)
+        {
+            if (journal == null || parameters == null)
+            {
+                return;
+            }
+            journal.LogCheckImage(GetCheckImage(parameters, 0, false));
         }
     }
 
@@ -1142,8 +1445,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbCmReceptacle Receptacle { get; set; }
         public string Reference { get; set; }
         public object SafeRecepacleDetail { get; set; }
-        public decimal Total { get; set; }
-        public List<object> UnitDetailList { get; set; }
+        public string Total { get; set; }
+        public System.Collections.IList UnitDetailList { get; set; }
     }
 
     public partial class ICMCountClassDetail
@@ -1162,7 +1465,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal Amount { get; set; }
         public int DecimalPlaces { get; set; }
         public string ItemName { get; set; }
-        public int Quantity { get; set; }
+        public long Quantity { get; set; }
         public string Reference { get; set; }
     }
 
@@ -1175,12 +1478,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public ICMTransferData() { }
         public decimal Amount { get; set; }
-        public string ClassName { get; set; }
+        public global::Elmetor.PosCore.Text.ITranslatableString ClassName { get; set; }
         public int DecimalPlaces { get; set; }
         public int FromDrawerNumber { get; set; }
         public global::Elmetor.PosCore.Text.ITranslatableString FromName { get; set; }
         public object FromReceptacleDetail { get; set; }
-        public long JournalId { get; set; }
+        public Enum JournalId { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason { get; set; }
         public int ToDrawerNumber { get; set; }
         public global::Elmetor.PosCore.Text.ITranslatableString ToName { get; set; }
@@ -1188,9 +1491,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.JournalType journalType { get; set; }
     }
 
+    /// <summary>The reads of the data store that the devices use.</summary>
     public interface IDataStore
     {
-        object ReadWorkstationByID(object p0);
+        global::Elmetor.PosCore.DataStore.DbRecords.DbWorkstation ReadWorkstationByID(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.WorkstationID workstationId);
     }
 
     public interface IDbServiceCharge
@@ -1223,21 +1527,63 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     /// <summary>What gives the printing library the state of the workstation it prints for (registered with the printers).</summary>
     public interface IPrintStateProvider
     {
+        void GetStateInfoForPrinting(PrinterGroupStateInfo stateInfo);
     }
 
-    public enum Ids
-    {
-        ERROR_120_ACTIVATE_BACKUP,
-        ERROR_123_RESTORE_PRIMARY,
-        ERROR_36_NO_PRIV,
-        PROMPT_88_SYNC_RESTART,
-    }
 
     public static partial class ImageUtility
     {
-        public static System.Drawing.Image AppendImagesVertical(System.Drawing.Image p0, System.Drawing.Image p1) { return default(System.Drawing.Image); }
-        public static System.Drawing.Image DrawTextVertical(List<string> p0) { return default(System.Drawing.Image); }
-        public static void GetImageEncoder(object p0) { }
+        /// <summary>The second image drawn under the first (either may be missing).</summary>
+        public static System.Drawing.Image AppendImagesVertical(System.Drawing.Image top, System.Drawing.Image bottom)
+        {
+            if (top == null || bottom == null)
+            {
+                return top ?? bottom;
+            }
+            System.Drawing.Bitmap result = new System.Drawing.Bitmap(Math.Max(top.Width, bottom.Width), top.Height + bottom.Height);
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(result))
+            {
+                g.Clear(System.Drawing.Color.White);
+                g.DrawImage(top, 0, 0, top.Width, top.Height);
+                g.DrawImage(bottom, 0, top.Height, bottom.Width, bottom.Height);
+            }
+            return result;
+        }
+
+        /// <summary>The lines of text drawn one under the other, black on white.</summary>
+        public static System.Drawing.Image DrawTextVertical(List<string> lines)
+        {
+            lines = lines ?? new List<string>();
+            using (System.Drawing.Font font = new System.Drawing.Font(System.Drawing.FontFamily.GenericMonospace, 10f))
+            {
+                int lineHeight = (int)Math.Ceiling(font.GetHeight()) + 2;
+                int width = 1;
+                using (System.Drawing.Bitmap probe = new System.Drawing.Bitmap(1, 1))
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(probe))
+                {
+                    foreach (string line in lines)
+                    {
+                        width = Math.Max(width, (int)Math.Ceiling(g.MeasureString(line ?? string.Empty, font).Width));
+                    }
+                }
+                System.Drawing.Bitmap result = new System.Drawing.Bitmap(width, Math.Max(1, lineHeight * lines.Count));
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(result))
+                {
+                    g.Clear(System.Drawing.Color.White);
+                    for (int i = 0; i < lines.Count; i++)
+                    {
+                        g.DrawString(lines[i] ?? string.Empty, font, System.Drawing.Brushes.Black, 0, i * lineHeight);
+                    }
+                }
+                return result;
+            }
+        }
+
+        /// <summary>The installed encoder of the image format (null when there is none).</summary>
+        public static System.Drawing.Imaging.ImageCodecInfo GetImageEncoder(System.Drawing.Imaging.ImageFormat format)
+        {
+            return System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders().FirstOrDefault(c => format != null && c.FormatID == format.Guid);
+        }
     }
 
     public enum InterfaceType

@@ -74,7 +74,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public DateTime ExtTime { get; set; }
         public static global::Elmetor.PosCore.DataStore.DbRecords.ListOfQuebecSRMReferences FromExtensibility(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(global::Elmetor.PosCore.DataStore.DbRecords.ListOfQuebecSRMReferences); }
         public static void MergeSRMReferencesList(ref global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p1) { }
-        public void ToExtensibility() { }
+        /// <summary>The references as extension data to keep on the check.</summary>
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail ToExtensibility()
+        {
+            global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail detail = new global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail();
+            detail.ExtensibilityDataName = GetType().Name;
+            detail.StringData = Newtonsoft.Json.JsonConvert.SerializeObject(this);
+            return detail;
+        }
     }
 
     public enum LoadType
@@ -84,40 +91,88 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         Sim,
     }
 
+    /// <summary>How extension application content of each content type is loaded: the content type id is the load type's number.</summary>
+    public static class ContentTypeManager
+    {
+        public static bool IsLoadType(int contentTypeId, LoadType loadType)
+        {
+            return Enum.IsDefined(typeof(LoadType), contentTypeId) && (LoadType)contentTypeId == loadType;
+        }
+
+        public static LoadType FindLoadType(int contentTypeId)
+        {
+            if (!Enum.IsDefined(typeof(LoadType), contentTypeId))
+            {
+                throw new ArgumentException("Unknown content type " + contentTypeId, "contentTypeId");
+            }
+            return (LoadType)contentTypeId;
+        }
+    }
+
     public partial class LookUpItemEventArgs
     {
         public bool AmountRequired { get; set; }
         public object AssumePaidInFull { get; set; }
-        public object Data { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.StoredValueItemData Data { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.StoredValueItemData();
         public bool ReturnValid { get; set; }
     }
 
-    public partial class Lookup
+    /// <summary>A list of records to choose from: each entry's id, name, object number and the record itself.</summary>
+    public partial class Lookup : List<LookupEntry>
     {
         public Lookup() { }
-        public void Add(object p0, object p1, object p2, object p3) { }
-        public int Count { get; set; }
-        public object this[int key] { get { return null; } set { } }
+
+        public void Add(long id, string name, int objectNumber, object tag)
+        {
+            Add(new LookupEntry { Id = id, Name = name, ObjectNumber = objectNumber, Tag = tag });
+        }
     }
 
-    public partial class LookupEligible
+    /// <summary>A list of records each of which may be made active (eligible); the active ones as option bits by object number.</summary>
+    public partial class LookupEligible : List<LookupEntryEligible>
     {
         public LookupEligible() { }
-        public void Add(object p0, object p1, int p2, global::Elmetor.PosCore.DataStore.DbRecords.DbOrderDevice p3, bool p4) { }
-        public int Count { get; set; }
-        public void GetActiveBits() { }
-        public void SetActiveBits(string p0) { }
+
+        public void Add(long id, string name, int objectNumber, DbOrderDevice tag, bool active)
+        {
+            Add(new LookupEntryEligible { Id = id, Name = name, ObjectNumber = objectNumber, Tag = tag, Active = active });
+        }
+
+        /// <summary>'1' at each active entry's object number (counted from 1), '0' elsewhere.</summary>
+        public string GetActiveBits()
+        {
+            int length = Count == 0 ? 0 : this.Max(e => e.ObjectNumber);
+            char[] bits = new string('0', Math.Max(length, 0)).ToCharArray();
+            foreach (LookupEntryEligible entry in this)
+            {
+                if (entry.Active && entry.ObjectNumber >= 1)
+                {
+                    bits[entry.ObjectNumber - 1] = '1';
+                }
+            }
+            return new string(bits);
+        }
+
+        public void SetActiveBits(string bits)
+        {
+            foreach (LookupEntryEligible entry in this)
+            {
+                entry.Active = bits != null && entry.ObjectNumber >= 1 && entry.ObjectNumber <= bits.Length && bits[entry.ObjectNumber - 1] == '1';
+            }
+        }
     }
 
     public partial class LookupEntry
     {
+        public long Id { get; set; }
+        public string Name { get; set; }
+        public int ObjectNumber { get; set; }
         public object Tag { get; set; }
     }
 
-    public partial class LookupEntryEligible
+    public partial class LookupEntryEligible : LookupEntry
     {
         public bool Active { get; set; }
-        public int ObjectNumber { get; set; }
         public bool Visible { get; set; }
     }
 
@@ -164,7 +219,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int LangId { get; set; }
         public string LongDescriptor { get; set; }
         public long LongDescriptorStringNumberID { get; set; }
-        public int MainLevel { get; set; }
+        public string MainLevel { get; set; }
         public int MenuItemClassObjectNumber { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemDefID MenuItemDefID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemMasterID MenuItemMasterID { get; set; }
@@ -179,7 +234,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int SequenceNumber { get; set; }
         public int SluSortPriority { get; set; }
         public int SpecialCount { get; set; }
-        public int SubLevel { get; set; }
+        public string SubLevel { get; set; }
         public decimal Surcharge { get; set; }
         public decimal TareWeight { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.WorkstationID WorkstationID { get; set; }
@@ -247,15 +302,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int SequenceNum { get; set; }
     }
 
-    public partial class MessageModel
-    {
-        public MessageModel() { }
-        public string BillMessage { get; set; }
-        public string DisplayMessage { get; set; }
-        public object OpsContext { get; set; }
-        public string TransText { get; set; }
-    }
-
     /// <summary>A menu item line of the sorted detail, with its condiments, side items, fees and discounts.</summary>
     public partial class MiSortedDetail : global::Elmetor.PosCore.Checks.SortedDetailBase
     {
@@ -267,19 +313,16 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             set { base.DetailItem = value; }
         }
         public List<global::Elmetor.PosCore.DataStore.DbRecords.DscSortedDetail> Discounts { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DscSortedDetail>();
-        public List<global::Elmetor.PosCore.DataStore.DbRecords.MiSortedDetail> Fees { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.MiSortedDetail>();
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.SvcChgSortedDetail> Fees { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.SvcChgSortedDetail>();
         public bool FormatPrefixOnCondimentLine { get; set; }
 
-        /// <summary>This line's item, then its condiments and side items, each with theirs.</summary>
-        public IEnumerable<global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail> GetFlattenedMenuItemList()
+        /// <summary>This line's condiment and side item lines, each followed by its own.</summary>
+        public IEnumerable<global::Elmetor.PosCore.Checks.SortedDetailBase> GetFlattenedMenuItemList()
         {
-            if (MenuItem != null)
+            foreach (global::Elmetor.PosCore.DataStore.DbRecords.MiSortedDetail sub in Condiments.Concat(ComboSides))
             {
-                yield return MenuItem;
-            }
-            foreach (global::Elmetor.PosCore.DataStore.DbRecords.MiSortedDetail sub in Condiments.Concat(ComboSides).Concat(Fees))
-            {
-                foreach (global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail item in sub.GetFlattenedMenuItemList())
+                yield return sub;
+                foreach (global::Elmetor.PosCore.Checks.SortedDetailBase item in sub.GetFlattenedMenuItemList())
                 {
                     yield return item;
                 }
@@ -325,24 +368,29 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public static bool SendPrintRequestToCustomPagePrinter(global::Elmetor.PosCore.Printing.PrintGeneric p0, object p1, string p2) { return default(bool); }
     }
 
-    public partial class NextPaymentModel
-    {
-        public NextPaymentModel() { }
-        public object ActiveTransaction { get; set; }
-        public event EventHandler ControlComplete;
-        public void FormatPaidDescriptor(int p0, string p1) { }
-        public object NextPanel { get; set; }
-        public object OpsContext { get; set; }
-        public object PreviousPanel { get; set; }
-        public int SplitCount { get; set; }
-        public decimal TotalDue { get; set; }
-        public string TransText { get; set; }
-    }
-
+    /// <summary>Option bits kept as '1'/'0' text, options numbered from 1.</summary>
     public static partial class OptionBitUtils
     {
-        public static bool CheckOptionBit(object p0, int p1) { return default(bool); }
-        public static void SetOptionBit(ref object p0, int p1, bool p2) { }
+        public static bool CheckOptionBit(string bits, int option)
+        {
+            return bits != null && option >= 1 && option <= bits.Length && bits[option - 1] == '1';
+        }
+
+        public static void SetOptionBit(ref string bits, int option, bool value)
+        {
+            if (option < 1)
+            {
+                return;
+            }
+            char[] chars = (bits ?? string.Empty).PadRight(option, '0').ToCharArray();
+            chars[option - 1] = value ? '1' : '0';
+            bits = new string(chars);
+        }
+
+        public static void SetOptionBit(ref string bits, Enum option, bool value)
+        {
+            SetOptionBit(ref bits, Convert.ToInt32(option), value);
+        }
     }
 
     public partial class OrderStatusData
@@ -358,12 +406,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int ObjectNumber { get; set; }
     }
 
+    /// <summary>A paid in or paid out: the account or vendor, the amount and the invoice.</summary>
     public partial class PaidInPaidOutData
     {
         public PaidInPaidOutData() { }
-        public int Account;
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbCmAccount Account;
         public decimal Amount;
-        public long ChitNamePrintingId { get; set; }
+        public Enum ChitNamePrintingId;
         public global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem CmClass;
         public int CurrencyDecimalPlaces;
         public string CurrencySymbol;
@@ -371,15 +420,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool CurrencyUseThousandsChar;
         public int DrawerNumber { get; set; }
         public object Employee { get; set; }
-        public object InvoiceDateLocal;
+        public DateTime InvoiceDateLocal;
         public DateTime InvoiceDateUtc { get; set; }
         public string InvoiceDescription;
-        public int InvoiceNumber;
+        public string InvoiceNumber;
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptor Reason;
         public global::Elmetor.PosCore.Text.ITranslatableString ReceptacleName { get; set; }
         public string Reference;
         public long SessionId { get; set; }
-        public object Vendor;
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbCmVendor Vendor;
         public string VendorReference;
     }
 
@@ -388,8 +437,22 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public static void Print(object p0, global::Elmetor.PosCore.DataStore.DbRecords.PaidInPaidOutData p1) { }
     }
 
-    public partial class PartyMatcherDefaultRanks
+    /// <summary>The default rank of each party matcher factor (1 first), by the factor's name.</summary>
+    public enum PartyMatcherDefaultRanks
     {
+        FACTOR_ARRIVAL_TIME = 1,
+        FACTOR_BLOW_QUOTE = 2,
+        FACTOR_BLOW_RESERVATION = 3,
+        FACTOR_CHECK_COUNT = 4,
+        FACTOR_COVER_COUNT = 5,
+        FACTOR_EFFICIENCY = 6,
+        FACTOR_GREETED_BONUS = 7,
+        FACTOR_LAST_ASSIGNMENT = 8,
+        FACTOR_RESERVATION_BONUS = 9,
+        FACTOR_TABLE_DIRTY = 10,
+        FACTOR_TABLE_PAID = 11,
+        FACTOR_VIP_ARRIVAL_TIME = 12,
+        FACTOR_VIP_BONUS = 13,
     }
 
     public enum PartyMatcherFactors
@@ -459,9 +522,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         SUBPREFIX,
     }
 
-    public enum PrepTimeConstants
+    public static class PrepTimeConstants
     {
-        SecondsPerMinute,
+        public const int SecondsPerMinute = 60;
     }
 
     public enum PricingCalculation
@@ -518,9 +581,22 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         CommandHandler,
     }
 
+    /// <summary>
+    /// What a stored value module hands Ops about an item: its type and number, the amount (and its text in the
+    /// local currency), and the result Ops gives back (0 success, negative failures).
+    /// </summary>
+    public partial class StoredValueItemData
+    {
+        public string ItemType { get; set; }
+        public int ItemNumber { get; set; }
+        public decimal Amount { get; set; }
+        public string LocalizedAmount { get; set; }
+        public int ResultCode { get; set; }
+    }
+
     public partial class ProcessPickupItemEventArgs
     {
-        public object Data { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.StoredValueItemData Data { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.StoredValueItemData();
     }
 
     /// <summary>The production statuses of an order, in the order it goes through them.</summary>
@@ -572,19 +648,23 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
     }
 
-    public partial class ProductionStatus
+    /// <summary>A change of an order's production status (taken at the time it is made).</summary>
+    public partial class ProductionStatus : global::Elmetor.PosCore.DataStore.DbRecords.StatusEvent
     {
-        public ProductionStatus(global::Elmetor.PosCore.DataStore.DbRecords.ProductionEvent p0) { }
+        public ProductionStatus(global::Elmetor.PosCore.DataStore.DbRecords.ProductionEvent productionEvent)
+        {
+            Event = productionEvent;
+        }
+
+        public global::Elmetor.PosCore.DataStore.DbRecords.ProductionEvent Event { get; set; }
         public string CheckGuid { get; set; }
         public long EmployeeId { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
-        public object StatusEventObject { get; set; }
-        public object UtcTimeStamp { get; set; }
     }
 
     public partial class QuebecSRM
     {
-        public global::Elmetor.PosCore.DataStore.DbRecords.SRM_Print_Results ACTUAL_SRM_DATA { get; set; }
+        /// <summary>The results of the last print sent to the sales recording module.</summary>
+        public static global::Elmetor.PosCore.DataStore.DbRecords.SRM_Print_Results ACTUAL_SRM_DATA { get; set; }
     }
 
     public partial class ReadCheckPermissions
@@ -609,8 +689,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RvcDbId { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DiningTableID TableDbId { get; set; }
         public long WorkstationId { get; set; }
-        public object mErrorList { get; set; }
-        public List<object> mUniqueWsChecks { get; set; }
+        public List<global::Elmetor.PosCore.Common.PosCoreResult> mErrorList { get; set; } = new List<global::Elmetor.PosCore.Common.PosCoreResult>();
+        public List<global::Elmetor.TotalsPosting.CGwCheckSummary> mUniqueWsChecks { get; set; } = new List<global::Elmetor.TotalsPosting.CGwCheckSummary>();
     }
 
     /// <summary>The option bits of a reason descriptor.</summary>
@@ -622,53 +702,16 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public const int WasteReason = 4;
     }
 
+    /// <summary>The reports this workstation knows (by number) and the map of report numbers to their Oracle numbers.</summary>
     public static partial class ReportingCommon
     {
-        public static object ReportDictionary { get; set; }
-        public static object SqlOracleReportMapDictionary { get; set; }
-    }
-
-    public partial class ReviewModel
-    {
-        public ReviewModel() { }
-        public object ActiveTransaction { get; set; }
-        public System.Collections.ObjectModel.ObservableCollection<object> ChargeItems { get; set; }
-        public string CheckInfoLeft { get; set; }
-        public string CheckInfoRight { get; set; }
-        public string CheckNumber { get; set; }
-        public string CheckTimeLeft { get; set; }
-        public string CheckTimeRight { get; set; }
-        public string CheckTotalDue { get; set; }
-        public event EventHandler ControlComplete;
-        public string HeaderItem { get; set; }
-        public string HeaderPrice { get; set; }
-        public object NextPanel { get; set; }
-        public object OpsContext { get; set; }
-        public System.Collections.ObjectModel.ObservableCollection<object> OrderItems { get; set; }
-        public bool Paid { get; set; }
-        public bool ShowShareButton { get; set; }
-        public bool TippingActive { get; set; }
-        public string TotalDesc { get; set; }
-        public string TransText { get; set; }
+        public static Dictionary<int, object> ReportDictionary { get; set; } = new Dictionary<int, object>();
+        public static Dictionary<int, int> SqlOracleReportMapDictionary { get; set; } = new Dictionary<int, int>();
     }
 
     public enum RolePrivilegeTypes
     {
         POS,
-    }
-
-    public partial class RoomChargeModel
-    {
-        public RoomChargeModel() { }
-        public object ActiveTransaction { get; set; }
-        public event EventHandler ControlComplete;
-        public object InputMethod { get; set; }
-        public string LastName { get; set; }
-        public object NextPanel { get; set; }
-        public object OpsContext { get; set; }
-        public object PreviousPanel { get; set; }
-        public string RoomNumber { get; set; }
-        public string TransText { get; set; }
     }
 
     public partial class RvcOrderType
@@ -677,16 +720,19 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool AutoComboRecognition { get; set; }
         public bool IsActive { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrdTypeID OrdTypeID { get; set; }
-        public long OrdTypeIndex { get; set; }
+        public int OrdTypeIndex { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbOrderMethod OrderMethod { get; set; }
         public bool OrderMethodActive { get; set; }
         public int OrderMethodObjectNumber { get; set; }
     }
 
-    public enum SCinterfaces
+    /// <summary>The stored value card interfaces: the card type a detail line carries (0: none).</summary>
+    public static class SCinterfaces
     {
-        StoredValueCardType,
-        None,
+        public static class StoredValueCardType
+        {
+            public const int None = 0;
+        }
     }
 
     public partial class SRM_Print_Results
@@ -696,21 +742,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public SRM_Print_Results(string p0, string p1, string p2, string p3, string p4, string p5, string p6, string p7, string p8, string p9, string p10, string p11, string p12, string p13, string p14) { }
         public void Compare(global::Elmetor.PosCore.DataStore.DbRecords.SRM_Print_Results p0, List<string> p1, long p2, long p3) { }
         public string EtatDoc { get; set; }
-    }
-
-    public partial class SelectPaymentMethodModel
-    {
-        public SelectPaymentMethodModel() { }
-        public object ActiveTransaction { get; set; }
-        public event EventHandler ControlComplete;
-        public bool IsPaymentMethodVisible { get; set; }
-        public object NextPanel { get; set; }
-        public object OpsContext { get; set; }
-        public bool PaymentItemPressed { get; set; }
-        public System.Collections.ObjectModel.ObservableCollection<object> PaymentItems { get; set; }
-        public object PreviousPanel { get; set; }
-        public object SelectedItem { get; set; }
-        public string TransText { get; set; }
     }
 
     /// <summary>Named values passed to and from an interface (text values; lists are joined with '|').</summary>
@@ -767,38 +798,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int VoidReasonIndex { get; set; }
     }
 
-    public partial class SharePaymentModel
-    {
-        public SharePaymentModel() { }
-        public object ActiveTransaction { get; set; }
-        public event EventHandler ControlComplete;
-        public bool DisplayItemPressed { get; set; }
-        public List<object> DisplayItems { get; set; }
-        public object LanguageInfo { get; set; }
-        public static int MAX_SHARE { get; set; }
-        public decimal ManualEntry { get; set; }
-        public object NextPanel { get; set; }
-        public int NumDigits { get; set; }
-        public object OpsContext { get; set; }
-        public object PreviousPanel { get; set; }
-        public object SelectedItem { get; set; }
-        public object SelectedShareItem { get; set; }
-        public System.Collections.ObjectModel.ObservableCollection<object> ShareTotals { get; set; }
-        public string TotalDueText { get; set; }
-        public string TransText { get; set; }
-        public void UpdateTotalsOnButtons() { }
-    }
-
-    public partial class SignatureCaptureModel
-    {
-        public SignatureCaptureModel() { }
-        public object ActiveTransaction { get; set; }
-        public event EventHandler ControlComplete;
-        public object NextPanel { get; set; }
-        public object OpsContext { get; set; }
-        public string TransText { get; set; }
-    }
-
     public enum SiteSettingsIds
     {
         Ind_ServerBank_Offline,
@@ -836,7 +835,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class StartOfDayResponseParam
     {
-        public object Type { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.StartOfDayResponseType Type { get; set; }
     }
 
     public enum StartOfDayResponseType
@@ -851,8 +850,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public StateDoesntExistException(string p0) : base(p0 == null ? null : p0.ToString()) { }
     }
 
+    /// <summary>A status event posted to the enterprise: where and when it happened, and its data.</summary>
     public partial class StatusEvent
     {
+        public StatusEvent()
+        {
+            UtcTimeStamp = DateTime.UtcNow;
+        }
+
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public object StatusEventObject { get; set; }
+        public DateTime UtcTimeStamp { get; set; }
     }
 
     public static partial class StopwatchExtensions
@@ -866,14 +874,27 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal regularHours { get; set; }
     }
 
-    public partial class SummaryLaborDetailsCollection
+    /// <summary>The labor detail lines of an employee's summary.</summary>
+    public partial class SummaryLaborDetailsCollection : List<global::Elmetor.PosCore.DataStore.DbRecords.SummaryLaborDetails>
     {
+    }
+
+    /// <summary>The time clock privileges of an employee ('1'/'0' text, one a privilege, in the order of MyLaborPrivileges).</summary>
+    public partial class TimeclockPrivileges
+    {
+        public string Bits { get; set; } = string.Empty;
+
+        public bool Check(Enum privilege)
+        {
+            int index = Convert.ToInt32(privilege);
+            return index >= 0 && index < Bits.Length && Bits[index] == '1';
+        }
     }
 
     public partial class SummaryLaborInfo
     {
         public SummaryLaborInfo() { }
-        public object details { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.SummaryLaborDetailsCollection details { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.SummaryLaborDetailsCollection();
     }
 
     public partial class SvcChgSortedDetail : global::Elmetor.PosCore.Checks.SortedDetailBase
@@ -883,20 +904,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             get { return base.DetailItem as global::Elmetor.PosCore.DataStore.DbRecords.DbServiceChargeDetail; }
             set { base.DetailItem = value; }
         }
-    }
-
-    public partial class SwipeCardModel
-    {
-        public SwipeCardModel() { }
-        public object ActiveTransaction { get; set; }
-        public event EventHandler ControlComplete;
-        public bool DemoPay { get; set; }
-        public string InstructionText { get; set; }
-        public object NextPanel { get; set; }
-        public object OpsContext { get; set; }
-        public object PretendCardSwipe { get; set; }
-        public object PreviousPanel { get; set; }
-        public string TransText { get; set; }
     }
 
     /// <summary>The result codes of a notification read, as gateway error codes.</summary>
@@ -931,10 +938,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int MergedByEmployeeID { get; set; }
         public int MergedByWorkstationID { get; set; }
         public int MergedWithDiningTableID { get; set; }
-        public object MinimumCovers { get; set; }
+        public int MinimumCovers { get; set; }
         public string ParentName { get; set; }
         public string Progress { get; set; }
-        public long RvcID { get; set; }
+        public int RvcID { get; set; }
         public long SeatingModeEmployeeID { get; set; }
         public int SectionColor { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.SectionID SectionID { get; set; }
@@ -943,7 +950,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int StatusDefSetNumber { get; set; }
         public string TableName { get; set; }
         public int TableNumber { get; set; }
-        public DateTime TargetTurnTime { get; set; }
+        public int TargetTurnTime { get; set; }
         public bool TemporaryEmployee { get; set; }
         public int AlertColor { get; set; }
     }
@@ -954,7 +961,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool DemoPayEnabled { get; set; }
         public void FromString(string p0) { }
         public List<object> PayTypes { get; set; }
-        public int ShareCount { get; set; }
+        public List<int> ShareCount { get; set; } = new List<int>();
         public bool ShareEnabled { get; set; }
         public bool TipEnabled { get; set; }
         public uint TipPercent { get; set; }
@@ -962,7 +969,22 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class TaxCalc
     {
-        public static void TaxAlg(object p0, object p1, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters p2, int p3) { }
+        /// <summary>
+        /// The tax of the amount at the rate given: added on top for an add-on rate, the part of the amount that is
+        /// tax for an inclusive rate; rounded to the currency's decimal places.
+        /// </summary>
+        public static decimal TaxAlg(decimal amount, global::Elmetor.PosCore.DataStore.DbRecords.TaxRateDef rate, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters taxParameters, int decimalPlaces)
+        {
+            if (rate == null)
+            {
+                return 0m;
+            }
+            decimal percent = rate.Percentage / 100m;
+            decimal tax = rate.IsInclusiveTax && percent != -1m
+                ? amount - amount / (1m + percent)
+                : amount * percent;
+            return Math.Round(tax, Math.Max(decimalPlaces, 0), MidpointRounding.AwayFromZero);
+        }
     }
 
     public partial class TaxRateDef
@@ -970,7 +992,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool IsAddOn { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public decimal Percentage { get; set; }
-        public object TaxType { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.ETaxType TaxType { get; set; }
     }
 
     public partial class TaxRates : Bits
@@ -979,7 +1001,23 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class TeamListPrinting
     {
-        public static void Print(object p0, List<string> p1, List<object> p2) { }
+        /// <summary>Prints the team list: each result line, then the names of that entry's employees.</summary>
+        public static void Print(object printInfo, List<string> results, List<System.Collections.IList> employeeNames)
+        {
+            List<string> lines = new List<string>();
+            for (int i = 0; results != null && i < results.Count; i++)
+            {
+                lines.Add(results[i]);
+                if (employeeNames != null && i < employeeNames.Count && employeeNames[i] != null)
+                {
+                    foreach (object name in employeeNames[i])
+                    {
+                        lines.Add("  " + Convert.ToString(name));
+                    }
+                }
+            }
+            global::Elmetor.PosCore.Printing.PrintManager.PrintLines("Chit", lines);
+        }
     }
 
     public partial class TeamMemberData
@@ -1020,7 +1058,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CashCmItemId { get; set; }
         public int ChangeDrawerNumber;
         public decimal ChangeDue { get; set; }
-        public object ChargeTipPercentage { get; set; }
+        public decimal? ChargeTipPercentage { get; set; }
         public int ChargeTipSvcChgNum { get; set; }
         public decimal ChgTipTotal { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CmItemId { get; set; }
@@ -1035,7 +1073,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal OriginallyTenderedAmount { get; set; }
         public global::Elmetor.Payment.PayableBase PaymentData { get; set; }
         public bool PromptForMissingPlaceholders { get; set; }
-        public long ReasonID;
+        public int ReasonID;
         public void SetChargeTipServiceDef(object p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
         public long TillSessionID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMedia TmedDef { get; set; }
@@ -1128,10 +1166,26 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string TranslatedText { get; set; }
     }
 
+    /// <summary>A line of a count sheet group: a denomination with its count and total, or a reference with its amount.</summary>
     public partial class UnitTotal
     {
-        public UnitTotal(string p0, decimal p1) { }
-        public UnitTotal(global::Elmetor.PosCore.Text.ITranslatableString p0, long p1, decimal p2) { }
+        public UnitTotal(string reference, decimal amount)
+        {
+            Reference = reference;
+            Total = amount;
+        }
+
+        public UnitTotal(global::Elmetor.PosCore.Text.ITranslatableString denomination, long count, decimal total)
+        {
+            Denomination = denomination;
+            Count = count;
+            Total = total;
+        }
+
+        public global::Elmetor.PosCore.Text.ITranslatableString Denomination { get; set; }
+        public string Reference { get; set; }
+        public long Count { get; set; }
+        public decimal Total { get; set; }
     }
 
     public static partial class ValidationPrinting
@@ -1153,7 +1207,29 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public static partial class VoucherPrinting
     {
         public static void Print(object p0, object p1, bool p2, bool p3) { }
-        public static void PrintToStrings(object p0, object p1, global::Elmetor.Payment.PaymentVoucherData p2, bool p3, int p4) { }
+        /// <summary>The lines of a card voucher: its type, the tender, the card, the authorization and the amount.</summary>
+        public static List<string> PrintToStrings(object printInfo, object voucherType, global::Elmetor.Payment.PaymentVoucherData data, bool authAndPay, int langId)
+        {
+            List<string> lines = new List<string>();
+            lines.Add(Convert.ToString(voucherType));
+            if (data == null)
+            {
+                return lines;
+            }
+            lines.Add(data.TenderMediaName ?? string.Empty);
+            lines.Add(((data.CardName ?? string.Empty) + " " + (data.MaskedCardNumber ?? string.Empty)).Trim());
+            if (!string.IsNullOrEmpty(data.CustomerFirstName))
+            {
+                lines.Add(data.CustomerFirstName);
+            }
+            lines.Add(string.Empty);
+            lines.Add(data.AuthAmount.ToString("0.00", System.Globalization.CultureInfo.CurrentCulture));
+            if (!string.IsNullOrEmpty(data.AuthCode))
+            {
+                lines.Add(data.AuthCode);
+            }
+            return lines;
+        }
     }
 
     public enum VoucherStatus
@@ -1195,7 +1271,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class WriteCheck
     {
-        public void Write(global::Elmetor.PosCore.Transaction.TransactionState p0, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p1, object p2, bool p3, bool p4) { }
+        /// <summary>Writes the check to the check and posting service (kept there, so it can be picked up again).</summary>
+        public static global::Elmetor.PosCore.Common.PosCoreResult Write(global::Elmetor.PosCore.Transaction.TransactionState state, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck check, object offlineInfo, bool fromTrainingMenu, bool closing)
+        {
+            if (check == null)
+            {
+                return global::Elmetor.PosCore.Common.PosCoreResult.Failed;
+            }
+            return global::Elmetor.PosCore.Posting.PostTotals.WriteCheck(check);
+        }
     }
 
     public partial class WsRevenueCenters : List<DbRevCtrTouchscreen>

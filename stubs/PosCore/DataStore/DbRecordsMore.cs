@@ -57,7 +57,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool NotWFilter { get; set; }
         public bool Open { get; set; }
         public decimal Percentage { get; set; }
-        public TransactionPrivileges PrivilegeGrp { get; set; }
+        public int PrivilegeGrp { get; set; }
         public bool RefDhcChksum { get; set; }
         public bool RefReqd { get; set; }
         public int SubMenuLvlIndex { get; set; }
@@ -88,8 +88,36 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool TransDfltSub { get; set; }
     }
 
-    public partial class DbServiceCharge
+    public partial class DbServiceCharge : IDbServiceCharge
     {
+        public bool CrdtCardPosting { get; set; }
+        public bool GiftCert { get; set; }
+        public int HighAmtLockout { get; set; }
+        public int PrivGrp { get; set; }
+        public bool RefReqd { get; set; }
+        public bool StoredValue { get; set; }
+
+        /// <summary>The configured amount (the interface's name for Amount).</summary>
+        public decimal SvcChgAmount
+        {
+            get { return Amount; }
+            set { Amount = value; }
+        }
+
+        /// <summary>The configured percentage (the interface's name for Percentage).</summary>
+        public decimal Percent
+        {
+            get { return Percentage; }
+            set { Percentage = value; }
+        }
+
+        /// <summary>The name in the default language.</summary>
+        public string SvcChgName
+        {
+            get { return Name == null ? string.Empty : Name.Text; }
+            set { Name = new DbStringEntry(value); }
+        }
+
         public bool AllowProrate { get; set; }
         public int MainMenuLvlIndex { get; set; }
         public bool Open { get; set; }
@@ -223,6 +251,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal GrossReceipts;
     }
 
+    /// <summary>A line of a check's detail as posted: every check detail item is one.</summary>
     public partial class GuestCheckDetail
     {
         public bool Void { get; set; }

@@ -20,20 +20,20 @@ namespace Elmetor.PosCore.Extensibility.DataStore.DbRecords
         public DbTenderMedia() { }
         public bool AffectsCashManagement { get; set; }
         public bool AllowHaloAmountEntry { get; set; }
-        public object AllowPartialAuthorization { get; set; }
+        public bool AllowPartialAuthorization { get; set; }
         public bool AllowQuickpay { get; set; }
-        public object AllowUseWCurCnv { get; set; }
+        public bool AllowUseWCurCnv { get; set; }
         public bool AmtReqd { get; set; }
         public bool AssumePaidInFull { get; set; }
-        public string AvsIsFullAddress { get; set; }
+        public bool AvsIsFullAddress { get; set; }
         public bool AvsOnAutoSwipe { get; set; }
         public bool AvsOnManualEntry { get; set; }
-        public object BaseFloor { get; set; }
+        public decimal BaseFloor { get; set; }
         public bool CallIsl { get; set; }
         public int ChargedTipNumber { get; set; }
         public int ChargedTipSvcChgNumber { get; set; }
         public bool ChgTipReqd { get; set; }
-        public DateTime ChkExpDate { get; set; }
+        public bool ChkExpDate { get; set; }
         public bool ChkPrntOnFinalTenderOnly { get; set; }
         public bool CvvOnAutoSwipe { get; set; }
         public bool CvvOnManualEntry { get; set; }
@@ -42,17 +42,17 @@ namespace Elmetor.PosCore.Extensibility.DataStore.DbRecords
         public decimal Halo { get; set; }
         public bool HaloEnabled { get; set; }
         public bool IncSingleFilter { get; set; }
-        public object InitialAuth { get; set; }
+        public decimal InitialAuth { get; set; }
         public bool IsTaxExemptCoupon { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
-        public int MaskAcctNum { get; set; }
-        public object Mod10Chksum { get; set; }
-        public object MustPayInFull { get; set; }
+        public bool MaskAcctNum { get; set; }
+        public bool Mod10Chksum { get; set; }
+        public bool MustPayInFull { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int Nlu { get; set; }
         public bool NoCaVoucher { get; set; }
         public int ObjectNumber { get; set; }
-        public object OfflineLimit { get; set; }
+        public decimal OfflineLimit { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits OptionBits { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public bool PersistAutomaticDiscounts { get; set; }
         public int Pms19RefNum { get; set; }
@@ -63,10 +63,10 @@ namespace Elmetor.PosCore.Extensibility.DataStore.DbRecords
         public bool PrintCustRcpt { get; set; }
         public bool PrintMemoChk { get; set; }
         public object PrivilegeGrp { get; set; }
-        public int PrmptForIssueNum { get; set; }
-        public DateTime PrmptForStartDate { get; set; }
+        public bool PrmptForIssueNum { get; set; }
+        public bool PrmptForStartDate { get; set; }
         public bool PrmtToSendChkPrint { get; set; }
-        public object QuickServiceLimit { get; set; }
+        public decimal QuickServiceLimit { get; set; }
         public bool RefReqd { get; set; }
         public object ReversePmsItmzrs { get; set; }
         public int RptGrpObjNum { get; set; }
@@ -76,7 +76,7 @@ namespace Elmetor.PosCore.Extensibility.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.TendMedID TendMedID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.TenderTypes TendMedType { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.TenderMediaHoldType TenderMediaHoldType { get; set; }
-        public object TipLessThanPayment { get; set; }
+        public bool TipLessThanPayment { get; set; }
         public bool AllowReprintCheck { get; set; }
         public bool AutoSvcExmpt { get; set; }
         public bool ChangeMustBeRounded { get; set; }
@@ -89,9 +89,9 @@ namespace Elmetor.PosCore.Extensibility.DataStore.DbRecords
         public bool PrintVatSttl { get; set; }
         public bool PromptForReason { get; set; }
         public bool RndToNextHighestDollar { get; set; }
-        public object Round2ndLeastSignificantDigit { get; set; }
-        public object RoundChangeDueDown { get; set; }
-        public object RoundToTens { get; set; }
+        public bool Round2ndLeastSignificantDigit { get; set; }
+        public bool RoundChangeDueDown { get; set; }
+        public bool RoundToTens { get; set; }
         public int SRMPayType { get; set; }
         public int SluIndex { get; set; }
         public bool SuspendOrder { get; set; }

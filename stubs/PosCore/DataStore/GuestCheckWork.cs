@@ -262,7 +262,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
         public void ResetPreviousTotals()
         {
-            PreviousBaseTotals = new BaseTotals();
+            PreviousBaseTotals = new CBaseTotals();
             PreviousBalance = 0m;
         }
 
@@ -277,8 +277,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         /// <summary>Whether any line of the check carries tax of the rate (0-based index).</summary>
         public bool WasTaxApplied(int rateIndex)
         {
-            decimal tax;
-            return CheckDetailOrNew.Items.Any(l => !l.Void && l.TaxDataPerRate.TryGetValue(rateIndex, out tax) && tax != 0m);
+            DetailTaxDataPerRateItem tax;
+            return CheckDetailOrNew.Items.Any(l => !l.Void && l.TaxDataPerRate.TryGetValue(rateIndex, out tax) && tax != null && tax.Tax != 0m);
         }
 
         public bool HasAnyInclusiveTaxExemptedItems()
@@ -318,7 +318,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal CalculateDetailTaxTotal(CheckDetailItem item, bool includeChildren = false)
         {
             IEnumerable<CheckDetailItem> lines = includeChildren ? item.GetFlattenedList() : new List<CheckDetailItem> { item };
-            return lines.Where(l => !l.Void).Sum(l => l.TaxDataPerRate.Values.Sum());
+            return lines.Where(l => !l.Void).Sum(l => l.TaxDataPerRate.Values.Sum(t => t == null ? 0m : t.Tax));
         }
 
         /// <summary>The total of the rental deposit items on the check.</summary>

@@ -35,11 +35,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             Text = text ?? string.Empty;
         }
 
-        public static implicit operator string(DbStringEntry entry)
-        {
-            return entry == null ? null : entry.Text;
-        }
-
         public static implicit operator DbStringEntry(string text)
         {
             return new DbStringEntry(text);
@@ -70,6 +65,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             return Translations.TryGetValue((int)langId, out text) ? text : Text;
         }
 
+        public string GetText(long langId, bool fallBackToDefault)
+        {
+            return GetText((int)langId, fallBackToDefault);
+        }
+
         public string GetText(int langId, bool fallBackToDefault = true)
         {
             string text;
@@ -95,6 +95,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             return Text;
         }
 
+    }
+
+    /// <summary>Plain texts (names kept as strings) read like text entries: the same in every language.</summary>
+    public static class PlainTextExtensions
+    {
+        public static string GetText(this string text, long langId)
+        {
+            return text;
+        }
     }
 
     /// <summary>Reads a text entry from a plain string (or an object with Text and Translations) and writes it back as one.</summary>
@@ -419,6 +428,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             {
                 TransactionEmployee = employee;
             }
+        }
+
+        /// <summary>Makes the session's employee the check employee (and, when asked, the transaction employee too).</summary>
+        public void SetCheckEmployee(global::Elmetor.PosCore.Transaction.EmployeeSession session, bool setTransactionEmployee)
+        {
+            SetCheckEmployee(session == null ? null : session.Employee, setTransactionEmployee);
         }
 
         public void SetCheckServingPeriod(DbServingPeriod servingPeriod)

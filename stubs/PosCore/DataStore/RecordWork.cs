@@ -121,6 +121,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         {
             return printClass == null ? string.Empty : printClass.OutputBits ?? string.Empty;
         }
+        public bool DoNotDisplayCurrencySymbolOnRearDisplay { get; set; }
     }
 
     public partial class DbPrintClass

@@ -4,6 +4,51 @@ using Elmetor.PosCore.Common;
 namespace Elmetor.PosCore.EventNotifications
 {
     /// <summary>
+    /// The status notifications this workstation receives (print status, kitchen theme, database update, check
+    /// owner, KDS controller); whoever receives one raises it here and the subscribers are called.
+    /// </summary>
+    public class StatusNotifications
+    {
+        private static readonly StatusNotifications sInstance = new StatusNotifications();
+
+        public static StatusNotifications Instance
+        {
+            get { return sInstance; }
+        }
+
+        public event System.Action<Elmetor.PosCore.DataStore.DbRecords.PrintStatusRsp> OnPrintStatus;
+        public event System.Action OnReloadKitchenTheme;
+        public event System.Action<string> OnDatabaseUpdateMessage;
+        public event System.Action<Elmetor.LES.EGateway.CGwDruid, long> OnCheckOwnerChanged;
+        public event System.Action<long, bool, bool, bool> OnActiveControllerChanged;
+
+        public void RaisePrintStatus(Elmetor.PosCore.DataStore.DbRecords.PrintStatusRsp status)
+        {
+            OnPrintStatus?.Invoke(status);
+        }
+
+        public void RaiseReloadKitchenTheme()
+        {
+            OnReloadKitchenTheme?.Invoke();
+        }
+
+        public void RaiseDatabaseUpdateMessage(string files)
+        {
+            OnDatabaseUpdateMessage?.Invoke(files);
+        }
+
+        public void RaiseCheckOwnerChanged(Elmetor.LES.EGateway.CGwDruid checkGuid, long workstationOwner)
+        {
+            OnCheckOwnerChanged?.Invoke(checkGuid, workstationOwner);
+        }
+
+        public void RaiseActiveControllerChanged(long kdsId, bool backupIsActive, bool autoActivated, bool forOps)
+        {
+            OnActiveControllerChanged?.Invoke(kdsId, backupIsActive, autoActivated, forOps);
+        }
+    }
+
+    /// <summary>
     /// The status data (tables, checks) changed at a workstation.
     /// </summary>
     public class UpdateStatusDataEvent : EventNotifyBase

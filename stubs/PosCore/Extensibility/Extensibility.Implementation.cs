@@ -226,31 +226,26 @@ namespace Elmetor.PosCore.Extensibility.Implementation
         }
 
         /// <summary>
-        /// Writes each DLL of the list (its file name and bytes) into the application's folder.
+        /// Writes each DLL of the list (its file name and bytes) into the application's folder (or the Handlers
+        /// folder under the root when the entry asks so) and notes where each went.
         /// </summary>
         public static void WriteDllsToDisk(string rootPath, string appName, DllEntryList dlls, bool execute)
         {
-            string dir = GetDllPath(rootPath, appName);
-            Directory.CreateDirectory(dir);
-            IEnumerable entries = dlls as IEnumerable;
-            if (entries == null)
+            if (dlls == null)
             {
                 return;
             }
-            foreach (object entry in entries)
+            foreach (DllEntry entry in dlls)
             {
-                PropertyInfo name = entry.GetType().GetProperties().FirstOrDefault(p => p.PropertyType == typeof(string) && p.Name.IndexOf("Name", StringComparison.OrdinalIgnoreCase) >= 0);
-                PropertyInfo data = entry.GetType().GetProperties().FirstOrDefault(p => p.PropertyType == typeof(byte[]));
-                if (name == null || data == null)
+                if (string.IsNullOrEmpty(entry.FileName) || entry.Data == null)
                 {
                     continue;
                 }
-                string file = name.GetValue(entry, null) as string;
-                byte[] bytes = data.GetValue(entry, null) as byte[];
-                if (!string.IsNullOrEmpty(file) && bytes != null)
-                {
-                    File.WriteAllBytes(Path.Combine(dir, Path.GetFileName(file)), bytes);
-                }
+                string dir = entry.WriteIntoHandlersDirectory ? Path.Combine(rootPath, "Handlers") : GetDllPath(rootPath, appName);
+                Directory.CreateDirectory(dir);
+                string file = Path.Combine(dir, Path.GetFileName(entry.FileName));
+                File.WriteAllBytes(file, entry.Data);
+                entry.FinalDiskFilename = file;
             }
         }
     }

@@ -16,6 +16,7 @@ namespace Elmetor.PosCore.Extensibility.Printing.PosPrinterData
         Normal,
         Emphasized,
         Reversed,
+        None = Normal,
         Default = Normal,
         NORMAL = Normal,
         eNormal = Normal,

@@ -163,6 +163,16 @@ namespace Elmetor.PosCore.Extensibility.SIM
             Str = value ?? string.Empty;
         }
 
+        /// <summary>A value holding an object reference (handed to scripts as it is).</summary>
+        public value_type(object value)
+        {
+            type = value_definition_type.void_;
+            Str = string.Empty;
+            Obj = value;
+        }
+
+        public object Obj { get; set; }
+
         public static implicit operator value_type(int value)
         {
             return new value_type(value);

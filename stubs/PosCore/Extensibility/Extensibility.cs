@@ -45,15 +45,16 @@ namespace Elmetor.PosCore.Extensibility
         pdPOS
     }
 
+    /// <summary>The kinds of check detail lines an extension sees; the numbers match DbRecords.DtlType for the same names.</summary>
     public enum CheckDetailType
     {
-        None,
-        MenuItem,
-        Discount,
-        ServiceCharge,
-        Tender,
-        Payment,
-        ExtensibilityData
+        None = 0,
+        MenuItem = 1,
+        Discount = 2,
+        ServiceCharge = 3,
+        Tender = 4,
+        Payment = Tender,
+        ExtensibilityData = 6
     }
 
     /// <summary>
@@ -484,7 +485,6 @@ namespace Elmetor.PosCore.Extensibility
             DetailItem = detail;
             DetailList.Add(detail);
             Name = new global::Elmetor.PosCore.Text.FixedString(detail != null ? (detail.DisplayName ?? detail.ExtensibilityDataName) : string.Empty);
-            FormattedName = Name.Translate();
             ExtensibilityData = detail;
         }
     }
@@ -502,7 +502,7 @@ namespace Elmetor.PosCore.Extensibility
 
         public NumberFormatInfo NumberFormat { get; private set; }
         public string MiName { get; set; }
-        public string MiCnt { get; set; }
+        public int MiCnt { get; set; }
         public List<string> MiCondiments { get; private set; }
     }
 

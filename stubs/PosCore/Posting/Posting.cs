@@ -80,6 +80,12 @@ namespace Elmetor.PosCore.Posting
             return text;
         }
 
+        /// <summary>The text of a printed guest check, as the journal keeps it.</summary>
+        public void LogCheckImage(string image)
+        {
+            Write("CheckImage", image);
+        }
+
         public void AddICMClassBalances(object text, object value, int number)
         {
             Write("AddICMClassBalances", text, value, number);
@@ -593,6 +599,12 @@ namespace Elmetor.PosCore.Posting
         /// Posts the check (its posting form, else the one given) to the check and posting service; the guid and
         /// number the service gave a new check are taken back into the check.
         /// </summary>
+        /// <summary>Writes the check (its header and totals) to the check and posting service.</summary>
+        internal static PosCoreResult WriteCheck(GuestCheck check)
+        {
+            return Keep("Write", check, null);
+        }
+
         private static PosCoreResult Keep(string what, GuestCheck check, CGwCheck posted)
         {
             CGwCheck toPost = check != null ? ToPosted(check) : posted;

@@ -219,23 +219,23 @@ namespace Elmetor.PosCore.Printing
         }
 
         /// <summary>
-        /// Takes the decimal and thousands separators of the locale into the number format.
+        /// Takes the decimal and thousands separators of the locale into the (writable) number format given.
         /// </summary>
-        public void ReplaceSeparators(NumberFormatInfo nfi, DbLocaleInformation locale)
+        public static void ReplaceSeparators(NumberFormatInfo nfi, DbLocaleInformation locale)
         {
-            NumberFormat = (NumberFormatInfo)(nfi ?? NumberFormatInfo.CurrentInfo).Clone();
-            if (locale != null)
+            if (nfi == null || nfi.IsReadOnly || locale == null)
             {
-                string dec = Convert.ToString(locale.DecimalSeparator);
-                string thousands = Convert.ToString(locale.ThousandsSeparator);
-                if (!string.IsNullOrEmpty(dec))
-                {
-                    NumberFormat.NumberDecimalSeparator = NumberFormat.CurrencyDecimalSeparator = dec.TrimEnd();
-                }
-                if (!string.IsNullOrEmpty(thousands))
-                {
-                    NumberFormat.NumberGroupSeparator = NumberFormat.CurrencyGroupSeparator = thousands.TrimEnd();
-                }
+                return;
+            }
+            string dec = Convert.ToString(locale.DecimalSeparator);
+            string thousands = Convert.ToString(locale.ThousandsSeparator);
+            if (!string.IsNullOrEmpty(dec))
+            {
+                nfi.NumberDecimalSeparator = nfi.CurrencyDecimalSeparator = dec.TrimEnd();
+            }
+            if (!string.IsNullOrEmpty(thousands))
+            {
+                nfi.NumberGroupSeparator = nfi.CurrencyGroupSeparator = thousands.TrimEnd();
             }
         }
     }
@@ -299,6 +299,20 @@ namespace Elmetor.PosCore.Printing
             }
         }
 
+        public void Add(string line)
+        {
+            Add(line, TextAttribute.Normal, TextAlignment.Left, TextSize.Normal);
+        }
+
+        /// <summary>Adds each line of the list (its items as text).</summary>
+        public void Add(System.Collections.IList lines, TextAttribute attribute, TextAlignment alignment, TextSize size)
+        {
+            foreach (object line in lines ?? new object[0])
+            {
+                Add(Convert.ToString(line, CultureInfo.CurrentCulture), attribute, alignment, size);
+            }
+        }
+
         public void Add(string[] lines)
         {
             Add(lines, TextAttribute.Normal, TextAlignment.Left, TextSize.Normal);
@@ -323,6 +337,14 @@ namespace Elmetor.PosCore.Printing
         public void Add(string line, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextAttribute attribute, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextAlignment alignment, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextSize size)
         {
             Add(line, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.ToLineAttribute(attribute), global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.ToLineAlignment(alignment), global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.ToLineSize(size));
+        }
+
+        public void Add(string[] lines, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextAttribute attribute, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextAlignment alignment, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextSize size)
+        {
+            foreach (string line in lines ?? new string[0])
+            {
+                Add(line, attribute, alignment, size);
+            }
         }
 
         public void Add(bool doubleSize, char ch, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextAttribute attribute, global::Elmetor.PosCore.DataStore.DbRecords.PosPrinterData.TextAlignment alignment)
@@ -386,8 +408,22 @@ namespace Elmetor.PosCore.Printing
     /// <summary>
     /// The guest check print of a check.
     /// </summary>
+    /// <summary>The weight units a scale weighs in, named as their printed abbreviations.</summary>
+    public enum WeightUnitPrintingId
+    {
+        LBS,
+        KG,
+        OZ,
+    }
+
     public class PrintGuestCheck
     {
+        /// <summary>The printed abbreviation of the property's weight unit.</summary>
+        public static WeightUnitPrintingId GetWeightUnitPrintingId(DbPropertyParameter propertyParameter)
+        {
+            return propertyParameter != null && propertyParameter.General != null ? propertyParameter.General.WeightUnit : WeightUnitPrintingId.LBS;
+        }
+
         private readonly object mParameters;
         private readonly PrintDefinitions mDefinitions;
         private bool mPrintOnDemandForKds;
@@ -745,7 +781,7 @@ namespace Elmetor.PosCore.Printing
 
     public class KdsUpdateActiveControllerReq : SerializeableBase
     {
-        public const int sVersion = 1;
+        public int sVersion = 1;
         public long mKdsControllerID;
         public bool mBackupIsActive;
         public int mServiceIdToNotify;
@@ -921,6 +957,26 @@ namespace Elmetor.PosCore.Printing
     /// </summary>
     public static class ReceptacleStatusPrinting
     {
+        /// <summary>Prints the receptacle status chit for the check session given (on the chit printer).</summary>
+        public static void Print(IPrintInfo printInfo, ECMHeaderData header, ReceptacleStatusData data)
+        {
+            List<string> lines = new List<string>();
+            if (header != null)
+            {
+                lines.Add((header.ReceptacleName != null ? header.ReceptacleName.Translate() : string.Empty) + " " + header.Reference + " " + header.LocalPrintTime.ToString("g", CultureInfo.CurrentCulture));
+            }
+            if (data != null)
+            {
+                lines.Add(data.Amount.ToString("0.00", CultureInfo.CurrentCulture));
+                foreach (ReceptacleStatusSummary s in data.ReceptacleSummaryList)
+                {
+                    lines.Add(s.Title);
+                    lines.AddRange(s.Values.Select(v => "  " + v.Name + " " + v.Value));
+                }
+            }
+            PrintManager.PrintLines("Chit", lines);
+        }
+
         public static void Print(DbPrinter printer, ECMHeaderData header, ReceptacleStatusData data)
         {
             List<string> lines = new List<string>();
@@ -944,6 +1000,13 @@ namespace Elmetor.PosCore.Printing
 
 namespace Elmetor.PosCore.Printing
 {
+    /// <summary>Control characters of the printer code page.</summary>
+    public static class CodePage
+    {
+        public const string CR = "\r";
+        public const string LF = "\n";
+    }
+
     public static class PrintCommon
     {
         /// <summary>

@@ -14,7 +14,7 @@ namespace Elmetor.PosCore.State
 
         public AuthenticationStatus AuthenticationStatus { get; set; }
         public string DatastoreURL { get; set; }
-        public int ServiceID { get; set; }
+        public long ServiceID { get; set; }
         public byte[] PlainSessionKey { get; private set; }
         public byte[] EncryptedSessionKey { get; private set; }
         public long WorkstationAuthKeyID { get; private set; }

@@ -43,9 +43,9 @@ namespace Elmetor.PosCore.Transaction
             get { return Cashier != null; }
         }
 
-        public long EmployeeId
+        public Key.EmployeeID EmployeeId
         {
-            get { return Employee != null ? (long)Employee.EmployeeID.Value : 0; }
+            get { return Employee != null ? Employee.EmployeeID : new Key.EmployeeID(); }
         }
 
         public Key.CashierID CashierId
@@ -141,7 +141,7 @@ namespace Elmetor.PosCore.Transaction
         public DbCurrencyParameters CurrencyParm { get; set; }
         public DbLanguages Languages { get; set; }
         public Dictionary<int, DbDiningTable> TableDefs { get; private set; }
-        public Dictionary<int, object> DiningCourseDefs { get; private set; }
+        public Dictionary<int, DbDiningCourse> DiningCourseDefs { get; private set; }
         public CultureInfo TransCultureInfo { get; set; }
         public DbServiceCharge AutoSvcDef { get; set; }
         public RvcMenuLevels RvcMenuLevels { get; private set; }
@@ -152,13 +152,13 @@ namespace Elmetor.PosCore.Transaction
         public int CheckResult { get; set; }
         public bool TrainingModeActive { get; set; }
         public int BaseCurrencyDP { get; set; }
-        public int RvcId { get; private set; }
+        public Key.RevCtrID RvcId { get; private set; }
 
         public TransactionState()
         {
             TableDefs = new Dictionary<int, DbDiningTable>();
             RvcMenuLevels = new RvcMenuLevels();
-            DiningCourseDefs = new Dictionary<int, object>();
+            DiningCourseDefs = new Dictionary<int, DbDiningCourse>();
             TransCultureInfo = CultureInfo.CurrentCulture;
         }
 
@@ -211,7 +211,7 @@ namespace Elmetor.PosCore.Transaction
         /// </summary>
         public void RefreshDefinitions(DataStoreClient dataStore, Key.WorkstationID workstationId, Key.RevCtrID revCtrId)
         {
-            RvcId = (int)revCtrId;
+            RvcId = revCtrId;
             mDataStore = dataStore;
             RvcMenuLevels.Load(dataStore, RvcId);
             RvcParm = dataStore.ReadRevenueCenterParameter(revCtrId);
@@ -224,7 +224,7 @@ namespace Elmetor.PosCore.Transaction
             }
             DiningCourseDefs.Clear();
             int course = 1;
-            foreach (object c in dataStore.ReadAllDiningCourses())
+            foreach (DbDiningCourse c in dataStore.ReadAllDiningCourses())
             {
                 DiningCourseDefs[course++] = c;
             }

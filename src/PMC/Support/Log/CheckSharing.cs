@@ -30,7 +30,7 @@ namespace Elmetor.Ops.PMC.Support.Log
         /// </summary>
         public ICollection CheckSharingLog
         {
-            get { return SimphonyUtilities.Common.CheckSharingLog.CSLog; }
+            get { return SimphonyUtilities.Common.CheckSharingLog.CSLog.Entries; }
             set { }
         }
 

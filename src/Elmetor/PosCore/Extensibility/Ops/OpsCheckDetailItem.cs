@@ -153,7 +153,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
 
         public override CheckDetailType DetailType {
             get {
-                return mBaseDtl.DetailType;
+                return (CheckDetailType)mBaseDtl.DetailType;
             }
         }
 

@@ -364,7 +364,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
         /// The print job a handler supplies, usually the voucher lines as a list of strings; when
         /// set it is printed instead of the standard voucher.
         /// </summary>
-        public object PrintData { get; set; }
+        public List<string> PrintData { get; set; }
     }
 
     public class OpsGenerateAlternateCheckNumberEventArgs : OpsEventMonitorArgs

@@ -121,7 +121,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
         }
 
         public override int DetailIndex { get => mDtl.DetailIndex; }
-        public override CheckDetailType DetailType { get => mDtl.DetailType; }
+        public override CheckDetailType DetailType { get => (CheckDetailType)mDtl.DetailType; }
         public override string Status { get => mDtl.StatusString; }
         public override int Seat { get => mDtl.Seat; }
         public override int RevCtrID { get => mDtl.RevCtrID; }

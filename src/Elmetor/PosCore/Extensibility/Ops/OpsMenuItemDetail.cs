@@ -522,7 +522,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
         {
             get
             {
-                return this.mDtl.DetailType;
+                return (CheckDetailType)this.mDtl.DetailType;
             }
         }
 

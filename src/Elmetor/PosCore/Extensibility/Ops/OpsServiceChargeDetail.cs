@@ -219,7 +219,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
         }
 
         public override int DetailIndex { get => mDtl.DetailIndex; }
-        public override Elmetor.PosCore.Extensibility.CheckDetailType DetailType { get => mDtl.DetailType; }
+        public override Elmetor.PosCore.Extensibility.CheckDetailType DetailType { get => (Elmetor.PosCore.Extensibility.CheckDetailType)mDtl.DetailType; }
         public override string Status { get => mDtl.StatusString; }
         public override int Seat { get => mDtl.Seat; }
         public override int RevCtrID { get => mDtl.RevCtrID; }

@@ -209,7 +209,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
 
         public override CheckDetailType DetailType
         {
-            get { return mDtl.DetailType; }
+            get { return (CheckDetailType)mDtl.DetailType; }
         }
 
         public override string Status

@@ -1,0 +1,280 @@
+// The shell's side of Ops for a console: each request Ops opens is printed and answered from the
+// next input lines; pages and progress print one line each.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Elmetor.Ops;
+
+namespace Shell
+{
+    internal sealed class ConsoleApplicationContext : IOpsApplicationContext
+    {
+        private readonly CommandReader mInput;
+        private int mOpenRequests;
+        private readonly Stack<IOpsStackableRequest> mStackable = new Stack<IOpsStackableRequest>();
+        private bool mMouseEvents = true;
+
+        public ConsoleApplicationContext(CommandReader input)
+        {
+            mInput = input;
+        }
+
+        public OpsContext Ops { get; set; }
+
+        public string MapRootPath(string fileName)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
+        }
+
+        public void ShowError(string message)
+        {
+            Console.WriteLine("! " + message);
+        }
+
+        public void MinimizeApplication() { }
+
+        public void CloseApplication()
+        {
+            Console.WriteLine("* close application");
+            Environment.Exit(0);
+        }
+
+        public void UpdateDynamicContent(object control) { }
+
+        public void StartingLongOperation() { }
+
+        /// <summary>
+        /// Ops waits here until the request is closed: the request reads the commands that follow.
+        /// </summary>
+        public void OpenRequest(OpsRequest request)
+        {
+            Console.WriteLine("? " + request.ToAutoTestRaisingString());
+            int depth = ++mOpenRequests;
+            OpsCommand command;
+            while (mOpenRequests >= depth && (command = mInput.Next()) != null)
+            {
+                (Ops ?? request.OpsContext).ProcessCommand(command);
+            }
+            if (mOpenRequests >= depth)
+            {
+                mOpenRequests = depth - 1;
+            }
+        }
+
+        public void CloseCurrentRequest()
+        {
+            if (mOpenRequests > 0)
+            {
+                mOpenRequests--;
+            }
+        }
+
+        public void StartAsyncRequest(OpsRequest request)
+        {
+            Console.WriteLine("? " + request.ToAutoTestRaisingString());
+        }
+
+        public void EndAsyncRequest() { }
+
+        public bool ProcessNonCloseableRequest()
+        {
+            return false;
+        }
+
+        public object DisplayPage(int pageNum, string nextPanel)
+        {
+            return DisplayPage(pageNum, nextPanel, false);
+        }
+
+        public object DisplayPage(int pageNum, string nextPanel, bool alwaysDisplayNextPagePanel)
+        {
+            Console.WriteLine("= page {0} {1}", pageNum, nextPanel);
+            return pageNum;
+        }
+
+        public void ReloadPageContent() { }
+
+        public void DisplayPageData(object pageData)
+        {
+            Console.WriteLine("= page data {0}", pageData);
+        }
+
+        public void DisplayErrorPage(string message, Exception ex)
+        {
+            Console.WriteLine("! {0} {1}", message, ex);
+        }
+
+        public object DisplayPopupPage(int pageNum, bool forEdit)
+        {
+            Console.WriteLine("= popup page {0}", pageNum);
+            return pageNum;
+        }
+
+        public void HidePopupPage() { }
+
+        public object CreatePageContainer(string name, bool canBeDestroyed)
+        {
+            return name;
+        }
+
+        public void DisplayPageContainer(string name)
+        {
+            Console.WriteLine("= container " + name);
+        }
+
+        public object DisplayDefaultPage()
+        {
+            return DisplayDefaultPage(null, null);
+        }
+
+        public object DisplayDefaultPage(string pageName, string message)
+        {
+            Console.WriteLine("= default page {0} {1}", pageName, message);
+            return pageName;
+        }
+
+        public void SetEngagePage(object container, string name) { }
+
+        public bool PushStackableRequest(IOpsStackableRequest request)
+        {
+            if (mStackable.Count > 0)
+            {
+                mStackable.Peek().Deactivated();
+            }
+            mStackable.Push(request);
+            request.Activated();
+            return true;
+        }
+
+        public void PopCurrentStackableRequest()
+        {
+            if (mStackable.Count > 0)
+            {
+                mStackable.Pop().Deactivated();
+                if (mStackable.Count > 0)
+                {
+                    mStackable.Peek().Reactivated();
+                }
+            }
+        }
+
+        public object StartProgress(string title, string message, int span)
+        {
+            Console.WriteLine("~ {0}: {1}", title, message);
+            return title;
+        }
+
+        public object StartProgress(string title, string message, int span, double messageSize)
+        {
+            return StartProgress(title, message, span);
+        }
+
+        public void UpdateProgress(string message, int current)
+        {
+            Console.WriteLine("~ {0} {1}", message, current);
+        }
+
+        public void UpdateProgress(string message)
+        {
+            Console.WriteLine("~ " + message);
+        }
+
+        public void EndProgress() { }
+
+        public void StartMessageDialog(string title, string message)
+        {
+            Console.WriteLine("~ {0}: {1}", title, message);
+        }
+
+        public void EndMessageDialog() { }
+
+        public void UpdateProgress(object id, string message, int current)
+        {
+            UpdateProgress(message, current);
+        }
+
+        public void UpdateProgress(object id, string message)
+        {
+            UpdateProgress(message);
+        }
+
+        public void EndProgress(object id) { }
+
+        public object StartMessageDialogExt(string title, string message)
+        {
+            StartMessageDialog(title, message);
+            return title;
+        }
+
+        public void EndMessageDialog(object dialogId) { }
+
+        public void UpdateStartupProgress(string text)
+        {
+            Console.WriteLine("~ " + text);
+        }
+
+        public void SetTimerFrequency(int ms) { }
+
+        public void Beep() { }
+
+        public void ErrorBeep() { }
+
+        public void SetNoTranslationMode(bool doNotTranslate) { }
+
+        public void Refresh() { }
+
+        public object InvokeOnCommandThread(CommandThreadDelegate del, object[] data)
+        {
+            return del(data);
+        }
+
+        public object GetContainer()
+        {
+            return null;
+        }
+
+        public void ClearCaches(IList<string> results) { }
+
+        public int GetWindowHeight()
+        {
+            return 768;
+        }
+
+        public int GetWindowWidth()
+        {
+            return 1024;
+        }
+
+        public Dictionary<string, object> GetContent()
+        {
+            return new Dictionary<string, object>();
+        }
+
+        public void SetEnableMouseEventValue(bool value)
+        {
+            mMouseEvents = value;
+        }
+
+        public bool GetEnableMouseEventValue()
+        {
+            return mMouseEvents;
+        }
+
+        public DisplayType GetDisplayType()
+        {
+            return default(DisplayType);
+        }
+
+        public void CreateUIServiceLogEntry(object logEntry)
+        {
+            Console.WriteLine("# " + logEntry);
+        }
+
+        public void ClearUIServiceLog() { }
+
+        public string GetUIServiceLogStats()
+        {
+            return string.Empty;
+        }
+    }
+}

@@ -1,0 +1,81 @@
+// The start: a console program standing in for the workstation shell (the host program that loads
+// Ops in the field). It does the host's part and no more: creates the processor, the data store and
+// the devices, sets them going, then hands Ops one command a line from standard input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using Elmetor.Ops;
+using Elmetor.PosCore.DataStore;
+
+namespace Shell
+{
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            int workstationId = args.Length > 0 ? int.Parse(args[0], CultureInfo.InvariantCulture) : 1;
+            var input = new CommandReader(Console.In);
+
+            IOpsProcessor processor = OpsProcessorFactory.Create();
+            var context = new ConsoleApplicationContext(input);
+            processor.ApplicationContext = context;
+            processor.DataStore = new DataStoreClient();
+            processor.DeviceManager = new ConsoleDevices();
+            processor.WorkstationID = workstationId;
+            processor.Start();
+            processor.Initialize();
+            context.Ops = processor.OpsContext;
+
+            OpsCommand command;
+            while ((command = input.Next()) != null)
+            {
+                CommandResult result = processor.OpsContext.ProcessCommand(command);
+                Console.WriteLine("< {0}: {1}", command.Command, result.IsSuccess ? "OK" : result.Id.ToString());
+            }
+
+            processor.Stop();
+            return 0;
+        }
+    }
+
+    /// <summary>
+    /// Turns input lines into commands: the OpsCommandType name, then its number, then its text.
+    /// </summary>
+    internal sealed class CommandReader
+    {
+        private readonly TextReader mReader;
+
+        public CommandReader(TextReader reader)
+        {
+            mReader = reader;
+        }
+
+        public OpsCommand Next()
+        {
+            string line;
+            while ((line = mReader.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                Console.WriteLine("> " + line);
+                string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+                var command = new OpsCommand((OpsCommandType)Enum.Parse(typeof(OpsCommandType), parts[0], true));
+                if (parts.Length > 1)
+                {
+                    command.Number = long.Parse(parts[1], CultureInfo.InvariantCulture);
+                }
+                if (parts.Length > 2)
+                {
+                    command.Text = parts[2];
+                    command.Arguments = parts[2];
+                }
+                return command;
+            }
+            return null;
+        }
+    }
+}
