@@ -213,9 +213,9 @@ namespace Elmetor.CommandModule
 
         public Elmetor.PosCore.DataStore.DbRecords.AccountNumberContent AccountNumberContentValue { get; set; }
 
-        public Elmetor.PosCore.DataStore.DbRecords.AccountNumberEntryMethod AccountNumberEntry { get; set; }
+        public Elmetor.Payment.AccountNumberEntryMethod AccountNumberEntry { get; set; }
 
-        public Elmetor.PosCore.DataStore.DbRecords.AccountNumberEntryMethod AccountNumberEntryRetention { get; set; }
+        public Elmetor.Payment.AccountNumberEntryMethod AccountNumberEntryRetention { get; set; }
 
         public bool AccountNumberModified { get; set; }
 

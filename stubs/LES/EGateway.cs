@@ -267,6 +267,12 @@ namespace Elmetor.LES.EGateway
         {
         }
 
+        /// <summary>A check guid written as text (as the check records keep it).</summary>
+        public static implicit operator CGwDruid(string guid)
+        {
+            return string.IsNullOrEmpty(guid) ? null : new CGwDruid(new Guid(guid));
+        }
+
         public CGwDruid(Guid guid)
         {
             byte[] b = guid.ToByteArray();

@@ -9,6 +9,14 @@ using System.Xml.Serialization;
 
 namespace Elmetor.Payment
 {
+    /// <summary>How the account number of a payment was entered.</summary>
+    public enum AccountNumberEntryMethod
+    {
+        Manual,
+        Swiped,
+        Void,
+    }
+
     public enum PaymentActionType
     {
         ActionNone,

@@ -30,13 +30,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         PhoneNumber,
     }
 
-    public enum AccountNumberEntryMethod
-    {
-        Manual,
-        Swiped,
-        Void,
-    }
-
     public enum ActionConstants
     {
         BarcodeSaved,

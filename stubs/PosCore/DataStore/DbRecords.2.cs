@@ -1169,7 +1169,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbRevenueCenter : DbRecordBase
     {
-        public object ChargeTender { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcChargeTenderParameter ChargeTender { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcChargeTenderParameter();
     }
 
     public partial class DbRevenueCenterDescriptor : DbRecordBase
@@ -1201,12 +1201,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
     }
 
-    public partial class DbRevenueCenterParameter : DbRecordBase
+    public partial class DbRevenueCenterParameter : DbRevenueCenter
     {
         /// <summary>The automatic menu levels by their number, walked in order.</summary>
         public SortedDictionary<int, global::Elmetor.PosCore.DataStore.DbRecords.AutoMenuLevel> AutoMenuLevels { get; set; } = new SortedDictionary<int, global::Elmetor.PosCore.DataStore.DbRecords.AutoMenuLevel>();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcAutofireParameter Autofire { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcAutofireParameter();
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcChargeTenderParameter ChargeTender { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcChargeTenderParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCheckNumberParameter CheckNumber { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCheckNumberParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCmParameter CmParameter { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcCmParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfirmParameter Confirm { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfirmParameter();

@@ -339,6 +339,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         ParentDiscount,
     }
 
+    /// <summary>The tax rates a discount line is taxed at.</summary>
+    public partial class DiscountTaxData
+    {
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates Taxes { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
+    }
+
     public partial class DiscountInfo
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID AuthorizingEmployeeId { get; set; }
@@ -353,7 +359,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string Reference;
         public bool Return { get; set; }
         public int Seat { get; set; }
-        public object Taxes { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DiscountTaxData Taxes { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DiscountTaxData();
         public long TillSessionID { get; set; }
         public decimal Total;
         public bool Void { get; set; }
@@ -1083,7 +1089,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public void InitFoodAndBeveragePercent() { }
         public void InitializeBeforeCreatingNewCheckTeam(global::Elmetor.PosCore.Transaction.EmployeeSession p0, object p1, global::Elmetor.PosCore.DataStore.DataStoreClient p2) { }
         public void InsertCondiment(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p2) { }
-        public object IntendedPaymentMethod { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DTOPaymentMethodType IntendedPaymentMethod { get; set; }
         public bool IsConfirmed { get; set; }
         public bool IsCurbsideCheck { get; set; }
         public bool IsDTOCheck { get; set; }

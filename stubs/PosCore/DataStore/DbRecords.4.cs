@@ -492,11 +492,73 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
     }
 
+    /// <summary>A payment that posts its share of the check to the hotel system (the tender event of a room charge).</summary>
+    public interface IPmsPayment
+    {
+        decimal Total { get; }
+        decimal ChargeTipTotal { get; }
+        global::Elmetor.PosCore.DataStore.DbRecords.PmsTotals PmsTotals { get; }
+    }
+
+    /// <summary>
+    /// Splits what a check has not yet posted to the hotel system by the share of the amount due that one payment covers.
+    /// </summary>
     public partial class PmsProration
     {
-        public PmsProration(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters p1, int p2) { }
-        public void Prorate(global::Elmetor.PosCore.DataStore.DbRecords.PmsTotals p0, object p1, object p2, decimal p3, object p4) { }
-        public void ProrateStandardInterface(global::Elmetor.PosCore.DataStore.DbRecords.PmsTotals p0, decimal p1, decimal p2, decimal p3, object p4) { }
+        private readonly GuestCheck mCheck;
+        private readonly DbTaxParameters mTaxParameters;
+        private readonly int mDecimalPlaces;
+
+        public PmsProration(GuestCheck check, DbTaxParameters taxParameters, int decimalPlaces)
+        {
+            mCheck = check;
+            mTaxParameters = taxParameters;
+            mDecimalPlaces = decimalPlaces;
+        }
+
+        /// <summary>The payment's share of the check's totals less those already posted; its charged tip is its own.</summary>
+        public void Prorate(IPmsPayment payment, PmsTotals posted, BaseTotals totals)
+        {
+            Prorate(payment.PmsTotals, payment.Total, payment.ChargeTipTotal, posted, totals);
+        }
+
+        public void Prorate(PmsTotals share, decimal tenderedAmount, decimal chargeTipAmount, decimal previousChargedTip, BaseTotals totals)
+        {
+            Prorate(share, tenderedAmount, chargeTipAmount, (PmsTotals)null, totals);
+        }
+
+        public void ProrateStandardInterface(PmsTotals share, decimal tenderedAmount, decimal chargeTipAmount, decimal previousChargedTip, BaseTotals totals)
+        {
+            Prorate(share, tenderedAmount, chargeTipAmount, (PmsTotals)null, totals);
+        }
+
+        private void Prorate(PmsTotals share, decimal tenderedAmount, decimal chargeTipAmount, PmsTotals posted, BaseTotals totals)
+        {
+            PmsTotals open = new PmsTotals();
+            open.GetCurrent(mCheck, mTaxParameters);
+            open.SubtractForFinalPayment(posted);
+            decimal due = mCheck == null ? 0m : mCheck.TotalDue;
+            decimal ratio = due == 0m ? 1m : Math.Min(1m, tenderedAmount / due);
+            share.Sales.Clear();
+            share.Discounts.Clear();
+            share.Taxes.Clear();
+            Scale(open.Sales, share.Sales, ratio);
+            Scale(open.Discounts, share.Discounts, ratio);
+            Scale(open.Taxes, share.Taxes, ratio);
+            share.Discount = Math.Round(open.Discount * ratio, mDecimalPlaces);
+            share.ServiceCharge = Math.Round(open.ServiceCharge * ratio, mDecimalPlaces);
+            share.AutoServiceCharge = Math.Round(open.AutoServiceCharge * ratio, mDecimalPlaces);
+            share.CoverCount = (int)Math.Round(open.CoverCount * ratio);
+            share.ChargedTip = chargeTipAmount;
+        }
+
+        private void Scale(ItemizerTotals from, ItemizerTotals to, decimal ratio)
+        {
+            foreach (KeyValuePair<int, decimal> pair in from)
+            {
+                to[pair.Key] = Math.Round(pair.Value * ratio, mDecimalPlaces);
+            }
+        }
     }
 
     public partial class PmsTotals

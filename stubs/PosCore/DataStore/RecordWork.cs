@@ -692,7 +692,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             Percent = discount.Percentage;
             Count = discount.SalesCount;
             Seat = discount.Seat;
-            Taxes = discount.Taxes;
+            Taxes.Taxes = discount.Taxes;
             OwnerDetailLink = discount.ParentDetailLink;
         }
     }
@@ -724,10 +724,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             SetCount(info.Count == 0 ? 1 : info.Count);
             Seat = info.Seat;
             Return = info.Return;
-            if (info.Taxes is TaxRates)
-            {
-                Taxes = (TaxRates)info.Taxes;
-            }
+            Taxes = info.Taxes.Taxes;
             DetailPostingTime = DateTime.Now;
         }
 

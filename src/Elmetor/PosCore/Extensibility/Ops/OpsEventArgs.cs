@@ -973,7 +973,7 @@ namespace Elmetor.PosCore.Extensibility.Ops
 
     // ---------------------------------------------------------------- tenders and totals
 
-    public class OpsTmedEventArgs : OpsEventMonitorArgs
+    public class OpsTmedEventArgs : OpsEventMonitorArgs, IPmsPayment
     {
         private readonly TenderInfo mInfo;
         private readonly List<DbReferenceDetail> mReferenceEntries = new List<DbReferenceDetail>();

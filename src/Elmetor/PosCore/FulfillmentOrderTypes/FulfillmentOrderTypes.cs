@@ -1,5 +1,6 @@
-// Stand-in for the POS core fulfillment (delivery / take-out) order type library: checks of the order's
-// information, business times and the quoting of pickup and delivery times.
+// The fulfillment (delivery / take-out) order type helpers: checks of the order's information,
+// business times and the quoting of pickup and delivery times. They sit with the project's code
+// because the quote refresh is handed the project's authorization and prompt methods.
 using System;
 using System.Globalization;
 using EMC.Data.Constants;
@@ -7,6 +8,7 @@ using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Transaction;
+using Elmetor.Ops.OpsText;
 
 namespace Elmetor.PosCore.FulfillmentOrderTypes
 {
@@ -99,20 +101,20 @@ namespace Elmetor.PosCore.FulfillmentOrderTypes
             return promisedTime >= 0 ? PosCoreResult.Success : PosCoreResult.Cancelled;
         }
 
-        public static PosCoreResult RefreshQuoteCheckWithPickupDateTime(GuestCheck check, DataStoreClient dataStore, TransactionState state, Delegate checkAuth, Delegate getNumber,
-            Delegate askYesNoCancel, bool offline, Delegate getText, Delegate log, ref DTOQuotingResultCode result)
+        public static PosCoreResult RefreshQuoteCheckWithPickupDateTime(GuestCheck check, DataStoreClient dataStore, TransactionState state, Func<TransactionPrivileges, EAuthorizationIds, bool> checkAuth, Func<Enum, Enum, long, long, int> getNumber,
+            Func<Enum, int> askYesNoCancel, bool offline, Func<Enum, int, string> getText, Action<string> log, ref DTOQuotingResultCode result)
         {
             return RefreshQuote(check, offline, ref result);
         }
 
-        public static PosCoreResult RefreshQuoteCheckWithNoPickupOrDeliveryDateTime(GuestCheck check, DataStoreClient dataStore, TransactionState state, Delegate checkAuth, Delegate getNumber,
-            Delegate askYesNoCancel, ref DTOQuotingResultCode result)
+        public static PosCoreResult RefreshQuoteCheckWithNoPickupOrDeliveryDateTime(GuestCheck check, DataStoreClient dataStore, TransactionState state, Func<TransactionPrivileges, EAuthorizationIds, bool> checkAuth, Func<Enum, Enum, long, long, int> getNumber,
+            Func<Enum, int> askYesNoCancel, ref DTOQuotingResultCode result)
         {
             return RefreshQuote(check, false, ref result);
         }
 
-        public static PosCoreResult RefreshQuoteCheckWithDeliveryDateTime(GuestCheck check, DataStoreClient dataStore, TransactionState state, Delegate checkAuth, Delegate getNumber,
-            Delegate askYesNoCancel, ref DTOQuotingResultCode result, bool offline, Delegate getText, Delegate log)
+        public static PosCoreResult RefreshQuoteCheckWithDeliveryDateTime(GuestCheck check, DataStoreClient dataStore, TransactionState state, Func<TransactionPrivileges, EAuthorizationIds, bool> checkAuth, Func<Enum, Enum, long, long, int> getNumber,
+            Func<Enum, int> askYesNoCancel, ref DTOQuotingResultCode result, bool offline, Func<Enum, int, string> getText, Action<string> log)
         {
             return RefreshQuote(check, offline, ref result);
         }
