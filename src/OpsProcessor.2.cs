@@ -54,8 +54,8 @@ namespace Elmetor.Ops
             OpsLogger.LogGCSweepTime("OpsProcessor - Start");
             OpsLogger.LogAlways("OPS Workstation ID: " + m_WorkstationID + " ThreadID: " + m_ThreadId);
 
-            TimingWrapper t = new TimingWrapper();
-            int startIndex = t.StartTiming("OpsProcessor.Start");
+            t = new TimingWrapper();
+            startIndex = t.StartTiming("OpsProcessor.Start");
 
             //[Tablet] tablet mode initialization. TabletMode is a readonly static variable.
             if (SimphonyEnvironment.CPCPlatform.TargetPlatform == ETargetPlatform.CPC_M_TABLET)

@@ -223,6 +223,7 @@ namespace Elmetor.GMSDataService
 
     internal class GMSDummyClient : IGMSDataServiceClient
     {
+        // Guest management is off in every revenue center: no request is kept and every answer is null (callers take null as no answer).
         public GMSCreateReservationResponse CreateReservation(GMSCreateReservationRequest request) { return null; }
         public GMSUpdateReservationResponse UpdateReservation(GMSUpdateReservationRequest request) { return null; }
         public GMSMoveReservationResponse MoveReservation(GMSMoveReservationRequest request) { return null; }

@@ -540,6 +540,10 @@ namespace Elmetor.TotalsPosting
                 rsp.mProviderTypeAsInt = EGatewayEnvironment.Instance.GetIntConfigValue("DatabaseProviderType", 0);
                 return CGwErrorCode.OK;
             }
+            if (request is CGwObjEnvelope && response is CGwObjEnvelope)
+            {
+                return AnswerEnvelope((CGwObjEnvelope)request, (CGwObjEnvelope)response);
+            }
             if (request is CGwLaborGenericReq && response is CGwLaborGenericResp)
             {
                 CGwLaborGenericReq req = (CGwLaborGenericReq)request;
@@ -548,6 +552,34 @@ namespace Elmetor.TotalsPosting
                 rsp.mData = ELMETOR.myLabor.Proxy.LaborService.Handle(req.mMessageType, req.mData, out rc);
                 return rc;
             }
+            return CGwErrorCode.OK;
+        }
+
+        /// <summary>
+        /// Answers a request carried as XML in an envelope: the menu item availability status is answered with the
+        /// special counts and unavailable items kept here.
+        /// </summary>
+        private static CGwErrorCode AnswerEnvelope(CGwObjEnvelope request, CGwObjEnvelope response)
+        {
+            var status = global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(request.serializedObject) as global::Elmetor.PosCore.DataStore.DbRecords.MenuItemAvailabilityStatus;
+            if (status == null)
+            {
+                return CGwErrorCode.OK;
+            }
+            status.MenuItemSummaryList = sMenuItemCounts.Keys.Union(sUnavailableMenuItems)
+                .Select(id =>
+                {
+                    int count;
+                    sMenuItemCounts.TryGetValue(id, out count);
+                    return new MenuItemSummary
+                    {
+                        MenuItemDbId = (int)id,
+                        SpecialCount = count,
+                        MenuItemUnavailable = sUnavailableMenuItems.Contains(id),
+                        CheckMenuItemAvailability = true
+                    };
+                }).ToList();
+            response.serializedObject = global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(status);
             return CGwErrorCode.OK;
         }
 

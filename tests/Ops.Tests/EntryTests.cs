@@ -36,5 +36,28 @@ namespace Ops.Tests
             Assert.False(buffer.ProcessCommand(Key(OpsCommandType.ClearKey)));
             Assert.True(buffer.IsKeyboardCommand(Key(OpsCommandType.ClearKey), true));
         }
+
+        [Fact]
+        public void AFormatInsertsItsLiteralsAndSkipsCharactersThatDoNotFit()
+        {
+            var buffer = new KeyboardBuffer();
+            buffer.DisplayedFormat = "999-9999";
+
+            buffer.Add("555x1234");
+
+            Assert.Equal("555-1234", buffer.Text);
+        }
+
+        [Fact]
+        public void TheLengthLimitCountsBytesSoAWideCharacterDoesNotSplitAtTheEnd()
+        {
+            var buffer = new KeyboardBuffer();
+            buffer.KeyboardMaxCount = 4;
+            buffer.Add("123\u00e9");
+            Assert.Equal("123", buffer.Text);
+
+            buffer.Add("45");
+            Assert.Equal("1234", buffer.Text);
+        }
     }
 }

@@ -16,5 +16,21 @@ namespace Ops.Tests
             Assert.Equal(1, totals.For);
             Assert.False(totals.ForEntered);
         }
+
+        [Fact]
+        public void NegatingForAVoidFlipsQuantitiesAndTotalButNotPrice()
+        {
+            var totals = new LineTotals();
+            totals.Count = 2;
+            totals.Price = 4.50m;
+            totals.Total = 9.00m;
+
+            totals.Negate();
+
+            Assert.Equal(-2, totals.Count);
+            Assert.Equal(-9.00m, totals.Total);
+            Assert.Equal(4.50m, totals.Price);
+            Assert.True(totals.CountEntered);
+        }
     }
 }

@@ -22,7 +22,7 @@ namespace Elmetor.PosCore.CheckSharing
 
         private DataStoreClient mDataStore;
         private PostingInterface mPosting;
-        private RvcEventNotifyWsSet mWsSet;
+        private RvcEventNotify mWsSet;
         private bool mRunning;
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -60,7 +60,7 @@ namespace Elmetor.PosCore.CheckSharing
             MyWorkstationId = workstationId;
             mDataStore = dataStore;
             mPosting = posting;
-            mWsSet = new RvcEventNotifyWsSet();
+            mWsSet = new RvcEventNotify();
             mWsSet.Init(workstationId, dataStore);
             mRunning = true;
             return mWsSet;

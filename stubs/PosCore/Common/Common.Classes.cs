@@ -417,9 +417,10 @@ namespace Elmetor.PosCore.Common.Classes
             get { return mData.Length; }
         }
 
+        /// <summary>A read past the end gives 0: the card parsers read the next byte before they test the length.</summary>
         public byte this[int index]
         {
-            get { return mData[index]; }
+            get { return index < mData.Length ? mData[index] : (byte)0; }
             set { mData[index] = value; }
         }
 

@@ -671,14 +671,16 @@ namespace Elmetor.PosCore.Common
     }
 
     /// <summary>
-    /// Raises notifications to the workstations of the revenue center; here every event raised
-    /// is handed to the local subscribers and written to the console.
+    /// The notification set of the workstations of this workstation's revenue center: a connection per workstation.
     /// </summary>
-    public class RvcEventNotify
+    public class RvcEventNotifyWsSet
     {
         protected readonly Dictionary<int, global::Elmetor.LES.EGateway.EGatewayClient.EGatewayClientWS> mClients = new Dictionary<int, global::Elmetor.LES.EGateway.EGatewayClient.EGatewayClientWS>();
 
-        public event Action<object> EventRaised;
+        public void Init(int workstationId, DataStoreClient dataStore)
+        {
+            mClients[workstationId] = new global::Elmetor.LES.EGateway.EGatewayClient.EGatewayClientWS();
+        }
 
         /// <summary>
         /// The connection to the workstation; null for a workstation not in the set.
@@ -688,6 +690,15 @@ namespace Elmetor.PosCore.Common
             global::Elmetor.LES.EGateway.EGatewayClient.EGatewayClientWS client;
             return mClients.TryGetValue(workstationId, out client) ? client : null;
         }
+    }
+
+    /// <summary>
+    /// Raises notifications to the workstations of the revenue center; here every event raised
+    /// is handed to the local subscribers and written to the console.
+    /// </summary>
+    public class RvcEventNotify : RvcEventNotifyWsSet
+    {
+        public event Action<object> EventRaised;
 
         public void RaiseEvent(object notification)
         {
@@ -697,17 +708,6 @@ namespace Elmetor.PosCore.Common
             {
                 h(notification);
             }
-        }
-    }
-
-    /// <summary>
-    /// The notification set of the workstations of this workstation's revenue center.
-    /// </summary>
-    public class RvcEventNotifyWsSet : RvcEventNotify
-    {
-        public void Init(int workstationId, DataStoreClient dataStore)
-        {
-            mClients[workstationId] = new global::Elmetor.LES.EGateway.EGatewayClient.EGatewayClientWS();
         }
     }
 

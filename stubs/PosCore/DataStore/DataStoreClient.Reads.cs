@@ -434,9 +434,10 @@ namespace Elmetor.PosCore.DataStore
             return First<DbEmployeeClass>(null, "EmpClassID", value);
         }
 
+        /// <summary>The operator options of the employee class (its id given) in the revenue center.</summary>
         public DbEmployeeClassOperator ReadEmployeeClassOperatorByID(long rvcId, object value)
         {
-            return First<DbEmployeeClassOperator>(rvcId, "EmployeeClassOperatorID", value);
+            return First<DbEmployeeClassOperator>(rvcId, "EmpClassID", value);
         }
 
         public DbExtensionApplication ReadExtensionApplicationByName(long rvcId, string value)
@@ -691,9 +692,10 @@ namespace Elmetor.PosCore.DataStore
             return First<DbRoutingGroup>(rvcId, "ObjectNumber", value);
         }
 
-        public DbRvcConfiguration ReadRvcConfigurationByID(long value)
+        /// <summary>The configuration of the revenue center of the id given.</summary>
+        public DbRvcConfiguration ReadRvcConfigurationByID(RevCtrID value)
         {
-            return First<DbRvcConfiguration>(null, "RvcConfigurationID", value);
+            return First<DbRvcConfiguration>(null, "RevCtrID", value);
         }
 
         public List<DbRvcConfiguration> ReadRvcConfigurations()

@@ -295,22 +295,26 @@ namespace Elmetor.PosCore.DataStore
         /// <summary>All loaded records of one type (an empty list where none were configured).</summary>
         public List<T> Table<T>() where T : class
         {
-            IList list;
-            if (!mTables.TryGetValue(typeof(T), out list))
+            // The autofire processor reads from its own thread, so the tables are filled in under a lock.
+            lock (mTables)
             {
-                // A derived record type is served from the records of its base type file and the reverse.
-                list = mTables.Where(p => typeof(T).IsAssignableFrom(p.Key)).Select(p => p.Value).FirstOrDefault();
-                if (list != null && !(list is List<T>))
+                IList list;
+                if (!mTables.TryGetValue(typeof(T), out list))
                 {
-                    list = list.OfType<T>().ToList();
+                    // A derived record type is served from the records of its base type file and the reverse.
+                    list = mTables.Where(p => typeof(T).IsAssignableFrom(p.Key)).Select(p => p.Value).FirstOrDefault();
+                    if (list != null && !(list is List<T>))
+                    {
+                        list = list.OfType<T>().ToList();
+                    }
+                    if (list == null)
+                    {
+                        list = new List<T>();
+                    }
+                    mTables[typeof(T)] = list;
                 }
-                if (list == null)
-                {
-                    list = new List<T>();
-                }
-                mTables[typeof(T)] = list;
+                return (List<T>)list;
             }
-            return (List<T>)list;
         }
 
         internal static long? AsNumber(object value)

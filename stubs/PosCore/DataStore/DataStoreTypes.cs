@@ -30,8 +30,24 @@ namespace Elmetor.PosCore.DataStore
 
     public partial class DataDistributionClient
     {
-        public DataDistributionClient(int p0, global::SimphonyUtilities.Settings.DatabaseSettings p1, global::Elmetor.PosCore.DataStore.DataStoreClient p2, Dictionary<global::Elmetor.PosCore.DataStore.DbRecords.TransactionalDataType, global::Elmetor.PosCore.DataStore.DbRecords.IDistributionWriteDataAccess> p3) { }
-        public void RegisterForDataType(object p0, object p1, object p2, Delegate p3) { }
+        private readonly List<Tuple<object, object, object, Delegate>> mRegistrations = new List<Tuple<object, object, object, Delegate>>();
+
+        public DataDistributionClient(int workstationId, global::SimphonyUtilities.Settings.DatabaseSettings databaseSettings, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, Dictionary<global::Elmetor.PosCore.DataStore.DbRecords.TransactionalDataType, global::Elmetor.PosCore.DataStore.DbRecords.IDistributionWriteDataAccess> writers)
+        {
+            WorkstationId = workstationId;
+            DataStore = dataStore;
+            Writers = writers;
+        }
+
+        public int WorkstationId { get; private set; }
+        public global::Elmetor.PosCore.DataStore.DataStoreClient DataStore { get; private set; }
+        public Dictionary<global::Elmetor.PosCore.DataStore.DbRecords.TransactionalDataType, global::Elmetor.PosCore.DataStore.DbRecords.IDistributionWriteDataAccess> Writers { get; private set; }
+
+        /// <summary>Keeps who is to be told of distributed data of the type given (subscriber, filter and handler).</summary>
+        public void RegisterForDataType(object dataType, object subscriber, object filter, Delegate handler)
+        {
+            mRegistrations.Add(Tuple.Create(dataType, subscriber, filter, handler));
+        }
     }
 
     public partial class DataId<T0>
@@ -49,9 +65,20 @@ namespace Elmetor.PosCore.DataStore
         TABLE_GUEST_SVC,
     }
 
-    public partial class JournalEntry
+    public partial class JournalEntry : global::Elmetor.PosCore.DataStore.DbRecords.IJournalEntry
     {
-        public JournalEntry(global::Elmetor.PosCore.DataStore.DbRecords.Arguments p0) { }
+        public JournalEntry(global::Elmetor.PosCore.DataStore.DbRecords.Arguments arguments)
+        {
+            Arguments = arguments;
+        }
+
+        public global::Elmetor.PosCore.DataStore.DbRecords.Arguments Arguments { get; private set; }
+
+        /// <summary>The entry as one journal line: each value as key=value.</summary>
+        public override string ToString()
+        {
+            return Arguments == null ? string.Empty : string.Join(" ", Arguments.Values.Select(v => v.Key + "=" + v.Value));
+        }
     }
 
     public enum JournalType
@@ -112,14 +139,48 @@ namespace Elmetor.PosCore.DataStore
 
     public partial class ReportCommunications
     {
-        public ReportCommunications(int p0, string p1) { }
+        public ReportCommunications(int timeoutSeconds, string url)
+        {
+            TimeoutSeconds = timeoutSeconds;
+            Url = url;
+        }
+
+        public int TimeoutSeconds { get; private set; }
+        public string Url { get; private set; }
         public string ErrorString { get; set; }
-        public global::Elmetor.PosCore.DataStore.ReportMetaData RunRemoteReport(global::Elmetor.PosCore.DataStore.ReportMetaData p0, object p1, ref global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC p2) { return default(global::Elmetor.PosCore.DataStore.ReportMetaData); }
+
+        /// <summary>Asks the remote reporting host for the report. No reporting host runs beside this workstation, so the
+        /// connection fails (ErrorString names the address asked) and the caller builds the report locally.</summary>
+        public global::Elmetor.PosCore.DataStore.ReportMetaData RunRemoteReport(global::Elmetor.PosCore.DataStore.ReportMetaData report, object messageType, ref global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC rc)
+        {
+            rc = global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC.EGATEWAY_CONNECTION_FAILED;
+            ErrorString = Url;
+            return null;
+        }
     }
 
     public static partial class ReportHelper
     {
-        public static void PrintCountSheetChit(object p0, object p1, global::Elmetor.PosCore.DataStore.DbRecords.CountSheetCollection p2, object p3, object p4, object p5, DateTime p6, string p7) { }
+        /// <summary>Prints the count sheet chit on the printer given: the receptacle, count type, time and reference, then
+        /// the amount entered on each count sheet.</summary>
+        public static void PrintCountSheetChit(object operationalParameters, object printer, global::Elmetor.PosCore.DataStore.DbRecords.CountSheetCollection countSheets, object receptacleDetail, object receptacleName, object countType, DateTime time, string reference)
+        {
+            List<string> lines = new List<string>();
+            lines.Add(Convert.ToString(receptacleName) + " " + Convert.ToString(countType));
+            lines.Add(time.ToString("g", System.Globalization.CultureInfo.CurrentCulture) + " " + reference);
+            if (countSheets != null)
+            {
+                foreach (object sheet in countSheets.CountSheets)
+                {
+                    System.Reflection.PropertyInfo amount = sheet == null ? null : sheet.GetType().GetProperty("AmountEntered");
+                    if (amount != null)
+                    {
+                        lines.Add(Convert.ToDecimal(amount.GetValue(sheet, null), System.Globalization.CultureInfo.InvariantCulture).ToString("0.00", System.Globalization.CultureInfo.CurrentCulture));
+                    }
+                }
+            }
+            global::Elmetor.PosCore.Printing.PrintManager.PrintLines(global::Elmetor.PosCore.Printing.PrintManager.PrinterName(printer as global::Elmetor.PosCore.DataStore.DbRecords.DbPrinter), lines);
+        }
     }
 
     public partial class ReportMetaData

@@ -11,7 +11,20 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class AbbreviatedCheckItemDescriptors
     {
         public AbbreviatedCheckItemDescriptors() { }
-        public void AddCheckItems(object p0, object p1, object p2, object p3) { }
+        private readonly List<Tuple<int, string, decimal, int>> mItems = new List<Tuple<int, string, decimal, int>>();
+
+        /// <summary>Keeps a menu item line for the payment processor: its count, name, total and object number.</summary>
+        public void AddCheckItems(object count, object name, object total, object objectNumber)
+        {
+            System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+            mItems.Add(Tuple.Create(Convert.ToInt32(count ?? 0, invariant), Convert.ToString(name, invariant), Convert.ToDecimal(total ?? 0m, invariant), Convert.ToInt32(objectNumber ?? 0, invariant)));
+        }
+
+        /// <summary>The lines kept: count, name, total, object number.</summary>
+        public List<Tuple<int, string, decimal, int>> Items
+        {
+            get { return mItems; }
+        }
     }
 
     public partial class AccountLookupDetails
@@ -186,8 +199,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class Arguments
     {
+        private readonly List<KeyValuePair<object, object>> mValues = new List<KeyValuePair<object, object>>();
+
         public Arguments() { }
-        public void Add(object p0, int p1) { }
+
+        /// <summary>Keeps a named value, in the order given.</summary>
+        public void Add(object key, object value) { mValues.Add(new KeyValuePair<object, object>(key, value)); }
+
+        public List<KeyValuePair<object, object>> Values
+        {
+            get { return mValues; }
+        }
     }
 
     public enum AssemblyModuleType
@@ -200,7 +222,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class AutoFireOfflineInfo
     {
-        public AutoFireOfflineInfo(bool p0) { }
+        public AutoFireOfflineInfo(bool online)
+        {
+            Online = online;
+        }
+
+        /// <summary>Whether the workstation was online when the auto fire posting was made.</summary>
+        public bool Online { get; private set; }
     }
 
     /// <summary>A menu level the revenue center selects by itself during its period of the day.</summary>
@@ -383,7 +411,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class BusinessServicesHelper
     {
-        public static void LogJournalEntry(object p0, global::Elmetor.PosCore.DataStore.JournalType p1, object p2, List<global::Elmetor.PosCore.DataStore.DbRecords.IJournalEntry> p3, object p4) { }
+        /// <summary>Writes the journal entry (type, title, reference and each entry's line) to the journal.</summary>
+        public static void LogJournalEntry(object operationalParameters, global::Elmetor.PosCore.DataStore.JournalType journalType, object title, List<global::Elmetor.PosCore.DataStore.DbRecords.IJournalEntry> entries, object reference)
+        {
+            List<string> lines = new List<string>();
+            lines.Add(journalType + " " + Convert.ToString(title) + " " + Convert.ToString(reference));
+            if (entries != null)
+            {
+                lines.AddRange(entries.Select(e => "  " + Convert.ToString(e)));
+            }
+            global::Elmetor.PosCore.Printing.PrintManager.PrintLines("Journal", lines);
+        }
     }
 
     /// <summary>The base totals a check keeps (current, previous and split); the same amounts as BaseTotals.</summary>
@@ -463,10 +501,32 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class CMAccrualHelper
     {
-        public static bool IsAccrualRecordingEnabled(object p0, int p1) { return default(bool); }
-        public static void MakeInitialAccrualEntries(object p0, object p1, object p2) { }
-        public static void PrepareAccrualEntriesForDrop(object p0, object p1, object p2) { }
-        public static void PrepareAccrualEntriesForPayout(object p0, object p1, object p2) { }
+        private static readonly List<Tuple<string, object, object>> sEntries = new List<Tuple<string, object, object>>();
+
+        /// <summary>Whether accrual entries are recorded for the classification. The cash management configuration sets no
+        /// accrual accounting for any classification, so none is recorded.</summary>
+        public static bool IsAccrualRecordingEnabled(object operationalParameters, int classificationType) { return false; }
+
+        /// <summary>The accrual entries made (kind, classification, receptacle), in order.</summary>
+        public static List<Tuple<string, object, object>> Entries
+        {
+            get { return sEntries; }
+        }
+
+        public static void MakeInitialAccrualEntries(object operationalParameters, object classificationType, object receptacle)
+        {
+            sEntries.Add(Tuple.Create("Initial", classificationType, receptacle));
+        }
+
+        public static void PrepareAccrualEntriesForDrop(object operationalParameters, object classificationType, object receptacle)
+        {
+            sEntries.Add(Tuple.Create("Drop", classificationType, receptacle));
+        }
+
+        public static void PrepareAccrualEntriesForPayout(object operationalParameters, object classificationType, object receptacle)
+        {
+            sEntries.Add(Tuple.Create("Payout", classificationType, receptacle));
+        }
     }
 
     public partial class CMAdjustCountInfo
@@ -505,7 +565,19 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class CMEGatewayFilter
     {
         public CMEGatewayFilter() { }
-        public object Add(object p0, object p1) { return default(object); }
+        private readonly List<KeyValuePair<string, string>> mConditions = new List<KeyValuePair<string, string>>();
+
+        /// <summary>Adds the condition column = value and gives back the filter, so conditions chain.</summary>
+        public global::Elmetor.PosCore.DataStore.DbRecords.CMEGatewayFilter Add(object column, object value)
+        {
+            mConditions.Add(new KeyValuePair<string, string>(Convert.ToString(column), Convert.ToString(value)));
+            return this;
+        }
+
+        public List<KeyValuePair<string, string>> Conditions
+        {
+            get { return mConditions; }
+        }
     }
 
     public enum CMEGatewayStatusCode
@@ -549,7 +621,22 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class ChangeOrderData
     {
-        public ChangeOrderData(object p0, object p1, object p2, object p3, DateTime p4, decimal p5) { }
+        public ChangeOrderData(object reference, object receptacleGuid, object receptacleName, object employee, DateTime time, decimal total)
+        {
+            Reference = reference;
+            ReceptacleGuid = receptacleGuid;
+            ReceptacleName = receptacleName;
+            Employee = employee;
+            Time = time;
+            Total = total;
+        }
+
+        public object Reference { get; set; }
+        public object ReceptacleGuid { get; set; }
+        public object ReceptacleName { get; set; }
+        public object Employee { get; set; }
+        public DateTime Time { get; set; }
+        public decimal Total { get; set; }
         public List<global::Elmetor.PosCore.DataStore.DbRecords.ChangeOrderUnit> CountingUnits { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.ChangeOrderUnit>();
         public int CurrencyDecimalPlaces;
         public string CurrencySymbol;
@@ -559,7 +646,26 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class ChangeOrderPrinting
     {
-        public static void Print(object p0, global::Elmetor.PosCore.Printing.ECMHeaderData p1, global::Elmetor.PosCore.DataStore.DbRecords.ChangeOrderData p2) { }
+        /// <summary>Prints the change order chit: the header, each counting unit with its count and amount, and the total.</summary>
+        public static void Print(object checkSession, global::Elmetor.PosCore.Printing.ECMHeaderData header, global::Elmetor.PosCore.DataStore.DbRecords.ChangeOrderData data)
+        {
+            List<string> lines = new List<string>();
+            if (header != null)
+            {
+                lines.Add((header.ReceptacleName != null ? header.ReceptacleName.Translate() : string.Empty) + " " + header.Reference + " " + header.LocalPrintTime.ToString("g", System.Globalization.CultureInfo.CurrentCulture));
+            }
+            if (data != null)
+            {
+                string format = "N" + data.CurrencyDecimalPlaces.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                lines.Add(Convert.ToString(data.Reference) + " " + Convert.ToString(data.ReceptacleName));
+                foreach (global::Elmetor.PosCore.DataStore.DbRecords.ChangeOrderUnit unit in data.CountingUnits)
+                {
+                    lines.Add("  " + (unit.Name != null ? unit.Name.Translate() : string.Empty) + " " + unit.Count + " " + unit.Amount.ToString(format, System.Globalization.CultureInfo.CurrentCulture));
+                }
+                lines.Add((data.CurrencySymbol ?? string.Empty) + data.Total.ToString(format, System.Globalization.CultureInfo.CurrentCulture));
+            }
+            global::Elmetor.PosCore.Printing.PrintManager.PrintLines("Chit", lines);
+        }
     }
 
     /// <summary>A unit of a change order: its name, count and amount.</summary>
@@ -655,7 +761,18 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
         public int SalesCount { get; set; }
         public int Seat { get; set; }
-        public void SetVoidEditFlags() { }
+        /// <summary>Whether a void line was made for this line (it has been void-edited).</summary>
+        public bool VoidEdited { get; set; }
+
+        /// <summary>Marks the line and what hangs under it as void-edited: a void line stands for it now, so it may not be voided again.</summary>
+        public void SetVoidEditFlags()
+        {
+            foreach (CheckDetailItem line in GetFlattenedList())
+            {
+                line.VoidEdited = true;
+                line.LiVoidNotAllowed = true;
+            }
+        }
         public bool Shared { get; set; }
         public int SortIndex { get; set; }
         public byte[] Status { get; set; }
@@ -747,7 +864,18 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class ClockInChitParameters
     {
-        public ClockInChitParameters(global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee p0, global::Elmetor.PosCore.DataStore.DbRecords.DbJobCode p1, global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry p2, DateTime p3) { }
+        public ClockInChitParameters(global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee employee, global::Elmetor.PosCore.DataStore.DbRecords.DbJobCode jobCode, global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry rvcName, DateTime timeUtc)
+        {
+            Employee = employee;
+            JobCode = jobCode;
+            RvcName = rvcName;
+            TimeUtc = timeUtc;
+        }
+
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee Employee { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbJobCode JobCode { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry RvcName { get; set; }
+        public DateTime TimeUtc { get; set; }
         public int JobCodeNumber { get; set; }
         public string JobName { get; set; }
     }
@@ -832,8 +960,34 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class ConvertCheck
     {
-        public static void CopyCheckDetail(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, global::Elmetor.TotalsPosting.CGwCheck p1) { }
-        public static void CopyCheckTotals(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, object p1) { }
+        /// <summary>Gives the check the lines of the posted check. The posting service stand-in keeps a check's header and
+        /// totals only (no lines), so the check is given an empty detail when it has none.</summary>
+        public static void CopyCheckDetail(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck check, global::Elmetor.TotalsPosting.CGwCheck posted)
+        {
+            if (check != null && check.Detail == null)
+            {
+                check.Detail = new global::Elmetor.PosCore.Checks.CheckDetail();
+            }
+        }
+
+        /// <summary>Takes the posted check's totals onto the check: number, covers, amount due, payment, pending automatic
+        /// discount, void state and the checks it was added or reopened to.</summary>
+        public static void CopyCheckTotals(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck check, object postedTotal)
+        {
+            global::Elmetor.TotalsPosting.CGwCheckTotal total = postedTotal as global::Elmetor.TotalsPosting.CGwCheckTotal;
+            if (check == null || total == null)
+            {
+                return;
+            }
+            check.CheckNumber = total.CheckNumber;
+            check.Covers = total.Covers;
+            check.TotalDue = total.Due;
+            check.Payment = total.Payment;
+            check.PendingAutoDiscount = total.PendingAutoDiscount;
+            check.VoidedCheck = total.VoidedCheck;
+            check.AddedToCheckNum = total.AddedToCheckNum;
+            check.ReopenedToCheckNum = total.ReopenedToCheckNum;
+        }
     }
 
     public partial class DbPrinter
@@ -915,13 +1069,43 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class CountSheetChitPrinting
     {
-        public static void Print(object p0, global::Elmetor.PosCore.Printing.ECMHeaderData p1, global::Elmetor.PosCore.DataStore.DbRecords.CountSheetChitData p2) { }
+        /// <summary>Prints the count sheet chit: the header, the title, each class with counted, expected and variance, and the total.</summary>
+        public static void Print(object checkSession, global::Elmetor.PosCore.Printing.ECMHeaderData header, global::Elmetor.PosCore.DataStore.DbRecords.CountSheetChitData data)
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            List<string> lines = new List<string>();
+            if (header != null)
+            {
+                lines.Add((header.ReceptacleName != null ? header.ReceptacleName.Translate() : string.Empty) + " " + header.Reference + " " + header.LocalPrintTime.ToString("g", culture));
+            }
+            if (data != null)
+            {
+                lines.Add(data.Title != null ? data.Title.Translate() : string.Empty);
+                foreach (global::Elmetor.PosCore.DataStore.DbRecords.ClassTotal ct in data.ClassTotals)
+                {
+                    lines.Add((ct.Name != null ? ct.Name.Translate() : string.Empty) + " " + ct.Counted.ToString("0.00", culture) + " " + ct.Expected.ToString("0.00", culture) + " " + ct.Variance.ToString("0.00", culture));
+                }
+                if (data.Total != null)
+                {
+                    lines.Add(data.Total.Counted.ToString("0.00", culture) + " " + data.Total.Expected.ToString("0.00", culture) + " " + data.Total.Variance.ToString(culture));
+                }
+            }
+            global::Elmetor.PosCore.Printing.PrintManager.PrintLines("Chit", lines);
+        }
     }
 
     public partial class CountSheetCollection
     {
+        private readonly List<object> mCountSheets = new List<object>();
+
         public CountSheetCollection() { }
-        public void Add(object p0) { }
+
+        public void Add(object countSheet) { mCountSheets.Add(countSheet); }
+
+        public List<object> CountSheets
+        {
+            get { return mCountSheets; }
+        }
     }
 
     /// <summary>A group of a count sheet page: a class with its total and its unit lines.</summary>
@@ -1004,9 +1188,35 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class DEDatabase
     {
-        public static bool IsDiscountAllowedInRvc(object p0, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration p1) { return default(bool); }
-        public static bool IsDiscountEffective(DateTime p0, object p1) { return default(bool); }
-        public static bool MenuItemAndCondimentInTriggerMenuItemGroup(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, object p1, global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemGroup p2, global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemGroup p3, ref decimal p4) { return default(bool); }
+        /// <summary>Whether the discount may be used in the revenue center. The discount records carry no revenue center
+        /// restriction, so a discount read for the revenue center is allowed there.</summary>
+        public static bool IsDiscountAllowedInRvc(object discount, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration rvcConfig)
+        {
+            return discount is DbDiscount && rvcConfig != null;
+        }
+
+        /// <summary>Whether the discount is in effect at the time given. The discount records carry no effectivity dates,
+        /// so a configured discount is always in effect.</summary>
+        public static bool IsDiscountEffective(DateTime time, object discount)
+        {
+            return discount is DbDiscount;
+        }
+
+        /// <summary>Whether the menu item is in the trigger group and, when a condiment group is given, has a condiment
+        /// (not voided) in that group. The price discounted stays the item's own.</summary>
+        public static bool MenuItemAndCondimentInTriggerMenuItemGroup(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem menuItem, object discount, global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemGroup triggerGroup, global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemGroup condimentGroup, ref decimal alternatePrice)
+        {
+            if (menuItem == null || triggerGroup == null || !triggerGroup.Contains(menuItem))
+            {
+                return false;
+            }
+            DbMenuItemDetail mi = menuItem as DbMenuItemDetail;
+            if (condimentGroup == null || mi == null)
+            {
+                return true;
+            }
+            return mi.Condiments.Any(c => !c.Void && !c.CurrentRndVoid && condimentGroup.Contains(c));
+        }
     }
 
     public partial class DEDiscountSpecification
@@ -1084,7 +1294,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 Results.Discount.Add(spec);
             }
         }
-        public void SetLog(object p0) { }
+        /// <summary>Writes to the log given (that of another processor), so both runs log to one place.</summary>
+        public void SetLog(object log) { Log = log as List<string>; }
     }
 
     public partial class DEProcessorInput
@@ -1107,7 +1318,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class DETransactionMenuItem
     {
-        public static bool DiscountAppliesToCondiments(object p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1) { return default(bool); }
+        /// <summary>Whether the discount's award reaches the condiments of the menu item: every allocation but the
+        /// parent-only one does, when the item has condiments.</summary>
+        public static bool DiscountAppliesToCondiments(object awardAllocation, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem parent)
+        {
+            DbMenuItemDetail mi = parent as DbMenuItemDetail;
+            return mi != null && mi.Condiments.Count > 0
+                && !(awardAllocation is DiscountAwardAllocation && (DiscountAwardAllocation)awardAllocation == DiscountAwardAllocation.ParentDiscount);
+        }
     }
 
     public enum DISPLAY_OPTION
@@ -1141,12 +1359,26 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DatabaseTableData
     {
-        public DatabaseTableData(object p0, object p1) { }
+        public DatabaseTableData(object tableName, object hierStrucId)
+        {
+            TableName = Convert.ToString(tableName);
+            HierStrucID = hierStrucId;
+        }
+
+        public string TableName { get; private set; }
+        public object HierStrucID { get; private set; }
     }
 
     public partial class DateEvent
     {
-        public DateEvent(object p0, DateTime p1) { }
+        public DateEvent(object column, DateTime time)
+        {
+            Column = column;
+            Time = time;
+        }
+
+        public object Column { get; private set; }
+        public DateTime Time { get; private set; }
     }
 
     public enum DateEventColumnName
@@ -1205,7 +1437,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int ObjectNumber { get; set; }
         public decimal PrepCost { get; set; }
         public decimal Price { get; set; }
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbBarcode"); }
     }
 
     public partial class DbBarcodeFormat : DbRecordBase
@@ -1227,7 +1459,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CashierID CashierID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbCashier"); }
         public int ShiftNumber { get; set; }
     }
 
@@ -1316,7 +1548,26 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class DbCmReceptacleTable
     {
-        public static bool IsTillOrCashDrawer(object p0) { return default(bool); }
+        // The receptacle type numbers of a till and a cash drawer (as the cash management receptacle types number them).
+        private const int TillType = 24;
+        private const int DrawerType = 16;
+
+        /// <summary>Whether the receptacle type (its number or name) is a till or a cash drawer.</summary>
+        public static bool IsTillOrCashDrawer(object receptacleType)
+        {
+            if (receptacleType == null)
+            {
+                return false;
+            }
+            int number;
+            if (receptacleType is Enum || int.TryParse(Convert.ToString(receptacleType, System.Globalization.CultureInfo.InvariantCulture), out number))
+            {
+                number = Convert.ToInt32(receptacleType, System.Globalization.CultureInfo.InvariantCulture);
+                return number == TillType || number == DrawerType;
+            }
+            string name = receptacleType.ToString();
+            return name == "Till" || name == "Drawer";
+        }
     }
 
     public partial class DbCmReceptacleTemplate : DbRecordBase

@@ -173,14 +173,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class DbDiningTableStatusDef
     {
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbDiningTableStatusDef"); }
     }
 
     public partial class DbDiscount : DbRecordBase
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.DiscountAutoActivitation ActivationType { get; set; }
         public bool AffectsCashManagement { get; set; }
-        public bool AreItemExclusive(global::Elmetor.PosCore.DataStore.DbRecords.DbDiscount p0) { return default(bool); }
+        /// <summary>Whether the two discounts may not both discount the same item: they share an exclusivity group (as AreTransactionExclusive).</summary>
+        public bool AreItemExclusive(global::Elmetor.PosCore.DataStore.DbRecords.DbDiscount other) { return AreTransactionExclusive(other); }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public decimal MinAmount { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
@@ -246,8 +247,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public long OldIdNumber { get; set; }
         public string PayrollID { get; set; }
         public long PcFuncID { get; set; }
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
-        public static void ReloadInstance(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbEmployee"); }
+        public static void ReloadInstance(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbEmployee"); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
         public int ShiftNumber { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.TimeclockPrivileges TimeclockPrivilege { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TimeclockPrivileges();
@@ -274,10 +275,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public long EmployeeClassID { get; set; }
     }
 
+    /// <summary>The operator options of an employee class in a revenue center.</summary>
     public partial class DbEmployeeClassOperator : DbRecordBase
     {
         public object OptionBits { get; set; }
         public long EmployeeClassOperatorID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmpClassID EmpClassID { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
     }
 
     public partial class DbExtensibilityDataDetail : CheckDetailItem
@@ -293,7 +297,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool IncludeInBatch { get; set; }
         public bool IsDTOExtensibilityDetail { get; set; }
         public bool PaymentExecuted { get; set; }
-        public bool PrintsOnThisDevice(object p0) { return default(bool); }
+        /// <summary>Whether the record shows on the device given. The records carry no device settings, so a record is
+        /// shown wherever it has a name to show.</summary>
+        public bool PrintsOnThisDevice(object device) { return !string.IsNullOrEmpty(DisplayName); }
         public string StringData { get; set; }
         public bool VoucherUsedForPayment { get; set; }
         public long WsKeyId { get; set; }
@@ -389,7 +395,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class DbGroupEventStatus
     {
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbGroupEventStatus"); }
     }
 
     public partial class DbGroupEventSubType : DbRecordBase
@@ -462,7 +468,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsControllerID KdsControllerID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbKdsController"); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceID ServiceID { get; set; }
     }
 
@@ -493,7 +499,18 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbLanguage : DbRecordBase
     {
-        public static int GetLangIdForLocaleId(int p0) { return default(int); }
+        /// <summary>The language configured for the locale (the first language configured when none is).</summary>
+        public static int GetLangIdForLocaleId(int localeId)
+        {
+            DataStoreClient dataStore = DataStoreClient.Current;
+            if (dataStore == null)
+            {
+                return 0;
+            }
+            List<DbLanguageInformation> languages = dataStore.Table<DbLanguageInformation>();
+            DbLanguageInformation language = languages.FirstOrDefault(l => l.LocaleID == localeId) ?? languages.FirstOrDefault();
+            return language == null ? 0 : (int)language.LangID;
+        }
         public int Id { get; set; }
         public string TextLocaleName { get; set; }
     }
@@ -640,7 +657,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbMenuItemDefinition : DbRecordBase
     {
         public bool CheckAvailability { get; set; }
-        public bool ContainsMenuLevel(object p0, int p1) { return default(bool); }
+        /// <summary>Whether the definition is on the entry (1-based index) of the custom menu level given.</summary>
+        public bool ContainsMenuLevel(object menuLevelObjNum, int level)
+        {
+            long number = Convert.ToInt64(menuLevelObjNum ?? 0, System.Globalization.CultureInfo.InvariantCulture);
+            return MenuLevelEntries != null && MenuLevelEntries.OfType<DbMenuItemMenuLevelEntry>()
+                .Any(e => e.MenuLevelObjNum == number && e.MenuLvlEntryIndex == level);
+        }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry LongDescriptor { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits MainLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
@@ -659,7 +682,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool OutOfMenuItem { get; set; }
         public int PrepTime { get; set; }
         public int PrintClassObjNum { get; set; }
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbMenuItemDefinition"); }
         public int SequenceNum { get; set; }
         public int SluIndex { get; set; }
         public int SluSort { get; set; }
@@ -675,10 +698,28 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbMenuItemDetail : CheckDetailItem
     {
-        public bool AffectsServiceCharge(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0) { return default(bool); }
+        /// <summary>Whether a service charge on the check is worked out on this item: one filed under it, or a
+        /// percentage charge on the whole check while the item posts to a service charge itemizer.</summary>
+        public bool AffectsServiceCharge(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck check)
+        {
+            if (check == null || check.Detail == null)
+            {
+                return false;
+            }
+            return check.Detail.Items.OfType<DbServiceChargeDetail>().Any(s => !s.Void && !s.CurrentRndVoid
+                && (s.ParentDetailLink == DetailLink || (s.ParentDetailLink == 0 && s.Percentage != 0m && SvcChgItmzrIndex > 0)));
+        }
         public bool AllowIncompleteBasedOnRole { get; set; }
         public bool AllowItmDsc { get; set; }
-        public void ApplyAutoFireTimeSpan() { }
+        /// <summary>A timed fire item is set to fire its time span from now.</summary>
+        public void ApplyAutoFireTimeSpan()
+        {
+            if (TimedFireTimeSpan > TimeSpan.Zero)
+            {
+                AutoFireTime = DateTime.Now.Add(TimedFireTimeSpan);
+                IsTimedFireItem = true;
+            }
+        }
         public bool AtDefaultSettings { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID AuthEmployeeID { get; set; }
         public bool AutoComboOnTheFly { get; set; }
@@ -693,7 +734,21 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool CheckMiAvailability { get; set; }
         public bool Cndmnt { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ComboGroupDetailID ComboGroupDetailID { get; set; }
-        public bool ComboItemsMayConsolidate(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(bool); }
+        /// <summary>Whether two combo items may show as one line: the same item and definition, size, side, seat, prefix,
+        /// unit price and hold state, neither voided.</summary>
+        public bool ComboItemsMayConsolidate(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem other)
+        {
+            DbMenuItemDetail o = other as DbMenuItemDetail;
+            if (o == null || Void || o.Void || CurrentRndVoid || o.CurrentRndVoid)
+            {
+                return false;
+            }
+            decimal unit = SalesCount == 0 ? Total : Total / SalesCount;
+            decimal otherUnit = o.SalesCount == 0 ? o.Total : o.Total / o.SalesCount;
+            return MiObjNum == o.MiObjNum && DbKeyMenuItemDefID == o.DbKeyMenuItemDefID && ComboMealSize == o.ComboMealSize
+                && ComboMealSideNumber == o.ComboMealSideNumber && Seat == o.Seat && PrefixType == o.PrefixType
+                && unit == otherUnit && OnHold == o.OnHold;
+        }
         public int ComboMealAltGroupNumber { get; set; }
         public int ComboMealGroupNumber { get; set; }
         public short ComboMealNumber { get; set; }
@@ -720,8 +775,26 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string ExpandedName { get; set; }
         public int FamGrpObjNum { get; set; }
         public bool FixedPriceMeal { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail GetComboSide() { return default(global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail); }
-        public string GetExpandedName(int p0, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor p1, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration p2, global::Elmetor.PosCore.DataStore.DataStoreClient p3, bool p4, bool p5) { return default(string); }
+        /// <summary>The combo side this condiment was ordered on (null when it hangs under no side).</summary>
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail GetComboSide()
+        {
+            for (CheckDetailItem item = Parent; item != null; item = item.Parent)
+            {
+                DbMenuItemDetail mi = item as DbMenuItemDetail;
+                if (mi != null && mi.IsComboMealSide)
+                {
+                    return mi;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The item's name in the language given: its second or third name when asked (and set), else its name.</summary>
+        public string GetExpandedName(int langId, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor rvcDesc, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration rvcConfig, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, bool useName2, bool useName3)
+        {
+            DbStringEntry name = useName2 && Name2 != null ? Name2 : useName3 && Name3 != null ? Name3 : Name;
+            return name == null ? string.Empty : name.GetString(langId);
+        }
         public bool HasAnyDiscount { get; set; }
         public bool HasCondiments { get; set; }
         public bool HasManualDiscount { get; set; }
@@ -745,7 +818,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool IsTimedFireItem { get; set; }
         public decimal ItemWeight { get; set; }
         public int KdsCourseNum { get; set; }
-        public void KeepHeldItemHistory() { }
+        /// <summary>Remembers that the item was held or timed before it fires.</summary>
+        public void KeepHeldItemHistory()
+        {
+            WasHeldItem = WasHeldItem || OnHold;
+            WasTimedFireItem = WasTimedFireItem || IsTimedFireItem;
+        }
         public bool KeepMainLevelWithRepeatRounds { get; set; }
         public bool KeepSubLevelWithRepeatRounds { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry LongDescriptor { get; set; }
@@ -818,14 +896,54 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int SalesCountTrueCount { get; set; }
         public bool SendInChkdtlTmsMsg { get; set; }
         public int ServiceChargeGrpNum { get; set; }
-        public void SetComboMealInformationFromParent(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
+        /// <summary>A condiment takes the combo meal membership (meal, side, group, size) of the item it is ordered on.</summary>
+        public void SetComboMealInformationFromParent(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem parent)
+        {
+            DbMenuItemDetail p = parent as DbMenuItemDetail;
+            if (p == null)
+            {
+                return;
+            }
+            ComboMealNumber = p.ComboMealNumber;
+            ComboMealSideNumber = p.ComboMealSideNumber;
+            ComboMealGroupNumber = p.ComboMealGroupNumber;
+            ComboMealAltGroupNumber = p.ComboMealAltGroupNumber;
+            ComboMealSideId = p.ComboMealSideId;
+            ComboMealSize = p.ComboMealSize;
+            IsPartOfComboMeal = p.IsPartOfComboMeal || p.IsComboMealParent;
+        }
         /// <summary>The item's expanded name in the language given (its name as the screen shows it).</summary>
         public void SetExpandedName(int langId, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor rvcDesc, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration rvcConfig, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, object name2OnTs, object name3OnTs)
         {
             ExpandedName1 = Name == null ? null : Name.GetString(langId);
         }
-        public void SetItemizerIndexesAndOriginalTaxRates(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
-        public void SetMasterIDsAndObjNums(global::Elmetor.PosCore.DataStore.DataStoreClient p0, int p1) { }
+        /// <summary>Takes the itemizers from the item's class (through its definition) and keeps the tax rates it has now as its original ones.</summary>
+        public void SetItemizerIndexesAndOriginalTaxRates(global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID rvcId, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore)
+        {
+            DbMenuItemDefinition definition = dataStore == null ? null : dataStore.ReadMenuItemDefinitionByID(rvcId, MenuItemDefID);
+            DbMenuItemClass menuItemClass = definition == null ? null : dataStore.ReadMenuItemClassByNum(rvcId, definition.MenuItemClassObjNum);
+            if (menuItemClass != null)
+            {
+                SlsItmzrIndex = (short)menuItemClass.SlsItmzrIndex;
+                DscntItmzrIndex = (short)menuItemClass.DscntItmzrIndex;
+                SvcChgItmzrIndex = (short)menuItemClass.SvcChgItmzrIndex;
+            }
+            OriginalTaxRates = new TaxRates(TaxEnabled == null ? string.Empty : TaxEnabled.ToString());
+        }
+
+        /// <summary>Takes the master's id, family and major groups for the item's master object number.</summary>
+        public void SetMasterIDsAndObjNums(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, int rvcId)
+        {
+            DbMenuItemMaster master = dataStore == null ? null : dataStore.ReadMenuItemMasterByNum(MiObjNum);
+            if (master == null)
+            {
+                return;
+            }
+            MiDefMasterId = (int)master.MenuItemMasterID;
+            ItemObjectNumber = master.ObjectNumber;
+            FamGrpObjNum = master.FamGrpObjNum;
+            MajGrpObjNum = master.MajGrpObjNum;
+        }
         public bool SkipDisplayConsolidationThisRound { get; set; }
         public bool SkuEntry { get; set; }
         public short SlsItmzrIndex { get; set; }
@@ -838,7 +956,18 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal TareWeight { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates TaxEnabled { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
         public TimeSpan TimedFireTimeSpan { get; set; }
-        public void UpdateKDSLink(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
+        /// <summary>The kitchen display line this item is shown on (the detail link of the item first sent; 0: its own).</summary>
+        public int KdsLink { get; set; }
+
+        /// <summary>Takes over the kitchen display line of the detail this one replaces.</summary>
+        public void UpdateKDSLink(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem replaced)
+        {
+            DbMenuItemDetail mi = replaced as DbMenuItemDetail;
+            if (replaced != null)
+            {
+                KdsLink = mi != null && mi.KdsLink != 0 ? mi.KdsLink : replaced.DetailLink;
+            }
+        }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.VoidReasonID VoidReasonID { get; set; }
         public int VoidReasonIndex { get; set; }
         public bool WeighedItem { get; set; }
@@ -959,7 +1088,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OperatorID OperatorID { get; set; }
         public object OptionBits { get; set; }
         public bool OverrideEmpClassOptions { get; set; }
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbOperator"); }
         public int ServerEfficiency { get; set; }
         public DateTime ServerNextAvailableTime { get; set; }
         public bool TableEntryReqd { get; set; }
@@ -1003,7 +1132,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int PmcRedirectOrderDeviceID { get; set; }
         public int PrimaryID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrderDeviceID RedirectOrderDeviceID { get; set; }
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbOrderDevice"); }
         public int SecondaryBackupID { get; set; }
         public bool TempRedirectActive { get; set; }
         public int ObjectNumber { get; set; }
@@ -1033,7 +1162,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class DbOrderTypeParameter
     {
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbOrderTypeParameter"); }
     }
 
     public partial class DbPage : DbRecordBase
@@ -1060,7 +1189,18 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string ConditionField { get; set; }
         public string ConditionValue { get; set; }
         public int PageNum { get; set; }
-        public static List<global::Elmetor.PosCore.DataStore.DbRecords.DbPageAssignmentCondition> ReadPageAssignmentCondition(global::Elmetor.PosCore.DataStore.DataStoreClient p0, object p1, int p2) { return default(List<global::Elmetor.PosCore.DataStore.DbRecords.DbPageAssignmentCondition>); }
+        /// <summary>The state (workstation state type) the condition is for.</summary>
+        public int StateType { get; set; }
+
+        /// <summary>The page assignment conditions configured for the revenue center and state type, in configuration order.</summary>
+        public static List<global::Elmetor.PosCore.DataStore.DbRecords.DbPageAssignmentCondition> ReadPageAssignmentCondition(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, object rvcId, int stateType)
+        {
+            if (dataStore == null)
+            {
+                return new List<DbPageAssignmentCondition>();
+            }
+            return dataStore.Table<DbPageAssignmentCondition>().Where(c => dataStore.InRvc(c, rvcId) && c.StateType == stateType).ToList();
+        }
     }
 
     public partial class DbPrintClass : DbRecordBase
@@ -1081,7 +1221,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.PrinterID PrinterID { get; set; }
         public bool QuebecSRM { get; set; }
         public bool QuebecSRMDisabled { get; set; }
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbPrinter"); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbServiceHost ServiceHost { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceID ServiceID { get; set; }
     }
@@ -1123,7 +1263,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbReferenceDetail : CheckDetailItem
     {
         public DbReferenceDetail() { }
-        public DbReferenceDetail(string p0, object p1, object p2) { }
         public string Descriptor { get; set; }
         public int SubTypeNum { get; set; }
         public enum RefSubType
@@ -1219,7 +1358,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int ObjectNumber { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcOrderTypes OrderTypes { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcOrderTypes();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcPostingParameter Posting { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcPostingParameter();
-        public static void ReloadServingPeriod(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadServingPeriod(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbServingPeriod"); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTaxParameter Tax { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTaxParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTmsParameter Tms { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTmsParameter();
         public List<object> AddTransferRevenueCenters { get; set; }
@@ -1525,12 +1664,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class DbTEAM_DEF
     {
-        public static void ReloadFile(object p0) { }
+        public static void ReloadFile(object dataStore) { ((global::Elmetor.PosCore.DataStore.DataStoreClient)dataStore).ReloadFile("DbTeamDef"); }
     }
 
     public static partial class DbTEAM_MEMBER_DEF
     {
-        public static void ReloadFile(object p0) { }
+        public static void ReloadFile(object dataStore) { ((global::Elmetor.PosCore.DataStore.DataStoreClient)dataStore).ReloadFile("DbTeamMemberDef"); }
     }
 
     public partial class DbTMSAcceptanceLimit : DbRecordBase

@@ -168,7 +168,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int OverrideDefaultRevCtrID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbWorkstationPrinters Printers { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbWorkstationPrinters();
         public bool PromptForDestPrtWhenDocked { get; set; }
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbWorkstation"); }
         public global::Elmetor.PosCore.DataStore.DbRecords.WsRevenueCenters RevenueCenters { get; set; }
         public List<object> RoutingGroups { get; set; }
         public int SarChkNumMax { get; set; }
@@ -198,7 +198,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbWorkstationRoutingGroup : DbRecordBase
     {
         public string OrderDeviceBitMask { get; set; }
-        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbWorkstationRoutingGroup"); }
         public int RoutingGroupObjNum { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.WkstnRoutingGroupID WkstnRoutingGroupID { get; set; }
     }
@@ -266,7 +266,22 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class DepositsPrinting
     {
-        public static void Print(object p0, List<global::Elmetor.PosCore.DataStore.DbRecords.DbDepositDetail> p1) { }
+        /// <summary>Prints one line per deposit: its check number, the guest's name, the deposit and refund amounts.</summary>
+        public static void Print(object checkSession, List<global::Elmetor.PosCore.DataStore.DbRecords.DbDepositDetail> deposits)
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            List<string> lines = new List<string>();
+            foreach (global::Elmetor.PosCore.DataStore.DbRecords.DbDepositDetail deposit in deposits ?? new List<global::Elmetor.PosCore.DataStore.DbRecords.DbDepositDetail>())
+            {
+                if (deposit == null || deposit.Data == null)
+                {
+                    continue;
+                }
+                lines.Add(deposit.Data.mCheckNumber + " " + ((deposit.Data.mFirstname ?? string.Empty) + " " + (deposit.Data.mLastname ?? string.Empty)).Trim()
+                    + " " + deposit.Data.mDepositAmount.ToString("0.00", culture) + " " + deposit.Data.mRefundAmount.ToString("0.00", culture));
+            }
+            global::Elmetor.PosCore.Printing.PrintManager.PrintLines("Chit", lines);
+        }
     }
 
     public partial class Descriptor
@@ -411,8 +426,20 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class Druid
     {
-        public Druid() { }
-        public static void Initialize(int p0) { }
+        private static int sWorkstationId;
+        private readonly Guid mValue;
+
+        /// <summary>A new unique id: a new guid whose first four bytes carry the workstation id given at start-up.</summary>
+        public Druid()
+        {
+            byte[] bytes = Guid.NewGuid().ToByteArray();
+            Array.Copy(BitConverter.GetBytes(sWorkstationId), bytes, 4);
+            mValue = new Guid(bytes);
+        }
+
+        public static void Initialize(int workstationId) { sWorkstationId = workstationId; }
+
+        public override string ToString() { return mValue.ToString(); }
     }
 
     public partial class DscSortedDetail : global::Elmetor.PosCore.Checks.SortedDetailBase
@@ -681,7 +708,20 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class EmailMessage
     {
-        public EmailMessage(string p0, global::Elmetor.PosCore.DataStore.DbRecords.EmailRecieptConfiguration p1, string p2, byte[] p3, List<byte> p4) { }
+        public EmailMessage(string address, global::Elmetor.PosCore.DataStore.DbRecords.EmailRecieptConfiguration configuration, string body, byte[] image, List<byte> signature)
+        {
+            Address = address;
+            Configuration = configuration;
+            Body = body;
+            Image = image;
+            Signature = signature;
+        }
+
+        public string Address { get; private set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.EmailRecieptConfiguration Configuration { get; private set; }
+        public string Body { get; private set; }
+        public byte[] Image { get; private set; }
+        public List<byte> Signature { get; private set; }
     }
 
     public partial class EmailRecieptConfiguration
@@ -691,19 +731,81 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class EmailSender
     {
-        public EmailSender(object p0, global::Elmetor.PosCore.DataStore.DbRecords.EmailMessage p1) { }
-        public void SendMessage(Func<string, int> p0) { }
+        private readonly object mSmtpConfig;
+        private readonly global::Elmetor.PosCore.DataStore.DbRecords.EmailMessage mMessage;
+
+        public EmailSender(object smtpConfig, global::Elmetor.PosCore.DataStore.DbRecords.EmailMessage message)
+        {
+            mSmtpConfig = smtpConfig;
+            mMessage = message;
+        }
+
+        /// <summary>There is no mail server here: the message (address and text) and its image are written to the
+        /// folder Email in the output folder; a failure is handed to onError.</summary>
+        public void SendMessage(Func<string, int> onError)
+        {
+            try
+            {
+                string folder = Path.Combine(global::Elmetor.TotalsPosting.CheckAndPostingService.OutputFolder, "Email");
+                Directory.CreateDirectory(folder);
+                string name = Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff", System.Globalization.CultureInfo.InvariantCulture));
+                File.WriteAllText(name + ".txt", (mMessage.Address ?? string.Empty) + Environment.NewLine + (mMessage.Body ?? string.Empty));
+                if (mMessage.Image != null)
+                {
+                    File.WriteAllBytes(name + ".jpg", mMessage.Image);
+                }
+                Console.WriteLine("Email: receipt to " + mMessage.Address + " written to " + name + ".txt");
+            }
+            catch (Exception ex)
+            {
+                if (onError != null)
+                {
+                    onError(ex.Message);
+                }
+            }
+        }
     }
 
     public static partial class EndorsementPrinting
     {
-        public static void Print(object p0) { }
+        /// <summary>Prints the endorsement of the check the session holds: its number and total due.</summary>
+        public static void Print(object checkSession)
+        {
+            global::Elmetor.PosCore.Printing.IPrintInfo printInfo = checkSession as global::Elmetor.PosCore.Printing.IPrintInfo;
+            if (printInfo == null)
+            {
+                return;
+            }
+            global::Elmetor.PosCore.Printing.PrintDefinitions defs = new global::Elmetor.PosCore.Printing.PrintDefinitions();
+            printInfo.InitPrinterDefinitions(defs, printInfo.GuestCheckAndCustomerDisplayLangId);
+            if (defs.Check == null)
+            {
+                return;
+            }
+            List<string> lines = new List<string>();
+            lines.Add(defs.Check.CheckNumber.ToString(System.Globalization.CultureInfo.CurrentCulture));
+            lines.Add(defs.Check.TotalDue.ToString("0.00", System.Globalization.CultureInfo.CurrentCulture));
+            global::Elmetor.PosCore.Printing.PrintManager.PrintLines("Endorsement", lines);
+        }
     }
 
     public partial class EventNotifyRequest
     {
-        public EventNotifyRequest(global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsControllerChangedEvent p0, object p1) { }
-        public void Serialize(MemoryStream p0) { }
+        public EventNotifyRequest(global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsControllerChangedEvent notification, object target)
+        {
+            Notification = notification;
+            Target = target;
+        }
+
+        public global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsControllerChangedEvent Notification { get; private set; }
+        public object Target { get; private set; }
+
+        /// <summary>Writes the event, as JSON in UTF-8, at the stream's position.</summary>
+        public void Serialize(MemoryStream stream)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(Notification));
+            stream.Write(bytes, 0, bytes.Length);
+        }
     }
 
     /// <summary>The outcome of carrying something out; every POS core result is one.</summary>
@@ -764,18 +866,39 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class FinancialCalendarData
     {
-        public FinancialCalendarData(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        public FinancialCalendarData(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore)
+        {
+            DataStore = dataStore;
+        }
+
+        public global::Elmetor.PosCore.DataStore.DataStoreClient DataStore { get; private set; }
+        public long RvcHierStrucID { get; private set; }
+        public long PropertyHierStrucID { get; private set; }
+        public int TimeZoneIndex { get; private set; }
         public DateTime BusinessDate { get; set; }
-        public static string FormatDateTime(DateTime p0) { return default(string); }
+        /// <summary>The date and time as report data carries it (sortable, culture-free, read back with DateTime.Parse).</summary>
+        public static string FormatDateTime(DateTime time) { return time.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture); }
         /// <summary>The business day a time falls in: its date, ending at the start of the next day.</summary>
         public global::Elmetor.EGatewayHandlerCommon.BusinessDateTimes GetBusinessDateTime(DateTime time)
         {
             return new global::Elmetor.EGatewayHandlerCommon.BusinessDateTimes { BusinessDate = time.Date, LocalEndTime = time.Date.AddDays(1) };
         }
-        public int GetStartTimeForDate(DateTime p0, int p1) { return default(int); }
-        public void InitHierStrucIDs(long p0, long p1, int p2) { }
-        public static DateTime MergeDateTime(DateTime p0, int p1) { return default(DateTime); }
-        public bool StartOfDayIsPastNoon(DateTime p0) { return default(bool); }
+        /// <summary>The start of the business day for a date, in minutes past midnight. The configuration sets no
+        /// financial calendar, so every business day starts at midnight.</summary>
+        public int GetStartTimeForDate(DateTime date, int flags) { return 0; }
+
+        /// <summary>Keeps the hierarchy (revenue center and property) and time zone the calendar is read for.</summary>
+        public void InitHierStrucIDs(long rvcHierStrucId, long propertyHierStrucId, int timeZoneIndex)
+        {
+            RvcHierStrucID = rvcHierStrucId;
+            PropertyHierStrucID = propertyHierStrucId;
+            TimeZoneIndex = timeZoneIndex;
+        }
+
+        /// <summary>The date given at the minute of the day given.</summary>
+        public static DateTime MergeDateTime(DateTime date, int minutes) { return date.Date.AddMinutes(minutes); }
+
+        public bool StartOfDayIsPastNoon(DateTime date) { return GetStartTimeForDate(date, 0) >= 12 * 60; }
     }
 
     /// <summary>A share of an item (numerator over denominator), kept reduced.</summary>
@@ -857,13 +980,25 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class GMSDistributionWriteDataAccess : IDistributionWriteDataAccess
     {
-        public GMSDistributionWriteDataAccess(global::SimphonyUtilities.Settings.DatabaseSettings p0) { }
+        // The database settings name the enterprise database; this workstation keeps guest management data in the GMS data service stand-in, so nothing is kept here.
+        public GMSDistributionWriteDataAccess(global::SimphonyUtilities.Settings.DatabaseSettings databaseSettings) { }
     }
 
     public partial class GMSPropertyDataService
     {
-        public GMSPropertyDataService(global::SimphonyUtilities.Settings.DatabaseSettings p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1, object p2) { }
-        public void GetGMSConfigurationsByRVC() { }
+        private readonly global::Elmetor.PosCore.DataStore.DataStoreClient mDataStore;
+
+        public GMSPropertyDataService(global::SimphonyUtilities.Settings.DatabaseSettings databaseSettings, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, object distributionClient)
+        {
+            mDataStore = dataStore;
+        }
+
+        /// <summary>Reads each revenue center's guest management settings; OneorMoreGMSEnabled tells whether any has it on.</summary>
+        public void GetGMSConfigurationsByRVC()
+        {
+            OneorMoreGMSEnabled = mDataStore != null
+                && mDataStore.Table<global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter>().Any(r => r.GMS != null && r.GMS.IsEnabled);
+        }
         public bool OneorMoreGMSEnabled { get; set; }
     }
 
@@ -958,17 +1093,129 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class GuestCheck
     {
         public global::Elmetor.PosCore.DataStore.CMAccountingMethod AccountingMethod { get; set; }
-        public void AddCheck(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter p1, global::Elmetor.PosCore.DataStore.DataStoreClient p2, global::Elmetor.PosCore.DataStore.DbRecords.DbCurrencyParameters p3, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters p4, int p5, bool p6, bool p7) { }
-        public void AddDiscountAllocation(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, int p1) { }
-        public void AddErrorCorrectMenuItem(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, ref decimal p1) { }
-        public void AddErrorCorrectServiceCharge(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, ref decimal p1) { }
-        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbDiscountDetail> AddSubtotalDetailItem(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1, global::Elmetor.PosCore.DataStore.DbRecords.CopyItemParameters p2) { return default(List<global::Elmetor.PosCore.DataStore.DbRecords.DbDiscountDetail>); }
+        /// <summary>Adds the lines of another check (add/transfer check) at the end of this one, with its covers. With
+        /// seatsAfterCurrent the added seats are numbered on from this check's highest seat; otherwise they keep their numbers.</summary>
+        public void AddCheck(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck fromCheck, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter rvcParameter, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, global::Elmetor.PosCore.DataStore.DbRecords.DbCurrencyParameters currencyParameters, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters taxParameters, int langId, bool seatsAfterCurrent, bool sameSeats)
+        {
+            if (fromCheck == null || fromCheck.Detail == null)
+            {
+                return;
+            }
+            int seatOffset = seatsAfterCurrent ? GetHighestSeatNumber() : 0;
+            foreach (CheckDetailItem item in fromCheck.Detail.Items.Where(i => i.ParentDetailLink == 0).ToList())
+            {
+                CheckDetailItem copy = CheckDetailOrNew.AddCopyOfParentItem(item, this, new CopyItemParameters());
+                foreach (CheckDetailItem line in copy.GetFlattenedList())
+                {
+                    line.PrevRnd = item.PrevRnd;
+                    if (line.Seat > 0)
+                    {
+                        line.Seat += seatOffset;
+                    }
+                }
+            }
+            Covers += fromCheck.Covers;
+            DetailChanged();
+        }
+        /// <summary>Spreads a manual subtotal discount over the menu items given, in proportion to their totals; a
+        /// percentage discount is first worked out again on those items (discounts are negative amounts).</summary>
+        private static void AllocateManualDiscount(DbDiscountDetail discount, List<DbMenuItemDetail> items)
+        {
+            decimal itemsTotal = items.Sum(m => m.Total);
+            if (discount.Percentage != 0m && !discount.Amt)
+            {
+                discount.Total = -Math.Round(itemsTotal * discount.Percentage / 100m, 2, MidpointRounding.AwayFromZero);
+            }
+            discount.DiscAllocations = items.Select(m => new DiscountAllocation
+            {
+                MenuItemDetail = m,
+                MenuItemDetailLink = m.DetailLink,
+                Total = itemsTotal == 0m ? 0m : Math.Round(discount.Total * m.Total / itemsTotal, 2, MidpointRounding.AwayFromZero),
+                UnitPrice = m.SalesCount == 0 ? m.Total : m.Total / m.SalesCount,
+            }).ToList();
+        }
+
+        private static bool IsActiveLine(CheckDetailItem item)
+        {
+            return !item.Void && !item.CurrentRndVoid;
+        }
+
+        /// <summary>Adds the menu item (moved under the detail link given) to the allocations of each manual subtotal discount.</summary>
+        public void AddDiscountAllocation(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem menuItem, int detailLink)
+        {
+            DbMenuItemDetail mi = menuItem as DbMenuItemDetail;
+            if (mi == null || Detail == null)
+            {
+                return;
+            }
+            foreach (DbDiscountDetail discount in Detail.GetManualSubtotalDiscountList())
+            {
+                if (discount.DiscAllocations.Any(a => a.MenuItemDetailLink == detailLink || a.MenuItemDetail == mi))
+                {
+                    continue;
+                }
+                List<DbMenuItemDetail> items = discount.DiscAllocations.Select(a => a.MenuItemDetail).Where(m => m != null).ToList();
+                items.Add(mi);
+                AllocateManualDiscount(discount, items);
+            }
+        }
+        /// <summary>Adds to the total the amount of the error-corrected menu item with its condiments.</summary>
+        public void AddErrorCorrectMenuItem(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem item, ref decimal total)
+        {
+            if (item == null)
+            {
+                return;
+            }
+            total += item.GetFlattenedList().OfType<DbMenuItemDetail>().Sum(mi => mi.Total);
+        }
+
+        /// <summary>Adds to the total the amount of the error-corrected service charge.</summary>
+        public void AddErrorCorrectServiceCharge(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem item, ref decimal total)
+        {
+            if (item != null)
+            {
+                total += item.Total;
+            }
+        }
+        /// <summary>Gives this check (a split of the source check) the source's manual subtotal discounts that it has not got
+        /// yet, spread over this check's menu items; the discounts copied are returned.</summary>
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbDiscountDetail> AddSubtotalDetailItem(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck sourceCheck, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem menuItem, global::Elmetor.PosCore.DataStore.DbRecords.CopyItemParameters parameters)
+        {
+            List<DbDiscountDetail> added = new List<DbDiscountDetail>();
+            if (sourceCheck == null || sourceCheck.Detail == null)
+            {
+                return added;
+            }
+            foreach (DbDiscountDetail discount in sourceCheck.Detail.GetManualSubtotalDiscountList())
+            {
+                if (CheckDetailOrNew.GetManualSubtotalDiscountList().Any(d => d.DscntID == discount.DscntID))
+                {
+                    continue;
+                }
+                DbDiscountDetail copy = (DbDiscountDetail)CheckDetailOrNew.AddCopyOfParentItem(discount, this, parameters ?? new CopyItemParameters());
+                AllocateManualDiscount(copy, Detail.Items.OfType<DbMenuItemDetail>().Where(IsActiveLine).ToList());
+                added.Add(copy);
+            }
+            DetailChanged();
+            return added;
+        }
         public int AddedInCheckCount { get; set; }
         public int AddedToCheckNum { get; set; }
         public int AddedToRevCtrID { get; set; }
         public string AlternateId { get; set; }
         public List<int> AppliedSalesItemizerTaxRates { get; set; }
-        public void AssignOriginalServiceChargeTotals() { }
+        /// <summary>Each service charge's current amount becomes its original amount (a check just picked up).</summary>
+        public void AssignOriginalServiceChargeTotals()
+        {
+            if (Detail == null)
+            {
+                return;
+            }
+            foreach (DbServiceChargeDetail svc in Detail.Items.OfType<DbServiceChargeDetail>())
+            {
+                svc.OriginalTotal = svc.Total;
+            }
+        }
         public global::Elmetor.PosCore.State.PosAuthenticationState AuthState { get; set; }
         public bool AutoFireCheck { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbServiceCharge AutoServiceCharge { get; set; }
@@ -980,8 +1227,22 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool AutomaticDiscountsDisabled { get; set; }
         public bool BegunAsFastTransaction { get; set; }
         public bool CaOutstanding { get; set; }
+        // No-op here: the configuration marks no major group as food or beverage, so the check keeps no food/beverage split to work out.
         public void CalcFoodAndBeveragePercent() { }
-        public void CalculateManualSubtotalDiscountsForSplitCheck() { }
+        /// <summary>After a split: each manual subtotal discount is worked out again over the menu items left on this check.</summary>
+        public void CalculateManualSubtotalDiscountsForSplitCheck()
+        {
+            if (Detail == null)
+            {
+                return;
+            }
+            List<DbMenuItemDetail> items = Detail.Items.OfType<DbMenuItemDetail>().Where(IsActiveLine).ToList();
+            foreach (DbDiscountDetail discount in Detail.GetManualSubtotalDiscountList())
+            {
+                AllocateManualDiscount(discount, items);
+            }
+            DetailChanged();
+        }
         public bool CalculateTransTotalsPending { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CashierID CashierID { get; set; }
         public decimal ChangeDue { get; set; }
@@ -1042,7 +1303,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             }
         }
         public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates ConfiguredTenderMediaTaxExemptStatus { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
-        public void CopyForTotalCalculationsFromSource(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0) { }
+        /// <summary>Takes from the check being split what the totals of this new check are worked out with: the
+        /// transaction state, order type and the automatic service charge and discount settings.</summary>
+        public void CopyForTotalCalculationsFromSource(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+            TransState = source.TransState;
+            OrderType = source.OrderType;
+            OrderTypeID = source.OrderTypeID;
+            AutoServiceCharge = source.AutoServiceCharge;
+            AutoServiceChargeTaxClass = source.AutoServiceChargeTaxClass;
+            AutoServiceChargeActive = source.AutoServiceChargeActive;
+            AutoSvcConfigured = source.AutoSvcConfigured;
+            AutoSvcTurnedOff = source.AutoSvcTurnedOff;
+            AutomaticDiscountsDisabled = source.AutomaticDiscountsDisabled;
+        }
         public int Covers { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals CurrentBaseTotals { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.CBaseTotals();
         public int CurrentWorkstationId { get; set; }
@@ -1086,9 +1364,32 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public List<global::Elmetor.PosCore.DataStore.DbRecords.DbGuestInformationDetail> GuestInformation { get; set; }
         public string Guid { get; set; }
         public bool HasActiveDeposit { get; set; }
+        // No-op here for the same reason as CalcFoodAndBeveragePercent: there is no food/beverage split to reset.
         public void InitFoodAndBeveragePercent() { }
-        public void InitializeBeforeCreatingNewCheckTeam(global::Elmetor.PosCore.Transaction.EmployeeSession p0, object p1, global::Elmetor.PosCore.DataStore.DataStoreClient p2) { }
-        public void InsertCondiment(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p2) { }
+        /// <summary>Clears the check for a new one (as InitializeBeforeCreatingNewCheck) and gives it the team given.</summary>
+        public void InitializeBeforeCreatingNewCheckTeam(global::Elmetor.PosCore.Transaction.EmployeeSession session, object team, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore)
+        {
+            InitializeBeforeCreatingNewCheck(session);
+            SetCheckTeam(team as global::Elmetor.PosCore.DataStore.DbRecords.DbTeamDef, dataStore);
+        }
+        /// <summary>Adds a condiment of this round under the menu item, placed right after the condiment given (the one it stands for).</summary>
+        public void InsertCondiment(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem parent, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem after, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem condiment)
+        {
+            AddNewCondiment(parent, condiment);
+            List<CheckDetailItem> items = Detail.Items;
+            if (after != null && items.Contains(after))
+            {
+                items.Remove(condiment);
+                items.Insert(Math.Min(items.IndexOf(after) + 1, items.Count), condiment);
+            }
+            DbMenuItemDetail mi = parent as DbMenuItemDetail;
+            DbMenuItemDetail cond = condiment as DbMenuItemDetail;
+            if (mi != null && cond != null && after is DbMenuItemDetail && mi.Condiments.Contains((DbMenuItemDetail)after))
+            {
+                mi.Condiments.Remove(cond);
+                mi.Condiments.Insert(mi.Condiments.IndexOf((DbMenuItemDetail)after) + 1, cond);
+            }
+        }
         public global::Elmetor.PosCore.DataStore.DbRecords.DTOPaymentMethodType IntendedPaymentMethod { get; set; }
         public bool IsConfirmed { get; set; }
         public bool IsCurbsideCheck { get; set; }
@@ -1137,23 +1438,115 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int PrintCount { get; set; }
         public int PrintedRoundNumber { get; set; }
         public Dictionary<int,bool> PrintedSeatsInCurrentSession { get; set; }
-        public void ProcessFulfillmentMethodChange(object p0) { }
+        /// <summary>After an order type change: the check takes the new type's order method, and when the method changed the
+        /// previous method's fees of this round come off the check.</summary>
+        public void ProcessFulfillmentMethodChange(object previousOrderMethodNumber)
+        {
+            int previous = Convert.ToInt32(previousOrderMethodNumber ?? 0, System.Globalization.CultureInfo.InvariantCulture);
+            int current = OrderType != null ? OrderType.OrderMethodObjectNumber : 0;
+            OrderMethod = OrderType != null ? OrderType.OrderMethod : null;
+            if (previous == current || Detail == null)
+            {
+                return;
+            }
+            foreach (DbServiceChargeDetail fee in Detail.Items.OfType<DbServiceChargeDetail>().Where(f => f.FulfillmentMethodFee && !f.PrevRnd).ToList())
+            {
+                RemoveFulfillmentMethodFee(fee);
+            }
+        }
         public DateTime QuotedDeliveryDateTime { get; set; }
         public DateTime QuotedDeliveryDateTimeLocal { get; set; }
         public DateTime QuotedPickupDateTime { get; set; }
         public DateTime QuotedPickupDateTimeLocal { get; set; }
-        public void RecalculateManualDiscountsForMemoCheck() { }
-        public void RemoveDiscountAllocationsForMemoChecks(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
+        /// <summary>With seats filtered (a memo check), each manual subtotal discount is worked out again over the menu items
+        /// of the seats shown.</summary>
+        public void RecalculateManualDiscountsForMemoCheck()
+        {
+            if (Detail == null)
+            {
+                return;
+            }
+            List<DbMenuItemDetail> items = Detail.GetMenuItemList().Where(IsActiveLine).ToList();
+            foreach (DbDiscountDetail discount in Detail.GetManualSubtotalDiscountList())
+            {
+                AllocateManualDiscount(discount, items);
+            }
+            DetailChanged();
+        }
+
+        /// <summary>Takes off the discount its allocations to the menu items of the seats shown (all of them when no seat is filtered).</summary>
+        public void RemoveDiscountAllocationsForMemoChecks(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem discount)
+        {
+            DbDiscountDetail d = discount as DbDiscountDetail;
+            if (d == null || Detail == null)
+            {
+                return;
+            }
+            List<DbMenuItemDetail> shown = Detail.GetMenuItemList();
+            d.DiscAllocations.RemoveAll(a => a.MenuItemDetail == null || shown.Contains(a.MenuItemDetail));
+        }
         public string ReopenedFromCheckGuid { get; set; }
         public int ReopenedFromCheckNum { get; set; }
         public int ReopenedToCheckNum { get; set; }
-        public int ReplaceCondiment(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p2) { return default(int); }
-        public void ReplaceParentItem(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1, bool p2) { }
+        /// <summary>Puts the new condiment in the old one's place under the menu item; the new condiment's detail link is returned.</summary>
+        public int ReplaceCondiment(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem parent, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem oldCondiment, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem newCondiment)
+        {
+            InsertCondiment(parent, oldCondiment, newCondiment);
+            if (oldCondiment != null && Detail.Items.Contains(oldCondiment))
+            {
+                Detail.RemoveParentItem(oldCondiment, true);
+                oldCondiment.Parent = null;
+            }
+            DetailChanged();
+            return newCondiment.DetailLink;
+        }
+
+        /// <summary>Puts the new menu item in the old one's place; with keepChildren the old item's condiments and other
+        /// lines move under the new one, and the new item keeps the old one's seat.</summary>
+        public void ReplaceParentItem(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem oldParent, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem newParent, bool keepChildren)
+        {
+            List<CheckDetailItem> items = CheckDetailOrNew.Items;
+            int index = items.IndexOf(oldParent);
+            if (index < 0)
+            {
+                AddParentItem(newParent);
+                return;
+            }
+            newParent.DetailLink = Detail.NextItemId();
+            newParent.ParentDetailLink = 0;
+            newParent.Seat = oldParent.Seat;
+            items[index] = newParent;
+            foreach (CheckDetailItem child in items.Where(i => i.ParentDetailLink == oldParent.DetailLink).ToList())
+            {
+                if (keepChildren)
+                {
+                    child.ParentDetailLink = newParent.DetailLink;
+                    child.Parent = newParent;
+                }
+                else
+                {
+                    Detail.RemoveParentItem(child, true);
+                }
+            }
+            DetailChanged();
+        }
         public DateTime RequestedDeliveryDateTime { get; set; }
         public object RequestedDeliveryDateTimeLocal { get; set; }
         public DateTime RequestedPickupDateTime { get; set; }
         public object RequestedPickupDateTimeLocal { get; set; }
-        public void RestoreTeamOnReopenOrAdjust() { }
+        private int mSavedTeamObjectNum;
+        private List<global::Elmetor.PosCore.DataStore.DbRecords.DbTeamMemberDef> mSavedTeamInformation;
+
+        /// <summary>Puts back the team the check had at its final tender (see SaveTeamAtFinalTender).</summary>
+        public void RestoreTeamOnReopenOrAdjust()
+        {
+            if (mSavedTeamInformation == null)
+            {
+                return;
+            }
+            TeamObjectNum = mSavedTeamObjectNum;
+            TeamInformation = mSavedTeamInformation.ToList();
+        }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevenueCenterID { get; set; }
         public int RoundNumber { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration RvcCfg { get; set; }
@@ -1161,17 +1554,93 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool SalesDisabled { get; set; }
         public SortedList<int, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck.TaxByRateMap> SalesItemizerByTaxRateMap { get; set; } = new SortedList<int, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck.TaxByRateMap>();
         public decimal SalesTotal { get; set; }
-        public void SaveTeamAtFinalTender() { }
+        /// <summary>Remembers the check's team as it is at the final tender.</summary>
+        public void SaveTeamAtFinalTender()
+        {
+            mSavedTeamObjectNum = TeamObjectNum;
+            mSavedTeamInformation = (TeamInformation ?? new List<global::Elmetor.PosCore.DataStore.DbRecords.DbTeamMemberDef>()).ToList();
+        }
         public int Seat { get; set; }
         public Dictionary<int, int> SeatFilterWithGuestCount { get; set; } = new Dictionary<int, int>();
         public string ServerBankName { get; set; }
         public string ServerBankReceptacleGuid { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbServingPeriod ServingPeriod { get; set; }
-        public void SetAutogratuity(object p0, object p1) { }
-        public void SetAutogratuityFromTransState() { }
-        public void SetCashManagementData(global::Elmetor.PosCore.DataStore.DataStoreClient p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1, global::Elmetor.PosCore.Transaction.TransactionState p2) { }
-        public void SetCheckTeam(global::Elmetor.PosCore.DataStore.DbRecords.DbTeamDef p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
-        public void SetFulfillmentMethodDetail(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { }
+        /// <summary>The tax class of the automatic service charge (as SetAutogratuity was given it).</summary>
+        public object AutoServiceChargeTaxClass { get; set; }
+
+        /// <summary>Makes the service charge given the check's automatic service charge, with its tax class.</summary>
+        public void SetAutogratuity(object serviceCharge, object taxClass)
+        {
+            DbServiceCharge def = serviceCharge as DbServiceCharge;
+            if (def == null)
+            {
+                return;
+            }
+            AutoServiceCharge = def;
+            AutoServiceChargeTaxClass = taxClass;
+            AutoServiceChargeActive = true;
+            AutoSvcConfigured = true;
+            if (TransState != null)
+            {
+                TransState.AutoSvcDef = def;
+            }
+            CalculateTransTotalsPending = true;
+        }
+
+        /// <summary>Turns on the automatic service charge the revenue center is set up with (when it has one).</summary>
+        public void SetAutogratuityFromTransState()
+        {
+            if (TransState == null || TransState.AutoSvcDef == null)
+            {
+                return;
+            }
+            AutoServiceCharge = TransState.AutoSvcDef;
+            AutoServiceChargeActive = true;
+            AutoSvcConfigured = true;
+            CalculateTransTotalsPending = true;
+        }
+        /// <summary>The cash management receptacle each tender line was filed under, by the line's detail link.</summary>
+        public Dictionary<int, string> TenderReceptacleGuids { get; } = new Dictionary<int, string>();
+
+        /// <summary>Files the tender line under its cash management receptacle: the check's server bank when it has one,
+        /// else the till of the workstation's first cash drawer.</summary>
+        public void SetCashManagementData(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem detail, global::Elmetor.PosCore.Transaction.TransactionState transState)
+        {
+            if (detail == null)
+            {
+                return;
+            }
+            if (!string.IsNullOrEmpty(ServerBankReceptacleGuid))
+            {
+                TenderReceptacleGuids[detail.DetailLink] = ServerBankReceptacleGuid;
+            }
+            else if (transState != null && transState.UwsDef != null && !string.IsNullOrEmpty(transState.UwsDef.DrawerOneTillGuid))
+            {
+                TenderReceptacleGuids[detail.DetailLink] = transState.UwsDef.DrawerOneTillGuid;
+            }
+        }
+        /// <summary>Makes the team given the check's team, with its members as the configuration lists them.</summary>
+        public void SetCheckTeam(global::Elmetor.PosCore.DataStore.DbRecords.DbTeamDef team, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore)
+        {
+            if (team == null)
+            {
+                TeamObjectNum = 0;
+                TeamInformation = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbTeamMemberDef>();
+                return;
+            }
+            TeamObjectNum = team.ObjectNumber;
+            TeamInformation = dataStore != null ? dataStore.ReadTeamMemberByObjectNumber(team.ObjectNumber) : new List<global::Elmetor.PosCore.DataStore.DbRecords.DbTeamMemberDef>();
+        }
+        /// <summary>Gives the check the order method of its order type (read from the configuration when the type does not carry it).</summary>
+        public void SetFulfillmentMethodDetail(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore)
+        {
+            if (OrderType == null)
+            {
+                return;
+            }
+            OrderMethod = OrderType.OrderMethod
+                ?? (dataStore != null && OrderType.OrderMethodObjectNumber > 0 ? dataStore.ReadOrderMethodByNum(0, OrderType.OrderMethodObjectNumber) : null);
+        }
         public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals SplitBaseTotals { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.CBaseTotals();
         public bool SplitCheckAdded { get; set; }
         public int SplitFromCheckNum { get; set; }
@@ -1230,20 +1699,127 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee TransactionEmployee { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.RvcOrderType TransactionOrderType { get; set; }
         public long TransferToEmployeeId { get; set; }
-        public void UpdateCRMLink(global::Elmetor.PosCore.Checks.CRMLink p0) { }
-        public void UpdateCRMLinkSeat(global::Elmetor.PosCore.Checks.CRMLink p0, short p1) { }
-        public void UpdateDTOExtDetailDisplayStatus() { }
-        public void UpdateManualServiceCharges() { }
-        public void UpdatePickupDateTime() { }
-        public void UpdateSeatRelatedPrepInstruction(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, object p1, int p2) { }
+        /// <summary>The check's CRM link line for the record and account of the link given (null when there is none).</summary>
+        private DbExtensibilityDataDetail FindCRMLinkDetail(global::Elmetor.PosCore.Checks.CRMLink link)
+        {
+            if (Detail == null || link == null)
+            {
+                return null;
+            }
+            return Detail.Items.OfType<DbExtensibilityDataDetail>().FirstOrDefault(e => e.ExtensibilityAppName == "CRMLink"
+                && global::Elmetor.PosCore.Checks.CRMLink.FromExtensibility(e) is global::Elmetor.PosCore.Checks.CRMLink l
+                && l.CRMRecordID == link.CRMRecordID && l.AccountNumber == link.AccountNumber);
+        }
+
+        /// <summary>Keeps the CRM link on the check: the line of the same record is updated, otherwise a new line is added.</summary>
+        public void UpdateCRMLink(global::Elmetor.PosCore.Checks.CRMLink link)
+        {
+            if (link == null)
+            {
+                return;
+            }
+            DbExtensibilityDataDetail ext = FindCRMLinkDetail(link);
+            if (ext == null)
+            {
+                ext = new DbExtensibilityDataDetail();
+                ext.ExtensibilityAppName = "CRMLink";
+                ext.ExtensibilityDataName = "CRMLink";
+                ext.StringData = link.ToString();
+                ext.Seat = link.SeatNum;
+                AddNewExtensibilityData(null, ext);
+                return;
+            }
+            ext.StringData = link.ToString();
+            ext.Seat = link.SeatNum;
+            DetailChanged();
+        }
+
+        /// <summary>Moves the CRM link to the seat given.</summary>
+        public void UpdateCRMLinkSeat(global::Elmetor.PosCore.Checks.CRMLink link, short seat)
+        {
+            if (link == null)
+            {
+                return;
+            }
+            link.SeatNum = seat;
+            UpdateCRMLink(link);
+        }
+        /// <summary>Marks the extension data lines that belong to delivery/take-out orders (their application's name
+        /// names DTO) as such, so the detail display leaves them out.</summary>
+        public void UpdateDTOExtDetailDisplayStatus()
+        {
+            if (Detail == null)
+            {
+                return;
+            }
+            foreach (DbExtensibilityDataDetail ext in Detail.Items.OfType<DbExtensibilityDataDetail>())
+            {
+                ext.IsDTOExtensibilityDetail = ext.ExtensibilityAppName != null
+                    && ext.ExtensibilityAppName.IndexOf("DTO", StringComparison.OrdinalIgnoreCase) >= 0;
+            }
+        }
+        /// <summary>Works out again each percentage service charge on the check: its percentage of the active menu items
+        /// it applies to (those under it when it hangs under an item, else the whole check).</summary>
+        public void UpdateManualServiceCharges()
+        {
+            if (Detail == null)
+            {
+                return;
+            }
+            foreach (DbServiceChargeDetail svc in Detail.Items.OfType<DbServiceChargeDetail>().Where(s => s.Percentage != 0m && !s.Void && !s.CurrentRndVoid).ToList())
+            {
+                IEnumerable<CheckDetailItem> scope = svc.Parent != null ? svc.Parent.GetFlattenedList() : (IEnumerable<CheckDetailItem>)Detail.Items;
+                decimal amount = scope.OfType<DbMenuItemDetail>().Where(mi => !mi.Void && !mi.CurrentRndVoid).Sum(mi => mi.Total);
+                svc.Total = Math.Round(amount * svc.Percentage / 100m, 2, MidpointRounding.AwayFromZero);
+            }
+            DetailChanged();
+        }
+        /// <summary>Sets the quoted pickup time: the time the guest asked for, else now plus the pickup quote time (minutes).</summary>
+        public void UpdatePickupDateTime()
+        {
+            QuotedPickupDateTime = RequestedPickupDateTime != default(DateTime) ? RequestedPickupDateTime : DateTime.UtcNow.AddMinutes(PickupQuoteTime);
+            QuotedPickupDateTimeLocal = QuotedPickupDateTime.Kind == DateTimeKind.Utc ? QuotedPickupDateTime.ToLocalTime() : QuotedPickupDateTime;
+        }
+        /// <summary>Plates the menu item (with what hangs under it) for the seat given.</summary>
+        public void UpdateSeatRelatedPrepInstruction(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem item, object seatPlating, int seat)
+        {
+            if (item == null || seat <= 0)
+            {
+                return;
+            }
+            foreach (CheckDetailItem line in item.GetFlattenedList())
+            {
+                line.Seat = seat;
+            }
+            DetailChanged();
+        }
         public bool UseEventMenuLevel { get; set; }
         public bool VoidedCheck { get; set; }
         public bool WasAutoFireCheck { get; set; }
         public bool WasSeatFilterActive { get; set; }
         public bool WasTaxExemptStateChange { get; set; }
         public object chkImageBlock { get; set; }
-        public bool OrderMethodConfirmationServiceExempt(global::Elmetor.PosCore.DataStore.DataStoreClient p0) { return default(bool); }
-        public void RemoveFulfillmentMethodFee(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
+        /// <summary>Whether the order method takes confirmation-only orders, whose services are exempt by default. The
+        /// order method records carry no such setting, so no method is confirmation-only.</summary>
+        public bool OrderMethodConfirmationServiceExempt(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { return false; }
+
+        /// <summary>Takes the fulfillment method fee (a line of this round) off the check.</summary>
+        public void RemoveFulfillmentMethodFee(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem fee)
+        {
+            if (fee == null || Detail == null)
+            {
+                return;
+            }
+            if (fee.Parent != null)
+            {
+                RemoveFee(fee.Parent, fee);
+            }
+            else
+            {
+                Detail.RemoveParentItem(fee, true);
+                DetailChanged();
+            }
+        }
         /// <summary>Tax by tax rate index, of one sales itemizer.</summary>
         public partial class TaxByRateMap : SortedList<int, decimal>
         {

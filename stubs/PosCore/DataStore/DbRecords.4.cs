@@ -18,7 +18,22 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class LanguageInfo
     {
-        public LanguageInfo(int p0, object p1, object p2, object p3, object p4, int p5) { }
+        public LanguageInfo(int langId, object name, object altTranslationFile, object localeString, object localeId, int flags)
+        {
+            LangId = langId;
+            Name = Convert.ToString(name);
+            AltTranslationFile = Convert.ToString(altTranslationFile);
+            LocaleString = Convert.ToString(localeString);
+            LocaleId = localeId == null ? 0 : Convert.ToInt32(localeId, System.Globalization.CultureInfo.InvariantCulture);
+            Flags = flags;
+        }
+
+        public int LangId { get; private set; }
+        public string Name { get; private set; }
+        public string AltTranslationFile { get; private set; }
+        public string LocaleString { get; private set; }
+        public int LocaleId { get; private set; }
+        public int Flags { get; private set; }
         public List<global::Elmetor.Payment.PaymentTranslatedText> TranslatedTexts { get; set; }
     }
 
@@ -70,14 +85,66 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class ListOfQuebecSRMReferences
     {
         public ListOfQuebecSRMReferences() { }
-        public static bool EqualsExtensibilityAppName(object p0) { return default(bool); }
+        /// <summary>Whether extension data of the name given holds SRM references (ToExtensibility names them after this type).</summary>
+        public static bool EqualsExtensibilityAppName(object appName)
+        {
+            return string.Equals(Convert.ToString(appName), typeof(ListOfQuebecSRMReferences).Name, StringComparison.Ordinal);
+        }
+
         public DateTime ExtTime { get; set; }
-        public static global::Elmetor.PosCore.DataStore.DbRecords.ListOfQuebecSRMReferences FromExtensibility(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { return default(global::Elmetor.PosCore.DataStore.DbRecords.ListOfQuebecSRMReferences); }
-        public static void MergeSRMReferencesList(ref global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p0, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck p1) { }
+        public List<string> References { get; set; } = new List<string>();
+
+        /// <summary>The references kept in an extension data detail (empty when it holds none).</summary>
+        public static global::Elmetor.PosCore.DataStore.DbRecords.ListOfQuebecSRMReferences FromExtensibility(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem detail)
+        {
+            global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail ext = detail as global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail;
+            ListOfQuebecSRMReferences refs = ext == null || string.IsNullOrEmpty(ext.StringData) ? null
+                : Newtonsoft.Json.JsonConvert.DeserializeObject<ListOfQuebecSRMReferences>(ext.StringData);
+            return refs ?? new ListOfQuebecSRMReferences();
+        }
+
+        /// <summary>The latest SRM references kept on a check (empty when it has none).</summary>
+        private static ListOfQuebecSRMReferences Latest(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck check)
+        {
+            ListOfQuebecSRMReferences latest = new ListOfQuebecSRMReferences();
+            latest.ExtTime = DateTime.MinValue;
+            foreach (global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail ext in check.Detail.GetReverseExtensibilityList())
+            {
+                if (EqualsExtensibilityAppName(ext.ExtensibilityAppName))
+                {
+                    ListOfQuebecSRMReferences refs = FromExtensibility(ext);
+                    if (refs.ExtTime > latest.ExtTime)
+                    {
+                        latest = refs;
+                    }
+                }
+            }
+            return latest;
+        }
+
+        /// <summary>Adds to the check the SRM references of both checks (a merge of open checks), as one new record.</summary>
+        public static void MergeSRMReferencesList(ref global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck check, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck fromCheck)
+        {
+            if (check == null || fromCheck == null)
+            {
+                return;
+            }
+            ListOfQuebecSRMReferences merged = Latest(check);
+            foreach (string reference in Latest(fromCheck).References)
+            {
+                if (!merged.References.Contains(reference))
+                {
+                    merged.References.Add(reference);
+                }
+            }
+            merged.ExtTime = DateTime.Now;
+            check.AddNewExtensibilityData(null, merged.ToExtensibility());
+        }
         /// <summary>The references as extension data to keep on the check.</summary>
         public global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail ToExtensibility()
         {
             global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail detail = new global::Elmetor.PosCore.DataStore.DbRecords.DbExtensibilityDataDetail();
+            detail.ExtensibilityAppName = GetType().Name;
             detail.ExtensibilityDataName = GetType().Name;
             detail.StringData = Newtonsoft.Json.JsonConvert.SerializeObject(this);
             return detail;
@@ -188,7 +255,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class MemoryUsageTracker
     {
-        public static void LogMemoryUsage() { }
+        /// <summary>Writes the memory in use (managed heap and the process's working set) to the console.</summary>
+        public static void LogMemoryUsage()
+        {
+            Console.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Memory: managed {0} KB, working set {1} KB",
+                GC.GetTotalMemory(false) / 1024, Environment.WorkingSet / 1024));
+        }
     }
 
     public partial class MenuData
@@ -248,7 +320,45 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class MenuItemInstanceData
     {
         public MenuItemInstanceData() { }
-        public MenuItemInstanceData(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyDescriptor p1, global::Elmetor.PosCore.DataStore.DataStoreClient p2, int p3) { }
+        /// <summary>The data of a menu item already on the check: its records read back through the data store, its counts,
+        /// totals, levels and itemizers taken from the detail.</summary>
+        public MenuItemInstanceData(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem detail, global::Elmetor.PosCore.DataStore.DbRecords.DbPropertyDescriptor propertyDesc, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, int rvcId)
+        {
+            global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail mi = detail as global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemDetail;
+            if (detail == null)
+            {
+                return;
+            }
+            Count = detail.SalesCount;
+            Total = detail.Total;
+            Return = detail.Return;
+            Void = detail.LineNumVoid;
+            if (mi == null)
+            {
+                return;
+            }
+            if (dataStore != null)
+            {
+                MiDefinition = dataStore.ReadMenuItemDefinitionByID(rvcId, mi.MenuItemDefID);
+                MiMaster = MiDefinition != null ? dataStore.ReadMenuItemMasterByID(MiDefinition.MenuItemMasterID) : dataStore.ReadMenuItemMasterByNum(mi.MiObjNum);
+                MiClass = MiDefinition != null ? dataStore.ReadMenuItemClassByNum(rvcId, MiDefinition.MenuItemClassObjNum) : null;
+            }
+            FamGrpID = mi.FamGrpObjNum;
+            MajGrpID = mi.MajGrpObjNum;
+            MainLevelIndex = mi.MainMenuLvlIndex;
+            SubLevelIndex = mi.SubMenuLvlIndex;
+            NluIndex = mi.NluIndex;
+            SlsItmzrIndex = mi.SlsItmzrIndex;
+            DiscItmzrIndex = mi.DscntItmzrIndex;
+            SvcChgItmzrID = mi.SvcChgItmzrID;
+            SvcChgItmzrIndex = mi.SvcChgItmzrIndex;
+            ServiceChargeGrpNum = mi.ServiceChargeGrpNum;
+            CustomLevels = mi.CustomLevels;
+            ItemWeight = mi.ItemWeight;
+            TareWeight = mi.TareWeight;
+            WeighedItemsUnitPrice = mi.WeighedItemsUnitPrice;
+            ComboMealSidePrepCost = mi.ComboMealSidePrepCost;
+        }
         public int ComboMainOrSubLevel;
         public decimal ComboMealSidePrepCost;
         public global::Elmetor.PosCore.DataStore.DbRecords.DbComboGroupMenuItem ComboMenuItem;
@@ -273,8 +383,27 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool Return { get; set; }
         public bool SalesCountTrueCount { get; set; }
         public int ServiceChargeGrpNum { get; set; }
-        public void SetMenuItemMaster(global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemMaster p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
-        public void SetVoidAndReturnFlags(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0) { }
+        /// <summary>Takes the master record and its family and major groups.</summary>
+        public void SetMenuItemMaster(global::Elmetor.PosCore.DataStore.DbRecords.DbMenuItemMaster master, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore)
+        {
+            MiMaster = master;
+            if (master != null)
+            {
+                FamGrpID = master.FamGrpObjNum;
+                MajGrpID = master.MajGrpObjNum;
+            }
+        }
+
+        /// <summary>The item takes the void and return state of the item given (its parent).</summary>
+        public void SetVoidAndReturnFlags(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem parent)
+        {
+            if (parent == null)
+            {
+                return;
+            }
+            Void = parent.LineNumVoid;
+            Return = parent.Return;
+        }
         public int SlsItmzrIndex { get; set; }
         public short SubLevelIndex { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.SvcChgItmzrID SvcChgItmzrID { get; set; }
@@ -347,7 +476,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class MyLaborLogger
     {
-        public MyLaborLogger(string p0) { }
+        public MyLaborLogger(string name)
+        {
+            Name = name;
+        }
+
+        /// <summary>The name the labor log lines are written under.</summary>
+        public string Name { get; private set; }
     }
 
     public enum MyLaborPrivileges
@@ -365,7 +500,23 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class NetworkPrintManager
     {
-        public static bool SendPrintRequestToCustomPagePrinter(global::Elmetor.PosCore.Printing.PrintGeneric p0, object p1, string p2) { return default(bool); }
+        /// <summary>Sends the data set (its XML when it is a data set, else its text) to the page printer at the address
+        /// given: the lines go to the print job and are written to the CustomPage printer's file.</summary>
+        public static bool SendPrintRequestToCustomPagePrinter(global::Elmetor.PosCore.Printing.PrintGeneric printer, object dataSet, string url)
+        {
+            if (printer == null || dataSet == null)
+            {
+                return false;
+            }
+            System.Data.DataSet data = dataSet as System.Data.DataSet;
+            string text = data != null ? data.GetXml() : dataSet.ToString();
+            printer.Add(url ?? string.Empty);
+            printer.Add(text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
+            global::Elmetor.PosCore.Printing.PrintJob job;
+            printer.Finish(out job);
+            global::Elmetor.PosCore.Printing.PrintManager.PrintLines("CustomPage", job.PrintData.Lines);
+            return true;
+        }
     }
 
     /// <summary>Option bits kept as '1'/'0' text, options numbered from 1.</summary>
@@ -434,7 +585,25 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class PaidInPaidOutPrinting
     {
-        public static void Print(object p0, global::Elmetor.PosCore.DataStore.DbRecords.PaidInPaidOutData p1) { }
+        /// <summary>Prints the paid in / paid out chit: receptacle, drawer and session, reference, invoice and amount.</summary>
+        public static void Print(object checkSession, global::Elmetor.PosCore.DataStore.DbRecords.PaidInPaidOutData data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            List<string> lines = new List<string>();
+            lines.Add(data.ReceptacleName != null ? data.ReceptacleName.Translate() : string.Empty);
+            lines.Add(data.SessionId.ToString(culture) + " " + data.DrawerNumber.ToString(culture));
+            lines.Add(data.Reference ?? string.Empty);
+            lines.Add(((data.InvoiceNumber ?? string.Empty) + " " + (data.InvoiceDescription ?? string.Empty) + " " + (data.VendorReference ?? string.Empty)).Trim());
+            lines.Add(data.InvoiceDateLocal.ToString("d", culture));
+            string format = "N" + data.CurrencyDecimalPlaces.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string amount = data.Amount.ToString(format, culture);
+            lines.Add(data.CurrencyTrailingSymbol ? amount + (data.CurrencySymbol ?? string.Empty) : (data.CurrencySymbol ?? string.Empty) + amount);
+            global::Elmetor.PosCore.Printing.PrintManager.PrintLines("Chit", lines);
+        }
     }
 
     /// <summary>The default rank of each party matcher factor (1 first), by the factor's name.</summary>
@@ -478,8 +647,34 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class PmsBase
     {
-        public PmsBase(int p0) { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.PmsBase.PmsResult PmsInquire(ref string p0, bool p1, object p2, object p3) { return default(global::Elmetor.PosCore.DataStore.DbRecords.PmsBase.PmsResult); }
+        private readonly int mDecimals;
+
+        public PmsBase(int decimals)
+        {
+            mDecimals = decimals;
+        }
+
+        /// <summary>Sends an inquiry to the PMS interface host. As with the PMS link stand-in, the local host records the
+        /// message (the inquiry data as key=value pairs) in pms.txt in the output folder and answers by echoing it.</summary>
+        public global::Elmetor.PosCore.DataStore.DbRecords.PmsBase.PmsResult PmsInquire(ref string response, bool offlinePosting, object pmsData, object pmsInterface)
+        {
+            IDictionary data = pmsData as IDictionary;
+            IDictionary link = pmsInterface as IDictionary;
+            if (data == null || link == null)
+            {
+                return PmsResult.BadCommunication;
+            }
+            List<string> pairs = new List<string>();
+            foreach (DictionaryEntry entry in data)
+            {
+                pairs.Add(entry.Key + "=" + entry.Value);
+            }
+            string request = string.Join("|", pairs);
+            global::SimphonyUtilities.OutputFolder.Append("pms.txt", string.Format("{0:yyyy-MM-dd HH:mm:ss} inquire{1}: {2}{3}",
+                DateTime.Now, offlinePosting ? " (offline)" : string.Empty, request, Environment.NewLine));
+            response = request;
+            return offlinePosting ? PmsResult.OfflinePosting : PmsResult.Success;
+        }
         public enum PmsResult
         {
             BadCommunication,
@@ -799,11 +994,51 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class SRM_Print_Results
     {
+        // The printed fields in the order the constructor takes them: the document state first, the server's
+        // name at 4, the table at 5, the payment mode at 6, then the signed amounts (subtotal, two taxes, total
+        // and, when given, a fifteenth amount).
+        private const int ServerNameIndex = 4;
+        private const int FirstTaxIndex = 11;
+        private const int SecondTaxIndex = 12;
+        private readonly string[] mFields = new string[15];
+
         public SRM_Print_Results() { }
-        public SRM_Print_Results(string p0, string p1, string p2, string p3, string p4, string p5, string p6, string p7, string p8, string p9, string p10, string p11, string p12, string p13) { }
-        public SRM_Print_Results(string p0, string p1, string p2, string p3, string p4, string p5, string p6, string p7, string p8, string p9, string p10, string p11, string p12, string p13, string p14) { }
-        public void Compare(global::Elmetor.PosCore.DataStore.DbRecords.SRM_Print_Results p0, List<string> p1, long p2, long p3) { }
-        public string EtatDoc { get; set; }
+
+        public SRM_Print_Results(string etatDoc, string f1, string f2, string f3, string serverName, string tableNumber, string paymentMode, string f7, string f8, string f9, string subtotal, string tax1, string tax2, string total)
+            : this(etatDoc, f1, f2, f3, serverName, tableNumber, paymentMode, f7, f8, f9, subtotal, tax1, tax2, total, null)
+        {
+        }
+
+        public SRM_Print_Results(string etatDoc, string f1, string f2, string f3, string serverName, string tableNumber, string paymentMode, string f7, string f8, string f9, string subtotal, string tax1, string tax2, string total, string amount)
+        {
+            string[] fields = { etatDoc, f1, f2, f3, serverName, tableNumber, paymentMode, f7, f8, f9, subtotal, tax1, tax2, total, amount };
+            Array.Copy(fields, mFields, fields.Length);
+        }
+
+        /// <summary>Adds to errors one entry per field that differs from the expected print (field number, expected, printed);
+        /// the server's name and the taxes are skipped when told to, and a field the expected print leaves out is not compared.</summary>
+        public void Compare(global::Elmetor.PosCore.DataStore.DbRecords.SRM_Print_Results expected, List<string> errors, long ignoreServerName, long ignoreTaxes)
+        {
+            for (int i = 0; i < mFields.Length; i++)
+            {
+                if (expected.mFields[i] == null
+                    || (i == ServerNameIndex && ignoreServerName != 0)
+                    || ((i == FirstTaxIndex || i == SecondTaxIndex) && ignoreTaxes != 0))
+                {
+                    continue;
+                }
+                if (!string.Equals(expected.mFields[i], mFields[i] ?? string.Empty, StringComparison.Ordinal))
+                {
+                    errors.Add(string.Format("{0}: {1} / {2}", i + 1, expected.mFields[i], mFields[i]));
+                }
+            }
+        }
+
+        public string EtatDoc
+        {
+            get { return mFields[0]; }
+            set { mFields[0] = value; }
+        }
     }
 
     /// <summary>Named values passed to and from an interface (text values; lists are joined with '|').</summary>
@@ -881,7 +1116,18 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public SortAndConsolidateParameters() { }
         public global::Elmetor.PosCore.DataStore.DbRecords.SortConsolidationParameters Consolidation { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.SortConsolidationParameters();
         public global::Elmetor.PosCore.DataStore.DbRecords.SortMaskingParameters Masking { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.SortMaskingParameters();
-        public void SetForDisplay(global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter p0, bool p1, bool p2) { }
+        /// <summary>Sets the parameters for the check detail display: seat and course views as the revenue center's format
+        /// sets them, and which lines to sort.</summary>
+        public void SetForDisplay(global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter rvcParameter, bool previousRoundsOnly, bool refillableItemsOnly)
+        {
+            if (rvcParameter != null && rvcParameter.Format != null)
+            {
+                ViewBySeat = rvcParameter.Format.DetailViewBySeat;
+                ViewByCourse = rvcParameter.Format.DetailViewByCourse;
+            }
+            Sorting.SortPreviousRoundsOnly = previousRoundsOnly;
+            Sorting.SortRefillableItemsOnly = refillableItemsOnly;
+        }
         public global::Elmetor.PosCore.DataStore.DbRecords.SortSortingParameters Sorting { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.SortSortingParameters();
         public bool ViewByCourse { get; set; }
         public bool ViewBySeat { get; set; }
@@ -909,7 +1155,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class StateDoesntExistException : Exception
     {
-        public StateDoesntExistException(string p0) : base(p0 == null ? null : p0.ToString()) { }
+        public StateDoesntExistException(string message) : base(message) { }
     }
 
     /// <summary>A status event posted to the enterprise: where and when it happened, and its data.</summary>
@@ -927,7 +1173,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class StopwatchExtensions
     {
-        public static void TimeThisActivity(Delegate p0) { }
+        /// <summary>Runs the activity and logs how long it took.</summary>
+        public static void TimeThisActivity(Delegate activity)
+        {
+            if (activity == null)
+            {
+                return;
+            }
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            activity.DynamicInvoke();
+            ApplicationProfilerLogger.Log("Activity", activity.Method.Name, watch.Elapsed);
+        }
     }
 
     public partial class SummaryLaborDetails
@@ -1021,7 +1277,20 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public TabletPayConfig() { }
         public bool DemoPayEnabled { get; set; }
-        public void FromString(string p0) { }
+        /// <summary>Takes the options from the command's arguments, written as JSON with this object's property names
+        /// (PayTypes as consumer tender media); no text leaves the defaults.</summary>
+        public void FromString(string arguments)
+        {
+            if (string.IsNullOrWhiteSpace(arguments))
+            {
+                return;
+            }
+            Newtonsoft.Json.JsonConvert.PopulateObject(arguments, this);
+            if (PayTypes != null)
+            {
+                PayTypes = PayTypes.Select(p => p is Newtonsoft.Json.Linq.JToken ? (object)((Newtonsoft.Json.Linq.JToken)p).ToObject<ConsumerTenderMedia>() : p).ToList();
+            }
+        }
         public List<object> PayTypes { get; set; }
         public List<int> ShareCount { get; set; } = new List<int>();
         public bool ShareEnabled { get; set; }
@@ -1136,7 +1405,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.Payment.PayableBase PaymentData { get; set; }
         public bool PromptForMissingPlaceholders { get; set; }
         public int ReasonID;
-        public void SetChargeTipServiceDef(object p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1) { }
+        /// <summary>The service charge the charged tip posts to (read by its number).</summary>
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbServiceCharge ChargeTipServiceDef { get; set; }
+
+        /// <summary>Sets the charged tip's service charge: its number, and its definition read from the configuration.</summary>
+        public void SetChargeTipServiceDef(object serviceChargeNumber, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore)
+        {
+            ChargeTipSvcChgNum = Convert.ToInt32(serviceChargeNumber ?? 0, System.Globalization.CultureInfo.InvariantCulture);
+            ChargeTipServiceDef = dataStore != null && ChargeTipSvcChgNum > 0 ? dataStore.ReadServiceChargeByNum(ChargeTipSvcChgNum) : null;
+        }
         public long TillSessionID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbTenderMedia TmedDef { get; set; }
         public decimal Total { get; set; }
@@ -1181,8 +1458,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class TimeZoneInformation
     {
         public string DisplayName { get; set; }
-        public static global::Elmetor.PosCore.DataStore.DbRecords.TimeZoneInformation FromIndex(object p0) { return default(global::Elmetor.PosCore.DataStore.DbRecords.TimeZoneInformation); }
-        public static DateTime FromUniversalTime(int p0, DateTime p1) { return default(DateTime); }
+        // The configuration holds no time zone table, so every time zone index stands for the workstation's own zone.
+        public static global::Elmetor.PosCore.DataStore.DbRecords.TimeZoneInformation FromIndex(object timeZoneIndex)
+        {
+            return new TimeZoneInformation { DisplayName = TimeZoneInfo.Local.DisplayName };
+        }
+
+        /// <summary>The local time in the zone of the index given (see FromIndex) for the universal time given.</summary>
+        public static DateTime FromUniversalTime(int timeZoneIndex, DateTime utc)
+        {
+            return TimeZoneInfo.ConvertTimeFromUtc(DateTime.SpecifyKind(utc, DateTimeKind.Utc), TimeZoneInfo.Local);
+        }
     }
 
     public enum TipOption
@@ -1206,7 +1492,16 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class TotalsRecoveryProcessor
     {
-        public TotalsRecoveryProcessor(global::SimphonyUtilities.Settings.DatabaseSettings p0, global::Elmetor.PosCore.DataStore.DataStoreClient p1, global::Elmetor.LES.EGateway.EGatewayClient.EGatewayClientWS p2) { }
+        public TotalsRecoveryProcessor(global::SimphonyUtilities.Settings.DatabaseSettings databaseSettings, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, global::Elmetor.LES.EGateway.EGatewayClient.EGatewayClientWS client)
+        {
+            DataStore = dataStore;
+            Client = client;
+        }
+
+        public global::Elmetor.PosCore.DataStore.DataStoreClient DataStore { get; private set; }
+        public global::Elmetor.LES.EGateway.EGatewayClient.EGatewayClientWS Client { get; private set; }
+
+        // No-op here: the totals posted are kept in one place only (the check and posting service stand-in), so there is no second copy to bring in line.
         public void ResyncTotals() { }
     }
 
@@ -1218,13 +1513,33 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class TranslatableString
     {
-        public TranslatableString(string p0) { }
+        public TranslatableString(string text)
+        {
+            Text = text;
+        }
+
+        public string Text { get; private set; }
+
+        public override string ToString() { return Text ?? string.Empty; }
     }
 
     public partial class UIData
     {
-        public UIData(object p0, string p1) { }
-        public UIData(string p0, string p1, string[] p2) { }
+        /// <summary>A control of a dialog and its text (here the text is already translated).</summary>
+        public UIData(object control, string text)
+        {
+            Control = control;
+            TranslatedText = text;
+        }
+
+        /// <summary>A named control whose text is a format filled with the arguments given.</summary>
+        public UIData(string name, string format, string[] args)
+        {
+            Control = name;
+            TranslatedText = args == null || args.Length == 0 || format == null ? format : string.Format(format, args);
+        }
+
+        public object Control { get; set; }
         public string TranslatedText { get; set; }
     }
 
@@ -1252,7 +1567,32 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class ValidationPrinting
     {
-        public static void Print(object p0, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p1) { }
+        /// <summary>Prints a validation chit: for the detail item given, its name and total; without one, the check's number and total due.</summary>
+        public static void Print(object checkSession, global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem detail)
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            List<string> lines = new List<string>();
+            if (detail != null)
+            {
+                lines.Add(Convert.ToString(detail.Name) + " " + detail.Total.ToString("0.00", culture));
+            }
+            else
+            {
+                global::Elmetor.PosCore.Printing.IPrintInfo printInfo = checkSession as global::Elmetor.PosCore.Printing.IPrintInfo;
+                if (printInfo == null)
+                {
+                    return;
+                }
+                global::Elmetor.PosCore.Printing.PrintDefinitions defs = new global::Elmetor.PosCore.Printing.PrintDefinitions();
+                printInfo.InitPrinterDefinitions(defs, printInfo.GuestCheckAndCustomerDisplayLangId);
+                if (defs.Check == null)
+                {
+                    return;
+                }
+                lines.Add(defs.Check.CheckNumber.ToString(culture) + " " + defs.Check.TotalDue.ToString("0.00", culture));
+            }
+            global::Elmetor.PosCore.Printing.PrintManager.PrintLines("Validation", lines);
+        }
     }
 
     public partial class VoidDataBase
@@ -1268,7 +1608,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class VoucherPrinting
     {
-        public static void Print(object p0, object p1, bool p2, bool p3) { }
+        /// <summary>Prints the card voucher's lines (see PrintToStrings) on the voucher printer.</summary>
+        public static void Print(object checkSession, object voucherData, bool printTipLine, bool reprint)
+        {
+            List<string> lines = PrintToStrings(checkSession, "Voucher", voucherData as global::Elmetor.Payment.PaymentVoucherData, printTipLine, 0);
+            global::Elmetor.PosCore.Printing.PrintManager.PrintLines("Voucher", lines);
+        }
         /// <summary>The lines of a card voucher: its type, the tender, the card, the authorization and the amount.</summary>
         public static List<string> PrintToStrings(object printInfo, object voucherType, global::Elmetor.Payment.PaymentVoucherData data, bool authAndPay, int langId)
         {

@@ -156,6 +156,7 @@ namespace Elmetor.PosCore.Transaction
 
         public TransactionState()
         {
+            EmployeeSession = new EmployeeSession();
             TableDefs = new Dictionary<int, DbDiningTable>();
             RvcMenuLevels = new RvcMenuLevels();
             DiningCourseDefs = new Dictionary<int, DbDiningCourse>();
@@ -193,13 +194,16 @@ namespace Elmetor.PosCore.Transaction
         }
 
         /// <summary>
-        /// Reads the workstation-wide definitions, then those of its default revenue center.
+        /// Reads the workstation-wide definitions (workstation, languages, currency, property, taxes), then those of its default revenue center.
         /// </summary>
         public void InitializeDefinitions(DataStoreClient dataStore, Key.WorkstationID workstationId)
         {
             UwsDef = dataStore.ReadWorkstationByID(workstationId);
             Languages = dataStore.ReadLanguages();
             CurrencyParm = dataStore.ReadCurrencyParameter();
+            PropertyParm = dataStore.ReadPropertyParameter();
+            PropertyDesc = dataStore.FirstIn<DbPropertyDescriptor>(null) ?? new DbPropertyDescriptor();
+            TaxParm = dataStore.FirstIn<DbTaxParameters>(null);
             if (UwsDef != null)
             {
                 RefreshDefinitions(dataStore, workstationId, UwsDef.DefaultRevCtrID);
@@ -239,7 +243,7 @@ namespace Elmetor.PosCore.Transaction
         }
 
         /// <summary>
-        /// Ends the transaction: the employee session goes when signing out.
+        /// Ends the transaction: when signing out the employee session starts over empty (no employee signed in).
         /// </summary>
         public void Clear(bool signOut)
         {
@@ -247,7 +251,7 @@ namespace Elmetor.PosCore.Transaction
             RepeatingCommand = false;
             if (signOut)
             {
-                EmployeeSession = null;
+                EmployeeSession = new EmployeeSession();
             }
         }
     }
