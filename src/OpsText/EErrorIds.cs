@@ -847,7 +847,8 @@ namespace Elmetor.Ops.OpsText
         NotValidForCheckWithNoDetails,
         NullJobCodeErrorAssignment,
         OFFLINE_MODE_NOT_ALLOWED,
-        OK,
+        // No error: the checks that find nothing wrong return NONE and their callers compare with OK.
+        OK = NONE,
         ONLY_ONE_CHECK_OR_PAYMENT_ALLOWED_IN_DOM,
         OPEN_CHECKS_EXIST,
         OPEN_CHECKS_ROUND_INIT,

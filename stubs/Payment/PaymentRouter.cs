@@ -290,7 +290,16 @@ namespace Elmetor.Payment
                     data.NextState = CompleteState;
                     break;
                 case CompleteState:
-                    Complete(data);
+                    // The payment settles in the complete state for one step (the workstation adds it to
+                    // the check), then goes back to rest.
+                    if (data.PriorState != CompleteState)
+                    {
+                        Complete(data);
+                    }
+                    else
+                    {
+                        data.NextState = RestState;
+                    }
                     break;
                 default:
                     data.State = RestState;
@@ -418,7 +427,7 @@ namespace Elmetor.Payment
             }
 
             data.ResultCode = (int)PayableBase.EPaymentResult.ResultSuccess;
-            data.NextState = RestState;
+            data.NextState = CompleteState;
             if (PaymentStateStatusChanged != null)
             {
                 PaymentStateStatusChanged(this, new PaymentStateStatusEventArgs(data));

@@ -35,6 +35,10 @@ namespace Shell
             }
 
             processor.Stop();
+            Console.WriteLine("* stopped");
+            // Like the workstation shell closing, this ends the process with the workers Ops still runs
+            // (the autofire and scheduler threads).
+            Environment.Exit(0);
             return 0;
         }
     }
@@ -70,12 +74,29 @@ namespace Shell
                 }
                 if (parts.Length > 2)
                 {
-                    command.Text = parts[2];
-                    command.Arguments = parts[2];
+                    // A key carries its text in the field the command reads: Arguments for the
+                    // commands that take arguments (tender, payment), else Text.
+                    if (TakesArguments(command.Command))
+                    {
+                        command.Arguments = parts[2];
+                    }
+                    else
+                    {
+                        command.Text = parts[2];
+                    }
                 }
                 return command;
             }
             return null;
+        }
+
+        private static bool TakesArguments(OpsCommandType type)
+        {
+            var field = typeof(OpsCommandType).GetField(type.ToString());
+            var attribute = field == null ? null : (OpsCommandAttributeAttribute)Attribute.GetCustomAttribute(field, typeof(OpsCommandAttributeAttribute));
+            return attribute != null
+                && ((attribute.RequiredField & RequiredField.Arguments) != 0 || (attribute.AllowedField & AllowedField.Arguments) != 0)
+                && (attribute.RequiredField & RequiredField.Text) == 0;
         }
     }
 }

@@ -766,7 +766,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool CondimentsFree { get; set; }
         public bool CountManuallyEntered { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.CustomLevelStateList CustomLevels { get; set; }
-        public long DbKeyMenuItemDefID { get; set; }
+        /// <summary>The data store key of the line's menu item definition (the value of MenuItemDefID).</summary>
+        public long DbKeyMenuItemDefID
+        {
+            get { return MenuItemDefID.Value; }
+            set { MenuItemDefID = new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.MenuItemDefID(value); }
+        }
         public int DefaultCount { get; set; }
         public object DisplayWhenInDefaultState { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntItmzrID DscntItmzrID { get; set; }

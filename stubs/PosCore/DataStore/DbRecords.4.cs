@@ -1438,21 +1438,25 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
     }
 
+    /// <summary>
+    /// The types of tender media. The code names some types twice (a normal tender is a payment; the
+    /// upper-case names are the same types as their mixed-case ones).
+    /// </summary>
     public enum TenderTypes
     {
-        CREDIT,
+        Payment,
+        Normal = Payment,
+        ServiceTotal,
+        SERVICE_TOTAL = ServiceTotal,
+        Pickup,
+        PICKUP = Pickup,
+        Loan,
         Cash,
+        TMED_CASH = Cash,
         Check,
         Comp,
         Credit,
-        Loan,
-        Normal,
-        PICKUP,
-        Payment,
-        Pickup,
-        SERVICE_TOTAL,
-        ServiceTotal,
-        TMED_CASH,
+        CREDIT = Credit,
     }
 
     public partial class TimeZoneInformation

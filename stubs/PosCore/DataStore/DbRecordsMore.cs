@@ -236,7 +236,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public bool AddToCashPullAccumulator { get; set; }
         public bool AffectsCashManagement { get; set; }
-        public Bits ConfiguredExemptTaxes { get; set; }
+        public Bits ConfiguredExemptTaxes { get; set; } = new Bits();
     }
 
     public partial class DbServiceChargeDetail

@@ -338,7 +338,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         private static int sLastLocalCheckNumber;
 
-        /// <summary>Clears what the last check left, ready for a new one of the signed-in employee.</summary>
+        /// <summary>Clears what the last check left, ready for a new one of the signed-in employee (its check and transaction employee) in the session's revenue center.</summary>
         public void InitializeBeforeCreatingNewCheck(global::Elmetor.PosCore.Transaction.EmployeeSession session)
         {
             Detail = new global::Elmetor.PosCore.Checks.CheckDetail();
@@ -353,6 +353,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             TF_PAYMENT_ON_CHK = false;
             TF_CHANGE_ON_CHK = false;
             CheckTransactionIsActive = false;
+            SetCheckEmployee(session, true);
+            // The check belongs to the session's revenue center (the employee's when the session has none yet).
+            RevenueCenterID = session == null ? new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID()
+                : session.RevenueCenter.Value != 0 ? session.RevenueCenter
+                : session.Employee != null ? session.Employee.RevCtrID : new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID();
+            DataStoreClient dataStore = DataStoreClient.Current;
+            if (dataStore != null && RevenueCenterID.Value != 0)
+            {
+                RvcParmDef = dataStore.ReadRevenueCenterParameter(RevenueCenterID);
+                RvcCfg = dataStore.ReadRvcConfigurationByID(RevenueCenterID);
+            }
         }
 
         /// <summary>Numbers the check from this workstation's own range (the next after the last one given, within min..max).</summary>

@@ -105,10 +105,12 @@ namespace Elmetor.PosCore.Extensibility
         public object ReturnContext { get; set; }
 
         /// <summary>
-        /// The SIM event this event runs in the scripts, and its type; 0 where none.
+        /// The SIM event this event runs in the scripts (the event's name), and its type: every event runs as a
+        /// SIM event of its own name; 0 where the event has no name.
         /// </summary>
         public string GetSimEventInfo(ref EventTypes eventType)
         {
+            eventType = string.IsNullOrEmpty(EventID) ? (EventTypes)0 : EventTypes.Sim;
             return EventID;
         }
 
