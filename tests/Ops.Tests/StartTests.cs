@@ -1,5 +1,3 @@
-using System;
-using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -14,41 +12,15 @@ namespace Ops.Tests
         [Fact]
         public void ExampleSessionClosesAndPostsACheck()
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            string example = Path.Combine(folder, "..", "..", "..", "..", "..", "stubs", "Shell", "example.txt");
-            string posted = Path.Combine(folder, "Output", "Checks.json");
-            if (File.Exists(posted))
-            {
-                File.Delete(posted);
-            }
-
-            var start = new ProcessStartInfo("mono", "Shell.exe")
-            {
-                WorkingDirectory = folder,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-            };
-            string output;
-            using (Process shell = Process.Start(start))
-            {
-                shell.StandardInput.Write(File.ReadAllText(example));
-                shell.StandardInput.Close();
-                output = shell.StandardOutput.ReadToEnd();
-                Assert.True(shell.WaitForExit(60000));
-            }
+            string example = Path.Combine(ShellSession.Folder, "..", "..", "..", "..", "..", "stubs", "Shell", "example.txt");
+            string printed = ShellSession.Run(File.ReadAllText(example));
 
             foreach (string command in new[] { "SignIn", "BeginCheck", "MenuItem", "Payment", "SignOut" })
             {
-                Assert.Contains("< " + command + ": OK", output);
+                Assert.Contains("< " + command + ": OK", printed);
             }
-            foreach (string line in output.Split('\n'))
-            {
-                if (line.StartsWith("< "))
-                {
-                    Assert.EndsWith(": OK", line.TrimEnd());
-                }
-            }
+            ShellSession.AssertAllSucceeded(printed);
+            string posted = Path.Combine(ShellSession.Folder, "Output", "Checks.json");
             Assert.True(File.Exists(posted));
             Assert.Contains("20.0", File.ReadAllText(posted));
         }

@@ -1,0 +1,53 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    /// <summary>
+    /// Runs the start (stubs/Shell) on a fresh output folder with the given command lines and
+    /// returns what it printed.
+    /// </summary>
+    internal static class ShellSession
+    {
+        internal static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
+
+        internal static string Run(string commands)
+        {
+            string output = Path.Combine(Folder, "Output");
+            if (Directory.Exists(output))
+            {
+                Directory.Delete(output, true);
+            }
+
+            var start = new ProcessStartInfo("mono", "Shell.exe")
+            {
+                WorkingDirectory = Folder,
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            using (Process shell = Process.Start(start))
+            {
+                shell.StandardInput.Write(commands);
+                shell.StandardInput.Close();
+                string printed = shell.StandardOutput.ReadToEnd();
+                Assert.True(shell.WaitForExit(60000));
+                return printed;
+            }
+        }
+
+        /// <summary>Every command's result line reads OK.</summary>
+        internal static void AssertAllSucceeded(string printed)
+        {
+            foreach (string line in printed.Split('\n'))
+            {
+                if (line.StartsWith("< "))
+                {
+                    Assert.EndsWith(": OK", line.TrimEnd());
+                }
+            }
+        }
+    }
+}
