@@ -612,6 +612,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 return global::Elmetor.PosCore.Common.PosCoreResult.Failed;
             }
             CopyHeader(posted);
+            // The lines the service kept with the check come back with it.
+            global::Elmetor.PosCore.Checks.CheckDetail lines = global::Elmetor.PosCore.Posting.PostTotals.PostedLines(Guid);
+            if (lines != null)
+            {
+                Detail = lines;
+            }
             RvcParmDef = rvcParameter;
             if (rvcParameter != null && rvcParameter.OrderTypes != null)
             {
@@ -627,6 +633,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 ServingPeriod = servingPeriod;
             }
             TF_NEW_CHK = false;
+            // The picked-up check is the workstation's transaction from here on.
+            CheckTransactionIsActive = true;
             CalculateTotals(currencyParameter, taxParameter);
             return global::Elmetor.PosCore.Common.PosCoreResult.Success;
         }

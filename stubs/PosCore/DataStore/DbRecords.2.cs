@@ -1387,6 +1387,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbRolePrivilegeSet : DbRecordBase
     {
         public DbRolePrivilegeSet() { }
+        // Flag read by GetPrivilege under the name of the privilege (an error correct of an item).
+        public bool ModifyMenuItemsPreviousRoundsPrivilege { get; set; }
         public bool AllowAsDeliveryEmployee { get; set; }
         public bool ChangeMenuItemAvailability { get; set; }
         public bool EditBarcode { get; set; }

@@ -331,9 +331,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntID DscntID { get; set; }
     }
 
+    // 0 (no member) is a discount without automatic activation: applied when its key is pressed.
     public enum DiscountAutoActivitation
     {
-        ApplyAfterTender,
+        ApplyAfterTender = 1,
         AutoAnyCheck,
         Automatic,
         AutomaticCheck,
@@ -383,6 +384,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DiscountItemizers : Bits
     {
+        public DiscountItemizers() { }
+        // Configured as a string of 0s and 1s, as the other option bits.
+        public DiscountItemizers(string flags) : base(flags) { }
     }
 
     public partial class DisplayEvent
@@ -1349,11 +1353,22 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool FastTransactionIfPayInFull { get; set; }
         public bool FastTransactionThatMustPayInFull { get; set; }
         public bool FilteringActive { get; set; }
-        public void FindApplicableDiscounts(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, out List<global::Elmetor.PosCore.DataStore.DbRecords.DiscountAllocationPlus> p1) { p1 = default(List<global::Elmetor.PosCore.DataStore.DbRecords.DiscountAllocationPlus>); }
+        /// <summary>The shares of the item taken by the discounts already on the check (each with its discount).</summary>
+        public void FindApplicableDiscounts(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem p0, out List<global::Elmetor.PosCore.DataStore.DbRecords.DiscountAllocationPlus> p1)
+        {
+            p1 = new List<global::Elmetor.PosCore.DataStore.DbRecords.DiscountAllocationPlus>();
+            foreach (DbDiscountDetail discount in ActiveLines.OfType<DbDiscountDetail>())
+            {
+                foreach (DiscountAllocation allocation in discount.DiscAllocations.Where(a => a.MenuItemDetail == p0 || (a.MenuItemDetailLink != 0 && a.MenuItemDetailLink == p0.DetailLink)))
+                {
+                    p1.Add(new global::Elmetor.PosCore.DataStore.DbRecords.DiscountAllocationPlus { Allocation = allocation, DscntID = discount.DscntID });
+                }
+            }
+        }
         public DateTime FirstPrintTime { get; set; }
         public decimal ForeignChangeDue { get; set; }
         public bool FulfillmentMethodFeeVoided { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.GeneralTtls GeneralTotals { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.GeneralTtls GeneralTotals { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.GeneralTtls();
         /// <summary>Reads the posted check of the guid into this check (its header and totals) without taking it up.</summary>
         public global::Elmetor.PosCore.Common.PosCoreResult GetCheckDetail(object offlineInfo, global::Elmetor.LES.EGateway.CGwDruid checkGuid, object workstationId, global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID rvcId, bool isOpenCheck, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, int decimalPlaces, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter rvcParameter, global::Elmetor.PosCore.DataStore.DbRecords.DbCurrencyParameters currencyParameter, global::Elmetor.PosCore.DataStore.DbRecords.DbTaxParameters taxParameter, object servingPeriod, int langId)
         {

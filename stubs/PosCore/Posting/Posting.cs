@@ -533,6 +533,19 @@ namespace Elmetor.PosCore.Posting
         private static readonly object sLock = new object();
         private static readonly HashSet<string> sOpenOnSystem = new HashSet<string>();
         private static readonly HashSet<string> sBatched = new HashSet<string>();
+        private static readonly Dictionary<string, global::Elmetor.PosCore.Checks.CheckDetail> sLines = new Dictionary<string, global::Elmetor.PosCore.Checks.CheckDetail>();
+
+        /// <summary>
+        /// The lines kept with the posted check of the guid (for its pickup); null when none were posted.
+        /// </summary>
+        internal static global::Elmetor.PosCore.Checks.CheckDetail PostedLines(string guid)
+        {
+            global::Elmetor.PosCore.Checks.CheckDetail lines;
+            lock (sLock)
+            {
+                return sLines.TryGetValue(CheckKey(guid), out lines) ? lines : null;
+            }
+        }
 
         /// <summary>
         /// The key a check is kept by: its guid in the one textual form.
@@ -615,6 +628,13 @@ namespace Elmetor.PosCore.Posting
                 {
                     check.Guid = toPost.total.Guid.ToGuid().ToString("D");
                     check.CheckNumber = toPost.total.CheckNumber;
+                    if (check.Detail != null)
+                    {
+                        lock (sLock)
+                        {
+                            sLines[CheckKey(check.Guid)] = check.Detail;
+                        }
+                    }
                 }
             }
             Log(what + (toPost != null ? " check " + toPost.total.CheckNumber + " " + toPost.total.Guid : string.Empty));

@@ -201,6 +201,7 @@ namespace Elmetor.PosCore.Transaction
             UwsDef = dataStore.ReadWorkstationByID(workstationId);
             Languages = dataStore.ReadLanguages();
             CurrencyParm = dataStore.ReadCurrencyParameter();
+            BaseCurrencyDP = CurrencyParm != null && CurrencyParm.BaseCurrency != null ? CurrencyParm.BaseCurrency.ScaleFactor : 2;
             PropertyParm = dataStore.ReadPropertyParameter();
             PropertyDesc = dataStore.FirstIn<DbPropertyDescriptor>(null) ?? new DbPropertyDescriptor();
             TaxParm = dataStore.FirstIn<DbTaxParameters>(null);

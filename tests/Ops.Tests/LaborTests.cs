@@ -1,0 +1,34 @@
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class LaborTests
+    {
+        /// <summary>
+        /// Employee 1 (id number 1111) clocks in, signs in and out, then clocks out: both punches
+        /// reach the labor service with the configured job, and the chits are printed.
+        /// </summary>
+        [Fact]
+        public void ClockInAndOutArePunchedWithTheConfiguredJob()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "ClockIn\nAsciiData 0 1111\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\nSignOut\n" +
+                // the id, then "Clock out?" - yes
+                "ClockOut\nAsciiData 0 1111\nDialogOk\nDialogOk\n");
+
+            Assert.Contains("< ClockIn: OK", printed);
+            Assert.Contains("< ClockOut: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("==== Clock In", printed);
+            Assert.Contains("==== Clock Out", printed);
+
+            string[] punches = File.ReadAllLines(Path.Combine(ShellSession.Folder, "Output", "LaborPunches.log"));
+            Assert.Equal(2, punches.Length);
+            Assert.Contains("\tP1\tIN\tjob 1\t", punches[0]);
+            Assert.Contains("\tP1\tOUT\tjob 1\t", punches[1]);
+        }
+    }
+}

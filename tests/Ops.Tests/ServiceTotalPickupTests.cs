@@ -1,0 +1,50 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class ServiceTotalPickupTests
+    {
+        /// <summary>
+        /// Begins a check, orders an item, service totals it (tender media 3), picks it up again by
+        /// its number, orders a second item and pays both in cash: the one posted check is closed
+        /// with the two items' total paid.
+        /// </summary>
+        [Fact]
+        public void ServiceTotaledCheckIsPickedUpByNumberAndPaidWithBothItems()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "BeginCheck",
+                "DialogOk",
+                "MenuItem 101",
+                "TenderMedia 3",
+                "PickUpCheckByNumber 0 1",
+                "DialogOk",
+                "MenuItem 102",
+                "AsciiData 0 12.25",
+                "Payment 1 Cash:Cash",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "TenderMedia", "PickUpCheckByNumber", "MenuItem", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request CheckConfirmation", printed);
+            // The service total validates the first item's amount due; the payment closes the check.
+            Assert.Contains("[printer Validation] 1 9.25", printed);
+            Assert.Contains("[kds] CheckClosed", printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
+            Assert.Contains("\"Due\": 0.00,", posted);
+            Assert.Contains("\"Payment\": 12.25,", posted);
+        }
+    }
+}
