@@ -847,8 +847,6 @@ namespace Elmetor.Ops.OpsText
         NotValidForCheckWithNoDetails,
         NullJobCodeErrorAssignment,
         OFFLINE_MODE_NOT_ALLOWED,
-        // No error: the checks that find nothing wrong return NONE and their callers compare with OK.
-        OK = NONE,
         ONLY_ONE_CHECK_OR_PAYMENT_ALLOWED_IN_DOM,
         OPEN_CHECKS_EXIST,
         OPEN_CHECKS_ROUND_INIT,
@@ -1255,6 +1253,8 @@ namespace Elmetor.Ops.OpsText
         unableToApplyFollowMeTotalToFireHold,
         ERROR_120_ACTIVATE_BACKUP,
         ERROR_123_RESTORE_PRIMARY,
-        ERROR_36_NO_PRIV
+        ERROR_36_NO_PRIV,
+        // No error: the checks that find nothing wrong return NONE and their callers compare with OK.
+        OK = NONE
     }
 }

@@ -72,7 +72,19 @@ namespace Shell
                 {
                     command.Number = long.Parse(parts[1], CultureInfo.InvariantCulture);
                 }
-                if (parts.Length > 2)
+                if (parts.Length > 2 && parts[2].StartsWith("@"))
+                {
+                    // A touch on a screen area: "@sender data" gives the area touched (Sender) and
+                    // what was touched in it (Data, also as Text).
+                    string[] touch = parts[2].Substring(1).Split(new[] { ' ' }, 2);
+                    command.Sender = touch[0];
+                    if (touch.Length > 1)
+                    {
+                        command.Data = touch[1];
+                        command.Text = touch[1];
+                    }
+                }
+                else if (parts.Length > 2)
                 {
                     // A key carries its text in the field the command reads: Arguments for the
                     // commands that take arguments (tender, payment), else Text.

@@ -288,6 +288,11 @@ namespace Elmetor.TotalsPosting
 
         private static CGwErrorCode Answer(object request, object response)
         {
+            CGwErrorCode cmRc;
+            if (CashManagementService.Answer(request, response, out cmRc))
+            {
+                return cmRc;
+            }
             if (request is CGwCheck)
             {
                 PostCheck((CGwCheck)request);

@@ -41,6 +41,9 @@ namespace Elmetor.TotalsPosting
         public int RoundNumber { get; set; }
         public CGwDruid RoundGuid { get; set; } = new CGwDruid();
         public int version { get; set; }
+        public decimal SubTotal { get; set; }
+        public decimal ServiceCharge { get; set; }
+        public decimal Tax { get; set; }
         public decimal Due { get; set; }
         public decimal Payment { get; set; }
         public decimal PendingAutoDiscount { get; set; }

@@ -714,15 +714,16 @@ namespace Elmetor.PosCore.Common
     public static class CashManagementHelper
     {
         /// <summary>
-        /// The cash management class of the workstation's employee, 0 where none.
+        /// The cash management class cash counts under (that of the revenue center's cash tender), 0 where none.
         /// </summary>
         public static int GetCashCmClassId(DataStoreClient dataStore, global::Elmetor.PosCore.Transaction.TransactionState state)
         {
-            if (state == null || state.EmployeeSession == null || state.EmployeeSession.EmployeeClass == null)
+            if (dataStore == null || state == null || state.RvcParm == null || state.RvcParm.ChargeTender == null)
             {
                 return 0;
             }
-            return Convert.ToInt32(state.EmployeeSession.EmployeeClass.CMAccountingMethodID);
+            global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem item = dataStore.ReadCmItemByNum(state.GetRvcIdSafe(), state.RvcParm.ChargeTender.CashTenderObjNum);
+            return item == null ? 0 : (int)item.CmItemID;
         }
 
         public static PosCoreResult SendToCashManagementService(PostingInterface posting, global::Elmetor.LES.EGateway.EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, ref global::Elmetor.EGatewayHandlerCommon.CGwErrorCode returnCode)

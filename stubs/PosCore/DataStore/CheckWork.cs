@@ -616,6 +616,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             global::Elmetor.PosCore.Checks.CheckDetail lines = global::Elmetor.PosCore.Posting.PostTotals.PostedLines(Guid);
             if (lines != null)
             {
+                // Lines posted with the check were sent in earlier rounds.
+                lines.SetAllDtlToPrevLastRound();
                 Detail = lines;
             }
             RvcParmDef = rvcParameter;

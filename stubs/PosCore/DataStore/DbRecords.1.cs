@@ -730,7 +730,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int FireNowTenderMediaID { get; set; }
         public decimal InclusiveTax { get; set; }
         public bool InclusiveTaxesChanged { get; set; }
-        public bool IsParentItem { get; set; }
+        /// <summary>A line is a parent item when it hangs under no other line.</summary>
+        public bool IsParentItem { get { return ParentDetailLink == 0; } }
         public bool IsSeatChanged { get; set; }
         public bool IsSharable { get; set; }
         public bool ItemDsc { get; set; }

@@ -1389,6 +1389,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public DbRolePrivilegeSet() { }
         // Flag read by GetPrivilege under the name of the privilege (an error correct of an item).
         public bool ModifyMenuItemsPreviousRoundsPrivilege { get; set; }
+        public bool SplitCheck { get; set; }
+        public bool Cm_AssignTillToCashDrawer { get; set; }
+        public bool Cm_PayInTill { get; set; }
         public bool AllowAsDeliveryEmployee { get; set; }
         public bool ChangeMenuItemAvailability { get; set; }
         public bool EditBarcode { get; set; }

@@ -141,14 +141,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID DefaultRevCtrID { get; set; }
         public bool DisableAutoComboOnTheFly { get; set; }
         public bool DisplayNonRoundedTotalDueAmountOnRearDisplay { get; set; }
-        public bool DrawerAvailableForTill { get; set; }
-        public bool DrawerOneHasTillAssigned { get; set; }
+        // The till assignments follow from the till sessions held on the drawers.
+        public bool DrawerAvailableForTill { get { return NumberTillsUnassigned > 0; } }
+        public bool DrawerOneHasTillAssigned { get { return CashDrawers >= 1 && !string.IsNullOrEmpty(DrawerOneTillGuid); } }
         public string DrawerOneTillGuid;
-        public bool DrawerTwoHasTillAssigned { get; set; }
+        public bool DrawerTwoHasTillAssigned { get { return CashDrawers >= 2 && !string.IsNullOrEmpty(DrawerTwoTillGuid); } }
         public string DrawerTwoTillGuid;
         public bool EmplMagReqd { get; set; }
         public bool FloatingTablet { get; set; }
-        public bool HasTillAssigned { get; set; }
+        public bool HasTillAssigned { get { return DrawerOneHasTillAssigned || DrawerTwoHasTillAssigned; } }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public string HostName { get; set; }
         public int InactivityDialogTimeout { get; set; }
@@ -160,8 +161,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool NoClearTransScrn { get; set; }
         public bool NoPromptOffline { get; set; }
         public bool NoTransWithoutCashDrawer { get; set; }
-        public int NumberTillsAssigned { get; set; }
-        public int NumberTillsUnassigned { get; set; }
+        public int NumberTillsAssigned { get { return (DrawerOneHasTillAssigned ? 1 : 0) + (DrawerTwoHasTillAssigned ? 1 : 0); } }
+        public int NumberTillsUnassigned { get { return Math.Max(0, Math.Min(CashDrawers, 2) - NumberTillsAssigned); } }
         public int ObjectNumber { get; set; }
         public int OrdTypeIndex { get; set; }
         public bool OtherDrwrIfCc { get; set; }

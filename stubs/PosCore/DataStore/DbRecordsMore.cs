@@ -297,6 +297,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     /// <summary>The service charge itemizers a charge applies to.</summary>
     public partial class ServiceChargeItemizerBits : Bits
     {
+        public ServiceChargeItemizerBits()
+        {
+        }
+
+        public ServiceChargeItemizerBits(string flags)
+            : base(flags)
+        {
+        }
+
         /// <summary>Whether itemizer index (0-based) is one the charge applies to.</summary>
         public bool ItemizerIndexActive(int index)
         {

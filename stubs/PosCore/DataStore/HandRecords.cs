@@ -397,9 +397,59 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             Payment = ActiveLines.Where(l => l.IsTnd && l.Total > 0).Sum(l => (decimal)l.Total);
             ChangeDue = -ActiveLines.Where(l => l.IsTnd && l.Total < 0).Sum(l => (decimal)l.Total);
             Subtotal = SalesTotal + Discount;
+            CalculateItemizersAndTax(currency, tax);
             TotalDue = Subtotal + AutoServiceChargeTtl + Tax - Payment + ChangeDue;
             PaidInFull = TotalDue <= 0 && ActiveLines.Any(l => l.IsTnd);
             CalculateTransTotalsPending = false;
+        }
+
+        /// <summary>
+        /// Fills the service charge itemizers from the menu item lines, and the add-on tax of each
+        /// active rate from the lines taxed at it (items, discounts, service charges).
+        /// </summary>
+        private void CalculateItemizersAndTax(DbCurrencyParameters currency, DbTaxParameters tax)
+        {
+            BaseTotals totals = CurrentBaseTotals ?? (CurrentBaseTotals = new CBaseTotals());
+            decimal[] serviceItemizers = new decimal[ServiceChargeItemizers.NumSvcItemizers];
+            foreach (DbMenuItemDetail mi in ActiveLines.OfType<DbMenuItemDetail>())
+            {
+                if (mi.SvcChgItmzrIndex >= 1 && mi.SvcChgItmzrIndex <= serviceItemizers.Length)
+                {
+                    serviceItemizers[mi.SvcChgItmzrIndex - 1] += mi.Total;
+                }
+            }
+            totals.ServiceChgItmzrTtls = serviceItemizers;
+            totals.ServiceChargeTotal = AutoServiceChargeTtl;
+            totals.DiscountTotal = Discount;
+
+            TaxRateDef[] rates = tax == null || tax.Taxes == null ? new TaxRateDef[0] : tax.Taxes.TaxRate ?? new TaxRateDef[0];
+            int decimalPlaces = currency == null || currency.BaseCurrency == null ? 2 : currency.BaseCurrency.ScaleFactor;
+            decimal[] rateTaxes = new decimal[rates.Length];
+            decimal[] taxable = new decimal[rates.Length];
+            for (int i = 0; i < rates.Length; i++)
+            {
+                int rate = rates[i].Index > 0 ? rates[i].Index : i + 1;
+                if (!rates[i].IsAddOn || !TaxRateActive(rate))
+                {
+                    continue;
+                }
+                foreach (CheckDetailItem line in ActiveLines)
+                {
+                    DbMenuItemDetail mi = line as DbMenuItemDetail;
+                    DbDiscountDetail discount = line as DbDiscountDetail;
+                    DbServiceChargeDetail charge = line as DbServiceChargeDetail;
+                    TaxRates lineRates = mi != null ? mi.TaxEnabled : discount != null ? discount.Taxes : charge != null ? charge.Taxes : null;
+                    if (lineRates != null && lineRates.CheckBit(rate))
+                    {
+                        taxable[i] += line.Total;
+                    }
+                }
+                rateTaxes[i] = TaxCalc.TaxAlg(taxable[i], rates[i], tax, decimalPlaces);
+            }
+            totals.Tax = rateTaxes;
+            totals.TaxableSales = taxable;
+            totals.TaxTotal = rateTaxes.Sum();
+            Tax = totals.TaxTotal;
         }
 
         public void CalculateTotalsWithoutChargeTip()

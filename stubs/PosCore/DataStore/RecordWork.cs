@@ -71,6 +71,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             DscntItmzrIndex = data.DiscItmzrIndex;
             SvcChgItmzrIndex = data.SvcChgItmzrIndex;
             SvcChgItmzrID = data.SvcChgItmzrID;
+            if (data.MiTaxClass != null && data.MiTaxClass.Taxes != null)
+            {
+                TaxEnabled = new TaxRates(data.MiTaxClass.Taxes.ToString());
+            }
             if (data.OverrideSeat.HasValue && data.OverrideSeat.Value > 0)
             {
                 Seat = data.OverrideSeat.Value;
@@ -793,6 +797,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 RentalDeposit = info.Def.RentalDeposit;
                 SvcItemizers = info.Def.SvcItemizers;
             }
+            if (info.TaxClass != null && info.TaxClass.Taxes != null)
+            {
+                Taxes = new TaxRates(info.TaxClass.Taxes.ToString());
+            }
             Percentage = info.Percent;
             Total = info.Total;
             SetCount(info.Count == 0 ? 1 : info.Count);
@@ -884,16 +892,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         {
             DrawerOneTillGuid = null;
             DrawerTwoTillGuid = null;
-            DrawerOneHasTillAssigned = false;
-            DrawerTwoHasTillAssigned = false;
-            HasTillAssigned = false;
         }
 
         /// <summary>Takes the tills and the employees off both cash drawers.</summary>
         public void ClearCashDrawerAndTillAssignments()
         {
             ClearTillAssignments();
-            DrawerAvailableForTill = true;
         }
     }
 }

@@ -585,6 +585,9 @@ namespace Elmetor.PosCore.Posting
             t.GroupNum = check.GroupNum;
             t.Covers = check.Covers;
             t.RoundNumber = check.RoundNumber;
+            t.SubTotal = check.Subtotal;
+            t.ServiceCharge = check.AutoServiceChargeTtl;
+            t.Tax = check.Tax;
             t.Due = check.TotalDue;
             t.Payment = check.Payment;
             t.PendingAutoDiscount = check.PendingAutoDiscount;
@@ -687,7 +690,26 @@ namespace Elmetor.PosCore.Posting
 
         public static PosCoreResult PostSaleWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, JournalFormatter journal)
         {
+            PostCashToTill(check);
             return Keep("PostSaleWriteCheck", check, null);
+        }
+
+        /// <summary>
+        /// The cash tenders of the check go to the till on the drawer they were taken at (the cash management service
+        /// keeps the till sessions).
+        /// </summary>
+        private static void PostCashToTill(GuestCheck check)
+        {
+            if (check == null || check.Detail == null)
+            {
+                return;
+            }
+            // Cash is the tenders with a cash management item, less the change given back (negative tender lines).
+            foreach (IGrouping<int, DbTenderMediaDetail> drawer in check.Detail.Items.OfType<DbTenderMediaDetail>()
+                .Where(t => !t.Void && (t.AffectsCashManagement || t.CmItemId.Valid || t.Total < 0)).GroupBy(t => t.DrawerNumber))
+            {
+                CashManagementService.PostSale(check.LastWorkstationID, drawer.Key, drawer.Sum(t => t.Total));
+            }
         }
 
         public static PosCoreResult PostSaleWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, PostSaleWriteCheckParameters parameters)

@@ -1,0 +1,59 @@
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class SplitCheckTests
+    {
+        /// <summary>
+        /// Orders two items, service totals and picks up the check, splits the second item off to
+        /// a new check on the split check page, then pays each check in cash: two checks are
+        /// posted, each with its item's total.
+        /// </summary>
+        [Fact]
+        public void ItemSplitOffToANewCheckIsPostedOnItsOwnCheck()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "BeginCheck",
+                "DialogOk",
+                "MenuItem 101",
+                "MenuItem 102",
+                "TenderMedia 3",
+                "PickUpCheckByNumber 0 1",
+                "DialogOk",
+                "SplitCheck",
+                // select the second item (detail line 3) on check 1, touch the new check 1/2, save
+                "DetailSelected 0 @1 3",
+                "CheckAreaSelected 0 @1/2",
+                "SaveSplitChecks",
+                "DialogOk",
+                "AsciiData 0 10.00",
+                "Payment 1 Cash:Cash",
+                "PickUpCheckByNumber 0 2",
+                "DialogOk",
+                "AsciiData 0 3.00",
+                "Payment 1 Cash:Cash",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "SplitCheck", "DetailSelected", "CheckAreaSelected", "SaveSplitChecks", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request AskYesNo: ConfirmSplitCheck", printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"CheckNumber\": 1,", posted);
+            Assert.Contains("\"CheckNumber\": 2,", posted);
+            Assert.Contains("\"SubTotal\": 9.25,", posted);
+            Assert.Contains("\"SubTotal\": 3.00,", posted);
+            Assert.Contains("\"Payment\": 10.00,", posted);
+            Assert.Contains("\"Payment\": 3.00,", posted);
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class TableCheckTests
+    {
+        /// <summary>
+        /// Begins a check at dining table 2, orders an item, service totals it (tender media 3),
+        /// picks it up again by table 2 and pays it in cash: the one posted check carries the
+        /// table and is closed with the item's total paid.
+        /// </summary>
+        [Fact]
+        public void CheckBegunAtTableIsPickedUpByTableAndPostedWithIt()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "BeginCheckByTable 0 2",
+                "DialogOk",
+                "MenuItem 101",
+                "TenderMedia 3",
+                "PickUpCheckByTable 0 2",
+                "DialogOk",
+                "AsciiData 0 9.25",
+                "Payment 1 Cash:Cash",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "BeginCheckByTable", "MenuItem", "TenderMedia", "PickUpCheckByTable", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request CheckConfirmation", printed);
+            Assert.Contains("[kds] CheckClosed", printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
+            Assert.Contains("\"DiningTableID\": 2,", posted);
+            Assert.Contains("\"Due\": 0.00,", posted);
+            Assert.Contains("\"Payment\": 9.25,", posted);
+        }
+    }
+}
