@@ -574,6 +574,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             AlternateId = t.AlternateID;
             Status = t.Status;
             RevenueCenterID = t.RevCtrDbId;
+            // The revenue center's parameters and configuration come with it, as for a new check.
+            DataStoreClient dataStore = DataStoreClient.Current;
+            if (dataStore != null && RevenueCenterID.Value != 0)
+            {
+                RvcParmDef = dataStore.ReadRevenueCenterParameter(RevenueCenterID);
+                RvcCfg = dataStore.ReadRvcConfigurationByID(RevenueCenterID);
+            }
             LastWorkstationID = t.LastWorkstationID;
             EmployeeID = t.EmployeeID;
             TransferToEmployeeId = t.TransferToEmployeeID;

@@ -1390,6 +1390,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         // Flag read by GetPrivilege under the name of the privilege (an error correct of an item).
         public bool ModifyMenuItemsPreviousRoundsPrivilege { get; set; }
         public bool SplitCheck { get; set; }
+        public bool ReopenClosedCheck { get; set; }
+        public bool AddCheckTo { get; set; }
+        public bool TransferCheckTo { get; set; }
+        public bool TransfChkOtherEmpl { get; set; }
         public bool Cm_AssignTillToCashDrawer { get; set; }
         public bool Cm_PayInTill { get; set; }
         public bool AllowAsDeliveryEmployee { get; set; }

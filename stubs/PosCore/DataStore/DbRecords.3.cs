@@ -1449,7 +1449,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::EMC.Data.Constants.DTOPreparationQuoteType PickupQuoteType { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServingPeriodID PostingServingPeriodID { get; set; }
         public decimal PreviousBalance { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals PreviousBaseTotals;
+        public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals PreviousBaseTotals = new global::Elmetor.PosCore.DataStore.DbRecords.CBaseTotals();
         public int PrimaryCheckManualCovers { get; set; }
         public int PrintCount { get; set; }
         public int PrintedRoundNumber { get; set; }

@@ -1,0 +1,48 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class TransferCheckTests
+    {
+        /// <summary>
+        /// Employee 1 begins a check, orders an item and service totals it; employee 2 signs in and
+        /// transfers check 1 to themself by its number: the posted check's owner is employee 2.
+        /// </summary>
+        [Fact]
+        public void ServiceTotaledCheckIsTransferredToTheSecondEmployee()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "BeginCheck",
+                "DialogOk",
+                "MenuItem 101",
+                "TenderMedia 3",
+                "SignOut",
+                "AsciiData 0 2222",
+                "SignIn",
+                "AsciiData 0 1",
+                "AddTransferCheckByNumber",
+                "DialogOk",
+                "TenderMedia 3",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "SignIn", "AddTransferCheckByNumber", "TenderMedia", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("[posting] PostTransferCheck check 1", printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
+            Assert.Contains("\"EmployeeID\": 2,", posted);
+            Assert.DoesNotContain("\"EmployeeID\": 1,", posted);
+        }
+    }
+}
