@@ -686,7 +686,7 @@ namespace Elmetor.Ops {
             path = System.IO.Path.Combine(SimphonySettings.DefaultRootPath, "Handlers");
          }
          else {
-            path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            path = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
          }
 
          // Null or empty input returns the base directory itself.

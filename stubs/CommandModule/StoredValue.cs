@@ -1,6 +1,7 @@
 // Stand-in for the stored value command module: the module data, the module interface, the router, and a local stored value host that keeps card accounts in memory and answers from them.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using Elmetor.PosCore.Common.Classes;
@@ -28,11 +29,9 @@ namespace Elmetor.CommandModule.StoredValue
         IssueMultipleCardsCombo,
         ActivateMultipleCardsCombo,
         StoredValueRedeemAndLoyaltyPointsIssueCombo,
-        AddValue,
         SVAddValue,
         AuthorizeValue,
         Authorization,
-        BalanceCard,
         Deactivate,
         DecreaseValue,
         IncreaseValue,
@@ -40,13 +39,11 @@ namespace Elmetor.CommandModule.StoredValue
         ManualEntryRedeem,
         PointBalanceAndPromoCode,
         PublicKeyEncrypt,
-        RedeemValue,
         RedeemCheckAmount,
         RedeemDetailAmount,
         RefundBalance,
         RefundBalanceWithoutOwner,
         ReloadError,
-        ReloadValue,
         ReloadWithoutAuth,
         TransferBalance,
         PricedItemSale,
@@ -54,6 +51,12 @@ namespace Elmetor.CommandModule.StoredValue
         SaleAmountWithMultipleServiceCharge,
         SingleItemSaleWithServiceCharge,
         SingleItemSaleWithMultipleServiceCharge,
+        // The value functions as the privilege checks and voids name them: the same functions as
+        // issuing, checking, redeeming and reloading a card.
+        AddValue = IssueCard,
+        BalanceCard = BalanceInquiry,
+        RedeemValue = RedeemCard,
+        ReloadValue = ReloadCard,
     }
 
     public enum StoredValueStates
@@ -71,6 +74,12 @@ namespace Elmetor.CommandModule.StoredValue
         public string CurrencyISOCode { get; set; }
 
         public string LanguageISOCode { get; set; }
+
+        /// <summary>The tender media a redemption is paid with on the open check (0: none).</summary>
+        public int RedeemTenderMedia { get; set; }
+
+        /// <summary>The payment module that posts that tender.</summary>
+        public string RedeemPaymentModule { get; set; }
     }
 
     /// <summary>The key of a stored value configuration record.</summary>
@@ -362,11 +371,19 @@ namespace Elmetor.CommandModule.StoredValue
         public LocalStoredValueModule(string moduleId)
         {
             m_ModuleId = moduleId;
-            Configuration = new StoredValueModuleConfiguration
+            var configuration = new StoredValueModuleConfiguration
             {
                 DriverID = moduleId,
                 ModuleName = new CommandModuleName(CommandModuleClassType.STORED_VALUE, CommandModuleCategoryType.ACCOUNT, moduleId),
             };
+
+            // The module's configuration text, as a loaded module gets it: Data/Modules/<module id>.json.
+            string file = Path.Combine(Path.GetDirectoryName(typeof(LocalStoredValueModule).Assembly.Location) ?? string.Empty, "Data", "Modules", moduleId + ".json");
+            if (File.Exists(file))
+            {
+                configuration.Deserialize(File.ReadAllText(file));
+            }
+            Configuration = configuration;
         }
 
         public object Configuration { get; private set; }
@@ -393,6 +410,25 @@ namespace Elmetor.CommandModule.StoredValue
                 }
             }
 
+            // Functions that move value need an amount: asked for through the amount entry event.
+            if (data.Amount == 0 && MovesValue(data.CurrentFunction))
+            {
+                var amountArgs = new DisplayAmountStoredValueUIEventArgs(data)
+                {
+                    AmountInputTitle = m_ModuleId,
+                    AmountInputPrompt = data.CurrentFunction.ToString(),
+                };
+                if (!m_Events.Raise(this, amountArgs) || data.ResultCode != 0 || data.Amount == 0)
+                {
+                    if (data.ResultCode == 0)
+                    {
+                        data.ResultCode = -3;
+                    }
+                    data.LastError = new CommandModuleException(CommandModuleError.OpsProcessing, "No amount");
+                    return data;
+                }
+            }
+
             string card = data.AccountNumber.ToString();
             decimal amount = Math.Abs(data.Amount);
             lock (m_Accounts)
@@ -414,10 +450,8 @@ namespace Elmetor.CommandModule.StoredValue
                         break;
 
                     case StoredValueFunction.ReloadCard:
-                    case StoredValueFunction.AddValue:
                     case StoredValueFunction.SVAddValue:
                     case StoredValueFunction.IncreaseValue:
-                    case StoredValueFunction.ReloadValue:
                     case StoredValueFunction.ReloadWithoutAuth:
                     case StoredValueFunction.LinkFromAddValue:
                         if (!Require(data, exists, card))
@@ -428,7 +462,6 @@ namespace Elmetor.CommandModule.StoredValue
                         break;
 
                     case StoredValueFunction.RedeemCard:
-                    case StoredValueFunction.RedeemValue:
                     case StoredValueFunction.DecreaseValue:
                     case StoredValueFunction.ManualEntryRedeem:
                     case StoredValueFunction.AuthorizeCard:
@@ -449,6 +482,11 @@ namespace Elmetor.CommandModule.StoredValue
                             return data;
                         }
                         Change(account, -amount);
+                        if (!PayCheck(data, amount))
+                        {
+                            Change(account, amount);
+                            return data;
+                        }
                         break;
 
                     case StoredValueFunction.CashOutCard:
@@ -500,6 +538,52 @@ namespace Elmetor.CommandModule.StoredValue
             data.ResultCode = 0;
             Console.WriteLine("[stored value {0}] {1} card {2} amount {3}: balance {4}", m_ModuleId, data.CurrentFunction, card, amount, data.AccountBalance);
             return data;
+        }
+
+        private static bool MovesValue(StoredValueFunction function)
+        {
+            switch (function)
+            {
+                case StoredValueFunction.IssueCard:
+                case StoredValueFunction.ActivateCard:
+                case StoredValueFunction.ReloadCard:
+                case StoredValueFunction.RedeemCard:
+                case StoredValueFunction.AuthorizeCard:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// A redemption on an open check pays it: the workstation is asked to post the amount with
+        /// the configured tender. False when the workstation refused it.
+        /// </summary>
+        private bool PayCheck(StoredValueModuleData data, decimal amount)
+        {
+            var configuration = (StoredValueModuleConfiguration)Configuration;
+            if (data.CurrentFunction != StoredValueFunction.RedeemCard || !data.IsCheckActive || configuration.RedeemTenderMedia <= 0)
+            {
+                return true;
+            }
+
+            StoredValueFunction function = data.CurrentFunction;
+            data.CurrentFunction = StoredValueFunction.RedeemCheckAmount;
+            data.ItemType = "T";
+            data.ItemNumber = configuration.RedeemTenderMedia;
+            data.PaymentModuleNameForOpsProcessing = configuration.RedeemPaymentModule;
+            data.Amount = amount;
+            // The type the workstation keeps the data under on the check: class, category, module,
+            // driver, program and function, '|' separated.
+            data.ModuleDriverPreamble = string.Join("|", CommandModuleClassType.STORED_VALUE, CommandModuleCategoryType.ACCOUNT, m_ModuleId, configuration.DriverID, m_ModuleId, data.CurrentFunction);
+            bool paid = m_Events.Raise(this, new StoredValueOpsProcessingEventArgs(data)) && data.ResultCode == 0;
+            data.CurrentFunction = function;
+            if (!paid)
+            {
+                data.ResultCode = -3;
+                data.LastError = new CommandModuleException(CommandModuleError.PaymentPostingFailure, "Tender " + configuration.RedeemTenderMedia + " not posted");
+            }
+            return paid;
         }
 
         private static void Change(Account account, decimal change)

@@ -59,6 +59,29 @@ namespace Shell
             {
                 mOpenRequests = depth - 1;
             }
+            Bind(request as OpsCustomRequest);
+        }
+
+        /// <summary>
+        /// What a dialog's text box bound to "Data.X" does: the text entered is written to the
+        /// property X of the request's data when the dialog closes with OK.
+        /// </summary>
+        private static void Bind(OpsCustomRequest request)
+        {
+            if (request == null || !request.Success || request.Data == null || string.IsNullOrEmpty(request.Result)
+                || request.DataPropertyName == null || !request.DataPropertyName.StartsWith("Data."))
+            {
+                return;
+            }
+            var property = request.Data.GetType().GetProperty(request.DataPropertyName.Substring(5));
+            if (property == null || !property.CanWrite)
+            {
+                return;
+            }
+            object value = property.PropertyType == typeof(string)
+                ? request.Result
+                : Activator.CreateInstance(property.PropertyType, request.Result);
+            property.SetValue(request.Data, value, null);
         }
 
         public void CloseCurrentRequest()

@@ -329,9 +329,20 @@ namespace Elmetor.PosCore.DataStore
             return Where<DbComboSide>(rvcId, "ComboID", value);
         }
 
+        /// <summary>The content record; content kept as a file in the configuration folder (FileNameOrigin) is served
+        /// as the database keeps a script, as Unicode text.</summary>
         public DbContentData ReadContentDataByID(long rvcId, object value)
         {
-            return First<DbContentData>(rvcId, "ContentDataID", value);
+            DbContentData content = First<DbContentData>(rvcId, "ContentDataID", value);
+            if (content != null && content.DataBlob == null && !string.IsNullOrEmpty(content.FileNameOrigin))
+            {
+                string file = System.IO.Path.Combine(ResolveDataFolder(), content.FileNameOrigin);
+                if (System.IO.File.Exists(file))
+                {
+                    content.DataBlob = System.Text.Encoding.Unicode.GetBytes(System.IO.File.ReadAllText(file));
+                }
+            }
+            return content;
         }
 
         public DbCountsheet ReadCountsheetByID(long rvcId, CmCountSheetID value)
@@ -507,7 +518,7 @@ namespace Elmetor.PosCore.DataStore
 
         public DbLanguageInformation ReadLanguageInformationByID(object value)
         {
-            return First<DbLanguageInformation>(null, "LanguageInformationID", value);
+            return First<DbLanguageInformation>(null, "LangID", value);
         }
 
         public List<DbLanguageProperty> ReadLanguageProperty()

@@ -35,6 +35,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
         }
     }
 
+    /// <summary>A key equals another key or a number holding the same record id.</summary>
+    public static class KeyEquality
+    {
+        public static bool Same(long value, object obj)
+        {
+            return obj is IDbKey other ? other.Value == value : obj is IConvertible && !(obj is string) && Convert.ToInt64(obj) == value;
+        }
+    }
+
     [JsonConverter(typeof(DbKeyJsonConverter))]
     public struct ActiveKdsThemeID : IDbKey
     {
@@ -42,62 +51,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public ActiveKdsThemeID(long value)
-        {
-            mValue = value;
-        }
+        public ActiveKdsThemeID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static ActiveKdsThemeID FromValue(long value)
-        {
-            return new ActiveKdsThemeID(value);
-        }
-
-        public static implicit operator long(ActiveKdsThemeID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(ActiveKdsThemeID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator ActiveKdsThemeID(long value)
-        {
-            return new ActiveKdsThemeID(value);
-        }
-
-        public static bool operator ==(ActiveKdsThemeID a, ActiveKdsThemeID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(ActiveKdsThemeID a, ActiveKdsThemeID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static ActiveKdsThemeID FromValue(long value) => new ActiveKdsThemeID(value);
+        public static implicit operator long(ActiveKdsThemeID key) => key.mValue;
+        public static implicit operator int(ActiveKdsThemeID key) => (int)key.mValue;
+        public static implicit operator ActiveKdsThemeID(long value) => new ActiveKdsThemeID(value);
+        public static bool operator ==(ActiveKdsThemeID a, ActiveKdsThemeID b) => a.mValue == b.mValue;
+        public static bool operator !=(ActiveKdsThemeID a, ActiveKdsThemeID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -107,62 +78,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public BarcodeID(long value)
-        {
-            mValue = value;
-        }
+        public BarcodeID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static BarcodeID FromValue(long value)
-        {
-            return new BarcodeID(value);
-        }
-
-        public static implicit operator long(BarcodeID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(BarcodeID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator BarcodeID(long value)
-        {
-            return new BarcodeID(value);
-        }
-
-        public static bool operator ==(BarcodeID a, BarcodeID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(BarcodeID a, BarcodeID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static BarcodeID FromValue(long value) => new BarcodeID(value);
+        public static implicit operator long(BarcodeID key) => key.mValue;
+        public static implicit operator int(BarcodeID key) => (int)key.mValue;
+        public static implicit operator BarcodeID(long value) => new BarcodeID(value);
+        public static bool operator ==(BarcodeID a, BarcodeID b) => a.mValue == b.mValue;
+        public static bool operator !=(BarcodeID a, BarcodeID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -172,62 +105,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CashierID(long value)
-        {
-            mValue = value;
-        }
+        public CashierID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CashierID FromValue(long value)
-        {
-            return new CashierID(value);
-        }
-
-        public static implicit operator long(CashierID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CashierID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CashierID(long value)
-        {
-            return new CashierID(value);
-        }
-
-        public static bool operator ==(CashierID a, CashierID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CashierID a, CashierID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CashierID FromValue(long value) => new CashierID(value);
+        public static implicit operator long(CashierID key) => key.mValue;
+        public static implicit operator int(CashierID key) => (int)key.mValue;
+        public static implicit operator CashierID(long value) => new CashierID(value);
+        public static bool operator ==(CashierID a, CashierID b) => a.mValue == b.mValue;
+        public static bool operator !=(CashierID a, CashierID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -237,62 +132,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CheckDetailID(long value)
-        {
-            mValue = value;
-        }
+        public CheckDetailID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CheckDetailID FromValue(long value)
-        {
-            return new CheckDetailID(value);
-        }
-
-        public static implicit operator long(CheckDetailID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CheckDetailID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CheckDetailID(long value)
-        {
-            return new CheckDetailID(value);
-        }
-
-        public static bool operator ==(CheckDetailID a, CheckDetailID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CheckDetailID a, CheckDetailID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CheckDetailID FromValue(long value) => new CheckDetailID(value);
+        public static implicit operator long(CheckDetailID key) => key.mValue;
+        public static implicit operator int(CheckDetailID key) => (int)key.mValue;
+        public static implicit operator CheckDetailID(long value) => new CheckDetailID(value);
+        public static bool operator ==(CheckDetailID a, CheckDetailID b) => a.mValue == b.mValue;
+        public static bool operator !=(CheckDetailID a, CheckDetailID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -302,62 +159,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CmAccountID(long value)
-        {
-            mValue = value;
-        }
+        public CmAccountID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CmAccountID FromValue(long value)
-        {
-            return new CmAccountID(value);
-        }
-
-        public static implicit operator long(CmAccountID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CmAccountID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CmAccountID(long value)
-        {
-            return new CmAccountID(value);
-        }
-
-        public static bool operator ==(CmAccountID a, CmAccountID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CmAccountID a, CmAccountID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CmAccountID FromValue(long value) => new CmAccountID(value);
+        public static implicit operator long(CmAccountID key) => key.mValue;
+        public static implicit operator int(CmAccountID key) => (int)key.mValue;
+        public static implicit operator CmAccountID(long value) => new CmAccountID(value);
+        public static bool operator ==(CmAccountID a, CmAccountID b) => a.mValue == b.mValue;
+        public static bool operator !=(CmAccountID a, CmAccountID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -367,62 +186,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CmCountSheetID(long value)
-        {
-            mValue = value;
-        }
+        public CmCountSheetID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CmCountSheetID FromValue(long value)
-        {
-            return new CmCountSheetID(value);
-        }
-
-        public static implicit operator long(CmCountSheetID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CmCountSheetID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CmCountSheetID(long value)
-        {
-            return new CmCountSheetID(value);
-        }
-
-        public static bool operator ==(CmCountSheetID a, CmCountSheetID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CmCountSheetID a, CmCountSheetID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CmCountSheetID FromValue(long value) => new CmCountSheetID(value);
+        public static implicit operator long(CmCountSheetID key) => key.mValue;
+        public static implicit operator int(CmCountSheetID key) => (int)key.mValue;
+        public static implicit operator CmCountSheetID(long value) => new CmCountSheetID(value);
+        public static bool operator ==(CmCountSheetID a, CmCountSheetID b) => a.mValue == b.mValue;
+        public static bool operator !=(CmCountSheetID a, CmCountSheetID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -432,62 +213,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CmCountsheetGroupID(long value)
-        {
-            mValue = value;
-        }
+        public CmCountsheetGroupID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CmCountsheetGroupID FromValue(long value)
-        {
-            return new CmCountsheetGroupID(value);
-        }
-
-        public static implicit operator long(CmCountsheetGroupID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CmCountsheetGroupID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CmCountsheetGroupID(long value)
-        {
-            return new CmCountsheetGroupID(value);
-        }
-
-        public static bool operator ==(CmCountsheetGroupID a, CmCountsheetGroupID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CmCountsheetGroupID a, CmCountsheetGroupID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CmCountsheetGroupID FromValue(long value) => new CmCountsheetGroupID(value);
+        public static implicit operator long(CmCountsheetGroupID key) => key.mValue;
+        public static implicit operator int(CmCountsheetGroupID key) => (int)key.mValue;
+        public static implicit operator CmCountsheetGroupID(long value) => new CmCountsheetGroupID(value);
+        public static bool operator ==(CmCountsheetGroupID a, CmCountsheetGroupID b) => a.mValue == b.mValue;
+        public static bool operator !=(CmCountsheetGroupID a, CmCountsheetGroupID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -497,62 +240,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CmCountsheetPageID(long value)
-        {
-            mValue = value;
-        }
+        public CmCountsheetPageID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CmCountsheetPageID FromValue(long value)
-        {
-            return new CmCountsheetPageID(value);
-        }
-
-        public static implicit operator long(CmCountsheetPageID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CmCountsheetPageID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CmCountsheetPageID(long value)
-        {
-            return new CmCountsheetPageID(value);
-        }
-
-        public static bool operator ==(CmCountsheetPageID a, CmCountsheetPageID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CmCountsheetPageID a, CmCountsheetPageID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CmCountsheetPageID FromValue(long value) => new CmCountsheetPageID(value);
+        public static implicit operator long(CmCountsheetPageID key) => key.mValue;
+        public static implicit operator int(CmCountsheetPageID key) => (int)key.mValue;
+        public static implicit operator CmCountsheetPageID(long value) => new CmCountsheetPageID(value);
+        public static bool operator ==(CmCountsheetPageID a, CmCountsheetPageID b) => a.mValue == b.mValue;
+        public static bool operator !=(CmCountsheetPageID a, CmCountsheetPageID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -562,62 +267,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CmItemID(long value)
-        {
-            mValue = value;
-        }
+        public CmItemID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CmItemID FromValue(long value)
-        {
-            return new CmItemID(value);
-        }
-
-        public static implicit operator long(CmItemID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CmItemID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CmItemID(long value)
-        {
-            return new CmItemID(value);
-        }
-
-        public static bool operator ==(CmItemID a, CmItemID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CmItemID a, CmItemID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CmItemID FromValue(long value) => new CmItemID(value);
+        public static implicit operator long(CmItemID key) => key.mValue;
+        public static implicit operator int(CmItemID key) => (int)key.mValue;
+        public static implicit operator CmItemID(long value) => new CmItemID(value);
+        public static bool operator ==(CmItemID a, CmItemID b) => a.mValue == b.mValue;
+        public static bool operator !=(CmItemID a, CmItemID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -627,62 +294,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CmItemUnitID(long value)
-        {
-            mValue = value;
-        }
+        public CmItemUnitID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CmItemUnitID FromValue(long value)
-        {
-            return new CmItemUnitID(value);
-        }
-
-        public static implicit operator long(CmItemUnitID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CmItemUnitID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CmItemUnitID(long value)
-        {
-            return new CmItemUnitID(value);
-        }
-
-        public static bool operator ==(CmItemUnitID a, CmItemUnitID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CmItemUnitID a, CmItemUnitID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CmItemUnitID FromValue(long value) => new CmItemUnitID(value);
+        public static implicit operator long(CmItemUnitID key) => key.mValue;
+        public static implicit operator int(CmItemUnitID key) => (int)key.mValue;
+        public static implicit operator CmItemUnitID(long value) => new CmItemUnitID(value);
+        public static bool operator ==(CmItemUnitID a, CmItemUnitID b) => a.mValue == b.mValue;
+        public static bool operator !=(CmItemUnitID a, CmItemUnitID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -692,62 +321,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CmReceptacleID(long value)
-        {
-            mValue = value;
-        }
+        public CmReceptacleID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CmReceptacleID FromValue(long value)
-        {
-            return new CmReceptacleID(value);
-        }
-
-        public static implicit operator long(CmReceptacleID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CmReceptacleID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CmReceptacleID(long value)
-        {
-            return new CmReceptacleID(value);
-        }
-
-        public static bool operator ==(CmReceptacleID a, CmReceptacleID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CmReceptacleID a, CmReceptacleID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CmReceptacleID FromValue(long value) => new CmReceptacleID(value);
+        public static implicit operator long(CmReceptacleID key) => key.mValue;
+        public static implicit operator int(CmReceptacleID key) => (int)key.mValue;
+        public static implicit operator CmReceptacleID(long value) => new CmReceptacleID(value);
+        public static bool operator ==(CmReceptacleID a, CmReceptacleID b) => a.mValue == b.mValue;
+        public static bool operator !=(CmReceptacleID a, CmReceptacleID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -757,62 +348,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CmReceptacleTemplateID(long value)
-        {
-            mValue = value;
-        }
+        public CmReceptacleTemplateID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CmReceptacleTemplateID FromValue(long value)
-        {
-            return new CmReceptacleTemplateID(value);
-        }
-
-        public static implicit operator long(CmReceptacleTemplateID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CmReceptacleTemplateID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CmReceptacleTemplateID(long value)
-        {
-            return new CmReceptacleTemplateID(value);
-        }
-
-        public static bool operator ==(CmReceptacleTemplateID a, CmReceptacleTemplateID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CmReceptacleTemplateID a, CmReceptacleTemplateID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CmReceptacleTemplateID FromValue(long value) => new CmReceptacleTemplateID(value);
+        public static implicit operator long(CmReceptacleTemplateID key) => key.mValue;
+        public static implicit operator int(CmReceptacleTemplateID key) => (int)key.mValue;
+        public static implicit operator CmReceptacleTemplateID(long value) => new CmReceptacleTemplateID(value);
+        public static bool operator ==(CmReceptacleTemplateID a, CmReceptacleTemplateID b) => a.mValue == b.mValue;
+        public static bool operator !=(CmReceptacleTemplateID a, CmReceptacleTemplateID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -822,62 +375,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CmVendorID(long value)
-        {
-            mValue = value;
-        }
+        public CmVendorID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CmVendorID FromValue(long value)
-        {
-            return new CmVendorID(value);
-        }
-
-        public static implicit operator long(CmVendorID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CmVendorID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CmVendorID(long value)
-        {
-            return new CmVendorID(value);
-        }
-
-        public static bool operator ==(CmVendorID a, CmVendorID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CmVendorID a, CmVendorID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CmVendorID FromValue(long value) => new CmVendorID(value);
+        public static implicit operator long(CmVendorID key) => key.mValue;
+        public static implicit operator int(CmVendorID key) => (int)key.mValue;
+        public static implicit operator CmVendorID(long value) => new CmVendorID(value);
+        public static bool operator ==(CmVendorID a, CmVendorID b) => a.mValue == b.mValue;
+        public static bool operator !=(CmVendorID a, CmVendorID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -887,62 +402,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public ComboGroupDetailID(long value)
-        {
-            mValue = value;
-        }
+        public ComboGroupDetailID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static ComboGroupDetailID FromValue(long value)
-        {
-            return new ComboGroupDetailID(value);
-        }
-
-        public static implicit operator long(ComboGroupDetailID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(ComboGroupDetailID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator ComboGroupDetailID(long value)
-        {
-            return new ComboGroupDetailID(value);
-        }
-
-        public static bool operator ==(ComboGroupDetailID a, ComboGroupDetailID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(ComboGroupDetailID a, ComboGroupDetailID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static ComboGroupDetailID FromValue(long value) => new ComboGroupDetailID(value);
+        public static implicit operator long(ComboGroupDetailID key) => key.mValue;
+        public static implicit operator int(ComboGroupDetailID key) => (int)key.mValue;
+        public static implicit operator ComboGroupDetailID(long value) => new ComboGroupDetailID(value);
+        public static bool operator ==(ComboGroupDetailID a, ComboGroupDetailID b) => a.mValue == b.mValue;
+        public static bool operator !=(ComboGroupDetailID a, ComboGroupDetailID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -952,62 +429,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public ComboSideID(long value)
-        {
-            mValue = value;
-        }
+        public ComboSideID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static ComboSideID FromValue(long value)
-        {
-            return new ComboSideID(value);
-        }
-
-        public static implicit operator long(ComboSideID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(ComboSideID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator ComboSideID(long value)
-        {
-            return new ComboSideID(value);
-        }
-
-        public static bool operator ==(ComboSideID a, ComboSideID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(ComboSideID a, ComboSideID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static ComboSideID FromValue(long value) => new ComboSideID(value);
+        public static implicit operator long(ComboSideID key) => key.mValue;
+        public static implicit operator int(ComboSideID key) => (int)key.mValue;
+        public static implicit operator ComboSideID(long value) => new ComboSideID(value);
+        public static bool operator ==(ComboSideID a, ComboSideID b) => a.mValue == b.mValue;
+        public static bool operator !=(ComboSideID a, ComboSideID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1017,62 +456,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public ContentDataID(long value)
-        {
-            mValue = value;
-        }
+        public ContentDataID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static ContentDataID FromValue(long value)
-        {
-            return new ContentDataID(value);
-        }
-
-        public static implicit operator long(ContentDataID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(ContentDataID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator ContentDataID(long value)
-        {
-            return new ContentDataID(value);
-        }
-
-        public static bool operator ==(ContentDataID a, ContentDataID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(ContentDataID a, ContentDataID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static ContentDataID FromValue(long value) => new ContentDataID(value);
+        public static implicit operator long(ContentDataID key) => key.mValue;
+        public static implicit operator int(ContentDataID key) => (int)key.mValue;
+        public static implicit operator ContentDataID(long value) => new ContentDataID(value);
+        public static bool operator ==(ContentDataID a, ContentDataID b) => a.mValue == b.mValue;
+        public static bool operator !=(ContentDataID a, ContentDataID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1082,62 +483,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CurrParamID(long value)
-        {
-            mValue = value;
-        }
+        public CurrParamID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CurrParamID FromValue(long value)
-        {
-            return new CurrParamID(value);
-        }
-
-        public static implicit operator long(CurrParamID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CurrParamID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CurrParamID(long value)
-        {
-            return new CurrParamID(value);
-        }
-
-        public static bool operator ==(CurrParamID a, CurrParamID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CurrParamID a, CurrParamID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CurrParamID FromValue(long value) => new CurrParamID(value);
+        public static implicit operator long(CurrParamID key) => key.mValue;
+        public static implicit operator int(CurrParamID key) => (int)key.mValue;
+        public static implicit operator CurrParamID(long value) => new CurrParamID(value);
+        public static bool operator ==(CurrParamID a, CurrParamID b) => a.mValue == b.mValue;
+        public static bool operator !=(CurrParamID a, CurrParamID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1147,62 +510,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public CurrencyID(long value)
-        {
-            mValue = value;
-        }
+        public CurrencyID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static CurrencyID FromValue(long value)
-        {
-            return new CurrencyID(value);
-        }
-
-        public static implicit operator long(CurrencyID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(CurrencyID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator CurrencyID(long value)
-        {
-            return new CurrencyID(value);
-        }
-
-        public static bool operator ==(CurrencyID a, CurrencyID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(CurrencyID a, CurrencyID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static CurrencyID FromValue(long value) => new CurrencyID(value);
+        public static implicit operator long(CurrencyID key) => key.mValue;
+        public static implicit operator int(CurrencyID key) => (int)key.mValue;
+        public static implicit operator CurrencyID(long value) => new CurrencyID(value);
+        public static bool operator ==(CurrencyID a, CurrencyID b) => a.mValue == b.mValue;
+        public static bool operator !=(CurrencyID a, CurrencyID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1212,62 +537,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public DbTableID(long value)
-        {
-            mValue = value;
-        }
+        public DbTableID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static DbTableID FromValue(long value)
-        {
-            return new DbTableID(value);
-        }
-
-        public static implicit operator long(DbTableID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(DbTableID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator DbTableID(long value)
-        {
-            return new DbTableID(value);
-        }
-
-        public static bool operator ==(DbTableID a, DbTableID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(DbTableID a, DbTableID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static DbTableID FromValue(long value) => new DbTableID(value);
+        public static implicit operator long(DbTableID key) => key.mValue;
+        public static implicit operator int(DbTableID key) => (int)key.mValue;
+        public static implicit operator DbTableID(long value) => new DbTableID(value);
+        public static bool operator ==(DbTableID a, DbTableID b) => a.mValue == b.mValue;
+        public static bool operator !=(DbTableID a, DbTableID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1277,62 +564,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public DiningTableID(long value)
-        {
-            mValue = value;
-        }
+        public DiningTableID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static DiningTableID FromValue(long value)
-        {
-            return new DiningTableID(value);
-        }
-
-        public static implicit operator long(DiningTableID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(DiningTableID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator DiningTableID(long value)
-        {
-            return new DiningTableID(value);
-        }
-
-        public static bool operator ==(DiningTableID a, DiningTableID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(DiningTableID a, DiningTableID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static DiningTableID FromValue(long value) => new DiningTableID(value);
+        public static implicit operator long(DiningTableID key) => key.mValue;
+        public static implicit operator int(DiningTableID key) => (int)key.mValue;
+        public static implicit operator DiningTableID(long value) => new DiningTableID(value);
+        public static bool operator ==(DiningTableID a, DiningTableID b) => a.mValue == b.mValue;
+        public static bool operator !=(DiningTableID a, DiningTableID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1342,62 +591,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public DscntDtlID(long value)
-        {
-            mValue = value;
-        }
+        public DscntDtlID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static DscntDtlID FromValue(long value)
-        {
-            return new DscntDtlID(value);
-        }
-
-        public static implicit operator long(DscntDtlID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(DscntDtlID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator DscntDtlID(long value)
-        {
-            return new DscntDtlID(value);
-        }
-
-        public static bool operator ==(DscntDtlID a, DscntDtlID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(DscntDtlID a, DscntDtlID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static DscntDtlID FromValue(long value) => new DscntDtlID(value);
+        public static implicit operator long(DscntDtlID key) => key.mValue;
+        public static implicit operator int(DscntDtlID key) => (int)key.mValue;
+        public static implicit operator DscntDtlID(long value) => new DscntDtlID(value);
+        public static bool operator ==(DscntDtlID a, DscntDtlID b) => a.mValue == b.mValue;
+        public static bool operator !=(DscntDtlID a, DscntDtlID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1407,62 +618,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public DscntID(long value)
-        {
-            mValue = value;
-        }
+        public DscntID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static DscntID FromValue(long value)
-        {
-            return new DscntID(value);
-        }
-
-        public static implicit operator long(DscntID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(DscntID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator DscntID(long value)
-        {
-            return new DscntID(value);
-        }
-
-        public static bool operator ==(DscntID a, DscntID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(DscntID a, DscntID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static DscntID FromValue(long value) => new DscntID(value);
+        public static implicit operator long(DscntID key) => key.mValue;
+        public static implicit operator int(DscntID key) => (int)key.mValue;
+        public static implicit operator DscntID(long value) => new DscntID(value);
+        public static bool operator ==(DscntID a, DscntID b) => a.mValue == b.mValue;
+        public static bool operator !=(DscntID a, DscntID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1472,62 +645,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public DscntItmzrID(long value)
-        {
-            mValue = value;
-        }
+        public DscntItmzrID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static DscntItmzrID FromValue(long value)
-        {
-            return new DscntItmzrID(value);
-        }
-
-        public static implicit operator long(DscntItmzrID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(DscntItmzrID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator DscntItmzrID(long value)
-        {
-            return new DscntItmzrID(value);
-        }
-
-        public static bool operator ==(DscntItmzrID a, DscntItmzrID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(DscntItmzrID a, DscntItmzrID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static DscntItmzrID FromValue(long value) => new DscntItmzrID(value);
+        public static implicit operator long(DscntItmzrID key) => key.mValue;
+        public static implicit operator int(DscntItmzrID key) => (int)key.mValue;
+        public static implicit operator DscntItmzrID(long value) => new DscntItmzrID(value);
+        public static bool operator ==(DscntItmzrID a, DscntItmzrID b) => a.mValue == b.mValue;
+        public static bool operator !=(DscntItmzrID a, DscntItmzrID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1537,62 +672,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public EmpClassID(long value)
-        {
-            mValue = value;
-        }
+        public EmpClassID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static EmpClassID FromValue(long value)
-        {
-            return new EmpClassID(value);
-        }
-
-        public static implicit operator long(EmpClassID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(EmpClassID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator EmpClassID(long value)
-        {
-            return new EmpClassID(value);
-        }
-
-        public static bool operator ==(EmpClassID a, EmpClassID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(EmpClassID a, EmpClassID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static EmpClassID FromValue(long value) => new EmpClassID(value);
+        public static implicit operator long(EmpClassID key) => key.mValue;
+        public static implicit operator int(EmpClassID key) => (int)key.mValue;
+        public static implicit operator EmpClassID(long value) => new EmpClassID(value);
+        public static bool operator ==(EmpClassID a, EmpClassID b) => a.mValue == b.mValue;
+        public static bool operator !=(EmpClassID a, EmpClassID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1602,62 +699,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public EmployeeID(long value)
-        {
-            mValue = value;
-        }
+        public EmployeeID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static EmployeeID FromValue(long value)
-        {
-            return new EmployeeID(value);
-        }
-
-        public static implicit operator long(EmployeeID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(EmployeeID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator EmployeeID(long value)
-        {
-            return new EmployeeID(value);
-        }
-
-        public static bool operator ==(EmployeeID a, EmployeeID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(EmployeeID a, EmployeeID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static EmployeeID FromValue(long value) => new EmployeeID(value);
+        public static implicit operator long(EmployeeID key) => key.mValue;
+        public static implicit operator int(EmployeeID key) => (int)key.mValue;
+        public static implicit operator EmployeeID(long value) => new EmployeeID(value);
+        public static bool operator ==(EmployeeID a, EmployeeID b) => a.mValue == b.mValue;
+        public static bool operator !=(EmployeeID a, EmployeeID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1667,62 +726,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public EmployeeInstanceID(long value)
-        {
-            mValue = value;
-        }
+        public EmployeeInstanceID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static EmployeeInstanceID FromValue(long value)
-        {
-            return new EmployeeInstanceID(value);
-        }
-
-        public static implicit operator long(EmployeeInstanceID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(EmployeeInstanceID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator EmployeeInstanceID(long value)
-        {
-            return new EmployeeInstanceID(value);
-        }
-
-        public static bool operator ==(EmployeeInstanceID a, EmployeeInstanceID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(EmployeeInstanceID a, EmployeeInstanceID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static EmployeeInstanceID FromValue(long value) => new EmployeeInstanceID(value);
+        public static implicit operator long(EmployeeInstanceID key) => key.mValue;
+        public static implicit operator int(EmployeeInstanceID key) => (int)key.mValue;
+        public static implicit operator EmployeeInstanceID(long value) => new EmployeeInstanceID(value);
+        public static bool operator ==(EmployeeInstanceID a, EmployeeInstanceID b) => a.mValue == b.mValue;
+        public static bool operator !=(EmployeeInstanceID a, EmployeeInstanceID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1732,62 +753,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public GroupEventAreaID(long value)
-        {
-            mValue = value;
-        }
+        public GroupEventAreaID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static GroupEventAreaID FromValue(long value)
-        {
-            return new GroupEventAreaID(value);
-        }
-
-        public static implicit operator long(GroupEventAreaID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(GroupEventAreaID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator GroupEventAreaID(long value)
-        {
-            return new GroupEventAreaID(value);
-        }
-
-        public static bool operator ==(GroupEventAreaID a, GroupEventAreaID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(GroupEventAreaID a, GroupEventAreaID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static GroupEventAreaID FromValue(long value) => new GroupEventAreaID(value);
+        public static implicit operator long(GroupEventAreaID key) => key.mValue;
+        public static implicit operator int(GroupEventAreaID key) => (int)key.mValue;
+        public static implicit operator GroupEventAreaID(long value) => new GroupEventAreaID(value);
+        public static bool operator ==(GroupEventAreaID a, GroupEventAreaID b) => a.mValue == b.mValue;
+        public static bool operator !=(GroupEventAreaID a, GroupEventAreaID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1797,62 +780,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public GroupEventDefDtlID(long value)
-        {
-            mValue = value;
-        }
+        public GroupEventDefDtlID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static GroupEventDefDtlID FromValue(long value)
-        {
-            return new GroupEventDefDtlID(value);
-        }
-
-        public static implicit operator long(GroupEventDefDtlID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(GroupEventDefDtlID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator GroupEventDefDtlID(long value)
-        {
-            return new GroupEventDefDtlID(value);
-        }
-
-        public static bool operator ==(GroupEventDefDtlID a, GroupEventDefDtlID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(GroupEventDefDtlID a, GroupEventDefDtlID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static GroupEventDefDtlID FromValue(long value) => new GroupEventDefDtlID(value);
+        public static implicit operator long(GroupEventDefDtlID key) => key.mValue;
+        public static implicit operator int(GroupEventDefDtlID key) => (int)key.mValue;
+        public static implicit operator GroupEventDefDtlID(long value) => new GroupEventDefDtlID(value);
+        public static bool operator ==(GroupEventDefDtlID a, GroupEventDefDtlID b) => a.mValue == b.mValue;
+        public static bool operator !=(GroupEventDefDtlID a, GroupEventDefDtlID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1862,62 +807,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public GroupEventDefID(long value)
-        {
-            mValue = value;
-        }
+        public GroupEventDefID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static GroupEventDefID FromValue(long value)
-        {
-            return new GroupEventDefID(value);
-        }
-
-        public static implicit operator long(GroupEventDefID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(GroupEventDefID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator GroupEventDefID(long value)
-        {
-            return new GroupEventDefID(value);
-        }
-
-        public static bool operator ==(GroupEventDefID a, GroupEventDefID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(GroupEventDefID a, GroupEventDefID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static GroupEventDefID FromValue(long value) => new GroupEventDefID(value);
+        public static implicit operator long(GroupEventDefID key) => key.mValue;
+        public static implicit operator int(GroupEventDefID key) => (int)key.mValue;
+        public static implicit operator GroupEventDefID(long value) => new GroupEventDefID(value);
+        public static bool operator ==(GroupEventDefID a, GroupEventDefID b) => a.mValue == b.mValue;
+        public static bool operator !=(GroupEventDefID a, GroupEventDefID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1927,62 +834,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public GroupEventSubTypeID(long value)
-        {
-            mValue = value;
-        }
+        public GroupEventSubTypeID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static GroupEventSubTypeID FromValue(long value)
-        {
-            return new GroupEventSubTypeID(value);
-        }
-
-        public static implicit operator long(GroupEventSubTypeID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(GroupEventSubTypeID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator GroupEventSubTypeID(long value)
-        {
-            return new GroupEventSubTypeID(value);
-        }
-
-        public static bool operator ==(GroupEventSubTypeID a, GroupEventSubTypeID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(GroupEventSubTypeID a, GroupEventSubTypeID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static GroupEventSubTypeID FromValue(long value) => new GroupEventSubTypeID(value);
+        public static implicit operator long(GroupEventSubTypeID key) => key.mValue;
+        public static implicit operator int(GroupEventSubTypeID key) => (int)key.mValue;
+        public static implicit operator GroupEventSubTypeID(long value) => new GroupEventSubTypeID(value);
+        public static bool operator ==(GroupEventSubTypeID a, GroupEventSubTypeID b) => a.mValue == b.mValue;
+        public static bool operator !=(GroupEventSubTypeID a, GroupEventSubTypeID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -1992,62 +861,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public GroupEventTypeID(long value)
-        {
-            mValue = value;
-        }
+        public GroupEventTypeID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static GroupEventTypeID FromValue(long value)
-        {
-            return new GroupEventTypeID(value);
-        }
-
-        public static implicit operator long(GroupEventTypeID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(GroupEventTypeID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator GroupEventTypeID(long value)
-        {
-            return new GroupEventTypeID(value);
-        }
-
-        public static bool operator ==(GroupEventTypeID a, GroupEventTypeID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(GroupEventTypeID a, GroupEventTypeID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static GroupEventTypeID FromValue(long value) => new GroupEventTypeID(value);
+        public static implicit operator long(GroupEventTypeID key) => key.mValue;
+        public static implicit operator int(GroupEventTypeID key) => (int)key.mValue;
+        public static implicit operator GroupEventTypeID(long value) => new GroupEventTypeID(value);
+        public static bool operator ==(GroupEventTypeID a, GroupEventTypeID b) => a.mValue == b.mValue;
+        public static bool operator !=(GroupEventTypeID a, GroupEventTypeID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2057,62 +888,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public GuestInfoDtlID(long value)
-        {
-            mValue = value;
-        }
+        public GuestInfoDtlID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static GuestInfoDtlID FromValue(long value)
-        {
-            return new GuestInfoDtlID(value);
-        }
-
-        public static implicit operator long(GuestInfoDtlID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(GuestInfoDtlID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator GuestInfoDtlID(long value)
-        {
-            return new GuestInfoDtlID(value);
-        }
-
-        public static bool operator ==(GuestInfoDtlID a, GuestInfoDtlID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(GuestInfoDtlID a, GuestInfoDtlID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static GuestInfoDtlID FromValue(long value) => new GuestInfoDtlID(value);
+        public static implicit operator long(GuestInfoDtlID key) => key.mValue;
+        public static implicit operator int(GuestInfoDtlID key) => (int)key.mValue;
+        public static implicit operator GuestInfoDtlID(long value) => new GuestInfoDtlID(value);
+        public static bool operator ==(GuestInfoDtlID a, GuestInfoDtlID b) => a.mValue == b.mValue;
+        public static bool operator !=(GuestInfoDtlID a, GuestInfoDtlID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2122,62 +915,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public GuestInfoID(long value)
-        {
-            mValue = value;
-        }
+        public GuestInfoID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static GuestInfoID FromValue(long value)
-        {
-            return new GuestInfoID(value);
-        }
-
-        public static implicit operator long(GuestInfoID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(GuestInfoID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator GuestInfoID(long value)
-        {
-            return new GuestInfoID(value);
-        }
-
-        public static bool operator ==(GuestInfoID a, GuestInfoID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(GuestInfoID a, GuestInfoID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static GuestInfoID FromValue(long value) => new GuestInfoID(value);
+        public static implicit operator long(GuestInfoID key) => key.mValue;
+        public static implicit operator int(GuestInfoID key) => (int)key.mValue;
+        public static implicit operator GuestInfoID(long value) => new GuestInfoID(value);
+        public static bool operator ==(GuestInfoID a, GuestInfoID b) => a.mValue == b.mValue;
+        public static bool operator !=(GuestInfoID a, GuestInfoID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2187,62 +942,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public HierStrucID(long value)
-        {
-            mValue = value;
-        }
+        public HierStrucID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static HierStrucID FromValue(long value)
-        {
-            return new HierStrucID(value);
-        }
-
-        public static implicit operator long(HierStrucID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(HierStrucID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator HierStrucID(long value)
-        {
-            return new HierStrucID(value);
-        }
-
-        public static bool operator ==(HierStrucID a, HierStrucID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(HierStrucID a, HierStrucID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static HierStrucID FromValue(long value) => new HierStrucID(value);
+        public static implicit operator long(HierStrucID key) => key.mValue;
+        public static implicit operator int(HierStrucID key) => (int)key.mValue;
+        public static implicit operator HierStrucID(long value) => new HierStrucID(value);
+        public static bool operator ==(HierStrucID a, HierStrucID b) => a.mValue == b.mValue;
+        public static bool operator !=(HierStrucID a, HierStrucID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2252,62 +969,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public ID(long value)
-        {
-            mValue = value;
-        }
+        public ID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static ID FromValue(long value)
-        {
-            return new ID(value);
-        }
-
-        public static implicit operator long(ID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(ID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator ID(long value)
-        {
-            return new ID(value);
-        }
-
-        public static bool operator ==(ID a, ID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(ID a, ID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static ID FromValue(long value) => new ID(value);
+        public static implicit operator long(ID key) => key.mValue;
+        public static implicit operator int(ID key) => (int)key.mValue;
+        public static implicit operator ID(long value) => new ID(value);
+        public static bool operator ==(ID a, ID b) => a.mValue == b.mValue;
+        public static bool operator !=(ID a, ID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2317,62 +996,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public InterfaceID(long value)
-        {
-            mValue = value;
-        }
+        public InterfaceID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static InterfaceID FromValue(long value)
-        {
-            return new InterfaceID(value);
-        }
-
-        public static implicit operator long(InterfaceID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(InterfaceID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator InterfaceID(long value)
-        {
-            return new InterfaceID(value);
-        }
-
-        public static bool operator ==(InterfaceID a, InterfaceID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(InterfaceID a, InterfaceID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static InterfaceID FromValue(long value) => new InterfaceID(value);
+        public static implicit operator long(InterfaceID key) => key.mValue;
+        public static implicit operator int(InterfaceID key) => (int)key.mValue;
+        public static implicit operator InterfaceID(long value) => new InterfaceID(value);
+        public static bool operator ==(InterfaceID a, InterfaceID b) => a.mValue == b.mValue;
+        public static bool operator !=(InterfaceID a, InterfaceID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2382,62 +1023,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public KdsControllerID(long value)
-        {
-            mValue = value;
-        }
+        public KdsControllerID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static KdsControllerID FromValue(long value)
-        {
-            return new KdsControllerID(value);
-        }
-
-        public static implicit operator long(KdsControllerID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(KdsControllerID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator KdsControllerID(long value)
-        {
-            return new KdsControllerID(value);
-        }
-
-        public static bool operator ==(KdsControllerID a, KdsControllerID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(KdsControllerID a, KdsControllerID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static KdsControllerID FromValue(long value) => new KdsControllerID(value);
+        public static implicit operator long(KdsControllerID key) => key.mValue;
+        public static implicit operator int(KdsControllerID key) => (int)key.mValue;
+        public static implicit operator KdsControllerID(long value) => new KdsControllerID(value);
+        public static bool operator ==(KdsControllerID a, KdsControllerID b) => a.mValue == b.mValue;
+        public static bool operator !=(KdsControllerID a, KdsControllerID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2447,62 +1050,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public KdsThemeID(long value)
-        {
-            mValue = value;
-        }
+        public KdsThemeID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static KdsThemeID FromValue(long value)
-        {
-            return new KdsThemeID(value);
-        }
-
-        public static implicit operator long(KdsThemeID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(KdsThemeID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator KdsThemeID(long value)
-        {
-            return new KdsThemeID(value);
-        }
-
-        public static bool operator ==(KdsThemeID a, KdsThemeID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(KdsThemeID a, KdsThemeID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static KdsThemeID FromValue(long value) => new KdsThemeID(value);
+        public static implicit operator long(KdsThemeID key) => key.mValue;
+        public static implicit operator int(KdsThemeID key) => (int)key.mValue;
+        public static implicit operator KdsThemeID(long value) => new KdsThemeID(value);
+        public static bool operator ==(KdsThemeID a, KdsThemeID b) => a.mValue == b.mValue;
+        public static bool operator !=(KdsThemeID a, KdsThemeID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2512,62 +1077,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public KdsThemePeriodID(long value)
-        {
-            mValue = value;
-        }
+        public KdsThemePeriodID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static KdsThemePeriodID FromValue(long value)
-        {
-            return new KdsThemePeriodID(value);
-        }
-
-        public static implicit operator long(KdsThemePeriodID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(KdsThemePeriodID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator KdsThemePeriodID(long value)
-        {
-            return new KdsThemePeriodID(value);
-        }
-
-        public static bool operator ==(KdsThemePeriodID a, KdsThemePeriodID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(KdsThemePeriodID a, KdsThemePeriodID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static KdsThemePeriodID FromValue(long value) => new KdsThemePeriodID(value);
+        public static implicit operator long(KdsThemePeriodID key) => key.mValue;
+        public static implicit operator int(KdsThemePeriodID key) => (int)key.mValue;
+        public static implicit operator KdsThemePeriodID(long value) => new KdsThemePeriodID(value);
+        public static bool operator ==(KdsThemePeriodID a, KdsThemePeriodID b) => a.mValue == b.mValue;
+        public static bool operator !=(KdsThemePeriodID a, KdsThemePeriodID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2577,62 +1104,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public LangID(long value)
-        {
-            mValue = value;
-        }
+        public LangID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static LangID FromValue(long value)
-        {
-            return new LangID(value);
-        }
-
-        public static implicit operator long(LangID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(LangID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator LangID(long value)
-        {
-            return new LangID(value);
-        }
-
-        public static bool operator ==(LangID a, LangID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(LangID a, LangID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static LangID FromValue(long value) => new LangID(value);
+        public static implicit operator long(LangID key) => key.mValue;
+        public static implicit operator int(LangID key) => (int)key.mValue;
+        public static implicit operator LangID(long value) => new LangID(value);
+        public static bool operator ==(LangID a, LangID b) => a.mValue == b.mValue;
+        public static bool operator !=(LangID a, LangID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2642,62 +1131,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public LocaleInfoID(long value)
-        {
-            mValue = value;
-        }
+        public LocaleInfoID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static LocaleInfoID FromValue(long value)
-        {
-            return new LocaleInfoID(value);
-        }
-
-        public static implicit operator long(LocaleInfoID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(LocaleInfoID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator LocaleInfoID(long value)
-        {
-            return new LocaleInfoID(value);
-        }
-
-        public static bool operator ==(LocaleInfoID a, LocaleInfoID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(LocaleInfoID a, LocaleInfoID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static LocaleInfoID FromValue(long value) => new LocaleInfoID(value);
+        public static implicit operator long(LocaleInfoID key) => key.mValue;
+        public static implicit operator int(LocaleInfoID key) => (int)key.mValue;
+        public static implicit operator LocaleInfoID(long value) => new LocaleInfoID(value);
+        public static bool operator ==(LocaleInfoID a, LocaleInfoID b) => a.mValue == b.mValue;
+        public static bool operator !=(LocaleInfoID a, LocaleInfoID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2707,62 +1158,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public LoyaltyConfigID(long value)
-        {
-            mValue = value;
-        }
+        public LoyaltyConfigID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static LoyaltyConfigID FromValue(long value)
-        {
-            return new LoyaltyConfigID(value);
-        }
-
-        public static implicit operator long(LoyaltyConfigID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(LoyaltyConfigID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator LoyaltyConfigID(long value)
-        {
-            return new LoyaltyConfigID(value);
-        }
-
-        public static bool operator ==(LoyaltyConfigID a, LoyaltyConfigID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(LoyaltyConfigID a, LoyaltyConfigID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static LoyaltyConfigID FromValue(long value) => new LoyaltyConfigID(value);
+        public static implicit operator long(LoyaltyConfigID key) => key.mValue;
+        public static implicit operator int(LoyaltyConfigID key) => (int)key.mValue;
+        public static implicit operator LoyaltyConfigID(long value) => new LoyaltyConfigID(value);
+        public static bool operator ==(LoyaltyConfigID a, LoyaltyConfigID b) => a.mValue == b.mValue;
+        public static bool operator !=(LoyaltyConfigID a, LoyaltyConfigID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2772,62 +1185,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public MainMenuLvlID(long value)
-        {
-            mValue = value;
-        }
+        public MainMenuLvlID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static MainMenuLvlID FromValue(long value)
-        {
-            return new MainMenuLvlID(value);
-        }
-
-        public static implicit operator long(MainMenuLvlID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(MainMenuLvlID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator MainMenuLvlID(long value)
-        {
-            return new MainMenuLvlID(value);
-        }
-
-        public static bool operator ==(MainMenuLvlID a, MainMenuLvlID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(MainMenuLvlID a, MainMenuLvlID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static MainMenuLvlID FromValue(long value) => new MainMenuLvlID(value);
+        public static implicit operator long(MainMenuLvlID key) => key.mValue;
+        public static implicit operator int(MainMenuLvlID key) => (int)key.mValue;
+        public static implicit operator MainMenuLvlID(long value) => new MainMenuLvlID(value);
+        public static bool operator ==(MainMenuLvlID a, MainMenuLvlID b) => a.mValue == b.mValue;
+        public static bool operator !=(MainMenuLvlID a, MainMenuLvlID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2837,62 +1212,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public MenuItemClassID(long value)
-        {
-            mValue = value;
-        }
+        public MenuItemClassID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static MenuItemClassID FromValue(long value)
-        {
-            return new MenuItemClassID(value);
-        }
-
-        public static implicit operator long(MenuItemClassID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(MenuItemClassID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator MenuItemClassID(long value)
-        {
-            return new MenuItemClassID(value);
-        }
-
-        public static bool operator ==(MenuItemClassID a, MenuItemClassID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(MenuItemClassID a, MenuItemClassID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static MenuItemClassID FromValue(long value) => new MenuItemClassID(value);
+        public static implicit operator long(MenuItemClassID key) => key.mValue;
+        public static implicit operator int(MenuItemClassID key) => (int)key.mValue;
+        public static implicit operator MenuItemClassID(long value) => new MenuItemClassID(value);
+        public static bool operator ==(MenuItemClassID a, MenuItemClassID b) => a.mValue == b.mValue;
+        public static bool operator !=(MenuItemClassID a, MenuItemClassID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2902,62 +1239,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public MenuItemDefID(long value)
-        {
-            mValue = value;
-        }
+        public MenuItemDefID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static MenuItemDefID FromValue(long value)
-        {
-            return new MenuItemDefID(value);
-        }
-
-        public static implicit operator long(MenuItemDefID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(MenuItemDefID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator MenuItemDefID(long value)
-        {
-            return new MenuItemDefID(value);
-        }
-
-        public static bool operator ==(MenuItemDefID a, MenuItemDefID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(MenuItemDefID a, MenuItemDefID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static MenuItemDefID FromValue(long value) => new MenuItemDefID(value);
+        public static implicit operator long(MenuItemDefID key) => key.mValue;
+        public static implicit operator int(MenuItemDefID key) => (int)key.mValue;
+        public static implicit operator MenuItemDefID(long value) => new MenuItemDefID(value);
+        public static bool operator ==(MenuItemDefID a, MenuItemDefID b) => a.mValue == b.mValue;
+        public static bool operator !=(MenuItemDefID a, MenuItemDefID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -2967,62 +1266,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public MenuItemMasterID(long value)
-        {
-            mValue = value;
-        }
+        public MenuItemMasterID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static MenuItemMasterID FromValue(long value)
-        {
-            return new MenuItemMasterID(value);
-        }
-
-        public static implicit operator long(MenuItemMasterID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(MenuItemMasterID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator MenuItemMasterID(long value)
-        {
-            return new MenuItemMasterID(value);
-        }
-
-        public static bool operator ==(MenuItemMasterID a, MenuItemMasterID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(MenuItemMasterID a, MenuItemMasterID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static MenuItemMasterID FromValue(long value) => new MenuItemMasterID(value);
+        public static implicit operator long(MenuItemMasterID key) => key.mValue;
+        public static implicit operator int(MenuItemMasterID key) => (int)key.mValue;
+        public static implicit operator MenuItemMasterID(long value) => new MenuItemMasterID(value);
+        public static bool operator ==(MenuItemMasterID a, MenuItemMasterID b) => a.mValue == b.mValue;
+        public static bool operator !=(MenuItemMasterID a, MenuItemMasterID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3032,62 +1293,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public MenuItemPriceID(long value)
-        {
-            mValue = value;
-        }
+        public MenuItemPriceID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static MenuItemPriceID FromValue(long value)
-        {
-            return new MenuItemPriceID(value);
-        }
-
-        public static implicit operator long(MenuItemPriceID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(MenuItemPriceID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator MenuItemPriceID(long value)
-        {
-            return new MenuItemPriceID(value);
-        }
-
-        public static bool operator ==(MenuItemPriceID a, MenuItemPriceID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(MenuItemPriceID a, MenuItemPriceID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static MenuItemPriceID FromValue(long value) => new MenuItemPriceID(value);
+        public static implicit operator long(MenuItemPriceID key) => key.mValue;
+        public static implicit operator int(MenuItemPriceID key) => (int)key.mValue;
+        public static implicit operator MenuItemPriceID(long value) => new MenuItemPriceID(value);
+        public static bool operator ==(MenuItemPriceID a, MenuItemPriceID b) => a.mValue == b.mValue;
+        public static bool operator !=(MenuItemPriceID a, MenuItemPriceID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3097,62 +1320,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public MenuLevelID(long value)
-        {
-            mValue = value;
-        }
+        public MenuLevelID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static MenuLevelID FromValue(long value)
-        {
-            return new MenuLevelID(value);
-        }
-
-        public static implicit operator long(MenuLevelID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(MenuLevelID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator MenuLevelID(long value)
-        {
-            return new MenuLevelID(value);
-        }
-
-        public static bool operator ==(MenuLevelID a, MenuLevelID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(MenuLevelID a, MenuLevelID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static MenuLevelID FromValue(long value) => new MenuLevelID(value);
+        public static implicit operator long(MenuLevelID key) => key.mValue;
+        public static implicit operator int(MenuLevelID key) => (int)key.mValue;
+        public static implicit operator MenuLevelID(long value) => new MenuLevelID(value);
+        public static bool operator ==(MenuLevelID a, MenuLevelID b) => a.mValue == b.mValue;
+        public static bool operator !=(MenuLevelID a, MenuLevelID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3162,62 +1347,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public OperatorID(long value)
-        {
-            mValue = value;
-        }
+        public OperatorID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static OperatorID FromValue(long value)
-        {
-            return new OperatorID(value);
-        }
-
-        public static implicit operator long(OperatorID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(OperatorID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator OperatorID(long value)
-        {
-            return new OperatorID(value);
-        }
-
-        public static bool operator ==(OperatorID a, OperatorID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(OperatorID a, OperatorID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static OperatorID FromValue(long value) => new OperatorID(value);
+        public static implicit operator long(OperatorID key) => key.mValue;
+        public static implicit operator int(OperatorID key) => (int)key.mValue;
+        public static implicit operator OperatorID(long value) => new OperatorID(value);
+        public static bool operator ==(OperatorID a, OperatorID b) => a.mValue == b.mValue;
+        public static bool operator !=(OperatorID a, OperatorID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3227,62 +1374,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public OrdTypeID(long value)
-        {
-            mValue = value;
-        }
+        public OrdTypeID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static OrdTypeID FromValue(long value)
-        {
-            return new OrdTypeID(value);
-        }
-
-        public static implicit operator long(OrdTypeID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(OrdTypeID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator OrdTypeID(long value)
-        {
-            return new OrdTypeID(value);
-        }
-
-        public static bool operator ==(OrdTypeID a, OrdTypeID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(OrdTypeID a, OrdTypeID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static OrdTypeID FromValue(long value) => new OrdTypeID(value);
+        public static implicit operator long(OrdTypeID key) => key.mValue;
+        public static implicit operator int(OrdTypeID key) => (int)key.mValue;
+        public static implicit operator OrdTypeID(long value) => new OrdTypeID(value);
+        public static bool operator ==(OrdTypeID a, OrdTypeID b) => a.mValue == b.mValue;
+        public static bool operator !=(OrdTypeID a, OrdTypeID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3292,62 +1401,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public OrderDeviceID(long value)
-        {
-            mValue = value;
-        }
+        public OrderDeviceID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static OrderDeviceID FromValue(long value)
-        {
-            return new OrderDeviceID(value);
-        }
-
-        public static implicit operator long(OrderDeviceID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(OrderDeviceID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator OrderDeviceID(long value)
-        {
-            return new OrderDeviceID(value);
-        }
-
-        public static bool operator ==(OrderDeviceID a, OrderDeviceID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(OrderDeviceID a, OrderDeviceID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static OrderDeviceID FromValue(long value) => new OrderDeviceID(value);
+        public static implicit operator long(OrderDeviceID key) => key.mValue;
+        public static implicit operator int(OrderDeviceID key) => (int)key.mValue;
+        public static implicit operator OrderDeviceID(long value) => new OrderDeviceID(value);
+        public static bool operator ==(OrderDeviceID a, OrderDeviceID b) => a.mValue == b.mValue;
+        public static bool operator !=(OrderDeviceID a, OrderDeviceID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3357,62 +1428,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public PageID(long value)
-        {
-            mValue = value;
-        }
+        public PageID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static PageID FromValue(long value)
-        {
-            return new PageID(value);
-        }
-
-        public static implicit operator long(PageID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(PageID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator PageID(long value)
-        {
-            return new PageID(value);
-        }
-
-        public static bool operator ==(PageID a, PageID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(PageID a, PageID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static PageID FromValue(long value) => new PageID(value);
+        public static implicit operator long(PageID key) => key.mValue;
+        public static implicit operator int(PageID key) => (int)key.mValue;
+        public static implicit operator PageID(long value) => new PageID(value);
+        public static bool operator ==(PageID a, PageID b) => a.mValue == b.mValue;
+        public static bool operator !=(PageID a, PageID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3422,62 +1455,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public PrinterID(long value)
-        {
-            mValue = value;
-        }
+        public PrinterID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static PrinterID FromValue(long value)
-        {
-            return new PrinterID(value);
-        }
-
-        public static implicit operator long(PrinterID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(PrinterID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator PrinterID(long value)
-        {
-            return new PrinterID(value);
-        }
-
-        public static bool operator ==(PrinterID a, PrinterID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(PrinterID a, PrinterID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static PrinterID FromValue(long value) => new PrinterID(value);
+        public static implicit operator long(PrinterID key) => key.mValue;
+        public static implicit operator int(PrinterID key) => (int)key.mValue;
+        public static implicit operator PrinterID(long value) => new PrinterID(value);
+        public static bool operator ==(PrinterID a, PrinterID b) => a.mValue == b.mValue;
+        public static bool operator !=(PrinterID a, PrinterID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3487,62 +1482,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public RevCtrID(long value)
-        {
-            mValue = value;
-        }
+        public RevCtrID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static RevCtrID FromValue(long value)
-        {
-            return new RevCtrID(value);
-        }
-
-        public static implicit operator long(RevCtrID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(RevCtrID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator RevCtrID(long value)
-        {
-            return new RevCtrID(value);
-        }
-
-        public static bool operator ==(RevCtrID a, RevCtrID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(RevCtrID a, RevCtrID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static RevCtrID FromValue(long value) => new RevCtrID(value);
+        public static implicit operator long(RevCtrID key) => key.mValue;
+        public static implicit operator int(RevCtrID key) => (int)key.mValue;
+        public static implicit operator RevCtrID(long value) => new RevCtrID(value);
+        public static bool operator ==(RevCtrID a, RevCtrID b) => a.mValue == b.mValue;
+        public static bool operator !=(RevCtrID a, RevCtrID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3552,62 +1509,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public RoutingGroupID(long value)
-        {
-            mValue = value;
-        }
+        public RoutingGroupID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static RoutingGroupID FromValue(long value)
-        {
-            return new RoutingGroupID(value);
-        }
-
-        public static implicit operator long(RoutingGroupID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(RoutingGroupID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator RoutingGroupID(long value)
-        {
-            return new RoutingGroupID(value);
-        }
-
-        public static bool operator ==(RoutingGroupID a, RoutingGroupID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(RoutingGroupID a, RoutingGroupID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static RoutingGroupID FromValue(long value) => new RoutingGroupID(value);
+        public static implicit operator long(RoutingGroupID key) => key.mValue;
+        public static implicit operator int(RoutingGroupID key) => (int)key.mValue;
+        public static implicit operator RoutingGroupID(long value) => new RoutingGroupID(value);
+        public static bool operator ==(RoutingGroupID a, RoutingGroupID b) => a.mValue == b.mValue;
+        public static bool operator !=(RoutingGroupID a, RoutingGroupID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3617,62 +1536,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public SectionID(long value)
-        {
-            mValue = value;
-        }
+        public SectionID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static SectionID FromValue(long value)
-        {
-            return new SectionID(value);
-        }
-
-        public static implicit operator long(SectionID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(SectionID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator SectionID(long value)
-        {
-            return new SectionID(value);
-        }
-
-        public static bool operator ==(SectionID a, SectionID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(SectionID a, SectionID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static SectionID FromValue(long value) => new SectionID(value);
+        public static implicit operator long(SectionID key) => key.mValue;
+        public static implicit operator int(SectionID key) => (int)key.mValue;
+        public static implicit operator SectionID(long value) => new SectionID(value);
+        public static bool operator ==(SectionID a, SectionID b) => a.mValue == b.mValue;
+        public static bool operator !=(SectionID a, SectionID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3682,62 +1563,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public ServiceHostID(long value)
-        {
-            mValue = value;
-        }
+        public ServiceHostID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static ServiceHostID FromValue(long value)
-        {
-            return new ServiceHostID(value);
-        }
-
-        public static implicit operator long(ServiceHostID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(ServiceHostID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator ServiceHostID(long value)
-        {
-            return new ServiceHostID(value);
-        }
-
-        public static bool operator ==(ServiceHostID a, ServiceHostID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(ServiceHostID a, ServiceHostID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static ServiceHostID FromValue(long value) => new ServiceHostID(value);
+        public static implicit operator long(ServiceHostID key) => key.mValue;
+        public static implicit operator int(ServiceHostID key) => (int)key.mValue;
+        public static implicit operator ServiceHostID(long value) => new ServiceHostID(value);
+        public static bool operator ==(ServiceHostID a, ServiceHostID b) => a.mValue == b.mValue;
+        public static bool operator !=(ServiceHostID a, ServiceHostID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3747,62 +1590,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public ServiceID(long value)
-        {
-            mValue = value;
-        }
+        public ServiceID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static ServiceID FromValue(long value)
-        {
-            return new ServiceID(value);
-        }
-
-        public static implicit operator long(ServiceID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(ServiceID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator ServiceID(long value)
-        {
-            return new ServiceID(value);
-        }
-
-        public static bool operator ==(ServiceID a, ServiceID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(ServiceID a, ServiceID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static ServiceID FromValue(long value) => new ServiceID(value);
+        public static implicit operator long(ServiceID key) => key.mValue;
+        public static implicit operator int(ServiceID key) => (int)key.mValue;
+        public static implicit operator ServiceID(long value) => new ServiceID(value);
+        public static bool operator ==(ServiceID a, ServiceID b) => a.mValue == b.mValue;
+        public static bool operator !=(ServiceID a, ServiceID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3812,62 +1617,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public ServingPeriodID(long value)
-        {
-            mValue = value;
-        }
+        public ServingPeriodID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static ServingPeriodID FromValue(long value)
-        {
-            return new ServingPeriodID(value);
-        }
-
-        public static implicit operator long(ServingPeriodID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(ServingPeriodID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator ServingPeriodID(long value)
-        {
-            return new ServingPeriodID(value);
-        }
-
-        public static bool operator ==(ServingPeriodID a, ServingPeriodID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(ServingPeriodID a, ServingPeriodID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static ServingPeriodID FromValue(long value) => new ServingPeriodID(value);
+        public static implicit operator long(ServingPeriodID key) => key.mValue;
+        public static implicit operator int(ServingPeriodID key) => (int)key.mValue;
+        public static implicit operator ServingPeriodID(long value) => new ServingPeriodID(value);
+        public static bool operator ==(ServingPeriodID a, ServingPeriodID b) => a.mValue == b.mValue;
+        public static bool operator !=(ServingPeriodID a, ServingPeriodID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3877,62 +1644,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public SubMenuLvlID(long value)
-        {
-            mValue = value;
-        }
+        public SubMenuLvlID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static SubMenuLvlID FromValue(long value)
-        {
-            return new SubMenuLvlID(value);
-        }
-
-        public static implicit operator long(SubMenuLvlID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(SubMenuLvlID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator SubMenuLvlID(long value)
-        {
-            return new SubMenuLvlID(value);
-        }
-
-        public static bool operator ==(SubMenuLvlID a, SubMenuLvlID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(SubMenuLvlID a, SubMenuLvlID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static SubMenuLvlID FromValue(long value) => new SubMenuLvlID(value);
+        public static implicit operator long(SubMenuLvlID key) => key.mValue;
+        public static implicit operator int(SubMenuLvlID key) => (int)key.mValue;
+        public static implicit operator SubMenuLvlID(long value) => new SubMenuLvlID(value);
+        public static bool operator ==(SubMenuLvlID a, SubMenuLvlID b) => a.mValue == b.mValue;
+        public static bool operator !=(SubMenuLvlID a, SubMenuLvlID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -3942,62 +1671,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public SvcChgDtlID(long value)
-        {
-            mValue = value;
-        }
+        public SvcChgDtlID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static SvcChgDtlID FromValue(long value)
-        {
-            return new SvcChgDtlID(value);
-        }
-
-        public static implicit operator long(SvcChgDtlID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(SvcChgDtlID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator SvcChgDtlID(long value)
-        {
-            return new SvcChgDtlID(value);
-        }
-
-        public static bool operator ==(SvcChgDtlID a, SvcChgDtlID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(SvcChgDtlID a, SvcChgDtlID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static SvcChgDtlID FromValue(long value) => new SvcChgDtlID(value);
+        public static implicit operator long(SvcChgDtlID key) => key.mValue;
+        public static implicit operator int(SvcChgDtlID key) => (int)key.mValue;
+        public static implicit operator SvcChgDtlID(long value) => new SvcChgDtlID(value);
+        public static bool operator ==(SvcChgDtlID a, SvcChgDtlID b) => a.mValue == b.mValue;
+        public static bool operator !=(SvcChgDtlID a, SvcChgDtlID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -4007,62 +1698,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public SvcChgItmzrID(long value)
-        {
-            mValue = value;
-        }
+        public SvcChgItmzrID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static SvcChgItmzrID FromValue(long value)
-        {
-            return new SvcChgItmzrID(value);
-        }
-
-        public static implicit operator long(SvcChgItmzrID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(SvcChgItmzrID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator SvcChgItmzrID(long value)
-        {
-            return new SvcChgItmzrID(value);
-        }
-
-        public static bool operator ==(SvcChgItmzrID a, SvcChgItmzrID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(SvcChgItmzrID a, SvcChgItmzrID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static SvcChgItmzrID FromValue(long value) => new SvcChgItmzrID(value);
+        public static implicit operator long(SvcChgItmzrID key) => key.mValue;
+        public static implicit operator int(SvcChgItmzrID key) => (int)key.mValue;
+        public static implicit operator SvcChgItmzrID(long value) => new SvcChgItmzrID(value);
+        public static bool operator ==(SvcChgItmzrID a, SvcChgItmzrID b) => a.mValue == b.mValue;
+        public static bool operator !=(SvcChgItmzrID a, SvcChgItmzrID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -4072,62 +1725,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public TeamDtlID(long value)
-        {
-            mValue = value;
-        }
+        public TeamDtlID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static TeamDtlID FromValue(long value)
-        {
-            return new TeamDtlID(value);
-        }
-
-        public static implicit operator long(TeamDtlID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(TeamDtlID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator TeamDtlID(long value)
-        {
-            return new TeamDtlID(value);
-        }
-
-        public static bool operator ==(TeamDtlID a, TeamDtlID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(TeamDtlID a, TeamDtlID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static TeamDtlID FromValue(long value) => new TeamDtlID(value);
+        public static implicit operator long(TeamDtlID key) => key.mValue;
+        public static implicit operator int(TeamDtlID key) => (int)key.mValue;
+        public static implicit operator TeamDtlID(long value) => new TeamDtlID(value);
+        public static bool operator ==(TeamDtlID a, TeamDtlID b) => a.mValue == b.mValue;
+        public static bool operator !=(TeamDtlID a, TeamDtlID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -4137,62 +1752,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public TemplateID(long value)
-        {
-            mValue = value;
-        }
+        public TemplateID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static TemplateID FromValue(long value)
-        {
-            return new TemplateID(value);
-        }
-
-        public static implicit operator long(TemplateID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(TemplateID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator TemplateID(long value)
-        {
-            return new TemplateID(value);
-        }
-
-        public static bool operator ==(TemplateID a, TemplateID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(TemplateID a, TemplateID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static TemplateID FromValue(long value) => new TemplateID(value);
+        public static implicit operator long(TemplateID key) => key.mValue;
+        public static implicit operator int(TemplateID key) => (int)key.mValue;
+        public static implicit operator TemplateID(long value) => new TemplateID(value);
+        public static bool operator ==(TemplateID a, TemplateID b) => a.mValue == b.mValue;
+        public static bool operator !=(TemplateID a, TemplateID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -4202,62 +1779,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public TendMedDtlID(long value)
-        {
-            mValue = value;
-        }
+        public TendMedDtlID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static TendMedDtlID FromValue(long value)
-        {
-            return new TendMedDtlID(value);
-        }
-
-        public static implicit operator long(TendMedDtlID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(TendMedDtlID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator TendMedDtlID(long value)
-        {
-            return new TendMedDtlID(value);
-        }
-
-        public static bool operator ==(TendMedDtlID a, TendMedDtlID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(TendMedDtlID a, TendMedDtlID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static TendMedDtlID FromValue(long value) => new TendMedDtlID(value);
+        public static implicit operator long(TendMedDtlID key) => key.mValue;
+        public static implicit operator int(TendMedDtlID key) => (int)key.mValue;
+        public static implicit operator TendMedDtlID(long value) => new TendMedDtlID(value);
+        public static bool operator ==(TendMedDtlID a, TendMedDtlID b) => a.mValue == b.mValue;
+        public static bool operator !=(TendMedDtlID a, TendMedDtlID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -4267,62 +1806,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public TendMedID(long value)
-        {
-            mValue = value;
-        }
+        public TendMedID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static TendMedID FromValue(long value)
-        {
-            return new TendMedID(value);
-        }
-
-        public static implicit operator long(TendMedID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(TendMedID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator TendMedID(long value)
-        {
-            return new TendMedID(value);
-        }
-
-        public static bool operator ==(TendMedID a, TendMedID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(TendMedID a, TendMedID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static TendMedID FromValue(long value) => new TendMedID(value);
+        public static implicit operator long(TendMedID key) => key.mValue;
+        public static implicit operator int(TendMedID key) => (int)key.mValue;
+        public static implicit operator TendMedID(long value) => new TendMedID(value);
+        public static bool operator ==(TendMedID a, TendMedID b) => a.mValue == b.mValue;
+        public static bool operator !=(TendMedID a, TendMedID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -4332,62 +1833,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public TextDtlID(long value)
-        {
-            mValue = value;
-        }
+        public TextDtlID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static TextDtlID FromValue(long value)
-        {
-            return new TextDtlID(value);
-        }
-
-        public static implicit operator long(TextDtlID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(TextDtlID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator TextDtlID(long value)
-        {
-            return new TextDtlID(value);
-        }
-
-        public static bool operator ==(TextDtlID a, TextDtlID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(TextDtlID a, TextDtlID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static TextDtlID FromValue(long value) => new TextDtlID(value);
+        public static implicit operator long(TextDtlID key) => key.mValue;
+        public static implicit operator int(TextDtlID key) => (int)key.mValue;
+        public static implicit operator TextDtlID(long value) => new TextDtlID(value);
+        public static bool operator ==(TextDtlID a, TextDtlID b) => a.mValue == b.mValue;
+        public static bool operator !=(TextDtlID a, TextDtlID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -4397,62 +1860,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public TillDetailID(long value)
-        {
-            mValue = value;
-        }
+        public TillDetailID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static TillDetailID FromValue(long value)
-        {
-            return new TillDetailID(value);
-        }
-
-        public static implicit operator long(TillDetailID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(TillDetailID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator TillDetailID(long value)
-        {
-            return new TillDetailID(value);
-        }
-
-        public static bool operator ==(TillDetailID a, TillDetailID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(TillDetailID a, TillDetailID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static TillDetailID FromValue(long value) => new TillDetailID(value);
+        public static implicit operator long(TillDetailID key) => key.mValue;
+        public static implicit operator int(TillDetailID key) => (int)key.mValue;
+        public static implicit operator TillDetailID(long value) => new TillDetailID(value);
+        public static bool operator ==(TillDetailID a, TillDetailID b) => a.mValue == b.mValue;
+        public static bool operator !=(TillDetailID a, TillDetailID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -4462,62 +1887,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public VoidReasonID(long value)
-        {
-            mValue = value;
-        }
+        public VoidReasonID(long value) { mValue = value; }
 
-        public long Value { get { return (long)mValue; } }
+        public long Value => mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static VoidReasonID FromValue(long value)
-        {
-            return new VoidReasonID(value);
-        }
-
-        public static implicit operator long(VoidReasonID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(VoidReasonID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator VoidReasonID(long value)
-        {
-            return new VoidReasonID(value);
-        }
-
-        public static bool operator ==(VoidReasonID a, VoidReasonID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(VoidReasonID a, VoidReasonID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static VoidReasonID FromValue(long value) => new VoidReasonID(value);
+        public static implicit operator long(VoidReasonID key) => key.mValue;
+        public static implicit operator int(VoidReasonID key) => (int)key.mValue;
+        public static implicit operator VoidReasonID(long value) => new VoidReasonID(value);
+        public static bool operator ==(VoidReasonID a, VoidReasonID b) => a.mValue == b.mValue;
+        public static bool operator !=(VoidReasonID a, VoidReasonID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -4527,62 +1914,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public WkstnRoutingGroupID(long value)
-        {
-            mValue = value;
-        }
+        public WkstnRoutingGroupID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static WkstnRoutingGroupID FromValue(long value)
-        {
-            return new WkstnRoutingGroupID(value);
-        }
-
-        public static implicit operator long(WkstnRoutingGroupID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(WkstnRoutingGroupID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator WkstnRoutingGroupID(long value)
-        {
-            return new WkstnRoutingGroupID(value);
-        }
-
-        public static bool operator ==(WkstnRoutingGroupID a, WkstnRoutingGroupID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(WkstnRoutingGroupID a, WkstnRoutingGroupID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static WkstnRoutingGroupID FromValue(long value) => new WkstnRoutingGroupID(value);
+        public static implicit operator long(WkstnRoutingGroupID key) => key.mValue;
+        public static implicit operator int(WkstnRoutingGroupID key) => (int)key.mValue;
+        public static implicit operator WkstnRoutingGroupID(long value) => new WkstnRoutingGroupID(value);
+        public static bool operator ==(WkstnRoutingGroupID a, WkstnRoutingGroupID b) => a.mValue == b.mValue;
+        public static bool operator !=(WkstnRoutingGroupID a, WkstnRoutingGroupID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     [JsonConverter(typeof(DbKeyJsonConverter))]
@@ -4592,62 +1941,24 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
 
         private readonly long mValue;
 
-        public WorkstationID(long value)
-        {
-            mValue = value;
-        }
+        public WorkstationID(long value) { mValue = value; }
 
-        public int Value { get { return (int)mValue; } }
+        public int Value => (int)mValue;
 
         // A key is valid once it holds a record id; a default key holds none.
-        public bool Valid { get { return mValue > 0; } }
+        public bool Valid => mValue > 0;
 
-        long IDbKey.Value { get { return mValue; } }
+        long IDbKey.Value => mValue;
 
-        public static WorkstationID FromValue(long value)
-        {
-            return new WorkstationID(value);
-        }
-
-        public static implicit operator long(WorkstationID key)
-        {
-            return key.mValue;
-        }
-
-        public static implicit operator int(WorkstationID key)
-        {
-            return (int)key.mValue;
-        }
-
-        public static implicit operator WorkstationID(long value)
-        {
-            return new WorkstationID(value);
-        }
-
-        public static bool operator ==(WorkstationID a, WorkstationID b)
-        {
-            return a.mValue == b.mValue;
-        }
-
-        public static bool operator !=(WorkstationID a, WorkstationID b)
-        {
-            return a.mValue != b.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is IDbKey other ? other.Value == mValue : obj is IConvertible && obj != null && !(obj is string) && Convert.ToInt64(obj) == mValue;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
+        public static WorkstationID FromValue(long value) => new WorkstationID(value);
+        public static implicit operator long(WorkstationID key) => key.mValue;
+        public static implicit operator int(WorkstationID key) => (int)key.mValue;
+        public static implicit operator WorkstationID(long value) => new WorkstationID(value);
+        public static bool operator ==(WorkstationID a, WorkstationID b) => a.mValue == b.mValue;
+        public static bool operator !=(WorkstationID a, WorkstationID b) => a.mValue != b.mValue;
+        public override bool Equals(object obj) => KeyEquality.Same(mValue, obj);
+        public override int GetHashCode() => mValue.GetHashCode();
+        public override string ToString() => mValue.ToString();
     }
 
     public enum ComboAlgorithm

@@ -319,7 +319,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbExtensionApplication : DbRecordBase
     {
         public bool AllowReloadOfScriptsWithDlls { get; set; }
-        public List<object> ContentList { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbExtensionApplicationContent> ContentList { get; set; }
         public bool DisableApplication { get; set; }
         public long ExtensionApplicationID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
@@ -1396,6 +1396,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool TransfChkOtherEmpl { get; set; }
         public bool Cm_AssignTillToCashDrawer { get; set; }
         public bool Cm_PayInTill { get; set; }
+        public bool WorkstationLockUnlock { get; set; }
+        public bool StoredValueAddValuePmt { get; set; }
+        public bool StoredValueCheckBalance { get; set; }
+        public bool StoredValueRedeemValue { get; set; }
+        public bool StoredValueReload { get; set; }
         public bool AllowAsDeliveryEmployee { get; set; }
         public bool ChangeMenuItemAvailability { get; set; }
         public bool EditBarcode { get; set; }
@@ -1461,6 +1466,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool TenderPartyChk { get; set; }
         public bool ViewMenuItems { get; set; }
         public bool XferChkSameRvc { get; set; }
+        public bool tpTaxExempt { get; set; }
+        public bool AdjustClosedCheck { get; set; }
+        public bool CanVoidClosedChecks { get; set; }
+        public bool VoidTenderPaymentPrivilege { get; set; }
         public long RoleID { get; set; }
     }
 

@@ -637,13 +637,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         Count,
     }
 
+    // The result codes a command module reads back: 0 success, -2 user cancelled, -3 failed.
     public enum EResultCode
     {
-        RESULT_OPERATION_FAILED,
-        RESULT_SUCCESS,
-        RESULT_USER_CANCELED,
-        Success,
-        UserCancelled,
+        RESULT_OPERATION_FAILED = -3,
+        RESULT_SUCCESS = 0,
+        RESULT_USER_CANCELED = -2,
+        Success = 0,
+        UserCancelled = -2,
     }
 
     public enum ESECRc

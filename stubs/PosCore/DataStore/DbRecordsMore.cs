@@ -262,7 +262,38 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     /// <summary>The tax rates of the tax parameters, by rate index.</summary>
     public partial class DbTaxRates
     {
-        public TaxRateDef[] TaxRate { get; set; } = new TaxRateDef[0];
+        private TaxRateDef[] mTaxRate = AllRates(null);
+
+        /// <summary>
+        /// All 64 rates, rate n at index n - 1 (callers index up to 64 rates); a rate the
+        /// configuration does not define has type None.
+        /// </summary>
+        public TaxRateDef[] TaxRate
+        {
+            get { return mTaxRate; }
+            set { mTaxRate = AllRates(value); }
+        }
+
+        private static TaxRateDef[] AllRates(TaxRateDef[] configured)
+        {
+            TaxRateDef[] rates = new TaxRateDef[TaxRates.NumTaxRates];
+            for (int i = 0; configured != null && i < configured.Length; i++)
+            {
+                int index = configured[i].Index > 0 ? configured[i].Index - 1 : i;
+                if (index < rates.Length)
+                {
+                    rates[index] = configured[i];
+                }
+            }
+            for (int i = 0; i < rates.Length; i++)
+            {
+                if (rates[i] == null)
+                {
+                    rates[i] = new TaxRateDef { Index = i + 1, Name = new DbStringEntry(), TaxType = ETaxType.None };
+                }
+            }
+            return rates;
+        }
     }
 
     public partial class TaxRateDef

@@ -1329,7 +1329,8 @@ namespace Elmetor.PosCore.Extensibility.SIM
                     EC.NextToken();
                 }
                 string number = EC.Token.Text;
-                if (eventType == EventTypes.Sim ? (kind == "inq" && number == eventName) : string.Equals(kind, eventName, StringComparison.OrdinalIgnoreCase))
+                // A SIM event is an inquire key (inq N) or an event raised by its name (event OpsBeginCheckEvent).
+                if (eventType == EventTypes.Sim ? (kind == "inq" && number == eventName) || string.Equals(kind, eventName, StringComparison.OrdinalIgnoreCase) : string.Equals(kind, eventName, StringComparison.OrdinalIgnoreCase))
                 {
                     return i;
                 }

@@ -1,0 +1,32 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class ExtensionAppTests
+    {
+        /// <summary>
+        /// The extension application "Events" (src/Data: its SIM script Events.isl) is loaded at
+        /// start-up; its handler of the check-begun event shows the new check's number on the
+        /// customer display. A key running an application's DLL code calls the named class and
+        /// method of the assembly (here the extension logger of the stand-in library).
+        /// </summary>
+        [Fact]
+        public void ApplicationHandlesCheckBegunAndRunsFromAKey()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\n" +
+                "BeginCheck\nDialogOk\n" +
+                "MenuItem 101\n" +
+                "AsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
+                "RunExtensibilityApp 0 type=dll;appname=Events;filename=Stubs.dll;function=ExtensibilityAppLogger;arg=Log\n" +
+                "SignOut\n");
+
+            Assert.Contains("loading SIM script [Events.isl]", printed);
+            Assert.Matches(new Regex(@"> BeginCheck\r?\n(.*\r?\n)*\[display\] Check \d+\r?\n(.*\r?\n)*< BeginCheck: OK"), printed);
+            Assert.Matches(new Regex(@"> RunExtensibilityApp .*\r?\n\[ext\] \r?\n< RunExtensibilityApp: OK"), printed);
+            ShellSession.AssertAllSucceeded(printed);
+        }
+    }
+}
