@@ -1,6 +1,7 @@
 // Stand-in for the loyalty command module: the module data, the module interface, the router, and a local loyalty host that keeps accounts in memory and answers from them.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Elmetor.PosCore.Common.Classes;
 using Elmetor.PosCore.DataStore.DbRecords;
@@ -33,8 +34,6 @@ namespace Elmetor.CommandModule.Loyalty
         CLA_PtsAccrue,
         CLA_PtsAdjust,
         CLA_PtsBalance,
-        CLA_PtsCpnRedeem,
-        CLA_PtsEarn,
         CLA_PtsEarnAndBalance,
         CLA_PtsPost,
         CLA_PtsRedeem,
@@ -42,6 +41,10 @@ namespace Elmetor.CommandModule.Loyalty
         CLA_PtsRewRedeem,
         CLA_PtsSplit,
         CLA_PtsTransfer,
+        // Earning points, as the privilege checks name it: the same function as issuing points.
+        CLA_PtsEarn = IssuePoints,
+        // Redeeming a coupon, as the privilege checks name it: the same function as accepting coupons.
+        CLA_PtsCpnRedeem = AcceptCoupons,
     }
 
     public enum LoyaltyStates
@@ -59,6 +62,19 @@ namespace Elmetor.CommandModule.Loyalty
         public string CurrencyISOCode { get; set; }
 
         public string LanguageISOCode { get; set; }
+
+        /// <summary>The rewards the host offers for points.</summary>
+        public List<LoyaltyReward> Rewards { get; set; } = new List<LoyaltyReward>();
+    }
+
+    /// <summary>A reward of the host: its coupon code, the points it costs and the discount it posts on the check (0: none).</summary>
+    public class LoyaltyReward
+    {
+        public string Code { get; set; }
+
+        public decimal Points { get; set; }
+
+        public int Discount { get; set; }
     }
 
     /// <summary>A guest known to the loyalty host.</summary>
@@ -492,11 +508,19 @@ namespace Elmetor.CommandModule.Loyalty
         public LocalLoyaltyModule(string moduleId)
         {
             m_ModuleId = moduleId;
-            Configuration = new LoyaltyModuleConfiguration
+            var configuration = new LoyaltyModuleConfiguration
             {
                 DriverID = moduleId,
                 ModuleName = new CommandModuleName(CommandModuleClassType.Performance, CommandModuleCategoryType.Service, moduleId),
             };
+
+            // The module's configuration text, as a loaded module gets it: Data/Modules/<module id>.json.
+            string file = Path.Combine(Path.GetDirectoryName(typeof(LocalLoyaltyModule).Assembly.Location) ?? string.Empty, "Data", "Modules", moduleId + ".json");
+            if (File.Exists(file))
+            {
+                configuration.Deserialize(File.ReadAllText(file));
+            }
+            Configuration = configuration;
         }
 
         public object Configuration { get; private set; }
@@ -533,7 +557,6 @@ namespace Elmetor.CommandModule.Loyalty
                     case LoyaltyFunction.IssuePoints:
                     case LoyaltyFunction.IssuingPoints:
                     case LoyaltyFunction.IssuingPointsForSignature:
-                    case LoyaltyFunction.CLA_PtsEarn:
                     case LoyaltyFunction.CLA_PtsEarnAndBalance:
                     case LoyaltyFunction.CLA_PtsAccrue:
                     case LoyaltyFunction.CLA_PtsPost:
@@ -550,7 +573,6 @@ namespace Elmetor.CommandModule.Loyalty
 
                     case LoyaltyFunction.CLA_PtsRedeem:
                     case LoyaltyFunction.CLA_PtsRewRedeem:
-                    case LoyaltyFunction.CLA_PtsCpnRedeem:
                         if (points > account.Points)
                         {
                             data.ResultCode = -3;
@@ -583,10 +605,8 @@ namespace Elmetor.CommandModule.Loyalty
                         break;
 
                     case LoyaltyFunction.AcceptCoupons:
-                        if (!string.IsNullOrEmpty(data.CouponCode) && !account.Coupons.Remove(data.CouponCode))
+                        if (!AcceptCoupon(data, account, accountNumber))
                         {
-                            data.ResultCode = -3;
-                            data.LastError = new CommandModuleException(CommandModuleError.OpsProcessing, "Coupon " + data.CouponCode + " is not held by account " + accountNumber);
                             return data;
                         }
                         SetCoupons(data, account);
@@ -602,6 +622,11 @@ namespace Elmetor.CommandModule.Loyalty
 
                     case LoyaltyFunction.RequestAvailableCoupons:
                         SetCoupons(data, account);
+                        break;
+
+                    case LoyaltyFunction.LookUpPatron:
+                        data.PatronList = new List<LoyaltyModulePatron> { new LoyaltyModulePatron { AccountNumber = accountNumber } };
+                        SetBalance(data, account, 0);
                         break;
 
                     default:
@@ -643,6 +668,65 @@ namespace Elmetor.CommandModule.Loyalty
             }
             data.LastError = new CommandModuleException(CommandModuleError.OpsProcessing, "No account number");
             return null;
+        }
+
+        /// <summary>
+        /// Takes the coupon given (asked for through the coupon number event when missing): one the
+        /// account holds, or a reward bought with the account's points. A reward with a discount
+        /// posts it on the open check; when the workstation refuses it, nothing is taken.
+        /// </summary>
+        private bool AcceptCoupon(LoyaltyModuleData data, Account account, string accountNumber)
+        {
+            if (string.IsNullOrEmpty(data.CouponCode)
+                && (!m_Events.Raise(this, new DisplayLoyaltyCouponNumberEventArgs(data)) || data.ResultCode != 0 || string.IsNullOrEmpty(data.CouponCode)))
+            {
+                if (data.ResultCode == 0)
+                {
+                    data.ResultCode = -3;
+                }
+                data.LastError = new CommandModuleException(CommandModuleError.OpsProcessing, "No coupon");
+                return false;
+            }
+
+            LoyaltyReward reward = ((LoyaltyModuleConfiguration)Configuration).Rewards.FirstOrDefault(r => string.Equals(r.Code, data.CouponCode, StringComparison.OrdinalIgnoreCase));
+            bool held = account.Coupons.Contains(data.CouponCode);
+            if (!held && (reward == null || reward.Points > account.Points))
+            {
+                data.ResultCode = -3;
+                data.LastError = new CommandModuleException(CommandModuleError.OpsProcessing, reward == null
+                    ? "Coupon " + data.CouponCode + " is not held by account " + accountNumber
+                    : "Balance " + account.Points + " is less than " + reward.Points);
+                return false;
+            }
+
+            if (reward != null && reward.Discount > 0 && data.IsCheckActive)
+            {
+                data.ItemType = "D";
+                data.ItemNumber = reward.Discount;
+                data.Amount = 0;
+                // The type the workstation keeps the data under on the check: class, category,
+                // module, driver, program and function, '|' separated.
+                data.ModuleDriverPreamble = string.Join("|", CommandModuleClassType.Performance, CommandModuleCategoryType.Service, m_ModuleId, ((LoyaltyModuleConfiguration)Configuration).DriverID, m_ModuleId, data.CurrentFunction);
+                if (!m_Events.Raise(this, new LoyaltyModifyCheckDetialEventArgs(data)) || data.ResultCode != 0)
+                {
+                    data.ResultCode = -3;
+                    data.LastError = new CommandModuleException(CommandModuleError.DiscountPostingFailure, "Discount " + reward.Discount + " not posted");
+                    return false;
+                }
+            }
+
+            if (held)
+            {
+                account.Coupons.Remove(data.CouponCode);
+                SetBalance(data, account, 0);
+            }
+            else
+            {
+                account.Points -= reward.Points;
+                account.LastRedeemed = reward.Points;
+                SetBalance(data, account, -reward.Points);
+            }
+            return true;
         }
 
         private void SetBalance(LoyaltyModuleData data, Account account, decimal change)

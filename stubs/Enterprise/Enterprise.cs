@@ -1,4 +1,4 @@
-// Stand-in for the enterprise client libraries: point-of-sale types, analytics events, local reporting and the team service client.
+// Stand-in for the enterprise client libraries: point-of-sale types, analytics events and the team service client (local reporting: LocalReporting.cs).
 
 namespace Elmetor.CAL
 {
@@ -14,27 +14,6 @@ namespace Elmetor.Analytics.Events
 {
     public class EventService
     {
-    }
-}
-
-namespace Elmetor.LocalReporting
-{
-    /// <summary>
-    /// The in-process report handler of the local posting service. This stand-in has no report engine: a report
-    /// request is logged and answered with an error code, so the caller falls back to its own handling.
-    /// </summary>
-    public class LocalReportHandler
-    {
-        public T RunSimphonyReport<T>(T metaData, Elmetor.LES.EGateway.CStartAndEndLogger logger, ref uint tick,
-            ref Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC rc) where T : class
-        {
-            if (logger != null)
-            {
-                logger.AppendTiming(ref tick, "Local report handler: no local report engine");
-            }
-            rc = Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC.ERC_InvalidCmd;
-            return null;
-        }
     }
 }
 

@@ -404,6 +404,12 @@ namespace Elmetor.Payment
         {
             var tendered = data as PayableTenderedBase;
             decimal amount = tendered != null && tendered.TenderedAmount != 0 ? tendered.TenderedAmount : data.PaymentAmount;
+            if (tendered != null && tendered.TenderedAmount == 0)
+            {
+                // No amount was typed: the payment tenders the default amount (the check's due),
+                // which Ops reads back as the tendered amount.
+                tendered.TenderedAmount = amount;
+            }
 
             var card = data as ElectronicCardPaymentBase;
             if (card != null)

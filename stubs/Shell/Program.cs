@@ -30,7 +30,8 @@ namespace Shell
             OpsCommand command;
             while ((command = input.Next()) != null)
             {
-                CommandResult result = processor.OpsContext.ProcessCommand(command);
+                CommandResult result = RunOnOrdersScreen((OpsProcessor)processor, command)
+                    ?? processor.OpsContext.ProcessCommand(command);
                 Console.WriteLine("< {0}: {1}", command.Command, result.IsSuccess ? "OK" : result.Id.ToString());
             }
 
@@ -40,6 +41,34 @@ namespace Shell
             // (the autofire and scheduler threads).
             Environment.Exit(0);
             return 0;
+        }
+
+        /// <summary>
+        /// The host's delivery / take-out screen: the guest information typed into its fields
+        /// (phone;first name;last name;vehicle;plate;postal code;city;address 1;address 2;state;country)
+        /// is handed to Ops for the order, and an order touched in its list (by check number) becomes
+        /// the selected one. Null for the commands that go to Ops as they are.
+        /// </summary>
+        private static CommandResult RunOnOrdersScreen(OpsProcessor processor, OpsCommand command)
+        {
+            if (command.Command == OpsCommandType.DTOUpdateCustomerData)
+            {
+                return processor.ProcessDTOOrderCommand(command);
+            }
+            if (command.Command == OpsCommandType.DTOCheckSelectionChanged)
+            {
+                // The screen lists the orders of the open checks as they are now.
+                var orders = processor.OpsContext.DeliveryTakeoutInfo;
+                orders.UpdateDTOCheckList();
+                var order = orders.MasterList.Find(c => c.CheckSummaryData.CheckNumber == command.Number);
+                if (order == null)
+                {
+                    return CommandResult.Failure;
+                }
+                orders.SetSelectedCheck(order.CheckSummaryData.Guid);
+                return CommandResult.Success;
+            }
+            return null;
         }
     }
 
@@ -84,6 +113,13 @@ namespace Shell
                         command.Text = touch[1];
                     }
                 }
+                else if (parts.Length > 2 && parts[2].EndsWith("}") && parts[2].IndexOf('{') > 0)
+                {
+                    // What a screen of the host (a reservation or wait list dialog, the quick seat
+                    // panel) hands Ops with the command: an object of the named type with the fields
+                    // entered, written "TypeName{json}".
+                    command.Data = ReadData(parts[2]);
+                }
                 else if (parts.Length > 2)
                 {
                     // A key carries its text in the field the command reads: Arguments for the
@@ -102,8 +138,39 @@ namespace Shell
             return null;
         }
 
+        private static object ReadData(string text)
+        {
+            int brace = text.IndexOf('{');
+            string name = text.Substring(0, brace);
+            foreach (var assembly in new[] { typeof(OpsCommand).Assembly, typeof(DataStoreClient).Assembly })
+            {
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (System.Reflection.ReflectionTypeLoadException e)
+                {
+                    types = e.Types;
+                }
+                foreach (Type type in types)
+                {
+                    if (type != null && type.Name == name)
+                    {
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject(text.Substring(brace), type);
+                    }
+                }
+            }
+            throw new ArgumentException("no data type " + name);
+        }
+
         private static bool TakesArguments(OpsCommandType type)
         {
+            if (type == OpsCommandType.DataGridRowSelected)
+            {
+                // A row touched in a dialog's grid: the grid sends the row's id in Arguments.
+                return true;
+            }
             var field = typeof(OpsCommandType).GetField(type.ToString());
             var attribute = field == null ? null : (OpsCommandAttributeAttribute)Attribute.GetCustomAttribute(field, typeof(OpsCommandAttributeAttribute));
             return attribute != null

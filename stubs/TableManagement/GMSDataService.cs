@@ -307,7 +307,10 @@ namespace Elmetor.GMSDataService
                 {
                     return Entry<T>(GMSResultCode.ERROR_DUPLICATE_ITEM, entry);
                 }
-                entry.RecordGuidString = Guid.NewGuid().ToString();
+                if (!entry.IsRecordGuidStringValid())
+                {
+                    entry.RecordGuidString = Guid.NewGuid().ToString();
+                }
                 entry.TblRequestDtlID = ++sNextId;
                 entry.RevisionNumber = 1;
                 if (entry.CreationDate == DateTime.MinValue)

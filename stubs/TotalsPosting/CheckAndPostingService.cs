@@ -207,6 +207,8 @@ namespace Elmetor.TotalsPosting
             s.mIsAutofireCheck = t.FireTime != DateTime.MinValue;
             s.mServiceTotalTime = t.ServiceTotalTime;
             s.mDeliveryEmployeeID = t.DeliveryEmployeeID;
+            s.mOrderMethodObjNum = t.OrderMethodObjNum;
+            s.mCustomerInformation = t.CustomerInformation;
             s.mCheckIsUnassigned = t.EmployeeID == 0;
             return s;
         }
@@ -255,7 +257,44 @@ namespace Elmetor.TotalsPosting
         /// </summary>
         public static CGwErrorCode Handle(EMsgTypes msgType, object request, object response)
         {
+            if (msgType == EMsgTypes.MsgCGwLogProductionStatus && request is CGwObjEnvelope)
+            {
+                KeepProductionStatus(((CGwObjEnvelope)request).serializedObject);
+            }
             return Handle(msgType.ToString(), request, response);
+        }
+
+        /// <summary>
+        /// Order production statuses: a delivery employee assigned to an order is kept on its check.
+        /// </summary>
+        private static void KeepProductionStatus(string xml)
+        {
+            var statuses = global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(xml, typeof(List<global::Elmetor.PosCore.DataStore.DbRecords.StatusEvent>))
+                as List<global::Elmetor.PosCore.DataStore.DbRecords.StatusEvent>;
+            if (statuses == null)
+            {
+                return;
+            }
+            lock (sLock)
+            {
+                foreach (var status in statuses.OfType<global::Elmetor.PosCore.DataStore.DbRecords.ProductionStatus>())
+                {
+                    CGwCheck check;
+                    Guid guid;
+                    if (status.Event != global::Elmetor.PosCore.DataStore.DbRecords.ProductionEvent.DeliveryEmployeeAssigned
+                        || !Guid.TryParse(status.CheckGuid ?? string.Empty, out guid) || !Checks.TryGetValue(guid, out check))
+                    {
+                        continue;
+                    }
+                    var order = global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(status.StatusEventObject as string,
+                        typeof(global::Elmetor.PosCore.DataStore.DbRecords.OrderStatusData)) as global::Elmetor.PosCore.DataStore.DbRecords.OrderStatusData;
+                    if (order != null)
+                    {
+                        check.total.DeliveryEmployeeID = order.DeliveryEmployeeId;
+                        SaveChecks();
+                    }
+                }
+            }
         }
 
         /// <summary>

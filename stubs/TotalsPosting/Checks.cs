@@ -71,6 +71,8 @@ namespace Elmetor.TotalsPosting
         public int DeliveryQuoteType { get; set; }
         public DateTime PickupPersonArrivalDateTime { get; set; }
         public DateTime OrderConfirmedDateTime { get; set; }
+        /// <summary>The guest of a delivery / take-out order, as XML (given back in the check's summary).</summary>
+        public string CustomerInformation { get; set; }
     }
 
     /// <summary>

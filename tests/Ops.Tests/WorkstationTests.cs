@@ -7,7 +7,8 @@ namespace Ops.Tests
     {
         /// <summary>
         /// The lock key offers the workstation actions (the signed-in employee's role holds the
-        /// privilege); the keys carrying Lock and Unlock publish each action to the check and
+        /// privilege); the action picked (1, lock) queues the choice of workstations, shown on the
+        /// next tick. The keys carrying Lock and Unlock publish each action to the check and
         /// posting service and journal it.
         /// </summary>
         [Fact]
@@ -16,12 +17,14 @@ namespace Ops.Tests
             string printed = ShellSession.Run(
                 "DialogOk\nDialogOk\n" +
                 "AsciiData 0 1111\nSignIn\n" +
-                "WsLockUnlock\nDialogCancel\n" +
+                "WsLockUnlock\nAsciiData 0 1\nDialogOk\n" +
+                "Timer\nDialogCancel\n" +
                 "WsLockUnlock 0 Lock\n" +
                 "WsLockUnlock 0 Unlock\n" +
                 "SignOut\n");
 
             Assert.Contains("? Request Selection: LABEL_CAPRPT_SELCOMMANDS", printed);
+            Assert.Contains("? Request MultipleSelection", printed);
             Assert.Contains("LogWorkstationControlFromOps | Lock", printed);
             Assert.Contains("LogWorkstationControlFromOps | Unlock", printed);
             Assert.Equal(2, printed.Split(new[] { "[posting] CheckAndPosting egwMtWorkstationAction" }, System.StringSplitOptions.None).Length - 1);

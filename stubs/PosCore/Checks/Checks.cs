@@ -760,6 +760,15 @@ namespace Elmetor.PosCore.Checks
             mItems.AddRange(sorted);
         }
 
+        /// <summary>
+        /// Tells that a new line of this round is posted to the check (its listeners may attach
+        /// their data to it).
+        /// </summary>
+        public void PostParentItem(CheckDetailItem item)
+        {
+            OnParentDetailChanged(ParentDetailChangedEventArgs.ActionType.Post, item);
+        }
+
         protected void OnParentDetailChanged(ParentDetailChangedEventArgs.ActionType action, CheckDetailItem parent)
         {
             EventHandler<ParentDetailChangedEventArgs> h = ParentDetailChangedEvent;

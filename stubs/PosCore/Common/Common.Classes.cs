@@ -35,10 +35,14 @@ namespace Elmetor.PosCore.Common.Classes
         Complete
     }
 
+    /// <summary>
+    /// The kinds of alert. An order device print failure is the order device alert: Ops makes it under one name
+    /// and lists the failed checks under the other.
+    /// </summary>
     public enum AlertType
     {
         OrderDevice,
-        OrderDevicePrintFailed
+        OrderDevicePrintFailed = OrderDevice
     }
 
     public interface IAlertItemData

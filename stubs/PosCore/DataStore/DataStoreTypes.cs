@@ -191,14 +191,13 @@ namespace Elmetor.PosCore.DataStore
         public global::Elmetor.PosCore.DataStore.ReportMetaData Clone()
         {
             ReportMetaData copy = (ReportMetaData)MemberwiseClone();
-            copy.mNamedValues = new Dictionary<string, string>(mNamedValues, StringComparer.OrdinalIgnoreCase);
+            copy.mParameters = mParameters.Select(p => new ReportParameter { Name = p.Name, ParameterValues = p.ParameterValues }).ToList();
             copy.mLanguages = new SortedDictionary<int, KeyValuePair<int, object>>(mLanguages);
             copy.CurrencyIds = CurrencyIds == null ? null : new List<long>(CurrencyIds);
-            copy.ParameterValues = ParameterValues == null ? null : new List<object>(ParameterValues);
             return copy;
         }
 
-        private Dictionary<string, string> mNamedValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private List<ReportParameter> mParameters = new List<ReportParameter>();
         private SortedDictionary<int, KeyValuePair<int, object>> mLanguages = new SortedDictionary<int, KeyValuePair<int, object>>();
 
         /// <summary>The languages the report may be shown in: by position, the language id and its translation file.</summary>
@@ -207,11 +206,6 @@ namespace Elmetor.PosCore.DataStore
             get { return mLanguages; }
         }
 
-        /// <summary>How the report is put out: printable, for the kiosk, its type code, as XML.</summary>
-        public bool Printable { get; set; }
-        public bool Kiosk { get; set; }
-        public int ReportTypeCode { get; set; }
-        public bool Xml { get; set; }
         public object CurrencyDecimalDigits { get; set; }
         public object CurrencyDecimalSeparator { get; set; }
         public List<long> CurrencyIds { get; set; }
@@ -225,17 +219,27 @@ namespace Elmetor.PosCore.DataStore
         public string DiagnosticMsg { get; set; }
         public object Diagnostics { get; set; }
         public string[] FortyColumnOutput { get; set; }
+        /// <summary>
+        /// Which outputs the run asks for, from the parameter "ReportType": "Xml" the XML only, "40Col" the
+        /// forty-column (printer) lines only, "Html" the printable page only, anything else both the page and the
+        /// lines. The code is the position of the type in that list (0: both).
+        /// </summary>
         public void GetReportType(ref bool printable, ref bool kiosk, ref int reportTypeCode, ref bool xml)
         {
-            printable = Printable;
-            kiosk = Kiosk;
-            reportTypeCode = ReportTypeCode;
-            xml = Xml;
+            string type = this["ReportType"] ?? string.Empty;
+            xml = string.Equals(type, "Xml", StringComparison.OrdinalIgnoreCase);
+            kiosk = !xml && !string.Equals(type, "Html", StringComparison.OrdinalIgnoreCase);
+            printable = !xml && !string.Equals(type, "40Col", StringComparison.OrdinalIgnoreCase);
+            reportTypeCode = xml ? 1 : (!printable ? 2 : (!kiosk ? 3 : 0));
         }
         public string HtmlReportOutput { get; set; }
         public int LocaleID { get; set; }
         public bool Offline { get; set; }
-        public List<object> ParameterValues { get; set; }
+        /// <summary>The named parameters of the report, each with its value as text.</summary>
+        public List<ReportParameter> ParameterValues
+        {
+            get { return mParameters; }
+        }
         public string ReportDefinition { get; set; }
         public object ReportWidth { get; set; }
         public void SetLangInfo(int position, int langId, object translationFile)
@@ -249,13 +253,24 @@ namespace Elmetor.PosCore.DataStore
         {
             get
             {
-                string value;
-                return key != null && mNamedValues.TryGetValue(key, out value) ? value : null;
+                ReportParameter parameter = Parameter(key);
+                return parameter != null ? parameter.ParameterValues : null;
             }
             set
             {
-                mNamedValues[key] = value;
+                ReportParameter parameter = Parameter(key);
+                if (parameter == null)
+                {
+                    parameter = new ReportParameter { Name = key };
+                    mParameters.Add(parameter);
+                }
+                parameter.ParameterValues = value;
             }
+        }
+
+        private ReportParameter Parameter(string key)
+        {
+            return key == null ? null : mParameters.FirstOrDefault(p => string.Equals(p.Name, key, StringComparison.OrdinalIgnoreCase));
         }
     }
 

@@ -499,36 +499,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         NO_SESSION,
     }
 
-    public static partial class CMAccrualHelper
-    {
-        private static readonly List<Tuple<string, object, object>> sEntries = new List<Tuple<string, object, object>>();
-
-        /// <summary>Whether accrual entries are recorded for the classification. The cash management configuration sets no
-        /// accrual accounting for any classification, so none is recorded.</summary>
-        public static bool IsAccrualRecordingEnabled(object operationalParameters, int classificationType) { return false; }
-
-        /// <summary>The accrual entries made (kind, classification, receptacle), in order.</summary>
-        public static List<Tuple<string, object, object>> Entries
-        {
-            get { return sEntries; }
-        }
-
-        public static void MakeInitialAccrualEntries(object operationalParameters, object classificationType, object receptacle)
-        {
-            sEntries.Add(Tuple.Create("Initial", classificationType, receptacle));
-        }
-
-        public static void PrepareAccrualEntriesForDrop(object operationalParameters, object classificationType, object receptacle)
-        {
-            sEntries.Add(Tuple.Create("Drop", classificationType, receptacle));
-        }
-
-        public static void PrepareAccrualEntriesForPayout(object operationalParameters, object classificationType, object receptacle)
-        {
-            sEntries.Add(Tuple.Create("Payout", classificationType, receptacle));
-        }
-    }
-
     public partial class CMAdjustCountInfo
     {
         public CMAdjustCountInfo() { }
@@ -1372,6 +1342,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DateEvent
     {
+        /// <summary>For reading an order status sent as XML.</summary>
+        public DateEvent() { }
+
         public DateEvent(object column, DateTime time)
         {
             Column = column;

@@ -527,7 +527,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool RightToLeft { get; set; }
         public List<global::Elmetor.PosCore.DataStore.DbRecords.DbLanguageText> TranslatedTexts { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbLanguageText>();
         public string WsReportsLanguage { get; set; }
-        public long LanguageInformationID { get; set; }
     }
 
     /// <summary>The kinds of translated text files a language carries, as stored in DbLanguageText.TextType.</summary>
@@ -1401,6 +1400,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool StoredValueCheckBalance { get; set; }
         public bool StoredValueRedeemValue { get; set; }
         public bool StoredValueReload { get; set; }
+        public bool LoyaltyCouponRedeem { get; set; }
+        public bool LoyaltyEarn { get; set; }
+        public bool LoyaltyEarnAndBalance { get; set; }
         public bool AllowAsDeliveryEmployee { get; set; }
         public bool ChangeMenuItemAvailability { get; set; }
         public bool EditBarcode { get; set; }
@@ -1423,6 +1425,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool RunSupportUpload { get; set; }
         public bool SingleSignIn { get; set; }
         public bool TipTrackClaimTip { get; set; }
+        // Table management privileges (GMSPrivileges), read by GetPrivilege under their names.
+        public bool GMS_TABLE_ASSIGN_EMPLOYEE { get; set; }
+        public bool GMS_TABLE_ASSIGN_SECTION { get; set; }
+        public bool GMS_TABLE_CHANGE_STATUS { get; set; }
+        public bool MergeUnmergeTable { get; set; }
         public bool AllowAssignNonCourier { get; set; }
         public bool AllowEditOfGuestProfile { get; set; }
         public bool AllowSearchForGuestProfile { get; set; }
@@ -1470,6 +1477,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool AdjustClosedCheck { get; set; }
         public bool CanVoidClosedChecks { get; set; }
         public bool VoidTenderPaymentPrivilege { get; set; }
+        public bool CanReprintCheck { get; set; }
+        public bool PrintReceipt { get; set; }
         public long RoleID { get; set; }
     }
 

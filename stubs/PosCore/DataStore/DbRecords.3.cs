@@ -1408,15 +1408,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             }
         }
         public global::Elmetor.PosCore.DataStore.DbRecords.DTOPaymentMethodType IntendedPaymentMethod { get; set; }
-        public bool IsConfirmed { get; set; }
-        public bool IsCurbsideCheck { get; set; }
-        public bool IsDTOCheck { get; set; }
-        public bool IsDeliveryCheck { get; set; }
+        /// <summary>A delivery / take-out order is confirmed once it has its confirmation time.</summary>
+        public bool IsConfirmed { get { return OrderConfirmedDateTime != DateTime.MinValue; } }
+        /// <summary>A delivery / take-out check: its order type has an order method (fulfillment) turned on.</summary>
+        public bool IsDTOCheck { get { return OrderType != null && OrderType.OrderMethodActive && OrderMethod != null; } }
+        public bool IsCurbsideCheck { get { return IsDTOCheck && OrderMethod.Curbside; } }
+        public bool IsDeliveryCheck { get { return IsDTOCheck && OrderMethod.Delivery; } }
         public bool IsMemoSplit { get; set; }
         public bool IsPickup { get; set; }
         public bool IsSendAndStay { get; set; }
         public bool IsSplit { get; set; }
-        public bool IsTakeoutCheck { get; set; }
+        public bool IsTakeoutCheck { get { return IsDTOCheck && OrderMethod.Takeout; } }
         public bool IsWasteActive { get; set; }
         public decimal ItemInclusiveTaxTotal { get; set; }
         public bool JapanThreshActive { get; set; }
@@ -1434,7 +1436,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DTOOrderConfimationType OrderConfirmationType { get; set; }
         public DateTime OrderConfirmedDateTime { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbOrderMethod OrderMethod { get; set; }
-        public long OrderMethodConfirmOrderTenderObjNum { get; set; }
+        /// <summary>The tender media that confirms an order of the check's order method (0: none).</summary>
+        public long OrderMethodConfirmOrderTenderObjNum { get { return OrderMethod != null ? OrderMethod.ConfirmOrderTenderObjNum : 0; } }
         public string OrderNotes { get; set; }
         public int OrderStatusID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.RvcOrderType OrderType { get; set; }
@@ -1954,13 +1957,29 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         private static global::Elmetor.PosCore.Printing.PrintJob Format(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters parameters)
         {
             global::Elmetor.PosCore.Printing.PrintDefinitions defs = GetPrintDefinitions(parameters);
-            global::Elmetor.PosCore.Printing.PrintJob job = defs.NewJob(parameters.Reprint ? "Guest Check (reprint)" : "Guest Check");
+            bool receipt = IsCustomerReceipt(parameters);
+            global::Elmetor.PosCore.Printing.PrintJob job = defs.NewJob((receipt ? "Customer Receipt" : "Guest Check") + (parameters.Reprint ? " (reprint)" : string.Empty));
             if (defs.Workstation != null)
             {
                 job.Workstation = defs.Workstation;
+                // A receipt goes to the workstation's receipt printer, a guest check to its guest check printer.
+                if (defs.DS != null && defs.Workstation.Printers != null)
+                {
+                    global::Elmetor.PosCore.DataStore.DbRecords.DbPrinter printer = defs.DS.ReadPrinterByID(receipt ? defs.Workstation.Printers.ReceiptPrinterId() : defs.Workstation.Printers.GuestCheckPrinterId());
+                    if (printer != null)
+                    {
+                        job.Printers.Add(new global::Elmetor.PosCore.Common.PrinterInfo(printer));
+                    }
+                }
             }
             defs.AddCheckLines(job);
             return job;
+        }
+
+        /// <summary>A customer receipt is printed when asked for, or for a tender that prints a receipt and no memo check.</summary>
+        private static bool IsCustomerReceipt(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters parameters)
+        {
+            return parameters.ForceAsCustomeReceipt || (parameters.Tender != null && parameters.Tender.PrintCustRcpt && !parameters.Tender.PrintMemoChk);
         }
 
         /// <summary>Prints the guest check whatever the tender's print options are.</summary>
@@ -1971,8 +1990,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
 
         /// <summary>
-        /// Prints the guest check (or, when only formatting, keeps the job in the parameters); when a question
-        /// is given it is asked afterwards and a yes prints a second copy.
+        /// Prints the guest check (or, when only formatting, keeps the job in the parameters). For a voided
+        /// closed check the question given is asked first: a no skips the print (false is returned).
         /// </summary>
         public static bool Print(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrintParameters parameters, out global::Elmetor.PosCore.Printing.PrintJob job, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheckPrinting.Print2ndCheckQuestion ask, Enum promptId, bool currencyConversionActive)
         {
@@ -1987,11 +2006,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 parameters.FormattedJob = job;
                 return true;
             }
-            global::Elmetor.PosCore.Printing.PrintManager.SubmitUnsupervisedJob(job, false);
-            if (ask != null && promptId != null && ask(promptId))
+            global::Elmetor.PosCore.Printing.PrintDefinitions defs = GetPrintDefinitions(parameters);
+            if (defs.Check != null && defs.Check.ClosedCheckVoid && ask != null && promptId != null && !ask(promptId))
             {
-                global::Elmetor.PosCore.Printing.PrintManager.SubmitUnsupervisedJob(job, false);
+                return false;
             }
+            global::Elmetor.PosCore.Printing.PrintManager.SubmitUnsupervisedJob(job, false);
             return true;
         }
 

@@ -908,6 +908,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     /// <summary>A change of an order's production status (taken at the time it is made).</summary>
     public partial class ProductionStatus : global::Elmetor.PosCore.DataStore.DbRecords.StatusEvent
     {
+        /// <summary>For reading a status sent as XML.</summary>
+        public ProductionStatus() { }
+
         public ProductionStatus(global::Elmetor.PosCore.DataStore.DbRecords.ProductionEvent productionEvent)
         {
             Event = productionEvent;
@@ -959,11 +962,45 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public const int WasteReason = 4;
     }
 
-    /// <summary>The reports this workstation knows (by number) and the map of report numbers to their Oracle numbers.</summary>
+    /// <summary>
+    /// The reports this workstation knows (by number) and the map of report numbers to their Oracle numbers. The
+    /// reports are the report definitions of the configuration (DbReportDefinition), read when first asked for.
+    /// </summary>
     public static partial class ReportingCommon
     {
-        public static Dictionary<int, object> ReportDictionary { get; set; } = new Dictionary<int, object>();
+        private static Dictionary<int, object> sReportDictionary;
+
+        public static Dictionary<int, object> ReportDictionary
+        {
+            get
+            {
+                if (sReportDictionary == null && DataStoreClient.Current != null)
+                {
+                    sReportDictionary = new Dictionary<int, object>();
+                    foreach (DbReportDefinition report in DataStoreClient.Current.Table<DbReportDefinition>())
+                    {
+                        sReportDictionary[report.ReportNumber] = report;
+                    }
+                }
+                return sReportDictionary ?? new Dictionary<int, object>();
+            }
+            set
+            {
+                sReportDictionary = value;
+            }
+        }
         public static Dictionary<int, int> SqlOracleReportMapDictionary { get; set; } = new Dictionary<int, int>();
+    }
+
+    /// <summary>
+    /// A report the workstation runs by number: its name and its definition, which the local report handler
+    /// reads (items separated by ';' or a new line, each "label=figure" or "By=Employee").
+    /// </summary>
+    public partial class DbReportDefinition
+    {
+        public int ReportNumber { get; set; }
+        public string Name { get; set; }
+        public string Definition { get; set; }
     }
 
     public enum RolePrivilegeTypes
@@ -1159,6 +1196,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     }
 
     /// <summary>A status event posted to the enterprise: where and when it happened, and its data.</summary>
+    [System.Xml.Serialization.XmlInclude(typeof(global::Elmetor.PosCore.DataStore.DbRecords.ProductionStatus))]
     public partial class StatusEvent
     {
         public StatusEvent()
@@ -1252,7 +1290,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int MaximumCovers { get; set; }
         public int MergeCount { get; set; }
         public int MergeParentTableCount { get; set; }
-        public bool Merged { get; set; }
+        /// <summary>The table is merged with another (its merged-with table is set).</summary>
+        public bool Merged { get { return MergedWithDiningTableID != 0; } }
         public int MergedByEmployeeID { get; set; }
         public int MergedByWorkstationID { get; set; }
         public int MergedWithDiningTableID { get; set; }

@@ -161,6 +161,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public short FutureOrderMaxDays { get; set; }
         public int ServiceChargeObjNum { get; set; }
+        public long ConfirmOrderTenderObjNum { get; set; }
     }
 
     public partial class RvcOrderType

@@ -41,6 +41,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             item.PrevRnd = false;
             CheckDetailOrNew.AddParentItem(item);
             DetailChanged();
+            CheckDetailOrNew.PostParentItem(item);
             return item;
         }
 

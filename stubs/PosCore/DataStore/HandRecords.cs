@@ -198,6 +198,16 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             EmployeeID = source.EmployeeID;
             CopiedFromLink = source.DetailLink;
             source.CopiedToLink = DetailLink;
+            if (parameters != null && parameters.ForVoid)
+            {
+                // The void entry takes back the original: its count and total negated, flagged
+                // void and linked to the original through the void link set on it before the copy.
+                Void = true;
+                VoidLink = source.VoidLink != 0 ? source.VoidLink : source.DetailLink;
+                SalesCount = -source.SalesCount;
+                DecimalSalesCount = -source.DecimalSalesCount;
+                Total = -source.Total;
+            }
         }
     }
 

@@ -65,7 +65,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             }
             int count = data.Count == 0 ? 1 : data.Count;
             SetCount(data.Return ? -Math.Abs(count) : count);
-            Total = data.Total != 0m ? data.Total : (data.MiPrice == null ? 0m : data.MiPrice.Price * count);
+            // The count as a fraction (numerator over denominator); a whole count is count over 1.
+            int numerator = data.Numerator == 0 ? count : data.Numerator;
+            Numerator = data.Return ? -Math.Abs(numerator) : numerator;
+            Denominator = data.Denominator == 0 ? 1 : data.Denominator;
+            Total = data.Total;
             Return = data.Return;
             SlsItmzrIndex = (short)data.SlsItmzrIndex;
             DscntItmzrIndex = data.DiscItmzrIndex;
@@ -230,11 +234,21 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbRolePrivilegeSet
     {
-        /// <summary>Whether the role grants the privilege (the flag of the same name).</summary>
+        /// <summary>
+        /// Whether the role grants the privilege: the flag of the same name, or for a privilege known only by its
+        /// number (such as the run privilege of a report) whether the role's numbered privileges hold it.
+        /// </summary>
         public bool GetPrivilege(Enum privilege)
         {
+            if (privilege != null && !Enum.IsDefined(privilege.GetType(), privilege))
+            {
+                return PrivilegeNumbers.Contains(Convert.ToInt64(privilege));
+            }
             return privilege != null && DataStoreClient.FieldValue(this, privilege.ToString()) is bool && (bool)DataStoreClient.FieldValue(this, privilege.ToString());
         }
+
+        /// <summary>The privileges the role grants that are known by number only.</summary>
+        public List<long> PrivilegeNumbers { get; set; } = new List<long>();
     }
 
     public partial class CurrentServingPeriod
@@ -469,7 +483,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             return global::Elmetor.PosCore.Common.PosCoreResult.Success;
         }
 
-        /// <summary>The customer with only what the check keeps of them: name, phone and vehicle.</summary>
+        /// <summary>A copy of the customer that the check keeps: each field with its surrounding blanks taken off.</summary>
         public global::Elmetor.PosCore.GuestProfile.Customer SanitizeCustomerDetails(global::Elmetor.PosCore.GuestProfile.Customer customer)
         {
             if (customer == null)
@@ -478,11 +492,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             }
             return new global::Elmetor.PosCore.GuestProfile.Customer
             {
-                FirstName = customer.FirstName,
-                LastName = customer.LastName,
-                Phone = customer.Phone,
-                VehicleDescription = customer.VehicleDescription,
-                VehicleLicensePlate = customer.VehicleLicensePlate,
+                FirstName = customer.FirstName?.Trim(),
+                LastName = customer.LastName?.Trim(),
+                Phone = customer.Phone?.Trim(),
+                AddressLine1 = customer.AddressLine1?.Trim(),
+                AddressLine2 = customer.AddressLine2?.Trim(),
+                City = customer.City?.Trim(),
+                StateProvince = customer.StateProvince?.Trim(),
+                PostalCode = customer.PostalCode?.Trim(),
+                CountryRegion = customer.CountryRegion?.Trim(),
+                VehicleDescription = customer.VehicleDescription?.Trim(),
+                VehicleLicensePlate = customer.VehicleLicensePlate?.Trim(),
             };
         }
 
@@ -953,11 +973,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             PrepayMade = CheckPrepayMade();
         }
 
-        /// <summary>Marks the lines of this round as sent to the order devices now.</summary>
+        /// <summary>
+        /// Marks the lines not sent yet and not on hold (a condiment as the item it was ordered on) as sent to the
+        /// order devices now; a held item of an earlier round is marked in the round it is fired.
+        /// </summary>
         public void SetOrderDeviceSentTimeOnDetail()
         {
             DateTime now = DateTime.Now;
-            foreach (DbMenuItemDetail mi in (Detail == null ? new List<CheckDetailItem>() : Detail.Items).OfType<DbMenuItemDetail>().Where(m => !m.PrevRnd && !m.MiHold))
+            foreach (DbMenuItemDetail mi in (Detail == null ? new List<CheckDetailItem>() : Detail.Items).OfType<DbMenuItemDetail>().Where(m => !m.HasFired && !m.GetCondimentOwner().MiHold))
             {
                 mi.OrderDeviceSentTime = now;
                 mi.HasFired = true;

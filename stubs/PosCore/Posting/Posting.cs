@@ -599,6 +599,8 @@ namespace Elmetor.PosCore.Posting
             t.FirstPrintTime = check.FirstPrintTime;
             t.FireTime = check.TimeToFire;
             t.OrderStatusID = check.OrderStatusID;
+            t.OrderMethodObjNum = check.OrderMethod != null ? check.OrderMethod.ObjectNumber : 0;
+            t.CustomerInformation = check.CustomerDetails != null ? global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(check.CustomerDetails) : null;
             t.RequestedPickupDateTime = check.RequestedPickupDateTime;
             t.QuotedPickupDateTime = check.QuotedPickupDateTime;
             t.PickupQuoteTime = check.PickupQuoteTime;

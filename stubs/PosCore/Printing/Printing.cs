@@ -726,10 +726,12 @@ namespace Elmetor.PosCore.Printing
     }
 
     /// <summary>
-    /// Sends a check's new items to its order devices (kitchen printers, KDS): written to OrderDevices/orders.txt and the console.
+    /// Sends a check's items to the order devices of its revenue center (kitchen printers, KDS): each order is
+    /// written to the console and to OrderDevices/OrderDevice&lt;number&gt;.txt, and its state kept in the state list.
     /// </summary>
     public static class OrderDevicePrinting
     {
+        private const string OrderDeviceFolder = "OrderDevices";
         private static readonly OrderDeviceStateList sStateList = new OrderDeviceStateList();
 
         public static OrderDeviceStateList OrderDeviceStateList
@@ -742,33 +744,92 @@ namespace Elmetor.PosCore.Printing
             Print(printFor, tenderMedia, domType, mask, dataStore, false, false);
         }
 
+        /// <summary>
+        /// Sends the items given (the mask), or else the check's menu items not sent yet and not on hold (on a
+        /// reprint: the ones already sent), each with its condiments. Dynamic order mode orders (on the fly, on
+        /// next, on tender) go only where the revenue center runs in dynamic order mode.
+        /// </summary>
         public static void Print(object printFor, object tenderMedia, object domType, object mask, DataStoreClient dataStore, bool autoFire, bool reprint)
         {
-            List<string> lines = new List<string>();
-            lines.Add("==== Order " + domType + (autoFire ? " (auto fire)" : string.Empty) + (reprint ? " (reprint)" : string.Empty) + " " + DateTime.Now.ToString("g", CultureInfo.CurrentCulture));
-            System.Collections.IEnumerable items = mask as System.Collections.IEnumerable;
-            if (items != null)
+            PrintDefinitions defs = new PrintDefinitions();
+            IPrintInfo info = printFor as IPrintInfo;
+            if (info != null)
             {
-                foreach (object item in items)
+                info.InitPrinterDefinitions(defs, info.GuestCheckAndCustomerDisplayLangId);
+            }
+            DbOrderDevice.DomType type = domType is DbOrderDevice.DomType ? (DbOrderDevice.DomType)domType : DbOrderDevice.DomType.None;
+            bool dom = type == DbOrderDevice.DomType.PrintAndCreateOnTheFlyPrinterOrder || type == DbOrderDevice.DomType.PrintAndCreateOnNextPrinterOrder
+                || type == DbOrderDevice.DomType.PrintAndCreateOnTenderPrinterOrder;
+            if (dom && (defs.RvcParm == null || defs.RvcParm.General == null || !defs.RvcParm.General.EnableDom))
+            {
+                return;
+            }
+
+            List<DbMenuItemDetail> items = new List<DbMenuItemDetail>();
+            System.Collections.IEnumerable masked = mask as System.Collections.IEnumerable;
+            if (masked != null)
+            {
+                items.AddRange(masked.OfType<DbMenuItemDetail>().Where(i => !i.Void));
+            }
+            else if (defs.Check != null && defs.Check.Detail != null)
+            {
+                // A condiment goes with the menu item it was ordered on: held, sent or not as that item is.
+                items.AddRange(defs.Check.Detail.Items.OfType<DbMenuItemDetail>().Where(i => !i.Void && !i.GetCondimentOwner().MiHold && i.GetCondimentOwner().HasFired == reprint));
+            }
+            if (items.Count == 0 || dataStore == null)
+            {
+                return;
+            }
+
+            NumberFormatInfo nfi = defs.NumberFormatting ?? NumberFormatInfo.CurrentInfo;
+            List<string> lines = new List<string>();
+            lines.Add("==== Order " + (defs.Check != null ? "check " + defs.Check.CheckNumber + " " : string.Empty) + (defs.Employee != null ? defs.Employee.FullName + " " : string.Empty)
+                + (autoFire ? "(auto fire) " : string.Empty) + (reprint ? "(reprint) " : string.Empty) + DateTime.Now.ToString("g", CultureInfo.CurrentCulture));
+            foreach (DbMenuItemDetail item in items)
+            {
+                lines.Add((item.ParentDetailLink != 0 ? "  " : string.Empty) + (item.SalesCount > 1 ? item.SalesCount.ToString(nfi) + " " : string.Empty) + item.Name);
+            }
+
+            object rvcId = defs.RvcConfig != null ? (object)defs.RvcConfig.RevCtrID : null;
+            foreach (DbOrderDevice device in dataStore.ReadOrderDevices(rvcId).Values)
+            {
+                string name = "OrderDevice" + device.ObjectNumber.ToString(CultureInfo.InvariantCulture);
+                OrderDeviceStatus status = new OrderDeviceStatus();
+                status.Ident = System.Guid.NewGuid();
+                status.PrinterDefs = defs;
+                status.Items = items.Select(i => new SortedDetailBase { DetailItem = i, Name = new FixedString(Convert.ToString(i.Name)), Count = i.SalesCount }).ToList();
+                status.Status = Write(name, lines) ? OrderDeviceAlertStatus.Ok : OrderDeviceAlertStatus.Failed;
+                lock (sStateList.LockObject)
                 {
-                    CheckDetailItem d = item as CheckDetailItem;
-                    lines.Add(d != null ? (d.SalesCount > 1 ? d.SalesCount + " " : string.Empty) + d.Name : Convert.ToString(item));
+                    sStateList.Add(status);
+                    sStateList.Changed();
                 }
             }
-            lines.Add("from " + (printFor != null ? printFor.GetType().Name : string.Empty));
+        }
+
+        /// <summary>
+        /// Writes the order to the device's file (and the console); false when the file cannot be written.
+        /// </summary>
+        private static bool Write(string device, List<string> lines)
+        {
+            foreach (string line in lines)
+            {
+                Console.WriteLine("[order device " + device + "] " + line);
+            }
             try
             {
-                Directory.CreateDirectory("OrderDevices");
-                File.AppendAllLines(Path.Combine("OrderDevices", "orders.txt"), lines);
+                Directory.CreateDirectory(OrderDeviceFolder);
+                File.AppendAllLines(Path.Combine(OrderDeviceFolder, device + ".txt"), lines);
+                return true;
             }
             catch (IOException)
             {
+                return false;
             }
-            foreach (string line in lines)
+            catch (UnauthorizedAccessException)
             {
-                Console.WriteLine("[order device] " + line);
+                return false;
             }
-            sStateList.Changed();
         }
     }
 

@@ -148,7 +148,8 @@ namespace Elmetor.PosCore.Extensibility.Ops
         OpsWeighedMiEvent,
         OpsWorkstationDownEvent,
         OpsWorkstationUpEvent,
-        SystemCancelOrder,
-        SystemCancelOrderPreview
+        // The system cancel raises these; extension applications subscribe to the same event under its Ops name.
+        SystemCancelOrder = OpsSystemCancelOrderEvent,
+        SystemCancelOrderPreview = OpsSystemCancelOrderPreviewEvent
     }
 }

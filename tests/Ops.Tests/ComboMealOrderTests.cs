@@ -1,0 +1,40 @@
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class ComboMealOrderTests
+    {
+        /// <summary>
+        /// Orders the burger meal (combo 1 on menu item 105): its main (the burger, with its
+        /// default cheese) and its default sides (fries, soda) are ordered with it at the side
+        /// price, which the sample data leaves at 0.00, so the check is the meal's 12.00 and the
+        /// cheese's 0.75; the 12.75 paid in cash closes it.
+        /// </summary>
+        [Fact]
+        public void ComboMealOrdersItsMainAndDefaultSidesAtTheMealPrice()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\n" +
+                "BeginCheck\nDialogOk\n" +
+                "MenuItem 105\n" +
+                "AsciiData 0 12.75\nPayment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            foreach (string command in new[] { "MenuItem", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            foreach (string line in new[] { "Burger Meal 12.00", "  Burger 0.00", "  Cheese 0.75", "  Fries 0.00", "  Soda 0.00" })
+            {
+                Assert.Contains("[printer Receipt Printer] " + line, printed);
+            }
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"SubTotal\": 12.75,", posted);
+            Assert.Contains("\"Due\": 0.00,", posted);
+            Assert.Contains("\"Payment\": 12.75,", posted);
+        }
+    }
+}

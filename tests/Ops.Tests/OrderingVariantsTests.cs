@@ -1,0 +1,45 @@
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class OrderingVariantsTests
+    {
+        /// <summary>
+        /// Orders fries with cheese added as a condiment, two sodas by typing the count first, and
+        /// a burger (with its default cheese) after a price inquiry whose question is confirmed:
+        /// the check holds 17.50 and 0.36 tax on the sodas, and the 17.86 paid in cash closes it.
+        /// </summary>
+        [Fact]
+        public void CondimentQuantityAndPriceInquireOrderTheirLines()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\n" +
+                "BeginCheck\nDialogOk\n" +
+                "MenuItem 102\nMenuItem 104\n" +
+                "AsciiData 0 2\nMenuItem 103\n" +
+                "PriceInquire\nMenuItem 101\nDialogOk\n" +
+                "AsciiData 0 17.86\nPayment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            foreach (string command in new[] { "MenuItem", "PriceInquire", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request AskYesNo: InquirePriceConfirm", printed);
+            Assert.Contains(
+                "[printer Receipt Printer] Fries 3.00\n" +
+                "[printer Receipt Printer]   Cheese 0.75\n" +
+                "[printer Receipt Printer] 2 Soda 4.50\n" +
+                "[printer Receipt Printer] Burger 8.50\n",
+                printed.Replace("\r\n", "\n"));
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"SubTotal\": 17.50,", posted);
+            Assert.Contains("\"Tax\": 0.36,", posted);
+            Assert.Contains("\"Due\": 0.00,", posted);
+            Assert.Contains("\"Payment\": 17.86,", posted);
+        }
+    }
+}

@@ -1,0 +1,183 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class PrintingTests
+    {
+        /// <summary>
+        /// Runs the session on empty printer and order device folders; a blocked path is made a
+        /// folder first, so that a device writing there fails.
+        /// </summary>
+        private static string Run(string commands, string blocked = null)
+        {
+            foreach (string folder in new[] { "Printers", "OrderDevices" })
+            {
+                string path = Path.Combine(ShellSession.Folder, folder);
+                if (Directory.Exists(path))
+                {
+                    Directory.Delete(path, true);
+                }
+            }
+            if (blocked != null)
+            {
+                Directory.CreateDirectory(blocked);
+            }
+            return ShellSession.Run(commands);
+        }
+
+        /// <summary>
+        /// Prints the guest check of a burger (with its cheese) and fries through the print check
+        /// service total (tender media 5), picks the check up, adds a soda and pays 20.00 in cash
+        /// (a customer receipt prints at close), prints the receipt again and reprints the closed
+        /// check: each print on the workstation's receipt printer holds the check's items, prices,
+        /// totals and tender.
+        /// </summary>
+        [Fact]
+        public void GuestCheckReceiptAndReprintHoldTheCheckDetail()
+        {
+            string printed = Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "BeginCheck",
+                "DialogOk",
+                "MenuItem 101",
+                "MenuItem 102",
+                "TenderMedia 5",
+                "PickUpCheckByNumber 0 1",
+                "DialogOk",
+                "MenuItem 103",
+                "AsciiData 0 20.00",
+                "Payment 1 Cash:Cash",
+                "PrintReceipt",
+                "ReprintPreviousClosedCheck",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "TenderMedia", "Payment", "PrintReceipt", "ReprintPreviousClosedCheck", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+
+            string[] prints = Regex.Split(File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Receipt Printer.txt")), "(?m)^==== ").Skip(1).ToArray();
+            Assert.Equal(4, prints.Length);
+            Assert.StartsWith("Guest Check ", prints[0]);
+            foreach (string line in new[] { "Check 1", "Burger 8.50", "  Cheese 0.75", "Fries 3.00", "Subtotal 12.25", "Total due 12.25" })
+            {
+                Assert.Contains(line, prints[0]);
+            }
+            Assert.DoesNotContain("Soda", prints[0]);
+            Assert.StartsWith("Customer Receipt ", prints[1]);
+            Assert.StartsWith("Customer Receipt ", prints[2]);
+            Assert.StartsWith("Customer Receipt (reprint) ", prints[3]);
+            foreach (string print in prints.Skip(1))
+            {
+                foreach (string line in new[] { "Burger 8.50", "Fries 3.00", "Soda 2.25", "Subtotal 14.50", "Cash 20.00", "Total due 0.00" })
+                {
+                    Assert.Contains(line, print);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Holds the burger, orders fries and service totals: only the fries go to the order device.
+        /// The check is picked up, the burger is released from hold (hold mode, the burger's line
+        /// touched) and the check service totalled again: the burger goes with its cheese. Paying
+        /// the check sends nothing more.
+        /// </summary>
+        [Fact]
+        public void HeldItemIsSentToTheOrderDeviceOnlyWhenFired()
+        {
+            string printed = Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "BeginCheck",
+                "DialogOk",
+                "HoldMenuItem",
+                "MenuItem 101",
+                "HoldMenuItem",
+                "MenuItem 102",
+                "TenderMedia 3",
+                "PickUpCheckByNumber 0 1",
+                "DialogOk",
+                "HoldMenuItem",
+                "DetailSelected 1",
+                "HoldMenuItem",
+                "TenderMedia 3",
+                "PickUpCheckByNumber 0 1",
+                "DialogOk",
+                "AsciiData 0 20.00",
+                "Payment 1 Cash:Cash",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "HoldMenuItem", "DetailSelected", "TenderMedia", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+
+            string[] orders = Regex.Split(File.ReadAllText(Path.Combine(ShellSession.Folder, "OrderDevices", "OrderDevice1.txt")), "(?m)^==== ").Skip(1).ToArray();
+            Assert.Equal(2, orders.Length);
+            Assert.StartsWith("Order check 1 ", orders[0]);
+            Assert.Contains("Fries", orders[0]);
+            Assert.DoesNotContain("Burger", orders[0]);
+            Assert.DoesNotContain("Cheese", orders[0]);
+            Assert.Contains("Burger", orders[1]);
+            Assert.Contains("  Cheese", orders[1]);
+            Assert.DoesNotContain("Fries", orders[1]);
+        }
+
+        /// <summary>
+        /// The order device cannot take the order (its file is a folder): the service total still
+        /// succeeds, the failure is kept as an alert of check 1 naming the fries that did not
+        /// print, and the failed prints command lists it (closed here with cancel).
+        /// </summary>
+        [Fact]
+        public void FailedOrderDevicePrintIsKeptAsAnAlertAndListed()
+        {
+            string alerts = Path.Combine(ShellSession.Folder, "Alerts.xml");
+            File.Delete(alerts);
+            string device = Path.Combine(ShellSession.Folder, "OrderDevices", "OrderDevice1.txt");
+            try
+            {
+                string printed = Run(string.Join("\n",
+                    "DialogOk",
+                    "DialogOk",
+                    "AsciiData 0 1111",
+                    "SignIn",
+                    "BeginCheck",
+                    "DialogOk",
+                    "MenuItem 102",
+                    "# the order device's file cannot be written",
+                    "TenderMedia 3",
+                    "ShowChecksFailedToPrintOnOrderDevice",
+                    "DialogCancel",
+                    "SignOut",
+                    ""), device);
+
+                Assert.Contains("< TenderMedia: OK", printed);
+                Assert.Contains("? Request ChecksFailedToPrintOnOrderDeviceDialog", printed);
+                Assert.Contains("< ShowChecksFailedToPrintOnOrderDevice: OK", printed);
+                ShellSession.AssertAllSucceeded(printed);
+
+                string kept = File.ReadAllText(alerts);
+                Assert.Contains("<AlertState>Unacknowledged</AlertState>", kept);
+                Assert.Contains("<IdentNum>1</IdentNum>", kept);
+                Assert.Contains("<ItemName>Fries</ItemName>", kept);
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(ShellSession.Folder, "OrderDevices"), true);
+                File.Delete(alerts);
+            }
+        }
+    }
+}

@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using Elmetor.TableManagement.Common;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class TableManagementTests
+    {
+        private static List<TableRequestDO> Kept(string name)
+        {
+            return JsonConvert.DeserializeObject<List<TableRequestDO>>(File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", name + ".json")));
+        }
+
+        private static string Posted()
+        {
+            return File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+        }
+
+        /// <summary>
+        /// Makes a reservation for two at table 2 (the reservation dialog's entry) and marks the table
+        /// reserved, greets the guests when they arrive and seats them: table 2 is opened and marked
+        /// seated, a check is begun there and service totalled. The reservation service keeps the
+        /// reservation, greeted; table 2 goes reserved, open, seated, then occupied.
+        /// </summary>
+        [Fact]
+        public void ReservationIsMadeGreetedAndSeatedAtItsTable()
+        {
+            const string guid = "6f1c3e2a-0b4d-4c1e-9a55-3d2b7e8f9a01";
+            string when = DateTime.Today.AddHours(19.5).ToString("s");
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "ReservationListDialogInput 0 TableRequestDO{\"RecordGuidString\":\"" + guid + "\",\"GuestName\":\"Smith\",\"ReservationCovCnt\":2,\"CoverCnt\":2,\"ReservationDate\":\"" + when + "\",\"RevCtrID\":1,\"DiningTableID\":2,\"RequestMethod\":\"P\"}",
+                "DiningTableReserve 0 2",
+                "ReservationListGreet 0 GMSGreetReservationRequest{\"TableRequestDO\":{\"RecordGuidString\":\"" + guid + "\"}}",
+                "DiningTableOpen 0 2",
+                "DiningTableSeated 0 2",
+                "BeginCheckByTable 0 2",
+                "DialogOk",
+                "MenuItem 101",
+                "TenderMedia 3",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "ReservationListDialogInput", "DiningTableReserve", "ReservationListGreet", "DiningTableOpen", "DiningTableSeated", "BeginCheckByTable", "TenderMedia", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+
+            TableRequestDO reservation = Assert.Single(Kept("Reservations"));
+            Assert.Equal(guid, reservation.RecordGuidString);
+            Assert.Equal("Smith", reservation.GuestName);
+            Assert.Equal(2, reservation.ReservationCovCnt);
+            Assert.Equal(2, reservation.DiningTableID);
+            Assert.Equal(1, reservation.TblRequestDtlID);
+            Assert.NotEqual(DateTime.MinValue, reservation.GreetedDate);
+
+            string posted = Posted();
+            Assert.Matches("MsgCGwUpdateDiningTableState\t[^\n]*\"mDiningTableDbId\":2,[^\n]*\"mState\":\"R\"", posted);
+            Assert.Matches("MsgCGwUpdateDiningTableState\t[^\n]*\"mDiningTableDbId\":2,[^\n]*\"mState\":\"A\"", posted);
+            Assert.Matches("MsgCGwUpdateDiningTableProgress\t[^\n]*\"mDiningTableDbId\":2,[^\n]*\"mProgress\":\"S\"", posted);
+            Assert.Matches("MsgCGwUpdateDiningTableProgress\t[^\n]*\"mDiningTableDbId\":2,[^\n]*\"mProgress\":\"O\"", posted);
+            Assert.Contains("\"DiningTableID\":2,", posted);
+        }
+
+        /// <summary>
+        /// Puts a party of three on the wait list, seats it at table 1 (the wait list entry updated
+        /// with its table, the table marked seated), begins and service totals a check there and pays
+        /// it: the entry is kept with its table, and table 1 goes seated, occupied, then paid.
+        /// </summary>
+        [Fact]
+        public void WaitListPartyIsSeatedAtATableThatGoesOccupiedAndPaid()
+        {
+            const string guid = "0c9d2b7e-5a41-4f3c-8e26-1b7f4d9a6c02";
+            string party = "\"RecordGuidString\":\"" + guid + "\",\"GuestName\":\"Jones\",\"CoverCnt\":3,\"RevCtrID\":1,\"RequestMethod\":\"W\"";
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "WaitListDialogInput 0 TableRequestDO{" + party + "}",
+                "WaitListDialogInput 0 TableRequestDO{\"TblRequestDtlID\":1," + party + ",\"DiningTableID\":1,\"SeatedTime\":5}",
+                "DiningTableSeated 0 1",
+                "BeginCheckByTable 0 1",
+                "DialogOk",
+                "MenuItem 101",
+                "TenderMedia 3",
+                "PickUpCheckByTable 0 1",
+                "DialogOk",
+                "AsciiData 0 9.25",
+                "Payment 1 Cash:Cash",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "WaitListDialogInput", "DiningTableSeated", "BeginCheckByTable", "TenderMedia", "PickUpCheckByTable", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+
+            TableRequestDO entry = Assert.Single(Kept("WaitList"));
+            Assert.Equal(guid, entry.RecordGuidString);
+            Assert.Equal("Jones", entry.GuestName);
+            Assert.Equal(3, entry.CoverCnt);
+            Assert.Equal(1, entry.DiningTableID);
+            Assert.Equal(5, entry.SeatedTime);
+            Assert.Equal(2, entry.RevisionNumber);
+
+            string posted = Posted();
+            foreach (string progress in new[] { "S", "O", "P" })
+            {
+                Assert.Matches("MsgCGwUpdateDiningTableProgress\t[^\n]*\"mDiningTableDbId\":1,[^\n]*\"mProgress\":\"" + progress + "\"", posted);
+            }
+            Assert.Contains("\"DiningTableID\":1,", posted);
+        }
+
+        /// <summary>
+        /// Quick seat at table 3: the server (employee 1) is picked from the employee list and
+        /// assigned to the table, then a check is begun at the table for four guests and service
+        /// totalled. The table's employee and its occupied state are posted.
+        /// </summary>
+        [Fact]
+        public void QuickSeatAssignsTheServerAndBeginsTheCheckAtTheTable()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "DiningTableSelectEmployeeQuickSeat 0 UpdateTableEmployeeData{\"TableNumber\":3}",
+                "DataGridRowSelected 0 1",
+                "DialogOk",
+                "BeginCheckByTable 0 BeginTableData{\"TableData\":\"3\",\"CoverCountEntered\":4}",
+                "DialogOk",
+                "MenuItem 101",
+                "TenderMedia 3",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "DiningTableSelectEmployeeQuickSeat", "BeginCheckByTable", "TenderMedia", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request Employee", printed);
+
+            string posted = Posted();
+            Assert.Matches("MsgCGwUpdateDiningTableEmployeeID\t[^\n]*\"mDiningTableDbId\":3,[^\n]*\"mEmployeeID\":1,", posted);
+            Assert.Matches("MsgCGwUpdateDiningTableProgress\t[^\n]*\"mDiningTableDbId\":3,[^\n]*\"mProgress\":\"O\"", posted);
+            Assert.Single(Regex.Matches(posted, "\"DiningTableID\":3,"));
+        }
+
+        /// <summary>
+        /// Merges table 2 with table 1 (asked for the table to merge with), runs a check at table 1
+        /// and unmerges table 2 again: the merge is kept by the table service, so the unmerge finds
+        /// table 2 merged; both changes are posted.
+        /// </summary>
+        [Fact]
+        public void TablesAreMergedAndUnmerged()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "MergeTable 0 2",
+                "AsciiData 0 1",
+                "DialogOk",
+                "BeginCheckByTable 0 1",
+                "DialogOk",
+                "MenuItem 101",
+                "TenderMedia 3",
+                "UnmergeTable 0 2",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "MergeTable", "BeginCheckByTable", "TenderMedia", "UnmergeTable", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request NumericEntry: Table, EnterTable", printed);
+
+            string posted = Posted();
+            Assert.Matches("MsgCGwUpdateDiningTableMerge\t[^\n]*\"mDiningTableDbId\":2,[^\n]*\"mMergedByEmployeeID\":1,[^\n]*\"mMergedWithDiningTableID\":1,", posted);
+            Assert.Matches("MsgCGwUpdateDiningTableMerge\t[^\n]*\"mDiningTableDbId\":2,[^\n]*\"mMergedWithDiningTableID\":0,", posted);
+        }
+
+        /// <summary>
+        /// Assigns tables 1 and 3 to section 2 (the section panel's entries), then table 1 to
+        /// section 1: each table's new section is posted.
+        /// </summary>
+        [Fact]
+        public void TablesAreAssignedToSections()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "DiningTableSection 0 UpdateTableSectionData{\"SectionNumber\":2,\"TableNumber\":1}",
+                "DiningTableSection 0 UpdateTableSectionData{\"SectionNumber\":2,\"TableNumber\":3}",
+                "DiningTableSection 0 UpdateTableSectionData{\"SectionNumber\":1,\"TableNumber\":1}",
+                "SignOut",
+                ""));
+
+            Assert.Equal(3, Regex.Matches(printed, "< DiningTableSection: OK").Count);
+            ShellSession.AssertAllSucceeded(printed);
+
+            string posted = Posted();
+            Assert.Matches("MsgCGwUpdateDiningTableSectionID\t[^\n]*\"mDiningTableDbId\":1,[^\n]*\"mSectionID\":2,", posted);
+            Assert.Matches("MsgCGwUpdateDiningTableSectionID\t[^\n]*\"mDiningTableDbId\":3,[^\n]*\"mSectionID\":2,", posted);
+            Assert.Matches("MsgCGwUpdateDiningTableSectionID\t[^\n]*\"mDiningTableDbId\":1,[^\n]*\"mSectionID\":1,", posted);
+        }
+    }
+}
