@@ -78,9 +78,12 @@ namespace Shell
             {
                 return;
             }
+            // As a binding converts the text: to a plain value type, else through the type's text constructor.
             object value = property.PropertyType == typeof(string)
                 ? request.Result
-                : Activator.CreateInstance(property.PropertyType, request.Result);
+                : typeof(IConvertible).IsAssignableFrom(property.PropertyType)
+                    ? Convert.ChangeType(request.Result, property.PropertyType, System.Globalization.CultureInfo.InvariantCulture)
+                    : Activator.CreateInstance(property.PropertyType, request.Result);
             property.SetValue(request.Data, value, null);
         }
 

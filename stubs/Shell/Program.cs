@@ -26,6 +26,8 @@ namespace Shell
             processor.Start();
             processor.Initialize();
             context.Ops = processor.OpsContext;
+            // The host's screens are up: Ops may now change pages.
+            processor.OpsContext.ProcessCommand(new OpsCommand(OpsCommandType.UIReady));
 
             OpsCommand command;
             while ((command = input.Next()) != null)

@@ -8,30 +8,24 @@ namespace Ops.Tests
     public class ReportTests
     {
         /// <summary>
-        /// Runs the session on an empty printer folder and gives back what it printed and the last
+        /// Runs the session and gives back what it printed and the last
         /// job on the report printer (the workstation's receipt printer). The report page is closed
         /// and the employee signs out at the end.
         /// </summary>
         private static string RunAndReadReport(string commands, out string printed)
         {
-            string printers = Path.Combine(ShellSession.Folder, "Printers");
-            if (Directory.Exists(printers))
-            {
-                Directory.Delete(printers, true);
-            }
             printed = ShellSession.Run(commands + "Close\nSignOut\n");
             foreach (string command in new[] { "Run", "Print", "Close", "SignOut" })
             {
                 Assert.Contains("< " + command + ": OK", printed);
             }
             ShellSession.AssertAllSucceeded(printed);
-            string[] jobs = Regex.Split(File.ReadAllText(Path.Combine(printers, "Receipt Printer.txt")), "(?m)^==== ");
+            string[] jobs = Regex.Split(File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Receipt Printer.txt")), "(?m)^==== ");
             return jobs.Last(j => j.Contains("----------"));
         }
 
         private const string SignInAndCloseACheck =
             "DialogOk\nDialogOk\n" +
-            "UIReady\n" +
             "AsciiData 0 1111\nSignIn\n" +
             "BeginCheck\nDialogOk\n" +
             "MenuItem 101\nMenuItem 102\n" +

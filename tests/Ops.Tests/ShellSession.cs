@@ -6,7 +6,7 @@ using Xunit;
 namespace Ops.Tests
 {
     /// <summary>
-    /// Runs the start (stubs/Shell) on a fresh output folder with the given command lines and
+    /// Runs the start (stubs/Shell) on fresh output and printer folders with the given command lines and
     /// returns what it printed.
     /// </summary>
     internal static class ShellSession
@@ -15,10 +15,13 @@ namespace Ops.Tests
 
         internal static string Run(string commands)
         {
-            string output = Path.Combine(Folder, "Output");
-            if (Directory.Exists(output))
+            foreach (string folder in new[] { "Output", "Printers" })
             {
-                Directory.Delete(output, true);
+                string path = Path.Combine(Folder, folder);
+                if (Directory.Exists(path))
+                {
+                    Directory.Delete(path, true);
+                }
             }
 
             var start = new ProcessStartInfo("mono", "Shell.exe")

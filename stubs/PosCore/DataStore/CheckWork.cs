@@ -608,6 +608,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             QuotedDeliveryDateTime = t.QuotedDeliveryDateTime;
             DeliveryQuoteTime = t.DeliveryQuoteTime;
             OrderConfirmedDateTime = t.OrderConfirmedDateTime;
+            CustomerDetails = global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(t.CustomerInformation, typeof(global::Elmetor.PosCore.GuestProfile.Customer))
+                as global::Elmetor.PosCore.GuestProfile.Customer;
         }
 
         /// <summary>Takes up a posted check on this workstation: its header, its revenue center's order type and the serving period.</summary>

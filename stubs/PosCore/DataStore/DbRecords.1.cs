@@ -1351,8 +1351,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             Time = time;
         }
 
-        public object Column { get; private set; }
-        public DateTime Time { get; private set; }
+        public object Column { get; set; }
+        public DateTime Time { get; set; }
     }
 
     public enum DateEventColumnName

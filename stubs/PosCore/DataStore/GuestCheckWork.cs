@@ -39,6 +39,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public T AddNewParentItem<T>(T item) where T : CheckDetailItem
         {
             item.PrevRnd = false;
+            // A menu item ordered with no seat of its own goes on the check's current seat.
+            if (item is DbMenuItemDetail && item.Seat == 0)
+            {
+                item.Seat = Seat;
+            }
             CheckDetailOrNew.AddParentItem(item);
             DetailChanged();
             CheckDetailOrNew.PostParentItem(item);

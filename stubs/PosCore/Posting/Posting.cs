@@ -591,6 +591,7 @@ namespace Elmetor.PosCore.Posting
             t.Due = check.TotalDue;
             t.Payment = check.Payment;
             t.PendingAutoDiscount = check.PendingAutoDiscount;
+            t.IsClosedCheckVoid = check.ClosedCheckVoid;
             t.VoidedCheck = check.VoidedCheck;
             t.AddedToCheckNum = check.AddedToCheckNum;
             t.ReopenedToCheckNum = check.ReopenedToCheckNum;
