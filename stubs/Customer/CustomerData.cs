@@ -1,4 +1,4 @@
-// Stand-in for the customer information library: guest records (name, locations, phones, vehicles), the provider that stores them (kept in memory here), and the view-model bases its screens use.
+// Stand-in for the customer information library: guest records (name, locations, phones, vehicles), the provider that stores them (kept on this workstation, in memory and in Output/Guests.json), and the view-model bases its screens use.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -134,7 +134,7 @@ namespace Simphony.Customer.Data
         Person Set(object context, Person person);
     }
 
-    /// <summary>Keeps guests in memory on this workstation, keyed by ProviderId.</summary>
+    /// <summary>Keeps guests on this workstation, keyed by ProviderId: in memory and in Output/Guests.json (read back when made).</summary>
     public class LocalCustomerInformationProvider : ICustomerInformationProvider
     {
         private readonly Dictionary<string, Person> m_People = new Dictionary<string, Person>();
@@ -143,6 +143,23 @@ namespace Simphony.Customer.Data
         public LocalCustomerInformationProvider()
         {
             Metadata = new ProviderMetadata { AddressCount = 3, PhoneCount = 3, VehicleCount = 3 };
+            if (System.IO.File.Exists(GuestsFile))
+            {
+                foreach (Person person in Newtonsoft.Json.JsonConvert.DeserializeObject<List<Person>>(System.IO.File.ReadAllText(GuestsFile)) ?? new List<Person>())
+                {
+                    m_People[person.ProviderId] = person;
+                    int id;
+                    if (int.TryParse(person.ProviderId, out id))
+                    {
+                        m_NextId = Math.Max(m_NextId, id + 1);
+                    }
+                }
+            }
+        }
+
+        private static string GuestsFile
+        {
+            get { return System.IO.Path.Combine(Elmetor.TotalsPosting.CheckAndPostingService.OutputFolder, "Guests.json"); }
         }
 
         public ProviderMetadata Metadata { get; private set; }
@@ -156,6 +173,7 @@ namespace Simphony.Customer.Data
                     person.ProviderId = (m_NextId++).ToString();
                 }
                 m_People[person.ProviderId] = person;
+                System.IO.File.WriteAllText(GuestsFile, Newtonsoft.Json.JsonConvert.SerializeObject(m_People.Values.ToList(), Newtonsoft.Json.Formatting.Indented));
                 return person;
             }
         }

@@ -22,6 +22,8 @@ namespace Elmetor.LocalReporting
     /// ClosedChecks, OpenChecks, SubTotal, ServiceCharge, Tax and Total (the three before summed) of the closed
     /// checks, Due (still owed on the open checks), and the lists Tenders (the net amount of each tender media) and
     /// Items (the count and amount of each menu item sold), which come from the lines posted with the checks.
+    /// A time card ("EmployeeLaborRequestParams" given) also has Punches (each clock in and out the labor service
+    /// kept for the employee in the range asked, with its hours) and Hours (the hours of those clocked out).
     /// </summary>
     public class LocalReportHandler
     {
@@ -40,7 +42,7 @@ namespace Elmetor.LocalReporting
             }
 
             ReportMetaData result = metaData.Clone();
-            List<Section> sections = Build(definition, ToLong(metaData["RvcID"]), ToLong(metaData["EmplID"]));
+            List<Section> sections = Build(definition, ToLong(metaData["RvcID"]), ToLong(metaData["EmplID"]), Punches(metaData["EmployeeLaborRequestParams"]));
             int decimals = ToInt(metaData.CurrencyDecimalDigits, 2);
             string separator = metaData.CurrencyDecimalSeparator as string;
 
@@ -123,7 +125,33 @@ namespace Elmetor.LocalReporting
             public List<Line> Lines = new List<Line>();
         }
 
-        private static List<Section> Build(string definition, long rvcId, long employeeId)
+        /// <summary>The punches the labor service answers for the labor request given (none without one).</summary>
+        private static List<ELMETOR.myLabor.Proxy.Parameters.LaborDetails> Punches(string laborRequest)
+        {
+            List<ELMETOR.myLabor.Proxy.Parameters.LaborDetails> punches = new List<ELMETOR.myLabor.Proxy.Parameters.LaborDetails>();
+            if (string.IsNullOrEmpty(laborRequest))
+            {
+                return punches;
+            }
+            Elmetor.EGatewayHandlerCommon.CGwErrorCode code;
+            string answer = ELMETOR.myLabor.Proxy.LaborService.Handle(CGwLaborMessageType.GetEmplSummaryLabor, laborRequest, out code);
+            if (code != Elmetor.EGatewayHandlerCommon.CGwErrorCode.OK || string.IsNullOrEmpty(answer))
+            {
+                return punches;
+            }
+            using (System.IO.StringReader reader = new System.IO.StringReader(answer))
+            {
+                var details = new System.Xml.Serialization.XmlSerializer(typeof(ELMETOR.myLabor.Proxy.Parameters.EmployeeLaborDetails)).Deserialize(reader)
+                    as ELMETOR.myLabor.Proxy.Parameters.EmployeeLaborDetails;
+                if (details != null && details.details != null)
+                {
+                    punches.AddRange(details.details.OrderBy(p => p.clockInDateTime));
+                }
+            }
+            return punches;
+        }
+
+        private static List<Section> Build(string definition, long rvcId, long employeeId, List<ELMETOR.myLabor.Proxy.Parameters.LaborDetails> punches)
         {
             List<KeyValuePair<string, string>> items = definition
                 .Split(new[] { ';', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries)
@@ -141,6 +169,9 @@ namespace Elmetor.LocalReporting
             List<CGwCheckTotal> closed = CheckAndPostingService.ReadClosedCheckTotals(rvcId > 0 ? (int)rvcId : 0, 0);
             List<CGwCheckTotal> open = CheckAndPostingService.ReadCheckTotals(null)
                 .Where(t => rvcId <= 0 || t.RevCtrDbId == rvcId).ToList();
+            // Training checks are no sales: they stay out of the figures.
+            closed = closed.Where(t => !Training(t)).ToList();
+            open = open.Where(t => !Training(t)).ToList();
             if (employeeId > 0)
             {
                 closed = closed.Where(t => t.EmployeeID == employeeId).ToList();
@@ -152,19 +183,20 @@ namespace Elmetor.LocalReporting
             {
                 foreach (long employee in closed.Select(t => t.EmployeeID).Concat(open.Select(t => t.EmployeeID)).Distinct().OrderBy(e => e))
                 {
-                    Section section = Figures(items, closed.Where(t => t.EmployeeID == employee).ToList(), open.Where(t => t.EmployeeID == employee).ToList());
+                    Section section = Figures(items, closed.Where(t => t.EmployeeID == employee).ToList(), open.Where(t => t.EmployeeID == employee).ToList(), punches);
                     section.Title = EmployeeTitle(employee);
                     sections.Add(section);
                 }
             }
             else
             {
-                sections.Add(Figures(items, closed, open));
+                sections.Add(Figures(items, closed, open, punches));
             }
             return sections;
         }
 
-        private static Section Figures(List<KeyValuePair<string, string>> items, List<CGwCheckTotal> closed, List<CGwCheckTotal> open)
+        private static Section Figures(List<KeyValuePair<string, string>> items, List<CGwCheckTotal> closed, List<CGwCheckTotal> open,
+            List<ELMETOR.myLabor.Proxy.Parameters.LaborDetails> punches)
         {
             Section section = new Section();
             section.Checks = closed.Count + open.Count;
@@ -207,12 +239,41 @@ namespace Elmetor.LocalReporting
                             section.Lines.Add(new Line { Label = "  " + sold.Key, Count = sold.Sum(d => d.Quantity == 0 ? 1 : d.Quantity), Amount = sold.Sum(d => d.Total) });
                         }
                         break;
+                    case "punches":
+                        // Each punch: its day, clock in and out times and job, with its hours once clocked out.
+                        section.Lines.Add(new Line { Label = item.Key, Heading = true });
+                        foreach (ELMETOR.myLabor.Proxy.Parameters.LaborDetails punch in punches)
+                        {
+                            bool clockedOut = punch.clockOutDateTime != DateTime.MinValue;
+                            section.Lines.Add(new Line
+                            {
+                                Label = string.Format(CultureInfo.InvariantCulture, "  {0:MM/dd HH:mm}-{1} job {2}", punch.clockInDateTime,
+                                    clockedOut ? punch.clockOutDateTime.ToString("HH:mm", CultureInfo.InvariantCulture) : string.Empty, punch.jobCode),
+                                Amount = clockedOut ? Hours(punch) : (decimal?)null
+                            });
+                        }
+                        break;
+                    case "hours":
+                        section.Lines.Add(new Line { Label = item.Key, Amount = punches.Where(p => p.clockOutDateTime != DateTime.MinValue).Sum(p => Hours(p)) });
+                        break;
                     default:
                         section.Lines.Add(new Line { Label = item.Key, Heading = true });
                         break;
                 }
             }
             return section;
+        }
+
+        /// <summary>Whether the check was posted as a training check (its training status bit).</summary>
+        private static bool Training(CGwCheckTotal check)
+        {
+            int bit = global::Elmetor.PosCore.Checks.CheckStatusBit.training - 1;
+            return check.Status != null && check.Status.Length > bit / 8 && (check.Status[bit / 8] & (1 << (bit % 8))) != 0;
+        }
+
+        private static decimal Hours(ELMETOR.myLabor.Proxy.Parameters.LaborDetails punch)
+        {
+            return Math.Round((decimal)(punch.clockOutDateTime - punch.clockInDateTime).TotalHours, 2);
         }
 
         /// <summary>The lines of the kind, not voided, posted with the checks (the checks whose lines are kept).</summary>

@@ -27,7 +27,16 @@ namespace Elmetor.LES.EGateway.EGatewayClient
 
         private NetCredentials mCredentials;
 
-        public bool Connected { get; private set; }
+        private bool mReached;
+
+        /// <summary>
+        /// Connected while the gateway started is of this machine and the setting "ServiceUnreachable" (the check and
+        /// posting service told to be unreachable, as when the workstation loses its network) is not set.
+        /// </summary>
+        public bool Connected
+        {
+            get { return mReached && !EGatewayEnvironment.Instance.GetBoolConfigValue("ServiceUnreachable", false); }
+        }
 
         public NetCredentials Credentials
         {
@@ -46,7 +55,7 @@ namespace Elmetor.LES.EGateway.EGatewayClient
         public EGatewayRC Start(NetCredentials credentials)
         {
             mCredentials = credentials;
-            Connected = IsLocal(credentials == null ? null : credentials.mUrl);
+            mReached = IsLocal(credentials == null ? null : credentials.mUrl);
             return Connected ? EGatewayRC.EGW_OK : EGatewayRC.EGATEWAY_CONNECTION_FAILED;
         }
 

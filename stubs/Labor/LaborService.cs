@@ -172,8 +172,17 @@ namespace ELMETOR.myLabor.Proxy
         {
             EmployeeLaborDetails details = new EmployeeLaborDetails();
             EmployeeLabor labor = Employee(request == null ? null : request.payrollIdent);
+            DateTime start = request == null ? DateTime.MinValue : request.startBusinessDate.Date;
+            DateTime end = request == null ? DateTime.MaxValue : request.endBusinessDate.Date;
+            // Without dates the pay period asked for gives the range: a pay period is the week (as the weekly hours
+            // at clock out), "1" the current one ending today, "0" the one before it.
+            if (request != null && start == DateTime.MinValue && end == DateTime.MinValue && !string.IsNullOrEmpty(request.payPeriod))
+            {
+                end = DateTime.UtcNow.Date.AddDays(request.payPeriod == "0" ? -7 : 0);
+                start = end.AddDays(-6);
+            }
             details.details = labor.Punches
-                .Where(p => request == null || (p.businessDate >= request.startBusinessDate.Date && p.businessDate <= request.endBusinessDate.Date))
+                .Where(p => p.businessDate >= start && p.businessDate <= end)
                 .ToList();
             return details;
         }

@@ -133,6 +133,8 @@ namespace Elmetor.Payment
 
         public string ConfigurationName { get; set; }
 
+        /// <summary>Set once the workstation has configured this payment; not stored with it.</summary>
+        [XmlIgnore]
         public bool IsConfigured { get; set; }
 
         /// <summary>The name of the property the current data entry screen fills.</summary>
@@ -565,7 +567,8 @@ namespace Elmetor.Payment
 
         public bool ShowSignature { get; set; }
 
-        public string[] DataLabels { get; set; }
+        /// <summary>The labels of the card data the module gathered (none by default).</summary>
+        public string[] DataLabels { get; set; } = new string[0];
 
         [XmlIgnore]
         public AbbreviatedCheckItemDescriptors ProductDescriptors { get; set; }

@@ -246,6 +246,11 @@ namespace Elmetor.Payment
             data.CurrentFunction = new ModuleFunction(functionName, functionName);
             data.PaymentAction = PaymentActionType.Payment;
             data.LanguageId = DefaultLangId;
+            var card = data as PayableCCDebit;
+            if (card != null)
+            {
+                card.PayCommand = CardCommand(functionName);
+            }
             data.State = data.PriorState = RestState;
             data.NextState = RequestDataState;
             data.ResultCode = (int)PayableBase.EPaymentResult.ResultCodeStart;
@@ -278,6 +283,12 @@ namespace Elmetor.Payment
                 BeforePaymentStateChange(this, changing);
             }
 
+            if (data.State == RestState && data.NextState == RestState && data.PriorState == RestState)
+            {
+                // A payment handed back with its states reset (one finalised from its authorisation)
+                // starts over.
+                data.NextState = RequestDataState;
+            }
             data.PriorState = data.State;
             data.State = data.NextState;
 
@@ -362,6 +373,26 @@ namespace Elmetor.Payment
             return new PayableTenderedBase();
         }
 
+        /// <summary>
+        /// What a card payment does, from the function named with the module (the command's second
+        /// argument): an authorisation only, a finalisation, a refund, or by default an
+        /// authorisation that pays.
+        /// </summary>
+        private static PayableCCDebit.ECommand CardCommand(string functionName)
+        {
+            switch (functionName)
+            {
+                case "CreditAuthOnly":
+                    return PayableCCDebit.ECommand.Authorize;
+                case "CreditCardFinalize":
+                    return PayableCCDebit.ECommand.Finalize;
+                case "CreditCardRefund":
+                    return PayableCCDebit.ECommand.Return;
+                default:
+                    return PayableCCDebit.ECommand.CreditAuthAndPay;
+            }
+        }
+
         /// <summary>Checks the data a payment needs; a card payment needs an account number.</summary>
         private void RequestData(PayableBase data)
         {
@@ -404,10 +435,21 @@ namespace Elmetor.Payment
         {
             var tendered = data as PayableTenderedBase;
             decimal amount = tendered != null && tendered.TenderedAmount != 0 ? tendered.TenderedAmount : data.PaymentAmount;
-            if (tendered != null && tendered.TenderedAmount == 0)
+            var finalized = data as PayableCCDebit;
+            if (amount == 0 && finalized != null && finalized.PayCommand == PayableCCDebit.ECommand.Finalize)
             {
-                // No amount was typed: the payment tenders the default amount (the check's due),
-                // which Ops reads back as the tendered amount.
+                // A finalisation sends no amount of its own: it settles the amount authorised.
+                amount = finalized.InitialAuthorizationAmount;
+            }
+            if (finalized != null && finalized.PayCommand == PayableCCDebit.ECommand.Finalize && data.PaymentAction == PaymentActionType.CreditFinalization)
+            {
+                // Once finalised the authorisation is the payment of the check.
+                data.PaymentAction = PaymentActionType.Payment;
+            }
+            if (tendered != null && tendered.TenderedAmount == 0 && tendered.TenderAmountAction != TenderAmountAction.EnterAmountRequired)
+            {
+                // No amount was typed and none is required: the payment tenders the default amount
+                // (the check's due), which Ops reads back as the tendered amount.
                 tendered.TenderedAmount = amount;
             }
 
@@ -419,11 +461,16 @@ namespace Elmetor.Payment
                     Fail(data, EPaymentError.GenericError, "Amount");
                     return;
                 }
-                card.AuthorizationCode = AuthorizationCode(card.AccountNumber.ToString(), amount);
+                bool finalizing = finalized != null && finalized.PayCommand == PayableCCDebit.ECommand.Finalize;
+                if (!finalizing || string.IsNullOrEmpty(card.AuthorizationCode))
+                {
+                    // A finalisation keeps the code of the authorisation it settles.
+                    card.AuthorizationCode = AuthorizationCode(card.AccountNumber.ToString(), amount);
+                }
                 card.InitialAuthorizationAmount = amount;
                 string account = card.AccountNumber.ToString();
                 card.AccountNumberMasked = new string('*', Math.Max(0, account.Length - 4)) + account.Substring(Math.Max(0, account.Length - 4));
-                Console.WriteLine("[payment] card {0} authorised {1:0.00} code {2}", card.AccountNumberMasked, amount, card.AuthorizationCode);
+                Console.WriteLine("[payment] card {0} {1} {2:0.00} code {3}", card.AccountNumberMasked, finalizing ? "finalised" : "authorised", amount, card.AuthorizationCode);
             }
 
             var cash = data as PayableCash;

@@ -53,6 +53,7 @@ namespace Shell
             OpsCommand command;
             while (mOpenRequests >= depth && (command = mInput.Next()) != null)
             {
+                NameField(request, command);
                 (Ops ?? request.OpsContext).ProcessCommand(command);
             }
             if (mOpenRequests >= depth)
@@ -60,6 +61,25 @@ namespace Shell
                 mOpenRequests = depth - 1;
             }
             Bind(request as OpsCustomRequest);
+        }
+
+        /// <summary>
+        /// What a dialog's keyboard button does ("PopupAlphaNumericKeyboard 0 @FirstName"): it names
+        /// the field it opens the keyboard for in the request's Sender.
+        /// </summary>
+        private static void NameField(OpsRequest request, OpsCommand command)
+        {
+            string field = command.Sender as string;
+            if (string.IsNullOrEmpty(field)
+                || (command.Command != OpsCommandType.PopupAlphaNumericKeyboard && command.Command != OpsCommandType.PopupNumericKeyboard))
+            {
+                return;
+            }
+            var sender = request.GetType().GetField("Sender");
+            if (sender != null && sender.FieldType == typeof(string))
+            {
+                sender.SetValue(request, field);
+            }
         }
 
         /// <summary>
@@ -168,7 +188,101 @@ namespace Shell
                 mStackable.Peek().Deactivated();
             }
             mStackable.Push(request);
+            Show(request);
             request.Activated();
+            return true;
+        }
+
+        /// <summary>
+        /// The host's page bound to a stacked request: its template name and title print as one line,
+        /// and each property the request reports changed (a refresh) prints as one line more, with its
+        /// lines joined by " | ".
+        /// </summary>
+        private void Show(IOpsStackableRequest request)
+        {
+            var template = request as IOpsSystemTemplateContentProvider;
+            string name = template != null ? template.SystemTemplate : request.GetType().Name;
+            Console.WriteLine("= stacked {0}: {1}", name, Bound(request, "Title"));
+            var notify = request as System.ComponentModel.INotifyPropertyChanged;
+            if (notify != null && mShown.Add(request))
+            {
+                notify.PropertyChanged += (sender, e) =>
+                {
+                    if (!string.IsNullOrEmpty(e.PropertyName))
+                    {
+                        Console.WriteLine("= {0}.{1}: {2}", name, e.PropertyName, Bound(request, e.PropertyName));
+                    }
+                };
+            }
+        }
+
+        private readonly HashSet<object> mShown = new HashSet<object>();
+
+        private static string Bound(object source, string propertyName)
+        {
+            var property = source.GetType().GetProperty(propertyName);
+            object value = property == null ? null : property.GetValue(source, null);
+            var items = value as System.Collections.IEnumerable;
+            if (items != null && !(value is string))
+            {
+                // A list shows its items.
+                var texts = new List<string>();
+                foreach (object item in items)
+                {
+                    texts.Add(Convert.ToString(item));
+                }
+                return string.Join(" | ", texts);
+            }
+            return value == null ? string.Empty : string.Join(" | ", value.ToString().Replace("\r", "").TrimEnd().Split('\n'));
+        }
+
+        /// <summary>
+        /// A touch on the stacked page shown (one whose view binds to the request's view models, as the
+        /// guest profile pages): the element bound to the path ("SearchViewModel.Criteria.Phone.Entry")
+        /// is given the text typed, and its changed-command runs as the text box runs it; an element
+        /// bound to a command (a button) runs the command on the element holding it. False when the
+        /// page has no such element or the command may not run now.
+        /// </summary>
+        public bool Touch(string path, string text)
+        {
+            if (mStackable.Count == 0)
+            {
+                return false;
+            }
+            object target = mStackable.Peek();
+            string[] names = path.Split('.');
+            for (int i = 0; i < names.Length - 1 && target != null; i++)
+            {
+                var step = target.GetType().GetProperty(names[i]);
+                target = step == null ? null : step.GetValue(target, null);
+            }
+            var property = target == null ? null : target.GetType().GetProperty(names[names.Length - 1]);
+            if (property == null)
+            {
+                return false;
+            }
+            var button = property.GetValue(target, null) as System.Windows.Input.ICommand;
+            if (button != null)
+            {
+                // A button in a row of a list runs its command on the row it sits in.
+                if (!button.CanExecute(target))
+                {
+                    return false;
+                }
+                button.Execute(target);
+                return true;
+            }
+            if (!property.CanWrite || property.PropertyType != typeof(string))
+            {
+                return false;
+            }
+            property.SetValue(target, text ?? string.Empty, null);
+            var changed = target.GetType().GetProperty(names[names.Length - 1] + "ChangedCommand");
+            var changedCommand = changed == null ? null : changed.GetValue(target, null) as System.Windows.Input.ICommand;
+            if (changedCommand != null && changedCommand.CanExecute(null))
+            {
+                changedCommand.Execute(null);
+            }
             return true;
         }
 

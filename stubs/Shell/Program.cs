@@ -26,6 +26,7 @@ namespace Shell
             processor.Start();
             processor.Initialize();
             context.Ops = processor.OpsContext;
+            input.Touch = context.Touch;
             // The host's screens are up: Ops may now change pages.
             processor.OpsContext.ProcessCommand(new OpsCommand(OpsCommandType.UIReady));
 
@@ -49,7 +50,7 @@ namespace Shell
         /// The host's delivery / take-out screen: the guest information typed into its fields
         /// (phone;first name;last name;vehicle;plate;postal code;city;address 1;address 2;state;country)
         /// is handed to Ops for the order, and an order touched in its list (by check number) becomes
-        /// the selected one. Null for the commands that go to Ops as they are.
+        /// the selected one. Null for the commands that (then) go to Ops as they are.
         /// </summary>
         private static CommandResult RunOnOrdersScreen(OpsProcessor processor, OpsCommand command)
         {
@@ -70,6 +71,11 @@ namespace Shell
                 orders.SetSelectedCheck(order.CheckSummaryData.Guid);
                 return CommandResult.Success;
             }
+            if (command.Command == OpsCommandType.GuestProfileSearch)
+            {
+                // The guest search is opened from the screen, which shows its order lists.
+                processor.OpsContext.DeliveryTakeoutInfo.UpdateDTOCheckList();
+            }
             return null;
         }
     }
@@ -86,6 +92,11 @@ namespace Shell
             mReader = reader;
         }
 
+        /// <summary>
+        /// Takes a line "@path text": a touch on the stacked page shown (see ConsoleApplicationContext.Touch).
+        /// </summary>
+        public Func<string, string, bool> Touch { get; set; }
+
         public OpsCommand Next()
         {
             string line;
@@ -97,6 +108,12 @@ namespace Shell
                     continue;
                 }
                 Console.WriteLine("> " + line);
+                if (line.StartsWith("@") && Touch != null)
+                {
+                    string[] touched = line.Substring(1).Split(new[] { ' ' }, 2);
+                    Console.WriteLine("< touch: {0}", Touch(touched[0], touched.Length > 1 ? touched[1] : null) ? "OK" : "Failure");
+                    continue;
+                }
                 string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
                 var command = new OpsCommand((OpsCommandType)Enum.Parse(typeof(OpsCommandType), parts[0], true));
                 if (parts.Length > 1)
@@ -109,7 +126,16 @@ namespace Shell
                     // what was touched in it (Data, also as Text).
                     string[] touch = parts[2].Substring(1).Split(new[] { ' ' }, 2);
                     command.Sender = touch[0];
-                    if (touch.Length > 1)
+                    if (command.Command == OpsCommandType.DataGridChanged && touch.Length > 1)
+                    {
+                        // A cell edited in a dialog's grid: "@row column value" gives the row (Sender), the
+                        // column (Arguments) and the cell's new value (Data; a check box gives true or false).
+                        string[] cell = touch[1].Split(new[] { ' ' }, 2);
+                        bool flag;
+                        command.Arguments = cell[0];
+                        command.Data = cell.Length < 2 ? null : bool.TryParse(cell[1], out flag) ? (object)flag : cell[1];
+                    }
+                    else if (touch.Length > 1)
                     {
                         command.Data = touch[1];
                         command.Text = touch[1];
@@ -171,6 +197,12 @@ namespace Shell
             if (type == OpsCommandType.DataGridRowSelected)
             {
                 // A row touched in a dialog's grid: the grid sends the row's id in Arguments.
+                return true;
+            }
+            if (type == OpsCommandType.LaunchSupportPage)
+            {
+                // A page button of the PMC screen sends the page to open ("Launch.State.ServiceLog")
+                // in Arguments.
                 return true;
             }
             var field = typeof(OpsCommandType).GetField(type.ToString());

@@ -1,6 +1,6 @@
 // Stand-in for the cash management service behind the check and posting service: it keeps the receptacle sessions
-// (tills, server banks, ...) this workstation opened and the cash transactions posted to them, and answers the
-// receptacle reads from them with each session's balance. The messages are the workstation's own types, read by
+// (tills, safes, bank deposits, ...) this workstation opened, the cash transactions posted to them and their counts, and
+// answers the receptacle reads from them with each session's balance. The messages are the workstation's own types, read by
 // their field names.
 using System;
 using System.Collections;
@@ -16,6 +16,9 @@ namespace Elmetor.TotalsPosting
         private static readonly List<object> sReceptacles = new List<object>();
         private static readonly List<object> sTransactions = new List<object>();
         private static readonly Dictionary<string, string> sDrawerTills = new Dictionary<string, string>();
+        private static readonly Dictionary<string, object> sCounts = new Dictionary<string, object>();
+        private static readonly List<object> sCountTransactions = new List<object>();
+        private static long sLastTransactionId;
 
         /// <summary>A cash sale posted to the till of a workstation drawer.</summary>
         private sealed class SaleTransaction
@@ -34,13 +37,25 @@ namespace Elmetor.TotalsPosting
             switch (kind)
             {
                 case "CGwICMAssignTillToCashDrawerReq":
-                    AssignTill(request);
+                    OpenSession(request, "mTransDetail", true);
+                    return true;
+                case "CGwOpenReceptacleReq":
+                    OpenSession(request, "mTransactionDetail", false);
                     return true;
                 case "CGwICMGetReceptacleDetailReq":
                     ReadDetails(request, response);
                     return true;
                 case "CGwCMGetReceptacleReq":
                     ReadList(request, response);
+                    return true;
+                case "CGwICMOperationalCheckReq":
+                    rc = ReadAssignedWorkstation(request, response);
+                    return true;
+                case "CGwGetTransactionListReq":
+                    ReadTransactions(request, response);
+                    return true;
+                case "CGwICMCountReq":
+                    KeepCount(request);
                     return true;
                 case "CGwICMTransferReq":
                 case "CGwICMTransactionReq":
@@ -83,10 +98,14 @@ namespace Elmetor.TotalsPosting
             }
         }
 
-        private static void AssignTill(object request)
+        /// <summary>
+        /// Opens a receptacle session (a till put in a drawer, or a safe, server bank, ... activated) with its starting
+        /// amounts.
+        /// </summary>
+        private static void OpenSession(object request, string transField, bool drawer)
         {
             object detail = Get(request, "mReceptacleDetail");
-            object trans = Get(request, "mTransDetail");
+            object trans = Get(request, transField);
             if (detail == null)
             {
                 return;
@@ -110,8 +129,9 @@ namespace Elmetor.TotalsPosting
                 if (starts is IEnumerable)
                 {
                     sTransactions.AddRange(((IEnumerable)starts).Cast<object>().Where(t => t != null));
+                    sTransactions.ForEach(Number);
                 }
-                if (trans != null)
+                if (trans != null && drawer)
                 {
                     sDrawerTills[Get(trans, "mWorkstationID") + "/" + Get(trans, "mDrawerNumber")] = guid;
                 }
@@ -140,6 +160,7 @@ namespace Elmetor.TotalsPosting
                         }
                     }
                 }
+                sTransactions.ForEach(Number);
                 foreach (string guid in sTransactions.Skip(before).Select(t => (string)Get(t, "mReceptacleGuid")).Distinct().ToList())
                 {
                     if (sReceptacles.Any(r => Guid(r) == guid))
@@ -147,6 +168,105 @@ namespace Elmetor.TotalsPosting
                         Report(guid);
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Keeps a count of a receptacle session: its class amounts are the session's last count (they do not change its
+        /// balance), and the session is marked counted.
+        /// </summary>
+        private static void KeepCount(object request)
+        {
+            object[] details = ((IEnumerable)Get(request, "mTransDetailList") ?? new object[0]).Cast<object>().Where(t => t != null).ToArray();
+            string guid = details.Select(t => (string)Get(t, "mReceptacleGuid")).FirstOrDefault(g => !string.IsNullOrEmpty(g));
+            if (guid == null)
+            {
+                return;
+            }
+            lock (sReceptacles)
+            {
+                sCounts[guid] = request;
+                foreach (object t in details)
+                {
+                    Number(t);
+                    sCountTransactions.Add(t);
+                }
+                object detail = sReceptacles.FirstOrDefault(r => Guid(r) == guid);
+                Set(detail, "mState", (byte)2);
+                Console.WriteLine("[cash management] " + Name(guid) + " counted " + details.Sum(t => Convert.ToDecimal(Get(t, "mAmount") ?? 0m)).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+            }
+        }
+
+        /// <summary>
+        /// The transactions of a receptacle session; read with a count answer, the session's last count.
+        /// </summary>
+        private static void ReadTransactions(object request, object response)
+        {
+            string guid = (string)Get(request, "mReceptacleSessionGuid");
+            lock (sReceptacles)
+            {
+                object count;
+                if (response != null && response.GetType().GetField("mCountDetailID") != null)
+                {
+                    if (sCounts.TryGetValue(guid ?? string.Empty, out count))
+                    {
+                        object[] details = ((IEnumerable)Get(count, "mTransDetailList")).Cast<object>().ToArray();
+                        Set(response, "mCountDetailID", details.Length > 0 ? Get(details[0], "mCmTransactionDetailId") : null);
+                        Set(response, "mCountReference", Get(count, "mReference"));
+                        CopyList(count, "mClassDetails", response);
+                        CopyList(count, "mUnitDetails", response);
+                    }
+                    return;
+                }
+                FieldInfo f = response == null ? null : response.GetType().GetField("mTransactionDetails");
+                Type element = f == null ? typeof(object) : f.FieldType.GetElementType() ?? typeof(object);
+                List<object> found = sTransactions.Concat(sCountTransactions)
+                    .Where(t => element.IsInstanceOfType(t) && (string)Get(t, "mReceptacleGuid") == guid).ToList();
+                SetList(response, "mTransactionDetails", found);
+                Set(response, "mTransactionDetailsCount", found.Count);
+            }
+        }
+
+        private static void CopyList(object source, string field, object target)
+        {
+            object value = Get(source, field);
+            List<object> items = value is IEnumerable ? ((IEnumerable)value).Cast<object>().ToList() : new List<object>();
+            SetList(target, field, items);
+            Set(target, field + "Count", items.Count);
+        }
+
+        /// <summary>Gives a transaction kept here the next detail id, as the service's database would.</summary>
+        private static void Number(object transaction)
+        {
+            FieldInfo f = transaction.GetType().GetField("mCmTransactionDetailId", BindingFlags.Public | BindingFlags.Instance);
+            if (f != null && Convert.ToInt64(f.GetValue(transaction)) == 0)
+            {
+                f.SetValue(transaction, Convert.ChangeType(++sLastTransactionId, f.FieldType));
+            }
+        }
+
+        private static string Name(string guid)
+        {
+            object detail = sReceptacles.FirstOrDefault(r => Guid(r) == guid);
+            string name = detail != null ? (string)Get(detail, "mReceptacleName") : null;
+            return string.IsNullOrEmpty(name) ? guid : name;
+        }
+
+        /// <summary>
+        /// The workstation whose drawer holds the till session; not found when no drawer holds it.
+        /// </summary>
+        private static CGwErrorCode ReadAssignedWorkstation(object request, object response)
+        {
+            string guid = (string)Get(request, "mReceptacleGuid");
+            lock (sReceptacles)
+            {
+                string drawer = sDrawerTills.Where(d => d.Value == guid).Select(d => d.Key).FirstOrDefault();
+                if (drawer == null)
+                {
+                    return CGwErrorCode.CGwResourceNotFound;
+                }
+                Set(response, "mWorkstationId", Convert.ToInt64(drawer.Substring(0, drawer.IndexOf('/'))));
+                return CGwErrorCode.OK;
             }
         }
 
@@ -165,6 +285,7 @@ namespace Elmetor.TotalsPosting
             foreach (object r in found)
             {
                 Set(r, "mBalance", Balance(Guid(r)));
+                SetBalances(r);
             }
             SetList(response, "mReceptacleList", found);
             Set(response, "mReceptacleCount", found.Count);
@@ -181,17 +302,57 @@ namespace Elmetor.TotalsPosting
             foreach (object r in found)
             {
                 Set(r, "mBalance", Balance(Guid(r)));
+                SetBalances(r);
             }
             SetList(response, "mReceptacleDetailList", found);
             Set(response, "mCount", found.Count);
         }
 
+        /// <summary>
+        /// The balance of each class a session holds: the amounts posted to the class; the session's start amount and the
+        /// amounts that name no class (cash sales) belong to its cash class.
+        /// </summary>
+        private static void SetBalances(object detail)
+        {
+            FieldInfo f = detail.GetType().GetField("mReceptacleBalances", BindingFlags.Public | BindingFlags.Instance);
+            if (f == null || !f.FieldType.IsArray)
+            {
+                return;
+            }
+            string guid = Guid(detail);
+            List<object> posted;
+            lock (sReceptacles)
+            {
+                posted = sTransactions.Where(t => (string)Get(t, "mReceptacleGuid") == guid).ToList();
+            }
+            long cashClass = posted.Select(t => Convert.ToInt64(Get(t, "mCashClassId") ?? 0L)).FirstOrDefault(c => c != 0);
+            Func<object, long> classOf = t =>
+            {
+                long c = Convert.ToInt64(Get(t, "mClassId") ?? 0L);
+                return c == 0 ? cashClass : c;
+            };
+            decimal start = Convert.ToDecimal(Get(detail, "mStartAmount") ?? 0m);
+            List<object> balances = new List<object>();
+            foreach (long cls in posted.Select(classOf).Concat(new[] { cashClass }).Where(c => c != 0).Distinct())
+            {
+                object balance = Activator.CreateInstance(f.FieldType.GetElementType());
+                decimal classStart = cls == cashClass ? start : 0m;
+                Set(balance, "mCmItemID", cls);
+                Set(balance, "mStartAmount", classStart);
+                decimal held = classStart + posted.Where(t => classOf(t) == cls).Sum(t => Convert.ToDecimal(Get(t, "mAmount") ?? 0m));
+                Set(balance, "mBalance", held);
+                // What the class holds can be pulled from it.
+                Set(balance, "mCashPullAmount", held);
+                balances.Add(balance);
+            }
+            SetList(detail, "mReceptacleBalances", balances);
+            Set(detail, "mReceptacleBalancesCount", balances.Count);
+        }
+
         /// <summary>Writes the session's balance to the console.</summary>
         private static void Report(string guid)
         {
-            object detail = sReceptacles.FirstOrDefault(r => Guid(r) == guid);
-            string name = detail != null ? (string)Get(detail, "mReceptacleName") : null;
-            Console.WriteLine("[cash management] " + (string.IsNullOrEmpty(name) ? guid : name) + " balance " + Balance(guid).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+            Console.WriteLine("[cash management] " + Name(guid) + " balance " + Balance(guid).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         private static string Guid(object detail)

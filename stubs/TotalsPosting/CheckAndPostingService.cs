@@ -75,6 +75,50 @@ namespace Elmetor.TotalsPosting
             File.WriteAllText(ChecksFile, JsonConvert.SerializeObject(Checks.Values.ToList(), Formatting.Indented));
         }
 
+        // ---- deposits ----
+
+        private static readonly Dictionary<long, CGwDepositInfo> sDeposits = new Dictionary<long, CGwDepositInfo>();
+
+        /// <summary>
+        /// Keeps the deposits posted with a check (a later post of the same deposit id replaces it).
+        /// </summary>
+        public static void PostDeposits(IEnumerable<CGwDepositInfo> deposits)
+        {
+            lock (sLock)
+            {
+                foreach (CGwDepositInfo deposit in deposits)
+                {
+                    sDeposits[deposit.mDepositId] = deposit;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The deposits kept that match the search: each field given (deposit id, check number, names,
+        /// phone, description, date range) must match.
+        /// </summary>
+        private static List<CGwDepositInfo> FindDeposits(CGwFindDepositReq req)
+        {
+            lock (sLock)
+            {
+                return sDeposits.Values.Where(d =>
+                    (req.DepositId == 0 || d.mDepositId == req.DepositId)
+                    && (req.CheckNumber == 0 || d.mCheckNumber == req.CheckNumber)
+                    && Matches(d.mFirstname, req.Firstname)
+                    && Matches(d.mLastname, req.Lastname)
+                    && (Matches(d.mPhoneNumber1, req.PhoneNumber) || Matches(d.mPhoneNumber2, req.PhoneNumber))
+                    && Matches(d.mDescription, req.Description)
+                    && (req.StartDateTimeUtc == DateTime.MinValue || d.mDateTimeUtc >= req.StartDateTimeUtc)
+                    && (req.EndDateTimeUtc == DateTime.MinValue || d.mDateTimeUtc <= req.EndDateTimeUtc))
+                    .OrderBy(d => d.mDepositId).ToList();
+            }
+        }
+
+        private static bool Matches(string value, string wanted)
+        {
+            return string.IsNullOrEmpty(wanted) || (value != null && value.IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
         // ---- checks ----
 
         /// <summary>
@@ -530,6 +574,19 @@ namespace Elmetor.TotalsPosting
                 }
                 return CGwErrorCode.OK;
             }
+            if (request is CGwUpdateEmployeeTrainingReq)
+            {
+                // Written to the local database: the employee (by instance) keeps the training flag.
+                CGwUpdateEmployeeTrainingReq req = (CGwUpdateEmployeeTrainingReq)request;
+                long instance = ToLong(req.mEmployeeInstanceID);
+                bool training = Convert.ToBoolean(req.mTraining, CultureInfo.InvariantCulture);
+                if (global::Elmetor.PosCore.DataStore.DataStoreClient.Current != null)
+                {
+                    global::Elmetor.PosCore.DataStore.DataStoreClient.Current.WriteLocal<global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee>(
+                        e => e.EmployeeInstanceID.Value == instance, e => e.Training = training);
+                }
+                return CGwErrorCode.OK;
+            }
             if (request is CGwTipDeclared)
             {
                 sTips.Add((CGwTipDeclared)request);
@@ -572,8 +629,8 @@ namespace Elmetor.TotalsPosting
                 CGwFindDepositRsp rsp = response as CGwFindDepositRsp;
                 if (rsp != null)
                 {
-                    rsp.List = new List<CGwDepositInfo>();
-                    rsp.ReturnCode = CGwErrorCode.NO_DATA;
+                    rsp.List = FindDeposits((CGwFindDepositReq)request);
+                    rsp.ReturnCode = rsp.List.Count > 0 ? CGwErrorCode.RET_SUCCESS : CGwErrorCode.NO_DATA;
                 }
                 return CGwErrorCode.OK;
             }

@@ -155,7 +155,10 @@ namespace SimphonyUtilities.CPCPlatform
                 get { return AppDomain.CurrentDomain.BaseDirectory; }
             }
 
-            /// <summary>Path of the file in the given folder; with no file name, the folder itself.</summary>
+            /// <summary>
+            /// Path of the file in the given folder; with no file name, the folder itself. The
+            /// platform's folders are there as on an installed workstation (made when missing).
+            /// </summary>
             public static string MapPath(EGatewayFolder folder, string fileName)
             {
                 string dir;
@@ -174,6 +177,7 @@ namespace SimphonyUtilities.CPCPlatform
                         dir = RootPath;
                         break;
                 }
+                Directory.CreateDirectory(dir);
                 return string.IsNullOrEmpty(fileName) ? dir : Path.Combine(dir, fileName);
             }
 

@@ -36,5 +36,38 @@ namespace Ops.Tests
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.75,", posted);
         }
+
+        /// <summary>
+        /// Orders a burger, fries and a soda one by one, then auto combo (the one meal they make is
+        /// chosen): they become the burger meal at its 12.00 with the cheese's 0.75, and the 12.75
+        /// paid in cash closes the check.
+        /// </summary>
+        [Fact]
+        public void AutoComboGathersItemsOrderedAloneIntoTheMeal()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\n" +
+                "BeginCheck\nDialogOk\n" +
+                "MenuItem 101\nMenuItem 102\nMenuItem 103\n" +
+                "AutoCombo\nDialogOk\n" +
+                "AsciiData 0 12.75\nPayment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            foreach (string command in new[] { "AutoCombo", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request ComboSelection: WHICH_COMBO_MEAL", printed);
+            foreach (string line in new[] { "Burger Meal 12.00", "  Burger 0.00", "  Cheese 0.75", "  Fries 0.00", "  Soda 0.00" })
+            {
+                Assert.Contains("[printer Receipt Printer] " + line, printed);
+            }
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"SubTotal\": 12.75,", posted);
+            Assert.Contains("\"Due\": 0.00,", posted);
+            Assert.Contains("\"Payment\": 12.75,", posted);
+        }
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 namespace Ops.Tests
 {
     /// <summary>
-    /// Runs the start (stubs/Shell) on fresh output and printer folders with the given command lines and
+    /// Runs the start (stubs/Shell) on fresh output, printer and service log folders with the given command lines and
     /// returns what it printed.
     /// </summary>
     internal static class ShellSession
@@ -15,7 +15,7 @@ namespace Ops.Tests
 
         internal static string Run(string commands)
         {
-            foreach (string folder in new[] { "Output", "Printers" })
+            foreach (string folder in new[] { "Output", "Printers", "ServiceLogQueue" })
             {
                 string path = Path.Combine(Folder, folder);
                 if (Directory.Exists(path))

@@ -52,7 +52,7 @@ namespace Ops.Tests
             Assert.Contains("\"CheckNumber\": 2,", posted);
             Assert.Contains("\"SubTotal\": 9.25,", posted);
             Assert.Contains("\"SubTotal\": 3.00,", posted);
-            Assert.Contains("\"Payment\": 10.00,", posted);
+            Assert.Contains("\"Payment\": 9.25,", posted);
             Assert.Contains("\"Payment\": 3.00,", posted);
         }
     }

@@ -22,7 +22,7 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             string posted = Path.Combine(ShellSession.Folder, "Output", "Checks.json");
             Assert.True(File.Exists(posted));
-            Assert.Contains("20.0", File.ReadAllText(posted));
+            Assert.Contains("\"Payment\": 12.25,", File.ReadAllText(posted));
         }
     }
 }

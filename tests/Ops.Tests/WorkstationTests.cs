@@ -54,7 +54,7 @@ namespace Ops.Tests
             Assert.Contains("< RefreshDatabase: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
             string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
-            Assert.Contains("\"Payment\": 20.00,", posted);
+            Assert.Contains("\"Payment\": 12.25,", posted);
         }
 
         /// <summary>

@@ -72,9 +72,7 @@ namespace Elmetor.CashManagement
     public enum CMReceptacleType
     {
         Invalid = 0,
-        Any = 1,
         Bag = 2,
-        Bank = 3,
         BankBag = 4,
         BankCashDrtw = 5,
         BankChOrder = 6,
@@ -87,7 +85,6 @@ namespace Elmetor.CashManagement
         Cashier = 13,
         ChangeOrder = 14,
         Count = 15,
-        Drawer = 16,
         OpenServerBank = 17,
         PettyCash = 18,
         PettyCashSession = 19,
@@ -99,10 +96,7 @@ namespace Elmetor.CashManagement
         TillPool = 25,
         TipPool = 26,
         Virtual = 27,
-        VirtualBank = 28,
-        VirtualCCSource = 29,
         VoucherBank = 30,
-        Workstation = 31,
         CM_TILL = Till,
         cmTill = Till,
         CMReceptacleType_Till = Till,
@@ -115,10 +109,23 @@ namespace Elmetor.CashManagement
         BANK_DEPOSIT = BankDeposit,
         btBankDeposits = BankDeposit,
         PETTY_CASH = PettyCash,
-        W = Workstation,
         CM_UNDEFINED = Invalid,
         cmTransfer = Routing,
-        TO = Till
+        // The names below are those of the receptacle target selection (GetTargetReceptacle) and
+        // the older till code. Any means every type, as Invalid does there. A drawer and W are the
+        // till (their empty lists clear the till assignments, as Till's does); a drawer and a
+        // virtual bank keep their start amount at close, so the virtual bank is the server bank, as
+        // TO is (read offline when server banks are allowed offline). Bank is the bank deposit (cash
+        // only, matched on its deposit class). Workstation and VirtualCCSource are the two kinds the
+        // target selection has left for the safe and petty cash destinations.
+        Any = Invalid,
+        Drawer = Till,
+        W = Till,
+        VirtualBank = ServerBank,
+        TO = ServerBank,
+        Bank = BankDeposit,
+        Workstation = Safe,
+        VirtualCCSource = PettyCash
     }
 
     /// <summary>

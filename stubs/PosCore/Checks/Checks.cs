@@ -1263,13 +1263,37 @@ namespace Elmetor.PosCore.Checks
         }
 
         /// <summary>
-        /// Saves the card payment's data with the check as extensibility data and sorts the check again.
+        /// Saves the payment's data with the check as extensibility data, encrypted, and sorts the check
+        /// again. A card payment is kept as its voucher: a line holding the voucher data as XML and under
+        /// it, first, the payment encrypted and, second, the payment as XML with the card number masked
+        /// (from which it is finalised later).
         /// </summary>
         public static void SaveDetailWithCheck(DataStoreClient dataStore, EncryptDataHandler encryptor, object payment, GuestCheck check, out string errors,
             PosAuthenticationState authentication, SortedCheckDetail sortedDetail, DbRevenueCenterParameter rvcParm, int decimalPlaces, bool consolidate,
             int langId, NumberFormatInfo numberFormat, bool batch)
         {
-            AddExtensibilityDataDetail(authentication, check, null, payment, "Payment", "Payment", null, true, encryptor, out errors);
+            var card = payment as global::Elmetor.Payment.ElectronicCardPaymentBase;
+            if (card == null || check == null)
+            {
+                AddExtensibilityDataDetail(authentication, check, null, payment, "Payment", "Payment", null, true, encryptor, out errors);
+            }
+            else
+            {
+                string voucherText = Serializer.ObjectToXml(new global::Elmetor.Payment.PaymentVoucherData(card));
+                string maskedErrors;
+                DbExtensibilityDataDetail voucher = AddExtensibilityDataDetail(authentication, null, null, voucherText, "PaymentVoucher", "Payment", card.Version, false, encryptor, out maskedErrors);
+                DbExtensibilityDataDetail secured = AddExtensibilityDataDetail(authentication, null, null, payment, "Payment", "Payment", null, true, encryptor, out errors);
+                SafeByteArray account = card.AccountNumber;
+                card.AccountNumber = new SafeByteArray(card.AccountNumberMasked ?? string.Empty);
+                DbExtensibilityDataDetail masked = AddExtensibilityDataDetail(authentication, null, null, payment, "Payment", "Payment", null, false, encryptor, out maskedErrors);
+                card.AccountNumber = account;
+                check.AddNewParentItem(voucher);
+                foreach (DbExtensibilityDataDetail child in new[] { secured, masked })
+                {
+                    check.AddNewExtensibilityData(voucher, child);
+                    voucher.ExtensibilityData.Add(child);
+                }
+            }
             if (sortedDetail != null)
             {
                 sortedDetail.Sort(check, rvcParm, dataStore, langId, consolidate, numberFormat);

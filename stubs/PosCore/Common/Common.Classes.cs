@@ -324,13 +324,23 @@ namespace Elmetor.PosCore.Common.Classes
         }
 
         /// <summary>
-        /// The object of the given type in the XML; null when the XML is empty or not of that type.
+        /// The object of the given type in the XML (or of a type derived from it that the root element
+        /// names); null when the XML is empty or not of that type.
         /// </summary>
         public static object XmlToObject(this string xml, Type type)
         {
             if (string.IsNullOrEmpty(xml) || type == null)
             {
                 return null;
+            }
+            string name = GetTypeInformation(xml);
+            if (name != null && name != type.Name)
+            {
+                Type derived = type.Assembly.GetTypes().FirstOrDefault(t => t.Name == name && type.IsAssignableFrom(t) && !t.IsAbstract);
+                if (derived != null)
+                {
+                    type = derived;
+                }
             }
             try
             {

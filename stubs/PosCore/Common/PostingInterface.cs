@@ -1,6 +1,7 @@
 // Stand-in for the POS core posting interface: the link to the check and posting, enterprise, cash management,
 // group event and SIM file services. Every message goes to the local check and posting service, which keeps what is
-// posted and answers from it; each is also written to the posting log.
+// posted and answers from it; each is also written to the posting log. Checks posted while the service is unreachable
+// are kept in OfflineChecks.json beside the program and posted when it is reached again.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,6 +14,7 @@ using Elmetor.LES.EGateway.EGatewayClient;
 using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.TotalsPosting;
+using Newtonsoft.Json;
 using SimphonyUtilities.Settings;
 
 namespace Elmetor.PosCore.Common
@@ -41,6 +43,74 @@ namespace Elmetor.PosCore.Common
             mDataStore = dataStore;
             mWorkstationId = workstationId;
             mProgress = progress;
+            sClient = client;
+            PostKeptChecks();
+        }
+
+        // ---- checks kept on this workstation while the check and posting service is unreachable
+
+        /// <summary>The file beside the program that keeps the checks posted while the service was unreachable.</summary>
+        public const string OfflineChecksFile = "OfflineChecks.json";
+
+        private static readonly object sOfflineLock = new object();
+        private static EGatewayClientWS sClient;
+
+        /// <summary>Whether the check and posting service is reached: the gateway client given to Init is connected.</summary>
+        public static bool ServiceReachable
+        {
+            get { return sClient == null || sClient.Connected; }
+        }
+
+        /// <summary>
+        /// Keeps the posting form of a check on this workstation (a later one of the same guid replaces it); a new check
+        /// gets a guid, and the number after the highest kept.
+        /// </summary>
+        internal static void KeepOffline(CGwCheck check)
+        {
+            lock (sOfflineLock)
+            {
+                List<CGwCheck> kept = ReadKeptChecks();
+                if (check.total.Guid == null || check.total.Guid.ToGuid() == Guid.Empty)
+                {
+                    check.total.Guid = new CGwDruid(Guid.NewGuid());
+                }
+                if (check.total.CheckNumber == 0)
+                {
+                    check.total.CheckNumber = kept.Select(c => c.total.CheckNumber).DefaultIfEmpty(0).Max() + 1;
+                }
+                kept.RemoveAll(c => c.total.Guid.ToGuid() == check.total.Guid.ToGuid());
+                kept.Add(check);
+                File.WriteAllText(OfflineChecksFile, JsonConvert.SerializeObject(kept, Formatting.Indented));
+            }
+        }
+
+        /// <summary>
+        /// When the service is reached, posts the checks kept while it was not, in the order kept, and forgets them.
+        /// </summary>
+        internal static int PostKeptChecks()
+        {
+            lock (sOfflineLock)
+            {
+                if (!ServiceReachable || !File.Exists(OfflineChecksFile))
+                {
+                    return 0;
+                }
+                List<CGwCheck> kept = ReadKeptChecks();
+                foreach (CGwCheck check in kept)
+                {
+                    CheckAndPostingService.PostCheck(check);
+                    Console.WriteLine("[posting] kept offline check " + check.total.CheckNumber + " posted");
+                }
+                File.Delete(OfflineChecksFile);
+                return kept.Count;
+            }
+        }
+
+        private static List<CGwCheck> ReadKeptChecks()
+        {
+            return File.Exists(OfflineChecksFile)
+                ? JsonConvert.DeserializeObject<List<CGwCheck>>(File.ReadAllText(OfflineChecksFile)) ?? new List<CGwCheck>()
+                : new List<CGwCheck>();
         }
 
         public void UpdateStatusData()
@@ -185,10 +255,15 @@ namespace Elmetor.PosCore.Common
         }
 
         /// <summary>
-        /// The check and posting service is this workstation's own store here, so it is always reachable.
+        /// Whether the check and posting service answers; once it does, the checks kept while it did not are posted.
         /// </summary>
         public bool PingCAPSTotalsPosting(object offlineInfo)
         {
+            if (!ServiceReachable)
+            {
+                return false;
+            }
+            PostKeptChecks();
             return true;
         }
 

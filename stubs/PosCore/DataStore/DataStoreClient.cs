@@ -205,6 +205,51 @@ namespace Elmetor.PosCore.DataStore
             Type listType = typeof(List<>).MakeGenericType(type);
             IList rows = (IList)JsonConvert.DeserializeObject(File.ReadAllText(file), listType);
             mTables[type] = rows ?? (IList)Activator.CreateInstance(listType);
+            ApplyLocalWrites(type);
+        }
+
+        // What was written to the local database since start, by record type: it stays over the configuration when
+        // a table is loaded again.
+        private readonly Dictionary<Type, List<Action<object>>> mLocalWrites = new Dictionary<Type, List<Action<object>>>();
+
+        /// <summary>
+        /// Writes a change to the records of the local database that match, and keeps it for when the table is
+        /// loaded again.
+        /// </summary>
+        public void WriteLocal<T>(Func<T, bool> match, Action<T> change) where T : class
+        {
+            List<Action<object>> writes;
+            if (!mLocalWrites.TryGetValue(typeof(T), out writes))
+            {
+                writes = new List<Action<object>>();
+                mLocalWrites[typeof(T)] = writes;
+            }
+            writes.Add(row =>
+            {
+                T record = row as T;
+                if (record != null && match(record))
+                {
+                    change(record);
+                }
+            });
+            ApplyLocalWrites(typeof(T));
+        }
+
+        private void ApplyLocalWrites(Type type)
+        {
+            List<Action<object>> writes;
+            IList rows;
+            if (!mLocalWrites.TryGetValue(type, out writes) || !mTables.TryGetValue(type, out rows))
+            {
+                return;
+            }
+            foreach (object row in rows)
+            {
+                foreach (Action<object> write in writes)
+                {
+                    write(row);
+                }
+            }
         }
 
         public void ReloadFile(string fileName)

@@ -2026,10 +2026,50 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             get { return sEvents; }
         }
 
+        private static bool sConfiguredLoaded;
+
+        /// <summary>
+        /// Takes in once the event definitions of the configuration (the data store's DbGroupEventDef records, with the
+        /// area of their first detail), not started.
+        /// </summary>
+        private static void LoadConfigured()
+        {
+            global::Elmetor.PosCore.DataStore.DataStoreClient store = global::Elmetor.PosCore.DataStore.DataStoreClient.Current;
+            if (sConfiguredLoaded || store == null)
+            {
+                return;
+            }
+            sConfiguredLoaded = true;
+            foreach (global::Elmetor.PosCore.DataStore.DbRecords.DbGroupEventDef rec in store.Table<global::Elmetor.PosCore.DataStore.DbRecords.DbGroupEventDef>())
+            {
+                if (sEvents.Any(e => e.GroupEventDefID.Value == rec.GroupEventDefID.Value))
+                {
+                    continue;
+                }
+                global::Elmetor.PosCore.DataStore.DbRecords.DbGroupEventDefDtl detail = store.Table<global::Elmetor.PosCore.DataStore.DbRecords.DbGroupEventDefDtl>()
+                    .FirstOrDefault(d => d.GroupEventDefID.Value == rec.GroupEventDefID.Value);
+                global::Elmetor.PosCore.DataStore.DbRecords.DbGroupEventArea area = detail == null ? null : store.Table<global::Elmetor.PosCore.DataStore.DbRecords.DbGroupEventArea>()
+                    .FirstOrDefault(a => a.GroupEventAreaID.Value == detail.GroupEventAreaID.Value);
+                sEvents.Add(new global::Elmetor.PosCore.DataStore.DbRecords.GroupEventDef
+                {
+                    GroupEventDefID = rec.GroupEventDefID,
+                    ObjectNumber = rec.ObjectNumber,
+                    Name = rec.Name == null ? string.Empty : rec.Name.GetText(),
+                    EventShortCode = rec.EventCode,
+                    StartDateTime = rec.StartDateTime,
+                    EndDateTime = rec.EndDateTime,
+                    RvcDefDtlID = detail == null ? 0 : (int)detail.GroupEventDefDtlID.Value,
+                    GroupEventAreaObjNum = area == null ? 0 : area.ObjectNumber,
+                    Status = StatusNotStarted,
+                });
+            }
+        }
+
         private static List<global::Elmetor.PosCore.DataStore.DbRecords.GroupEventDef> Select(Func<global::Elmetor.PosCore.DataStore.DbRecords.GroupEventDef, bool> filter)
         {
             lock (sEvents)
             {
+                LoadConfigured();
                 return sEvents.Where(filter).ToList();
             }
         }
@@ -2038,6 +2078,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
         {
             lock (sEvents)
             {
+                LoadConfigured();
                 return sEvents.FirstOrDefault(e => e.GroupEventDefID.Value == groupEventDefId);
             }
         }

@@ -101,7 +101,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID CurrencyID { get; set; }
         public int DestCurrencyID { get; set; }
-        public int Rate { get; set; }
+        public decimal Rate { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID FromCurrencyID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID ToCurrencyID { get; set; }
     }
@@ -139,7 +139,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbDepositDetail : CheckDetailItem
     {
         public DbDepositDetail() { }
-        public global::Elmetor.TotalsPosting.CGwDepositInfo Data { get; set; }
+        public global::Elmetor.TotalsPosting.CGwDepositInfo Data { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbDepositDetailData();
     }
 
     public partial class DbDepositDetailData : global::Elmetor.TotalsPosting.CGwDepositInfo
@@ -764,7 +764,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool CondimentVoidable { get; set; }
         public bool CondimentsFree { get; set; }
         public bool CountManuallyEntered { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.CustomLevelStateList CustomLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.CustomLevelStateList CustomLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.CustomLevelStateList();
         /// <summary>The data store key of the line's menu item definition (the value of MenuItemDefID).</summary>
         public long DbKeyMenuItemDefID
         {
@@ -807,15 +807,31 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool IsAllowedCondiment { get; set; }
         public bool IsAnonymousItem { get; set; }
         public bool IsComboMealAllowedCondiment { get; set; }
-        public bool IsComboMealMain { get; set; }
-        public bool IsComboMealMainOrSide { get; set; }
-        public bool IsComboMealParent { get; set; }
+        /// <summary>The meal's main item: its line on side 0.</summary>
+        public bool IsComboMealMain
+        {
+            get { return IsComboMealMainOrSide && ComboMealSideNumber == 0 && !IsACondiment; }
+        }
+        /// <summary>A line of a combo meal other than the meal's own line: its main item, a side or what is ordered on them.</summary>
+        public bool IsComboMealMainOrSide
+        {
+            get { return ComboMealNumber != 0 && !IsComboMealParent; }
+        }
+        /// <summary>The meal's own line: a parent line (not a condiment) carrying a meal number.</summary>
+        public bool IsComboMealParent
+        {
+            get { return ComboMealNumber != 0 && ParentDetailLink == 0 && !IsACondiment && !IsComboMealSide; }
+        }
         public bool IsComboMealSide { get; set; }
         public bool IsDefault { get; set; }
         public bool IsDefaultReplacement { get; set; }
         public bool IsNegativePriced { get; set; }
         public bool IsOrderingModuleItem { get; set; }
-        public bool IsPartOfComboMeal { get; set; }
+        /// <summary>A line of a combo meal: it carries a meal number.</summary>
+        public bool IsPartOfComboMeal
+        {
+            get { return ComboMealNumber != 0; }
+        }
         public bool IsRemovableOnTheFlyComboMeal { get; set; }
         public bool IsSelectable { get; set; }
         public bool IsSizedComboMeal { get; set; }
@@ -914,7 +930,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             ComboMealAltGroupNumber = p.ComboMealAltGroupNumber;
             ComboMealSideId = p.ComboMealSideId;
             ComboMealSize = p.ComboMealSize;
-            IsPartOfComboMeal = p.IsPartOfComboMeal || p.IsComboMealParent;
         }
         /// <summary>The item's expanded name in the language given (its name as the screen shows it).</summary>
         public void SetExpandedName(int langId, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor rvcDesc, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration rvcConfig, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, object name2OnTs, object name3OnTs)
@@ -1333,7 +1348,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Discount { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors NoSaleReason { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Other { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors OverShort { get; set; }
+        // The over/short reasons; none configured is an empty list.
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors OverShort { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Descriptors();
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors PayIn { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors PayOut { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Payment { get; set; }
@@ -1395,6 +1411,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool TransfChkOtherEmpl { get; set; }
         public bool Cm_AssignTillToCashDrawer { get; set; }
         public bool Cm_PayInTill { get; set; }
+        // Cash management privileges (till count, cash pull, transfer, deposit, safe, bank deposit), read by GetPrivilege under their names.
+        public bool CountTill { get; set; }
+        public bool Cm_CashPullTill { get; set; }
+        public bool Cm_TransferTillFunds { get; set; }
+        public bool Cm_DepositTillFunds { get; set; }
+        public bool SafeCheckOut { get; set; }
+        public bool CashManagement_OpenBankDeposit { get; set; }
         public bool WorkstationLockUnlock { get; set; }
         public bool StoredValueAddValuePmt { get; set; }
         public bool StoredValueCheckBalance { get; set; }
@@ -1425,6 +1448,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool RunSupportUpload { get; set; }
         public bool SingleSignIn { get; set; }
         public bool TipTrackClaimTip { get; set; }
+        // Tip declaration privilege (TransactionPrivileges.DeclareTips), read by GetPrivilege under its name.
+        public bool DeclareTips { get; set; }
+        // Privileges to take the workstation offline and back online (TransactionPrivileges.GoOffline / GoOnline).
+        public bool GoOffline { get; set; }
+        public bool GoOnline { get; set; }
+        // Privilege to enable or disable the Quebec SRM module of printers (TransactionPrivileges.AccessQuebecSRMEnablingControls).
+        public bool AccessQuebecSRMEnablingControls { get; set; }
         // Table management privileges (GMSPrivileges), read by GetPrivilege under their names.
         public bool GMS_TABLE_ASSIGN_EMPLOYEE { get; set; }
         public bool GMS_TABLE_ASSIGN_SECTION { get; set; }

@@ -285,7 +285,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
     }
 
-    public partial class Descriptor
+    // A value, as the code's default(Descriptor) (an optional reason left unset) implies.
+    public partial struct Descriptor
     {
         public Descriptor() { }
         public int DescID { get; set; }
@@ -1567,7 +1568,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             TeamObjectNum = mSavedTeamObjectNum;
             TeamInformation = mSavedTeamInformation.ToList();
         }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevenueCenterID { get; set; }
+        private global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID mRevenueCenterID;
+
+        /// <summary>The check's revenue center; until a check gives it its own, the transaction's.</summary>
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevenueCenterID
+        {
+            get { return mRevenueCenterID.Value == 0 && TransState != null ? TransState.RvcId : mRevenueCenterID; }
+            set { mRevenueCenterID = value; }
+        }
         public int RoundNumber { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration RvcCfg { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter RvcParmDef { get; set; }

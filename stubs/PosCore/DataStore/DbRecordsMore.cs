@@ -70,6 +70,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public bool AllowNonPriced { get; set; }
         public bool BeverageItem { get; set; }
+        /// <summary>Whether lines of the class may be gathered into a combo meal by auto combo (taken onto each line).</summary>
+        public bool CanBeUsedInAutoComboMeal { get; set; }
         public bool CanBeUsedInComboMeal { get; set; }
         public CondimentOrderingType CondimentOrderingType { get; set; }
         public CountDisplayType CountDisplayType { get; set; }

@@ -187,6 +187,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             {
                 return;
             }
+            RecordCopy.CopyMatching(source, this, true);
             SalesCount = source.SalesCount;
             DecimalSalesCount = source.DecimalSalesCount;
             AbsoluteSalesCount = source.AbsoluteSalesCount;
@@ -313,9 +314,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             }
         }
 
+        /// <summary>Whether the seat is shown: every seat is while no seat filter is on.</summary>
         public bool SeatInFilter(int seat)
         {
-            return mSeatFilter.Contains(seat);
+            return !FilteringActive || mSeatFilter.Contains(seat);
         }
 
         public void PutSeatInFilter(int seat)
@@ -398,17 +400,21 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             CheckCloseTime = DateTime.Now;
         }
 
-        /// <summary>Sums the active lines: sales, discounts, service charges, payments; the amount due follows.</summary>
+        /// <summary>
+        /// Sums the active lines: sales, discounts, service charges, payments; the amount due follows.
+        /// The payment is what the tenders apply to the check: the amounts tendered less the change
+        /// records (negative tenders), so check total = total due + payment.
+        /// </summary>
         public void CalculateTotals(DbCurrencyParameters currency = null, DbTaxParameters tax = null)
         {
             SalesTotal = ActiveLines.Where(l => l.IsMi).Sum(l => (decimal)l.Total);
             Discount = ActiveLines.Where(l => l.IsDsc).Sum(l => (decimal)l.Total);
             AutoServiceChargeTtl = ActiveLines.Where(l => l.IsSvc).Sum(l => (decimal)l.Total);
-            Payment = ActiveLines.Where(l => l.IsTnd && l.Total > 0).Sum(l => (decimal)l.Total);
+            Payment = ActiveLines.Where(l => l.IsTnd).Sum(l => (decimal)l.Total);
             ChangeDue = -ActiveLines.Where(l => l.IsTnd && l.Total < 0).Sum(l => (decimal)l.Total);
             Subtotal = SalesTotal + Discount;
             CalculateItemizersAndTax(currency, tax);
-            TotalDue = Subtotal + AutoServiceChargeTtl + Tax - Payment + ChangeDue;
+            TotalDue = Subtotal + AutoServiceChargeTtl + Tax - Payment;
             PaidInFull = TotalDue <= 0 && ActiveLines.Any(l => l.IsTnd);
             CalculateTransTotalsPending = false;
         }

@@ -14,6 +14,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
         public static void CopyMatching(object source, object target)
         {
+            CopyMatching(source, target, false);
+        }
+
+        /// <summary>With valuesOnly, members holding collections (child lines, status bytes, per-rate data) are left to the
+        /// target, so the two records share none of them.</summary>
+        public static void CopyMatching(object source, object target, bool valuesOnly)
+        {
             if (source == null || target == null)
             {
                 return;
@@ -21,6 +28,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             foreach (PropertyInfo to in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (!to.CanWrite || to.GetIndexParameters().Length > 0 || sIdentity.Contains(to.Name) || to.DeclaringType == typeof(object))
+                {
+                    continue;
+                }
+                if (valuesOnly && to.PropertyType != typeof(string) && typeof(System.Collections.IEnumerable).IsAssignableFrom(to.PropertyType))
                 {
                     continue;
                 }
@@ -58,6 +69,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             if (data.MiMaster != null)
             {
                 ItemObjectNumber = data.MiMaster.ObjectNumber;
+                MiObjNum = data.MiMaster.ObjectNumber;
                 if (data.MiDefinition == null || data.MiDefinition.Name1 == null)
                 {
                     Name = data.MiMaster.Name;
@@ -71,6 +83,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             Denominator = data.Denominator == 0 ? 1 : data.Denominator;
             Total = data.Total;
             Return = data.Return;
+            MainMenuLvlIndex = data.MainLevelIndex;
+            SubMenuLvlIndex = data.SubLevelIndex;
             SlsItmzrIndex = (short)data.SlsItmzrIndex;
             DscntItmzrIndex = data.DiscItmzrIndex;
             SvcChgItmzrIndex = data.SvcChgItmzrIndex;
@@ -84,7 +98,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 Seat = data.OverrideSeat.Value;
             }
             PrintOptionBits = printOptionBits;
-            CustomLevels = data.CustomLevels;
+            CustomLevels = data.CustomLevels ?? new CustomLevelStateList();
             DetailPostingTime = DateTime.Now;
         }
 

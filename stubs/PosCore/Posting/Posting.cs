@@ -574,6 +574,18 @@ namespace Elmetor.PosCore.Posting
             {
                 t.Status = check.Status;
             }
+            if (check.Training)
+            {
+                // A check of an employee in training is posted as a training check (its training status bit).
+                int index = (global::Elmetor.PosCore.Checks.CheckStatusBit.training - 1) / 8;
+                byte[] status = (byte[])(t.Status ?? new byte[0]).Clone();
+                if (status.Length <= index)
+                {
+                    Array.Resize(ref status, index + 1);
+                }
+                status[index] |= (byte)(1 << ((global::Elmetor.PosCore.Checks.CheckStatusBit.training - 1) % 8));
+                t.Status = status;
+            }
             t.RevCtrDbId = check.RevenueCenterID;
             t.WorkstationID = check.LastWorkstationID;
             t.LastWorkstationID = check.LastWorkstationID;
@@ -624,12 +636,33 @@ namespace Elmetor.PosCore.Posting
             return Keep("Write", check, null);
         }
 
-        private static PosCoreResult Keep(string what, GuestCheck check, CGwCheck posted)
+        /// <summary>
+        /// While the check and posting service is unreachable the check is kept on this workstation (to be posted when
+        /// the service is reached again), once the offline information given, if any, agrees to go on offline.
+        /// </summary>
+        private static PosCoreResult Keep(string what, GuestCheck check, CGwCheck posted, object offlineInfo = null)
         {
             CGwCheck toPost = check != null ? ToPosted(check) : posted;
-            if (toPost != null)
+            if (toPost != null && !PostingInterface.ServiceReachable)
+            {
+                IAppOfflineInfo appOfflineInfo = offlineInfo as IAppOfflineInfo;
+                PosCoreResult failed = PosCoreResult.ErcToResult(global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC.EGATEWAY_CONNECTION_FAILED);
+                PosCoreResult newResult;
+                // The message type is not among the gateway's listed ones; the default stands for it.
+                if (appOfflineInfo != null && appOfflineInfo.ReturnAfterRemoteFailure(false, default(global::Elmetor.LES.EGateway.EMsgTypes), failed, null, out newResult))
+                {
+                    Log(what + " check " + toPost.total.CheckNumber + " not posted: service unreachable");
+                    return newResult;
+                }
+                PostingInterface.KeepOffline(toPost);
+                what += " (kept offline)";
+            }
+            else if (toPost != null)
             {
                 CheckAndPostingService.PostCheck(toPost);
+            }
+            if (toPost != null)
+            {
                 if (check != null)
                 {
                     check.Guid = toPost.total.Guid.ToGuid().ToString("D");
@@ -640,6 +673,14 @@ namespace Elmetor.PosCore.Posting
                         {
                             sLines[CheckKey(check.Guid)] = check.Detail;
                         }
+                        // The deposits on the check are posted with it, under its number.
+                        List<CGwDepositInfo> deposits = check.Detail.GetDepositList().Where(d => !d.LineNumVoid && d.Data != null).Select(d => d.Data).ToList();
+                        foreach (CGwDepositInfo deposit in deposits)
+                        {
+                            deposit.mCheckNumber = check.CheckNumber;
+                            deposit.mCheckGuid = check.Guid;
+                        }
+                        CheckAndPostingService.PostDeposits(deposits);
                     }
                 }
             }
@@ -694,7 +735,7 @@ namespace Elmetor.PosCore.Posting
         public static PosCoreResult PostSaleWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, JournalFormatter journal)
         {
             PostCashToTill(check);
-            return Keep("PostSaleWriteCheck", check, null);
+            return Keep("PostSaleWriteCheck", check, null, offlineInfo);
         }
 
         /// <summary>
@@ -717,7 +758,7 @@ namespace Elmetor.PosCore.Posting
 
         public static PosCoreResult PostSaleWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, PostSaleWriteCheckParameters parameters)
         {
-            return Keep("PostSaleWriteCheck" + (parameters != null && parameters.KeepCheckOpen ? " (open)" : string.Empty), check, null);
+            return Keep("PostSaleWriteCheck" + (parameters != null && parameters.KeepCheckOpen ? " (open)" : string.Empty), check, null, offlineInfo);
         }
 
         public static PosCoreResult PostCancelOrderAndWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, JournalFormatter journal, decimal total, int decimalPlaces)

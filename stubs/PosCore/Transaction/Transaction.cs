@@ -24,7 +24,8 @@ namespace Elmetor.PosCore.Transaction
         public DbEmployeeClass EmployeeClass { get; set; }
         public DbOperator Operator { get; set; }
         public DbCashier Cashier { get; set; }
-        public DbRolePrivilegeSet RolePrivileges { get; set; }
+        // Before anyone signs in the session grants no privileges (an empty set).
+        public DbRolePrivilegeSet RolePrivileges { get; set; } = new DbRolePrivilegeSet();
         public bool ClockedIn { get; set; }
         public bool EmployeeTrainingMode { get; private set; }
 
@@ -106,11 +107,11 @@ namespace Elmetor.PosCore.Transaction
         public Key.RevCtrID RevenueCenter { get; private set; }
 
         /// <summary>
-        /// The employee works in training mode when the employee class says so.
+        /// The employee works in training mode when put in training or when the employee class says so.
         /// </summary>
         public void DetermineEmployeeTrainingMode(DataStoreClient dataStore)
         {
-            EmployeeTrainingMode = EmployeeClass != null && EmployeeClass.TrainingMode;
+            EmployeeTrainingMode = (Employee != null && Employee.Training) || (EmployeeClass != null && EmployeeClass.TrainingMode);
         }
 
         /// <summary>

@@ -1,0 +1,112 @@
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class CashManagementMoreTests
+    {
+        private const string SignInAndAssignTill =
+            "DialogOk\nDialogOk\n" +
+            "AsciiData 0 1111\nSignIn\n" +
+            // pick till 1, then "Assign the till?" - yes
+            "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n";
+
+        /// <summary>
+        /// Till 1 (start amount 100.00) is counted on its count sheet: the reference is left empty,
+        /// 100 one-dollar notes are entered and the sheet is finished. The count is sent to the cash
+        /// management service, which keeps it, and the count chit is printed with no variance.
+        /// </summary>
+        [Fact]
+        public void TillCountIsKeptAndPrinted()
+        {
+            DeleteChits();
+            string printed = ShellSession.Run(
+                SignInAndAssignTill +
+                // the count reference, then 100 notes on the sheet and done
+                "CountTill\nDialogOk\nAsciiData 0 100\nDialogOk\nDialogExit\n" +
+                "SignOut\n");
+
+            Assert.Contains("< CountTill: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains(" counted 100.00", printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            Assert.Contains("CGwICMCountReq", posted);
+            string chit = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Chit.txt"));
+            Assert.Contains("Cash 100.00 100.00 0.00", chit);
+        }
+
+        /// <summary>
+        /// The safe is activated, till 1 is assigned, and 30.00 is pulled from the till: the till
+        /// template names the safe as where cash pulls go, so the till keeps 70.00, the safe holds
+        /// 30.00 and the cash pull chit is printed.
+        /// </summary>
+        [Fact]
+        public void CashPullMovesCashFromTillToSafe()
+        {
+            DeleteChits();
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\n" +
+                // "Open the safe?" - yes
+                "ActivateSafe\nDialogOk\n" +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                // the amount, then the reference
+                "CashPull\nAsciiData 0 30.00\nDialogOk\nDialogOk\n" +
+                "SignOut\n");
+
+            foreach (string command in new[] { "ActivateSafe", "AssignTillToCashDrawer", "CashPull" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains(" balance 70.00", printed);
+            Assert.Contains(" balance 30.00", printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            Assert.Contains("CGwOpenReceptacleReq", posted);
+            Assert.Contains("CGwICMTransferReq", posted);
+            string chit = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Chit.txt"));
+            Assert.Contains("$30.00", chit);
+        }
+
+        /// <summary>
+        /// A bank deposit is opened for the cash class, till 1 is assigned, and 40.00 of the till's
+        /// funds is deposited: the deposit holds 40.00 and the till keeps 60.00.
+        /// </summary>
+        [Fact]
+        public void TillFundsGoToBankDeposit()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\n" +
+                // "Open the bank deposit?" - yes, no reference
+                "OpenBankDeposit\nDialogOk\nDialogOk\n" +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                // the amount, then "Deposit?" - yes
+                "DepositTillFunds\nAsciiData 0 40.00\nDialogOk\nDialogOk\n" +
+                "SignOut\n");
+
+            foreach (string command in new[] { "OpenBankDeposit", "AssignTillToCashDrawer", "DepositTillFunds" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains(" balance 40.00", printed);
+            Assert.Contains(" balance 60.00", printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            Assert.Contains("CGwOpenReceptacleReq", posted);
+            Assert.Contains("CGwICMTransferReq", posted);
+        }
+
+        private static void DeleteChits()
+        {
+            string chits = Path.Combine(ShellSession.Folder, "Printers", "Chit.txt");
+            if (File.Exists(chits))
+            {
+                File.Delete(chits);
+            }
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class GroupEventTests
+    {
+        /// <summary>
+        /// Starts group event 1 (the banquet of the sample data), selects its detail 1 as the operator's event,
+        /// rings and pays a check under it, then ends the event: the start, the selection and the end reach the
+        /// group event service, the journal logs them, and the check is posted closed.
+        /// </summary>
+        [Fact]
+        public void EventIsStartedSelectedForACheckAndEnded()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "EventStartCmd 1",
+                "DialogOk",
+                "EventSelectCmd 1",
+                "BeginCheck",
+                "DialogOk",
+                "MenuItem 101",
+                "AsciiData 0 20.00",
+                "Payment 1 Cash:Cash",
+                "EventEndCmd 1",
+                "DialogOk",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "EventStartCmd", "EventSelectCmd", "BeginCheck", "Payment", "EventEndCmd", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request AskYesNo: CONFIRM_GROUP_EVENT_START", printed);
+            Assert.Contains("? Request AskYesNo: EventEndingConfirm", printed);
+            Assert.Contains("LogEventStart", printed);
+            Assert.Contains("LogEventEnd", printed);
+
+            string log = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            Assert.Matches("MT_START_GROUP_EVENT_REQUEST\tCGwStartEventReq\t.*\"mGroupEventDefID\":1,", log);
+            Assert.Matches("MT_SELECT_CURRENT_EMPL_EVENT_REQ\tCGwSelectEmplCurrentEventReq\t.*\"mGroupEventDefDtlID\":1,", log);
+            Assert.Matches("MT_END_GROUP_EVENT_REQUEST\tCGwEndEventReq\t.*\"mGroupEventDefID\":1,", log);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
+            Assert.Contains("\"Due\": 0.00,", posted);
+        }
+    }
+}

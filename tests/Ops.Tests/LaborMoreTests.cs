@@ -1,0 +1,104 @@
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class LaborMoreTests
+    {
+        /// <summary>
+        /// Employee 1 clocks in and out, then prints the timecard: it lists the punch the labor
+        /// service kept for the current pay period, on the timecard printer.
+        /// </summary>
+        [Fact]
+        public void TimecardPrintsThePunchesKeptByTheLaborService()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "ClockIn\nAsciiData 0 1111\nDialogOk\n" +
+                "ClockOut\nAsciiData 0 1111\nDialogOk\nDialogOk\n" +
+                // the employee whose timecard is printed
+                "PrintTimecard\nAsciiData 0 1111\nDialogOk\n");
+
+            Assert.Contains("< PrintTimecard: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+
+            string timecard = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Receipt Printer.txt"));
+            Assert.Contains("==== Print timecard", timecard);
+            Assert.Matches(@"  \d\d/\d\d \d\d:\d\d-\d\d:\d\d job 1 +0\.00", timecard);
+            Assert.Matches(@"Total hours +0\.00", timecard);
+        }
+
+        /// <summary>
+        /// The signed-in employee declares 12.50 of direct tips: the tip is posted for the employee
+        /// and the tip chit printed.
+        /// </summary>
+        [Fact]
+        public void DirectTipsArePostedAndTheChitPrinted()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\n" +
+                "DirectTips\nAsciiData 0 12.50\nDialogOk\n" +
+                "SignOut\n");
+
+            Assert.Contains("< DirectTips: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            Assert.Matches("\"mIsDirect\":true,.*\"mTipTotal\":12.50,\"mTransEmplDbId\":1,", posted);
+            string chit = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Chit.txt"));
+            Assert.Contains("Morgan Manager", chit);
+            Assert.Contains("Direct 12.50", chit);
+        }
+
+        /// <summary>
+        /// The signed-in employee increments the current shift (confirmed): shift 1 becomes 2 at
+        /// the check and posting service.
+        /// </summary>
+        [Fact]
+        public void CurrentEmployeeShiftIsIncremented()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\n" +
+                // "Increment the current shift?" - yes, then the cashier message
+                "IncrementCurrentEmployeeShift\nDialogOk\nDialogOk\n" +
+                "SignOut\n");
+
+            Assert.Contains("< IncrementCurrentEmployeeShift: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            Assert.Matches("\"mEmployeeInstanceID\":1,.*\"mIncrement\":true,.*\"mShiftNumber\":2,", posted);
+        }
+
+        /// <summary>
+        /// The manager puts employee 2 in training in the training dialog (the Training cell of
+        /// that row ticked, then saved); employee 2 then closes a check, which is a training check:
+        /// the system sales report counts no sales.
+        /// </summary>
+        [Fact]
+        public void ChecksOfAnEmployeeInTrainingAreNoSales()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\n" +
+                "EmployeeTraining\nDataGridChanged 0 @2 Training True\nDialogOk\n" +
+                "SignOut\n" +
+                "AsciiData 0 2222\nSignIn\nBeginCheck\nDialogOk\nMenuItem 101\n" +
+                "AsciiData 0 20.00\nPayment 1 Cash:Cash\nSignOut\n" +
+                "AsciiData 0 1111\nSignIn\nAdHocReport 39\nRun\nPrint\nSignOut\n");
+
+            Assert.Contains("< EmployeeTraining: OK", printed);
+            Assert.Contains("< Payment: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            Assert.Contains("\"mEmployeeInstanceID\":2,\"mTraining\":true,", posted);
+            string report = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Receipt Printer.txt"));
+            Assert.Contains("System Sales", report);
+            Assert.Matches(@"Checks closed +0\r?\n", report);
+            Assert.Matches(@"Net sales +0\.00\r?\n", report);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class PlaybackTests
+    {
+        /// <summary>
+        /// Records a session (sign in, a check with two items service totalled, sign out) into an AutoRecord file,
+        /// then plays the recording back as Test1.txt ("AutoTestRun 1", one script line a timer tick) in a new
+        /// session: every recorded command runs again with its recorded result, and the check is posted again.
+        /// </summary>
+        [Fact]
+        public void RecordedSessionPlaysBackToTheSameCheck()
+        {
+            string folder = ShellSession.Folder;
+            string script = Path.Combine(folder, "Test1.txt");
+            try
+            {
+                string recorded = ShellSession.Run(string.Join("\n",
+                    "DialogOk",
+                    "DialogOk",
+                    "AutoTestStartRecording",
+                    "AsciiData 0 1111",
+                    "SignIn",
+                    "BeginCheck",
+                    "DialogOk",
+                    "MenuItem 101",
+                    "MenuItem 102",
+                    "TenderMedia 3",
+                    "SignOut",
+                    "AutoTestStopRecording",
+                    ""));
+                ShellSession.AssertAllSucceeded(recorded);
+                string recording = Directory.GetFiles(folder, "AutoRecord*.txt").Single();
+                string text = File.ReadAllText(recording);
+                Assert.Contains("command MenuItem|102|||0", text);
+                Assert.Contains("request AskYesNo", text);
+                File.Copy(recording, script, true);
+
+                string played = ShellSession.Run("DialogOk\nDialogOk\nAutoTestRun 1\n"
+                    + string.Concat(Enumerable.Repeat("Timer\n", 15)));
+
+                ShellSession.AssertAllSucceeded(played);
+                Assert.Contains("< AutoTestRun: OK", played);
+                Assert.Contains("? Request AskYesNo: CreateNewCheck", played);
+                string log = File.ReadAllText(Directory.GetFiles(folder, "AutoTestLog*.txt").Single());
+                Assert.Contains("MenuItem, Number=102", log);
+                Assert.Contains("Test1.txt Done", log);
+                Assert.DoesNotContain("Aborted", log);
+                string posted = File.ReadAllText(Path.Combine(folder, "Output", "Checks.json"));
+                Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
+            }
+            finally
+            {
+                File.Delete(script);
+                foreach (string file in Directory.GetFiles(folder, "AutoRecord*.txt").Concat(Directory.GetFiles(folder, "AutoTestLog*.txt")))
+                {
+                    File.Delete(file);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class PmcTests
+    {
+        /// <summary>
+        /// Employee 1 opens the PMC, then its service log page (refreshed: the posting job's status
+        /// with the queue folder's files), the directories page (whose listing is uploaded to the
+        /// service log with a comment) and the service log page again: the upload is one more entry,
+        /// queued or sent.
+        /// </summary>
+        [Fact]
+        public void DirectoriesUploadShowsOnTheServiceLogPage()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\n" +
+                "PMC\n" +
+                "LaunchSupportPage 0 Launch.State.ServiceLog\nPMCCommand 0 Refresh\nClose\n" +
+                "LaunchSupportPage 0 Launch.Workstation.Directories\n" +
+                "Upload\nAsciiData 0 directories\nDialogOk\nClose\n" +
+                "LaunchSupportPage 0 Launch.State.ServiceLog\nPMCCommand 0 Refresh\nClose\n" +
+                "Close\nSignOut\n");
+
+            foreach (string command in new[] { "PMC", "LaunchSupportPage", "PMCCommand", "Upload", "Close", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("= stacked PMC.HomePage: PROGRAM_MANAGEMENT_CONSOLE", printed);
+            Assert.Contains("= stacked PMC.Support.Workstation.Directories: DIRECTORY_EXPLORER", printed);
+            string[] status = printed.Split('\n').Where(l => l.StartsWith("= PMC.Support.State.ServiceLog.Data: ")).ToArray();
+            Assert.Equal(2, status.Length);
+            Assert.Contains("System is running", status[0]);
+            Assert.Contains("ServiceLogQueue", status[0]);
+            Assert.Equal(Entries(status[0]) + 1, Entries(status[1]));
+        }
+
+        /// <summary>Entries in the queue folder plus those sent, as the service log page gives them.</summary>
+        private static int Entries(string status)
+        {
+            return int.Parse(Regex.Match(status, @"Total files: (\d+)").Groups[1].Value)
+                + int.Parse(Regex.Match(status, @"Total Sent: (\d+)").Groups[1].Value);
+        }
+    }
+}
