@@ -532,6 +532,7 @@ namespace Elmetor.CommandModule.Loyalty
 
         public void NotifyOpsEventFired(object sender, Elmetor.PosCore.Extensibility.EventMonitorArgs args)
         {
+            // This local host keeps nothing per check (points and coupons are settled in ExecuteService), so a closing check leaves nothing to process.
         }
 
         public LoyaltyModuleData ExecuteService(LoyaltyModuleData data)

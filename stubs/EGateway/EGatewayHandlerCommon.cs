@@ -398,11 +398,13 @@ namespace Elmetor.EGatewayHandlerCommon
 
         public static DateTime GetLastTransactionTimeStamp(SimphonyUtilities.Settings.DatabaseSettings settings, List<long> messageTypes)
         {
+            // The posting service stand-in answers every message type from one queue, so its last posting time stands for the types asked.
             return CheckAndPostingService.LastPostingTimeUtc;
         }
 
         public static int GetPendingQueueCountByMessageType(SimphonyUtilities.Settings.DatabaseSettings settings, List<long> messageTypes, bool includeErrors)
         {
+            // One queue for every message type, and no request ends in error (each is answered at once), so the count stands for the types asked.
             return CheckAndPostingService.PendingCount;
         }
     }

@@ -80,6 +80,7 @@ namespace EMC.Data.Constants
 
         public static EGatewayRC ReAuthenticate(string egatewayUrl, long serviceId, int retryCount)
         {
+            // Called only after VerifyAuthentication succeeded; the local enterprise accepts the service again at once (no background step).
             return EGatewayRC.EGATEWAY_SUCCESS;
         }
 

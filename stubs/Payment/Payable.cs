@@ -230,7 +230,7 @@ namespace Elmetor.Payment
         [XmlIgnore]
         public object AcceptedData { get; private set; }
 
-        public void SetData(object data)
+        public virtual void SetData(object data)
         {
             AcceptedData = data;
         }
@@ -454,6 +454,31 @@ namespace Elmetor.Payment
         public byte[] SignatureImage { get; set; }
 
         public VoucherStatus VoucherPrintStatus { get; set; }
+
+        /// <summary>
+        /// A card read handed to the payment (a swipe) gives it the card: the account number and the
+        /// expiration date (YYMM) of track 2 ("account=YYMM...", between its start and end sentinels).
+        /// </summary>
+        public override void SetData(object data)
+        {
+            base.SetData(data);
+            var swipe = data as MagStripeReaderData;
+            if (swipe == null || swipe.Track2Data == null || swipe.Track2Data.Length == 0)
+            {
+                return;
+            }
+            string track2 = swipe.Track2Data.ToString().Trim().TrimStart(';').TrimEnd('?');
+            MSRData = track2;
+            int sep = track2.IndexOf('=');
+            AccountNumber = new SafeByteArray(sep >= 0 ? track2.Substring(0, sep) : track2);
+            AccountNumberModified = true;
+            DateTime expiry;
+            if (sep >= 0 && track2.Length >= sep + 5
+                && DateTime.TryParseExact(track2.Substring(sep + 1, 4), "yyMM", CultureInfo.InvariantCulture, DateTimeStyles.None, out expiry))
+            {
+                ExpirationDate = expiry;
+            }
+        }
     }
 
     /// <summary>A credit or debit card payment.</summary>

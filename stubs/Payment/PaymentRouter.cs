@@ -222,11 +222,13 @@ namespace Elmetor.Payment
 
         public PaymentConfigBase GetPaymentConfig(string[] args)
         {
+            // No payment module configuration is installed here: every module runs the same states and batches (DoNotBatch false).
             return new PaymentConfigBase { ModuleStates = s_States };
         }
 
         public PaymentConfigBase GetConfiguration(PaymentModuleName module, Guid paymentId)
         {
+            // No payment module configuration is installed here: every module runs the same states and batches (DoNotBatch false).
             return new PaymentConfigBase { ModuleStates = s_States };
         }
 

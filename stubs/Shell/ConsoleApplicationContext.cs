@@ -272,11 +272,27 @@ namespace Shell
                 button.Execute(target);
                 return true;
             }
-            if (!property.CanWrite || property.PropertyType != typeof(string))
+            if (!property.CanWrite)
+            {
+                // A touch on an element that only shows (a list on the page) brings what it shows up: it prints.
+                if (text != null)
+                {
+                    return false;
+                }
+                Console.WriteLine("= {0}: {1}", path, Bound(target, names[names.Length - 1]));
+                return true;
+            }
+            // As a binding converts the text: a check box or the selected row of a list takes a plain value.
+            object value = property.PropertyType == typeof(string)
+                ? text ?? string.Empty
+                : typeof(IConvertible).IsAssignableFrom(property.PropertyType) && text != null
+                    ? Convert.ChangeType(text, property.PropertyType, System.Globalization.CultureInfo.InvariantCulture)
+                    : null;
+            if (value == null)
             {
                 return false;
             }
-            property.SetValue(target, text ?? string.Empty, null);
+            property.SetValue(target, value, null);
             var changed = target.GetType().GetProperty(names[names.Length - 1] + "ChangedCommand");
             var changedCommand = changed == null ? null : changed.GetValue(target, null) as System.Windows.Input.ICommand;
             if (changedCommand != null && changedCommand.CanExecute(null))

@@ -135,6 +135,14 @@ namespace Shell
                         command.Arguments = cell[0];
                         command.Data = cell.Length < 2 ? null : bool.TryParse(cell[1], out flag) ? (object)flag : cell[1];
                     }
+                    else if (command.Command == OpsCommandType.OperationCommand && touch.Length > 1 && touch[1].IndexOf(' ') > 0)
+                    {
+                        // A button of a screen with an entry ("@SignatureCapture NextPage <signature>"): the
+                        // button's operation (Text) and what was entered on the screen (Data).
+                        string[] entry = touch[1].Split(new[] { ' ' }, 2);
+                        command.Text = entry[0];
+                        command.Data = entry[1];
+                    }
                     else if (touch.Length > 1)
                     {
                         command.Data = touch[1];
@@ -147,6 +155,12 @@ namespace Shell
                     // panel) hands Ops with the command: an object of the named type with the fields
                     // entered, written "TypeName{json}".
                     command.Data = ReadData(parts[2]);
+                }
+                else if (parts.Length > 2 && command.Command == OpsCommandType.MagCard)
+                {
+                    // A card swiped on the reader: the host hands Ops what the reader read, the tracks
+                    // written "track 1|track 2|track 3" (as the test swipe, MagCardTest, takes them).
+                    command.Data = Elmetor.PosCore.Common.Classes.MagStripeReaderData.FromTestString(parts[2]);
                 }
                 else if (parts.Length > 2)
                 {

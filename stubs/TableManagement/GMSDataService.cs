@@ -223,7 +223,8 @@ namespace Elmetor.GMSDataService
 
     internal class GMSDummyClient : IGMSDataServiceClient
     {
-        // Guest management is off in every revenue center: no request is kept and every answer is null (callers take null as no answer).
+        // Made only when no revenue center has guest management on (OpsProcessor start-up; RVC 1 of the sample data has it on, so the
+        // workstation client is used): nothing is kept and every answer is null, which callers take as no answer (Failure, empty lists).
         public GMSCreateReservationResponse CreateReservation(GMSCreateReservationRequest request) { return null; }
         public GMSUpdateReservationResponse UpdateReservation(GMSUpdateReservationRequest request) { return null; }
         public GMSMoveReservationResponse MoveReservation(GMSMoveReservationRequest request) { return null; }

@@ -141,6 +141,7 @@ namespace SimphonyUtilities.CPCPlatform
 
             public static EDeviceTypeDetail DeviceDetailType
             {
+                // A Win32 desktop workstation has no tablet or handheld model to name.
                 get { return EDeviceTypeDetail.None; }
             }
         }

@@ -17,6 +17,7 @@ namespace SimphonyUtilities.Security
 
         public static ESecSymEncAlg SecDefaultSymEncAlg
         {
+            // AES-256 is the one algorithm this library offers (see SecEncryptData).
             get { return ESecSymEncAlg.AES256; }
         }
 

@@ -6,8 +6,7 @@ namespace Ops.Tests
     public class CashManagementMoreTests
     {
         private const string SignInAndAssignTill =
-            "DialogOk\nDialogOk\n" +
-            "AsciiData 0 1111\nSignIn\n" +
+            ShellSession.SignIn +
             // pick till 1, then "Assign the till?" - yes
             "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n";
 
@@ -46,8 +45,7 @@ namespace Ops.Tests
         {
             DeleteChits();
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
+                ShellSession.SignIn +
                 // "Open the safe?" - yes
                 "ActivateSafe\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
@@ -78,8 +76,7 @@ namespace Ops.Tests
         public void TillFundsGoToBankDeposit()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
+                ShellSession.SignIn +
                 // "Open the bank deposit?" - yes, no reference
                 "OpenBankDeposit\nDialogOk\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +

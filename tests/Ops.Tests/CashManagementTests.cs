@@ -14,8 +14,7 @@ namespace Ops.Tests
         public void TillBalanceFollowsAssignPayInAndCashSale()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
+                ShellSession.SignIn +
                 // pick till 1, then "Assign the till?" - yes
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 // the amount, then the reference

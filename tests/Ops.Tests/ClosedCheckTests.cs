@@ -14,13 +14,7 @@ namespace Ops.Tests
         [Fact]
         public void AdjustedClosedCheckChangesItsTender()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
-                "BeginCheck",
-                "DialogOk",
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                 "MenuItem 101",
                 "MenuItem 102",
                 "AsciiData 0 12.25",
@@ -59,13 +53,7 @@ namespace Ops.Tests
         [Fact]
         public void VoidedClosedCheckIsPostedWithItsTotalsReversed()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
-                "BeginCheck",
-                "DialogOk",
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                 "MenuItem 101",
                 "MenuItem 102",
                 "Payment 1 Cash:Cash",

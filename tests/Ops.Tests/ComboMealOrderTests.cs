@@ -15,9 +15,7 @@ namespace Ops.Tests
         public void ComboMealOrdersItsMainAndDefaultSidesAtTheMealPrice()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
-                "BeginCheck\nDialogOk\n" +
+                ShellSession.SignInAndBeginCheck +
                 "MenuItem 105\n" +
                 "AsciiData 0 12.75\nPayment 1 Cash:Cash\n" +
                 "SignOut\n");
@@ -46,9 +44,7 @@ namespace Ops.Tests
         public void AutoComboGathersItemsOrderedAloneIntoTheMeal()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
-                "BeginCheck\nDialogOk\n" +
+                ShellSession.SignInAndBeginCheck +
                 "MenuItem 101\nMenuItem 102\nMenuItem 103\n" +
                 "AutoCombo\nDialogOk\n" +
                 "AsciiData 0 12.75\nPayment 1 Cash:Cash\n" +

@@ -16,11 +16,7 @@ namespace Ops.Tests
         [Fact]
         public void DeliveryOrderForGuestIsAssignedToCourierAndPaid()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "DTOUpdateCustomerData 0 5550123;Ada;Lovelace;;;10115;Berlin;Main Street 1;;BE;DE",
                 "BeginCheckByOrderType 3",
                 "DialogOk",

@@ -15,9 +15,7 @@ namespace Ops.Tests
         public void ApplicationHandlesCheckBegunAndRunsFromAKey()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
-                "BeginCheck\nDialogOk\n" +
+                ShellSession.SignInAndBeginCheck +
                 "MenuItem 101\n" +
                 "AsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
                 "RunExtensibilityApp 0 type=dll;appname=Events;filename=Stubs.dll;function=ExtensibilityAppLogger;arg=Log\n" +

@@ -12,11 +12,7 @@ namespace Ops.Tests
         [Fact]
         public void QuebecSrmControlListsSrmPrintersAndSavesNothingUnchanged()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "QuebecSRMControl",
                 "DialogOk",
                 "SignOut",

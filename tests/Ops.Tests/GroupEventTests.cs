@@ -14,11 +14,7 @@ namespace Ops.Tests
         [Fact]
         public void EventIsStartedSelectedForACheckAndEnded()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "EventStartCmd 1",
                 "DialogOk",
                 "EventSelectCmd 1",

@@ -15,11 +15,7 @@ namespace Ops.Tests
         [Fact]
         public void NewGuestIsKeptAndAttachedToTheirOrder()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "GuestProfileSearch",
                 "@SearchViewModel.Criteria.Phone.Entry 5550123",
                 "@SearchViewModel.Criteria.FirstName.Entry Ada",

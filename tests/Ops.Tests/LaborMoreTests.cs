@@ -36,8 +36,7 @@ namespace Ops.Tests
         public void DirectTipsArePostedAndTheChitPrinted()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
+                ShellSession.SignIn +
                 "DirectTips\nAsciiData 0 12.50\nDialogOk\n" +
                 "SignOut\n");
 
@@ -59,8 +58,7 @@ namespace Ops.Tests
         public void CurrentEmployeeShiftIsIncremented()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
+                ShellSession.SignIn +
                 // "Increment the current shift?" - yes, then the cashier message
                 "IncrementCurrentEmployeeShift\nDialogOk\nDialogOk\n" +
                 "SignOut\n");
@@ -81,8 +79,7 @@ namespace Ops.Tests
         public void ChecksOfAnEmployeeInTrainingAreNoSales()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
+                ShellSession.SignIn +
                 "EmployeeTraining\nDataGridChanged 0 @2 Training True\nDialogOk\n" +
                 "SignOut\n" +
                 "AsciiData 0 2222\nSignIn\nBeginCheck\nDialogOk\nMenuItem 101\n" +

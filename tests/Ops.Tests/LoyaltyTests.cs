@@ -15,9 +15,7 @@ namespace Ops.Tests
         public void AccruePointsLookUpAndRedeemReward()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
-                "BeginCheck\nDialogOk\n" +
+                ShellSession.SignInAndBeginCheck +
                 "MenuItem 101\nMenuItem 102\n" +
                 "LoyaltyFunctions 1 LOY:IssuePoints\nAsciiData 0 7001\nDialogOk\n" +
                 "AsciiData 0 12.25\nPayment 1 Cash:Cash\n" +

@@ -19,13 +19,7 @@ namespace Ops.Tests
             try
             {
                 File.WriteAllText(settings, original.Replace("\"LogLevel\"", "\"ServiceUnreachable\": \"true\",\n  \"LogLevel\""));
-                string offline = ShellSession.Run(string.Join("\n",
-                    "DialogOk",
-                    "DialogOk",
-                    "AsciiData 0 1111",
-                    "SignIn",
-                    "BeginCheck",
-                    "DialogOk",
+                string offline = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                     "DialogOk",
                     "MenuItem 101",
                     "AsciiData 0 20.00",

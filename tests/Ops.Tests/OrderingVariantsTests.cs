@@ -14,9 +14,7 @@ namespace Ops.Tests
         public void CondimentQuantityAndPriceInquireOrderTheirLines()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
-                "BeginCheck\nDialogOk\n" +
+                ShellSession.SignInAndBeginCheck +
                 "MenuItem 102\nMenuItem 104\n" +
                 "AsciiData 0 2\nMenuItem 103\n" +
                 "PriceInquire\nMenuItem 101\nDialogOk\n" +

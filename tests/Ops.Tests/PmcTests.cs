@@ -16,8 +16,7 @@ namespace Ops.Tests
         public void DirectoriesUploadShowsOnTheServiceLogPage()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
+                ShellSession.SignIn +
                 "PMC\n" +
                 "LaunchSupportPage 0 Launch.State.ServiceLog\nPMCCommand 0 Refresh\nClose\n" +
                 "LaunchSupportPage 0 Launch.Workstation.Directories\n" +

@@ -38,13 +38,7 @@ namespace Ops.Tests
         [Fact]
         public void GuestCheckReceiptAndReprintHoldTheCheckDetail()
         {
-            string printed = Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
-                "BeginCheck",
-                "DialogOk",
+            string printed = Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                 "MenuItem 101",
                 "MenuItem 102",
                 "TenderMedia 5",
@@ -93,13 +87,7 @@ namespace Ops.Tests
         [Fact]
         public void HeldItemIsSentToTheOrderDeviceOnlyWhenFired()
         {
-            string printed = Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
-                "BeginCheck",
-                "DialogOk",
+            string printed = Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                 "HoldMenuItem",
                 "MenuItem 101",
                 "HoldMenuItem",
@@ -148,13 +136,7 @@ namespace Ops.Tests
             string device = Path.Combine(ShellSession.Folder, "OrderDevices", "OrderDevice1.txt");
             try
             {
-                string printed = Run(string.Join("\n",
-                    "DialogOk",
-                    "DialogOk",
-                    "AsciiData 0 1111",
-                    "SignIn",
-                    "BeginCheck",
-                    "DialogOk",
+                string printed = Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                     "MenuItem 102",
                     "# the order device's file cannot be written",
                     "TenderMedia 3",

@@ -13,13 +13,7 @@ namespace Ops.Tests
         [Fact]
         public void ReopenedCheckTakesAnItemAndThePostedCheckShowsTheNewTotal()
         {
-            string printed = ShellSession.Run(@"DialogOk
-DialogOk
-AsciiData 0 1111
-SignIn
-BeginCheck
-DialogOk
-MenuItem 101
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + @"MenuItem 101
 MenuItem 102
 AsciiData 0 12.25
 Payment 1 Cash:Cash

@@ -25,9 +25,7 @@ namespace Ops.Tests
         }
 
         private const string SignInAndCloseACheck =
-            "DialogOk\nDialogOk\n" +
-            "AsciiData 0 1111\nSignIn\n" +
-            "BeginCheck\nDialogOk\n" +
+            ShellSession.SignInAndBeginCheck +
             "MenuItem 101\nMenuItem 102\n" +
             "AsciiData 0 20.00\nPayment 1 Cash:Cash\n";
 

@@ -14,9 +14,7 @@ namespace Ops.Tests
         public void ServiceChargeAndTaxAreAddedToTheTotal()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
-                "BeginCheck\nDialogOk\n" +
+                ShellSession.SignInAndBeginCheck +
                 "MenuItem 102\nMenuItem 103\n" +
                 "ServiceCharge 1\n" +
                 "AsciiData 0 6.22\nPayment 1 Cash:Cash\n" +

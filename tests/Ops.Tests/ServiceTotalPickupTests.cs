@@ -14,13 +14,7 @@ namespace Ops.Tests
         [Fact]
         public void ServiceTotaledCheckIsPickedUpByNumberAndPaidWithBothItems()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
-                "BeginCheck",
-                "DialogOk",
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                 "MenuItem 101",
                 "TenderMedia 3",
                 "PickUpCheckByNumber 0 1",

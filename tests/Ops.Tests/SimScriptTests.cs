@@ -13,9 +13,7 @@ namespace Ops.Tests
         public void InquireKeyRunsTheScriptEvent()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
-                "BeginCheck\nDialogOk\n" +
+                ShellSession.SignInAndBeginCheck +
                 "MenuItem 101\n" +
                 "SimInquire 0 Sample:1\nDialogOk\n" +
                 "AsciiData 0 20.00\nPayment 1 Cash:Cash\n" +

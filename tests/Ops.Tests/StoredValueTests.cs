@@ -14,9 +14,7 @@ namespace Ops.Tests
         public void IssueReloadRedeemAndBalance()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
-                "BeginCheck\nDialogOk\n" +
+                ShellSession.SignInAndBeginCheck +
                 "StoredValueFunctions 1 SV:IssueCard\nAsciiData 0 5000123\nDialogOk\nAsciiData 0 25.00\nDialogOk\n" +
                 "StoredValueFunctions 1 SV:ReloadCard\nAsciiData 0 5000123\nDialogOk\nAsciiData 0 10.00\nDialogOk\n" +
                 "MenuItem 101\nMenuItem 102\n" +

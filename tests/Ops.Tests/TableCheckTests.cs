@@ -14,11 +14,7 @@ namespace Ops.Tests
         [Fact]
         public void CheckBegunAtTableIsPickedUpByTableAndPostedWithIt()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "BeginCheckByTable 0 2",
                 "DialogOk",
                 "MenuItem 101",

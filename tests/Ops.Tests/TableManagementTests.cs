@@ -31,11 +31,7 @@ namespace Ops.Tests
         {
             const string guid = "6f1c3e2a-0b4d-4c1e-9a55-3d2b7e8f9a01";
             string when = DateTime.Today.AddHours(19.5).ToString("s");
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "ReservationListDialogInput 0 TableRequestDO{\"RecordGuidString\":\"" + guid + "\",\"GuestName\":\"Smith\",\"ReservationCovCnt\":2,\"CoverCnt\":2,\"ReservationDate\":\"" + when + "\",\"RevCtrID\":1,\"DiningTableID\":2,\"RequestMethod\":\"P\"}",
                 "DiningTableReserve 0 2",
                 "ReservationListGreet 0 GMSGreetReservationRequest{\"TableRequestDO\":{\"RecordGuidString\":\"" + guid + "\"}}",
@@ -80,11 +76,7 @@ namespace Ops.Tests
         {
             const string guid = "0c9d2b7e-5a41-4f3c-8e26-1b7f4d9a6c02";
             string party = "\"RecordGuidString\":\"" + guid + "\",\"GuestName\":\"Jones\",\"CoverCnt\":3,\"RevCtrID\":1,\"RequestMethod\":\"W\"";
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "WaitListDialogInput 0 TableRequestDO{" + party + "}",
                 "WaitListDialogInput 0 TableRequestDO{\"TblRequestDtlID\":1," + party + ",\"DiningTableID\":1,\"SeatedTime\":5}",
                 "DiningTableSeated 0 1",
@@ -129,11 +121,7 @@ namespace Ops.Tests
         [Fact]
         public void QuickSeatAssignsTheServerAndBeginsTheCheckAtTheTable()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "DiningTableSelectEmployeeQuickSeat 0 UpdateTableEmployeeData{\"TableNumber\":3}",
                 "DataGridRowSelected 0 1",
                 "DialogOk",
@@ -165,11 +153,7 @@ namespace Ops.Tests
         [Fact]
         public void TablesAreMergedAndUnmerged()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "MergeTable 0 2",
                 "AsciiData 0 1",
                 "DialogOk",
@@ -200,11 +184,7 @@ namespace Ops.Tests
         [Fact]
         public void TablesAreAssignedToSections()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "DiningTableSection 0 UpdateTableSectionData{\"SectionNumber\":2,\"TableNumber\":1}",
                 "DiningTableSection 0 UpdateTableSectionData{\"SectionNumber\":2,\"TableNumber\":3}",
                 "DiningTableSection 0 UpdateTableSectionData{\"SectionNumber\":1,\"TableNumber\":1}",

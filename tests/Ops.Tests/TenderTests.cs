@@ -7,9 +7,7 @@ namespace Ops.Tests
     public class TenderTests
     {
         private const string SignInAndOrder =
-            "DialogOk\nDialogOk\n" +
-            "AsciiData 0 1111\nSignIn\n" +
-            "BeginCheck\nDialogOk\n" +
+            ShellSession.SignInAndBeginCheck +
             "MenuItem 101\nMenuItem 102\n";
 
         private static string Posted()
@@ -75,9 +73,7 @@ namespace Ops.Tests
             DateTime today = DateTime.Now;
             long depositId = 10000000000L + today.Month * 100000000L + today.Day * 1000000L + 1;
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
-                "BeginCheck\nDialogOk\n" +
+                ShellSession.SignInAndBeginCheck +
                 "MenuItem 106\n" +
                 "ApplyDeposit\n" +
                 "PopupAlphaNumericKeyboard 0 @FirstName\nAsciiData 0 Ada\nDialogOk\n" +

@@ -13,13 +13,7 @@ namespace Ops.Tests
         [Fact]
         public void ServiceTotaledCheckIsTransferredToTheSecondEmployee()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
-                "AsciiData 0 1111",
-                "SignIn",
-                "BeginCheck",
-                "DialogOk",
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                 "MenuItem 101",
                 "TenderMedia 3",
                 "SignOut",

@@ -14,9 +14,7 @@ namespace Ops.Tests
         public void VoidAndDiscountLeaveTheirTotalToPay()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
-                "BeginCheck\nDialogOk\n" +
+                ShellSession.SignInAndBeginCheck +
                 "MenuItem 101\nMenuItem 102\n" +
                 "Void\n" +
                 "Discount 1\n" +

@@ -15,8 +15,7 @@ namespace Ops.Tests
         public void LockAndUnlockArePublished()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
+                ShellSession.SignIn +
                 "WsLockUnlock\nAsciiData 0 1\nDialogOk\n" +
                 "Timer\nDialogCancel\n" +
                 "WsLockUnlock 0 Lock\n" +
@@ -65,8 +64,7 @@ namespace Ops.Tests
         public void GuestLanguageNamesItemsOnTheCustomerDisplay()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
-                "AsciiData 0 1111\nSignIn\n" +
+                ShellSession.SignIn +
                 "ChangeToLanguage2\n" +
                 "PromptForPrintLanguage\nAsciiData 0 2\nDialogOk\n" +
                 "BeginCheck\nDialogOk\n" +

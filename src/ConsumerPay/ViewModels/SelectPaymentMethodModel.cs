@@ -25,6 +25,12 @@ namespace Elmetor.Ops.ConsumerPay.ViewModels
             set
             {
                 _selectedItem = value;
+                // The method chosen is the one the guest's payment is sent with (the operation sends
+                // the active transaction's payment command).
+                if (value != null && ActiveTransaction != null)
+                {
+                    ActiveTransaction.PaymentCommand = value.PaymentCommand;
+                }
                 RaisePropertyChanged("SelectedItem");
             }
         }

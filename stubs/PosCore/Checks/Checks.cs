@@ -591,7 +591,9 @@ namespace Elmetor.PosCore.Checks
         {
             T copy = (T)Copy(item, parameters);
             AddParentItem(copy);
-            foreach (CheckDetailItem child in mItems.Where(i => i.ParentDetailLink == item.DetailLink && !(i is DbExtensibilityDataDetail) && !(i is DbReferenceDetail)).ToList())
+            // An item of another check (one being added to this) brings the lines filed under it there.
+            IEnumerable<CheckDetailItem> children = mItems.Contains(item) ? mItems.Where(i => i.ParentDetailLink == item.DetailLink) : item.Children;
+            foreach (CheckDetailItem child in children.Where(i => !(i is DbExtensibilityDataDetail) && !(i is DbReferenceDetail)).ToList())
             {
                 AddChild(copy, Copy(child, parameters));
             }

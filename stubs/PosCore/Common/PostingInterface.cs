@@ -267,9 +267,24 @@ namespace Elmetor.PosCore.Common
             return true;
         }
 
+        /// <summary>
+        /// The number of open checks posted to the check and posting service under a detail of the group event given.
+        /// </summary>
         public static PosCoreResult GetOpenCheckCountEvents(object offlineInfo, PostingInterface posting, object groupEventDefId, out int count)
         {
-            count = 0;
+            long eventDefId = groupEventDefId is global::Elmetor.PosCore.DataStore.DbRecords.DbKey.IDbKey
+                ? ((global::Elmetor.PosCore.DataStore.DbRecords.DbKey.IDbKey)groupEventDefId).Value : Convert.ToInt64(groupEventDefId, CultureInfo.InvariantCulture);
+            DataStoreClient dataStore = posting != null ? posting.mDataStore : null;
+            count = CheckAndPostingService.ReadCheckTotals(null).Count(t =>
+            {
+                long dtlId = global::Elmetor.PosCore.Posting.PostTotals.PostedEventDefDtl(t.Guid.ToGuid().ToString("D"));
+                if (dtlId <= 0 || dataStore == null)
+                {
+                    return false;
+                }
+                DbGroupEventDefDtl dtl = dataStore.ReadGroupEventDefDtlByID(new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.GroupEventDefDtlID(dtlId));
+                return dtl != null && ((global::Elmetor.PosCore.DataStore.DbRecords.DbKey.IDbKey)dtl.GroupEventDefID).Value == eventDefId;
+            });
             return PosCoreResult.Success;
         }
 
@@ -308,6 +323,18 @@ namespace Elmetor.PosCore.Common
         public PosCoreResult UpdateMenuItemAvailability(long menuItemDbId, int specialCount, bool unavailable, bool checkAvailability, int workstationId)
         {
             CheckAndPostingService.SetMenuItemAvailability(menuItemDbId, specialCount, unavailable);
+            // The local database's definition keeps the same availability (callers read the definition file again after it).
+            if (DataStoreClient.Current != null)
+            {
+                DataStoreClient.Current.WriteLocal<DbMenuItemDefinition>(
+                    d => d.MenuItemDefID.Value == menuItemDbId,
+                    d =>
+                    {
+                        d.SpecialCount = specialCount;
+                        d.OutOfMenuItem = unavailable;
+                        d.CheckAvailability = checkAvailability;
+                    });
+            }
             Log("MenuItemAvailability " + menuItemDbId + " count " + specialCount + (unavailable ? " unavailable" : string.Empty), null);
             return PosCoreResult.Success;
         }

@@ -550,11 +550,16 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             return handler == null ? Covers : handler((int)DiningTableID.Value);
         }
 
-        /// <summary>A check with the header of a posted check (its lines are read separately).</summary>
+        /// <summary>A check with the header of a posted check and the lines the service kept with it.</summary>
         public static GuestCheck ConvertCGwCheckToGuestCheck(global::Elmetor.TotalsPosting.CGwCheck posted, global::Elmetor.PosCore.Transaction.TransactionState state)
         {
             GuestCheck check = new GuestCheck(state);
             check.CopyHeader(posted);
+            global::Elmetor.PosCore.Checks.CheckDetail lines = global::Elmetor.PosCore.Posting.PostTotals.PostedLines(check.Guid);
+            if (lines != null)
+            {
+                check.Detail = lines;
+            }
             return check;
         }
 
@@ -589,6 +594,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             DiningTableID = t.DiningTableID;
             GroupNum = t.GroupNum;
             Covers = t.Covers;
+            // The team the check was begun for comes back with its members.
+            TeamObjectNum = t.TeamID;
+            if (dataStore != null && t.TeamID != 0)
+            {
+                SetCheckTeam(dataStore.ReadTeamByObjectNumber(t.TeamID), dataStore);
+            }
             RoundNumber = t.RoundNumber;
             TotalDue = t.Due;
             Payment = t.Payment;

@@ -893,6 +893,7 @@ namespace Elmetor.PosCore.DataStore
             return First<DbEmployee>(null, "IdNumber", idNumber);
         }
 
+        // Always null: the sample configuration defines no extension data properties on any table.
         public object ReadExtensionDataProperty(DbTableID tableId, string propertyName)
         {
             return null;

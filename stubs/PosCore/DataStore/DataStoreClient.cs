@@ -306,8 +306,27 @@ namespace Elmetor.PosCore.DataStore
             ClearCaches(null);
         }
 
+        /// <summary>
+        /// Drops the cached records of the type: they are read again from their data file (what was written locally stays over them).
+        /// </summary>
         public void ClearCachedObjectThread(Type type)
         {
+            if (type == null)
+            {
+                return;
+            }
+            string file = Path.Combine(ResolveDataFolder(), type.Name + ".json");
+            lock (mTables)
+            {
+                if (File.Exists(file))
+                {
+                    LoadFile(file);
+                }
+                else
+                {
+                    mTables.Remove(type);
+                }
+            }
         }
 
         public void ClearCaches(IList<string> results)
@@ -321,6 +340,7 @@ namespace Elmetor.PosCore.DataStore
             }
         }
 
+        // Nothing to seed: the menu item masters and definitions are held in memory for all revenue centers from the data files.
         public void SeedMasterDefCache(long rvcId)
         {
         }
@@ -584,6 +604,7 @@ namespace Elmetor.PosCore.DataStore
             return string.Join(System.Environment.NewLine, mTables.Select(t => t.Key.Name + ": " + t.Value.Count));
         }
 
+        // Empty: the sample configuration dates no record (no effectivity), so no effectivity changes were applied at run time.
         public string GetEffectivityRuntimeHistory()
         {
             return string.Empty;

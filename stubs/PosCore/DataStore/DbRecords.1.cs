@@ -1249,7 +1249,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 DEDiscountSpecification spec = new DEDiscountSpecification { DiscountDef = def };
                 decimal itemsTotal = triggered.Sum(m => m.Total);
                 spec.DiscountTotal = def.Percentage != 0m
-                    ? Math.Round(itemsTotal * def.Percentage / 100m, mInput.DecimalPlaces == 0 ? 2 : mInput.DecimalPlaces)
+                    ? Math.Round(itemsTotal * def.Percentage, mInput.DecimalPlaces == 0 ? 2 : mInput.DecimalPlaces)
                     : Math.Min(def.Amount, itemsTotal);
                 foreach (DbMenuItemDetail m in triggered)
                 {
@@ -1423,7 +1423,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbBarcodeFormatSet : DbRecordBase
     {
-        public List<object> BarcodeFormats { get; set; }
+        public List<DbBarcodeFormat> BarcodeFormats { get; set; }
         public int ObjectNumber { get; set; }
     }
 

@@ -1407,6 +1407,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool SplitCheck { get; set; }
         public bool ReopenClosedCheck { get; set; }
         public bool AddCheckTo { get; set; }
+        public bool AddCheckFrom { get; set; }
+        public bool TRANS_CANCEL { get; set; }
+        public bool PerformLoseAlreadyPreparedItemsTransaction { get; set; }
         public bool TransferCheckTo { get; set; }
         public bool TransfChkOtherEmpl { get; set; }
         public bool Cm_AssignTillToCashDrawer { get; set; }
@@ -1418,6 +1421,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool Cm_DepositTillFunds { get; set; }
         public bool SafeCheckOut { get; set; }
         public bool CashManagement_OpenBankDeposit { get; set; }
+        public bool TransferFromSafe { get; set; }
         public bool WorkstationLockUnlock { get; set; }
         public bool StoredValueAddValuePmt { get; set; }
         public bool StoredValueCheckBalance { get; set; }
@@ -1426,6 +1430,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool LoyaltyCouponRedeem { get; set; }
         public bool LoyaltyEarn { get; set; }
         public bool LoyaltyEarnAndBalance { get; set; }
+        // Menu level change privileges (TransactionPrivileges.AllowMenuLevelChangeMask / AllowSubLevelChangeMask), read by GetPrivilege under their names.
+        public bool AllowMenuLevelChangeMask { get; set; }
+        public bool AllowSubLevelChangeMask { get; set; }
         public bool AllowAsDeliveryEmployee { get; set; }
         public bool ChangeMenuItemAvailability { get; set; }
         public bool EditBarcode { get; set; }
@@ -1455,6 +1462,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool GoOnline { get; set; }
         // Privilege to enable or disable the Quebec SRM module of printers (TransactionPrivileges.AccessQuebecSRMEnablingControls).
         public bool AccessQuebecSRMEnablingControls { get; set; }
+        // Restricted transaction privilege (TransactionPrivileges.RESTRICTED), e.g. to reprint a credit card voucher.
+        public bool RESTRICTED { get; set; }
         // Table management privileges (GMSPrivileges), read by GetPrivilege under their names.
         public bool GMS_TABLE_ASSIGN_EMPLOYEE { get; set; }
         public bool GMS_TABLE_ASSIGN_SECTION { get; set; }
@@ -1487,6 +1496,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool BackupRestoreKdsController { get; set; }
         public bool BeginAutofireChk { get; set; }
         public bool ChangeDefaultRevenueCenter { get; set; }
+        // Serving period change (PmcPrivileges), automatic discount search and sign-in in a revenue center other than the
+        // employee's (TransactionPrivileges), read by GetPrivilege under their names.
+        public bool ChangeServingPeriod { get; set; }
+        public bool ApplyAutomaticDiscounts { get; set; }
+        public bool AllowEmplSignInAtDiffRevCtr { get; set; }
         public bool ChangeEmplTrainingStatus { get; set; }
         public bool DoNotAllowSODWithOpenChecks { get; set; }
         public bool IncrementCashierShift { get; set; }

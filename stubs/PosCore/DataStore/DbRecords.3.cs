@@ -138,7 +138,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int CashierNumber { get; set; }
         public bool CloseDrawer { get; set; }
         public bool CustDispEnable { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID DefaultRevCtrID { get; set; }
+        // The default revenue center: the one chosen on this workstation (OverrideDefaultRevCtrID) while set, else the configured one.
+        private global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID mDefaultRevCtrID;
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID DefaultRevCtrID
+        {
+            get { return OverrideDefaultRevCtrID > 0 ? new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID(OverrideDefaultRevCtrID) : mDefaultRevCtrID; }
+            set { mDefaultRevCtrID = value; }
+        }
         public bool DisableAutoComboOnTheFly { get; set; }
         public bool DisplayNonRoundedTotalDueAmountOnRearDisplay { get; set; }
         // The till assignments follow from the till sessions held on the drawers.
@@ -704,6 +710,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public static partial class ElmetorDevicesBridge
     {
+        // No Bluetooth radio on this workstation: discovery finds no device.
         public static bool BTDiscovery(out string p0) { p0 = default(string); return default(bool); }
     }
 
@@ -1257,6 +1264,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public DateTime CheckCloseTime { get; set; }
         public global::Elmetor.PosCore.Checks.CheckDetailChangedHandler CheckDetailChanged { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee CheckEmployee { get; set; }
+        // Stays 0: the configured tax rates are all add-on, so no tax is included in the check's prices.
         public decimal CheckInclusiveTaxTotal { get; set; }
         public List<global::Elmetor.PosCore.DataStore.DbRecords.DbTextDetail> CheckInfoLines { get; set; }
         public int CheckNumber { get; set; }
@@ -1421,6 +1429,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool IsSplit { get; set; }
         public bool IsTakeoutCheck { get { return IsDTOCheck && OrderMethod.Takeout; } }
         public bool IsWasteActive { get; set; }
+        // Stays 0 for the same reason as CheckInclusiveTaxTotal (add-on tax rates only).
         public decimal ItemInclusiveTaxTotal { get; set; }
         public bool JapanThreshActive { get; set; }
         public string KdsOrderId { get; set; }
@@ -1432,7 +1441,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool MenuItemTaxIsExempted { get; set; }
         public bool MergedCheckNotPrinted { get; set; }
         public bool NeedsRecordInDatabase { get; set; }
-        public decimal NonRoundedAmountDue { get; set; }
+        /// <summary>The amount due before rounding: no rounding of the amount due is configured here, so it is the amount due.</summary>
+        public decimal NonRoundedAmountDue
+        {
+            get { return TotalDue; }
+        }
         public bool OpnOnSysOverride { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DTOOrderConfimationType OrderConfirmationType { get; set; }
         public DateTime OrderConfirmedDateTime { get; set; }
@@ -1476,7 +1489,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             }
         }
         public DateTime QuotedDeliveryDateTime { get; set; }
-        public DateTime QuotedDeliveryDateTimeLocal { get; set; }
+        /// <summary>The quoted delivery time (kept in UTC) in local time.</summary>
+        public DateTime QuotedDeliveryDateTimeLocal
+        {
+            get { return QuotedDeliveryDateTime.Kind == DateTimeKind.Utc ? QuotedDeliveryDateTime.ToLocalTime() : QuotedDeliveryDateTime; }
+        }
         public DateTime QuotedPickupDateTime { get; set; }
         public DateTime QuotedPickupDateTimeLocal { get; set; }
         /// <summary>With seats filtered (a memo check), each manual subtotal discount is worked out again over the menu items
@@ -1552,9 +1569,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             DetailChanged();
         }
         public DateTime RequestedDeliveryDateTime { get; set; }
-        public object RequestedDeliveryDateTimeLocal { get; set; }
+        /// <summary>The delivery time asked for (kept in UTC) in local time.</summary>
+        public object RequestedDeliveryDateTimeLocal
+        {
+            get { return RequestedDeliveryDateTime.Kind == DateTimeKind.Utc ? RequestedDeliveryDateTime.ToLocalTime() : RequestedDeliveryDateTime; }
+        }
         public DateTime RequestedPickupDateTime { get; set; }
-        public object RequestedPickupDateTimeLocal { get; set; }
+        /// <summary>The pickup time asked for (kept in UTC) in local time.</summary>
+        public object RequestedPickupDateTimeLocal
+        {
+            get { return RequestedPickupDateTime.Kind == DateTimeKind.Utc ? RequestedPickupDateTime.ToLocalTime() : RequestedPickupDateTime; }
+        }
         private int mSavedTeamObjectNum;
         private List<global::Elmetor.PosCore.DataStore.DbRecords.DbTeamMemberDef> mSavedTeamInformation;
 

@@ -1682,25 +1682,31 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
     }
 
+    // Names that src sets under one name and reads under another are aliases of one value: a new
+    // payment's status (0) is the request to print (Payment inhibits it when the tender prints no
+    // voucher); the voucher print prints only a not-yet-printed or signature-pending voucher, so the
+    // reprints (Payment's and CreditVoucherReprint's) ask for printing; the print leaves it printed
+    // (completed), signature-pending printed (receipt printed, unsigned) or, with no voucher printer,
+    // not requested (no printer), the names credit final reads.
     public enum VoucherStatus
     {
-        NoPrinter,
         NotPrinted,
+        VoucherNotYetPrinted = NotPrinted,
+        VoucherPrintRequested = NotPrinted,
+        ReprintedVoucher = NotPrinted,
         Printed,
+        VoucherPrinted = Printed,
+        VoucherPrintCompleted = Printed,
+        NoPrinter,
+        VoucherPrintNotRequested = NoPrinter,
+        ReceiptPrinted,
+        VoucherPrintPendingSignatureHasPrinted = ReceiptPrinted,
         PrintedFLO,
         PrintingFailed,
-        ReceiptPrinted,
         Reprinted,
-        ReprintedVoucher,
-        VoucherNotYetPrinted,
-        VoucherPrintCompleted,
         VoucherPrintInhibited,
-        VoucherPrintNotRequested,
         VoucherPrintPending,
         VoucherPrintPendingSignature,
-        VoucherPrintPendingSignatureHasPrinted,
-        VoucherPrintRequested,
-        VoucherPrinted,
     }
 
     public enum VoucherType

@@ -30,6 +30,8 @@ namespace Elmetor.PosCore.Extensibility.DataStore.DbRecords
         public bool AvsOnManualEntry { get; set; }
         public decimal BaseFloor { get; set; }
         public bool CallIsl { get; set; }
+        /// <summary>The card number preambles of this tender (comma separated; '*' matches any digit), matched by MatchCcPreamble.</summary>
+        public string CcPreambles { get; set; }
         public int ChargedTipNumber { get; set; }
         public int ChargedTipSvcChgNumber { get; set; }
         public bool ChgTipReqd { get; set; }

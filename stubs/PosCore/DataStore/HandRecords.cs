@@ -235,9 +235,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     /// <summary>A guest check: header data and the check detail, with totals and seats computed from the detail.</summary>
     public partial class GuestCheck
     {
-        private readonly HashSet<int> mSeatFilter = new HashSet<int>();
+        private readonly List<int> mOwnSeatFilter = new List<int>();
         private readonly HashSet<int> mClosedSeats = new HashSet<int>();
         private readonly HashSet<int> mPrintedSeats = new HashSet<int>();
+
+        /// <summary>The seats in the seat filter: the check detail's, which its lists honour (the check's own until a detail is attached).</summary>
+        private List<int> FilterSeats
+        {
+            get { return Detail == null ? mOwnSeatFilter : Detail.SeatFilter; }
+        }
 
         /// <summary>The lines of the check (none until a detail is attached).</summary>
         private IEnumerable<CheckDetailItem> Lines
@@ -262,7 +268,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
         public int GetNextSeatForSeatFiltering()
         {
-            return mSeatFilter.Count == 0 ? 1 : mSeatFilter.Max() + 1;
+            return FilterSeats.Count == 0 ? 1 : FilterSeats.Max() + 1;
         }
 
         public List<int> GetOpenSeats()
@@ -317,25 +323,28 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         /// <summary>Whether the seat is shown: every seat is while no seat filter is on.</summary>
         public bool SeatInFilter(int seat)
         {
-            return !FilteringActive || mSeatFilter.Contains(seat);
+            return !FilteringActive || FilterSeats.Contains(seat);
         }
 
         public void PutSeatInFilter(int seat)
         {
-            mSeatFilter.Add(seat);
+            if (!FilterSeats.Contains(seat))
+            {
+                FilterSeats.Add(seat);
+            }
             FilteringActive = true;
         }
 
         public void RemoveSeatFromFilter(object seat)
         {
-            mSeatFilter.Remove(Convert.ToInt32(seat));
-            FilteringActive = mSeatFilter.Count > 0;
+            FilterSeats.Remove(Convert.ToInt32(seat));
+            FilteringActive = FilterSeats.Count > 0;
         }
 
         public void ResetSeatFilter()
         {
             WasSeatFilterActive = FilteringActive;
-            mSeatFilter.Clear();
+            FilterSeats.Clear();
             FilteringActive = false;
         }
 
@@ -505,6 +514,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public void SetCheckServingPeriod(DbServingPeriod servingPeriod)
         {
             ServingPeriod = servingPeriod;
+            if (servingPeriod != null)
+            {
+                // The check now keeps and posts to this period (as when the check began under it).
+                CheckServingPeriodID = servingPeriod.ServingPeriodID;
+                PostingServingPeriodID = servingPeriod.ServingPeriodID;
+            }
         }
 
         public void SetDeliveryEmployee(EmployeeID employeeId, DataStoreClient dataStore)

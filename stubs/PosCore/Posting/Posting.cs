@@ -1,4 +1,4 @@
-// Stand-in for the POS core posting library: the transaction journal, and the posting of checks and totals.
+﻿// Stand-in for the POS core posting library: the transaction journal, and the posting of checks and totals.
 // Journal entries are formatted from what they are given and written to the console and Journal.log;
 // checks posted are kept and can be read back.
 using System;
@@ -509,6 +509,7 @@ namespace Elmetor.PosCore.Posting
             get { return DateTime.Now; }
         }
 
+        // Always valid: this workstation is its own server, so its clock is the server's time.
         public static bool IsWorkstationTimeValid
         {
             get { return true; }
@@ -519,6 +520,7 @@ namespace Elmetor.PosCore.Posting
         /// </summary>
         public static CGwMenuItem GetPostableMenuItemTotal(DbMenuItemDetail item, object parent, bool postVatNet)
         {
+            // Empty: the posting form of a menu item has no fields here (CGwMenuItem), and the check is posted whole with its lines.
             return new CGwMenuItem();
         }
     }
@@ -534,6 +536,19 @@ namespace Elmetor.PosCore.Posting
         private static readonly HashSet<string> sOpenOnSystem = new HashSet<string>();
         private static readonly HashSet<string> sBatched = new HashSet<string>();
         private static readonly Dictionary<string, global::Elmetor.PosCore.Checks.CheckDetail> sLines = new Dictionary<string, global::Elmetor.PosCore.Checks.CheckDetail>();
+        private static readonly Dictionary<string, long> sEventDefDtl = new Dictionary<string, long>();
+
+        /// <summary>
+        /// The group event detail the check of the guid was posted under (0: none or not posted from here).
+        /// </summary>
+        internal static long PostedEventDefDtl(string guid)
+        {
+            long dtl;
+            lock (sLock)
+            {
+                return sEventDefDtl.TryGetValue(CheckKey(guid), out dtl) ? dtl : 0;
+            }
+        }
 
         /// <summary>
         /// The lines kept with the posted check of the guid (for its pickup); null when none were posted.
@@ -593,9 +608,11 @@ namespace Elmetor.PosCore.Posting
             t.TransferToEmployeeID = check.TransferToEmployeeId;
             t.DeliveryEmployeeID = check.DeliveryEmployeeID;
             t.OrderTypeID = check.OrderTypeID;
+            t.ServingPeriodID = (int)check.PostingServingPeriodID;
             t.DiningTableID = check.DiningTableID;
             t.GroupNum = check.GroupNum;
             t.Covers = check.Covers;
+            t.TeamID = check.TeamObjectNum;
             t.RoundNumber = check.RoundNumber;
             t.SubTotal = check.Subtotal;
             t.ServiceCharge = check.AutoServiceChargeTtl;
@@ -667,6 +684,10 @@ namespace Elmetor.PosCore.Posting
                 {
                     check.Guid = toPost.total.Guid.ToGuid().ToString("D");
                     check.CheckNumber = toPost.total.CheckNumber;
+                    lock (sLock)
+                    {
+                        sEventDefDtl[CheckKey(check.Guid)] = check.EventDefDtlID;
+                    }
                     if (check.Detail != null)
                     {
                         lock (sLock)
@@ -788,9 +809,19 @@ namespace Elmetor.PosCore.Posting
             return Keep(isAddCheck ? "PostAddCheck" : "PostTransferCheck", check, posted);
         }
 
+        /// <summary>
+        /// Closes the check that was added into another: it is kept closed now, added to that check's number, and is no
+        /// longer open on this workstation.
+        /// </summary>
         public static PosCoreResult CloseAddFromCheck(CGwCheck posted, GuestCheck check, TransactionState state, object offlineInfo)
         {
-            return Keep("CloseAddFromCheck", check, posted);
+            if (posted != null && posted.total != null)
+            {
+                posted.total.AddedToCheckNum = check != null ? check.CheckNumber : 0;
+                posted.total.CheckCloseTime = DateTime.Now;
+                CancelCheckOpenOnSystem(offlineInfo, null, posted, false, null);
+            }
+            return Keep("CloseAddFromCheck", null, posted);
         }
 
         public static PosCoreResult PosTipDeclared(object offlineInfo, object tip, PostingInterface posting, bool edit)
@@ -806,8 +837,7 @@ namespace Elmetor.PosCore.Posting
 
         public static PosCoreResult CancelCheckOpenOnSystem(object offlineInfo, PostingInterface posting, CGwCheck check, bool force, object workstationId)
         {
-            Log("CancelCheckOpenOnSystem");
-            return PosCoreResult.Success;
+            return CancelCheckOpenOnSystem(offlineInfo, posting, check != null ? CheckKey(Convert.ToString(check.total.Guid)) : null, force, workstationId);
         }
 
         public static PosCoreResult CancelCheckOpenOnSystem(object offlineInfo, PostingInterface posting, object revenueCenter, string guid, bool force, object workstationId)
@@ -975,28 +1005,75 @@ namespace Elmetor.PosCore.Posting
             return PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(req, rsp));
         }
 
+        /// <summary>
+        /// Changes the header of the check the service keeps under the guid and keeps it again; fails when the service holds no such check.
+        /// </summary>
+        private static PosCoreResult UpdateHeader(string what, object guid, Action<CGwCheckTotal> change)
+        {
+            CGwCheck posted = FindPostedCheck(Convert.ToString(guid, CultureInfo.InvariantCulture));
+            if (posted == null)
+            {
+                Log(what + " " + guid + ": no such check");
+                return PosCoreResult.Failed;
+            }
+            change(posted.total);
+            // The header goes to the service as a check header update (which keeps the check as changed).
+            CGwUpdateCheckHeaderReq req = new CGwUpdateCheckHeaderReq();
+            req.mGuid = posted.total.Guid;
+            req.mStatus = posted.total.Status;
+            req.mUpdateStatus = true;
+            req.mWorkstationDbId = posted.total.WorkstationID;
+            Log(what + " check " + posted.total.CheckNumber + " " + posted.total.Guid);
+            return PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(req, null));
+        }
+
+        /// <summary>The check is transferred: the employee given owns it now.</summary>
         public static PosCoreResult UpdateCheckHeaderOwnerEmployeeId(object offlineInfo, TransactionState state, string guid, long employeeId)
         {
-            Log("UpdateCheckHeaderOwnerEmployeeId " + guid + " " + employeeId);
-            return PosCoreResult.Success;
+            return UpdateHeader("UpdateCheckHeaderOwnerEmployeeId " + employeeId, guid, t => t.EmployeeID = employeeId);
         }
 
+        /// <summary>The employee the check waits to be transferred to (0: none).</summary>
         public static PosCoreResult UpdateCheckHeaderTransferFlag(object offlineInfo, TransactionState state, string guid, long employeeId)
         {
-            Log("UpdateCheckHeaderTransferFlag " + guid + " " + employeeId);
-            return PosCoreResult.Success;
+            return UpdateHeader("UpdateCheckHeaderTransferFlag " + employeeId, guid, t => t.TransferToEmployeeID = employeeId);
         }
 
+        /// <summary>
+        /// The check was printed again: its status is kept, and the time of its first print when it has none yet (the header holds no count).
+        /// </summary>
         public static PosCoreResult UpdateCheckHeaderPrintedCount(object offlineInfo, PostingInterface posting, TransactionState state, object guid, object printCount, object status)
         {
-            Log("UpdateCheckHeaderPrintedCount " + guid + " " + printCount);
-            return PosCoreResult.Success;
+            return UpdateHeader("UpdateCheckHeaderPrintedCount " + printCount, guid, t =>
+            {
+                if (status is byte[])
+                {
+                    // The training status bit the check was posted with stays (the check's own status does not carry it).
+                    int index = (global::Elmetor.PosCore.Checks.CheckStatusBit.training - 1) / 8;
+                    byte bit = (byte)(1 << ((global::Elmetor.PosCore.Checks.CheckStatusBit.training - 1) % 8));
+                    bool training = t.Status != null && t.Status.Length > index && (t.Status[index] & bit) != 0;
+                    byte[] kept = (byte[])((byte[])status).Clone();
+                    if (training)
+                    {
+                        if (kept.Length <= index)
+                        {
+                            Array.Resize(ref kept, index + 1);
+                        }
+                        kept[index] |= bit;
+                    }
+                    t.Status = kept;
+                }
+                if (ToLong(printCount) > 0 && t.FirstPrintTime == DateTime.MinValue)
+                {
+                    t.FirstPrintTime = DateTime.Now;
+                }
+            });
         }
 
+        /// <summary>The check of fromGuid was reopened as the check of toGuid, numbered as given.</summary>
         public static PosCoreResult UpdateCheckHeaderReopenedTo(object offlineInfo, PostingInterface posting, TransactionState state, object fromGuid, object toGuid, object checkNumber)
         {
-            Log("UpdateCheckHeaderReopenedTo " + fromGuid + " " + toGuid + " " + checkNumber);
-            return PosCoreResult.Success;
+            return UpdateHeader("UpdateCheckHeaderReopenedTo " + toGuid, fromGuid, t => t.ReopenedToCheckNum = (int)ToLong(checkNumber));
         }
     }
 }

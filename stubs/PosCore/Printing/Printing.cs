@@ -581,6 +581,7 @@ namespace Elmetor.PosCore.Printing
             }
         }
 
+        // Nothing to wait for: a job is printed (written out) when it is submitted.
         public static void WaitForPrintJobToComplete(GuestCheckPrintParameters parameters, PrintJob job)
         {
         }

@@ -33,6 +33,7 @@ namespace Elmetor.PosCore.Text
             mText = text ?? string.Empty;
         }
 
+        // Always false: a fixed string is the same text in every language.
         public bool HasTranslation
         {
             get { return false; }

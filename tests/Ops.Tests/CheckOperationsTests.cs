@@ -1,0 +1,176 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class CheckOperationsTests
+    {
+        private static string ReceiptPrints()
+        {
+            return File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Receipt Printer.txt"));
+        }
+
+        /// <summary>
+        /// Check 1 (a burger with its cheese) is service totalled; check 2 is begun and check 1 is
+        /// added to it by its number, fries are ordered and check 2 is paid: the receipt holds the
+        /// lines of both, and check 1 is kept closed, added to check 2.
+        /// </summary>
+        [Fact]
+        public void OpenCheckIsAddedToTheActiveCheck()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "BeginCheck",
+                "DialogOk",
+                "MenuItem 101",
+                "TenderMedia 3",
+                "BeginCheck",
+                "DialogOk",
+                "AsciiData 0 1",
+                "AddTransferCheckByNumber",
+                "DialogOk",
+                "MenuItem 102",
+                "AsciiData 0 20.00",
+                "Payment 1 Cash:Cash",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "AddTransferCheckByNumber", "MenuItem", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("[posting] PostAddCheck check 2", printed);
+            Assert.Contains("[posting] CloseAddFromCheck check 1", printed);
+
+            string receipt = ReceiptPrints();
+            foreach (string line in new[] { "Check 2", "Burger 8.50", "  Cheese 0.75", "Fries 3.00", "Subtotal 12.25", "Total due 0.00" })
+            {
+                Assert.Contains(line, receipt);
+            }
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"AddedToCheckNum\": 2,", posted);
+            Assert.DoesNotContain("\"CheckCloseTime\": \"0001-01-01T00:00:00\"", posted);
+        }
+
+        /// <summary>
+        /// A team check is begun for the dining team (chosen in the team dialog), a burger ordered
+        /// and the check service totalled; it is picked up again, fries are added and it is paid:
+        /// the check is posted with its team all along.
+        /// </summary>
+        [Fact]
+        public void TeamCheckIsPostedWithItsTeam()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "BeginTeamCheck",
+                "DialogOk",
+                "DataGridRowSelected 0 1",
+                "DialogOk",
+                "MenuItem 101",
+                "TenderMedia 3",
+                "PickUpCheckByNumber 0 1",
+                "DialogOk",
+                "MenuItem 102",
+                "AsciiData 0 20.00",
+                "Payment 1 Cash:Cash",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "BeginTeamCheck", "TenderMedia", "PickUpCheckByNumber", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request TeamServiceMainDialog", printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
+            Assert.Contains("\"TeamID\": 1,", posted);
+            Assert.Contains("\"Payment\": 12.25,", posted);
+        }
+
+        /// <summary>
+        /// A burger and fries are ordered and the transaction cancelled (confirmed): the 12.25
+        /// cancelled is posted, the check is written with nothing on it and nothing is sent to
+        /// the order device.
+        /// </summary>
+        [Fact]
+        public void TransactionCancelPostsTheCancelledTotal()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "BeginCheck",
+                "DialogOk",
+                "MenuItem 101",
+                "MenuItem 102",
+                "TransactionCancel",
+                "DialogOk",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "MenuItem", "TransactionCancel", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("[posting] PostTransCancelAndWriteCheck 12.25 check 1", printed);
+            Assert.DoesNotContain("[order device", printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
+            Assert.Contains("\"SubTotal\": 0.0,", posted);
+        }
+
+        /// <summary>
+        /// Return mode is turned on and fries entered (a returned item), then a burger with its
+        /// cheese is ordered and paid: the fries are on the receipt at -3.00 and the check is
+        /// posted at 6.25.
+        /// </summary>
+        [Fact]
+        public void ReturnedItemIsPostedNegative()
+        {
+            string printed = ShellSession.Run(string.Join("\n",
+                "DialogOk",
+                "DialogOk",
+                "AsciiData 0 1111",
+                "SignIn",
+                "BeginCheck",
+                "DialogOk",
+                "Return",
+                "MenuItem 102",
+                "MenuItem 101",
+                "AsciiData 0 10.00",
+                "Payment 1 Cash:Cash",
+                "SignOut",
+                ""));
+
+            foreach (string command in new[] { "Return", "MenuItem", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+
+            string receipt = ReceiptPrints();
+            foreach (string line in new[] { "Fries -3.00", "Burger 8.50", "Subtotal 6.25", "Total due 0.00" })
+            {
+                Assert.Contains(line, receipt);
+            }
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"SubTotal\": 6.25,", posted);
+            Assert.Contains("\"Payment\": 6.25,", posted);
+        }
+    }
+}
