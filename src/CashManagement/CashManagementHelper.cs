@@ -42,7 +42,8 @@ namespace Elmetor.Ops.CashManagement
         }
 
         /// <summary>
-        /// The receptacles of the answer that are configured (and not deactivated) in the revenue center.
+        /// The receptacles of the answer that are configured (and not deactivated) in the revenue center; a session
+        /// that names no configured receptacle (a server bank, opened for an employee from a template) is kept.
         /// </summary>
         internal static IList<CGwReceptacleDetail> FilterListByKnownReceptacles(DataStoreClient dataStore, RevCtrID rvcId, CGwICMReceptacleDetailListResp resp)
         {
@@ -55,6 +56,11 @@ namespace Elmetor.Ops.CashManagement
             {
                 if (detail == null)
                 {
+                    continue;
+                }
+                if (detail.mReceptacleID == 0)
+                {
+                    list.Add(detail);
                     continue;
                 }
                 DbCmReceptacle receptacle = dataStore.ReadCmReceptacleByID(rvcId, detail.mReceptacleID);

@@ -4,3 +4,14 @@ event inq : 1
     msg = "Check " + @CkNum + " employee " + @TrEmp
     InfoMessage msg
 endevent
+
+// Inquire 2 asks for a menu item number in a window, shows the amount due on the check, and orders the item by a keyboard macro.
+event inq : 2
+    var item : n5
+    Window 1, 30, "Order"
+    DisplayInput 1, 2, item, "Menu item"
+    WindowInput
+    WindowClose
+    InfoMessage "Due ", @TtlDue
+    LoadKybdMacro key(1, item)
+endevent

@@ -49,6 +49,8 @@ namespace Shell
         public void OpenRequest(OpsRequest request)
         {
             Console.WriteLine("? " + request.ToAutoTestRaisingString());
+            // As the SIM input dialog does when it shows: it draws its entries, the first one taking the input.
+            (request as Elmetor.Ops.SIM.Input.OpsSimInputRequest)?.DisplayChar();
             int depth = ++mOpenRequests;
             OpsCommand command;
             while (mOpenRequests >= depth && (command = mInput.Next()) != null)
@@ -239,9 +241,11 @@ namespace Shell
         /// <summary>
         /// A touch on the stacked page shown (one whose view binds to the request's view models, as the
         /// guest profile pages): the element bound to the path ("SearchViewModel.Criteria.Phone.Entry")
-        /// is given the text typed, and its changed-command runs as the text box runs it; an element
-        /// bound to a command (a button) runs the command on the element holding it. False when the
-        /// page has no such element or the command may not run now.
+        /// is given the text typed (converted as a binding converts it, for a check box or a list's
+        /// selected row: "@OutOfMenuItem True", "@SelectedMenuItemIndex 1"), and its changed-command
+        /// runs as the text box runs it; an element bound to a command (a button) runs the command on
+        /// the element holding it; an element that only shows (a list, "@MenuItemList.FilteredList")
+        /// prints what it shows. False when the page has no such element or the command may not run now.
         /// </summary>
         public bool Touch(string path, string text)
         {
@@ -283,11 +287,18 @@ namespace Shell
                 return true;
             }
             // As a binding converts the text: a check box or the selected row of a list takes a plain value.
-            object value = property.PropertyType == typeof(string)
-                ? text ?? string.Empty
-                : typeof(IConvertible).IsAssignableFrom(property.PropertyType) && text != null
-                    ? Convert.ChangeType(text, property.PropertyType, System.Globalization.CultureInfo.InvariantCulture)
-                    : null;
+            object value = null;
+            try
+            {
+                value = property.PropertyType == typeof(string)
+                    ? text ?? string.Empty
+                    : typeof(IConvertible).IsAssignableFrom(property.PropertyType) && text != null
+                        ? Convert.ChangeType(text, property.PropertyType, System.Globalization.CultureInfo.InvariantCulture)
+                        : null;
+            }
+            catch (FormatException)
+            {
+            }
             if (value == null)
             {
                 return false;

@@ -156,6 +156,17 @@ namespace Elmetor.TotalsPosting
             }
         }
 
+        /// <summary>
+        /// The highest number of the checks kept (posted here, in this start or an earlier one) within min..max; 0 when none.
+        /// </summary>
+        public static int LastCheckNumber(int min, int max)
+        {
+            lock (sLock)
+            {
+                return Checks.Values.Select(c => c.total.CheckNumber).Where(n => n >= min && n <= max).DefaultIfEmpty(0).Max();
+            }
+        }
+
         public static CGwCheck ReadCheckByNumber(int rvcDbId, int checkNumber)
         {
             lock (sLock)
@@ -169,6 +180,17 @@ namespace Elmetor.TotalsPosting
             lock (sLock)
             {
                 return OpenChecks().Where(c => c.total.DiningTableID == diningTableId && (rvcDbId == 0 || c.total.RevCtrDbId == rvcDbId)).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The checks posted here that were opened in the time range (UTC, both ends included).
+        /// </summary>
+        public static List<CGwCheck> ReadChecksOpened(DateTime startUtc, DateTime endUtc)
+        {
+            lock (sLock)
+            {
+                return Checks.Values.Where(c => c.total.CheckOpenTime.ToUniversalTime() >= startUtc && c.total.CheckOpenTime.ToUniversalTime() <= endUtc).ToList();
             }
         }
 
@@ -584,6 +606,22 @@ namespace Elmetor.TotalsPosting
                 {
                     global::Elmetor.PosCore.DataStore.DataStoreClient.Current.WriteLocal<global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee>(
                         e => e.EmployeeInstanceID.Value == instance, e => e.Training = training);
+                }
+                return CGwErrorCode.OK;
+            }
+            if (request is CGwUpdateRvcServingPeriodReq)
+            {
+                // Written to the local database: the revenue center (by its hierarchy) keeps the serving period it was set to.
+                CGwUpdateRvcServingPeriodReq req = (CGwUpdateRvcServingPeriodReq)request;
+                if (global::Elmetor.PosCore.DataStore.DataStoreClient.Current != null)
+                {
+                    global::Elmetor.PosCore.DataStore.DataStoreClient.Current.WriteLocal<global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter>(
+                        p => p.General != null && Equals(p.General.HierStrucID, req.mHierStrucId),
+                        p =>
+                        {
+                            p.General.ServingPeriodID = req.mServingPeriodDbId;
+                            p.General.AutoServingPeriod = req.mAutoServingPeriod;
+                        });
                 }
                 return CGwErrorCode.OK;
             }

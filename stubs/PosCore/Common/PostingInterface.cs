@@ -193,7 +193,46 @@ namespace Elmetor.PosCore.Common
                 return;
             }
             Log("Service " + url + " " + function + " " + (req != null ? req.GetType().Name : "null"), req);
+            if (AnswerReplay(req, rsp))
+            {
+                result = PosCoreResult.Success;
+                return;
+            }
             result = PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(req, rsp));
+        }
+
+        /// <summary>
+        /// The managed requests of a workstation or check and posting service in a time range: the checks posted to the
+        /// service (sent) and those kept here while it was unreachable (not sent). A replay posts the sent ones again
+        /// (resent); the kept ones stay not sent until the service is reached.
+        /// </summary>
+        private static bool AnswerReplay(SerializeableBase req, SerializeableBase rsp)
+        {
+            CGwViewReplayManagedRequestsStateReq view = req as CGwViewReplayManagedRequestsStateReq;
+            CGwReplayManagedRequestsReq replay = req as CGwReplayManagedRequestsReq;
+            CGwViewReplayManagedRequestsStateResp state = rsp as CGwViewReplayManagedRequestsStateResp;
+            if ((view == null && replay == null) || state == null)
+            {
+                return false;
+            }
+            DateTime start = view != null ? view.mStartTime : replay.mStartTime;
+            DateTime end = view != null ? view.mEndTime : replay.mEndTime;
+            List<CGwCheck> posted = CheckAndPostingService.ReadChecksOpened(start, end);
+            lock (sOfflineLock)
+            {
+                state.mCheckNotSent = ReadKeptChecks().Count(c => c.total.CheckOpenTime.ToUniversalTime() >= start && c.total.CheckOpenTime.ToUniversalTime() <= end);
+            }
+            if (view != null)
+            {
+                state.mCheckSent = posted.Count;
+                return true;
+            }
+            foreach (CGwCheck check in posted)
+            {
+                CheckAndPostingService.PostCheck(check);
+            }
+            state.mCheckResend = posted.Count;
+            return true;
         }
 
         /// <summary>

@@ -543,13 +543,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         /// <summary>Raised to learn the guest count of the check's table.</summary>
         public event RecalculateGuestCount CalculateGuestCount;
 
-        /// <summary>The guest count of the check's table, as the handlers tell it (the check's covers when none does).</summary>
-        public int GetTableGuestCount()
-        {
-            RecalculateGuestCount handler = CalculateGuestCount;
-            return handler == null ? Covers : handler((int)DiningTableID.Value);
-        }
-
         /// <summary>A check with the header of a posted check and the lines the service kept with it.</summary>
         public static GuestCheck ConvertCGwCheckToGuestCheck(global::Elmetor.TotalsPosting.CGwCheck posted, global::Elmetor.PosCore.Transaction.TransactionState state)
         {

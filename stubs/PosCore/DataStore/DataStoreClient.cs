@@ -329,14 +329,21 @@ namespace Elmetor.PosCore.DataStore
             }
         }
 
+        /// <summary>
+        /// Drops the cached tables: each is read again from its data file (what was written locally stays over it); the names of the tables cleared go to the results.
+        /// </summary>
         public void ClearCaches(IList<string> results)
         {
-            if (results != null)
+            lock (mTables)
             {
-                foreach (Type t in mTables.Keys)
+                if (results != null)
                 {
-                    results.Add(t.Name);
+                    foreach (Type t in mTables.Keys)
+                    {
+                        results.Add(t.Name);
+                    }
                 }
+                LoadAll();
             }
         }
 

@@ -1422,6 +1422,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool SafeCheckOut { get; set; }
         public bool CashManagement_OpenBankDeposit { get; set; }
         public bool TransferFromSafe { get; set; }
+        // Server bank, petty cash, bank deposit transfer and dashboard privileges, read by GetPrivilege under their names.
+        public bool OpenServerBank { get; set; }
+        public bool PayInOutServerBank { get; set; }
+        public bool PettyCashClearedFunds { get; set; }
+        public bool PettyCashPayInOut { get; set; }
+        public bool CashManagement_TransferFromBankDepositToSafe { get; set; }
+        public bool CASH_MANAGEMENT_DASHBOARD { get; set; }
         public bool WorkstationLockUnlock { get; set; }
         public bool StoredValueAddValuePmt { get; set; }
         public bool StoredValueCheckBalance { get; set; }
@@ -1501,6 +1508,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool ChangeServingPeriod { get; set; }
         public bool ApplyAutomaticDiscounts { get; set; }
         public bool AllowEmplSignInAtDiffRevCtr { get; set; }
+        // Privilege to edit a team in the team dialog (TransactionPrivileges.TeamServiceEdit), read by GetPrivilege under its name.
+        public bool TeamServiceEdit { get; set; }
         public bool ChangeEmplTrainingStatus { get; set; }
         public bool DoNotAllowSODWithOpenChecks { get; set; }
         public bool IncrementCashierShift { get; set; }
@@ -1592,7 +1601,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             return Convert.ToString(Protocol);
         }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry();
         public int Port { get; set; }
         public string Protocol { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceHostID ServiceHostID { get; set; }

@@ -243,14 +243,18 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool Visible { get; set; }
     }
 
+    /// <summary>
+    /// How a script's keyboard macro is kept: a database macro by its number (MTYP_DB, run by index)
+    /// or the keys the script loaded (MTYP_OLD once a key is in, run as those keys).
+    /// </summary>
     public enum MacroTypeEnum
     {
         BY_INDEX,
         BY_SIM_KEYS,
-        MTYP_DB,
-        MTYP_NEW,
-        MTYP_OLD,
-        NONE,
+        MTYP_DB = BY_INDEX,
+        MTYP_NEW = 2,
+        MTYP_OLD = BY_SIM_KEYS,
+        NONE = 3,
     }
 
     public static partial class MemoryUsageTracker

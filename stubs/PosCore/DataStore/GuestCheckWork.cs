@@ -230,6 +230,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             {
                 DiningTableName = tableNumber.ToString();
             }
+            if (TableOpenTime == default(DateTime))
+            {
+                // The guests are seated now (UTC, as the dining time is worked out from it).
+                TableOpenTime = DateTime.UtcNow;
+            }
             TF_TABLE_ENTERED = true;
         }
 

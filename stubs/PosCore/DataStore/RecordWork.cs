@@ -249,16 +249,45 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbRolePrivilegeSet
     {
         /// <summary>
-        /// Whether the role grants the privilege: the flag of the same name, or for a privilege known only by its
-        /// number (such as the run privilege of a report) whether the role's numbered privileges hold it.
+        /// Whether the role grants the privilege: the flag of the same name or the privilege's number among the role's
+        /// numbered privileges (a privilege known only by its number, such as the run privilege of a report, is found
+        /// there alone). Privileges combined with | are granted when the role grants each of them.
         /// </summary>
         public bool GetPrivilege(Enum privilege)
         {
-            if (privilege != null && !Enum.IsDefined(privilege.GetType(), privilege))
+            if (privilege == null)
             {
-                return PrivilegeNumbers.Contains(Convert.ToInt64(privilege));
+                return false;
             }
-            return privilege != null && DataStoreClient.FieldValue(this, privilege.ToString()) is bool && (bool)DataStoreClient.FieldValue(this, privilege.ToString());
+            long number = Convert.ToInt64(privilege);
+            if (!Enum.IsDefined(privilege.GetType(), privilege))
+            {
+                List<Enum> parts = CombinedParts(privilege, number);
+                if (parts.Count > 1)
+                {
+                    return parts.All(GetPrivilege);
+                }
+                return PrivilegeNumbers.Contains(number);
+            }
+            object flag = DataStoreClient.FieldValue(this, privilege.ToString());
+            return (flag is bool && (bool)flag) || PrivilegeNumbers.Contains(number);
+        }
+
+        // The single-bit members whose | makes the number, or none when it is not such a combination.
+        private static List<Enum> CombinedParts(Enum privilege, long number)
+        {
+            List<Enum> parts = new List<Enum>();
+            long covered = 0;
+            foreach (Enum member in Enum.GetValues(privilege.GetType()))
+            {
+                long bit = Convert.ToInt64(member);
+                if (bit > 0 && (bit & (bit - 1)) == 0 && (number & bit) == bit && (covered & bit) == 0)
+                {
+                    parts.Add(member);
+                    covered |= bit;
+                }
+            }
+            return covered == number ? parts : new List<Enum>();
         }
 
         /// <summary>The privileges the role grants that are known by number only.</summary>
@@ -379,6 +408,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             Covers = 0;
             Seat = 0;
             RoundNumber = 0;
+            TableOpenTime = default(DateTime);
             TotalDue = Payment = SalesTotal = Subtotal = Discount = Tax = ChangeDue = 0m;
             PaidInFull = false;
             TF_NEW_CHK = false;
@@ -398,7 +428,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             }
         }
 
-        /// <summary>Numbers the check from this workstation's own range (the next after the last one given, within min..max).</summary>
+        /// <summary>Numbers the check from this workstation's own range (the next after the last one given or kept by the check and posting service, within min..max).</summary>
         public void GetALocalCheckNumber(global::Elmetor.PosCore.Common.PostingInterface posting, object employee, object cashierId, object servingPeriod, object minNumber, object maxNumber)
         {
             int min = (int)(DataStoreClient.AsNumber(minNumber) ?? 1);
@@ -411,7 +441,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             {
                 max = 9999;
             }
-            int next = sLastLocalCheckNumber + 1;
+            int next = Math.Max(sLastLocalCheckNumber, global::Elmetor.TotalsPosting.CheckAndPostingService.LastCheckNumber(min, max)) + 1;
             if (next < min || next > max)
             {
                 next = min;

@@ -21,31 +21,6 @@ namespace Elmetor.PosCore.EventNotifications
         public event System.Action<string> OnDatabaseUpdateMessage;
         public event System.Action<Elmetor.LES.EGateway.CGwDruid, long> OnCheckOwnerChanged;
         public event System.Action<long, bool, bool, bool> OnActiveControllerChanged;
-
-        public void RaisePrintStatus(Elmetor.PosCore.DataStore.DbRecords.PrintStatusRsp status)
-        {
-            OnPrintStatus?.Invoke(status);
-        }
-
-        public void RaiseReloadKitchenTheme()
-        {
-            OnReloadKitchenTheme?.Invoke();
-        }
-
-        public void RaiseDatabaseUpdateMessage(string files)
-        {
-            OnDatabaseUpdateMessage?.Invoke(files);
-        }
-
-        public void RaiseCheckOwnerChanged(Elmetor.LES.EGateway.CGwDruid checkGuid, long workstationOwner)
-        {
-            OnCheckOwnerChanged?.Invoke(checkGuid, workstationOwner);
-        }
-
-        public void RaiseActiveControllerChanged(long kdsId, bool backupIsActive, bool autoActivated, bool forOps)
-        {
-            OnActiveControllerChanged?.Invoke(kdsId, backupIsActive, autoActivated, forOps);
-        }
     }
 
     /// <summary>

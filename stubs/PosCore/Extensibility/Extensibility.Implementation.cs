@@ -199,11 +199,11 @@ namespace Elmetor.PosCore.Extensibility.Implementation
         }
 
         /// <summary>
-        /// No application timers are kept here.
+        /// Whether an application waits for the timer event (one is subscribed to it), so the one-second tick raises it.
         /// </summary>
         public bool TimerPending()
         {
-            return false;
+            return GetExecutionEnvironments().Any(e => e.IsSubscribed("OpsTimerEvent"));
         }
     }
 

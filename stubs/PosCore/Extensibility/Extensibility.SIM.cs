@@ -1082,6 +1082,17 @@ namespace Elmetor.PosCore.Extensibility.SIM
                 }
                 return app.ExecuteFunction(mEngine, t.Text) ?? new value_type();
             }
+            if (string.Equals(t.Text, "key", StringComparison.OrdinalIgnoreCase) && mIndex + 1 < mTokens.Count && mTokens[mIndex + 1].TokenType == SimTokenType.LEFT_PAREN)
+            {
+                // key(type, number): a key value, in the form assign_value_to_keys reads back.
+                NextToken();
+                NextToken();
+                int keyType = evaluate_integer_expression();
+                SkipComma();
+                int keyNumber = evaluate_integer_expression();
+                NextToken();
+                return assign_keys_to_value(new SimKey(keyType, keyNumber));
+            }
             NextToken();
             int element = 0;
             if (Token.TokenType == SimTokenType.LEFT_PAREN)

@@ -1,0 +1,87 @@
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class DiscountAndPeriodTests
+    {
+        /// <summary>
+        /// Orders a burger and a cookie, has the automatic discounts searched (the half price cookie
+        /// discount is triggered by the cookie group), then orders a second cookie, which the
+        /// discount takes in by itself: 8.50 + 0.75 cheese + 2 x 2.00 less 2.00 leaves 11.25 to pay.
+        /// </summary>
+        [Fact]
+        public void AutomaticDiscountTakesHalfOffEveryCookie()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignInAndBeginCheck +
+                "MenuItem 101\nMenuItem 107\n" +
+                "AutomaticDiscountApply\n" +
+                "MenuItem 107\n" +
+                "Payment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            foreach (string command in new[] { "AutomaticDiscountApply", "MenuItem", "Payment", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"Due\": 0.00,", posted);
+            Assert.Contains("\"Payment\": 11.25,", posted);
+            string receipt = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Receipt Printer.txt"));
+            Assert.Contains("2 Half Price Cookies -2.00", receipt);
+        }
+
+        /// <summary>
+        /// Changes the revenue center's serving period to Lunch (period 2, main menu level 2): the
+        /// next check prices the cookie at its lunch price of 1.50 and is posted under that period.
+        /// </summary>
+        [Fact]
+        public void ServingPeriodChangePricesTheNextCheck()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "ChangeRvcServingPeriod\nAsciiData 0 2\nDialogOk\n" +
+                "BeginCheck\nDialogOk\n" +
+                "MenuItem 107\n" +
+                "Payment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            Assert.Contains("? Request Selection: EnterServingPeriod", printed);
+            Assert.Contains("< ChangeRvcServingPeriod: OK", printed);
+            Assert.Contains("[display] Cookie         $1.50", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"ServingPeriodID\": 2,", posted);
+            Assert.Contains("\"Payment\": 1.50,", posted);
+        }
+
+        /// <summary>
+        /// Makes revenue center 2 (Bar) the workstation's default; the employee, whose own revenue
+        /// center is 1, signs in again and takes the workstation's (the first entry), and the check
+        /// begun there is posted under revenue center 2.
+        /// </summary>
+        [Fact]
+        public void SignInFollowsTheChangedDefaultRevenueCenter()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "ChangeDefaultRevenueCenter\nClearKey\nAsciiData 0 2\nDialogOk\n" +
+                "SignOut\n" +
+                "AsciiData 0 1111\nSignIn\nDialogOk\n" +
+                "BeginCheck\nDialogOk\n" +
+                "TransactionCancel\nDialogOk\n" +
+                "SignOut\n");
+
+            Assert.Contains("? Request Selection: SelRevenueCenter", printed);
+            Assert.Contains("? Request Selection: SignInWhere", printed);
+            Assert.Contains("< ChangeDefaultRevenueCenter: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            string log = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            Assert.Contains("Workstation 1 default revenue center 2", log);
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"rvcDbId\": 2,", posted);
+        }
+    }
+}

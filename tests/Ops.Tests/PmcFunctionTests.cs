@@ -1,0 +1,77 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class PmcFunctionTests
+    {
+        private const string PaidCheck =
+            ShellSession.SignInAndBeginCheck + "MenuItem 101\nAsciiData 0 20.00\nPayment 1 Cash:Cash\n";
+
+        /// <summary>
+        /// A check is paid, then the PMC replay checks page asks the check and posting service for
+        /// the checks of a wide time range and replays them: the paid check is posted once more
+        /// than in the same session that only asks for the state.
+        /// </summary>
+        [Fact]
+        public void ReplayChecksPostsThePaidCheckAgain()
+        {
+            const string replayPage =
+                "PMC\nPMCCommand 0 ReplayChecks\n" +
+                "@ServiceTypeIndex 1\n@StartFromDateText 2000-01-01 00:00\n@EndAtDateText 2100-01-01 00:00\n" +
+                "PMCCommand 0 ViewTransactionsState\nDialogOk\n";
+            string viewed = ShellSession.Run(PaidCheck + replayPage + "Close\nClose\nSignOut\n");
+            int postedWhenViewed = PostCheckCount();
+            string replayed = ShellSession.Run(PaidCheck + replayPage + "PMCCommand 0 ReplayChecks\nDialogOk\nClose\nClose\nSignOut\n");
+
+            foreach (string printed in new[] { viewed, replayed })
+            {
+                ShellSession.AssertAllSucceeded(printed);
+                Assert.Contains("= stacked PMC.Functions.ReplayChecks: cTitle", printed);
+                Assert.Contains("< SignOut: OK", printed);
+            }
+            Assert.Contains("CGwViewReplayManagedRequestsStateReq", replayed);
+            Assert.Contains("CGwReplayManagedRequestsReq", replayed);
+            Assert.Contains("cReplayChecksIsSucceeful", replayed);
+            Assert.Equal(postedWhenViewed + 1, PostCheckCount());
+        }
+
+        /// <summary>
+        /// The PMC services page uploads the list of service hosts and workstations to the service
+        /// log: the service log page shows one more entry afterwards.
+        /// </summary>
+        [Fact]
+        public void ServicesUploadShowsOnTheServiceLogPage()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "PMC\n" +
+                "LaunchSupportPage 0 Launch.State.ServiceLog\nPMCCommand 0 Refresh\nClose\n" +
+                "LaunchSupportPage 0 Launch.Network.Services\n" +
+                "Upload\nAsciiData 0 services\nDialogOk\nClose\n" +
+                "LaunchSupportPage 0 Launch.State.ServiceLog\nPMCCommand 0 Refresh\nClose\n" +
+                "Close\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("= stacked PMC.Support.Network.Services: SupMonServices", printed);
+            Assert.Contains("< Upload: OK", printed);
+            string[] status = printed.Split('\n').Where(l => l.StartsWith("= PMC.Support.State.ServiceLog.Data: ")).ToArray();
+            Assert.Equal(2, status.Length);
+            Assert.Equal(Entries(status[0]) + 1, Entries(status[1]));
+        }
+
+        private static int PostCheckCount()
+        {
+            return File.ReadAllLines(Path.Combine(ShellSession.Folder, "Output", "Posted.log")).Count(l => l.Contains("\tPostCheck\t"));
+        }
+
+        /// <summary>Entries in the queue folder plus those sent, as the service log page gives them.</summary>
+        private static int Entries(string status)
+        {
+            return int.Parse(Regex.Match(status, @"Total files: (\d+)").Groups[1].Value)
+                + int.Parse(Regex.Match(status, @"Total Sent: (\d+)").Groups[1].Value);
+        }
+    }
+}
