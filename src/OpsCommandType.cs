@@ -3951,6 +3951,12 @@ namespace Elmetor.Ops
         DisplayMultipleBankDepositDetail = 0x040E,
 
         /// <summary>
+        /// Shows the cash management dashboard: the receptacles of the revenue center and their balances.
+        /// </summary>
+        [OpsCommandAttribute(CommandCategory.IntegratedCashManagement)]
+        CashManagementDashboard = 0x040F,
+
+        /// <summary>
         /// Notify OPS that an event has been requested to start
         /// </summary>
         [OpsCommandAttribute(CommandCategory.EventManagement, RequiredField.None, AllowedField.Number)]

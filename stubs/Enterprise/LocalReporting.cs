@@ -134,7 +134,7 @@ namespace Elmetor.LocalReporting
                 return punches;
             }
             Elmetor.EGatewayHandlerCommon.CGwErrorCode code;
-            string answer = ELMETOR.myLabor.Proxy.LaborService.Handle(CGwLaborMessageType.GetEmplSummaryLabor, laborRequest, out code);
+            string answer = ELMETOR.myLabor.Proxy.LaborService.Handle(CGwLaborMessageType.eLaborEmployeeLaborRequestMessage, laborRequest, out code);
             if (code != Elmetor.EGatewayHandlerCommon.CGwErrorCode.OK || string.IsNullOrEmpty(answer))
             {
                 return punches;

@@ -47,6 +47,7 @@ namespace ELMETOR.myLabor.Proxy
                     case CGwLaborMessageType.PunchOutEmployee:
                         return Punch(messageType, FromXml<ClockInOutInfo>(data));
                     case CGwLaborMessageType.GetEmplSummaryLabor:
+                        return ToXml(GetSummaryLabor(FromXml<EmployeeLaborRequestParams>(data)));
                     case CGwLaborMessageType.eLaborEmployeeLaborRequestMessage:
                         return ToXml(GetLaborDetails(FromXml<EmployeeLaborRequestParams>(data)));
                     case CGwLaborMessageType.EmployeeTermination:
@@ -185,6 +186,23 @@ namespace ELMETOR.myLabor.Proxy
                 .Where(p => p.businessDate >= start && p.businessDate <= end)
                 .ToList();
             return details;
+        }
+
+        /// <summary>
+        /// The employee's summary labor for the pay period asked: one line per finished punch with its hours. All hours
+        /// count as regular: no overtime rule (hours a week or day after which overtime starts) is configured here.
+        /// </summary>
+        private static global::Elmetor.PosCore.DataStore.DbRecords.SummaryLaborInfo GetSummaryLabor(EmployeeLaborRequestParams request)
+        {
+            global::Elmetor.PosCore.DataStore.DbRecords.SummaryLaborInfo summary = new global::Elmetor.PosCore.DataStore.DbRecords.SummaryLaborInfo();
+            foreach (LaborDetails punch in GetLaborDetails(request).details.Where(p => p.clockOutDateTime != DateTime.MinValue))
+            {
+                summary.details.Add(new global::Elmetor.PosCore.DataStore.DbRecords.SummaryLaborDetails
+                {
+                    regularHours = Math.Round((decimal)(punch.clockOutDateTime - punch.clockInDateTime).TotalHours, 2),
+                });
+            }
+            return summary;
         }
 
         private static EmployeeTerminationResult Terminate(EmployeeTerminationInfo info)

@@ -299,6 +299,19 @@ namespace Shell
             catch (FormatException)
             {
             }
+            string[] row = text == null ? new string[0] : text.Split(' ');
+            int rowIndex;
+            if (value == null && row.Length == 2 && int.TryParse(row[1], out rowIndex))
+            {
+                // The selected item of a list of objects takes a row of the list shown beside it, named with the
+                // row's index ("@SelectedEmployee EmployeeList 0").
+                var listProperty = target.GetType().GetProperty(row[0]);
+                var list = listProperty == null ? null : listProperty.GetValue(target, null) as System.Collections.IList;
+                if (list != null && rowIndex >= 0 && rowIndex < list.Count && property.PropertyType.IsInstanceOfType(list[rowIndex]))
+                {
+                    value = list[rowIndex];
+                }
+            }
             if (value == null)
             {
                 return false;

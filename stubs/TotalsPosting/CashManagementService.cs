@@ -289,7 +289,6 @@ namespace Elmetor.TotalsPosting
             }
             SetList(response, "mReceptacleList", found);
             Set(response, "mReceptacleCount", found.Count);
-            Console.WriteLine("[h22dbg] " + string.Join(",", found.Select(r => Get(r, "mReceptacleID") + "/" + Get(r, "mState") + "/" + Get(r, "mOperatorID"))) + " " + sReceptacles.Count + " found " + found.Count + " " + type + " " + guid + " " + (response==null?"null":response.GetType().Name));
         }
 
         private static void ReadList(object request, object response)

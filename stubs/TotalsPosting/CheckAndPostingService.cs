@@ -635,7 +635,11 @@ namespace Elmetor.TotalsPosting
                 CGwAddEmployeeReq req = (CGwAddEmployeeReq)request;
                 CGwAddEmployeeRsp rsp = (CGwAddEmployeeRsp)response;
                 rsp.mEmployeeInstanceID = req.mEmployeeID;
-                rsp.mOperatorID = req.mEmployeeID;
+                // The operator is numbered after the operators of the configuration.
+                rsp.mOperatorID = global::Elmetor.PosCore.DataStore.DataStoreClient.Current != null
+                    ? global::Elmetor.PosCore.DataStore.DataStoreClient.Current.Table<global::Elmetor.PosCore.DataStore.DbRecords.DbOperator>()
+                        .Select(o => o.OperatorID.Value).DefaultIfEmpty(0).Max() + 1
+                    : req.mEmployeeID;
                 rsp.IsDone = true;
                 return CGwErrorCode.OK;
             }
@@ -931,7 +935,8 @@ namespace Elmetor.TotalsPosting
                     {
                         req.Deserialize(ms);
                     }
-                    CGwEmployeeInformationRsp found = sEmployees.Values.FirstOrDefault(e => e.mIdNumber == req.mIDNumber);
+                    CGwEmployeeInformationRsp found = sEmployees.Values.FirstOrDefault(e => e.mIdNumber == req.mIDNumber)
+                        ?? ConfiguredEmployee(req.mIDNumber);
                     if (found == null)
                     {
                         NetDatagram error = Reply(request, new byte[0], global::EGatewayDefs.EGatewayRC.EGATEWAY_RC_SUCCESS);
@@ -985,6 +990,31 @@ namespace Elmetor.TotalsPosting
                 sMenuItemCounts.Clear();
                 sUnavailableMenuItems.Clear();
             }
+        }
+
+        /// <summary>
+        /// The information of an employee of the configuration (the enterprise's employees as loaded by the data store),
+        /// by ID number; null when there is none.
+        /// </summary>
+        private static CGwEmployeeInformationRsp ConfiguredEmployee(long idNumber)
+        {
+            global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee employee = global::Elmetor.PosCore.DataStore.DataStoreClient.Current != null
+                ? global::Elmetor.PosCore.DataStore.DataStoreClient.Current.ReadEmployeeByIdNumber(idNumber) : null;
+            if (employee == null)
+            {
+                return null;
+            }
+            CGwEmployeeInformationRsp rsp = new CGwEmployeeInformationRsp();
+            rsp.mEmployeeID = employee.EmployeeID.Value;
+            rsp.mEmployeeObjectNumber = employee.ObjectNumber;
+            rsp.mIdNumber = (int)employee.IdNumber;
+            rsp.mFirstName = employee.FirstName;
+            rsp.mLastName = employee.LastName;
+            rsp.mCheckName = employee.CheckName;
+            rsp.mEmployeeName = ((employee.FirstName ?? string.Empty) + " " + (employee.LastName ?? string.Empty)).Trim();
+            rsp.mLangID = (int)employee.LangID.Value;
+            rsp.mHierStrucID = employee.HierStrucID.Value;
+            return rsp;
         }
 
         /// <summary>

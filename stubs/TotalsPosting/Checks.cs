@@ -50,6 +50,7 @@ namespace Elmetor.TotalsPosting
         public bool IsClosedCheckVoid { get; set; }
         public bool VoidedCheck { get; set; }
         public int AddedToCheckNum { get; set; }
+        public int AddedToRevCtrID { get; set; }
         public int ReopenedToCheckNum { get; set; }
         public DateTime CheckOpenTime { get; set; }
         public DateTime CheckCloseTime { get; set; }

@@ -14,7 +14,7 @@ namespace Ops.Tests
         /// <summary>
         /// Check 1 (a burger with its cheese) is service totalled; check 2 is begun and check 1 is
         /// added to it by its number, fries are ordered and check 2 is paid: the receipt holds the
-        /// lines of both, and check 1 is kept closed, added to check 2.
+        /// lines of both, and check 1 is kept closed, added to check 2 of revenue center 1.
         /// </summary>
         [Fact]
         public void OpenCheckIsAddedToTheActiveCheck()
@@ -54,7 +54,7 @@ namespace Ops.Tests
             }
 
             string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
-            Assert.Contains("\"AddedToCheckNum\": 2,", posted);
+            Assert.Contains("\"AddedToCheckNum\": 2,\n      \"AddedToRevCtrID\": 1,", posted.Replace("\r\n", "\n"));
             Assert.DoesNotContain("\"CheckCloseTime\": \"0001-01-01T00:00:00\"", posted);
         }
 

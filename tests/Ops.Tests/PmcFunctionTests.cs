@@ -62,6 +62,51 @@ namespace Ops.Tests
             Assert.Equal(Entries(status[0]) + 1, Entries(status[1]));
         }
 
+        /// <summary>
+        /// Casey Cook (4444) is an employee of the enterprise with no operator in this revenue
+        /// center, so cannot sign in. The PMC add employee page finds Casey by ID number and adds
+        /// Casey (the enterprise numbers the new operator, written to the local data store): Casey
+        /// signs in afterwards.
+        /// </summary>
+        [Fact]
+        public void AddedEmployeeCanSignIn()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\nAsciiData 0 4444\nSignIn\nDialogOk\n" +
+                "AsciiData 0 1111\nSignIn\n" +
+                "PMC\nPMCCommand 0 AddEmployee\n" +
+                "@EmployeeNumber 4444\nPMCCommand 0 SearchEmployee\n" +
+                "@SelectedEmployee EmployeeList 0\nPMCCommand 0 AddEmployee\nDialogOk\nDialogOk\n" +
+                "Close\nClose\nSignOut\n" +
+                "AsciiData 0 4444\nSignIn\nSignOut\n");
+
+            string[] signIns = printed.Split('\n').Where(l => l.StartsWith("< SignIn: ")).Select(l => l.TrimEnd()).ToArray();
+            Assert.Equal(new[] { "< SignIn: SignInNotAllowedWithoutOperator", "< SignIn: OK", "< SignIn: OK" }, signIns);
+            Assert.Contains("= PMC.Functions.AddEmployee.EmployeeList: 4: Casey Cook", printed);
+            Assert.Contains("? Request AskYesNo: AddEmployeeMsg", printed);
+            Assert.Contains("? Request Error: EmployeeAdded", printed);
+            Assert.Contains("[posting] Enterprise AddEmployee 4", printed);
+            Assert.DoesNotContain("< PMCCommand: Failure", printed);
+            Assert.DoesNotContain("< touch: Failure", printed);
+        }
+
+        /// <summary>
+        /// The PMC alerts page opens from its launch name and shows its alert log text.
+        /// </summary>
+        [Fact]
+        public void AlertsPageShowsItsEvents()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "PMC\nLaunchSupportPage 0 Launch.State.Alerts\n@EventsText\nClose\nClose\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("= stacked PMC.Support.State.Alerts: ALERTS", printed);
+            Assert.Contains("< touch: OK", printed);
+            Assert.Contains("= EventsText:", printed);
+            Assert.Contains("< SignOut: OK", printed);
+        }
+
         private static int PostCheckCount()
         {
             return File.ReadAllLines(Path.Combine(ShellSession.Folder, "Output", "Posted.log")).Count(l => l.Contains("\tPostCheck\t"));

@@ -91,7 +91,8 @@ namespace Elmetor.CashManagement
         Routing = 20,
         Safe = 21,
         SafeLoan = 22,
-        ServerBank = 23,
+        // A receptacle detail of type 3 takes the server bank template (ReceptacleHelper.GetTemplate).
+        ServerBank = 3,
         Till = 24,
         TillPool = 25,
         TipPool = 26,
@@ -179,8 +180,6 @@ namespace Elmetor.CashManagement
         Out = 27,
         PayIn = 28,
         PayOut = 29,
-        PettyCashPayIn = 30,
-        PettyCashPayOut = 31,
         SafeFundAssignment = 32,
         SafeFundRetrieval = 33,
         ServerBankChangeOwner = 34,
@@ -202,6 +201,9 @@ namespace Elmetor.CashManagement
         CMTransactionType_ICMPaidOutItem = PayOut,
         ttTransPaidInTo = PayIn,
         ttTransPaidOutOf = PayOut,
+        // Petty cash pay in and pay out go through PayInPayOut, which posts a pay out (negative) only for PayOut.
+        PettyCashPayIn = PayIn,
+        PettyCashPayOut = PayOut,
         Open = CM_OPEN,
         ttTransActivateReceptacle = NewAndActivate,
         ttTransCloseReceptacle = Close,

@@ -468,8 +468,22 @@ namespace Elmetor.PosCore.Common
                 : int.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
         }
 
+        /// <summary>
+        /// Adds the employee's instance to the revenue center: its operator record (numbered by the enterprise) is
+        /// written to the local database, and the request is posted to the enterprise.
+        /// </summary>
         public PosCoreResult AddEmployeeInstance(object req)
         {
+            CGwAddEmployeeReq add = req as CGwAddEmployeeReq;
+            if (add != null && mDataStore != null)
+            {
+                mDataStore.AddLocal(new DbOperator
+                {
+                    OperatorID = new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OperatorID(Convert.ToInt64(add.mOperatorID, CultureInfo.InvariantCulture)),
+                    EmployeeID = new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.EmployeeID(add.mEmployeeID),
+                    RevCtrID = Convert.ToInt64(add.mRevCtrID, CultureInfo.InvariantCulture)
+                });
+            }
             return Post("Enterprise", null, req);
         }
 

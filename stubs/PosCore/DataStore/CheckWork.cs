@@ -599,6 +599,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             PendingAutoDiscount = t.PendingAutoDiscount;
             VoidedCheck = t.VoidedCheck;
             AddedToCheckNum = t.AddedToCheckNum;
+            AddedToRevCtrID = t.AddedToRevCtrID;
             ReopenedToCheckNum = t.ReopenedToCheckNum;
             CheckOpenTime = t.CheckOpenTime;
             CheckCloseTime = t.CheckCloseTime;
@@ -650,6 +651,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             TF_NEW_CHK = false;
             // The picked-up check is the workstation's transaction from here on.
             CheckTransactionIsActive = true;
+            IsPickup = true;
+            CurrentWorkstationId = (int)DataStoreClient.GetWorkstationID();
             CalculateTotals(currencyParameter, taxParameter);
             return global::Elmetor.PosCore.Common.PosCoreResult.Success;
         }

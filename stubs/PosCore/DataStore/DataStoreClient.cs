@@ -205,7 +205,34 @@ namespace Elmetor.PosCore.DataStore
             Type listType = typeof(List<>).MakeGenericType(type);
             IList rows = (IList)JsonConvert.DeserializeObject(File.ReadAllText(file), listType);
             mTables[type] = rows ?? (IList)Activator.CreateInstance(listType);
+            List<object> added;
+            if (mLocalAdds.TryGetValue(type, out added))
+            {
+                foreach (object record in added)
+                {
+                    mTables[type].Add(record);
+                }
+            }
             ApplyLocalWrites(type);
+        }
+
+        // The records added to the local database since start, by record type: they stay over the configuration when
+        // a table is loaded again.
+        private readonly Dictionary<Type, List<object>> mLocalAdds = new Dictionary<Type, List<object>>();
+
+        /// <summary>
+        /// Adds a record to the local database, and keeps it for when the table is loaded again.
+        /// </summary>
+        public void AddLocal<T>(T record) where T : class
+        {
+            List<object> added;
+            if (!mLocalAdds.TryGetValue(typeof(T), out added))
+            {
+                added = new List<object>();
+                mLocalAdds[typeof(T)] = added;
+            }
+            added.Add(record);
+            Table<T>().Add(record);
         }
 
         // What was written to the local database since start, by record type: it stays over the configuration when

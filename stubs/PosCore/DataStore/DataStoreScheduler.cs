@@ -14,6 +14,8 @@ namespace Elmetor.DataStore
 
         public bool Running { get; private set; }
 
+        // Keeps the handlers without running them on a timer: src hands over only the database and service host, so when each
+        // handler runs is the task schedule kept for that service host in the database, and the sample configuration holds none.
         public void StartScheduler(global::SimphonyUtilities.Settings.DatabaseSettings settings, long serviceHostId, short interval, Dictionary<string, Delegate> inprocEventHandlers)
         {
             mHandlers.Clear();

@@ -957,6 +957,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             check.PendingAutoDiscount = total.PendingAutoDiscount;
             check.VoidedCheck = total.VoidedCheck;
             check.AddedToCheckNum = total.AddedToCheckNum;
+            check.AddedToRevCtrID = total.AddedToRevCtrID;
             check.ReopenedToCheckNum = total.ReopenedToCheckNum;
         }
     }

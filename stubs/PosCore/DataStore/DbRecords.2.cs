@@ -1510,6 +1510,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool AllowEmplSignInAtDiffRevCtr { get; set; }
         // Privilege to edit a team in the team dialog (TransactionPrivileges.TeamServiceEdit), read by GetPrivilege under its name.
         public bool TeamServiceEdit { get; set; }
+        // Privileges combined as VoidPart | AddToOtherEmplCheck to order on another employee's check, read by GetPrivilege
+        // under their names.
+        public bool VoidPart { get; set; }
+        public bool AddToOtherEmplCheck { get; set; }
         public bool ChangeEmplTrainingStatus { get; set; }
         public bool DoNotAllowSODWithOpenChecks { get; set; }
         public bool IncrementCashierShift { get; set; }

@@ -1129,6 +1129,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 }
             }
             Covers += fromCheck.Covers;
+            AddedInCheckCount++;
             DetailChanged();
         }
         /// <summary>Spreads a manual subtotal discount over the menu items given, in proportion to their totals; a
@@ -1279,7 +1280,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool ChkSvcTtled { get; set; }
         public bool ChkUnassigned { get; set; }
         public bool ChkVip { get; set; }
-        public int CloseStatus { get; set; }
+        /// <summary>Nonzero once the check is closed (it has its close time).</summary>
+        public int CloseStatus
+        {
+            get { return CheckCloseTime != DateTime.MinValue ? 1 : 0; }
+        }
         public bool ClosedCheckReprint { get; set; }
         public bool ClosedCheckVoid { get; set; }
         public bool ClosedChkAdj { get; set; }
@@ -1335,6 +1340,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             AutoSvcConfigured = source.AutoSvcConfigured;
             AutoSvcTurnedOff = source.AutoSvcTurnedOff;
             AutomaticDiscountsDisabled = source.AutomaticDiscountsDisabled;
+            // Only the new checks of a split take their totals setup from the check being split.
+            IsSplit = true;
         }
         public int Covers { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.BaseTotals CurrentBaseTotals { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.CBaseTotals();

@@ -451,6 +451,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             int decimalPlaces = currency == null || currency.BaseCurrency == null ? 2 : currency.BaseCurrency.ScaleFactor;
             decimal[] rateTaxes = new decimal[rates.Length];
             decimal[] taxable = new decimal[rates.Length];
+            foreach (CheckDetailItem line in Lines)
+            {
+                line.TaxDataPerRate = new Dictionary<int, DetailTaxDataPerRateItem>();
+            }
             for (int i = 0; i < rates.Length; i++)
             {
                 int rate = rates[i].Index > 0 ? rates[i].Index : i + 1;
@@ -467,9 +471,21 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                     if (lineRates != null && lineRates.CheckBit(rate))
                     {
                         taxable[i] += line.Total;
+                        line.TaxDataPerRate[rate - 1] = new DetailTaxDataPerRateItem { Taxable = line.Total };
                     }
                 }
                 rateTaxes[i] = TaxCalc.TaxAlg(taxable[i], rates[i], tax, decimalPlaces);
+                // Each line taxed at the rate (keyed by the 0-based rate index) carries its share of the rate's tax, in
+                // proportion to its amount; the last one takes what rounding leaves, so the lines add up to the check's tax.
+                List<DetailTaxDataPerRateItem> shares = ActiveLines.Where(l => l.TaxDataPerRate.ContainsKey(rate - 1)).Select(l => l.TaxDataPerRate[rate - 1]).ToList();
+                decimal left = rateTaxes[i];
+                for (int s = 0; s < shares.Count; s++)
+                {
+                    decimal share = s == shares.Count - 1 || taxable[i] == 0m ? left
+                        : Math.Round(rateTaxes[i] * shares[s].Taxable / taxable[i], decimalPlaces, MidpointRounding.AwayFromZero);
+                    shares[s].Tax = share;
+                    left -= share;
+                }
             }
             totals.Tax = rateTaxes;
             totals.TaxableSales = taxable;

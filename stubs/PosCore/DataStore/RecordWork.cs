@@ -415,6 +415,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             TF_PAYMENT_ON_CHK = false;
             TF_CHANGE_ON_CHK = false;
             CheckTransactionIsActive = false;
+            IsPickup = false;
+            IsSplit = false;
+            AddedInCheckCount = 0;
             SetCheckEmployee(session, true);
             // The check belongs to the session's revenue center (the employee's when the session has none yet).
             RevenueCenterID = session == null ? new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID()
@@ -481,6 +484,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             TF_NEW_CHK = true;
             NeedsRecordInDatabase = true;
             CheckTransactionIsActive = true;
+            CurrentWorkstationId = (int)DataStoreClient.GetWorkstationID();
         }
 
         /// <summary>Begins the check: numbered from this workstation's range, opened now for the cashier and serving period.</summary>

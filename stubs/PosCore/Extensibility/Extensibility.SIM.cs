@@ -847,6 +847,8 @@ namespace Elmetor.PosCore.Extensibility.SIM
             value.Str = s;
         }
 
+        // The format is not applied: src's only caller (ListDisplay printing) passes none and no justification, and the
+        // samples use no format specifier.
         public string format_value(value_type value, io_format_type format, bool rightJustify)
         {
             return value != null ? value.ToString() : string.Empty;
@@ -870,6 +872,8 @@ namespace Elmetor.PosCore.Extensibility.SIM
             return mIoFormat;
         }
 
+        // Gives the cleared format: src shows only what a format holds (a mag card track, field, start, length), not how a
+        // script writes it, the samples write none, and the tokenizer reads no format specifier.
         public io_format_type parse_io_format(SimToken token, bool input)
         {
             return mIoFormat;

@@ -520,7 +520,8 @@ namespace Elmetor.PosCore.Posting
         /// </summary>
         public static CGwMenuItem GetPostableMenuItemTotal(DbMenuItemDetail item, object parent, bool postVatNet)
         {
-            // Empty: the posting form of a menu item has no fields here (CGwMenuItem), and the check is posted whole with its lines.
+            // Empty: src reads and sets no field of CGwMenuItem (the list only rides along to PostSaleWriteCheck as ListMi), the check
+            // is posted whole with its lines, and no inclusive tax is configured for an item's inclusive taxes to change.
             return new CGwMenuItem();
         }
     }
@@ -623,6 +624,7 @@ namespace Elmetor.PosCore.Posting
             t.IsClosedCheckVoid = check.ClosedCheckVoid;
             t.VoidedCheck = check.VoidedCheck;
             t.AddedToCheckNum = check.AddedToCheckNum;
+            t.AddedToRevCtrID = check.AddedToRevCtrID;
             t.ReopenedToCheckNum = check.ReopenedToCheckNum;
             t.CheckOpenTime = check.CheckOpenTime;
             t.CheckCloseTime = check.CheckCloseTime;
@@ -818,6 +820,7 @@ namespace Elmetor.PosCore.Posting
             if (posted != null && posted.total != null)
             {
                 posted.total.AddedToCheckNum = check != null ? check.CheckNumber : 0;
+                posted.total.AddedToRevCtrID = check != null ? (int)check.RevenueCenterID.Value : 0;
                 posted.total.CheckCloseTime = DateTime.Now;
                 CancelCheckOpenOnSystem(offlineInfo, null, posted, false, null);
             }

@@ -1,0 +1,119 @@
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class CashManagementBankTests
+    {
+        /// <summary>The two start-up error dialogs dismissed, then employee 3 (id 3333, server banking) signed in.</summary>
+        private const string SignInServerBanker = "DialogOk\nDialogOk\nAsciiData 0 3333\nSignIn\n";
+
+        /// <summary>
+        /// Employee 3 opens a server bank (its template starts it with 50.00), pays 20.00 into it and
+        /// 5.00 out of it: the bank's balance follows each posting.
+        /// </summary>
+        [Fact]
+        public void ServerBankOpensAndTakesPayInAndPayOut()
+        {
+            string printed = ShellSession.Run(
+                SignInServerBanker +
+                // the opened bank's message - OK
+                "OpenServerBank\nDialogOk\n" +
+                // the amount, then the reference
+                "PayInServerBank\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
+                "PayOutServerBank\nAsciiData 0 5.00\nDialogOk\nDialogOk\n" +
+                "SignOut\n");
+
+            foreach (string command in new[] { "OpenServerBank", "PayInServerBank", "PayOutServerBank" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains(" balance 50.00", printed);
+            Assert.Contains(" balance 70.00", printed);
+            Assert.Contains(" balance 65.00", printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            Assert.Contains("CGwOpenReceptacleReq", posted);
+            Assert.Contains("CGwICMTransferReq", posted);
+        }
+
+        /// <summary>
+        /// Petty cash is opened, 30.00 is paid into it and 12.50 paid out of it: it keeps 17.50.
+        /// </summary>
+        [Fact]
+        public void PettyCashPaysOut()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                // "Open?" - yes
+                "ActivatePettyCash\nDialogOk\n" +
+                // the amount, then the reference
+                "PayInPettyCash\nAsciiData 0 30.00\nDialogOk\nDialogOk\n" +
+                "PayOutPettyCash\nAsciiData 0 12.50\nDialogOk\nDialogOk\n" +
+                "SignOut\n");
+
+            foreach (string command in new[] { "ActivatePettyCash", "PayInPettyCash", "PayOutPettyCash" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains(" balance 30.00", printed);
+            Assert.Contains(" balance 17.50", printed);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            Assert.Contains("CGwOpenReceptacleReq", posted);
+            Assert.Contains("CGwICMTransferReq", posted);
+        }
+
+        /// <summary>
+        /// The safe and a bank deposit are opened, 40.00 of till 1's funds is deposited, then 15.00 is
+        /// moved from the bank deposit to the safe: the safe holds 15.00 and the deposit keeps 25.00.
+        /// </summary>
+        [Fact]
+        public void BankDepositFundsGoToSafe()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "ActivateSafe\nDialogOk\n" +
+                "OpenBankDeposit\nDialogOk\nDialogOk\n" +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "DepositTillFunds\nAsciiData 0 40.00\nDialogOk\nDialogOk\n" +
+                // the amount, then "Transfer?" - yes
+                "TransferFromBankDepositToSafe\nAsciiData 0 15.00\nDialogOk\nDialogOk\n" +
+                "SignOut\n");
+
+            Assert.Contains("< TransferFromBankDepositToSafe: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            string transfer = printed.Substring(printed.IndexOf("> TransferFromBankDepositToSafe"));
+            Assert.Contains(" balance 15.00", transfer);
+            Assert.Contains(" balance 25.00", transfer);
+
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            Assert.Contains("CGwICMTransferReq", posted);
+        }
+
+        /// <summary>
+        /// With the safe open and till 1 assigned, the cash management dashboard is shown; its lists
+        /// hold the open till and safe and no bank deposit.
+        /// </summary>
+        [Fact]
+        public void DashboardListsOpenReceptacles()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "ActivateSafe\nDialogOk\n" +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "CashManagementDashboard\n" +
+                "@CashManagementInfo.TillList.Count\n@CashManagementInfo.SafeList.Count\n@CashManagementInfo.BankDepositList.Count\n" +
+                "SignOut\n");
+
+            Assert.Contains("< CashManagementDashboard: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("= stacked CashManagement.Dashboard.CashManagementDashboard: Dashboard", printed);
+            Assert.Contains("= CashManagementInfo.TillList.Count: 1", printed);
+            Assert.Contains("= CashManagementInfo.SafeList.Count: 1", printed);
+            Assert.Contains("= CashManagementInfo.BankDepositList.Count: 0", printed);
+        }
+    }
+}

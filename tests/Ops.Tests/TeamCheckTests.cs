@@ -1,0 +1,94 @@
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class TeamCheckTests
+    {
+        private static string PostedChecks()
+        {
+            return File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+        }
+
+        /// <summary>
+        /// A check is begun and a burger ordered, then the dining team is picked in the team dialog
+        /// (a privilege the role grants by number): the check is service totalled with its team.
+        /// </summary>
+        [Fact]
+        public void CreateTeamMemberLinksTheTeamToTheOpenCheck()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
+                "MenuItem 101",
+                "CreateTeamMember",
+                "DataGridRowSelected 0 1",
+                "DialogOk",
+                "DialogOk",
+                "TenderMedia 3",
+                "SignOut",
+                ""));
+
+            Assert.Contains("< CreateTeamMember: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request TeamServiceMainDialog", printed);
+            Assert.Contains("? Request Error: TeamAssociatedWithOpenCheck", printed);
+            Assert.Contains("\"TeamID\": 1,", PostedChecks());
+        }
+
+        /// <summary>
+        /// A team check is begun for the dining team and a burger ordered, then the team is taken
+        /// off the check: the check is service totalled without a team.
+        /// </summary>
+        [Fact]
+        public void RemoveTeamFromOpenCheckUnlinksTheTeam()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "BeginTeamCheck",
+                "DialogOk",
+                "DataGridRowSelected 0 1",
+                "DialogOk",
+                "MenuItem 101",
+                "RemoveTeamFromOpenCheck",
+                "DialogOk",
+                "TenderMedia 3",
+                "SignOut",
+                ""));
+
+            Assert.Contains("< RemoveTeamFromOpenCheck: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request Error: TeamDisassociatedWithOpenCheck", printed);
+            string posted = PostedChecks();
+            Assert.Contains("\"TeamID\": 0,", posted);
+            Assert.DoesNotContain("\"TeamID\": 1,", posted);
+        }
+
+        /// <summary>
+        /// A team check is begun for the dining team, then its team information is shown: the team
+        /// member dialog of the check's team opens. The handler runs the edit of the team without
+        /// running the team dialog itself, so it ends cancelled (no message) when it is closed.
+        /// </summary>
+        [Fact]
+        public void ShowTeamCheckInfoOpensTheTeamOfTheCheck()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "BeginTeamCheck",
+                "DialogOk",
+                "DataGridRowSelected 0 1",
+                "DialogOk",
+                "MenuItem 101",
+                "ShowTeamCheckInfo",
+                "DialogOk",
+                "TenderMedia 3",
+                "SignOut",
+                ""));
+
+            Assert.Contains("> ShowTeamCheckInfo\n? Request TeamMember\n", printed.Replace("\r", ""));
+            Assert.Contains("< ShowTeamCheckInfo: NoMessage", printed);
+            Assert.DoesNotContain("Request NumericEntry: Authorization", printed);
+            foreach (string command in new[] { "BeginTeamCheck", "MenuItem", "TenderMedia", "SignOut" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            Assert.Contains("\"TeamID\": 1,", PostedChecks());
+        }
+    }
+}
