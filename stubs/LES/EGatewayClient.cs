@@ -1,9 +1,13 @@
 // Stand-in for the gateway client: it connects to the local services of this machine (the check and posting
-// stand-in answers the datagrams) and runs the service authentication against the local settings.
+// stand-in answers the datagrams; each exchange is kept in the message log) and runs the service authentication
+// against the local settings.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
 using Elmetor.LES.EGateway.EGatewayDefs;
 using Elmetor.TotalsPosting;
+using SimphonyUtilities.Tracking.Messaging;
 
 namespace Elmetor.LES.EGateway.EGatewayClient
 {
@@ -66,7 +70,20 @@ namespace Elmetor.LES.EGateway.EGatewayClient
             {
                 return EGatewayRC.EGATEWAY_CONNECTION_FAILED;
             }
+            DateTime sentUtc = DateTime.UtcNow;
+            Stopwatch watch = Stopwatch.StartNew();
             response = CheckAndPostingService.HandleDatagram(request);
+            MessageLog.LogMessage(new MessageLogEntry
+            {
+                FileTime = sentUtc.ToFileTimeUtc(),
+                RemoteAddress = mCredentials.mUrl,
+                TxMsgType = request.mMsgType,
+                Result = (int)response.mRC,
+                DurationMs = (int)watch.ElapsedMilliseconds,
+                TxSize = request.GetPayload().Length,
+                RxSize = response.GetPayload().Length,
+                ThreadId = Thread.CurrentThread.ManagedThreadId
+            });
             return response.mRC;
         }
 

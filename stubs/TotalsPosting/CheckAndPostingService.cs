@@ -398,6 +398,10 @@ namespace Elmetor.TotalsPosting
             {
                 return cmRc;
             }
+            if (KeepWorkstationAction(request))
+            {
+                return CGwErrorCode.OK;
+            }
             if (request is CGwCheck)
             {
                 PostCheck((CGwCheck)request);
@@ -726,12 +730,34 @@ namespace Elmetor.TotalsPosting
             return CGwErrorCode.OK;
         }
 
+        /// <summary>Tables and groups given to checks begun and not yet posted, by check guid.</summary>
+        private static readonly Dictionary<Guid, KeyValuePair<int, int>> sTableGroups = new Dictionary<Guid, KeyValuePair<int, int>>();
+
         private static CGwErrorCode AddTableToCheck(CGwAddTableToCheckReq req, CGwAddTableToCheckRsp rsp)
         {
             CGwCheck check = ReadCheck(req.Guid);
             if (check == null)
             {
-                return CGwErrorCode.GWERR_GUEST_CHK_NOT_FOUND;
+                // A check begun on the workstation and not posted yet: the table and group are kept for its guid.
+                if (req.Guid == null)
+                {
+                    return CGwErrorCode.GWERR_GUEST_CHK_NOT_FOUND;
+                }
+                Guid guid = req.Guid.ToGuid();
+                List<int> groups = ReadChecksByTable(0, req.DiningTableDbId).Select(c => c.total.GroupNum)
+                    .Concat(sTableGroups.Where(g => g.Key != guid && !Checks.ContainsKey(g.Key) && g.Value.Key == req.DiningTableDbId).Select(g => g.Value.Value))
+                    .ToList();
+                if (groups.Count > 0 && !req.CanCreateMultipleGroups)
+                {
+                    return CGwErrorCode.CGW_NO_GROUP_AVAILABLE;
+                }
+                int group = groups.DefaultIfEmpty(0).Max() + 1;
+                sTableGroups[guid] = new KeyValuePair<int, int>(req.DiningTableDbId, group);
+                if (rsp != null)
+                {
+                    rsp.GroupNum = group;
+                }
+                return CGwErrorCode.OK;
             }
             if (req.RvcDbId != 0 && check.total.RevCtrDbId != 0 && req.RvcDbId != check.total.RevCtrDbId)
             {
@@ -1025,6 +1051,87 @@ namespace Elmetor.TotalsPosting
             lock (sLock)
             {
                 sEmployees[employee.mEmployeeID] = employee;
+            }
+        }
+
+        // ---- workstation actions ----
+
+        private class PendingWorkstationAction
+        {
+            public short Code;
+            public string Value;
+            public List<long> WorkstationIds;
+            public readonly HashSet<long> DeliveredTo = new HashSet<long>();
+        }
+
+        private static readonly List<PendingWorkstationAction> sWorkstationActions = new List<PendingWorkstationAction>();
+
+        /// <summary>
+        /// Keeps a workstation action posted (an envelope holding a WorkstationAction) as pending for the workstations it
+        /// names, or for every workstation where it names none; the action code is the one the workstations poll for
+        /// (71 lock, 72 lock revenue center, 73 lock transactions, 74 unlock, 75 reload, 76 unlock revenue center,
+        /// 77 update database, 78 unlock transactions), its value the logical id of the request.
+        /// </summary>
+        private static bool KeepWorkstationAction(object request)
+        {
+            CGwObjEnvelope envelope = request as CGwObjEnvelope;
+            if (envelope == null || global::Elmetor.PosCore.Common.Classes.Serializer.GetTypeInformation(envelope.serializedObject) != "WorkstationAction")
+            {
+                return false;
+            }
+            WorkstationAction action = global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(envelope.serializedObject, typeof(WorkstationAction)) as WorkstationAction;
+            if (action == null || action.RequestedAction == null)
+            {
+                return true;
+            }
+            global::Elmetor.PosCore.Common.Classes.WorkstationActionType type = action.RequestedAction is string
+                ? (global::Elmetor.PosCore.Common.Classes.WorkstationActionType)Enum.Parse(typeof(global::Elmetor.PosCore.Common.Classes.WorkstationActionType), (string)action.RequestedAction)
+                : (global::Elmetor.PosCore.Common.Classes.WorkstationActionType)Convert.ToInt32(action.RequestedAction, CultureInfo.InvariantCulture);
+            short code;
+            switch (type)
+            {
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.Lock: code = 71; break;
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.LockRVC: code = 72; break;
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.LockTrans: code = 73; break;
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.Unlock: code = 74; break;
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.Reload: code = 75; break;
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.UnlockRVC: code = 76; break;
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.UpdateWksDb: code = 77; break;
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.UnlockTrans: code = 78; break;
+                default: return true;
+            }
+            IEnumerable<string> ids = action.WorkstationIds as IEnumerable<string>;
+            sWorkstationActions.Add(new PendingWorkstationAction
+            {
+                Code = code,
+                Value = action.RecLogicalID ?? string.Empty,
+                WorkstationIds = ids == null ? null : ids.Select(i => long.Parse(i, CultureInfo.InvariantCulture)).ToList()
+            });
+            return true;
+        }
+
+        /// <summary>
+        /// The actions pending for a workstation (only the one of the code asked for where the notification type is an
+        /// action code), keyed by action code; each is given to a workstation once.
+        /// </summary>
+        public static Dictionary<short, string> TakeWorkstationActions(long workstationId, short notificationType)
+        {
+            lock (sLock)
+            {
+                Dictionary<short, string> actions = new Dictionary<short, string>();
+                bool byCode = notificationType >= 71 && notificationType <= 78;
+                foreach (PendingWorkstationAction action in sWorkstationActions)
+                {
+                    if ((byCode && action.Code != notificationType) || action.DeliveredTo.Contains(workstationId)
+                        || (action.WorkstationIds != null && !action.WorkstationIds.Contains(workstationId)))
+                    {
+                        continue;
+                    }
+                    actions[action.Code] = action.Value;
+                    action.DeliveredTo.Add(workstationId);
+                }
+                sWorkstationActions.RemoveAll(a => a.WorkstationIds != null && a.WorkstationIds.All(a.DeliveredTo.Contains));
+                return actions;
             }
         }
 

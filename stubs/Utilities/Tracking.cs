@@ -83,6 +83,27 @@ namespace SimphonyUtilities.Tracking.Messaging
             }
         }
 
+        /// <summary>
+        /// Logs one message exchanged with a remote service (while tracking is enabled): it takes the next message id
+        /// and is counted under its message type and in the current one-second segment.
+        /// </summary>
+        public static void LogMessage(MessageLogEntry entry)
+        {
+            if (!s_Config.Enabled)
+            {
+                return;
+            }
+            lock (s_Lock)
+            {
+                entry.MessageId = s_NextMessageId++;
+                s_Entries.Add(entry);
+                int count;
+                s_CountsByType.TryGetValue(entry.TxMsgType, out count);
+                s_CountsByType[entry.TxMsgType] = count + 1;
+                s_CurrentSegment++;
+            }
+        }
+
         public static void ClearMessageLog()
         {
             lock (s_Lock)
@@ -332,6 +353,15 @@ namespace SimphonyUtilities.Tracking.Alerting
     public static class AlertLog
     {
         private static readonly List<string> s_Alerts = new List<string>();
+
+        /// <summary>Logs one alert raised, as a line of text.</summary>
+        public static void LogAlert(string text)
+        {
+            lock (s_Alerts)
+            {
+                s_Alerts.Add(text);
+            }
+        }
 
         /// <summary>The alerts, one a line, oldest first.</summary>
         public static string FormatTextBlock()

@@ -142,8 +142,28 @@ namespace Elmetor.PosCore.Common.Classes
             return changed;
         }
 
+        /// <summary>The alerts already in the alert log (or read back from the alerts file), by ident.</summary>
+        private static readonly HashSet<Guid?> sLoggedAlerts = new HashSet<Guid?>();
+
+        /// <summary>
+        /// Keeps the alerts in the alerts file; each alert not seen before (raised since the last save) is first
+        /// written to the alert log.
+        /// </summary>
         public static bool SaveAlerts(List<AlertData> alerts, bool training)
         {
+            foreach (AlertData a in alerts ?? new List<AlertData>())
+            {
+                lock (sLoggedAlerts)
+                {
+                    if (!sLoggedAlerts.Add(a.Ident))
+                    {
+                        continue;
+                    }
+                }
+                global::SimphonyUtilities.Tracking.Alerting.AlertLog.LogAlert(string.Format(CultureInfo.InvariantCulture,
+                    "{0:yyyy-MM-dd HH:mm:ss} {1} {2} {3} workstation {4} revenue center {5} check {6} {7} {8}",
+                    a.AlertTime, a.AlertType, a.AlertSeverity, a.AlertState, a.SourceWorkstation, a.SourceRVC, a.IdentNum, a.Name, a.Text).TrimEnd());
+            }
             try
             {
                 File.WriteAllText(FileName(training), Serializer.ObjectToXml(alerts ?? new List<AlertData>()));
@@ -162,7 +182,12 @@ namespace Elmetor.PosCore.Common.Classes
             {
                 return new List<AlertData>();
             }
-            return Serializer.XmlToObject(File.ReadAllText(file), typeof(List<AlertData>)) as List<AlertData> ?? new List<AlertData>();
+            List<AlertData> read = Serializer.XmlToObject(File.ReadAllText(file), typeof(List<AlertData>)) as List<AlertData> ?? new List<AlertData>();
+            lock (sLoggedAlerts)
+            {
+                sLoggedAlerts.UnionWith(read.Select(a => a.Ident));
+            }
+            return read;
         }
 
         private static string FileName(bool training)

@@ -1,13 +1,16 @@
 // Stand-in for the POS core posting interface: the link to the check and posting, enterprise, cash management,
 // group event and SIM file services. Every message goes to the local check and posting service, which keeps what is
-// posted and answers from it; each is also written to the posting log. Checks posted while the service is unreachable
-// are kept in OfflineChecks.json beside the program and posted when it is reached again.
+// posted and answers from it; each is also written to the posting log (and, with a message type, to the message
+// log). Checks posted while the service is unreachable are kept in OfflineChecks.json beside the program and posted
+// when it is reached again.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Elmetor.EGatewayHandlerCommon;
 using Elmetor.LES.EGateway;
 using Elmetor.LES.EGateway.EGatewayClient;
@@ -16,6 +19,7 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.TotalsPosting;
 using Newtonsoft.Json;
 using SimphonyUtilities.Settings;
+using SimphonyUtilities.Tracking.Messaging;
 
 namespace Elmetor.PosCore.Common
 {
@@ -526,8 +530,36 @@ namespace Elmetor.PosCore.Common
         private PosCoreResult Send(string service, EMsgTypes msgType, object req, object rsp, out CGwErrorCode returnCode)
         {
             Log(service + " " + msgType + " " + (req != null ? req.GetType().Name : "null"), req);
+            DateTime sentUtc = DateTime.UtcNow;
+            Stopwatch watch = Stopwatch.StartNew();
             returnCode = CheckAndPostingService.Handle(msgType, req, rsp);
+            MessageLog.LogMessage(new MessageLogEntry
+            {
+                FileTime = sentUtc.ToFileTimeUtc(),
+                RemoteAddress = service,
+                TxMsgType = (int)msgType,
+                Result = (int)returnCode,
+                DurationMs = (int)watch.ElapsedMilliseconds,
+                TxSize = SerializedSize(req),
+                RxSize = SerializedSize(rsp),
+                ThreadId = Thread.CurrentThread.ManagedThreadId
+            });
             return PosCoreResult.GwErrorToResult(returnCode);
+        }
+
+        /// <summary>The size in bytes of a message as it is serialized to be sent (0 for none).</summary>
+        private static int SerializedSize(object message)
+        {
+            SerializeableBase serializeable = message as SerializeableBase;
+            if (serializeable == null)
+            {
+                return 0;
+            }
+            using (MemoryStream ms = new MemoryStream())
+            {
+                serializeable.Serialize(ms);
+                return (int)ms.Length;
+            }
         }
 
         /// <summary>

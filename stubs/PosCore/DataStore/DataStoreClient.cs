@@ -734,10 +734,13 @@ namespace Elmetor.PosCore.DataStore
             return new global::Elmetor.EGatewayDB.Services.ServiceDefinition();
         }
 
-        /// <summary>The actions this workstation offers for a notification type (all configured ones where the workstation names none).</summary>
+        /// <summary>
+        /// The actions this workstation offers for a notification type (all configured ones where the workstation names none),
+        /// with the actions pending for it that were posted to the check and posting service.
+        /// </summary>
         public Dictionary<short, string> GetWorkstationActions(object workstationId, short notificationType)
         {
-            Dictionary<short, string> actions = new Dictionary<short, string>();
+            Dictionary<short, string> actions = global::Elmetor.TotalsPosting.CheckAndPostingService.TakeWorkstationActions(AsNumber(workstationId) ?? 0, notificationType);
             foreach (DbWorkstationAction a in Table<DbWorkstationAction>().Where(a => a.NotificationType == notificationType))
             {
                 actions[a.ActionIndex] = a.Name;

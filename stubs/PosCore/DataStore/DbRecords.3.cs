@@ -2051,6 +2051,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             {
                 return false;
             }
+            // A check printed on a printer with the Quebec sales recording module goes through the module first.
+            global::Elmetor.PosCore.DataStore.DbRecords.QuebecSRM.Record(defs, parameters, job);
             global::Elmetor.PosCore.Printing.PrintManager.SubmitUnsupervisedJob(job, false);
             return true;
         }
