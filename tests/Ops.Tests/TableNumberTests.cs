@@ -1,0 +1,35 @@
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class TableNumberTests
+    {
+        /// <summary>
+        /// A check begun without a table is given one with the table number key: table 5 is not in
+        /// the sample tables (the error is shown and the number asked again), table 3 is; the check
+        /// is paid and posted at table 3 as its first group.
+        /// </summary>
+        [Fact]
+        public void TableNumberGivesTheBegunCheckATable()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignInAndBeginCheck +
+                "MenuItem 101\n" +
+                "TableNumber\nAsciiData 0 5\nDialogOk\n" +
+                "DialogOk\n" +
+                "AsciiData 0 3\nDialogOk\n" +
+                "AsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            Assert.Contains("? Request Error: DiningTableNotFound", printed);
+            Assert.Contains("< TableNumber: OK", printed);
+            Assert.Contains("< Payment: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"DiningTableID\": 3,", posted);
+            Assert.Contains("\"GroupNum\": 1,", posted);
+            Assert.Contains("\"Payment\": 9.25,", posted);
+        }
+    }
+}
