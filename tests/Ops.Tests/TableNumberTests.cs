@@ -31,5 +31,25 @@ namespace Ops.Tests
             Assert.Contains("\"GroupNum\": 1,", posted);
             Assert.Contains("\"Payment\": 9.25,", posted);
         }
+
+        /// <summary>
+        /// The table number asked is cancelled: the command ends with no table given, and the
+        /// check goes on to be paid without one.
+        /// </summary>
+        [Fact]
+        public void CancelledTableNumberLeavesTheCheckWithoutATable()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignInAndBeginCheck +
+                "MenuItem 101\n" +
+                "TableNumber\nDialogCancel\n" +
+                "AsciiData 0 9.25\nPayment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            Assert.Contains("< TableNumber: NoMessage", printed);
+            Assert.Contains("< Payment: OK", printed);
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"DiningTableID\": 0,", posted);
+        }
     }
 }
