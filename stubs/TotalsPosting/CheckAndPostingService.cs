@@ -580,12 +580,24 @@ namespace Elmetor.TotalsPosting
                 CGwCheckMenuItemAvailableReq req = (CGwCheckMenuItemAvailableReq)request;
                 long item = req.mMenuItemDbId;
                 int count;
-                if (!sMenuItemCounts.TryGetValue(item, out count))
+                CGwCheckMenuItemAvailableRsp rsp = response as CGwCheckMenuItemAvailableRsp;
+                // A request that sets the status (counted or out of menu item) sets the count; an order
+                // (neither flag) takes its count from what is left, and is refused when more is ordered than is left.
+                bool setsStatus = req.mCheckMenuItemAvailability || req.mMenuItemUnavailable;
+                if (!sMenuItemCounts.TryGetValue(item, out count) || setsStatus)
                 {
                     count = req.mOrderCount;
                 }
                 else
                 {
+                    if (req.mOrderCount > 0 && count < req.mOrderCount)
+                    {
+                        if (rsp != null)
+                        {
+                            rsp.mRemainingCount = count;
+                        }
+                        return CGwErrorCode.CGwResourceNotFound;
+                    }
                     count -= req.mOrderCount;
                 }
                 sMenuItemCounts[item] = count;
@@ -593,7 +605,6 @@ namespace Elmetor.TotalsPosting
                 {
                     sUnavailableMenuItems.Add(item);
                 }
-                CGwCheckMenuItemAvailableRsp rsp = response as CGwCheckMenuItemAvailableRsp;
                 if (rsp != null)
                 {
                     rsp.mRemainingCount = count;

@@ -1,0 +1,41 @@
+using System.IO;
+using Xunit;
+
+namespace Ops.Tests
+{
+    public class MenuItemCountDownTests
+    {
+        /// <summary>
+        /// Menu item availability: the fries (second row) are counted with a count of 1. The first
+        /// fries ordered take the count to 0; the second are refused by the check and posting
+        /// service (count used up), and 3.00 in cash closes the check with the one fries.
+        /// </summary>
+        [Fact]
+        public void CountedItemIsRefusedWhenTheCountIsUsedUp()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "MenuItemAvailability\n" +
+                "@MenuItemList.FilteredList\n" +
+                "@SelectedMenuItemIndex 1\nDialogOk\n" +
+                "@CheckMiAvailability True\n@CountAvailable 1\nDialogOk\n" +
+                "DialogCancel\nDialogCancel\n" +
+                "BeginCheck\nDialogOk\n" +
+                "MenuItem 102\n" +
+                "MenuItem 102\nDialogOk\n" +
+                "AsciiData 0 3.00\nPayment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            Assert.Contains("[posting] MenuItemAvailability 1002 count 1", printed);
+            Assert.Contains("< MenuItem: OK", printed);
+            Assert.Contains("[posting] MenuItemAvailability 1002 count 0", printed);
+            Assert.Contains("? Request Error: CGwResourceNotFound", printed);
+            Assert.Contains("< MenuItem: FailedStoreCallAndPrint", printed);
+            Assert.DoesNotContain("count -1", printed);
+            Assert.Contains("< Payment: OK", printed);
+            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            Assert.Contains("\"SubTotal\": 3.00,", posted);
+            Assert.Contains("\"Due\": 0.00,", posted);
+        }
+    }
+}
