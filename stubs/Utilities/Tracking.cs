@@ -241,8 +241,10 @@ namespace SimphonyUtilities.Tracking.Messaging
                 var sb = new StringBuilder();
                 foreach (MessageLogEntry entry in s_Entries.Where(e => e.IsReceive == receive))
                 {
+                    // The message type by its name (its number when it has none), as the communications log shows it.
                     sb.AppendFormat("{0} {1:HH:mm:ss.fff} {2} type={3} result={4} {5}ms", entry.MessageId,
-                        DateTime.FromFileTimeUtc(entry.FileTime), entry.RemoteAddress, entry.TxMsgType, entry.Result, entry.DurationMs);
+                        DateTime.FromFileTimeUtc(entry.FileTime), entry.RemoteAddress, (global::Elmetor.LES.EGateway.EMsgTypes)entry.TxMsgType,
+                        entry.Result, entry.DurationMs);
                     sb.AppendLine();
                 }
                 return sb.ToString();
@@ -300,6 +302,38 @@ namespace SimphonyUtilities.Tracking.Serialization
                 }
                 nextEntry = s_EntryCount;
                 return true;
+            }
+        }
+
+        /// <summary>
+        /// Records one serialization of an object of the type to its size in bytes (while tracking is enabled): a line
+        /// of the log (time, type, size) and one more in the type's total.
+        /// </summary>
+        internal static void TrackSerialization(Type type, int size)
+        {
+            Track(s_SerializationLog, s_SerializationTotals, type, size);
+        }
+
+        /// <summary>Records one deserialization of an object of the type from its size in bytes (while tracking is enabled).</summary>
+        internal static void TrackDeserialization(Type type, int size)
+        {
+            Track(s_DeserializationLog, s_DeserializationTotals, type, size);
+        }
+
+        private static void Track(List<string> log, Dictionary<string, int> totals, Type type, int size)
+        {
+            if (type == null || !SerializationConfiguration.Config.Enabled)
+            {
+                return;
+            }
+            string name = type.Name;
+            lock (s_Lock)
+            {
+                log.Add(DateTime.Now.ToString("HH:mm:ss.fff") + " " + name + " " + size + " bytes");
+                int count;
+                totals.TryGetValue(name, out count);
+                totals[name] = count + 1;
+                s_EntryCount++;
             }
         }
 

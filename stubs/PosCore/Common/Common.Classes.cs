@@ -289,7 +289,9 @@ namespace Elmetor.PosCore.Common.Classes
                 using (StringWriter sw = new StringWriter(CultureInfo.InvariantCulture))
                 {
                     xs.Serialize(sw, obj);
-                    return sw.ToString();
+                    string xml = sw.ToString();
+                    global::SimphonyUtilities.Tracking.Serialization.SerializationTracker.TrackSerialization(obj.GetType(), Encoding.Unicode.GetByteCount(xml));
+                    return xml;
                 }
             }
             catch (InvalidOperationException)
@@ -372,7 +374,9 @@ namespace Elmetor.PosCore.Common.Classes
                 XmlSerializer xs = new XmlSerializer(type);
                 using (StringReader sr = new StringReader(xml))
                 {
-                    return xs.Deserialize(sr);
+                    object read = xs.Deserialize(sr);
+                    global::SimphonyUtilities.Tracking.Serialization.SerializationTracker.TrackDeserialization(type, Encoding.Unicode.GetByteCount(xml));
+                    return read;
                 }
             }
             catch (InvalidOperationException)

@@ -19,6 +19,7 @@ namespace Elmetor.PosCore.Common
     {
         public virtual void Serialize(Stream s)
         {
+            long start = s.CanSeek ? s.Position : 0;
             BinaryWriter w = new BinaryWriter(s, Encoding.UTF8);
             foreach (FieldInfo f in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
@@ -43,10 +44,12 @@ namespace Elmetor.PosCore.Common
                 }
             }
             w.Flush();
+            global::SimphonyUtilities.Tracking.Serialization.SerializationTracker.TrackSerialization(GetType(), s.CanSeek ? (int)(s.Position - start) : 0);
         }
 
         public virtual void Deserialize(Stream s)
         {
+            long start = s.CanSeek ? s.Position : 0;
             BinaryReader r = new BinaryReader(s, Encoding.UTF8);
             foreach (FieldInfo f in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
@@ -67,6 +70,7 @@ namespace Elmetor.PosCore.Common
                 else continue;
                 f.SetValue(this, f.FieldType.IsEnum ? Enum.ToObject(f.FieldType, v) : v);
             }
+            global::SimphonyUtilities.Tracking.Serialization.SerializationTracker.TrackDeserialization(GetType(), s.CanSeek ? (int)(s.Position - start) : 0);
         }
     }
 
