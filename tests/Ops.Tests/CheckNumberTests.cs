@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -29,7 +28,7 @@ namespace Ops.Tests
             Assert.DoesNotContain("[display] Check 1", second);
             ShellSession.AssertAllSucceeded(second);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"CheckNumber\": 1,", posted);
             Assert.Contains("\"CheckNumber\": 2,", posted);
         }

@@ -53,7 +53,7 @@ namespace Ops.Tests
                 Assert.Contains(line, receipt);
             }
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"AddedToCheckNum\": 2,\n      \"AddedToRevCtrID\": 1,", posted.Replace("\r\n", "\n"));
             Assert.DoesNotContain("\"CheckCloseTime\": \"0001-01-01T00:00:00\"", posted);
         }
@@ -92,7 +92,7 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("? Request TeamServiceMainDialog", printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
             Assert.Contains("\"TeamID\": 1,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
@@ -128,7 +128,7 @@ namespace Ops.Tests
             Assert.Contains("[posting] PostTransCancelAndWriteCheck 12.25 check 1", printed);
             Assert.DoesNotContain("[order device", printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
             Assert.Contains("\"SubTotal\": 0.0,", posted);
         }
@@ -168,7 +168,7 @@ namespace Ops.Tests
                 Assert.Contains(line, receipt);
             }
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 6.25,", posted);
             Assert.Contains("\"Payment\": 6.25,", posted);
         }

@@ -39,7 +39,7 @@ namespace Ops.Tests
 
             string log = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
             Assert.Equal(2, log.Split('\n').Count(l => l.Contains("\tPostCheck\t")));
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"CheckNumber\": 1,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
@@ -81,7 +81,7 @@ namespace Ops.Tests
             Assert.Contains("\"Due\":0.00,\"Payment\":12.25,", posts[0]);
             Assert.Contains("\"VoidedCheck\":false", posts[0]);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"IsClosedCheckVoid\": true,", posted);
             Assert.Contains("\"VoidedCheck\": true,", posted);
             Assert.Contains("\"SubTotal\": 0.0,", posted);

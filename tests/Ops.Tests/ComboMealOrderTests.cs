@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -29,7 +28,7 @@ namespace Ops.Tests
             {
                 Assert.Contains("[printer Receipt Printer] " + line, printed);
             }
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 12.75,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.75,", posted);
@@ -60,7 +59,7 @@ namespace Ops.Tests
             {
                 Assert.Contains("[printer Receipt Printer] " + line, printed);
             }
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 12.75,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.75,", posted);

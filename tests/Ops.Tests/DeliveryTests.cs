@@ -1,4 +1,3 @@
-using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -53,7 +52,7 @@ namespace Ops.Tests
             Assert.Contains("? Request AskYesNo: ORDER_CONF_PMT", printed);
             Assert.Contains("[posting] CheckAndPosting MsgCGwLogProductionStatus", printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
             Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 2,"));
             Assert.Matches("\"EmployeeID\": 2,\\s+\"EmployeeObjNum\": \\d+,\\s+\"LastEmployeeID\": \\d+,\\s+\"TransferToEmployeeID\": \\d+,\\s+\"DeliveryEmployeeID\": 2,\\s+\"OrderTypeID\": 3,", posted);

@@ -26,7 +26,7 @@ namespace Ops.Tests
                 Assert.Contains("< " + command + ": OK", printed);
             }
             ShellSession.AssertAllSucceeded(printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 11.25,", posted);
             string receipt = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Receipt Printer.txt"));
@@ -52,7 +52,7 @@ namespace Ops.Tests
             Assert.Contains("< ChangeRvcServingPeriod: OK", printed);
             Assert.Contains("[display] Cookie         $1.50", printed);
             ShellSession.AssertAllSucceeded(printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"ServingPeriodID\": 2,", posted);
             Assert.Contains("\"Payment\": 1.50,", posted);
         }
@@ -80,7 +80,7 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             string log = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
             Assert.Contains("Workstation 1 default revenue center 2", log);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"rvcDbId\": 2,", posted);
         }
     }

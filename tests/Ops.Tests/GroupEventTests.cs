@@ -43,7 +43,7 @@ namespace Ops.Tests
             Assert.Matches("MT_SELECT_CURRENT_EMPL_EVENT_REQ\tCGwSelectEmplCurrentEventReq\t.*\"mGroupEventDefDtlID\":1,", log);
             Assert.Matches("MT_END_GROUP_EVENT_REQUEST\tCGwEndEventReq\t.*\"mGroupEventDefID\":1,", log);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
             Assert.Contains("\"Due\": 0.00,", posted);
         }

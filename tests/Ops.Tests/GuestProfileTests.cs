@@ -53,7 +53,7 @@ namespace Ops.Tests
             Assert.Contains("\"PhoneNumber\": \"5550123\"", guests);
             Assert.Contains("\"AddressLine1\": \"Main Street 1\"", guests);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
             Assert.Contains("\"OrderTypeID\": 3,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -33,7 +32,7 @@ namespace Ops.Tests
             Assert.Contains("10% Off       $-0.85 | TotalDue       $8.40", printed);
             Assert.Contains("LookUpPatron account 7001: balance 2", printed);
             Assert.Contains("< SignOut: OK", printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Payment\": 12.25,", posted);
             Assert.Contains("\"Payment\": 8.40,", posted);
         }

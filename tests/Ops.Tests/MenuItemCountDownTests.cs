@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -33,7 +32,7 @@ namespace Ops.Tests
             Assert.Contains("< MenuItem: FailedStoreCallAndPrint", printed);
             Assert.DoesNotContain("count -1", printed);
             Assert.Contains("< Payment: OK", printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 3.00,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
         }

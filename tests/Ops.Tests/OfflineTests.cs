@@ -39,7 +39,7 @@ namespace Ops.Tests
 
                 Assert.Contains("[posting] kept offline check 1 posted", online);
                 Assert.False(File.Exists(kept));
-                string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+                string posted = ShellSession.PostedChecks();
                 Assert.Contains("\"CheckNumber\": 1,", posted);
                 Assert.Contains("\"Due\": 0.00,", posted);
             }

@@ -5,16 +5,6 @@ namespace Ops.Tests
 {
     public class OrderingLookupTests
     {
-        private const string SignInAndBeginCheck =
-            "DialogOk\nDialogOk\n" +
-            "AsciiData 0 1111\nSignIn\n" +
-            "BeginCheck\nDialogOk\n";
-
-        private static string Posted()
-        {
-            return File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
-        }
-
         /// <summary>
         /// Keys in the barcode 012345678905 (the workstation's format set keeps all 12 digits): the
         /// sample barcode record with that code orders the soda (menu item 103), and the 2.43 paid
@@ -23,7 +13,7 @@ namespace Ops.Tests
         [Fact]
         public void BarcodeOrdersTheMenuItemOfItsRecord()
         {
-            string printed = ShellSession.Run(SignInAndBeginCheck +
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
                 "BarcodeEntry\nAsciiData 0 012345678905\nDialogOk\n" +
                 "AsciiData 0 2.43\nPayment 1 Cash:Cash\n" +
                 "SignOut\n");
@@ -32,7 +22,7 @@ namespace Ops.Tests
             Assert.Contains("< BarcodeEntry: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("[printer Receipt Printer] Soda 2.25", printed);
-            string posted = Posted();
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 2.25,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
         }
@@ -41,7 +31,7 @@ namespace Ops.Tests
         [Fact]
         public void SkuOrdersTheMenuItemOfThatNumber()
         {
-            string printed = ShellSession.Run(SignInAndBeginCheck +
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
                 "AsciiData 0 102\nMenuItemSku\n" +
                 "AsciiData 0 3.00\nPayment 1 Cash:Cash\n" +
                 "SignOut\n");
@@ -49,7 +39,7 @@ namespace Ops.Tests
             Assert.Contains("< MenuItemSku: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("[printer Receipt Printer] Fries 3.00", printed);
-            string posted = Posted();
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 3.00,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
         }
@@ -61,7 +51,7 @@ namespace Ops.Tests
         [Fact]
         public void NluOrdersTheMenuItemOfThatNumberInTheGroup()
         {
-            string printed = ShellSession.Run(SignInAndBeginCheck +
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
                 "AsciiData 0 2\nOrderMenuItemByNLU 0 1\n" +
                 "AsciiData 0 3.00\nPayment 1 Cash:Cash\n" +
                 "SignOut\n");
@@ -69,7 +59,7 @@ namespace Ops.Tests
             Assert.Contains("< OrderMenuItemByNLU: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("[printer Receipt Printer] Fries 3.00", printed);
-            string posted = Posted();
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 3.00,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
         }
@@ -81,7 +71,7 @@ namespace Ops.Tests
         [Fact]
         public void MainMenuLevelChoosesThePriceOfThatLevel()
         {
-            string printed = ShellSession.Run(SignInAndBeginCheck +
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
                 "MainMenuLevel 2\nMenuItem 102\n" +
                 "MainMenuLevel 1\nMenuItem 102\n" +
                 "AsciiData 0 7.00\nPayment 1 Cash:Cash\n" +
@@ -93,7 +83,7 @@ namespace Ops.Tests
                 "[printer Receipt Printer] Fries 4.00\n" +
                 "[printer Receipt Printer] Fries 3.00\n",
                 printed.Replace("\r\n", "\n"));
-            string posted = Posted();
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 7.00,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
         }
@@ -105,7 +95,7 @@ namespace Ops.Tests
         [Fact]
         public void SeatFilterKeepsOtherSeatsOutUntilCleared()
         {
-            string printed = ShellSession.Run(SignInAndBeginCheck +
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
                 "AsciiData 0 1\nSeatNumber\nMenuItem 101\n" +
                 "AsciiData 0 2\nSeatNumber\nMenuItem 102\n" +
                 "AsciiData 0 2\nAddToSeatFilter\n" +
@@ -122,7 +112,7 @@ namespace Ops.Tests
             Assert.Contains("< SeatNumber: FILTERED_SEAT", printed);
             Assert.Contains("< ClearSeatFilter: OK\n> AsciiData 0 1\n< AsciiData: OK\n> SeatNumber\n< SeatNumber: OK", printed.Replace("\r\n", "\n"));
             Assert.Contains("< Payment: OK", printed);
-            Assert.Contains("\"Due\": 0.00,", Posted());
+            Assert.Contains("\"Due\": 0.00,", ShellSession.PostedChecks());
         }
 
         /// <summary>
@@ -153,7 +143,7 @@ namespace Ops.Tests
             Assert.Contains("? Request Error: ItemOutOfMenuNowAvailable", printed);
             Assert.Contains("< MenuItem: ItemOutOfMenuNowAvailable", printed);
             Assert.Contains("< Payment: OK", printed);
-            Assert.DoesNotContain("Fries", Posted());
+            Assert.DoesNotContain("Fries", ShellSession.PostedChecks());
         }
 
         /// <summary>

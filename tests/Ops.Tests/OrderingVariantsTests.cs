@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -33,7 +32,7 @@ namespace Ops.Tests
                 "[printer Receipt Printer] 2 Soda 4.50\n" +
                 "[printer Receipt Printer] Burger 8.50\n",
                 printed.Replace("\r\n", "\n"));
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 17.50,", posted);
             Assert.Contains("\"Tax\": 0.36,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);

@@ -33,7 +33,7 @@ SignOut
 
             string log = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
             Assert.Equal(2, log.Split('\n').Count(l => l.Contains("\tPostCheck\t")));
-            string checks = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string checks = ShellSession.PostedChecks();
             Assert.Contains("14.68", checks);
         }
     }

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -25,7 +24,7 @@ namespace Ops.Tests
                 Assert.Contains("< " + command + ": OK", printed);
             }
             ShellSession.AssertAllSucceeded(printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 5.25,", posted);
             Assert.Contains("\"ServiceCharge\": 0.79,", posted);
             Assert.Contains("\"Tax\": 0.18,", posted);

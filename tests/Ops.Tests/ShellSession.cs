@@ -47,6 +47,12 @@ namespace Ops.Tests
             }
         }
 
+        /// <summary>The checks the check and posting service stand-in keeps (Output/Checks.json), as text.</summary>
+        internal static string PostedChecks()
+        {
+            return File.ReadAllText(Path.Combine(Folder, "Output", "Checks.json"));
+        }
+
         /// <summary>Every command's result line reads OK.</summary>
         internal static void AssertAllSucceeded(string printed)
         {

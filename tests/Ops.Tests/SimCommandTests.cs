@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -27,7 +26,7 @@ namespace Ops.Tests
             Assert.Contains("< SimInquire: OK", printed);
             Assert.Contains("< Payment: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 12.25,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
         }

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -41,7 +40,7 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("? Request AskYesNo: ConfirmSplitCheck", printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"CheckNumber\": 1,", posted);
             Assert.Contains("\"CheckNumber\": 2,", posted);
             Assert.Contains("\"SubTotal\": 9.25,", posted);

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -29,7 +28,7 @@ namespace Ops.Tests
             Assert.Contains("card 5000123 amount 0: balance 22.75", printed);
             Assert.Contains("[kds] CheckClosed", printed);
             Assert.Contains("< SignOut: OK", printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
         }

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -34,7 +33,7 @@ namespace Ops.Tests
             Assert.Contains("? Request CheckConfirmation", printed);
             Assert.Contains("[kds] CheckClosed", printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
             Assert.Contains("\"DiningTableID\": 2,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -26,7 +25,7 @@ namespace Ops.Tests
             Assert.Contains("< TableNumber: OK", printed);
             Assert.Contains("< Payment: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"DiningTableID\": 3,", posted);
             Assert.Contains("\"GroupNum\": 1,", posted);
             Assert.Contains("\"Payment\": 9.25,", posted);
@@ -48,7 +47,7 @@ namespace Ops.Tests
 
             Assert.Contains("< TableNumber: NoMessage", printed);
             Assert.Contains("< Payment: OK", printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"DiningTableID\": 0,", posted);
         }
     }

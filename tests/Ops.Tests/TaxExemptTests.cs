@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -36,7 +35,7 @@ namespace Ops.Tests
                 Assert.Contains("< " + command + ": OK", printed);
             }
             ShellSession.AssertAllSucceeded(printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 2.25,", posted);
             Assert.Contains("\"Tax\": 0.0", posted);
             Assert.Contains("\"Due\": 0.00,", posted);

@@ -1,15 +1,9 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
 {
     public class TeamCheckTests
     {
-        private static string PostedChecks()
-        {
-            return File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
-        }
-
         /// <summary>
         /// A check is begun and a burger ordered, then the dining team is picked in the team dialog
         /// (a privilege the role grants by number): the check is service totalled with its team.
@@ -31,7 +25,7 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("? Request TeamServiceMainDialog", printed);
             Assert.Contains("? Request Error: TeamAssociatedWithOpenCheck", printed);
-            Assert.Contains("\"TeamID\": 1,", PostedChecks());
+            Assert.Contains("\"TeamID\": 1,", ShellSession.PostedChecks());
         }
 
         /// <summary>
@@ -56,7 +50,7 @@ namespace Ops.Tests
             Assert.Contains("< RemoveTeamFromOpenCheck: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("? Request Error: TeamDisassociatedWithOpenCheck", printed);
-            string posted = PostedChecks();
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"TeamID\": 0,", posted);
             Assert.DoesNotContain("\"TeamID\": 1,", posted);
         }
@@ -88,7 +82,7 @@ namespace Ops.Tests
             {
                 Assert.Contains("< " + command + ": OK", printed);
             }
-            Assert.Contains("\"TeamID\": 1,", PostedChecks());
+            Assert.Contains("\"TeamID\": 1,", ShellSession.PostedChecks());
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -9,11 +8,6 @@ namespace Ops.Tests
         private const string SignInAndOrder =
             ShellSession.SignInAndBeginCheck +
             "MenuItem 101\nMenuItem 102\n";
-
-        private static string Posted()
-        {
-            return File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
-        }
 
         /// <summary>
         /// Pays the 12.25 check with 20.00 in cash: the receipt shows the 7.75 change and the
@@ -30,7 +24,7 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("[printer Receipt Printer] Cash 20.00", printed);
             Assert.Contains("[printer Receipt Printer] Cash -7.75", printed);
-            string posted = Posted();
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
         }
@@ -56,7 +50,7 @@ namespace Ops.Tests
             Assert.Contains("[printer Receipt Printer] Euro Cash 12.50", printed);
             Assert.Contains("[printer Receipt Printer]   Euro 10.00", printed);
             Assert.Contains("[printer Receipt Printer] Cash -0.25", printed);
-            string posted = Posted();
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
         }
@@ -94,7 +88,7 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("= stacked Operations.Deposit.RefundDeposit", printed);
             Assert.Contains("[printer chit] 1 ada byron 25.00 0.00", printed.ToLowerInvariant());
-            Assert.Contains("\"Payment\": 25.00,", Posted());
+            Assert.Contains("\"Payment\": 25.00,", ShellSession.PostedChecks());
         }
 
         /// <summary>
@@ -112,7 +106,7 @@ namespace Ops.Tests
             Assert.Contains("< Payment: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("[payment] card ************1111 authorised 12.25 code ", printed);
-            string posted = Posted();
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
         }
@@ -139,7 +133,7 @@ namespace Ops.Tests
             System.Text.RegularExpressions.Match authorised = System.Text.RegularExpressions.Regex.Match(printed, @"\[payment\] card \*+1111 authorised 12\.25 code (\d+)");
             Assert.True(authorised.Success);
             Assert.Contains("[payment] card ************1111 finalised 12.25 code " + authorised.Groups[1].Value, printed);
-            string posted = Posted();
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
         }

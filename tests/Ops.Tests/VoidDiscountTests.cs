@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -26,7 +25,7 @@ namespace Ops.Tests
                 Assert.Contains("< " + command + ": OK", printed);
             }
             ShellSession.AssertAllSucceeded(printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 8.40,", posted);
         }

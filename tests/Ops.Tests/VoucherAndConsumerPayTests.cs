@@ -7,15 +7,8 @@ namespace Ops.Tests
     public class VoucherAndConsumerPayTests
     {
         private const string SignInAndOrder =
-            "DialogOk\nDialogOk\n" +
-            "AsciiData 0 1111\nSignIn\n" +
-            "BeginCheck\nDialogOk\n" +
+            ShellSession.SignInAndBeginCheck +
             "MenuItem 101\nMenuItem 102\n";
-
-        private static string Posted()
-        {
-            return File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
-        }
 
         /// <summary>
         /// Authorises the card for the 12.25 check: its voucher prints on the voucher printer; the
@@ -40,7 +33,7 @@ namespace Ops.Tests
             string voucher = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Voucher.txt"));
             Assert.Equal(2, Regex.Matches(voucher, @"Card \*{12}1111\r?\n\r?\n12\.25\r?\n\d{6}").Count);
             Assert.Contains("[payment] card ************1111 finalised 12.25 code ", printed);
-            string posted = Posted();
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
         }
@@ -71,7 +64,7 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("= stacked ConsumerPay.Controls.ConsumerPayUI", printed);
             Assert.Contains("[payment] card ************1111 authorised 12.25 code ", printed);
-            string posted = Posted();
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
         }

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -52,7 +51,7 @@ namespace Ops.Tests
             Assert.Contains("~ REFRESH_DB: REFRESHING_DB", printed);
             Assert.Contains("< RefreshDatabase: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Checks.json"));
+            string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Payment\": 12.25,", posted);
         }
 

@@ -219,11 +219,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     /// <summary>A heading line of the sorted detail (seat, course, group) that the lines below it fall under.</summary>
     public partial class DecorationSortedDetail : global::Elmetor.PosCore.Checks.SortedDetailBase
     {
-        public new global::Elmetor.PosCore.DataStore.DbRecords.DecorationType DecorationType
-        {
-            get { return base.DecorationType is global::Elmetor.PosCore.DataStore.DbRecords.DecorationType ? (global::Elmetor.PosCore.DataStore.DbRecords.DecorationType)base.DecorationType : default(global::Elmetor.PosCore.DataStore.DbRecords.DecorationType); }
-            set { base.DecorationType = value; }
-        }
         public new int FamilyGroup { get; set; }
         public new int MajorGroup { get; set; }
         public bool ShowHoldInPreviousRoundColumn { get; set; }
