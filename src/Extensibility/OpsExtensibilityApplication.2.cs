@@ -31,7 +31,7 @@ namespace Elmetor.Ops.Extensibility
         {
             // The table entry is read once into a local, so the null check and the call use the
             // same delegate even if a handler is added or removed in between.
-            var opsMithis = (OpsMiPreviewEventDelegate)_EventTable[OpsEventType.OpsMiPreview];
+            var opsMithis = (OpsMiPreviewEventDelegate)_EventTable[OpsEventType.OpsMiPreviewEvent];
             // Multicast invoke returns only the last handler's instruction, and earlier results
             // are dropped; with no handlers the default instruction is returned. The "as" cast
             // gives handlers null when the monitor args are of another type.

@@ -86,7 +86,6 @@ namespace Elmetor.PosCore.Extensibility.Ops
         OpsMiCancelled,
         OpsMiCancelledReturn,
         OpsMiCancelledVoid,
-        OpsMiPreview,
         OpsMiPreviewEvent,
         OpsMiReturn,
         OpsMiReturnPreviewEvent,
@@ -147,9 +146,6 @@ namespace Elmetor.PosCore.Extensibility.Ops
         OpsVoidClosedCheckEventPreview,
         OpsWeighedMiEvent,
         OpsWorkstationDownEvent,
-        OpsWorkstationUpEvent,
-        // The system cancel raises these; extension applications subscribe to the same event under its Ops name.
-        SystemCancelOrder = OpsSystemCancelOrderEvent,
-        SystemCancelOrderPreview = OpsSystemCancelOrderPreviewEvent
+        OpsWorkstationUpEvent
     }
 }

@@ -9,7 +9,7 @@ namespace Elmetor.PosCore.Extensibility.Ops {
         /// type.
         /// </summary>
         public OpsSystemCancelOrderEventArgs() : 
-                base(OpsEventType.SystemCancelOrder, false) {
+                base(OpsEventType.OpsSystemCancelOrderEvent, false) {
         }
         public override string EventName {
             get {
@@ -17,12 +17,12 @@ namespace Elmetor.PosCore.Extensibility.Ops {
             }
         }
         public override void SetEvent() {
-            this.EventType = OpsEventType.SystemCancelOrder;
+            this.EventType = OpsEventType.OpsSystemCancelOrderEvent;
         }
         public override void SetPreviewEvent() {
-            // The preview type is kept apart from SystemCancelOrder so handlers can tell a preview
+            // The preview type is kept apart from OpsSystemCancelOrderEvent so handlers can tell a preview
             // from the final cancel.
-            this.EventType = OpsEventType.SystemCancelOrderPreview;
+            this.EventType = OpsEventType.OpsSystemCancelOrderPreviewEvent;
         }
     }
 }
