@@ -5,8 +5,8 @@ namespace Ops.Tests
 {
     public class CashManagementBankTests
     {
-        /// <summary>The two start-up error dialogs dismissed, then employee 3 (id 3333, server banking) signed in.</summary>
-        private const string SignInServerBanker = "DialogOk\nDialogOk\nAsciiData 0 3333\nSignIn\n";
+        /// <summary>Employee 3 (id 3333, server banking) signed in.</summary>
+        private const string SignInServerBanker = "AsciiData 0 3333\nSignIn\n";
 
         /// <summary>
         /// Employee 3 opens a server bank (its template starts it with 50.00), pays 20.00 into it and

@@ -20,8 +20,6 @@ namespace Ops.Tests
         public void OpenCheckIsAddedToTheActiveCheck()
         {
             string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
                 "AsciiData 0 1111",
                 "SignIn",
                 "BeginCheck",
@@ -67,8 +65,6 @@ namespace Ops.Tests
         public void TeamCheckIsPostedWithItsTeam()
         {
             string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
                 "AsciiData 0 1111",
                 "SignIn",
                 "BeginTeamCheck",
@@ -107,8 +103,6 @@ namespace Ops.Tests
         public void TransactionCancelPostsTheCancelledTotal()
         {
             string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
                 "AsciiData 0 1111",
                 "SignIn",
                 "BeginCheck",
@@ -142,8 +136,6 @@ namespace Ops.Tests
         public void ReturnedItemIsPostedNegative()
         {
             string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
                 "AsciiData 0 1111",
                 "SignIn",
                 "BeginCheck",

@@ -1,4 +1,7 @@
 using System.Text.RegularExpressions;
+using Elmetor.Ops.Extensibility;
+using Elmetor.PosCore.Common;
+using Elmetor.PosCore.Extensibility;
 using Xunit;
 
 namespace Ops.Tests
@@ -25,6 +28,36 @@ namespace Ops.Tests
             Assert.Matches(new Regex(@"> BeginCheck\r?\n(.*\r?\n)*\[display\] Check \d+\r?\n(.*\r?\n)*< BeginCheck: OK"), printed);
             Assert.Matches(new Regex(@"> RunExtensibilityApp .*\r?\n\[ext\] \r?\n< RunExtensibilityApp: OK"), printed);
             ShellSession.AssertAllSucceeded(printed);
+        }
+
+        /// <summary>
+        /// An application's assembly (this one, holding MenuItemPreviewApp) loaded by a key into "Events": its
+        /// menu item preview handler runs when an item is ordered.
+        /// </summary>
+        [Fact]
+        public void ApplicationPreviewsAnOrderedItem()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignInAndBeginCheck +
+                "RunExtensibilityApp 0 type=dll;appname=Events;filename=Ops.Tests.dll;function=MenuItemPreviewApp;arg=ToString\n" +
+                "MenuItem 101\n");
+
+            Assert.Matches(new Regex(@"> MenuItem 101\r?\n(.*\r?\n)*\[ext\] preview 1\r?\n(.*\r?\n)*< MenuItem: OK"), printed);
+        }
+    }
+
+    /// <summary>
+    /// An extension application that logs each menu item about to be ordered (its count).
+    /// </summary>
+    public class MenuItemPreviewApp : OpsExtensibilityApplication
+    {
+        public MenuItemPreviewApp(IExecutionContext context) : base(context)
+        {
+            OpsMiPreviewEvent += (sender, args) =>
+            {
+                Logger.Log("preview " + args.Count);
+                return EventProcessingInstruction.ContinueAsIs;
+            };
         }
     }
 }

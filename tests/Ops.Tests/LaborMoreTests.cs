@@ -13,7 +13,6 @@ namespace Ops.Tests
         public void TimecardPrintsThePunchesKeptByTheLaborService()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
                 "ClockIn\nAsciiData 0 1111\nDialogOk\n" +
                 "ClockOut\nAsciiData 0 1111\nDialogOk\nDialogOk\n" +
                 // the employee whose timecard is printed

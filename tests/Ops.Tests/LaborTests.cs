@@ -13,7 +13,6 @@ namespace Ops.Tests
         public void ClockInAndOutArePunchedWithTheConfiguredJob()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
                 "ClockIn\nAsciiData 0 1111\nDialogOk\n" +
                 "AsciiData 0 1111\nSignIn\nSignOut\n" +
                 // the id, then "Clock out?" - yes

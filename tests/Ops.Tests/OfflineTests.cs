@@ -35,7 +35,7 @@ namespace Ops.Tests
                 Assert.Contains("\"CheckNumber\": 1,", File.ReadAllText(kept));
 
                 File.WriteAllText(settings, original);
-                string online = ShellSession.Run("DialogOk\nDialogOk\n");
+                string online = ShellSession.Run(string.Empty);
 
                 Assert.Contains("[posting] kept offline check 1 posted", online);
                 Assert.False(File.Exists(kept));

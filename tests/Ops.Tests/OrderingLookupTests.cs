@@ -124,7 +124,6 @@ namespace Ops.Tests
         public void ItemMarkedUnavailableIsRefused()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
                 "AsciiData 0 1111\nSignIn\n" +
                 "MenuItemAvailability\n" +
                 "@MenuItemList.FilteredList\n" +
@@ -154,7 +153,6 @@ namespace Ops.Tests
         public void ActiveKitchenThemeIsPostedAndSentToTheKitchen()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
                 "AsciiData 0 1111\nSignIn\n" +
                 "SetActiveKitchenTheme\nAsciiData 0 1\nDialogOk\n" +
                 "SignOut\n");

@@ -20,8 +20,6 @@ namespace Ops.Tests
             try
             {
                 string recorded = ShellSession.Run(string.Join("\n",
-                    "DialogOk",
-                    "DialogOk",
                     "AutoTestStartRecording",
                     "AsciiData 0 1111",
                     "SignIn",
@@ -40,7 +38,7 @@ namespace Ops.Tests
                 Assert.Contains("request AskYesNo", text);
                 File.Copy(recording, script, true);
 
-                string played = ShellSession.Run("DialogOk\nDialogOk\nAutoTestRun 1\n"
+                string played = ShellSession.Run("AutoTestRun 1\n"
                     + string.Concat(Enumerable.Repeat("Timer\n", 15)));
 
                 ShellSession.AssertAllSucceeded(played);

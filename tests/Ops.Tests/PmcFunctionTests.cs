@@ -72,7 +72,7 @@ namespace Ops.Tests
         public void AddedEmployeeCanSignIn()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\nAsciiData 0 4444\nSignIn\nDialogOk\n" +
+                "AsciiData 0 4444\nSignIn\nDialogOk\n" +
                 "AsciiData 0 1111\nSignIn\n" +
                 "PMC\nPMCCommand 0 AddEmployee\n" +
                 "@EmployeeNumber 4444\nPMCCommand 0 SearchEmployee\n" +

@@ -13,8 +13,8 @@ namespace Ops.Tests
     {
         internal static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
 
-        /// <summary>The two start-up error dialogs dismissed, then employee 1 (id number 1111) signed in.</summary>
-        internal const string SignIn = "DialogOk\nDialogOk\nAsciiData 0 1111\nSignIn\n";
+        /// <summary>Employee 1 (id number 1111) signed in.</summary>
+        internal const string SignIn = "AsciiData 0 1111\nSignIn\n";
 
         /// <summary>Signed in, then a new check begun ("Create a new check?" - yes).</summary>
         internal const string SignInAndBeginCheck = SignIn + "BeginCheck\nDialogOk\n";

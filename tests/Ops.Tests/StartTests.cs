@@ -7,7 +7,8 @@ namespace Ops.Tests
     {
         /// <summary>
         /// Runs the start with the README's example: sign in, begin a check, order two items, pay
-        /// in cash, sign out; every command succeeds and the closed check is posted.
+        /// in cash, sign out; the start shows no error and logs no exception, every command succeeds and the
+        /// closed check is posted.
         /// </summary>
         [Fact]
         public void ExampleSessionClosesAndPostsACheck()
@@ -19,6 +20,8 @@ namespace Ops.Tests
             {
                 Assert.Contains("< " + command + ": OK", printed);
             }
+            Assert.DoesNotContain("? Request Error", printed);
+            Assert.DoesNotContain("Exception", printed);
             ShellSession.AssertAllSucceeded(printed);
             string posted = Path.Combine(ShellSession.Folder, "Output", "Checks.json");
             Assert.True(File.Exists(posted));

@@ -13,8 +13,6 @@ namespace Ops.Tests
         public void ExemptedCheckIsPaidWithoutTax()
         {
             string printed = ShellSession.Run(string.Join("\n",
-                "DialogOk",
-                "DialogOk",
                 "AsciiData 0 2222",
                 "SignIn",
                 "BeginCheck",

@@ -37,7 +37,6 @@ namespace Ops.Tests
         public void ReloadAndRefreshKeepTheWorkstationSelling()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
                 "ReloadDatabase\nDialogOk\n" +
                 "RefreshDatabase\n" +
                 "AsciiData 0 1111\nSignIn\n" +
