@@ -132,6 +132,9 @@ namespace Simphony.Customer.Data
 
         /// <summary>Stores the guest and returns the stored record (with its ProviderId).</summary>
         Person Set(object context, Person person);
+
+        /// <summary>The guests kept whose phone, names, address and e-mail begin with those given (case ignored); a blank one is not searched on.</summary>
+        List<PersonSummary> Search(object context, string phone, string firstName, string lastName, string address, string email);
     }
 
     /// <summary>Keeps guests on this workstation, keyed by ProviderId: in memory and in Output/Guests.json (read back when made).</summary>
@@ -176,6 +179,25 @@ namespace Simphony.Customer.Data
                 System.IO.File.WriteAllText(GuestsFile, Newtonsoft.Json.JsonConvert.SerializeObject(m_People.Values.ToList(), Newtonsoft.Json.Formatting.Indented));
                 return person;
             }
+        }
+
+        public List<PersonSummary> Search(object context, string phone, string firstName, string lastName, string address, string email)
+        {
+            lock (m_People)
+            {
+                return m_People.Values.Where(p => Matches(phone, p.Phones.Select(ph => ph.PhoneNumber))
+                        && Matches(firstName, new[] { p.Name.First })
+                        && Matches(lastName, new[] { p.Name.Last })
+                        && Matches(address, p.Locations.Select(l => l.Address.AddressLine1))
+                        && Matches(email, p.Emails.Select(e => e.Address)))
+                    .Select(p => new PersonSummary(p)).ToList();
+            }
+        }
+
+        private static bool Matches(string wanted, IEnumerable<string> values)
+        {
+            return string.IsNullOrWhiteSpace(wanted)
+                || values.Any(v => v != null && v.StartsWith(wanted.Trim(), StringComparison.OrdinalIgnoreCase));
         }
     }
 

@@ -244,7 +244,8 @@ namespace Shell
         /// is given the text typed (converted as a binding converts it, for a check box or a list's
         /// selected row: "@OutOfMenuItem True", "@SelectedMenuItemIndex 1"), and its changed-command
         /// runs as the text box runs it; an element bound to a command (a button) runs the command on
-        /// the element holding it; an element that only shows (a list, "@MenuItemList.FilteredList")
+        /// the element holding it, or on the row of a list named after it; an element that only shows (a
+        /// list, "@MenuItemList.FilteredList", or a text touched with no text and no changed-command)
         /// prints what it shows. False when the page has no such element or the command may not run now.
         /// </summary>
         public bool Touch(string path, string text)
@@ -268,17 +269,20 @@ namespace Shell
             var button = property.GetValue(target, null) as System.Windows.Input.ICommand;
             if (button != null)
             {
-                // A button in a row of a list runs its command on the row it sits in.
-                if (!button.CanExecute(target))
+                // A button in a row of a list runs its command on the row it sits in; a row of a list shown
+                // beside it is named with the list and the row's index ("@Results.NewOrderCommand Customers 0").
+                object row = text == null ? target : Row(target, text);
+                if (row == null || !button.CanExecute(row))
                 {
                     return false;
                 }
-                button.Execute(target);
+                button.Execute(row);
                 return true;
             }
-            if (!property.CanWrite)
+            var changed = target.GetType().GetProperty(names[names.Length - 1] + "ChangedCommand");
+            if (!property.CanWrite || (text == null && changed == null))
             {
-                // A touch on an element that only shows (a list on the page) brings what it shows up: it prints.
+                // A touch on an element that only shows (a list or a text on the page) brings what it shows up: it prints.
                 if (text != null)
                 {
                     return false;
@@ -299,31 +303,40 @@ namespace Shell
             catch (FormatException)
             {
             }
-            string[] row = text == null ? new string[0] : text.Split(' ');
-            int rowIndex;
-            if (value == null && row.Length == 2 && int.TryParse(row[1], out rowIndex))
+            if (value == null && property.PropertyType.IsInstanceOfType(Row(target, text)))
             {
                 // The selected item of a list of objects takes a row of the list shown beside it, named with the
                 // row's index ("@SelectedEmployee EmployeeList 0").
-                var listProperty = target.GetType().GetProperty(row[0]);
-                var list = listProperty == null ? null : listProperty.GetValue(target, null) as System.Collections.IList;
-                if (list != null && rowIndex >= 0 && rowIndex < list.Count && property.PropertyType.IsInstanceOfType(list[rowIndex]))
-                {
-                    value = list[rowIndex];
-                }
+                value = Row(target, text);
             }
             if (value == null)
             {
                 return false;
             }
             property.SetValue(target, value, null);
-            var changed = target.GetType().GetProperty(names[names.Length - 1] + "ChangedCommand");
             var changedCommand = changed == null ? null : changed.GetValue(target, null) as System.Windows.Input.ICommand;
             if (changedCommand != null && changedCommand.CanExecute(null))
             {
                 changedCommand.Execute(null);
             }
             return true;
+        }
+
+        /// <summary>
+        /// The row of a list on the element named with the list and the row's index ("EmployeeList 0"); null when
+        /// there is no such row.
+        /// </summary>
+        private static object Row(object target, string text)
+        {
+            string[] row = text == null ? new string[0] : text.Split(' ');
+            int rowIndex;
+            if (row.Length != 2 || !int.TryParse(row[1], out rowIndex))
+            {
+                return null;
+            }
+            var listProperty = target.GetType().GetProperty(row[0]);
+            var list = listProperty == null ? null : listProperty.GetValue(target, null) as System.Collections.IList;
+            return list != null && rowIndex >= 0 && rowIndex < list.Count ? list[rowIndex] : null;
         }
 
         public void PopCurrentStackableRequest()

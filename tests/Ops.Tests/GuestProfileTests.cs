@@ -62,5 +62,71 @@ namespace Ops.Tests
             Assert.Contains("<Phone>5550123</Phone>", posted);
             Assert.Contains("<City>Berlin</City>", posted);
         }
+
+        /// <summary>
+        /// Adds a guest from the search page, then searches the guests kept by phone and by last name
+        /// (each finds the guest) and starts a delivery order for the guest found; the posted check
+        /// carries the stored guest.
+        /// </summary>
+        [Fact]
+        public void StoredGuestIsFoundByPhoneAndLastNameAndOrderedFor()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "GuestProfileSearch",
+                "@SearchViewModel.Criteria.Phone.Entry 5550123",
+                "@SearchViewModel.Criteria.FirstName.Entry Ada",
+                "@SearchViewModel.Criteria.LastName.Entry Lovelace",
+                "@SearchViewModel.Results.NewCustomerCommand",
+                "@ViewModel.SaveNameCommand",
+                "@ViewModel.CloseForm",
+                "@SearchViewModel.Criteria.FirstName.Entry",
+                "@SearchViewModel.Criteria.LastName.Entry",
+                "@SearchViewModel.ExecuteSearchCommand",
+                "@SearchViewModel.Results.Customers.Count",
+                "@SearchViewModel.Criteria.Phone.Entry",
+                "@SearchViewModel.Criteria.LastName.Entry Lovelace",
+                "@SearchViewModel.ExecuteSearchCommand",
+                "@SearchViewModel.Results.Customers.Count",
+                "@SearchViewModel.Results.NewOrderCommand Customers 0",
+                "AsciiData 0 3",
+                "DialogOk",
+                "DialogOk",
+                "MenuItem 101",
+                "AsciiData 0 9.25",
+                "Payment 1 Cash:Cash",
+                "DialogOk",
+                "SignOut",
+                ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Equal(2, Regex.Matches(printed, "= SearchViewModel.Results.Customers.Count: 1").Count);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"OrderTypeID\": 3,", posted);
+            Assert.Contains("<FirstName>Ada</FirstName>", posted);
+            Assert.Contains("<LastName>Lovelace</LastName>", posted);
+            Assert.Contains("<Phone>5550123</Phone>", posted);
+        }
+
+        /// <summary>
+        /// A search that matches none of the guests kept lists nobody and shows the no-match
+        /// description.
+        /// </summary>
+        [Fact]
+        public void SearchMatchingNobodyShowsItsDescription()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "GuestProfileSearch",
+                "@SearchViewModel.Criteria.LastName.Entry Babbage",
+                "@SearchViewModel.ExecuteSearchCommand",
+                "@SearchViewModel.Results.Customers.Count",
+                "@SearchViewModel.Results.SearchResultDescription",
+                "Close",
+                "SignOut",
+                ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("= SearchViewModel.Results.Customers.Count: 0", printed);
+            Assert.Contains("= SearchViewModel.Results.SearchResultDescription: NoMatchingResultMessage", printed);
+        }
     }
 }

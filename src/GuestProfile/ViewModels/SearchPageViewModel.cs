@@ -1,3 +1,5 @@
+using System.Collections.ObjectModel;
+using System.Linq;
 using Elmetor.Ops.ConsumerPay.Utility;
 using Elmetor.Ops.GuestProfile.Models;
 using Elmetor.Ops.Operations;
@@ -26,6 +28,7 @@ namespace Elmetor.Ops.GuestProfile.ViewModels
             Criteria = new SearchCriteriaViewModel(text, operation);
             Results = new SearchResultViewModel(text, operation);
             _executeSearchEnabled = !Criteria.SearchCriteria.NotSpecified;
+            ExecuteSearchCommand = new RelayCommand(ExecuteSearch, () => ExecuteSearchEnabled);
         }
 
         public GuestProfileText Text { get; private set; }
@@ -46,6 +49,23 @@ namespace Elmetor.Ops.GuestProfile.ViewModels
         {
             get { return _executeSearchEnabled; }
             set { SetProperty(ref _executeSearchEnabled, value); }
+        }
+
+        public RelayCommand ExecuteSearchCommand { get; private set; }
+
+        /// <summary>
+        /// Lists the guests kept that match the search fields; when none does, the description says so.
+        /// </summary>
+        public void ExecuteSearch()
+        {
+            SearchCriteria criteria = Criteria.SearchCriteria;
+            Results.Customers = new ObservableCollection<SearchResultPerson>(CustomerInformationProvider
+                .Search(null, criteria.PhoneNumber, criteria.FirstName, criteria.LastName, criteria.Address, criteria.EmailAddress)
+                .Select(summary => new SearchResultPerson(summary)));
+            if (Results.Customers.Count == 0)
+            {
+                Results.SearchResultDescription = Text.NoMatchingResultMessage;
+            }
         }
 
         public void ShowOnScreenKeyboard()
