@@ -576,8 +576,7 @@ namespace Elmetor.CommandModule.Loyalty
                     case LoyaltyFunction.CLA_PtsRewRedeem:
                         if (points > account.Points)
                         {
-                            data.ResultCode = -3;
-                            data.LastError = new CommandModuleException(CommandModuleError.OpsProcessing, "Balance " + account.Points + " is less than " + points);
+                            Fail(data, "Balance " + account.Points + " is less than " + points);
                             return data;
                         }
                         account.Points -= points;
@@ -693,8 +692,7 @@ namespace Elmetor.CommandModule.Loyalty
             bool held = account.Coupons.Contains(data.CouponCode);
             if (!held && (reward == null || reward.Points > account.Points))
             {
-                data.ResultCode = -3;
-                data.LastError = new CommandModuleException(CommandModuleError.OpsProcessing, reward == null
+                Fail(data, reward == null
                     ? "Coupon " + data.CouponCode + " is not held by account " + accountNumber
                     : "Balance " + account.Points + " is less than " + reward.Points);
                 return false;
@@ -728,6 +726,14 @@ namespace Elmetor.CommandModule.Loyalty
                 SetBalance(data, account, -reward.Points);
             }
             return true;
+        }
+
+        /// <summary>Refuses the function: the error is raised to the workstation (which shows it), then the data answers failure.</summary>
+        private void Fail(LoyaltyModuleData data, string message)
+        {
+            data.LastError = new CommandModuleException(CommandModuleError.OpsProcessing, message);
+            m_Events.Raise(this, new LoyaltyErrorEventArgs(data) { LoyaltyException = data.LastError });
+            data.ResultCode = -3;
         }
 
         private void SetBalance(LoyaltyModuleData data, Account account, decimal change)

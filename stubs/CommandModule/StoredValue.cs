@@ -477,8 +477,7 @@ namespace Elmetor.CommandModule.StoredValue
                         if (amount > account.Balance)
                         {
                             data.AccountBalance = account.Balance;
-                            data.ResultCode = -3;
-                            data.LastError = new CommandModuleException(CommandModuleError.OpsProcessing, "Balance " + account.Balance + " is less than " + amount);
+                            Fail(data, "Balance " + account.Balance + " is less than " + amount);
                             return data;
                         }
                         Change(account, -amount);
@@ -592,15 +591,22 @@ namespace Elmetor.CommandModule.StoredValue
             account.LastChange = change;
         }
 
-        private static bool Require(StoredValueModuleData data, bool exists, string card)
+        private bool Require(StoredValueModuleData data, bool exists, string card)
         {
             if (exists)
             {
                 return true;
             }
-            data.ResultCode = -3;
-            data.LastError = new CommandModuleException(CommandModuleError.OpsProcessing, "Card " + card + " is not issued");
+            Fail(data, "Card " + card + " is not issued");
             return false;
+        }
+
+        /// <summary>Refuses the function: the error is raised to the workstation (which shows it), then the data answers failure.</summary>
+        private void Fail(StoredValueModuleData data, string message)
+        {
+            data.LastError = new CommandModuleException(CommandModuleError.OpsProcessing, message);
+            m_Events.Raise(this, new StoredValueErrorEventArgs(data) { StoredValueException = data.LastError });
+            data.ResultCode = -3;
         }
 
         private static string AuthorizationCode(string card, StoredValueFunction function, decimal amount)

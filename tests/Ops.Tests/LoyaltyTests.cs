@@ -36,5 +36,17 @@ namespace Ops.Tests
             Assert.Contains("\"Payment\": 12.25,", posted);
             Assert.Contains("\"Payment\": 8.40,", posted);
         }
+
+        /// <summary>A coupon account 7001 does not hold is refused with the module's error shown.</summary>
+        [Fact]
+        public void UnknownCouponShowsTheModuleError()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignInAndBeginCheck +
+                "MenuItem 101\n" +
+                "LoyaltyFunctions 1 LOY:AcceptCoupons\nAsciiData 0 7001\nDialogOk\nAsciiData 0 XYZ\nDialogOk\nDialogOk\n");
+
+            Assert.Contains("? Request Error: Elmetor.CommandModule.CommandModuleException: Coupon xyz is not held by account 7001", printed);
+        }
     }
 }

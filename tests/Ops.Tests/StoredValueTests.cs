@@ -32,5 +32,20 @@ namespace Ops.Tests
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
         }
+
+        /// <summary>A redeem from a card never issued, then one past the balance of card 5000123, each show the module's error.</summary>
+        [Fact]
+        public void UnknownCardAndRedeemPastBalanceShowTheModuleError()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignInAndBeginCheck +
+                "MenuItem 101\n" +
+                "StoredValueFunctions 1 SV:RedeemCard\nAsciiData 0 999\nDialogOk\nAsciiData 0 5.00\nDialogOk\nDialogOk\n" +
+                "StoredValueFunctions 1 SV:IssueCard\nAsciiData 0 5000123\nDialogOk\nAsciiData 0 2.00\nDialogOk\n" +
+                "StoredValueFunctions 1 SV:RedeemCard\nAsciiData 0 5000123\nDialogOk\nAsciiData 0 5.00\nDialogOk\nDialogOk\n");
+
+            Assert.Contains("? Request Error: Card 999 is not issued", printed);
+            Assert.Contains("? Request Error: Balance 2.00 is less than 5.00", printed);
+        }
     }
 }
