@@ -976,7 +976,7 @@ namespace Elmetor.TotalsPosting
                         ?? ConfiguredEmployee(req.mIDNumber);
                     if (found == null)
                     {
-                        NetDatagram error = Reply(request, new byte[0], global::EGatewayDefs.EGatewayRC.EGATEWAY_RC_SUCCESS);
+                        NetDatagram error = Reply(request, new byte[0], global::EGatewayDefs.EGatewayRC.EGR_EGATEWAY_ERROR);
                         error.mMsgType = (int)EMsgTypes.EGW_APPERROR;
                         return error;
                     }

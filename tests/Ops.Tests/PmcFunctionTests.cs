@@ -91,6 +91,22 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// An ID number the enterprise does not know is answered as an error (the message log shows the
+        /// request's result), and the add employee page says no employee is found.
+        /// </summary>
+        [Fact]
+        public void UnknownEmployeeIsAnsweredAsAnError()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "PMC\nPMCCommand 0 AddEmployee\n@EmployeeNumber 9999\nPMCCommand 0 SearchEmployee\nDialogOk\nClose\n" +
+                "LaunchSupportPage 0 Launch.Network.MessageStats\n@TxMessageLogText\nClose\n");
+
+            Assert.Contains("? Request Error: NoEmployeeFound", printed);
+            Assert.Contains(" type=EGW_GET_EMPLOYEE_INFO_REQ result=6 ", printed);
+        }
+
+        /// <summary>
         /// The PMC alerts page opens from its launch name and shows its alert log text.
         /// </summary>
         [Fact]
