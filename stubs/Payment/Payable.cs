@@ -566,6 +566,10 @@ namespace Elmetor.Payment
 
         public string InvoiceNumber { get; set; }
 
+        public string EmailAddress { get; set; }
+
+        public int PaTTLangID { get; set; }
+
         public long RevenueCenterID { get; set; }
 
         public long WorkstationId { get; set; }
