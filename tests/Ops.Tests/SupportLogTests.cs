@@ -16,7 +16,8 @@ namespace Ops.Tests
         /// A check of fries is paid while the order device cannot take the order (its file is a
         /// folder): the PMC alerts page, empty before, then shows the order device alert, and the
         /// communications log, which before held no employee workload message, shows the one sent
-        /// when the check closed.
+        /// when the check closed. The alert reaches the alerting service, which keeps it, and is
+        /// kept here as received.
         /// </summary>
         [Fact]
         public void PaidCheckShowsItsMessageAndOrderDeviceAlert()
@@ -46,6 +47,8 @@ namespace Ops.Tests
                 Assert.Contains("OrderDevice Error Unacknowledged workstation 1", events[1]);
                 Assert.DoesNotContain("msgcgwupdateemployeeworkload", entries[0]);
                 Assert.Matches(@"TX\s+Local\s+msgcgwupdateemployeeworkload\s+0\s", entries[1]);
+                Assert.Contains("<ItemName>Fries</ItemName>", File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Alerts.xml")));
+                Assert.Contains("<AlertCommsState>Received</AlertCommsState>", File.ReadAllText(alerts));
             }
             finally
             {

@@ -198,7 +198,7 @@ namespace Elmetor.PosCore.Common.Classes
 
     public class AlertsRequest
     {
-        public object EmployeeID { get; set; }
+        public long EmployeeID { get; set; }
         public List<Guid?> Identifiers { get; set; }
     }
 
@@ -240,7 +240,8 @@ namespace Elmetor.PosCore.Common.Classes
 
     /// <summary>
     /// Sends messages to other workstations' applications. No other workstation is reached from here:
-    /// each message is written to the console and answered as not delivered.
+    /// each message is written to the console; the alerting service (stubs/TotalsPosting) answers its
+    /// own, any other is answered as not delivered.
     /// </summary>
     public class Networking
     {
@@ -254,7 +255,7 @@ namespace Elmetor.PosCore.Common.Classes
         public NetworkResponse Send(NetworkMessage message)
         {
             Console.WriteLine("[network] " + message.Application + " " + message.Command + " to " + message.Address);
-            return new NetworkResponse { IsSuccess = false };
+            return global::Elmetor.TotalsPosting.AlertingService.Answer(message) ?? new NetworkResponse { IsSuccess = false };
         }
     }
 
