@@ -7,7 +7,7 @@ namespace Ops.Tests
     {
         /// <summary>
         /// Runs the start with the README's example: sign in, begin a check, order two items, pay
-        /// in cash, sign out; every command succeeds and the closed check is posted.
+        /// in cash, sign out; every command succeeds and the closed check is posted from workstation 1.
         /// </summary>
         [Fact]
         public void ExampleSessionClosesAndPostsACheck()
@@ -23,6 +23,7 @@ namespace Ops.Tests
             string posted = Path.Combine(ShellSession.Folder, "Output", "Checks.json");
             Assert.True(File.Exists(posted));
             Assert.Contains("\"Payment\": 12.25,", File.ReadAllText(posted));
+            Assert.Contains("\"WorkstationID\": 1,", File.ReadAllText(posted));
         }
     }
 }

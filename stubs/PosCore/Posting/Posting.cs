@@ -603,7 +603,7 @@ namespace Elmetor.PosCore.Posting
                 t.Status = status;
             }
             t.RevCtrDbId = check.RevenueCenterID;
-            t.WorkstationID = check.LastWorkstationID;
+            t.WorkstationID = check.CurrentWorkstationId;
             t.LastWorkstationID = check.LastWorkstationID;
             t.EmployeeID = check.EmployeeID;
             t.TransferToEmployeeID = check.TransferToEmployeeId;
