@@ -116,7 +116,13 @@ namespace Shell
                 }
                 string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
                 var command = new OpsCommand((OpsCommandType)Enum.Parse(typeof(OpsCommandType), parts[0], true));
-                if (parts.Length > 1)
+                var key = CommandAttribute(command.Command);
+                if (parts.Length > 1 && key != null && key.RequiredField == RequiredField.Index)
+                {
+                    // The key of a command that takes only an index (TransactionRvcIndex) carries its index.
+                    command.Index = long.Parse(parts[1], CultureInfo.InvariantCulture);
+                }
+                else if (parts.Length > 1)
                 {
                     command.Number = long.Parse(parts[1], CultureInfo.InvariantCulture);
                 }
@@ -219,11 +225,16 @@ namespace Shell
                 // in Arguments.
                 return true;
             }
-            var field = typeof(OpsCommandType).GetField(type.ToString());
-            var attribute = field == null ? null : (OpsCommandAttributeAttribute)Attribute.GetCustomAttribute(field, typeof(OpsCommandAttributeAttribute));
+            var attribute = CommandAttribute(type);
             return attribute != null
                 && ((attribute.RequiredField & RequiredField.Arguments) != 0 || (attribute.AllowedField & AllowedField.Arguments) != 0)
                 && (attribute.RequiredField & RequiredField.Text) == 0;
+        }
+
+        private static OpsCommandAttributeAttribute CommandAttribute(OpsCommandType type)
+        {
+            var field = typeof(OpsCommandType).GetField(type.ToString());
+            return field == null ? null : (OpsCommandAttributeAttribute)Attribute.GetCustomAttribute(field, typeof(OpsCommandAttributeAttribute));
         }
     }
 }

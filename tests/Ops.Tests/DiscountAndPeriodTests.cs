@@ -83,5 +83,17 @@ namespace Ops.Tests
             string posted = ShellSession.PostedChecks();
             Assert.Contains("\"rvcDbId\": 2,", posted);
         }
+
+        /// <summary>A check begun after the revenue center key of index 2 is posted under revenue center 2.</summary>
+        [Fact]
+        public void TransactionRevenueCenterByIndex()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "TransactionRvcIndex 2\nBeginCheck\nDialogOk\nTransactionCancel\nDialogOk\n");
+
+            Assert.Contains("< TransactionRvcIndex: OK", printed);
+            Assert.Contains("\"rvcDbId\": 2,", ShellSession.PostedChecks());
+        }
     }
 }
