@@ -8,7 +8,7 @@ namespace Ops.Tests
         /// <summary>
         /// Runs the start with the README's example: sign in, begin a check, order two items, pay
         /// in cash, sign out; the start shows no error and logs no exception, every command succeeds and the
-        /// closed check is posted.
+        /// closed check is posted from workstation 1.
         /// </summary>
         [Fact]
         public void ExampleSessionClosesAndPostsACheck()
@@ -26,6 +26,7 @@ namespace Ops.Tests
             string posted = Path.Combine(ShellSession.Folder, "Output", "Checks.json");
             Assert.True(File.Exists(posted));
             Assert.Contains("\"Payment\": 12.25,", File.ReadAllText(posted));
+            Assert.Contains("\"WorkstationID\": 1,", File.ReadAllText(posted));
         }
     }
 }
