@@ -2992,7 +2992,7 @@ namespace Elmetor.Ops
         /// <summary>
         /// Refresh workload and update the Esm.
         /// </summary>
-        [OpsCommandAttribute(CommandCategory.Internal)]
+        [InternalOpsCommandType(), OpsCommandAttribute(CommandCategory.Internal)]
         [OpsCommandNotUserConfigurable]
         UpdateEmployeeWorkload = 9144,
 
@@ -3305,7 +3305,7 @@ namespace Elmetor.Ops
         /// 0x183 is 387. It is internal and not user configurable, and it pairs with
         /// GMSAltMaximumCovers (386) just above.
         /// </summary>
-        [OpsCommandAttribute(CommandCategory.Internal)]
+        [InternalOpsCommandType(), OpsCommandAttribute(CommandCategory.Internal)]
         [OpsCommandNotUserConfigurable]
         GMSAltMaximumCoversClear = 0x183,
         /// <summary>

@@ -445,11 +445,12 @@ namespace Elmetor.Ops
         }
 
         /// <summary>
-        /// The business day times for the calendar, as of now.
+        /// The business day times of the calendar's business date; a date of MinValue asks for the
+        /// current business day.
         /// </summary>
         public BusinessDateTimes GetBusinessDateTime(FinancialCalendarData calendarData)
         {
-            return m_OpsProcessor.GetBusinessDateTime(calendarData, DateTime.Now);
+            return calendarData.GetBusinessDateTime(calendarData.BusinessDate == DateTime.MinValue ? DateTime.Now : calendarData.BusinessDate);
         }
 
         #endregion

@@ -100,6 +100,7 @@ namespace Elmetor.Ops.AutomatedTesting
             OpenLog();
             if (!DoFile(filename, ""))
             {
+                CloseLog();
                 return false;
             }
             PlaybackInProgress = true;

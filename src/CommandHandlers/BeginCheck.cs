@@ -568,6 +568,10 @@ namespace Elmetor.Ops.CommandHandlers
     {
     }
 
+    class BeginCheckByPrompt : BeginCheckByTable
+    {
+    }
+
     class BeginPartyCheck : BeginCheck
     {
         internal static bool GetAlternateId(out string alternateID)

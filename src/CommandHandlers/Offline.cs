@@ -17,9 +17,7 @@ namespace Elmetor.Ops.CommandHandlers
             if (OP.OfflineState.IsOfflineOperations)
                 return new CommandResult(EErrorIds.ALR_OFFLINE_OPS);
 
-            this.TestState(CommandHandlerBase.TestTransNotBegun);
-
-            return CommandResult.Success;
+            return this.TestState(CommandHandlerBase.TestTransNotBegun);
         }
 
         protected override CommandResult RunCommand()

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using Elmetor.Ops;
 using Elmetor.PosCore.DataStore;
 
@@ -16,6 +17,9 @@ namespace Shell
         {
             int workstationId = args.Length > 0 ? int.Parse(args[0], CultureInfo.InvariantCulture) : 1;
             var input = new CommandReader(Console.In);
+            // The host's dispatcher on this, the command thread: work handed to it runs before the next line is read.
+            input.Dispatcher = new CommandThreadDispatcher();
+            SynchronizationContext.SetSynchronizationContext(input.Dispatcher);
 
             IOpsProcessor processor = OpsProcessorFactory.Create();
             var context = new ConsoleApplicationContext(input);
@@ -81,6 +85,39 @@ namespace Shell
     }
 
     /// <summary>
+    /// The host's dispatcher of the command thread: work posted to it waits until the command thread runs it.
+    /// </summary>
+    internal sealed class CommandThreadDispatcher : SynchronizationContext
+    {
+        private readonly Queue<Action> mWork = new Queue<Action>();
+
+        public override void Post(SendOrPostCallback work, object state)
+        {
+            lock (mWork)
+            {
+                mWork.Enqueue(() => work(state));
+            }
+        }
+
+        public void RunPending()
+        {
+            while (true)
+            {
+                Action work;
+                lock (mWork)
+                {
+                    if (mWork.Count == 0)
+                    {
+                        return;
+                    }
+                    work = mWork.Dequeue();
+                }
+                work();
+            }
+        }
+    }
+
+    /// <summary>
     /// Turns input lines into commands: the OpsCommandType name, then its number, then its text.
     /// </summary>
     internal sealed class CommandReader
@@ -97,8 +134,11 @@ namespace Shell
         /// </summary>
         public Func<string, string, bool> Touch { get; set; }
 
+        public CommandThreadDispatcher Dispatcher { get; set; }
+
         public OpsCommand Next()
         {
+            Dispatcher?.RunPending();
             string line;
             while ((line = mReader.ReadLine()) != null)
             {

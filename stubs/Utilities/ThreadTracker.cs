@@ -29,9 +29,17 @@ namespace SimphonyUtilities
         private static readonly TrackingConfiguration s_Config = new TrackingConfiguration("ThreadTracker");
         private static int s_CurrentSegment;
 
-        /// <summary>Starts a background thread of this name running the work.</summary>
+        /// <summary>Starts a background thread of this name running the work. Started from a thread with a dispatcher
+        /// (the host's command thread, on which the Ops processor alone may be used), the work is handed to that
+        /// dispatcher instead and runs on that thread once the current command is done.</summary>
         public static void RunThread(string name, ThreadStart work)
         {
+            SynchronizationContext dispatcher = SynchronizationContext.Current;
+            if (dispatcher != null)
+            {
+                dispatcher.Post(state => Track(name, () => work()), null);
+                return;
+            }
             var thread = new Thread(() => Track(name, () => work()));
             thread.Name = name;
             thread.IsBackground = true;

@@ -49,5 +49,16 @@ namespace Ops.Tests
                 File.Delete(kept);
             }
         }
+
+        /// <summary>
+        /// Going offline is refused while a check is open.
+        /// </summary>
+        [Fact]
+        public void OfflineIsRefusedWithACheckOpen()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "Offline\nDialogOk\n");
+
+            Assert.Contains("< Offline: TransactionAlreadyActive", printed);
+        }
     }
 }

@@ -8,7 +8,7 @@ namespace Ops.Tests
     public class PlaybackTests
     {
         /// <summary>
-        /// Records a session (sign in, a check with two items service totalled, sign out) into an AutoRecord file,
+        /// Records a session (sign in, a check with two items paid in cash, sign out) into an AutoRecord file,
         /// then plays the recording back as Test1.txt ("AutoTestRun 1", one script line a timer tick) in a new
         /// session: every recorded command runs again with its recorded result, and the check is posted again.
         /// </summary>
@@ -29,7 +29,8 @@ namespace Ops.Tests
                     "DialogOk",
                     "MenuItem 101",
                     "MenuItem 102",
-                    "TenderMedia 3",
+                    "AsciiData 0 20.00",
+                    "Payment 1 Cash:Cash",
                     "SignOut",
                     "AutoTestStopRecording",
                     ""));
@@ -57,6 +58,28 @@ namespace Ops.Tests
             {
                 File.Delete(script);
                 foreach (string file in Directory.GetFiles(folder, "AutoRecord*.txt").Concat(Directory.GetFiles(folder, "AutoTestLog*.txt")))
+                {
+                    File.Delete(file);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A test file that is not there: the error of opening it is left in the test's log.
+        /// </summary>
+        [Fact]
+        public void MissingTestFileIsLogged()
+        {
+            try
+            {
+                ShellSession.Run("DialogOk\nDialogOk\nAutoTestRun 99\n");
+
+                string log = File.ReadAllText(Directory.GetFiles(ShellSession.Folder, "AutoTestLog*.txt").Single());
+                Assert.Contains("Error Opening Test99.txt", log);
+            }
+            finally
+            {
+                foreach (string file in Directory.GetFiles(ShellSession.Folder, "AutoTestLog*.txt"))
                 {
                     File.Delete(file);
                 }

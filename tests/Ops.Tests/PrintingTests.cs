@@ -161,5 +161,19 @@ namespace Ops.Tests
                 File.Delete(alerts);
             }
         }
+
+        /// <summary>
+        /// The default printer destination key works out the business day of the printing state and
+        /// offers the printer types; cancelled there, the command ends and the employee signs out.
+        /// </summary>
+        [Fact]
+        public void DefaultPrinterDestinationOffersThePrinterTypes()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + "ChangeDefaultPrinterDestination\nDialogCancel\nSignOut\n");
+
+            Assert.Contains("? Request MultipleSelection", printed);
+            Assert.Contains("< ChangeDefaultPrinterDestination: NoMessage", printed);
+            Assert.Contains("< SignOut: OK", printed);
+        }
     }
 }

@@ -50,5 +50,24 @@ namespace Ops.Tests
             string posted = ShellSession.PostedChecks();
             Assert.Contains("\"DiningTableID\": 0,", posted);
         }
+
+        /// <summary>
+        /// Begin check by prompt asks for the room (the tables of the revenue center) and begins the
+        /// check at the table chosen; the check is posted at that table.
+        /// </summary>
+        [Fact]
+        public void BeginCheckByPromptBeginsAtTheTableChosen()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "BeginCheckByPrompt\nDialogOk\nAsciiData 0 3\nDialogOk\n" +
+                "MenuItem 101\n" +
+                "AsciiData 0 9.25\nPayment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            Assert.Contains("? Request Selection: Select Room", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("\"DiningTableID\": 3,", ShellSession.PostedChecks());
+        }
     }
 }

@@ -338,10 +338,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal[] TaxableSales { get; set; } = new decimal[0];
     }
 
-    public partial class BeginCheckByPrompt
-    {
-    }
-
     /// <summary>A list of option bits ('1'/'0' text, bit 1 first); options are numbered from 1.</summary>
     public partial class BitList
     {

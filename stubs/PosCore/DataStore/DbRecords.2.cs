@@ -1430,6 +1430,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool CashManagement_TransferFromBankDepositToSafe { get; set; }
         public bool CASH_MANAGEMENT_DASHBOARD { get; set; }
         public bool WorkstationLockUnlock { get; set; }
+        public bool Tender_Edit_Close { get; set; }
         public bool StoredValueAddValuePmt { get; set; }
         public bool StoredValueCheckBalance { get; set; }
         public bool StoredValueRedeemValue { get; set; }
