@@ -55,6 +55,8 @@ namespace Elmetor.TotalsPosting
         public DateTime CheckOpenTime { get; set; }
         public DateTime CheckCloseTime { get; set; }
         public DateTime FirstPrintTime { get; set; }
+        /// <summary>The times the check was printed.</summary>
+        public int PrintCount { get; set; }
         public DateTime FireTime { get; set; }
         public DateTime ServiceTotalTime { get; set; }
         public int OrderStatusID { get; set; }

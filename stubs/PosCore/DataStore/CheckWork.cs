@@ -604,6 +604,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             CheckOpenTime = t.CheckOpenTime;
             CheckCloseTime = t.CheckCloseTime;
             FirstPrintTime = t.FirstPrintTime;
+            PrintCount = t.PrintCount;
             TimeToFire = t.FireTime;
             OrderStatusID = t.OrderStatusID;
             RequestedPickupDateTime = t.RequestedPickupDateTime;

@@ -941,8 +941,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             }
         }
 
-        /// <summary>Takes the posted check's totals onto the check: number, covers, amount due, payment, pending automatic
-        /// discount, void state and the checks it was added or reopened to.</summary>
+        /// <summary>Takes the posted check's totals onto the check: guid, number, covers, amount due, payment, pending automatic
+        /// discount, void state, the checks it was added or reopened to and the times it was printed.</summary>
         public static void CopyCheckTotals(global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck check, object postedTotal)
         {
             global::Elmetor.TotalsPosting.CGwCheckTotal total = postedTotal as global::Elmetor.TotalsPosting.CGwCheckTotal;
@@ -950,6 +950,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             {
                 return;
             }
+            check.Guid = total.Guid == null ? null : total.Guid.ToString();
             check.CheckNumber = total.CheckNumber;
             check.Covers = total.Covers;
             check.TotalDue = total.Due;
@@ -959,6 +960,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             check.AddedToCheckNum = total.AddedToCheckNum;
             check.AddedToRevCtrID = total.AddedToRevCtrID;
             check.ReopenedToCheckNum = total.ReopenedToCheckNum;
+            check.PrintCount = total.PrintCount;
         }
     }
 

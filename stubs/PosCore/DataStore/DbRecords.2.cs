@@ -1288,7 +1288,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         {
             AccessTaxExemptRef,
             ChargeTipPercent,
-            CheckTaxExemptRef,
+            CheckTaxExemptRef = 17,
             CustomerTaxExemptNumber,
             CustomerTaxExemption,
             Line1,

@@ -49,7 +49,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public long AuthVoidEmployeeID { get; set; }
         public bool CallIsl { get; set; }
-        public bool CanDisplay { get; set; }
+        /// <summary>Whether the check shows the line (the change and service totals are hidden).</summary>
+        public bool CanDisplay { get; set; } = true;
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID CashCmItemId { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CashierID CashierID { get; set; }
         public int ChangeDrawerNumber { get; set; }

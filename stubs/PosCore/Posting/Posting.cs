@@ -44,7 +44,7 @@ namespace Elmetor.PosCore.Posting
         }
 
         /// <summary>
-        /// A journal entry: its kind, then each value given (translatable values in the journal's language).
+        /// A journal entry: its kind, then each value given as the journal writes it (see Text).
         /// </summary>
         private string Write(string entry, params object[] values)
         {
@@ -52,12 +52,11 @@ namespace Elmetor.PosCore.Posting
             sb.Append(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)).Append(' ').Append(entry);
             foreach (object v in values)
             {
-                if (v == null)
+                string value = Text(v, 0);
+                if (value != null)
                 {
-                    continue;
+                    sb.Append(" | ").Append(value);
                 }
-                ITranslatableString t = v as ITranslatableString;
-                sb.Append(" | ").Append(t != null ? t.Translate() : Convert.ToString(v, CultureInfo.InvariantCulture));
             }
             string text = sb.ToString();
             EventHandler h = Intercept;
@@ -78,6 +77,64 @@ namespace Elmetor.PosCore.Posting
                 }
             }
             return text;
+        }
+
+        /// <summary>
+        /// A value as the journal writes it: a check as it prints (its number, lines, tenders and totals) in the language
+        /// given; an employee, tender media, kitchen theme or KDS controller by number and name; a card voucher by its
+        /// tender, card, authorization and amount; a list by its items; translatable values in the journal's language.
+        /// Nothing for no value or the print information the entry was made with.
+        /// </summary>
+        private string Text(object v, int langId)
+        {
+            GuestCheck check = v as GuestCheck;
+            DbEmployee employee = v as DbEmployee;
+            DbTenderMedia tender = v as DbTenderMedia;
+            DbKdsTheme theme = v as DbKdsTheme;
+            DbKdsController controller = v as DbKdsController;
+            global::Elmetor.Payment.PaymentVoucherData voucher = v as global::Elmetor.Payment.PaymentVoucherData;
+            System.Collections.IEnumerable list = v as System.Collections.IEnumerable;
+            if (v == null || v is global::Elmetor.PosCore.Printing.IPrintInfo)
+            {
+                return null;
+            }
+            if (check != null)
+            {
+                global::Elmetor.PosCore.Printing.PrintDefinitions defs = new global::Elmetor.PosCore.Printing.PrintDefinitions();
+                defs.Check = check;
+                defs.LangId = langId;
+                defs.BaseCurrencyDp = mState != null ? mState.BaseCurrencyDP : 2;
+                global::Elmetor.PosCore.Printing.PrintJob job = defs.NewJob(null);
+                defs.AddCheckLines(job);
+                return string.Join(global::System.Environment.NewLine, job.PrintData.Lines);
+            }
+            if (employee != null)
+            {
+                return employee.ObjectNumber.ToString(CultureInfo.InvariantCulture) + " " + employee.FullName;
+            }
+            if (tender != null)
+            {
+                return tender.ObjectNumber.ToString(CultureInfo.InvariantCulture) + " " + tender.Name;
+            }
+            if (theme != null)
+            {
+                return theme.ObjectNumber.ToString(CultureInfo.InvariantCulture) + " " + theme.Name;
+            }
+            if (controller != null)
+            {
+                return controller.ObjectNumber.ToString(CultureInfo.InvariantCulture) + " " + controller.Name;
+            }
+            if (voucher != null)
+            {
+                return voucher.TenderMediaName + " " + voucher.CardName + " " + voucher.MaskedCardNumber + " " + voucher.AuthCode + " "
+                    + voucher.AuthAmount.ToString(CultureInfo.InvariantCulture);
+            }
+            if (list != null && !(v is string))
+            {
+                return list.Cast<object>().Any() ? string.Join(", ", list.Cast<object>().Select(i => Text(i, langId))) : null;
+            }
+            ITranslatableString t = v as ITranslatableString;
+            return t != null ? t.Translate() : Convert.ToString(v, CultureInfo.InvariantCulture);
         }
 
         /// <summary>The text of a printed guest check, as the journal keeps it.</summary>
@@ -305,9 +362,10 @@ namespace Elmetor.PosCore.Posting
             Write("LogTransactionJournal", check, value, session, tenderMedia, items);
         }
 
-        public void LogTransactionJournal(object value, object value2, object value3, object value4, object value5, object value6)
+        /// <summary>The transaction, its check in the language given.</summary>
+        public void LogTransactionJournal(int langId, object check, object employee, object session, object tenderMedia, object items)
         {
-            Write("LogTransactionJournal", value, value2, value3, value4, value5, value6);
+            Write("LogTransactionJournal", Text(check, langId), employee, session, tenderMedia, items);
         }
 
         public void LogUpdateActiveKdsJournal(object controller, bool flag, bool flag2)
@@ -629,6 +687,7 @@ namespace Elmetor.PosCore.Posting
             t.CheckOpenTime = check.CheckOpenTime;
             t.CheckCloseTime = check.CheckCloseTime;
             t.FirstPrintTime = check.FirstPrintTime;
+            t.PrintCount = check.PrintCount;
             t.FireTime = check.TimeToFire;
             t.OrderStatusID = check.OrderStatusID;
             t.OrderMethodObjNum = check.OrderMethod != null ? check.OrderMethod.ObjectNumber : 0;
@@ -1066,6 +1125,7 @@ namespace Elmetor.PosCore.Posting
                     }
                     t.Status = kept;
                 }
+                t.PrintCount = (int)ToLong(printCount);
                 if (ToLong(printCount) > 0 && t.FirstPrintTime == DateTime.MinValue)
                 {
                     t.FirstPrintTime = DateTime.Now;

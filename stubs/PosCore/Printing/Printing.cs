@@ -148,17 +148,42 @@ namespace Elmetor.PosCore.Printing
             {
                 foreach (CheckDetailItem item in Check.Detail.Items)
                 {
-                    if (item.Void)
+                    DbTenderMediaDetail tender = item as DbTenderMediaDetail;
+                    if (tender != null && !tender.CanDisplay && !item.Void && tender.IsChange())
+                    {
+                        job.PrintData.Lines.Add("Change due " + MathUtils.CurrencyToString(-item.Total, BaseCurrencyDp, nfi));
+                    }
+                    string name = LineName(item);
+                    if (item.Void || (tender != null && !tender.CanDisplay) || string.IsNullOrEmpty(name))
                     {
                         continue;
                     }
                     job.PrintData.Lines.Add((item.ParentDetailLink != 0 ? "  " : string.Empty) + (item.SalesCount > 1 ? item.SalesCount + " " : string.Empty)
-                        + item.Name + " " + MathUtils.CurrencyToString(item.Total, BaseCurrencyDp, nfi));
+                        + name + (item.IsInfoType() && item.Total == 0 ? string.Empty : " " + MathUtils.CurrencyToString(item.Total, BaseCurrencyDp, nfi)));
                 }
             }
             job.PrintData.Lines.Add("Subtotal " + MathUtils.CurrencyToString(Check.Subtotal, BaseCurrencyDp, nfi));
             job.PrintData.Lines.Add("Tax " + MathUtils.CurrencyToString(Check.Tax, BaseCurrencyDp, nfi));
             job.PrintData.Lines.Add("Total due " + MathUtils.CurrencyToString(Check.TotalDue, BaseCurrencyDp, nfi));
+        }
+
+        /// <summary>
+        /// What the check shows of the line, in the print language: extension data only where it has a name to
+        /// show (not the payment or loyalty data kept with the check), a text line its text, else its name.
+        /// </summary>
+        private string LineName(CheckDetailItem item)
+        {
+            DbExtensibilityDataDetail data = item as DbExtensibilityDataDetail;
+            if (data != null)
+            {
+                return data.PrintsOnThisDevice(null) ? data.DisplayName : null;
+            }
+            DbTextDetail text = item as DbTextDetail;
+            if (text != null)
+            {
+                return text.Text;
+            }
+            return item.Name != null ? item.Name.GetText(LangId) : null;
         }
     }
 
