@@ -7,6 +7,15 @@ namespace Ops.Tests
 {
     public class PrintingTests
     {
+        /// <summary>The README's example session after sign-in: a burger (with its cheese) and fries paid with 20.00 in cash.</summary>
+        private const string Example = "BeginCheck\nDialogOk\nMenuItem 101\nMenuItem 102\nAsciiData 0 20.00\nPayment 1 Cash:Cash\n";
+
+        /// <summary>The lines of the receipt printer's file.</summary>
+        private static string[] Receipt()
+        {
+            return File.ReadAllLines(Path.Combine(ShellSession.Folder, "Printers", "Receipt Printer.txt"));
+        }
+
         /// <summary>
         /// Runs the session on empty printer and order device folders; a blocked path is made a
         /// folder first, so that a device writing there fails.
@@ -76,6 +85,58 @@ namespace Ops.Tests
                     Assert.Contains(line, print);
                 }
             }
+        }
+
+        /// <summary>
+        /// The example's receipt shows what the check shows: the items, the cash tendered and the change as change
+        /// due, not the payment data kept with the tender nor the hidden change tender.
+        /// </summary>
+        [Fact]
+        public void ReceiptShowsTheCheckAndTheChangeDue()
+        {
+            ShellSession.AssertAllSucceeded(Run(ShellSession.SignIn + Example + "SignOut\n"));
+
+            Assert.Equal(new[] { "Check 1", "Burger 8.50", "  Cheese 0.75", "Fries 3.00", "Cash 20.00", "Change due 7.75", "Subtotal 12.25", "Tax 0.00", "Total due 0.00" },
+                Receipt().Skip(1));
+        }
+
+        /// <summary>
+        /// The example's transaction is journaled with its check (number, lines, tender, change and totals), its
+        /// employee and its tender by number and name.
+        /// </summary>
+        [Fact]
+        public void TransactionIsJournaledWithItsCheck()
+        {
+            string printed = Run(ShellSession.SignIn + Example + "SignOut\n");
+
+            string journal = printed.Substring(printed.IndexOf("LogTransactionJournal | "));
+            Assert.StartsWith("LogTransactionJournal | Check 1\nBurger 8.50\n  Cheese 0.75\nFries 3.00\nCash 20.00\nChange due 7.75\nSubtotal 12.25\nTax 0.00\n"
+                + "Total due 0.00 | 1 Morgan Manager | 1 Cash\n", journal.Replace("\r", string.Empty));
+        }
+
+        /// <summary>
+        /// Each receipt printed again for the closed check counts on the posted check: two prints, a count of two.
+        /// </summary>
+        [Fact]
+        public void PrintedReceiptCountIsOnThePostedCheck()
+        {
+            string printed = Run(ShellSession.SignIn + Example + "PrintReceipt\nPrintReceipt\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("\"PrintCount\": 2,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// With print language 2 picked, the receipt names the fries in that language, as the customer display does.
+        /// </summary>
+        [Fact]
+        public void ReceiptIsPrintedInThePrintLanguage()
+        {
+            string printed = Run(ShellSession.SignIn + "PromptForPrintLanguage\nAsciiData 0 2\nDialogOk\n" + Example + "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("Frites 3.00", Receipt());
+            Assert.DoesNotContain("Fries 3.00", Receipt());
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace Ops.Tests
             Assert.Contains("< Payment: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("[printer Receipt Printer] Cash 20.00", printed);
-            Assert.Contains("[printer Receipt Printer] Cash -7.75", printed);
+            Assert.Contains("[printer Receipt Printer] Change due 7.75", printed);
             string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
@@ -49,7 +49,7 @@ namespace Ops.Tests
             Assert.Contains("? Request CurrencyConversion", printed);
             Assert.Contains("[printer Receipt Printer] Euro Cash 12.50", printed);
             Assert.Contains("[printer Receipt Printer]   Euro 10.00", printed);
-            Assert.Contains("[printer Receipt Printer] Cash -0.25", printed);
+            Assert.Contains("[printer Receipt Printer] Change due 0.25", printed);
             string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
