@@ -20,6 +20,9 @@ namespace Elmetor.TotalsPosting
         private static readonly List<object> sCountTransactions = new List<object>();
         private static long sLastTransactionId;
 
+        /// <summary>The transaction type (cash out) of a till assignment request that takes the till off its drawer.</summary>
+        private const int CashoutTransactionType = 46;
+
         /// <summary>A cash sale posted to the till of a workstation drawer.</summary>
         private sealed class SaleTransaction
         {
@@ -37,7 +40,14 @@ namespace Elmetor.TotalsPosting
             switch (kind)
             {
                 case "CGwICMAssignTillToCashDrawerReq":
-                    OpenSession(request, "mTransDetail", true);
+                    if (Convert.ToInt32(Get(Get(request, "mTransDetail"), "mTransactionType") ?? 0) == CashoutTransactionType)
+                    {
+                        TakeOffDrawer(request);
+                    }
+                    else
+                    {
+                        OpenSession(request, "mTransDetail", true);
+                    }
                     return true;
                 case "CGwOpenReceptacleReq":
                     OpenSession(request, "mTransactionDetail", false);
@@ -136,6 +146,20 @@ namespace Elmetor.TotalsPosting
                     sDrawerTills[Get(trans, "mWorkstationID") + "/" + Get(trans, "mDrawerNumber")] = guid;
                 }
                 Report(guid);
+            }
+        }
+
+        /// <summary>Takes the till session off the drawer that holds it; the session stays open with its balance.</summary>
+        private static void TakeOffDrawer(object request)
+        {
+            string guid = (string)Get(Get(request, "mTransDetail"), "mReceptacleGuid");
+            lock (sReceptacles)
+            {
+                foreach (string drawer in sDrawerTills.Where(d => d.Value == guid).Select(d => d.Key).ToList())
+                {
+                    sDrawerTills.Remove(drawer);
+                }
+                Console.WriteLine("[cash management] " + Name(guid) + " off the drawer");
             }
         }
 

@@ -1420,6 +1420,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool Cm_TransferTillFunds { get; set; }
         public bool Cm_DepositTillFunds { get; set; }
         public bool SafeCheckOut { get; set; }
+        public bool SafeCheckIn { get; set; }
+        public bool SafePayInOut { get; set; }
+        public bool SafeCount { get; set; }
+        public bool Cm_UnassignTillFromCashDrawer { get; set; }
         public bool CashManagement_OpenBankDeposit { get; set; }
         public bool TransferFromSafe { get; set; }
         // Server bank, petty cash, bank deposit transfer and dashboard privileges, read by GetPrivilege under their names.
@@ -1476,6 +1480,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool GMS_TABLE_ASSIGN_SECTION { get; set; }
         public bool GMS_TABLE_CHANGE_STATUS { get; set; }
         public bool MergeUnmergeTable { get; set; }
+        public bool TABLE_GUEST_SVC { get; set; }
+        public bool ALTMAXCOVERS { get; set; }
         public bool AllowAssignNonCourier { get; set; }
         public bool AllowEditOfGuestProfile { get; set; }
         public bool AllowSearchForGuestProfile { get; set; }
@@ -1496,6 +1502,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool AllowIncompleteItem { get; set; }
         public bool AssignCashDrawer { get; set; }
         public bool AuthDirectVoid { get; set; }
+        public bool PerformDirectVoidTransaction { get; set; }
         public bool AuthEditDateTimeAutofireChk { get; set; }
         public bool AuthMenuItemRefills { get; set; }
         public bool AuthTmedInsuffBev { get; set; }

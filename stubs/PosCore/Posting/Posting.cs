@@ -763,11 +763,11 @@ namespace Elmetor.PosCore.Posting
 
         /// <summary>
         /// The cash tenders of the check go to the till on the drawer they were taken at (the cash management service
-        /// keeps the till sessions).
+        /// keeps the till sessions); a training check moves no cash.
         /// </summary>
         private static void PostCashToTill(GuestCheck check)
         {
-            if (check == null || check.Detail == null)
+            if (check == null || check.Detail == null || check.Training)
             {
                 return;
             }
