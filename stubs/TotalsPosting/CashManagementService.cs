@@ -23,6 +23,9 @@ namespace Elmetor.TotalsPosting
         /// <summary>The transaction type (cash out) of a till assignment request that takes the till off its drawer.</summary>
         private const int CashoutTransactionType = 46;
 
+        /// <summary>The receptacle type of a server bank.</summary>
+        private const byte ServerBankType = 3;
+
         /// <summary>A cash sale posted to the till of a workstation drawer.</summary>
         private sealed class SaleTransaction
         {
@@ -77,15 +80,18 @@ namespace Elmetor.TotalsPosting
         }
 
         /// <summary>
-        /// Posts the cash a check took at a workstation drawer to the till session assigned to that drawer; false when no
-        /// till is assigned to it.
+        /// Posts the cash a check took to the server bank session the check belongs to (the one it names, else the one the
+        /// operator opened), else at a workstation drawer to the till session assigned to that drawer; false when none is
+        /// there.
         /// </summary>
-        public static bool PostSale(long workstationId, int drawerNumber, decimal amount)
+        public static bool PostSale(long workstationId, int drawerNumber, decimal amount, string serverBankGuid, long operatorId)
         {
             lock (sReceptacles)
             {
+                string bank = sReceptacles.Where(r => Guid(r) == serverBankGuid || (operatorId != 0 && Convert.ToByte(Get(r, "mReceptacleType") ?? 0) == ServerBankType
+                    && Convert.ToInt64(Get(r, "mOperatorID") ?? 0L) == operatorId)).Select(Guid).FirstOrDefault();
                 // A sale that names no workstation or drawer goes to the first till assigned at this workstation.
-                string guid = sDrawerTills.Where(d => (workstationId == 0 || d.Key.StartsWith(workstationId + "/")) && (drawerNumber == 0 || d.Key.EndsWith("/" + drawerNumber)))
+                string guid = bank ?? sDrawerTills.Where(d => (workstationId == 0 || d.Key.StartsWith(workstationId + "/")) && (drawerNumber == 0 || d.Key.EndsWith("/" + drawerNumber)))
                     .OrderBy(d => d.Key).Select(d => d.Value).FirstOrDefault();
                 if (guid == null)
                 {

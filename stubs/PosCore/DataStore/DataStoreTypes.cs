@@ -23,9 +23,11 @@ namespace Elmetor.PosCore.DataStore
         Post_When_Check_Closes,
         Receptacle,
         SERVER_BANK_ACCOUNTING_METHOD,
-        SingleWorkstation,
         Till,
         Unknown,
+        // Server banking: the cash follows the guest check to the server's bank, which the server bank commands call
+        // single workstation; the two names are one method.
+        SingleWorkstation = FollowGuest,
     }
 
     public partial class DataDistributionClient

@@ -757,15 +757,16 @@ namespace Elmetor.PosCore.Posting
 
         public static PosCoreResult PostSaleWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, JournalFormatter journal)
         {
-            PostCashToTill(check);
+            PostCashToTill(check, state);
             return Keep("PostSaleWriteCheck", check, null, offlineInfo);
         }
 
         /// <summary>
-        /// The cash tenders of the check go to the till on the drawer they were taken at (the cash management service
-        /// keeps the till sessions); a training check moves no cash.
+        /// The cash tenders of the check go to its server bank (a check that follows the guest: the one of the operator
+        /// closing it), else to the till on the drawer they were taken at (the cash management service keeps the
+        /// sessions); a training check moves no cash.
         /// </summary>
-        private static void PostCashToTill(GuestCheck check)
+        private static void PostCashToTill(GuestCheck check, TransactionState state)
         {
             if (check == null || check.Detail == null || check.Training)
             {
@@ -775,7 +776,8 @@ namespace Elmetor.PosCore.Posting
             foreach (IGrouping<int, DbTenderMediaDetail> drawer in check.Detail.Items.OfType<DbTenderMediaDetail>()
                 .Where(t => !t.Void && (t.AffectsCashManagement || t.CmItemId.Valid || t.Total < 0)).GroupBy(t => t.DrawerNumber))
             {
-                CashManagementService.PostSale(check.LastWorkstationID, drawer.Key, drawer.Sum(t => t.Total));
+                CashManagementService.PostSale(check.LastWorkstationID, drawer.Key, drawer.Sum(t => t.Total), check.ServerBankReceptacleGuid,
+                    check.AccountingMethod == CMAccountingMethod.FollowGuest && state != null && state.EmployeeSession != null ? state.EmployeeSession.OperatorId.Value : 0);
             }
         }
 
