@@ -94,12 +94,16 @@ namespace ELMETOR.myLabor.Proxy.Parameters
             return false;
         }
 
-        /// <summary>Whether the clock out is scheduled: always when the time clock schedule is not used, else when the employee is on a scheduled shift.</summary>
+        /// <summary>Whether the clock out is scheduled: always when the time clock schedule is not used, else when the employee is on a scheduled shift.
+        /// A scheduled clock out is on time; one going on break keeps its break status.</summary>
         public static bool ClockOutScheduled(ValidatedEmployeeInfo info, BreakConfig config, ref EmployeeClockInOutStatus status, object logger)
         {
             if (!info.EnableTimeClockSchedule || info.CurrentScheduledShift != null)
             {
-                status = EmployeeClockInOutStatus.OnTime;
+                if (status != EmployeeClockInOutStatus.GoingOnBreak && status != EmployeeClockInOutStatus.GoingOnPaidBreak)
+                {
+                    status = EmployeeClockInOutStatus.OnTime;
+                }
                 return true;
             }
             return false;

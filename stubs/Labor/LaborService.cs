@@ -1,6 +1,7 @@
 // Stand-in for the labor service behind the labor proxy: it records clock in/out punches and terminations per payroll id
 // (in memory and in Output/LaborPunches.log) and answers clock status and labor details from them. Jobs an employee may
-// clock in to come from setting "Labor.Jobs" ("id:name;id:name").
+// clock in to come from setting "Labor.Jobs" ("id:name;id:name"), the break rules from setting "Labor.Breaks" (the same form);
+// with break rules, clock-out asks about the break and its name.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -73,10 +74,11 @@ namespace ELMETOR.myLabor.Proxy
             return labor;
         }
 
-        private static JobCollection ConfiguredJobs()
+        /// <summary>The "id:name" entries of the setting (the jobs, or as jobs the break rules).</summary>
+        private static JobCollection ConfiguredJobs(string setting = "Labor.Jobs")
         {
             JobCollection jobs = new JobCollection();
-            string text = EGatewayEnvironment.Instance.GetConfigValue("Labor.Jobs", string.Empty);
+            string text = EGatewayEnvironment.Instance.GetConfigValue(setting, string.Empty);
             foreach (string entry in text.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] parts = entry.Split(new[] { ':' }, 2);
@@ -87,6 +89,13 @@ namespace ELMETOR.myLabor.Proxy
                 }
             }
             return jobs;
+        }
+
+        private static BreakRuleCollection ConfiguredBreaks()
+        {
+            BreakRuleCollection breaks = new BreakRuleCollection();
+            breaks.AddRange(ConfiguredJobs("Labor.Breaks").Select(j => new BreakRule { EntRef = j.JobID, Name = j.JobName }));
+            return breaks;
         }
 
         private static ValidatedEmployeeInfoExt GetEmployeeInfo(EmployeeInfoRequestParams request)
@@ -109,8 +118,8 @@ namespace ELMETOR.myLabor.Proxy
             ValidatedEmployeeInfoExt ext = new ValidatedEmployeeInfoExt();
             ext.EmployeeInformation = info;
             ext.TimeclockTimeUtc = DateTime.UtcNow;
-            ext.BreakConfig = new BreakConfig();
-            ext.BreakRules = new BreakRuleCollection();
+            ext.BreakRules = ConfiguredBreaks();
+            ext.BreakConfig = new BreakConfig { promptForBreak = ext.BreakRules.Count > 0, promptForBreakName = ext.BreakRules.Count > 0 };
             return ext;
         }
 
@@ -137,9 +146,10 @@ namespace ELMETOR.myLabor.Proxy
             DateTime time = info.Time == DateTime.MinValue ? DateTime.UtcNow : info.Time;
             bool clockIn = messageType == CGwLaborMessageType.PunchInEmployee;
             File.AppendAllText(Path.Combine(CheckAndPostingService.OutputFolder, "LaborPunches.log"),
-                string.Format(CultureInfo.InvariantCulture, "{0:o}\t{1}\t{2}\tjob {3}\trvc {4}\tshift {5}\tcash tips {6}\tindirect tips {7}{8}",
+                string.Format(CultureInfo.InvariantCulture, "{0:o}\t{1}\t{2}\tjob {3}\trvc {4}\tshift {5}\tcash tips {6}\tindirect tips {7}{8}{9}",
                     time, info.PayrollID, clockIn ? "IN" : "OUT", info.JobCode, info.RevenueCenter, info.ShiftNumber,
-                    info.CashTips, info.IndirectTips, Environment.NewLine));
+                    info.CashTips, info.IndirectTips, info.SelectedBreak != null && !string.IsNullOrEmpty(info.SelectedBreak.Name)
+                    ? "\t" + info.ClockInOutStatus + " " + info.SelectedBreak.Name : string.Empty, Environment.NewLine));
             if (clockIn)
             {
                 if (labor.ClockedIn)

@@ -39,6 +39,24 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Employee 3 (server banking: the cash follows the guest) opens a server bank (50.00) and
+        /// closes a cash check (9.25): the sale is accepted and goes to the server bank.
+        /// </summary>
+        [Fact]
+        public void ServerBankTakesTheServerBankersCashSale()
+        {
+            string printed = ShellSession.Run(
+                SignInServerBanker +
+                "OpenServerBank\nDialogOk\n" +
+                "BeginCheck\nDialogOk\nMenuItem 101\nAsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            Assert.Contains("< Payment: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains(" balance 59.25", printed);
+        }
+
+        /// <summary>
         /// Petty cash is opened, 30.00 is paid into it and 12.50 paid out of it: it keeps 17.50.
         /// </summary>
         [Fact]

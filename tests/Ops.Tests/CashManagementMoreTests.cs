@@ -97,6 +97,36 @@ namespace Ops.Tests
             Assert.Contains("CGwICMTransferReq", posted);
         }
 
+        /// <summary>
+        /// The manager pays 20.00 into the safe, counts it on its count sheet and pays it out,
+        /// closes the safe, sets a table's alternate maximum covers and status and voids an item
+        /// directly, all without another's authorization; employee 4 then signs in.
+        /// </summary>
+        [Fact]
+        public void ManagerWorksTheSafeAndEmployeeFourSignsIn()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "ActivateSafe\nDialogOk\n" +
+                "PayInSafe\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
+                "CountSafe\nDialogOk\nAsciiData 0 20\nDialogOk\nDialogExit\n" +
+                "PayOutSafe\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
+                "DeactivateSafe\nDialogOk\n" +
+                "GMSAltMaximumCovers 0 1\nAsciiData 0 6\nDialogOk\n" +
+                "DiningTableStatus 0 DiningTableStatusData{\"TableNumber\":1,\"StatusDefSetNumber\":1,\"StatusDefIndex\":1}\n" +
+                // void mode, then the item voided directly
+                "BeginCheck\nDialogOk\nVoid\nMenuItem 101\nTransactionCancel\nDialogOk\n" +
+                "SignOut\nAsciiData 0 4444\nSignIn\nSignOut\n");
+
+            foreach (string command in new[] { "CountSafe", "DeactivateSafe", "GMSAltMaximumCovers", "DiningTableStatus", "MenuItem" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.DoesNotContain("Authorization", printed);
+            Assert.Contains(" counted 20.00", printed);
+        }
+
         private static void DeleteChits()
         {
             string chits = Path.Combine(ShellSession.Folder, "Printers", "Chit.txt");

@@ -15,7 +15,8 @@ namespace Ops.Tests
             string printed = ShellSession.Run(
                 "DialogOk\nDialogOk\n" +
                 "ClockIn\nAsciiData 0 1111\nDialogOk\n" +
-                "ClockOut\nAsciiData 0 1111\nDialogOk\nDialogOk\n" +
+                // the id, "Clock out?" - yes, "Going on break?" - no
+                "ClockOut\nAsciiData 0 1111\nDialogOk\nDialogOk\nDialogCancel\n" +
                 // the employee whose timecard is printed
                 "PrintTimecard\nAsciiData 0 1111\nDialogOk\n");
 

@@ -16,8 +16,8 @@ namespace Ops.Tests
                 "DialogOk\nDialogOk\n" +
                 "ClockIn\nAsciiData 0 1111\nDialogOk\n" +
                 "AsciiData 0 1111\nSignIn\nSignOut\n" +
-                // the id, then "Clock out?" - yes
-                "ClockOut\nAsciiData 0 1111\nDialogOk\nDialogOk\n");
+                // the id, then "Clock out?" - yes, "Going on break?" - no
+                "ClockOut\nAsciiData 0 1111\nDialogOk\nDialogOk\nDialogCancel\n");
 
             Assert.Contains("< ClockIn: OK", printed);
             Assert.Contains("< ClockOut: OK", printed);
@@ -29,6 +29,26 @@ namespace Ops.Tests
             Assert.Equal(2, punches.Length);
             Assert.Contains("\tP1\tIN\tjob 1\t", punches[0]);
             Assert.Contains("\tP1\tOUT\tjob 1\t", punches[1]);
+            Assert.DoesNotContain("Lunch", punches[1]);
+        }
+
+        /// <summary>
+        /// Employee 1 clocks in, then clocks out going on break: clock-out asks about the break and
+        /// the punch records the sample's one break rule (Lunch).
+        /// </summary>
+        [Fact]
+        public void ClockOutOnBreakRecordsTheBreak()
+        {
+            string printed = ShellSession.Run(
+                "DialogOk\nDialogOk\n" +
+                "ClockIn\nAsciiData 0 1111\nDialogOk\n" +
+                // the id, "Clock out?" - yes, "Going on break?" - yes
+                "ClockOut\nAsciiData 0 1111\nDialogOk\nDialogOk\nDialogOk\n");
+
+            Assert.Contains("< ClockOut: OK", printed);
+            Assert.Contains("? Request AskYesNo: EmployeeGoingOnBreak", printed);
+            string[] punches = File.ReadAllLines(Path.Combine(ShellSession.Folder, "Output", "LaborPunches.log"));
+            Assert.EndsWith("\tGoingOnBreak Lunch", punches[1]);
         }
     }
 }
