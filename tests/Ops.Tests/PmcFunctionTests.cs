@@ -63,29 +63,29 @@ namespace Ops.Tests
         }
 
         /// <summary>
-        /// Casey Cook (4444) is an employee of the enterprise with no operator in this revenue
-        /// center, so cannot sign in. The PMC add employee page finds Casey by ID number and adds
-        /// Casey (the enterprise numbers the new operator, written to the local data store): Casey
+        /// Dana Dish (5555) is an employee of the enterprise with no operator in this revenue
+        /// center, so cannot sign in. The PMC add employee page finds Dana by ID number and adds
+        /// Dana (the enterprise numbers the new operator, written to the local data store): Dana
         /// signs in afterwards.
         /// </summary>
         [Fact]
         public void AddedEmployeeCanSignIn()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\nAsciiData 0 4444\nSignIn\nDialogOk\n" +
+                "DialogOk\nDialogOk\nAsciiData 0 5555\nSignIn\nDialogOk\n" +
                 "AsciiData 0 1111\nSignIn\n" +
                 "PMC\nPMCCommand 0 AddEmployee\n" +
-                "@EmployeeNumber 4444\nPMCCommand 0 SearchEmployee\n" +
+                "@EmployeeNumber 5555\nPMCCommand 0 SearchEmployee\n" +
                 "@SelectedEmployee EmployeeList 0\nPMCCommand 0 AddEmployee\nDialogOk\nDialogOk\n" +
                 "Close\nClose\nSignOut\n" +
-                "AsciiData 0 4444\nSignIn\nSignOut\n");
+                "AsciiData 0 5555\nSignIn\nSignOut\n");
 
             string[] signIns = printed.Split('\n').Where(l => l.StartsWith("< SignIn: ")).Select(l => l.TrimEnd()).ToArray();
             Assert.Equal(new[] { "< SignIn: SignInNotAllowedWithoutOperator", "< SignIn: OK", "< SignIn: OK" }, signIns);
-            Assert.Contains("= PMC.Functions.AddEmployee.EmployeeList: 4: Casey Cook", printed);
+            Assert.Contains("= PMC.Functions.AddEmployee.EmployeeList: 5: Dana Dish", printed);
             Assert.Contains("? Request AskYesNo: AddEmployeeMsg", printed);
             Assert.Contains("? Request Error: EmployeeAdded", printed);
-            Assert.Contains("[posting] Enterprise AddEmployee 4", printed);
+            Assert.Contains("[posting] Enterprise AddEmployee 5", printed);
             Assert.DoesNotContain("< PMCCommand: Failure", printed);
             Assert.DoesNotContain("< touch: Failure", printed);
         }
