@@ -20,6 +20,12 @@ namespace Elmetor.TotalsPosting
         private static readonly List<object> sCountTransactions = new List<object>();
         private static long sLastTransactionId;
 
+        /// <summary>The transaction type (cash out) of a till assignment request that takes the till off its drawer.</summary>
+        private const int CashoutTransactionType = 46;
+
+        /// <summary>The receptacle type of a server bank.</summary>
+        private const byte ServerBankType = 3;
+
         /// <summary>A cash sale posted to the till of a workstation drawer.</summary>
         private sealed class SaleTransaction
         {
@@ -37,7 +43,14 @@ namespace Elmetor.TotalsPosting
             switch (kind)
             {
                 case "CGwICMAssignTillToCashDrawerReq":
-                    OpenSession(request, "mTransDetail", true);
+                    if (Convert.ToInt32(Get(Get(request, "mTransDetail"), "mTransactionType") ?? 0) == CashoutTransactionType)
+                    {
+                        TakeOffDrawer(request);
+                    }
+                    else
+                    {
+                        OpenSession(request, "mTransDetail", true);
+                    }
                     return true;
                 case "CGwOpenReceptacleReq":
                     OpenSession(request, "mTransactionDetail", false);
@@ -67,15 +80,18 @@ namespace Elmetor.TotalsPosting
         }
 
         /// <summary>
-        /// Posts the cash a check took at a workstation drawer to the till session assigned to that drawer; false when no
-        /// till is assigned to it.
+        /// Posts the cash a check took to the server bank session the check belongs to (the one it names, else the one the
+        /// operator opened), else at a workstation drawer to the till session assigned to that drawer; false when none is
+        /// there.
         /// </summary>
-        public static bool PostSale(long workstationId, int drawerNumber, decimal amount)
+        public static bool PostSale(long workstationId, int drawerNumber, decimal amount, string serverBankGuid, long operatorId)
         {
             lock (sReceptacles)
             {
+                string bank = sReceptacles.Where(r => Guid(r) == serverBankGuid || (operatorId != 0 && Convert.ToByte(Get(r, "mReceptacleType") ?? 0) == ServerBankType
+                    && Convert.ToInt64(Get(r, "mOperatorID") ?? 0L) == operatorId)).Select(Guid).FirstOrDefault();
                 // A sale that names no workstation or drawer goes to the first till assigned at this workstation.
-                string guid = sDrawerTills.Where(d => (workstationId == 0 || d.Key.StartsWith(workstationId + "/")) && (drawerNumber == 0 || d.Key.EndsWith("/" + drawerNumber)))
+                string guid = bank ?? sDrawerTills.Where(d => (workstationId == 0 || d.Key.StartsWith(workstationId + "/")) && (drawerNumber == 0 || d.Key.EndsWith("/" + drawerNumber)))
                     .OrderBy(d => d.Key).Select(d => d.Value).FirstOrDefault();
                 if (guid == null)
                 {
@@ -136,6 +152,20 @@ namespace Elmetor.TotalsPosting
                     sDrawerTills[Get(trans, "mWorkstationID") + "/" + Get(trans, "mDrawerNumber")] = guid;
                 }
                 Report(guid);
+            }
+        }
+
+        /// <summary>Takes the till session off the drawer that holds it; the session stays open with its balance.</summary>
+        private static void TakeOffDrawer(object request)
+        {
+            string guid = (string)Get(Get(request, "mTransDetail"), "mReceptacleGuid");
+            lock (sReceptacles)
+            {
+                foreach (string drawer in sDrawerTills.Where(d => d.Value == guid).Select(d => d.Key).ToList())
+                {
+                    sDrawerTills.Remove(drawer);
+                }
+                Console.WriteLine("[cash management] " + Name(guid) + " off the drawer");
             }
         }
 
