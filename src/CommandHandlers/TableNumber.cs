@@ -55,7 +55,7 @@ namespace Elmetor.Ops.CommandHandlers
             }
 
             CommandResult cmdResult = GetTableNumberFromUser();
-            if (!cmdResult.IsSuccess)
+            if (cmdResult.IsFailed)
             {
                 return cmdResult;
             }

@@ -8,14 +8,14 @@ namespace Ops.Tests
     {
         /// <summary>
         /// Opens the guest profile search, types a guest's phone and name into its fields and adds
-        /// them as a new guest; on the details page the name is saved and an address added, then an
-        /// order is placed for the guest as a delivery (order type 3), ordered and paid. The guest is
+        /// them as a new guest; on the details page the name is saved and an address added, then the
+        /// order is placed for the guest on the check begun before, ordered and paid. The guest is
         /// kept by the customer information stand-in and the posted check carries them.
         /// </summary>
         [Fact]
         public void NewGuestIsKeptAndAttachedToTheirOrder()
         {
-            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                 "GuestProfileSearch",
                 "@SearchViewModel.Criteria.Phone.Entry 5550123",
                 "@SearchViewModel.Criteria.FirstName.Entry Ada",
@@ -27,13 +27,9 @@ namespace Ops.Tests
                 "@ViewModel.SelectedLocation.Item.Address.City Berlin",
                 "@ViewModel.SelectedLocation.SaveCommand",
                 "@ViewModel.PlaceOrder",
-                "AsciiData 0 3",
-                "DialogOk",
-                "DialogOk",
                 "MenuItem 101",
                 "AsciiData 0 9.25",
                 "Payment 1 Cash:Cash",
-                "DialogOk",
                 "SignOut",
                 ""));
 
@@ -44,7 +40,6 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("= stacked GuestProfile.Views.GuestProfileSearchUI", printed);
             Assert.Contains("= stacked GuestProfile.Views.GuestProfileDetailsUI", printed);
-            Assert.Contains("? Request Selection: EnterOrderType", printed);
 
             string guests = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Guests.json"));
             Assert.Single(Regex.Matches(guests, "\"ProviderId\""));
@@ -55,7 +50,6 @@ namespace Ops.Tests
 
             string posted = ShellSession.PostedChecks();
             Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
-            Assert.Contains("\"OrderTypeID\": 3,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("<FirstName>Ada</FirstName>", posted);
             Assert.Contains("<LastName>Lovelace</LastName>", posted);

@@ -30,8 +30,8 @@ namespace Ops.Tests
         }
 
         /// <summary>
-        /// Reload and refresh read the configuration again; a check is then begun, ordered and paid
-        /// from the tables read anew.
+        /// Reload and refresh read the configuration again, reload the kitchen display's too; a check
+        /// is then begun, ordered and paid from the tables read anew.
         /// </summary>
         [Fact]
         public void ReloadAndRefreshKeepTheWorkstationSelling()
@@ -48,6 +48,7 @@ namespace Ops.Tests
 
             Assert.Contains("~ READ_DB: LOADING_DB", printed);
             Assert.Contains("< ReloadDatabase: OK", printed);
+            Assert.Contains("[kds] ReloadConfigFile", printed);
             Assert.Contains("~ REFRESH_DB: REFRESHING_DB", printed);
             Assert.Contains("< RefreshDatabase: OK", printed);
             ShellSession.AssertAllSucceeded(printed);

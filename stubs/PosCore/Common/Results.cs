@@ -20,7 +20,8 @@ namespace Elmetor.PosCore.Common
 
     /// <summary>
     /// The outcome of an operation: its type, the id of its message and the result it came from.
-    /// A result is a failure until its type is set.
+    /// A result is a failure until its type is set; a cancelled or no-message result is a failure too
+    /// (Next and Back are paging signals). Two results of the same type and id are equal.
     /// </summary>
     public abstract class ResultBase : global::Elmetor.PosCore.DataStore.DbRecords.ExecutionResult
     {
@@ -50,7 +51,7 @@ namespace Elmetor.PosCore.Common
 
         public bool IsFailed
         {
-            get { return mResultType == ResultType.NotOK; }
+            get { return mResultType == ResultType.NotOK || mResultType == ResultType.Cancel || mResultType == ResultType.NoMessage; }
         }
 
         public bool IsCancelled
@@ -66,6 +67,27 @@ namespace Elmetor.PosCore.Common
         public bool IsNoMessage
         {
             get { return mResultType == ResultType.NoMessage; }
+        }
+
+        public override bool Equals(object obj)
+        {
+            ResultBase other = obj as ResultBase;
+            return !ReferenceEquals(other, null) && other.GetType() == GetType() && other.mResultType == mResultType && Equals(other.IdEnum, IdEnum);
+        }
+
+        public override int GetHashCode()
+        {
+            return (int)mResultType ^ (IdEnum == null ? 0 : IdEnum.GetHashCode());
+        }
+
+        public static bool operator ==(ResultBase a, ResultBase b)
+        {
+            return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
+        }
+
+        public static bool operator !=(ResultBase a, ResultBase b)
+        {
+            return !(a == b);
         }
     }
 
