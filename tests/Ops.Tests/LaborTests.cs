@@ -39,7 +39,6 @@ namespace Ops.Tests
         public void ClockOutOnBreakRecordsTheBreak()
         {
             string printed = ShellSession.Run(
-                "DialogOk\nDialogOk\n" +
                 "ClockIn\nAsciiData 0 1111\nDialogOk\n" +
                 // the id, "Clock out?" - yes, "Going on break?" - yes
                 "ClockOut\nAsciiData 0 1111\nDialogOk\nDialogOk\nDialogOk\n");

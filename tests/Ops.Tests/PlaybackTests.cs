@@ -70,7 +70,7 @@ namespace Ops.Tests
         {
             try
             {
-                ShellSession.Run("DialogOk\nDialogOk\nAutoTestRun 99\n");
+                ShellSession.Run("AutoTestRun 99\n");
 
                 string log = File.ReadAllText(Directory.GetFiles(ShellSession.Folder, "AutoTestLog*.txt").Single());
                 Assert.Contains("Error Opening Test99.txt", log);
