@@ -56,6 +56,7 @@ namespace Shell
             while (mOpenRequests >= depth && (command = mInput.Next()) != null)
             {
                 NameField(request, command);
+                Select(request as OpsMultipleSelectionDialogRequest, command);
                 (Ops ?? request.OpsContext).ProcessCommand(command);
             }
             if (mOpenRequests >= depth)
@@ -81,6 +82,17 @@ namespace Shell
             if (sender != null && sender.FieldType == typeof(string))
             {
                 sender.SetValue(request, field);
+            }
+        }
+
+        /// <summary>
+        /// What a multiple selection dialog's list does: the rows picked, by index, go with its OK ("DialogOk 0 0,1").
+        /// </summary>
+        private static void Select(OpsMultipleSelectionDialogRequest request, OpsCommand command)
+        {
+            if (request != null && command.Command == OpsCommandType.DialogOk && command.Text != null)
+            {
+                request.SelectedIndices = command.Text;
             }
         }
 

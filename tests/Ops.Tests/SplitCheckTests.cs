@@ -48,5 +48,26 @@ namespace Ops.Tests
             Assert.Contains("\"Payment\": 9.25,", posted);
             Assert.Contains("\"Payment\": 3.00,", posted);
         }
+
+        /// <summary>
+        /// Shares the fries (3.00, detail line 3) between check 1 and the new check 1/2 picked on the multiple selection
+        /// dialog: check 1 pays the burger, its cheese and half the fries (10.75), check 2 the other half (1.50).
+        /// </summary>
+        [Fact]
+        public void ItemSharedBetweenTwoChecksIsPaidHalfOnEach()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
+                "MenuItem 101", "MenuItem 102", "TenderMedia 3", "PickUpCheckByNumber 0 1", "DialogOk", "SplitCheck",
+                "DetailSelected 0 @1 3", "OperationCommand 0 ShareDetailItem", "DialogOk 0 0,1", "SaveSplitChecks", "DialogOk",
+                "AsciiData 0 10.75", "Payment 1 Cash:Cash", "PickUpCheckByNumber 0 2", "DialogOk", "AsciiData 0 1.50", "Payment 1 Cash:Cash", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request MultipleSelection", printed);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"SubTotal\": 10.75,", posted);
+            Assert.Contains("\"SubTotal\": 1.50,", posted);
+            Assert.Contains("\"Payment\": 1.50,", posted);
+            Assert.Contains("\"Due\": 0.00,", posted);
+        }
     }
 }

@@ -42,5 +42,21 @@ namespace Ops.Tests
             Assert.Equal(Void.VoidParentStatus.NoVoidableParent, Find(Discount(open: true), -2m, Line(-3m)));
             Assert.Equal(Void.VoidParentStatus.VoidableParentExistsInCurrentRound, Find(Discount(open: true), -3m, Line(-3m)));
         }
+
+        /// <summary>
+        /// Orders burger (with its cheese), fries and soda, selects the fries (detail line 3) and voids: the fries are
+        /// voided, not the last item, so only the burger and the soda go to the order device.
+        /// </summary>
+        [Fact]
+        public void VoidAfterASelectionVoidsTheSelectedItem()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
+                "MenuItem 101", "MenuItem 102", "MenuItem 103", "DetailSelected 3", "Void", "AsciiData 0 20.00", "Payment 1 Cash:Cash", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< Void: OK", printed);
+            Assert.Contains("[order device OrderDevice1] Soda", printed);
+            Assert.DoesNotContain("[order device OrderDevice1] Fries", printed);
+        }
     }
 }

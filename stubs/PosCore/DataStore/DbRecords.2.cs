@@ -626,6 +626,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int Halo { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public bool IsAnonymousItem { get; set; }
+        /// <summary>Whether lines of the class may be selected on the check (taken onto each line); they may unless the class says not.</summary>
+        public bool IsSelectable { get; set; } = true;
+        /// <summary>Whether lines of the class may be shared across split checks (taken onto each line); they may unless the class says not.</summary>
+        public bool IsSharable { get; set; } = true;
         public bool ItemMustBeComplete { get; set; }
         public bool MapPriceToSublvl { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits MemberOfCondiments { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
