@@ -37,5 +37,23 @@ namespace Ops.Tests
             Assert.Contains("\"EmployeeID\": 2,", posted);
             Assert.DoesNotContain("\"EmployeeID\": 1,", posted);
         }
+
+        /// <summary>
+        /// A check begun and service totalled in revenue center 1 is transferred from revenue center 2 (Bar): the
+        /// transfer prompts for the center to take it from (the first that Bar may take checks from, Dining Room), then
+        /// for its number, and posts the transfer.
+        /// </summary>
+        [Fact]
+        public void CheckOfRevenueCenterOneIsTransferredFromRevenueCenterTwo()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
+                "MenuItem 101", "TenderMedia 3", "TransactionRvc", "ClearKey", "AsciiData 0 2", "DialogOk",
+                "AddTransferCheckByNumberRvcPrompt", "ClearKey", "AsciiData 0 1", "DialogOk", "AsciiData 0 1", "DialogOk", "DialogOk", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request Selection: SELECTREV", printed);
+            Assert.Contains("< AddTransferCheckByNumberRvcPrompt: OK", printed);
+            Assert.Contains("[posting] PostTransferCheck check 1", printed);
+        }
     }
 }

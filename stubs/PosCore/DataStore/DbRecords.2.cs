@@ -1385,7 +1385,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public static void ReloadServingPeriod(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbServingPeriod"); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTaxParameter Tax { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTaxParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTmsParameter Tms { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTmsParameter();
-        public List<object> AddTransferRevenueCenters { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbAddTransferRevenueCenter> AddTransferRevenueCenters { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbAddTransferRevenueCenter>();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
     }
 
