@@ -38,5 +38,19 @@ namespace Ops.Tests
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 17.86,", posted);
         }
+
+        /// <summary>
+        /// Switches to main menu level 8 and sub level 3, which the sample leaves unnamed, then back to main level 1:
+        /// each switch is made, and the fries then ordered take their level 1 price.
+        /// </summary>
+        [Fact]
+        public void UnnamedMenuLevelsCanBeSwitchedTo()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "MainMenuLevel 8\nSubMenuLevel 3\nMainMenuLevel 1\nMenuItem 102\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< SubMenuLevel: OK", printed);
+            Assert.Contains("[display] Fries          $3.00", printed);
+        }
     }
 }

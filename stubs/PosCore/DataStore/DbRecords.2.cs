@@ -1336,13 +1336,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbRevenueCenterDescriptor : DbRecordBase
     {
-        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors MainMenuLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors MainMenuLevels { get; set; } = global::Elmetor.PosCore.DataStore.DbRecords.Descriptors.MenuLevels();
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonDeliveryFailure { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderLoan { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderPay { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderPickup { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderService { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors SubMenuLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors SubMenuLevels { get; set; } = global::Elmetor.PosCore.DataStore.DbRecords.Descriptors.MenuLevels();
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors TransactionCancelReason { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors VoidReturnWasteReason { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors AdjustBankDepositReference { get; set; }

@@ -326,6 +326,18 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         {
             get { return Count == 0 ? 0 : Keys.Max() + 1; }
         }
+
+        /// <summary>A list of menu levels as a record holds it: every index (0 to 9, the levels 1 to 8 between them), blank
+        /// until the configuration names it.</summary>
+        public static Descriptors MenuLevels()
+        {
+            var levels = new Descriptors();
+            for (int index = 0; index < 10; index++)
+            {
+                levels.Add(index, new Descriptor { Name = new DbStringEntry(string.Empty) });
+            }
+            return levels;
+        }
     }
 
     /// <summary>The service charge itemizers a charge applies to.</summary>
