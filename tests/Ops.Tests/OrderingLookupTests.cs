@@ -116,6 +116,31 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Commands that read values a record holds even when the sample leaves them out: the seat filter page opens
+        /// (the check's seats printed this session), the search by second name opens (no item has one), and consumer
+        /// pay with no options says no pay type is enabled.
+        /// </summary>
+        [Fact]
+        public void SeatFilterNameSearchAndConsumerPayRunWithTheValuesLeftOut()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 101
+SeatFilter
+Close
+OrderMenuItemByName2
+DialogCancel
+DialogOk
+ConsumerPay
+DialogOk
+");
+
+            Assert.DoesNotContain("Request Exception", printed);
+            Assert.Contains("< SeatFilter: OK", printed);
+            Assert.Contains("? Request Search: ENTER_PLU", printed);
+            Assert.Contains("? Request Error: NOTENABLEDINANYWAY", printed);
+        }
+
+        /// <summary>
         /// Menu item availability: the list shows the menu items, the fries (second row) are marked
         /// out of menu item and saved, which the check and posting service is told; ordering the
         /// fries is then refused.

@@ -676,8 +676,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public List<object> MenuLevelEntries { get; set; }
         public int MiMasterObjNum { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name1 { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name2 { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name3 { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name2 { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name3 { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry();
         public string NameOptions;
         public int NluGroupIndex { get; set; }
         public long NluNumber { get; set; }
@@ -800,7 +800,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         /// <summary>The item's name in the language given: its second or third name when asked (and set), else its name.</summary>
         public string GetExpandedName(int langId, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor rvcDesc, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration rvcConfig, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, bool useName2, bool useName3)
         {
-            DbStringEntry name = useName2 && Name2 != null ? Name2 : useName3 && Name3 != null ? Name3 : Name;
+            DbStringEntry name = useName2 && !string.IsNullOrEmpty(Name2?.Text) ? Name2 : useName3 && !string.IsNullOrEmpty(Name3?.Text) ? Name3 : Name;
             return name == null ? string.Empty : name.GetString(langId);
         }
         public bool HasAnyDiscount { get; set; }
@@ -1146,12 +1146,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             PrintAndCreateOnTenderPrinterOrder,
             PrintAndCreateOnTheFlyPrinterOrder,
         }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Header { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Header { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public int OrdDvcIndex { get; set; }
         public int OrdDvcType { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrderDeviceID OrderDeviceID { get; set; }
-        public object PmcOptionBits { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits PmcOptionBits { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public int PmcRedirectOrderDeviceID { get; set; }
         public int PrimaryID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrderDeviceID RedirectOrderDeviceID { get; set; }

@@ -1473,7 +1473,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int PrimaryCheckManualCovers { get; set; }
         public int PrintCount { get; set; }
         public int PrintedRoundNumber { get; set; }
-        public Dictionary<int,bool> PrintedSeatsInCurrentSession { get; set; }
+        public Dictionary<int,bool> PrintedSeatsInCurrentSession { get; set; } = new Dictionary<int,bool>();
         /// <summary>After an order type change: the check takes the new type's order method, and when the method changed the
         /// previous method's fees of this round come off the check.</summary>
         public void ProcessFulfillmentMethodChange(object previousOrderMethodNumber)

@@ -1334,7 +1334,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 PayTypes = PayTypes.Select(p => p is Newtonsoft.Json.Linq.JToken ? (object)((Newtonsoft.Json.Linq.JToken)p).ToObject<ConsumerTenderMedia>() : p).ToList();
             }
         }
-        public List<object> PayTypes { get; set; }
+        public List<object> PayTypes { get; set; } = new List<object>();
         public List<int> ShareCount { get; set; } = new List<int>();
         public bool ShareEnabled { get; set; }
         public bool TipEnabled { get; set; }
