@@ -124,15 +124,7 @@ namespace Ops.Tests
         public void SeatFilterNameSearchAndConsumerPayRunWithTheValuesLeftOut()
         {
             string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
-                "MenuItem 101
-SeatFilter
-Close
-OrderMenuItemByName2
-DialogCancel
-DialogOk
-ConsumerPay
-DialogOk
-");
+                "MenuItem 101\nSeatFilter\nClose\nOrderMenuItemByName2\nDialogCancel\nDialogOk\nConsumerPay\nDialogOk\n");
 
             Assert.DoesNotContain("Request Exception", printed);
             Assert.Contains("< SeatFilter: OK", printed);
