@@ -291,7 +291,7 @@ namespace Elmetor.GMSDataService
         private static T Entry<T>(GMSResultCode code, TableRequestDO entry) where T : GMSEntryResponse, new()
         {
             T response = new T();
-            response.DataOperationsEntryResponse = new GMSDataOperationsEntryResponse { GMSResultCode = code, Entry = entry };
+            response.DataOperationsEntryResponse = new GMSDataOperationsEntryResponse { GMSResultCode = code, Entry = Copy(entry) };
             return response;
         }
 
@@ -318,7 +318,7 @@ namespace Elmetor.GMSDataService
                 {
                     entry.CreationDate = DateTime.Now;
                 }
-                entries[entry.RecordGuidString] = entry;
+                entries[entry.RecordGuidString] = Copy(entry);
                 Save();
                 return Entry<T>(GMSResultCode.Success, entry);
             }
@@ -347,6 +347,12 @@ namespace Elmetor.GMSDataService
                 Save();
                 return Entry<T>(GMSResultCode.Success, kept);
             }
+        }
+
+        /// <summary>An entry as the service hands it over or keeps it: a copy, so what is kept changes only through the service.</summary>
+        private static TableRequestDO Copy(TableRequestDO entry)
+        {
+            return entry == null ? null : JsonConvert.DeserializeObject<TableRequestDO>(JsonConvert.SerializeObject(entry));
         }
 
         private static void CopyFrom(TableRequestDO target, TableRequestDO source)
@@ -466,7 +472,7 @@ namespace Elmetor.GMSDataService
                 List<TableRequestDO> list = WaitList.Values.Where(e => e.RevCtrID == rvcId)
                     .Concat(Reservations.Values.Where(e => e.RevCtrID == rvcId && !e.IsPendingApproval && e.ReservationDate <= until && e.GreetedDate == DateTime.MinValue))
                     .OrderBy(e => e.CreationDate)
-                    .ToList();
+                    .Select(Copy).ToList();
                 return new GMSQueryWaitlistResponse { DataOperationsQueryResponse = new GMSDataOperationsQueryResponse { GMSResultCode = GMSResultCode.Success, ResultSet = list } };
             }
         }
@@ -477,7 +483,7 @@ namespace Elmetor.GMSDataService
             {
                 List<TableRequestDO> list = Reservations.Values.Where(e => e.RevCtrID == rvcId && e.ReservationDate.Date == when.Date)
                     .OrderBy(e => e.ReservationDate)
-                    .ToList();
+                    .Select(Copy).ToList();
                 return new GMSQueryReservationsResponse { DataOperationsQueryResponse = new GMSDataOperationsQueryResponse { GMSResultCode = GMSResultCode.Success, ResultSet = list } };
             }
         }
@@ -486,7 +492,7 @@ namespace Elmetor.GMSDataService
         {
             lock (sLock)
             {
-                List<TableRequestDO> list = WaitList.Values.Where(e => e.RevCtrID == rvcId && string.Equals(e.CheckGuidString, checkGuid, StringComparison.OrdinalIgnoreCase)).ToList();
+                List<TableRequestDO> list = WaitList.Values.Where(e => e.RevCtrID == rvcId && string.Equals(e.CheckGuidString, checkGuid, StringComparison.OrdinalIgnoreCase)).Select(Copy).ToList();
                 return new GMSQueryWaitlistResponse { DataOperationsQueryResponse = new GMSDataOperationsQueryResponse { GMSResultCode = GMSResultCode.Success, ResultSet = list } };
             }
         }

@@ -114,6 +114,25 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// A party seated at table 1 stays kept at its table when the table suggestion (run as the table is seated) finds
+        /// no free table for it and another party then joins the wait list.
+        /// </summary>
+        [Fact]
+        public void SeatedPartyKeepsItsTableWhenAnotherPartyWaits()
+        {
+            string party = "\"RecordGuidString\":\"5b0e7d3a-2c4f-4a1e-9d6b-8f3c2a7e1d40\",\"GuestName\":\"Jones\",\"CoverCnt\":3,\"RevCtrID\":1,\"RequestMethod\":\"W\"";
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "WaitListDialogInput 0 TableRequestDO{" + party + "}",
+                "WaitListDialogInput 0 TableRequestDO{\"TblRequestDtlID\":1," + party + ",\"DiningTableID\":1}",
+                "DiningTableSeated 0 1",
+                "WaitListDialogInput 0 TableRequestDO{\"GuestName\":\"Brown\",\"CoverCnt\":2,\"RevCtrID\":1,\"RequestMethod\":\"W\"}",
+                ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Equal(1, Kept("WaitList").Find(e => e.GuestName == "Jones").DiningTableID);
+        }
+
+        /// <summary>
         /// Quick seat at table 3: the server (employee 1) is picked from the employee list and
         /// assigned to the table, then a check is begun at the table for four guests and service
         /// totalled. The table's employee and its occupied state are posted.
