@@ -626,6 +626,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public int Halo { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public bool IsAnonymousItem { get; set; }
+        /// <summary>Whether lines of the class may be selected on the check (taken onto each line); they may unless the class says not.</summary>
+        public bool IsSelectable { get; set; } = true;
+        /// <summary>Whether lines of the class may be shared across split checks (taken onto each line); they may unless the class says not.</summary>
+        public bool IsSharable { get; set; } = true;
         public bool ItemMustBeComplete { get; set; }
         public bool MapPriceToSublvl { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits MemberOfCondiments { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
@@ -672,8 +676,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public List<object> MenuLevelEntries { get; set; }
         public int MiMasterObjNum { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name1 { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name2 { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name3 { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name2 { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry();
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name3 { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry();
         public string NameOptions;
         public int NluGroupIndex { get; set; }
         public long NluNumber { get; set; }
@@ -796,7 +800,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         /// <summary>The item's name in the language given: its second or third name when asked (and set), else its name.</summary>
         public string GetExpandedName(int langId, global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterDescriptor rvcDesc, global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration rvcConfig, global::Elmetor.PosCore.DataStore.DataStoreClient dataStore, bool useName2, bool useName3)
         {
-            DbStringEntry name = useName2 && Name2 != null ? Name2 : useName3 && Name3 != null ? Name3 : Name;
+            DbStringEntry name = useName2 && !string.IsNullOrEmpty(Name2?.Text) ? Name2 : useName3 && !string.IsNullOrEmpty(Name3?.Text) ? Name3 : Name;
             return name == null ? string.Empty : name.GetString(langId);
         }
         public bool HasAnyDiscount { get; set; }
@@ -1142,12 +1146,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             PrintAndCreateOnTenderPrinterOrder,
             PrintAndCreateOnTheFlyPrinterOrder,
         }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Header { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Header { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
         public int OrdDvcIndex { get; set; }
         public int OrdDvcType { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrderDeviceID OrderDeviceID { get; set; }
-        public object PmcOptionBits { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Bits PmcOptionBits { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public int PmcRedirectOrderDeviceID { get; set; }
         public int PrimaryID { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrderDeviceID RedirectOrderDeviceID { get; set; }
@@ -1332,13 +1336,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbRevenueCenterDescriptor : DbRecordBase
     {
-        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors MainMenuLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors MainMenuLevels { get; set; } = global::Elmetor.PosCore.DataStore.DbRecords.Descriptors.MenuLevels();
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonDeliveryFailure { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderLoan { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderPay { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderPickup { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderService { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors SubMenuLevels { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors SubMenuLevels { get; set; } = global::Elmetor.PosCore.DataStore.DbRecords.Descriptors.MenuLevels();
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors TransactionCancelReason { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors VoidReturnWasteReason { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors AdjustBankDepositReference { get; set; }
@@ -1381,7 +1385,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public static void ReloadServingPeriod(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbServingPeriod"); }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTaxParameter Tax { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTaxParameter();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTmsParameter Tms { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbRvcTmsParameter();
-        public List<object> AddTransferRevenueCenters { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbAddTransferRevenueCenter> AddTransferRevenueCenters { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbAddTransferRevenueCenter>();
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
     }
 
