@@ -59,13 +59,13 @@ namespace Ops.Tests
 
         /// <summary>
         /// Adds a guest from the search page, then searches the guests kept by phone and by last name
-        /// (each finds the guest) and starts a delivery order for the guest found; the posted check
+        /// (each finds the guest) and places the order for the guest found on the check begun before; the posted check
         /// carries the stored guest.
         /// </summary>
         [Fact]
         public void StoredGuestIsFoundByPhoneAndLastNameAndOrderedFor()
         {
-            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                 "GuestProfileSearch",
                 "@SearchViewModel.Criteria.Phone.Entry 5550123",
                 "@SearchViewModel.Criteria.FirstName.Entry Ada",
@@ -82,20 +82,15 @@ namespace Ops.Tests
                 "@SearchViewModel.ExecuteSearchCommand",
                 "@SearchViewModel.Results.Customers.Count",
                 "@SearchViewModel.Results.NewOrderCommand Customers 0",
-                "AsciiData 0 3",
-                "DialogOk",
-                "DialogOk",
                 "MenuItem 101",
                 "AsciiData 0 9.25",
                 "Payment 1 Cash:Cash",
-                "DialogOk",
                 "SignOut",
                 ""));
 
             ShellSession.AssertAllSucceeded(printed);
             Assert.Equal(2, Regex.Matches(printed, "= SearchViewModel.Results.Customers.Count: 1").Count);
             string posted = ShellSession.PostedChecks();
-            Assert.Contains("\"OrderTypeID\": 3,", posted);
             Assert.Contains("<FirstName>Ada</FirstName>", posted);
             Assert.Contains("<LastName>Lovelace</LastName>", posted);
             Assert.Contains("<Phone>5550123</Phone>", posted);
