@@ -13,6 +13,7 @@ namespace Shell
         private int mOpenRequests;
         private readonly Stack<IOpsStackableRequest> mStackable = new Stack<IOpsStackableRequest>();
         private bool mMouseEvents = true;
+        private OpsRequest mRequest;
 
         public ConsoleApplicationContext(CommandReader input)
         {
@@ -52,6 +53,8 @@ namespace Shell
             // As the SIM input dialog does when it shows: it draws its entries, the first one taking the input.
             (request as Elmetor.Ops.SIM.Input.OpsSimInputRequest)?.DisplayChar();
             int depth = ++mOpenRequests;
+            OpsRequest outer = mRequest;
+            mRequest = request;
             OpsCommand command;
             while (mOpenRequests >= depth && (command = mInput.Next()) != null)
             {
@@ -63,6 +66,7 @@ namespace Shell
             {
                 mOpenRequests = depth - 1;
             }
+            mRequest = outer;
             Bind(request as OpsCustomRequest);
         }
 
@@ -251,8 +255,8 @@ namespace Shell
         }
 
         /// <summary>
-        /// A touch on the stacked page shown (one whose view binds to the request's view models, as the
-        /// guest profile pages): the element bound to the path ("SearchViewModel.Criteria.Phone.Entry")
+        /// A touch on the dialog open, else on the stacked page shown (one whose view binds to the request's view
+        /// models, as the guest profile pages): the element bound to the path ("SearchViewModel.Criteria.Phone.Entry")
         /// is given the text typed (converted as a binding converts it, for a check box or a list's
         /// selected row: "@OutOfMenuItem True", "@SelectedMenuItemIndex 1"), and its changed-command
         /// runs as the text box runs it; an element bound to a command (a button) runs the command on
@@ -262,11 +266,11 @@ namespace Shell
         /// </summary>
         public bool Touch(string path, string text)
         {
-            if (mStackable.Count == 0)
+            if (mStackable.Count == 0 && mRequest == null)
             {
                 return false;
             }
-            object target = mStackable.Peek();
+            object target = (object)mRequest ?? mStackable.Peek();
             string[] names = path.Split('.');
             for (int i = 0; i < names.Length - 1 && target != null; i++)
             {

@@ -130,7 +130,7 @@ namespace Shell
         }
 
         /// <summary>
-        /// Takes a line "@path text": a touch on the stacked page shown (see ConsoleApplicationContext.Touch).
+        /// Takes a line "@path text": a touch on the dialog open or the stacked page shown (see ConsoleApplicationContext.Touch).
         /// </summary>
         public Func<string, string, bool> Touch { get; set; }
 

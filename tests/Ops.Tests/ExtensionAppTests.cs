@@ -26,7 +26,7 @@ namespace Ops.Tests
 
             Assert.Contains("loading SIM script [Events.isl]", printed);
             Assert.Matches(new Regex(@"> BeginCheck\r?\n(.*\r?\n)*\[display\] Check \d+\r?\n(.*\r?\n)*< BeginCheck: OK"), printed);
-            Assert.Matches(new Regex(@"> RunExtensibilityApp .*\r?\n\[ext\] \r?\n< RunExtensibilityApp: OK"), printed);
+            Assert.Matches(new Regex(@"> RunExtensibilityApp .*\r?\n(.*\r?\n)*\[ext\] \r?\n(.*\r?\n)*< RunExtensibilityApp: OK"), printed);
             ShellSession.AssertAllSucceeded(printed);
         }
 

@@ -17,7 +17,8 @@ namespace Ops.Tests
         /// folder): the PMC alerts page, empty before, then shows the order device alert, and the
         /// communications log, which before held no employee workload message, shows the one sent
         /// when the check closed. The alert reaches the alerting service, which keeps it, and is
-        /// kept here as received.
+        /// kept here as received; acknowledged from the failed checks dialog, it is marked
+        /// acknowledged here and by the service.
         /// </summary>
         [Fact]
         public void PaidCheckShowsItsMessageAndOrderDeviceAlert()
@@ -35,6 +36,7 @@ namespace Ops.Tests
                 string printed = ShellSession.Run(
                     ShellSession.SignIn + SupportPages +
                     "BeginCheck\nDialogOk\nMenuItem 102\nAsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
+                    "ShowChecksFailedToPrintOnOrderDevice\n@SelectedCheck CheckList 0\nDialogDelete\nDialogCancel\n" +
                     SupportPages + "SignOut\n");
 
                 ShellSession.AssertAllSucceeded(printed);
@@ -47,8 +49,11 @@ namespace Ops.Tests
                 Assert.Contains("OrderDevice Error Unacknowledged workstation 1", events[1]);
                 Assert.DoesNotContain("msgcgwupdateemployeeworkload", entries[0]);
                 Assert.Matches(@"TX\s+Local\s+msgcgwupdateemployeeworkload\s+0\s", entries[1]);
-                Assert.Contains("<ItemName>Fries</ItemName>", File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Alerts.xml")));
+                string kept = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Alerts.xml"));
+                Assert.Contains("<ItemName>Fries</ItemName>", kept);
+                Assert.Contains("<AlertState>Acknowledged</AlertState>", kept);
                 Assert.Contains("<AlertCommsState>Received</AlertCommsState>", File.ReadAllText(alerts));
+                Assert.Contains("<AlertState>Acknowledged</AlertState>", File.ReadAllText(alerts));
             }
             finally
             {
