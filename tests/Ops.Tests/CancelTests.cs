@@ -76,8 +76,9 @@ namespace Ops.Tests
 
         /// <summary>
         /// Authorizations refused (an employee without the privilege) or cancelled do nothing: the
-        /// till stays assigned and takes a pay-in (balance 105.00), the pay-in whose reference is
-        /// cancelled posts nothing, a clock-out is not done and a void-mode item is not ordered.
+        /// till stays assigned and takes a pay-in (balance 105.00), no safe pay-in or pay-out is
+        /// begun, the pay-in whose reference is cancelled posts nothing, a clock-out is not done and
+        /// a void-mode item is not ordered.
         /// </summary>
         [Fact]
         public void RefusedAuthorizationsDoNothing()
@@ -88,6 +89,8 @@ namespace Ops.Tests
                 "SignOut",
                 "AsciiData 0 2222", "SignIn",
                 "RemoveTillFromCashDrawer", "AsciiData 0 4444", "DialogOk", "DialogOk",
+                "PayInSafe", "AsciiData 0 4444", "DialogOk", "DialogOk",
+                "PayOutSafe", "AsciiData 0 4444", "DialogOk", "DialogOk",
                 "SignOut",
                 "AsciiData 0 1111", "SignIn",
                 "PayInTill", "AsciiData 0 25.00", "DialogOk", "DialogCancel",
@@ -101,6 +104,10 @@ namespace Ops.Tests
 
             Assert.Contains("? Request Error: NO_AUTH_EMP_ID", printed);
             Assert.Contains("< RemoveTillFromCashDrawer: NoMessage", printed);
+            Assert.Contains("< PayInSafe: NoMessage", printed);
+            Assert.Contains("< PayOutSafe: NoMessage", printed);
+            Assert.DoesNotContain("Paid In Safe", printed);
+            Assert.DoesNotContain("Paid Out Safe", printed);
             Assert.Contains("< PayInTill: NoMessage", printed);
             Assert.Contains(" balance 105.00", printed);
             Assert.Contains("? Request Error: EmpNotPermitToAuthThisAction", printed);
@@ -108,6 +115,25 @@ namespace Ops.Tests
             Assert.DoesNotContain("Clock Out", printed);
             Assert.Contains("< MenuItem: NoMessage", printed);
             Assert.DoesNotContain("Burger", printed);
+        }
+
+        /// <summary>
+        /// The redirect list of an order device cancelled ends the redirection quietly with nothing
+        /// posted; a redirection chosen after (suspend output) is posted once.
+        /// </summary>
+        [Fact]
+        public void CancelledRedirectPostsNothing()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "RedirectOrderDevice", "DataGridRowSelected 0 1", "DialogOk", "DialogCancel",
+                "RedirectOrderDevice", "DataGridRowSelected 0 1", "DialogOk", "AsciiData 0 99", "DialogOk", "DialogCancel",
+                ""));
+
+            string[] redirects = printed.Split(new[] { "> RedirectOrderDevice" }, System.StringSplitOptions.None);
+            Assert.Equal(3, redirects.Length);
+            Assert.DoesNotContain("UpdateOrderDeviceTempRedirection", redirects[1]);
+            Assert.Contains("UpdateOrderDeviceTempRedirection", redirects[2]);
+            ShellSession.AssertAllSucceeded(printed);
         }
     }
 }

@@ -1538,6 +1538,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool PmcReplayCheck { get; set; }
         public bool RunPmc { get; set; }
         public bool SetActiveKitchenTheme { get; set; }
+        // Order device privileges (PmcPrivileges), read by GetPrivilege under their names.
+        public bool ORDER_DEVICES { get; set; }
+        public bool ORDER_DEVICES_ADMIN { get; set; }
         public bool TenderOverHalo { get; set; }
         public bool TenderPartyChk { get; set; }
         public bool ViewMenuItems { get; set; }
