@@ -26,7 +26,7 @@ namespace Elmetor.TotalsPosting
         private static readonly Dictionary<long, CGwEmployeeInformationRsp> sEmployees = new Dictionary<long, CGwEmployeeInformationRsp>();
         private static readonly Dictionary<long, long> sEmployeeEvent = new Dictionary<long, long>();
         private static readonly HashSet<int> sAuthenticatedServices = new HashSet<int>();
-        private static readonly List<CGwTipDeclared> sTips = new List<CGwTipDeclared>();
+        private static readonly List<global::Elmetor.PosCore.DataStore.DbRecords.TipTrackData> sTips = new List<global::Elmetor.PosCore.DataStore.DbRecords.TipTrackData>();
 
         public static DateTime LastPostingTimeUtc { get; private set; }
 
@@ -327,7 +327,16 @@ namespace Elmetor.TotalsPosting
             {
                 KeepProductionStatus(((CGwObjEnvelope)request).serializedObject);
             }
-            return Handle(msgType.ToString(), request, response);
+            CGwErrorCode rc = Handle(msgType.ToString(), request, response);
+            if (msgType == EMsgTypes.EGWT_TIPTRACK_READ_TIP_EDITS && response is CGwObjEnvelope)
+            {
+                // The tip records posted, as the tip edit reads them.
+                lock (sLock)
+                {
+                    ((CGwObjEnvelope)response).serializedObject = global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(sTips);
+                }
+            }
+            return rc;
         }
 
         /// <summary>
@@ -642,7 +651,17 @@ namespace Elmetor.TotalsPosting
             }
             if (request is CGwTipDeclared)
             {
-                sTips.Add((CGwTipDeclared)request);
+                // Kept as the tip records the tip edit reads back (EGWT_TIPTRACK_READ_TIP_EDITS), timed when posted.
+                CGwTipDeclared tip = (CGwTipDeclared)request;
+                sTips.Add(new global::Elmetor.PosCore.DataStore.DbRecords.TipTrackData
+                {
+                    TipTotal = tip.mTipTotal,
+                    AbsTipTotal = Math.Abs(tip.mTipTotal),
+                    TipEditRecord = tip.mEditingEmployeeId != 0,
+                    TransEmplDbId = tip.mTransEmplDbId,
+                    XferFromEmployeeId = tip.mXferFromEmployeeId,
+                    TransTime = DateTime.Now,
+                });
                 return CGwErrorCode.OK;
             }
             if (request is CGwAddEmployeeReq && response is CGwAddEmployeeRsp)

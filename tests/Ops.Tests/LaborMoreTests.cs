@@ -51,6 +51,27 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Employee 1 tips out 5.00 to employee 2 (picked from the list, confirmed, no other
+        /// employee), then edits their own tips: the tip service gives back the tip kept, the
+        /// business date is worked out and the edit dialog opens on it.
+        /// </summary>
+        [Fact]
+        public void OwnTipsKeptByTheServiceAreOfferedForEditing()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "TipTrackTipOut\nAsciiData 0 5.00\nDialogOk\nDataGridRowSelected 0 2\nDialogOk\nDialogOk\nDialogCancel\n" +
+                "TipTrackEditOnlyMyTips\nDialogOk\n" +
+                "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            string edit = printed.Substring(printed.IndexOf("> TipTrackEditOnlyMyTips"));
+            Assert.Contains("EGWT_TIPTRACK_READ_TIP_EDITS", edit);
+            Assert.Contains("? Request Employee", edit);
+            Assert.Contains("< TipTrackEditOnlyMyTips: OK", edit);
+        }
+
+        /// <summary>
         /// The signed-in employee increments the current shift (confirmed): shift 1 becomes 2 at
         /// the check and posting service.
         /// </summary>

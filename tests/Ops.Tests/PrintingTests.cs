@@ -225,16 +225,20 @@ namespace Ops.Tests
 
         /// <summary>
         /// The default printer destination key works out the business day of the printing state and
-        /// offers the printer types; cancelled there, the command ends and the employee signs out.
+        /// offers the printer types; the guest check and backup types (rows 0 and 5) are sent to the
+        /// bar printer (2), and the guest check printed next goes there.
         /// </summary>
         [Fact]
-        public void DefaultPrinterDestinationOffersThePrinterTypes()
+        public void DefaultPrinterDestinationSendsTheNextGuestCheckToTheChosenPrinter()
         {
-            string printed = ShellSession.Run(ShellSession.SignIn + "ChangeDefaultPrinterDestination\nDialogCancel\nSignOut\n");
+            string printed = Run(ShellSession.SignIn +
+                "ChangeDefaultPrinterDestination\nDialogOk 0 0,5\nAsciiData 0 2\nDialogOk\n" +
+                "BeginCheck\nDialogOk\nMenuItem 101\nTenderMedia 5\nSignOut\n");
 
-            Assert.Contains("? Request MultipleSelection", printed);
-            Assert.Contains("< ChangeDefaultPrinterDestination: NoMessage", printed);
-            Assert.Contains("< SignOut: OK", printed);
+            Assert.Contains("< ChangeDefaultPrinterDestination: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("[printer Bar Printer] ==== Guest Check", printed);
+            Assert.Contains("[printer Bar Printer] Burger 8.50", printed);
         }
     }
 }

@@ -31,6 +31,24 @@ namespace Elmetor.PosCore.Common
                 }
             }
         }
+
+        /// <summary>The state printing depends on, as the providers give it in turn (null when none is registered).</summary>
+        public static PrinterGroupStateInfo GetState()
+        {
+            lock (sProviders)
+            {
+                if (sProviders.Count == 0)
+                {
+                    return null;
+                }
+                PrinterGroupStateInfo state = new PrinterGroupStateInfo();
+                foreach (IPrintStateProvider provider in sProviders)
+                {
+                    provider.GetStateInfoForPrinting(state);
+                }
+                return state;
+            }
+        }
     }
 
     /// <summary>

@@ -459,7 +459,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 {
                     PrinterType = row.PrinterType,
                     PrinterID = overridden ? chosen : row.PrinterID,
-                    IsDefault = !overridden,
+                    IsDefault = overridden,
                 });
             }
             return result;
@@ -495,7 +495,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 return;
             }
             string key = OperatorKey(state == null ? 0 : state.CurrentOperatorID, data.PrinterType);
-            if (data.IsDefault)
+            if (!data.IsDefault)
             {
                 mOperatorDefaults.Remove(key);
             }
@@ -503,6 +503,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             {
                 mOperatorDefaults[key] = data.PrinterID;
             }
+        }
+
+        /// <summary>The printer the type prints to for the operator printing now (as the workstation's state providers tell): the operator's chosen default, else the configured one.</summary>
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.PrinterID PrinterIdFor(PrinterType type)
+        {
+            PrinterGroupStateInfo state = global::Elmetor.PosCore.Common.WorkstationPrinters.GetState();
+            global::Elmetor.PosCore.DataStore.DbRecords.DbKey.PrinterID chosen;
+            return state != null && mOperatorDefaults.TryGetValue(OperatorKey(state.CurrentOperatorID, type), out chosen) ? chosen : FindPrinterIdNoLookup(type);
         }
     }
 

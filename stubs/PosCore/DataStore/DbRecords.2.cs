@@ -1471,6 +1471,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool RunSupportUpload { get; set; }
         public bool SingleSignIn { get; set; }
         public bool TipTrackClaimTip { get; set; }
+        public bool TipTrackEditMyTips { get; set; }
         // Tip declaration privilege (TransactionPrivileges.DeclareTips), read by GetPrivilege under its name.
         public bool DeclareTips { get; set; }
         // Privileges to take the workstation offline and back online (TransactionPrivileges.GoOffline / GoOnline).

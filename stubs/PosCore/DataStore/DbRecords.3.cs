@@ -1998,10 +1998,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             if (defs.Workstation != null)
             {
                 job.Workstation = defs.Workstation;
-                // A receipt goes to the workstation's receipt printer, a guest check to its guest check printer.
+                // A receipt goes to the workstation's receipt printer, a guest check to its guest check printer (or the operator's chosen default for the type).
                 if (defs.DS != null && defs.Workstation.Printers != null)
                 {
-                    global::Elmetor.PosCore.DataStore.DbRecords.DbPrinter printer = defs.DS.ReadPrinterByID(receipt ? defs.Workstation.Printers.ReceiptPrinterId() : defs.Workstation.Printers.GuestCheckPrinterId());
+                    global::Elmetor.PosCore.DataStore.DbRecords.DbPrinter printer = defs.DS.ReadPrinterByID(defs.Workstation.Printers.PrinterIdFor(receipt ? PrinterType.RECEIPT_PRINTER_ID : PrinterType.GUEST_CHECK_PRINTER_ID));
                     if (printer != null)
                     {
                         job.Printers.Add(new global::Elmetor.PosCore.Common.PrinterInfo(printer));
