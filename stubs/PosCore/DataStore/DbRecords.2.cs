@@ -1523,6 +1523,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool AllowEmplSignInAtDiffRevCtr { get; set; }
         // Privilege to edit a team in the team dialog (TransactionPrivileges.TeamServiceEdit), read by GetPrivilege under its name.
         public bool TeamServiceEdit { get; set; }
+        // Privileges to choose the check's order type (TransactionPrivileges.ORDER_ENT) and the transaction's order type
+        // (TransactionPrivileges.SetOrderType), read by GetPrivilege under their names.
+        public bool ORDER_ENT { get; set; }
+        public bool SetOrderType { get; set; }
         // Privileges combined as VoidPart | AddToOtherEmplCheck to order on another employee's check, read by GetPrivilege
         // under their names.
         public bool VoidPart { get; set; }
