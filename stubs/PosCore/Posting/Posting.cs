@@ -81,48 +81,49 @@ namespace Elmetor.PosCore.Posting
 
         /// <summary>
         /// A value as the journal writes it: a check as it prints (its number, lines, tenders and totals) in the language
-        /// given; an employee, tender media, kitchen theme or KDS controller by number and name; a card voucher by its
-        /// tender, card, authorization and amount; a list by its items; translatable values in the journal's language.
+        /// given, a chit by its lines; an employee or other record by number and name; a card voucher by its
+        /// tender, card, authorization and amount; a list by its items; translatable values in the journal's language; amounts
+        /// in the base currency's decimals; any other value with no text of its own by what it holds (each field set, by name).
         /// Nothing for no value or the print information the entry was made with.
         /// </summary>
         private string Text(object v, int langId)
         {
             GuestCheck check = v as GuestCheck;
+            global::Elmetor.PosCore.Printing.PrintJob job = v as global::Elmetor.PosCore.Printing.PrintJob;
             DbEmployee employee = v as DbEmployee;
-            DbTenderMedia tender = v as DbTenderMedia;
-            DbKdsTheme theme = v as DbKdsTheme;
-            DbKdsController controller = v as DbKdsController;
+            DbRecordBase record = v as DbRecordBase;
+            ITranslatableString t = v as ITranslatableString;
             global::Elmetor.Payment.PaymentVoucherData voucher = v as global::Elmetor.Payment.PaymentVoucherData;
             System.Collections.IEnumerable list = v as System.Collections.IEnumerable;
             if (v == null || v is global::Elmetor.PosCore.Printing.IPrintInfo)
             {
                 return null;
             }
+            int dp = mState != null ? mState.BaseCurrencyDP : 2;
             if (check != null)
             {
                 global::Elmetor.PosCore.Printing.PrintDefinitions defs = new global::Elmetor.PosCore.Printing.PrintDefinitions();
                 defs.Check = check;
                 defs.LangId = langId;
-                defs.BaseCurrencyDp = mState != null ? mState.BaseCurrencyDP : 2;
-                global::Elmetor.PosCore.Printing.PrintJob job = defs.NewJob(null);
+                defs.BaseCurrencyDp = dp;
+                job = defs.NewJob(null);
                 defs.AddCheckLines(job);
+            }
+            if (job != null)
+            {
                 return string.Join(global::System.Environment.NewLine, job.PrintData.Lines);
             }
             if (employee != null)
             {
                 return employee.ObjectNumber.ToString(CultureInfo.InvariantCulture) + " " + employee.FullName;
             }
-            if (tender != null)
+            if (t != null)
             {
-                return tender.ObjectNumber.ToString(CultureInfo.InvariantCulture) + " " + tender.Name;
+                return t.Translate();
             }
-            if (theme != null)
+            if (record != null)
             {
-                return theme.ObjectNumber.ToString(CultureInfo.InvariantCulture) + " " + theme.Name;
-            }
-            if (controller != null)
-            {
-                return controller.ObjectNumber.ToString(CultureInfo.InvariantCulture) + " " + controller.Name;
+                return record.GetObjectNumber().ToString(CultureInfo.InvariantCulture) + " " + Text(record.GetName(), langId);
             }
             if (voucher != null)
             {
@@ -133,8 +134,17 @@ namespace Elmetor.PosCore.Posting
             {
                 return list.Cast<object>().Any() ? string.Join(", ", list.Cast<object>().Select(i => Text(i, langId))) : null;
             }
-            ITranslatableString t = v as ITranslatableString;
-            return t != null ? t.Translate() : Convert.ToString(v, CultureInfo.InvariantCulture);
+            if (v.ToString() != v.GetType().ToString())
+            {
+                return v is decimal ? ((decimal)v).ToString("F" + dp, CultureInfo.InvariantCulture) : Convert.ToString(v, CultureInfo.InvariantCulture);
+            }
+            Type type = v.GetType();
+            return string.Join(" ", type.GetFields().Select(f => new KeyValuePair<string, object>(f.Name, f.GetValue(v)))
+                .Concat(type.GetProperties().Where(p => p.GetIndexParameters().Length == 0).Select(p => new KeyValuePair<string, object>(p.Name, p.GetValue(v, null))))
+                .Where(m => m.Value is ValueType ? !m.Value.Equals(Activator.CreateInstance(m.Value.GetType()))
+                    : m.Value is System.Collections.IEnumerable || (m.Value != null && m.Value.ToString() != m.Value.GetType().ToString()))
+                .Select(m => new KeyValuePair<string, string>(m.Key, Text(m.Value, langId))).Where(m => !string.IsNullOrEmpty(m.Value))
+                .Select(m => m.Key + " " + m.Value));
         }
 
         /// <summary>The text of a printed guest check, as the journal keeps it.</summary>
