@@ -115,6 +115,21 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// A serving period change, a shift increment and a till paid in are journaled as text: no line holds a type name.
+        /// </summary>
+        [Fact]
+        public void OtherEntriesAreJournaledAsText()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + "ChangeRvcServingPeriod\nAsciiData 0 2\nDialogOk\n"
+                + "IncrementCurrentEmployeeShift\nDialogOk\nDialogOk\n"
+                + "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\nPayInTill\nAsciiData 0 25.00\nDialogOk\nDialogOk\nSignOut\n");
+
+            Assert.DoesNotMatch(@"\[journal\][^\n]*(Elmetor\.|System\.|`1)", printed);
+            Assert.Contains("LogServingPeriodChange | 1 Dining Room | 2 Lunch", printed);
+            Assert.Contains("LogICMPaidInOut | Amount 25.00 ", printed);
+        }
+
+        /// <summary>
         /// Each receipt printed again for the closed check counts on the posted check: two prints, a count of two.
         /// </summary>
         [Fact]

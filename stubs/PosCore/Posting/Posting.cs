@@ -84,7 +84,7 @@ namespace Elmetor.PosCore.Posting
         /// given, a chit by its lines; an employee or other record by number and name; a card voucher by its
         /// tender, card, authorization and amount; a list by its items; translatable values in the journal's language; amounts
         /// in the base currency's decimals; any other value with no text of its own by what it holds (each field set, by name).
-        /// Nothing for no value or the print information the entry was made with.
+        /// Nothing for no value or the print or offline information the entry was made with.
         /// </summary>
         private string Text(object v, int langId)
         {
@@ -95,7 +95,7 @@ namespace Elmetor.PosCore.Posting
             ITranslatableString t = v as ITranslatableString;
             global::Elmetor.Payment.PaymentVoucherData voucher = v as global::Elmetor.Payment.PaymentVoucherData;
             System.Collections.IEnumerable list = v as System.Collections.IEnumerable;
-            if (v == null || v is global::Elmetor.PosCore.Printing.IPrintInfo)
+            if (v == null || v is global::Elmetor.PosCore.Printing.IPrintInfo || v is IAppOfflineInfo)
             {
                 return null;
             }
