@@ -495,7 +495,8 @@ namespace Elmetor.PosCore.Posting
             public List<ICMCountUnitDetail> UnitDetails { get; set; }
         }
 
-        public class ICMTillTransactionData
+        /// <summary>A till's journal data: a value, as Ops sets its fields on default(ICMTillTransactionData).</summary>
+        public struct ICMTillTransactionData
         {
             public object RecepacleDetail { get; set; }
             public ITranslatableString ReceptacleName { get; set; }
