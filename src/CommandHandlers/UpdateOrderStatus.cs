@@ -189,6 +189,7 @@ namespace Elmetor.Ops.CommandHandlers
             // from the entry ID, never from its number.
             SelectionRequest req = new SelectionRequest();
             req.Title = new TransTextString(OpsText.ETitlesIds.SelectOrderStatus, OP.Text);
+            req.Prompt = new TransTextString(OpsText.ETitlesIds.SelectOrderStatus, OP.Text);
             req.ShowNumericButtons = false;
             int entryNumber = 1;
             if (allowOrderReady)

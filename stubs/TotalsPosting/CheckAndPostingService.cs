@@ -340,7 +340,7 @@ namespace Elmetor.TotalsPosting
         }
 
         /// <summary>
-        /// Order production statuses: a delivery employee assigned to an order is kept on its check.
+        /// Order production statuses: the delivery employee a status carries (none below 0) is kept on its check.
         /// </summary>
         private static void KeepProductionStatus(string xml)
         {
@@ -356,14 +356,13 @@ namespace Elmetor.TotalsPosting
                 {
                     CGwCheck check;
                     Guid guid;
-                    if (status.Event != global::Elmetor.PosCore.DataStore.DbRecords.ProductionEvent.DeliveryEmployeeAssigned
-                        || !Guid.TryParse(status.CheckGuid ?? string.Empty, out guid) || !Checks.TryGetValue(guid, out check))
+                    if (!Guid.TryParse(status.CheckGuid ?? string.Empty, out guid) || !Checks.TryGetValue(guid, out check))
                     {
                         continue;
                     }
                     var order = global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(status.StatusEventObject as string,
                         typeof(global::Elmetor.PosCore.DataStore.DbRecords.OrderStatusData)) as global::Elmetor.PosCore.DataStore.DbRecords.OrderStatusData;
-                    if (order != null)
+                    if (order != null && order.DeliveryEmployeeId >= 0)
                     {
                         check.total.DeliveryEmployeeID = order.DeliveryEmployeeId;
                         SaveChecks();
