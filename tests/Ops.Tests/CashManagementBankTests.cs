@@ -33,7 +33,7 @@ namespace Ops.Tests
             Assert.Contains(" balance 70.00", printed);
             Assert.Contains(" balance 65.00", printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Contains("CGwOpenReceptacleReq", posted);
             Assert.Contains("CGwICMTransferReq", posted);
         }
@@ -79,7 +79,7 @@ namespace Ops.Tests
             Assert.Contains(" balance 30.00", printed);
             Assert.Contains(" balance 17.50", printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Contains("CGwOpenReceptacleReq", posted);
             Assert.Contains("CGwICMTransferReq", posted);
         }
@@ -107,7 +107,7 @@ namespace Ops.Tests
             Assert.Contains(" balance 15.00", transfer);
             Assert.Contains(" balance 25.00", transfer);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Contains("CGwICMTransferReq", posted);
         }
 

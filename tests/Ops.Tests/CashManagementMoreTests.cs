@@ -29,7 +29,7 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains(" counted 100.00", printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Contains("CGwICMCountReq", posted);
             string chit = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Chit.txt"));
             Assert.Contains("Cash 100.00 100.00 0.00", chit);
@@ -61,7 +61,7 @@ namespace Ops.Tests
             Assert.Contains(" balance 70.00", printed);
             Assert.Contains(" balance 30.00", printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Contains("CGwOpenReceptacleReq", posted);
             Assert.Contains("CGwICMTransferReq", posted);
             string chit = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Chit.txt"));
@@ -92,7 +92,7 @@ namespace Ops.Tests
             Assert.Contains(" balance 40.00", printed);
             Assert.Contains(" balance 60.00", printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Contains("CGwOpenReceptacleReq", posted);
             Assert.Contains("CGwICMTransferReq", posted);
         }

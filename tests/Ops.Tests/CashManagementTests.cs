@@ -31,7 +31,7 @@ namespace Ops.Tests
             Assert.Contains(" balance 125.00", printed);
             Assert.Contains(" balance 134.25", printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Contains("CGwICMAssignTillToCashDrawerReq", posted);
             Assert.Contains("CGwICMTransferReq", posted);
         }

@@ -37,7 +37,7 @@ namespace Ops.Tests
             Assert.Contains(" balance 20.00", second);
             Assert.Contains(" balance 80.00", second);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Contains("CGwICMTransferReq", posted);
         }
     }

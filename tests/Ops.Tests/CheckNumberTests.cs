@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using Xunit;
 
 namespace Ops.Tests
@@ -23,7 +22,7 @@ namespace Ops.Tests
             Assert.Contains("[display] Check 1", first);
             ShellSession.AssertAllSucceeded(first);
 
-            string second = RunAgain(OneCheck);
+            string second = ShellSession.RunOnLastOutput(OneCheck);
             Assert.Contains("[display] Check 2", second);
             Assert.DoesNotContain("[display] Check 1", second);
             ShellSession.AssertAllSucceeded(second);
@@ -31,28 +30,6 @@ namespace Ops.Tests
             string posted = ShellSession.PostedChecks();
             Assert.Contains("\"CheckNumber\": 1,", posted);
             Assert.Contains("\"CheckNumber\": 2,", posted);
-        }
-
-        /// <summary>
-        /// Starts the shell as ShellSession.Run does, but on the Output the last start left.
-        /// </summary>
-        private static string RunAgain(string commands)
-        {
-            var start = new ProcessStartInfo("mono", "Shell.exe")
-            {
-                WorkingDirectory = ShellSession.Folder,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-            };
-            using (Process shell = Process.Start(start))
-            {
-                shell.StandardInput.Write(commands);
-                shell.StandardInput.Close();
-                string printed = shell.StandardOutput.ReadToEnd();
-                Assert.True(shell.WaitForExit(60000));
-                return printed;
-            }
         }
     }
 }

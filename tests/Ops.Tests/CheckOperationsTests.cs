@@ -19,11 +19,7 @@ namespace Ops.Tests
         [Fact]
         public void OpenCheckIsAddedToTheActiveCheck()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "AsciiData 0 1111",
-                "SignIn",
-                "BeginCheck",
-                "DialogOk",
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                 "MenuItem 101",
                 "TenderMedia 3",
                 "BeginCheck",
@@ -64,9 +60,7 @@ namespace Ops.Tests
         [Fact]
         public void TeamCheckIsPostedWithItsTeam()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "AsciiData 0 1111",
-                "SignIn",
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "BeginTeamCheck",
                 "DialogOk",
                 "DataGridRowSelected 0 1",
@@ -102,11 +96,7 @@ namespace Ops.Tests
         [Fact]
         public void TransactionCancelPostsTheCancelledTotal()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "AsciiData 0 1111",
-                "SignIn",
-                "BeginCheck",
-                "DialogOk",
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                 "MenuItem 101",
                 "MenuItem 102",
                 "TransactionCancel",
@@ -135,11 +125,7 @@ namespace Ops.Tests
         [Fact]
         public void ReturnedItemIsPostedNegative()
         {
-            string printed = ShellSession.Run(string.Join("\n",
-                "AsciiData 0 1111",
-                "SignIn",
-                "BeginCheck",
-                "DialogOk",
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
                 "Return",
                 "MenuItem 102",
                 "MenuItem 101",

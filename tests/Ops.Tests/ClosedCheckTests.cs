@@ -37,7 +37,7 @@ namespace Ops.Tests
             }
             ShellSession.AssertAllSucceeded(printed);
 
-            string log = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string log = ShellSession.PostingLog();
             Assert.Equal(2, log.Split('\n').Count(l => l.Contains("\tPostCheck\t")));
             string posted = ShellSession.PostedChecks();
             Assert.Contains("\"CheckNumber\": 1,", posted);
@@ -74,7 +74,7 @@ namespace Ops.Tests
             }
             ShellSession.AssertAllSucceeded(printed);
 
-            string log = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string log = ShellSession.PostingLog();
             string[] posts = log.Split('\n').Where(l => l.Contains("\tPostCheck\t")).ToArray();
             Assert.Equal(2, posts.Length);
             // the payment without a typed amount paid the due and closed the check

@@ -78,7 +78,7 @@ namespace Ops.Tests
             Assert.Contains("? Request Selection: SignInWhere", printed);
             Assert.Contains("< ChangeDefaultRevenueCenter: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
-            string log = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string log = ShellSession.PostingLog();
             Assert.Contains("Workstation 1 default revenue center 2", log);
             string posted = ShellSession.PostedChecks();
             Assert.Contains("\"rvcDbId\": 2,", posted);

@@ -38,7 +38,7 @@ namespace Ops.Tests
             Assert.Contains("LogEventStart", printed);
             Assert.Contains("LogEventEnd", printed);
 
-            string log = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string log = ShellSession.PostingLog();
             Assert.Matches("MT_START_GROUP_EVENT_REQUEST\tCGwStartEventReq\t.*\"mGroupEventDefID\":1,", log);
             Assert.Matches("MT_SELECT_CURRENT_EMPL_EVENT_REQ\tCGwSelectEmplCurrentEventReq\t.*\"mGroupEventDefDtlID\":1,", log);
             Assert.Matches("MT_END_GROUP_EVENT_REQUEST\tCGwEndEventReq\t.*\"mGroupEventDefID\":1,", log);

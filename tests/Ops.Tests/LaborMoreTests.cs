@@ -43,7 +43,7 @@ namespace Ops.Tests
             Assert.Contains("< DirectTips: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Matches("\"mIsDirect\":true,.*\"mTipTotal\":12.50,\"mTransEmplDbId\":1,", posted);
             string chit = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Chit.txt"));
             Assert.Contains("Morgan Manager", chit);
@@ -87,7 +87,7 @@ namespace Ops.Tests
             Assert.Contains("< IncrementCurrentEmployeeShift: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Matches("\"mEmployeeInstanceID\":1,.*\"mIncrement\":true,.*\"mShiftNumber\":2,", posted);
         }
 
@@ -111,7 +111,7 @@ namespace Ops.Tests
             Assert.Contains("< Payment: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
 
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Contains("\"mEmployeeInstanceID\":2,\"mTraining\":true,", posted);
             string report = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Receipt Printer.txt"));
             Assert.Contains("System Sales", report);

@@ -141,7 +141,7 @@ namespace Ops.Tests
         public void ItemMarkedUnavailableIsRefused()
         {
             string printed = ShellSession.Run(
-                "AsciiData 0 1111\nSignIn\n" +
+                ShellSession.SignIn +
                 "MenuItemAvailability\n" +
                 "@MenuItemList.FilteredList\n" +
                 "@SelectedMenuItemIndex 1\nDialogOk\n" +
@@ -170,7 +170,7 @@ namespace Ops.Tests
         public void ActiveKitchenThemeIsPostedAndSentToTheKitchen()
         {
             string printed = ShellSession.Run(
-                "AsciiData 0 1111\nSignIn\n" +
+                ShellSession.SignIn +
                 "SetActiveKitchenTheme\nAsciiData 0 1\nDialogOk\n" +
                 "SignOut\n");
 
@@ -178,7 +178,7 @@ namespace Ops.Tests
             Assert.Contains("< SetActiveKitchenTheme: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("[kds] KdsThemeActivated 1", printed);
-            string posted = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string posted = ShellSession.PostingLog();
             Assert.Matches("MsgCGwUpdateActiveKitchenTheme\t[^\n]*\"mKitchenThemeID\":1,", posted);
         }
     }

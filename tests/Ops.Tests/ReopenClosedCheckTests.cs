@@ -31,7 +31,7 @@ SignOut
             Assert.Contains("< Payment: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
 
-            string log = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            string log = ShellSession.PostingLog();
             Assert.Equal(2, log.Split('\n').Count(l => l.Contains("\tPostCheck\t")));
             string checks = ShellSession.PostedChecks();
             Assert.Contains("14.68", checks);

@@ -29,7 +29,12 @@ namespace Ops.Tests
                     Directory.Delete(path, true);
                 }
             }
+            return RunOnLastOutput(commands);
+        }
 
+        /// <summary>Runs the start as Run does, but on the output folders the last start left.</summary>
+        internal static string RunOnLastOutput(string commands)
+        {
             var start = new ProcessStartInfo("mono", "Shell.exe")
             {
                 WorkingDirectory = Folder,
@@ -51,6 +56,12 @@ namespace Ops.Tests
         internal static string PostedChecks()
         {
             return File.ReadAllText(Path.Combine(Folder, "Output", "Checks.json"));
+        }
+
+        /// <summary>Every request the check and posting service stand-in was sent (Output/Posted.log), as text.</summary>
+        internal static string PostingLog()
+        {
+            return File.ReadAllText(Path.Combine(Folder, "Output", "Posted.log"));
         }
 
         /// <summary>Every command's result line reads OK.</summary>

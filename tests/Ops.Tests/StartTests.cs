@@ -23,10 +23,9 @@ namespace Ops.Tests
             Assert.DoesNotContain("? Request Error", printed);
             Assert.DoesNotContain("Exception", printed);
             ShellSession.AssertAllSucceeded(printed);
-            string posted = Path.Combine(ShellSession.Folder, "Output", "Checks.json");
-            Assert.True(File.Exists(posted));
-            Assert.Contains("\"Payment\": 12.25,", File.ReadAllText(posted));
-            Assert.Contains("\"WorkstationID\": 1,", File.ReadAllText(posted));
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"Payment\": 12.25,", posted);
+            Assert.Contains("\"WorkstationID\": 1,", posted);
         }
     }
 }

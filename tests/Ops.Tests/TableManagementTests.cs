@@ -17,7 +17,7 @@ namespace Ops.Tests
 
         private static string Posted()
         {
-            return File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "Posted.log"));
+            return ShellSession.PostingLog();
         }
 
         /// <summary>
