@@ -30,6 +30,23 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Signed in at revenue center 2 (Bar), fries and a soda are ordered and paid with 10.00 in cash: the
+        /// receipt shows the 4.57 change (the Bar's cash tender) and the check is posted under revenue center 2.
+        /// </summary>
+        [Fact]
+        public void BarSellsAndGivesChangeInCash()
+        {
+            string printed = ShellSession.Run(
+                "AsciiData 0 1111\nSignInRvcPrompt\nClearKey\nAsciiData 0 2\nDialogOk\nBeginCheck\nDialogOk\n" +
+                "MenuItem 102\nMenuItem 103\nAsciiData 0 10.00\nPayment 1 Cash:Cash\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< Payment: OK", printed);
+            Assert.Contains("[printer Receipt Printer] Change due 4.57", printed);
+            Assert.Contains("\"rvcDbId\": 2,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
         /// Converts 10.00 euros (at 0.80 euro to the dollar) and tenders them on the euro cash
         /// tender: 12.50 is tendered, 0.25 is given back and the check is posted paid.
         /// </summary>
