@@ -137,6 +137,8 @@ namespace Elmetor.PosCore.CheckSharing
             {
                 return PosCoreResult.Failed;
             }
+            // The check comes as the service sends it: a copy, so what the reader changes on it leaves the posted check as it was.
+            check = Newtonsoft.Json.JsonConvert.DeserializeObject<CGwCheck>(Newtonsoft.Json.JsonConvert.SerializeObject(check));
             ownerWorkstationId = check.total.LastWorkstationID != 0 ? check.total.LastWorkstationID : MyWorkstationId;
             return PosCoreResult.Success;
         }

@@ -1,5 +1,5 @@
 // Stand-in for the data store records: how records fill check lines, look up their group members, privileges and
-// serving periods, and how a new check is started on this workstation.
+// serving periods, how a new check is started on this workstation and a reopened one saved as a check of its own.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -434,8 +434,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         /// <summary>Numbers the check from this workstation's own range (the next after the last one given or kept by the check and posting service, within min..max).</summary>
         public void GetALocalCheckNumber(global::Elmetor.PosCore.Common.PostingInterface posting, object employee, object cashierId, object servingPeriod, object minNumber, object maxNumber)
         {
-            int min = (int)(DataStoreClient.AsNumber(minNumber) ?? 1);
-            int max = (int)(DataStoreClient.AsNumber(maxNumber) ?? 9999);
+            StartCheck(employee as DbEmployee, cashierId, servingPeriod as DbServingPeriod,
+                NextLocalCheckNumber((int)(DataStoreClient.AsNumber(minNumber) ?? 1), (int)(DataStoreClient.AsNumber(maxNumber) ?? 9999)));
+        }
+
+        /// <summary>The next check number of this workstation's range: the next after the last one given or kept by the check and posting service, within min..max.</summary>
+        private static int NextLocalCheckNumber(int min, int max)
+        {
             if (min <= 0)
             {
                 min = 1;
@@ -450,7 +455,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 next = min;
             }
             sLastLocalCheckNumber = next;
-            StartCheck(employee as DbEmployee, cashierId, servingPeriod as DbServingPeriod, next);
+            return next;
         }
 
         private void StartCheck(DbEmployee employee, object cashierId, DbServingPeriod servingPeriod, int number)
@@ -523,9 +528,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             return global::Elmetor.PosCore.Common.PosCoreResult.Success;
         }
 
-        /// <summary>Keeps the reopened check as changed (its state now is what later changes are measured against).</summary>
+        /// <summary>Saves the reopened check as a check of its own: a new guid (ReopenedFromCheckGuid keeps the closed check's),
+        /// numbered from this workstation's range when it was left without a number; its state now is what later changes are measured against.</summary>
         public global::Elmetor.PosCore.Common.PosCoreResult SaveReopenedCheck(global::Elmetor.PosCore.Common.IAppOfflineInfo offlineInfo)
         {
+            Guid = System.Guid.NewGuid().ToString();
+            if (CheckNumber == 0)
+            {
+                CheckNumber = NextLocalCheckNumber(1, 9999);
+            }
             ReopenedCheckSaveState();
             CheckWasReOpened = true;
             return global::Elmetor.PosCore.Common.PosCoreResult.Success;
