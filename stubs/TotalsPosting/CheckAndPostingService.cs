@@ -273,6 +273,7 @@ namespace Elmetor.TotalsPosting
             s.mIsAutofireCheck = t.FireTime != DateTime.MinValue;
             s.mServiceTotalTime = t.ServiceTotalTime;
             s.mDeliveryEmployeeID = t.DeliveryEmployeeID;
+            s.mOrderStatusID = t.OrderStatusID;
             s.mOrderMethodObjNum = t.OrderMethodObjNum;
             s.mCustomerInformation = t.CustomerInformation;
             s.mCheckIsUnassigned = t.EmployeeID == 0;
@@ -340,7 +341,8 @@ namespace Elmetor.TotalsPosting
         }
 
         /// <summary>
-        /// Order production statuses: the delivery employee a status carries (none below 0) is kept on its check.
+        /// Order production statuses: the status each carries is kept on its check (of several in one list the last one
+        /// stands), with the delivery employee it carries (none below 0).
         /// </summary>
         private static void KeepProductionStatus(string xml)
         {
@@ -360,13 +362,14 @@ namespace Elmetor.TotalsPosting
                     {
                         continue;
                     }
+                    check.total.OrderStatusID = (int)status.Event;
                     var order = global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(status.StatusEventObject as string,
                         typeof(global::Elmetor.PosCore.DataStore.DbRecords.OrderStatusData)) as global::Elmetor.PosCore.DataStore.DbRecords.OrderStatusData;
                     if (order != null && order.DeliveryEmployeeId >= 0)
                     {
                         check.total.DeliveryEmployeeID = order.DeliveryEmployeeId;
-                        SaveChecks();
                     }
+                    SaveChecks();
                 }
             }
         }

@@ -9,6 +9,11 @@ namespace Ops.Tests
         private const string DeliveryOrderEntered = "DTOUpdateCustomerData 0 5550123;Ada;Lovelace;;;10115;Berlin;Main Street 1;;BE;DE\n" +
             "OrderType 3\nBeginCheck\nDialogOk\nMenuItem 101\nAsciiData 0 9.25\n";
 
+        // The order confirmed, selected on the delivery screen and set ready (the first entry of the status list), then
+        // on route to delivery (the second entry from ready) with employee 2 as its courier.
+        private const string OrderConfirmedAndOnRoute = "ConfirmOrder\nDTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 1\nDialogOk\n" +
+            "DTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 2\nDialogOk\nDataGridRowSelected 0 2\nDialogOk\n";
+
         /// <summary>
         /// A guest is entered on the delivery / take-out screen. Beginning a check by order type and
         /// assigning a courier are refused by their AllowCommand (it returns Cancelled): each ends
@@ -54,26 +59,68 @@ namespace Ops.Tests
         }
 
         /// <summary>
-        /// A delivery order confirmed (left open) is selected on the delivery screen and set on route to delivery:
-        /// the courier asked for (employee 2) is kept on the posted order.
+        /// A delivery order confirmed (left open) is selected on the delivery screen, set ready, then on route to
+        /// delivery: the courier asked for (employee 2) is kept on the posted order.
         /// </summary>
         [Fact]
         public void CourierChosenForTheOrderOnRouteIsPosted()
         {
-            string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered + string.Join("\n",
-                "ConfirmOrder",
-                "DTOCheckSelectionChanged 1",
-                "UpdateOrderStatus",
-                "AsciiData 0 4",
-                "DialogOk",
-                "DataGridRowSelected 0 2",
-                "DialogOk",
-                "SignOut",
-                ""));
+            string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered + OrderConfirmedAndOnRoute + "SignOut\n");
 
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("? Request Employee", printed);
             Assert.Contains("\"DeliveryEmployeeID\": 2,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// A confirmed delivery order set ready (the first entry of the status list) is posted with that status (10),
+        /// and at the next start the service hands it back with it: the next change (on route to delivery, the
+        /// second entry from ready) is journaled from ready.
+        /// </summary>
+        [Fact]
+        public void OrderStatusSetIsPostedAndIsWhereTheNextChangeStarts()
+        {
+            ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered +
+                "ConfirmOrder\nDTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 1\nDialogOk\nSignOut\n");
+            Assert.Contains("\"OrderStatusID\": 10,", ShellSession.PostedChecks());
+
+            string printed = ShellSession.RunOnLastOutput(ShellSession.SignIn +
+                "DTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 2\nDialogOk\nDataGridRowSelected 0 2\nDialogOk\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("LogOrderStatusChangeJournal | OrderReady | OnRouteToDelivery", printed);
+        }
+
+        /// <summary>
+        /// A confirmed delivery order set on route to delivery (past ready) and picked up is cancelled as a delivery
+        /// order (asked as a cancel of the order, posted as a cancelled order), not by the plain transaction cancel.
+        /// </summary>
+        [Fact]
+        public void OrderOnRouteIsCancelledAsADeliveryOrder()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered + OrderConfirmedAndOnRoute +
+                "PickUpCheckByNumber 0 1\nDialogOk\nCancelOrder\nDialogOk\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            string cancel = printed.Substring(printed.IndexOf("> CancelOrder"));
+            Assert.Contains("? Request AskYesNo: CancelOrder", cancel);
+            Assert.Contains("[posting] PostCancelOrderAndWriteCheck 9.25 check 1", cancel);
+            Assert.DoesNotContain("PostTransCancelAndWriteCheck", cancel);
+        }
+
+        /// <summary>
+        /// A confirmed delivery order set on route to the office (the third entry of the status list, a status past the
+        /// order type's threshold) and picked up is refused a change to take-out.
+        /// </summary>
+        [Fact]
+        public void OrderPastTheThresholdKeepsItsOrderType()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered + string.Join("\n",
+                "ConfirmOrder", "DTOCheckSelectionChanged 1", "UpdateOrderStatus", "AsciiData 0 3", "DialogOk",
+                "PickUpCheckByNumber 0 1", "DialogOk", "OrderType 2", "DialogOk", ""));
+
+            Assert.Contains("? Request Error: CannotChangeOrderType", printed);
+            Assert.Contains("< OrderType: NoMessage", printed);
         }
     }
 }

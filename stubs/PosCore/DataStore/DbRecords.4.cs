@@ -860,7 +860,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.StoredValueItemData Data { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.StoredValueItemData();
     }
 
-    /// <summary>The production statuses of an order, in the order it goes through them.</summary>
+    /// <summary>
+    /// The production statuses of an order, in the order it goes through them. Up to ready they are 10 or below (an
+    /// order past ready is cancelled as a delivery order); past ready they go in tens as the order status names number
+    /// them (in delivery 30, collected 40, delivered 50: no change of order type from there), 70 left to an order on hold,
+    /// checked in at 110 (its courier is available again).
+    /// </summary>
     public enum ProductionEvent
     {
         None = 0,
@@ -869,19 +874,19 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         Fired = 3,
         OrderInKitchen = 4,
         ORDER_PREPARED = 5,
-        OrderReady = 6,
-        DeliveryEmployeeAssigned = 7,
-        Dispatched = 8,
-        OnRouteToDelivery = 9,
-        OrderFilledAndNotPaid = 10,
-        OrderFilledAndPaidAndNotCheckedIn = 11,
-        OrderOnRouteToOffice = 12,
-        OrderFilledAndPaidAndCheckedIn = 13,
-        OrderDeliveryFailure = 14,
-        OrderComplete = 15,
-        OrderCanceled = 16,
-        ORDER_CANCELLED = 16,
-        ORDER_VOIDED = 17,
+        OrderReady = 10,
+        DeliveryEmployeeAssigned = 20,
+        Dispatched = 30,
+        OnRouteToDelivery = 40,
+        OrderFilledAndNotPaid = 50,
+        OrderFilledAndPaidAndNotCheckedIn = 60,
+        OrderOnRouteToOffice = 80,
+        OrderFilledAndPaidAndCheckedIn = 110,
+        OrderDeliveryFailure = 120,
+        OrderComplete = 130,
+        OrderCanceled = 140,
+        ORDER_CANCELLED = 140,
+        ORDER_VOIDED = 150,
     }
 
     /// <summary>What a production status says about the order.</summary>
