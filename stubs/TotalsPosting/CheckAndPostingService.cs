@@ -274,6 +274,11 @@ namespace Elmetor.TotalsPosting
             s.mServiceTotalTime = t.ServiceTotalTime;
             s.mDeliveryEmployeeID = t.DeliveryEmployeeID;
             s.mOrderStatusID = t.OrderStatusID;
+            s.mRequestedPickupDateTime = t.RequestedPickupDateTime;
+            s.mQuotedPickupDateTime = t.QuotedPickupDateTime;
+            s.mRequestedDeliveryDateTime = t.RequestedDeliveryDateTime;
+            s.mQuotedDeliveryDateTime = t.QuotedDeliveryDateTime;
+            s.mOrderConfirmedDateTime = t.OrderConfirmedDateTime;
             s.mOrderMethodObjNum = t.OrderMethodObjNum;
             s.mCustomerInformation = t.CustomerInformation;
             s.mCheckIsUnassigned = t.EmployeeID == 0;

@@ -109,6 +109,22 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// A confirmed delivery order set ready, then delivered and not paid (the fourth entry from ready): the delivery
+        /// time is asked from the time quoted at confirmation, and the status is posted.
+        /// </summary>
+        [Fact]
+        public void OrderDeliveredIsAskedItsDeliveryTime()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered +
+                "ConfirmOrder\nDTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 1\nDialogOk\n" +
+                "DTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 4\nDialogOk\nDialogOk\nDialogOk\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request DateTimeRequest: ChangeDeliveryDateTime", printed);
+            Assert.Contains("\"OrderStatusID\": 50,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
         /// A confirmed delivery order set on route to the office (the third entry of the status list, a status past the
         /// order type's threshold) and picked up is refused a change to take-out.
         /// </summary>
@@ -119,7 +135,7 @@ namespace Ops.Tests
                 "ConfirmOrder", "DTOCheckSelectionChanged 1", "UpdateOrderStatus", "AsciiData 0 3", "DialogOk",
                 "PickUpCheckByNumber 0 1", "DialogOk", "OrderType 2", "DialogOk", ""));
 
-            Assert.Contains("? Request Error: CannotChangeOrderType", printed);
+            Assert.Contains("? Request Error: CannotChangeOrderType OrderOnRouteToOffice", printed);
             Assert.Contains("< OrderType: NoMessage", printed);
         }
     }

@@ -41,7 +41,7 @@ namespace Ops.Tests
         /// <summary>
         /// A check begun and service totalled in revenue center 1 is transferred from revenue center 2 (Bar): the
         /// transfer prompts for the center to take it from (the first that Bar may take checks from, Dining Room), then
-        /// for its number, and posts the transfer.
+        /// for its number, and posts the transfer: the check is Bar's from then on.
         /// </summary>
         [Fact]
         public void CheckOfRevenueCenterOneIsTransferredFromRevenueCenterTwo()
@@ -54,6 +54,7 @@ namespace Ops.Tests
             Assert.Contains("? Request Selection: SELECTREV", printed);
             Assert.Contains("< AddTransferCheckByNumberRvcPrompt: OK", printed);
             Assert.Contains("[posting] PostTransferCheck check 1", printed);
+            Assert.Contains("\"rvcDbId\": 2,", ShellSession.PostedChecks());
         }
     }
 }

@@ -636,6 +636,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 Detail = lines;
             }
             RvcParmDef = rvcParameter;
+            if (rvcParameter != null && rvcParameter.RevCtrID.Value != 0 && rvcParameter.RevCtrID != RevenueCenterID)
+            {
+                // A check taken up in another revenue center (transferred there) belongs to it from now on.
+                RevenueCenterID = rvcParameter.RevCtrID;
+                RvcCfg = dataStore.ReadRvcConfigurationByID(RevenueCenterID);
+            }
             if (rvcParameter != null && rvcParameter.OrderTypes != null)
             {
                 RvcOrderType orderType = rvcParameter.OrderTypes.GetById(dataStore, OrderTypeID);

@@ -1337,7 +1337,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class DbRevenueCenterDescriptor : DbRecordBase
     {
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors MainMenuLevels { get; set; } = global::Elmetor.PosCore.DataStore.DbRecords.Descriptors.MenuLevels();
-        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonDeliveryFailure { get; set; }
+        // The delivery failure reasons; none configured is an empty list.
+        public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonDeliveryFailure { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Descriptors();
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderLoan { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderPay { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Descriptors ReasonTenderPickup { get; set; }

@@ -1830,11 +1830,16 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             }
             DetailChanged();
         }
-        /// <summary>Sets the quoted pickup time: the time the guest asked for, else now plus the pickup quote time (minutes).</summary>
+        /// <summary>Sets the quoted pickup time: the time the guest asked for, else now plus the pickup quote time (minutes);
+        /// a delivery check not yet quoted is delivered at the time asked for, else the delivery quote time after the pickup.</summary>
         public void UpdatePickupDateTime()
         {
             QuotedPickupDateTime = RequestedPickupDateTime != default(DateTime) ? RequestedPickupDateTime : DateTime.UtcNow.AddMinutes(PickupQuoteTime);
             QuotedPickupDateTimeLocal = QuotedPickupDateTime.Kind == DateTimeKind.Utc ? QuotedPickupDateTime.ToLocalTime() : QuotedPickupDateTime;
+            if (IsDeliveryCheck && QuotedDeliveryDateTime == default(DateTime))
+            {
+                QuotedDeliveryDateTime = RequestedDeliveryDateTime != default(DateTime) ? RequestedDeliveryDateTime : QuotedPickupDateTime.AddMinutes(DeliveryQuoteTime);
+            }
         }
         /// <summary>Plates the menu item (with what hangs under it) for the seat given.</summary>
         public void UpdateSeatRelatedPrepInstruction(global::Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem item, object seatPlating, int seat)

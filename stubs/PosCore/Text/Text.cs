@@ -142,13 +142,16 @@ namespace Elmetor.PosCore.Text
             }
             try
             {
-                return string.Format(format, args);
+                if (format.IndexOf('{') >= 0)
+                {
+                    return string.Format(format, args);
+                }
             }
             catch (FormatException)
             {
-                // A table text without place holders (e.g. the id's name) keeps its arguments after it.
-                return format + " " + string.Join(" ", args.Select(a => Convert.ToString(a)));
             }
+            // A table text without place holders (e.g. the id's name) keeps its arguments after it.
+            return format + " " + string.Join(" ", args.Select(a => Convert.ToString(a)));
         }
     }
 
