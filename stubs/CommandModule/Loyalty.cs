@@ -1,4 +1,4 @@
-// Stand-in for the loyalty command module: the module data, the module interface, the router, and a local loyalty host that keeps accounts in memory and answers from them.
+// Stand-in for the loyalty command module: the module data, the module interface, the router, and a local loyalty host that keeps accounts (in memory and in Output/Loyalty.<module id>.json, read back when made) and answers from them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -487,8 +487,8 @@ namespace Elmetor.CommandModule.Loyalty
     }
 
     /// <summary>
-    /// The local loyalty host: accounts (points and issued coupons) are kept in memory by account
-    /// number. Points are earned one per whole unit of the amount. When no account number is
+    /// The local loyalty host: accounts (points and issued coupons) are kept by account number, in
+    /// memory and in Output/Loyalty.&lt;module id&gt;.json (read back when made). Points are earned one per whole unit of the amount. When no account number is
     /// given, the module asks for one through the number entry event.
     /// </summary>
     public class LocalLoyaltyModule : ILoyaltyModule
@@ -521,6 +521,20 @@ namespace Elmetor.CommandModule.Loyalty
                 configuration.Deserialize(File.ReadAllText(file));
             }
             Configuration = configuration;
+            if (File.Exists(AccountsFile))
+            {
+                m_Accounts = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, Account>>(File.ReadAllText(AccountsFile)) ?? m_Accounts;
+                foreach (Account account in m_Accounts.Values)
+                {
+                    // Written as 9.0, the points are read back without the trailing zero they were kept without.
+                    account.Points /= 1.000000000000000000000000000000000m;
+                }
+            }
+        }
+
+        private string AccountsFile
+        {
+            get { return Path.Combine(Elmetor.TotalsPosting.CheckAndPostingService.OutputFolder, "Loyalty." + m_ModuleId + ".json"); }
         }
 
         public object Configuration { get; private set; }
@@ -633,6 +647,7 @@ namespace Elmetor.CommandModule.Loyalty
                         SetBalance(data, account, 0);
                         break;
                 }
+                File.WriteAllText(AccountsFile, Newtonsoft.Json.JsonConvert.SerializeObject(m_Accounts, Newtonsoft.Json.Formatting.Indented));
             }
 
             data.ReprocessRequired = false;

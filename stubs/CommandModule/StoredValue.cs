@@ -1,4 +1,4 @@
-// Stand-in for the stored value command module: the module data, the module interface, the router, and a local stored value host that keeps card accounts in memory and answers from them.
+// Stand-in for the stored value command module: the module data, the module interface, the router, and a local stored value host that keeps card accounts (in memory and in Output/StoredValue.<module id>.json, read back when made) and answers from them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -352,8 +352,8 @@ namespace Elmetor.CommandModule.StoredValue
     }
 
     /// <summary>
-    /// The local stored value host: card accounts and their balances are kept in memory by card
-    /// number. Issuing, activating and reloading add the amount, redeeming and authorizing take it
+    /// The local stored value host: card accounts and their balances are kept by card number, in
+    /// memory and in Output/StoredValue.&lt;module id&gt;.json (read back when made). Issuing, activating and reloading add the amount, redeeming and authorizing take it
     /// (never below zero), cashing out empties the card, voids reverse the card's last change.
     /// </summary>
     public class LocalStoredValueModule : IStoredValueModule
@@ -384,6 +384,15 @@ namespace Elmetor.CommandModule.StoredValue
                 configuration.Deserialize(File.ReadAllText(file));
             }
             Configuration = configuration;
+            if (File.Exists(AccountsFile))
+            {
+                m_Accounts = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, Account>>(File.ReadAllText(AccountsFile)) ?? m_Accounts;
+            }
+        }
+
+        private string AccountsFile
+        {
+            get { return Path.Combine(Elmetor.TotalsPosting.CheckAndPostingService.OutputFolder, "StoredValue." + m_ModuleId + ".json"); }
         }
 
         public object Configuration { get; private set; }
@@ -529,6 +538,7 @@ namespace Elmetor.CommandModule.StoredValue
                 }
 
                 data.AccountBalance = account.Balance;
+                File.WriteAllText(AccountsFile, Newtonsoft.Json.JsonConvert.SerializeObject(m_Accounts, Newtonsoft.Json.Formatting.Indented));
             }
 
             data.ProgramName = m_ModuleId;

@@ -1,5 +1,6 @@
 // Stand-in for the labor service behind the labor proxy: it records clock in/out punches and terminations per payroll id
-// (in memory and in Output/LaborPunches.log) and answers clock status and labor details from them. Jobs an employee may
+// (in memory and in Output/LaborPunches.log, whose punches are read back at the first request of a start) and answers clock
+// status and labor details from them. Jobs an employee may
 // clock in to come from setting "Labor.Jobs" ("id:name;id:name"), the break rules from setting "Labor.Breaks" (the same form);
 // with break rules, clock-out asks about the break and its name.
 using System;
@@ -29,6 +30,7 @@ namespace ELMETOR.myLabor.Proxy
         }
 
         private static readonly Dictionary<string, EmployeeLabor> sEmployees = new Dictionary<string, EmployeeLabor>(StringComparer.OrdinalIgnoreCase);
+        private static bool sPunchesRead;
 
         /// <summary>
         /// Answers one labor request (XML of its parameters) with the XML of its result.
@@ -38,6 +40,7 @@ namespace ELMETOR.myLabor.Proxy
             rc = CGwErrorCode.OK;
             lock (sEmployees)
             {
+                ReadPunches();
                 switch (messageType)
                 {
                     case CGwLaborMessageType.GetEmplInfo:
@@ -145,38 +148,79 @@ namespace ELMETOR.myLabor.Proxy
             EmployeeLabor labor = Employee(info.PayrollID);
             DateTime time = info.Time == DateTime.MinValue ? DateTime.UtcNow : info.Time;
             bool clockIn = messageType == CGwLaborMessageType.PunchInEmployee;
-            File.AppendAllText(Path.Combine(CheckAndPostingService.OutputFolder, "LaborPunches.log"),
+            File.AppendAllText(PunchesFile,
                 string.Format(CultureInfo.InvariantCulture, "{0:o}\t{1}\t{2}\tjob {3}\trvc {4}\tshift {5}\tcash tips {6}\tindirect tips {7}{8}{9}",
                     time, info.PayrollID, clockIn ? "IN" : "OUT", info.JobCode, info.RevenueCenter, info.ShiftNumber,
                     info.CashTips, info.IndirectTips, info.SelectedBreak != null && !string.IsNullOrEmpty(info.SelectedBreak.Name)
                     ? "\t" + info.ClockInOutStatus + " " + info.SelectedBreak.Name : string.Empty, Environment.NewLine));
+            if (!Apply(labor, clockIn, time, info.JobCode, info.RevenueCenter))
+            {
+                return clockIn ? ToXml(new ClockResult(time, ClockErrorCode.Logical)) : ToXml(new ClockOutResult(time, 0m, false, ClockErrorCode.Logical));
+            }
             if (clockIn)
             {
-                if (labor.ClockedIn)
-                {
-                    return ToXml(new ClockResult(time, ClockErrorCode.Logical));
-                }
-                labor.ClockedIn = true;
-                labor.JobCode = info.JobCode;
-                labor.RevenueCenter = info.RevenueCenter;
-                labor.LastStatusChange = time;
-                labor.Punches.Add(new LaborDetails { businessDate = time.Date, clockInDateTime = time, jobCode = info.JobCode });
                 return ToXml(new ClockResult(time, ClockErrorCode.Successful));
             }
-            if (!labor.ClockedIn)
+            decimal hours = (decimal)labor.Punches.Where(p => p.clockOutDateTime != DateTime.MinValue && p.businessDate > time.Date.AddDays(-7))
+                .Sum(p => (p.clockOutDateTime - p.clockInDateTime).TotalHours);
+            return ToXml(new ClockOutResult(time, Math.Round(hours, 2), true, ClockErrorCode.Successful));
+        }
+
+        /// <summary>A punch on the employee's labor: false when it does not fit (in while clocked in, out while not).</summary>
+        private static bool Apply(EmployeeLabor labor, bool clockIn, DateTime time, int jobCode, int revenueCenter)
+        {
+            if (clockIn == labor.ClockedIn)
             {
-                return ToXml(new ClockOutResult(time, 0m, false, ClockErrorCode.Logical));
+                return false;
             }
-            labor.ClockedIn = false;
+            labor.ClockedIn = clockIn;
             labor.LastStatusChange = time;
+            if (clockIn)
+            {
+                labor.JobCode = jobCode;
+                labor.RevenueCenter = revenueCenter;
+                labor.Punches.Add(new LaborDetails { businessDate = time.Date, clockInDateTime = time, jobCode = jobCode });
+                return true;
+            }
             LaborDetails open = labor.Punches.LastOrDefault(p => p.clockOutDateTime == DateTime.MinValue);
             if (open != null)
             {
                 open.clockOutDateTime = time;
             }
-            decimal hours = (decimal)labor.Punches.Where(p => p.clockOutDateTime != DateTime.MinValue && p.businessDate > time.Date.AddDays(-7))
-                .Sum(p => (p.clockOutDateTime - p.clockInDateTime).TotalHours);
-            return ToXml(new ClockOutResult(time, Math.Round(hours, 2), true, ClockErrorCode.Successful));
+            return true;
+        }
+
+        private static string PunchesFile
+        {
+            get { return Path.Combine(CheckAndPostingService.OutputFolder, "LaborPunches.log"); }
+        }
+
+        /// <summary>
+        /// Once a start: the punches an earlier start logged ("time, payroll id, IN/OUT, job n, rvc n, ...") are applied
+        /// again, so who is clocked in and the timecards go on from them.
+        /// </summary>
+        private static void ReadPunches()
+        {
+            if (sPunchesRead)
+            {
+                return;
+            }
+            sPunchesRead = true;
+            if (!File.Exists(PunchesFile))
+            {
+                return;
+            }
+            foreach (string line in File.ReadAllLines(PunchesFile))
+            {
+                string[] f = line.Split('\t');
+                DateTime time;
+                int job, rvc;
+                if (f.Length > 4 && DateTime.TryParse(f[0], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out time)
+                    && int.TryParse(f[3].Replace("job ", string.Empty), out job) && int.TryParse(f[4].Replace("rvc ", string.Empty), out rvc))
+                {
+                    Apply(Employee(f[1]), f[2] == "IN", time, job, rvc);
+                }
+            }
         }
 
         private static EmployeeLaborDetails GetLaborDetails(EmployeeLaborRequestParams request)

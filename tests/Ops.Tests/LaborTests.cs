@@ -48,5 +48,20 @@ namespace Ops.Tests
             string[] punches = File.ReadAllLines(Path.Combine(ShellSession.Folder, "Output", "LaborPunches.log"));
             Assert.EndsWith("\tGoingOnBreak Lunch", punches[1]);
         }
+
+        /// <summary>
+        /// Employee 1 clocks in, and clocks out at the next start: the labor service goes on from the punches it
+        /// kept, so the employee is clocked in and the clock-out is punched.
+        /// </summary>
+        [Fact]
+        public void ClockInIsKeptForTheClockOutAtTheNextStart()
+        {
+            ShellSession.Run("ClockIn\nAsciiData 0 1111\nDialogOk\n");
+            string printed = ShellSession.RunOnLastOutput("ClockOut\nAsciiData 0 1111\nDialogOk\nDialogOk\nDialogCancel\n");
+
+            Assert.Contains("< ClockOut: OK", printed);
+            string[] punches = File.ReadAllLines(Path.Combine(ShellSession.Folder, "Output", "LaborPunches.log"));
+            Assert.Contains("\tP1\tOUT\tjob 1\t", punches[1]);
+        }
     }
 }

@@ -35,6 +35,10 @@ namespace Ops.Tests
             string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Payment\": 12.25,", posted);
             Assert.Contains("\"Payment\": 8.40,", posted);
+
+            // The host keeps the account for the next start.
+            printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "LoyaltyFunctions 1 LOY:LookUpPatron\nAsciiData 0 7001\nDialogOk\nSignOut\n");
+            Assert.Contains("LookUpPatron account 7001: balance 2\n", printed.Replace("\r", ""));
         }
 
         /// <summary>A coupon account 7001 does not hold is refused with the module's error shown.</summary>

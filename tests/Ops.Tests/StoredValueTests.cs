@@ -31,6 +31,10 @@ namespace Ops.Tests
             string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
+
+            // The host keeps the card for the next start.
+            printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "StoredValueFunctions 1 SV:BalanceInquiry\nAsciiData 0 5000123\nDialogOk\nSignOut\n");
+            Assert.Contains("card 5000123 amount 0: balance 22.75", printed);
         }
 
         /// <summary>A redeem from a card never issued, then one past the balance of card 5000123, each show the module's error.</summary>
