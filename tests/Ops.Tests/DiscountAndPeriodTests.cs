@@ -34,6 +34,21 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// The discount typed by its lookup number (1, the 10% discount) takes 0.85 off the burger: 8.40 is paid.
+        /// </summary>
+        [Fact]
+        public void DiscountIsFoundByItsLookupNumber()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignInAndBeginCheck +
+                "MenuItem 101\nAsciiData 0 1\nDiscountNlu\nPayment 1 Cash:Cash\nSignOut\n");
+
+            Assert.Contains("< DiscountNlu: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("\"Payment\": 8.40,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
         /// Changes the revenue center's serving period to Lunch (period 2, main menu level 2): the
         /// next check prices the cookie at its lunch price of 1.50 and is posted under that period.
         /// </summary>

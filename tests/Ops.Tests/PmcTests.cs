@@ -38,6 +38,19 @@ namespace Ops.Tests
             Assert.Equal(Entries(status[0]) + 1, Entries(status[1]));
         }
 
+        /// <summary>The ping test page lists the service hosts under its column titles.</summary>
+        [Fact]
+        public void PingTestPageListsTheServiceHosts()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "PMC\nLaunchSupportPage 0 Launch.Network.PingTest\n@ServiceEntriesText\nClose\nClose\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("= ServiceEntriesText: #  ServiceHost  HostName  Success  Error", printed);
+            Assert.Contains("< SignOut: OK", printed);
+        }
+
         /// <summary>Entries in the queue folder plus those sent, as the service log page gives them.</summary>
         private static int Entries(string status)
         {

@@ -8,7 +8,8 @@ namespace Ops.Tests
         /// Inquire 2 of the sample script (src/Data/Sample.isl) asks for a menu item number in a SIM
         /// window (answered 102, the fries), shows the amount due from @TtlDue (9.25: the burger with
         /// its condiment) and orders the item typed by a keyboard macro once the script ends: the
-        /// check then holds both items and is posted paid at 12.25.
+        /// check then holds both items and is posted paid at 12.25. Run again and cancelled at its window, the
+        /// inquire orders nothing (the last run's macro is not played again).
         /// </summary>
         [Fact]
         public void InquireAsksForAnItemShowsTheDueAndOrdersIt()
@@ -17,6 +18,7 @@ namespace Ops.Tests
                 ShellSession.SignInAndBeginCheck +
                 "MenuItem 101\n" +
                 "SimInquire 0 Sample:2\nAsciiData 0 102\nDialogOk\nDialogOk\n" +
+                "SimInquire 0 Sample:2\nDialogCancel\n" +
                 "AsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
                 "SignOut\n");
 

@@ -7,7 +7,8 @@ namespace Ops.Tests
         /// <summary>
         /// Employee 2 (no tax exempt privilege) orders a soda (2.25, taxed 8%: 2.43 with tax) and
         /// exempts tax rate 1; the manager authorizes with their id number, and the check is paid
-        /// with the 2.25 left: the posted check shows no tax and that payment.
+        /// with the 2.25 left: the posted check shows no tax and that payment. The next check's soda is
+        /// taxed again (2.43 paid).
         /// </summary>
         [Fact]
         public void ExemptedCheckIsPaidWithoutTax()
@@ -24,6 +25,10 @@ namespace Ops.Tests
                 "DialogOk",
                 "AsciiData 0 2.25",
                 "Payment 1 Cash:Cash",
+                "BeginCheck",
+                "DialogOk",
+                "MenuItem 103",
+                "Payment 1 Cash:Cash",
                 "SignOut",
                 ""));
 
@@ -38,6 +43,7 @@ namespace Ops.Tests
             Assert.Contains("\"Tax\": 0.0", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 2.25,", posted);
+            Assert.Contains("\"Payment\": 2.43,", posted);
         }
     }
 }

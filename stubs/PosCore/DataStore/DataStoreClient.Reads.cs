@@ -412,7 +412,7 @@ namespace Elmetor.PosCore.DataStore
 
         public List<DbDiscount> ReadDiscountByNlu(long value)
         {
-            return Where<DbDiscount>(null, "NluNumber", value);
+            return Where<DbDiscount>(null, "Nlu", value);
         }
 
         public DbDiscount ReadDiscountByNum(long value)
@@ -721,7 +721,7 @@ namespace Elmetor.PosCore.DataStore
 
         public List<DbServiceCharge> ReadServiceChargeByNlu(long value)
         {
-            return Where<DbServiceCharge>(null, "NluNumber", value);
+            return Where<DbServiceCharge>(null, "Nlu", value);
         }
 
         public DbServiceCharge ReadServiceChargeByNum(long value)
@@ -791,7 +791,7 @@ namespace Elmetor.PosCore.DataStore
 
         public List<DbTenderMedia> ReadTenderMediaByNlu(long value)
         {
-            return Where<DbTenderMedia>(null, "NluNumber", value);
+            return Where<DbTenderMedia>(null, "Nlu", value);
         }
 
         public DbWorkstation ReadWorkstationByID(WorkstationID value)

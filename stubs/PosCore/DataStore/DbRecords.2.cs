@@ -192,7 +192,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool EmplMeal { get; set; }
         public long Activation { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DscntID DscntID { get; set; }
-        public int NluNumber { get; set; }
     }
 
     public partial class DbDiscountDetail : CheckDetailItem
@@ -1657,7 +1656,6 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public decimal Percentage { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits SubLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public int SluIndex { get; set; }
-        public int NluNumber { get; set; }
     }
 
     public partial class DbServiceChargeDetail : CheckDetailItem

@@ -61,7 +61,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CurrencyID CurrencyID { get; set; }
         public decimal Deposit { get; set; }
         public int DrawerNumber { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates ExemptTaxes { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
+        private global::Elmetor.PosCore.DataStore.DbRecords.TaxRates mExemptTaxes = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates();
+        /// <summary>The taxes the line exempts: a copy of the rates set, so the check's exemptions added to it leave the tender media's own as configured.</summary>
+        public global::Elmetor.PosCore.DataStore.DbRecords.TaxRates ExemptTaxes
+        {
+            get { return mExemptTaxes; }
+            set { mExemptTaxes = new global::Elmetor.PosCore.DataStore.DbRecords.TaxRates(value == null ? null : value.ToString()); }
+        }
         public int InterfaceIndex { get; set; }
         public object IsCashBalancingClass { get; set; }
         public bool IsPayment { get; set; }

@@ -100,6 +100,5 @@ namespace Elmetor.PosCore.Extensibility.DataStore.DbRecords
         public bool SwitchOnPmsFailure { get; set; }
         public bool TenderMustBeRounded { get; set; }
         public bool TipPaid { get; set; }
-        public int NluNumber { get; set; }
     }
 }

@@ -1293,6 +1293,11 @@ namespace Elmetor.PosCore.Extensibility.SIM
             {
                 return true;
             }
+            // Each run starts from the application's fresh state (no keyboard macro, window or check information of the last run).
+            if (Application != null)
+            {
+                Application.Initialize(Global);
+            }
             Global.EventType = eventType;
             Global.EventMonitorArgs = args;
             Global.ExitEvent = false;
