@@ -64,5 +64,21 @@ namespace Ops.Tests
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.75,", posted);
         }
+
+        /// <summary>
+        /// The burger meal is ordered and uncomboed: its burger (with the cheese), fries and soda stay on the check as
+        /// items of their own at their own prices, 14.50 with the soda's 0.18 tax.
+        /// </summary>
+        [Fact]
+        public void UncomboedMealLeavesItsItemsAtTheirOwnPrices()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "MenuItem 105\nUnCombo\nTenderMedia 3\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< UnCombo: OK", printed);
+            Assert.DoesNotContain("Burger Meal", printed.Substring(printed.IndexOf("< UnCombo")));
+            Assert.Contains("\"SubTotal\": 14.50,", ShellSession.PostedChecks());
+            Assert.Contains("\"Due\": 14.68,", ShellSession.PostedChecks());
+        }
     }
 }

@@ -39,5 +39,21 @@ namespace Ops.Tests
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
         }
+
+        /// <summary>
+        /// Two checks are service totalled; pick up next check (no order types given: this workstation's, Dine In) takes
+        /// up the first begun, which is paid, then the other: both are closed.
+        /// </summary>
+        [Fact]
+        public void PickUpNextCheckTakesUpTheEarliestCheckOfTheWorkstationOrderType()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
+                "MenuItem 102", "TenderMedia 3", "BeginCheck", "DialogOk", "MenuItem 101", "TenderMedia 3",
+                "PickUpNextCheck", "DialogOk", "Payment 1 Cash:Cash", "PickUpNextCheck", "DialogOk", "Payment 1 Cash:Cash", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Equal(2, Regex.Matches(printed, "< PickUpNextCheck: OK").Count);
+            Assert.DoesNotContain("\"CheckCloseTime\": \"0001-01-01T00:00:00\"", ShellSession.PostedChecks());
+        }
     }
 }

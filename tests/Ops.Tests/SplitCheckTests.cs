@@ -69,5 +69,21 @@ namespace Ops.Tests
             Assert.Contains("\"Payment\": 1.50,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
         }
+
+        /// <summary>
+        /// Two fries (6.00) are service totalled, picked up again and one is split off to a line of its own: the check
+        /// holds two lines of fries at 3.00 each and is still 6.00.
+        /// </summary>
+        [Fact]
+        public void ItemSplitOffToALineOfItsOwnKeepsItsPrice()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
+                "AsciiData 0 2", "MenuItem 102", "TenderMedia 3", "PickUpCheckByNumber 0 1", "DialogOk",
+                "DetailSelected 1", "SplitOffItem", "TenderMedia 3", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< SplitOffItem: OK", printed);
+            Assert.Contains("Fries 3.00\nFries 3.00\nSubtotal 6.00", printed.Replace("\r\n", "\n"));
+        }
     }
 }

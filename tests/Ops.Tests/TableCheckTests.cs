@@ -6,9 +6,9 @@ namespace Ops.Tests
     public class TableCheckTests
     {
         /// <summary>
-        /// Begins a check at dining table 2, orders an item, service totals it (tender media 3),
-        /// picks it up again by table 2 and pays it in cash: the one posted check carries the
-        /// table and is closed with the item's total paid.
+        /// Begins a check at dining table 2 for 4 guests (the guest count key), orders an item, service totals it
+        /// (tender media 3), picks it up again by table 2 and pays it in cash: the one posted check carries the
+        /// table and its covers and is closed with the item's total paid.
         /// </summary>
         [Fact]
         public void CheckBegunAtTableIsPickedUpByTableAndPostedWithIt()
@@ -16,6 +16,8 @@ namespace Ops.Tests
             string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "BeginCheckByTable 0 2",
                 "DialogOk",
+                "AsciiData 0 4",
+                "GuestCount",
                 "MenuItem 101",
                 "TenderMedia 3",
                 "PickUpCheckByTable 0 2",
@@ -36,6 +38,7 @@ namespace Ops.Tests
             string posted = ShellSession.PostedChecks();
             Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
             Assert.Contains("\"DiningTableID\": 2,", posted);
+            Assert.Contains("\"Covers\": 4,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 9.25,", posted);
         }

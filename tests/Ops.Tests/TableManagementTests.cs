@@ -218,5 +218,20 @@ namespace Ops.Tests
             Assert.Matches("MsgCGwUpdateDiningTableSectionID\t[^\n]*\"mDiningTableDbId\":3,[^\n]*\"mSectionID\":2,", posted);
             Assert.Matches("MsgCGwUpdateDiningTableSectionID\t[^\n]*\"mDiningTableDbId\":1,[^\n]*\"mSectionID\":1,", posted);
         }
+
+        /// <summary>
+        /// A custom state is set on table 1 and then cleared: both commands run, and the new state is posted.
+        /// </summary>
+        [Fact]
+        public void CustomStateIsSetOnATable()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "DiningTableSetCustomState 0 UpdateTableCustomStateData{\"TableNumber\":1,\"Priority\":1,\"CustomState\":\"VIP\"}",
+                "DiningTableClearCustomStates 0 UpdateTableCustomStateData{\"TableNumber\":1}", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< DiningTableSetCustomState: OK", printed);
+            Assert.Matches("MsgCGwUpdateDiningTableCustomState\t[^\n]*\"mCustomState\":\"VIP\"[^\n]*\"mDiningTableDbId\":1,", Posted());
+        }
     }
 }

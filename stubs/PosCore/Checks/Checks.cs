@@ -591,11 +591,15 @@ namespace Elmetor.PosCore.Checks
         {
             T copy = (T)Copy(item, parameters);
             AddParentItem(copy);
+            // Each line copied names the line of its copy (its link is given as the copy is added).
+            item.CopiedToLink = copy.DetailLink;
             // An item of another check (one being added to this) brings the lines filed under it there.
             IEnumerable<CheckDetailItem> children = mItems.Contains(item) ? mItems.Where(i => i.ParentDetailLink == item.DetailLink) : item.Children;
             foreach (CheckDetailItem child in children.Where(i => !(i is DbExtensibilityDataDetail) && !(i is DbReferenceDetail)).ToList())
             {
-                AddChild(copy, Copy(child, parameters));
+                CheckDetailItem childCopy = Copy(child, parameters);
+                AddChild(copy, childCopy);
+                child.CopiedToLink = childCopy.DetailLink;
             }
             return copy;
         }

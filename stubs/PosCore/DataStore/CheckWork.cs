@@ -141,7 +141,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             if (mi != null)
             {
                 Condiments.Remove(mi);
-                ComboSides.Remove(mi);
+                if (ComboSides.Contains(mi))
+                {
+                    // A new list: a caller going through the sides (a meal broken up, each side made a line of its own)
+                    // goes on through the one it has.
+                    ComboSides = ComboSides.Where(s => s != mi).ToList();
+                }
             }
             else if (child is DbServiceChargeDetail)
             {

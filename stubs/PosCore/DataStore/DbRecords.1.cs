@@ -726,7 +726,20 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool Reprocess { get; set; }
         public bool Return { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID RevCtrID { get; set; }
-        public int SalesCount { get; set; }
+        private int mSalesCount;
+        /// <summary>The count; a whole count's decimal count follows it when it changes (a fraction's stays as set).</summary>
+        public int SalesCount
+        {
+            get { return mSalesCount; }
+            set
+            {
+                if (DecimalSalesCount == mSalesCount)
+                {
+                    DecimalSalesCount = value;
+                }
+                mSalesCount = value;
+            }
+        }
         public int Seat { get; set; }
         /// <summary>Whether a void line was made for this line (it has been void-edited).</summary>
         public bool VoidEdited { get; set; }

@@ -1284,7 +1284,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public string CourseImageName { get; set; }
         public int CourseNum { get; set; }
         public int CoverCount { get; set; }
-        public global::Elmetor.TotalsPosting.CGwCustomState[] CustomStates { get; set; }
+        /// <summary>The table's custom states; a table none were set on has none (an empty list).</summary>
+        public global::Elmetor.TotalsPosting.CGwCustomState[] CustomStates { get; set; } = new global::Elmetor.TotalsPosting.CGwCustomState[0];
         public bool DataChanged { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.DiningTableID DiningTableID { get; set; }
         public string EmployeeCheckName { get; set; }

@@ -423,6 +423,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             ChangeDue = -ActiveLines.Where(l => l.IsTnd && l.Total < 0).Sum(l => (decimal)l.Total);
             Subtotal = SalesTotal + Discount;
             CalculateItemizersAndTax(currency, tax);
+            if (TF_COVER_KEY_USED)
+            {
+                // The covers entered (the guest count key) are the check's covers.
+                Covers = ManualCovers;
+            }
             TotalDue = Subtotal + AutoServiceChargeTtl + Tax - Payment;
             PaidInFull = TotalDue <= 0 && ActiveLines.Any(l => l.IsTnd);
             CalculateTransTotalsPending = false;

@@ -66,6 +66,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             }
             Set(data.MiClass);
             Set(data.MiDefinition);
+            if (data.MiPrice != null)
+            {
+                MenuItemPriceID = data.MiPrice.MenuItemPriceID;
+            }
             if (data.MiMaster != null)
             {
                 ItemObjectNumber = data.MiMaster.ObjectNumber;
