@@ -49,7 +49,7 @@ namespace Elmetor.Ops.CashManagement
         internal int DecimalPlaces;
         internal decimal PreviousAmount;
         internal decimal StartAmount;
-        internal decimal AdjustmentAmount;
+        internal decimal AdjustmentAmount { get { return StartAmount - PreviousAmount; } }
         internal DbCmReceptacle SourceCmReceptacle;
         internal CGwReceptacleDetail SourceDetail;
         internal ITranslatableString SourceName;

@@ -23,6 +23,13 @@ namespace Elmetor.TotalsPosting
         /// <summary>The transaction type (cash out) of a till assignment request that takes the till off its drawer.</summary>
         private const int CashoutTransactionType = 46;
 
+        /// <summary>The transaction types that set a session's start amount (36; a server bank's initial deposit, 23) and adjust it (6).</summary>
+        private static readonly int[] StartAmountTypes = { 36, 23, 6 };
+
+        /// <summary>The states of an open and a closed session.</summary>
+        private const byte OpenState = 8;
+        private const byte ClosedState = 3;
+
         /// <summary>The receptacle type of a server bank.</summary>
         private const byte ServerBankType = 3;
 
@@ -103,6 +110,22 @@ namespace Elmetor.TotalsPosting
             }
         }
 
+        /// <summary>Keeps a transaction posted with other totals (a no sale's) in the session it names.</summary>
+        public static void PostTransaction(object transaction)
+        {
+            string guid = transaction == null ? null : (string)Get(transaction, "mReceptacleGuid");
+            lock (sReceptacles)
+            {
+                if (string.IsNullOrEmpty(guid) || !sReceptacles.Any(r => Guid(r) == guid))
+                {
+                    return;
+                }
+                sTransactions.Add(transaction);
+                Number(transaction);
+                Report(guid);
+            }
+        }
+
         /// <summary>The balance of a receptacle session: its start amount and the amounts posted to it.</summary>
         public static decimal Balance(string receptacleGuid)
         {
@@ -135,7 +158,15 @@ namespace Elmetor.TotalsPosting
                     Set(detail, "mGuid", guid);
                 }
                 sReceptacles.RemoveAll(r => Guid(r) == guid);
-                if (trans != null)
+                // The session opened (activated, a safe's or bank deposit's, with no state of its own) is open; a closed one
+                // opened again (reopened) too, and no workstation holds it until it is put in a drawer.
+                byte state = Convert.ToByte(Get(detail, "mState") ?? 0);
+                bool reopened = state == ClosedState;
+                if (reopened || state == 0)
+                {
+                    Set(detail, "mState", OpenState);
+                }
+                if (trans != null && !reopened)
                 {
                     Set(detail, "mWorkstationID", Get(trans, "mWorkstationID"));
                     Set(detail, "mAssignedWorkstationID", Get(trans, "mWorkstationID"));
@@ -155,7 +186,7 @@ namespace Elmetor.TotalsPosting
             }
         }
 
-        /// <summary>Takes the till session off the drawer that holds it; the session stays open with its balance.</summary>
+        /// <summary>Takes the till session off the drawer and workstation that hold it; the session stays open with its balance.</summary>
         private static void TakeOffDrawer(object request)
         {
             string guid = (string)Get(Get(request, "mTransDetail"), "mReceptacleGuid");
@@ -165,6 +196,10 @@ namespace Elmetor.TotalsPosting
                 {
                     sDrawerTills.Remove(drawer);
                 }
+                // No workstation holds the session now, so it can be put in a drawer again.
+                object detail = sReceptacles.FirstOrDefault(r => Guid(r) == guid);
+                Set(detail, "mWorkstationID", 0L);
+                Set(detail, "mAssignedWorkstationID", 0L);
                 Console.WriteLine("[cash management] " + Name(guid) + " off the drawer");
             }
         }
@@ -305,10 +340,13 @@ namespace Elmetor.TotalsPosting
             string guid = (string)Get(request, "mGuid");
             byte type = Convert.ToByte(Get(request, "mReceptacleType") ?? 0);
             long id = Convert.ToInt64(Get(request, "mReceptacleID") ?? 0L);
+            // Closed sessions are read only when asked for, the others only when closed ones are not.
+            bool closed = Convert.ToByte(Get(request, "mReceptacleState") ?? 0) == ClosedState;
             List<object> found;
             lock (sReceptacles)
             {
                 found = sReceptacles.Where(r => (string.IsNullOrEmpty(guid) || Guid(r) == guid)
+                    && (Convert.ToByte(Get(r, "mState") ?? 0) == ClosedState) == closed
                     && (type == 0 || Convert.ToByte(Get(r, "mReceptacleType") ?? 0) == type)
                     && (id == 0 || Convert.ToInt64(Get(r, "mReceptacleID") ?? 0L) == id)).ToList();
             }
@@ -362,14 +400,18 @@ namespace Elmetor.TotalsPosting
                 return c == 0 ? cashClass : c;
             };
             decimal start = Convert.ToDecimal(Get(detail, "mStartAmount") ?? 0m);
+            Func<object, decimal> amountOf = t => Convert.ToDecimal(Get(t, "mAmount") ?? 0m);
             List<object> balances = new List<object>();
             foreach (long cls in posted.Select(classOf).Concat(new[] { cashClass }).Where(c => c != 0).Distinct())
             {
                 object balance = Activator.CreateInstance(f.FieldType.GetElementType());
-                decimal classStart = cls == cashClass ? start : 0m;
+                decimal sessionStart = cls == cashClass ? start : 0m;
+                // The class starts with the amounts its start amount was set to and adjusted by.
+                decimal classStart = sessionStart + posted.Where(t => classOf(t) == cls && StartAmountTypes.Contains(Convert.ToInt32(Get(t, "mTransactionType") ?? 0)))
+                    .Sum(amountOf);
                 Set(balance, "mCmItemID", cls);
                 Set(balance, "mStartAmount", classStart);
-                decimal held = classStart + posted.Where(t => classOf(t) == cls).Sum(t => Convert.ToDecimal(Get(t, "mAmount") ?? 0m));
+                decimal held = sessionStart + posted.Where(t => classOf(t) == cls).Sum(amountOf);
                 Set(balance, "mBalance", held);
                 // What the class holds can be pulled from it.
                 Set(balance, "mCashPullAmount", held);

@@ -133,5 +133,48 @@ namespace Ops.Tests
             Assert.Contains("= CashManagementInfo.SafeList.Count: 1", printed);
             Assert.Contains("= CashManagementInfo.BankDepositList.Count: 0", printed);
         }
+
+        /// <summary>
+        /// Employee 3's server bank (50.00) is counted at its start amount and closed.
+        /// </summary>
+        [Fact]
+        public void ServerBankIsCountedAndClosed()
+        {
+            string printed = ShellSession.Run(
+                SignInServerBanker +
+                "OpenServerBank\nDialogOk\n" +
+                "CountServerBank\nDialogOk\nAsciiData 0 50\nDialogOk\nDialogExit\n" +
+                "CloseServerBank\nDialogOk\n" +
+                "SignOut\n");
+
+            foreach (string command in new[] { "CountServerBank", "CloseServerBank" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains(" counted 50.00", printed);
+        }
+
+        /// <summary>
+        /// 50.00 is paid into the activated safe and 20.00 of it deposited to the bank deposit: the safe keeps 30.00.
+        /// </summary>
+        [Fact]
+        public void SafeFundsGoToBankDeposit()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "ActivateSafe\nDialogOk\n" +
+                "OpenBankDeposit\nDialogOk\nDialogOk\n" +
+                "PayInSafe\nAsciiData 0 50.00\nDialogOk\nDialogOk\n" +
+                // the amount, then "Deposit?" - yes
+                "DepositSafeFunds\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
+                "SignOut\n");
+
+            Assert.Contains("< DepositSafeFunds: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            string deposit = printed.Substring(printed.IndexOf("> DepositSafeFunds"));
+            Assert.Contains(" balance 20.00", deposit);
+            Assert.Contains(" balance 30.00", deposit);
+        }
     }
 }

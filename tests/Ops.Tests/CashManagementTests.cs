@@ -77,5 +77,90 @@ namespace Ops.Tests
             Assert.DoesNotContain(" balance 118.50", printed);
             Assert.Contains(" balance 109.25", printed);
         }
+
+        /// <summary>
+        /// With till 1 assigned, a no sale opens the drawer and posts no check: the sale after it is check 1.
+        /// </summary>
+        [Fact]
+        public void NoSaleOpensTheDrawerAndPostsNoCheck()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "NoSale\n" +
+                "BeginCheck\nDialogOk\nMenuItem 101\nAsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            Assert.Contains("< NoSale: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("PostNoSaleTotals drawer 1", printed);
+            Assert.Contains("PostSaleWriteCheck check 1 ", printed);
+        }
+
+        /// <summary>
+        /// Till 1's start amount (100.00) is adjusted to 120.00, then to 130.00: the till holds what it starts with, and
+        /// the journal keeps the amount before and after.
+        /// </summary>
+        [Fact]
+        public void TillStartAmountIsAdjusted()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "AdjustTillStartAmount\nAsciiData 0 120.00\nDialogOk\n" +
+                "AdjustTillStartAmount\nAsciiData 0 130.00\nDialogOk\n" +
+                "SignOut\n");
+
+            Assert.Contains("< AdjustTillStartAmount: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains(" balance 120.00", printed);
+            Assert.Contains(" balance 130.00", printed);
+            Assert.Contains("PreviousAmount 120.00 StartAmount 130.00", printed);
+        }
+
+        /// <summary>
+        /// A loan of 30.00 puts cash in till 1's drawer and a pickup of 12.00 takes it out; neither is a check.
+        /// </summary>
+        [Fact]
+        public void LoanAndPickupMoveTheTillBalance()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "AsciiData 0 30.00\nTenderMedia 7\nAsciiData 0 12.00\nTenderMedia 8\n" +
+                "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains(" balance 130.00", printed);
+            Assert.Contains(" balance 118.00", printed);
+            Assert.DoesNotContain("PostPickupLoanTotals check", printed);
+        }
+
+        /// <summary>
+        /// Till 1 is counted (100.00) and closed, its session reopened, and the till is put in the drawer again with
+        /// the session's balance.
+        /// </summary>
+        [Fact]
+        public void ClosedTillIsReopenedAndAssignedAgain()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "CountTill\nDialogOk\nAsciiData 0 100\nDialogOk\nDialogExit\n" +
+                // "Close?" - yes; then the till, its session and "Float the start amounts?" - no
+                "CloseTill\nDialogOk\n" +
+                "ReopenTillSession\nAsciiData 0 1\nDialogOk\nAsciiData 0 1\nDialogOk\nDialogCancel\n" +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "SignOut\n");
+
+            foreach (string command in new[] { "CloseTill", "ReopenTillSession" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            ShellSession.AssertAllSucceeded(printed);
+            string again = printed.Substring(printed.IndexOf("> ReopenTillSession"));
+            Assert.Contains("AssignTillQuestion Till 1 1", again);
+            Assert.Contains(" balance 100.00", again);
+        }
     }
 }

@@ -74,7 +74,6 @@ namespace Elmetor.CashManagement
         Invalid = 0,
         Bag = 2,
         BankBag = 4,
-        BankCashDrtw = 5,
         BankChOrder = 6,
         BankDeposit = 7,
         BankDrtwBills = 8,
@@ -124,6 +123,8 @@ namespace Elmetor.CashManagement
         W = Till,
         VirtualBank = ServerBank,
         TO = ServerBank,
+        // The server bank, as the start amounts of a session read its template (GetTemplateAndClassStartingAmounts).
+        BankCashDrtw = ServerBank,
         Bank = BankDeposit,
         Workstation = Safe,
         VirtualCCSource = PettyCash

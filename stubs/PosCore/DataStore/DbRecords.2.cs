@@ -1431,6 +1431,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool Cm_UnassignTillFromCashDrawer { get; set; }
         public bool CashManagement_OpenBankDeposit { get; set; }
         public bool TransferFromSafe { get; set; }
+        // No sale, till start amount adjust, close and reopen, server bank count and close and safe deposit privileges, read by
+        // GetPrivilege under their names.
+        public bool ExecuteNoSale { get; set; }
+        public bool AdjustTillStartAmount { get; set; }
+        public bool Cm_CloseTill { get; set; }
+        public bool Cm_ReopenTill { get; set; }
+        public bool CountServerBank { get; set; }
+        public bool CloseServerBank { get; set; }
+        public bool SafeDeposit { get; set; }
         // Server bank, petty cash, bank deposit transfer and dashboard privileges, read by GetPrivilege under their names.
         public bool OpenServerBank { get; set; }
         public bool PayInOutServerBank { get; set; }

@@ -287,10 +287,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
     }
 
-    // A value, as the code's default(Descriptor) (an optional reason left unset) implies.
+    // A value, as the code's default(Descriptor) (an optional reason left unset) implies; one made new has an empty name,
+    // as the code reads the name of the reason an optional prompt left unset (the no sale's).
     public partial struct Descriptor
     {
-        public Descriptor() { }
+        public Descriptor() { Name = new global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry(); }
         public int DescID { get; set; }
         public string GetString(int langId) { return GetText(langId); }
         public string GetText(int langId) { return Name == null ? string.Empty : Name.GetText(langId); }

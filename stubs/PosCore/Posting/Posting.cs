@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
@@ -139,7 +140,9 @@ namespace Elmetor.PosCore.Posting
                 return v is decimal ? ((decimal)v).ToString("F" + dp, CultureInfo.InvariantCulture) : Convert.ToString(v, CultureInfo.InvariantCulture);
             }
             Type type = v.GetType();
-            return string.Join(" ", type.GetFields().Select(f => new KeyValuePair<string, object>(f.Name, f.GetValue(v)))
+            // The fields of a type the workstation keeps to itself (internal), as it hands them over, are written too.
+            BindingFlags fields = BindingFlags.Public | BindingFlags.Instance | (type.IsVisible ? BindingFlags.Default : BindingFlags.NonPublic);
+            return string.Join(" ", type.GetFields(fields).Where(f => !f.Name.StartsWith("<")).Select(f => new KeyValuePair<string, object>(f.Name, f.GetValue(v)))
                 .Concat(type.GetProperties().Where(p => p.GetIndexParameters().Length == 0).Select(p => new KeyValuePair<string, object>(p.Name, p.GetValue(v, null))))
                 .Where(m => m.Value is ValueType ? !m.Value.Equals(Activator.CreateInstance(m.Value.GetType()))
                     : m.Value is System.Collections.IEnumerable || (m.Value != null && m.Value.ToString() != m.Value.GetType().ToString()))
@@ -870,12 +873,25 @@ namespace Elmetor.PosCore.Posting
         public static PosCoreResult PostNoSaleTotals(GuestCheck check, TransactionState state, JournalFormatter journal, object reason, int drawer, object offlineInfo,
             object icmDetail, object till, string reference)
         {
-            return Keep("PostNoSaleTotals drawer " + drawer, check, null);
+            // A no sale is no check: its cash management transaction (no amount) goes to the session of the drawer's till.
+            CashManagementService.PostTransaction(icmDetail);
+            Log("PostNoSaleTotals drawer " + drawer);
+            return PosCoreResult.Success;
         }
 
-        public static PosCoreResult PostPickupLoanTotals(GuestCheck check, object offlineInfo, DbTenderMediaDetail tender, object till, JournalFormatter journal, string reference, DbEmployee employee)
+        /// <summary>
+        /// A pickup or loan is no check: the cash a loan puts in the drawer and a pickup takes from it goes to the till (or
+        /// server bank) the drawer's cash goes to.
+        /// </summary>
+        public static PosCoreResult PostPickupLoanTotals(GuestCheck check, object offlineInfo, DbTenderMediaDetail tender, DbTenderMedia tenderMedia, JournalFormatter journal, string reference, DbEmployee employee)
         {
-            return Keep("PostPickupLoanTotals", check, null);
+            decimal amount = tenderMedia.TendMedType == TenderTypes.Pickup ? -tender.Total : tender.Total;
+            if (tenderMedia.AffectsCashManagement && !check.Training)
+            {
+                CashManagementService.PostSale(check.LastWorkstationID, tender.DrawerNumber, amount, check.ServerBankReceptacleGuid, 0);
+            }
+            Log("PostPickupLoanTotals " + tenderMedia.Name + " " + amount.ToString(CultureInfo.InvariantCulture));
+            return PosCoreResult.Success;
         }
 
         public static PosCoreResult PostTransferCheck(CGwCheck posted, GuestCheck check, TransactionState state, object offlineInfo, DataStoreClient dataStore, bool isAddCheck)
