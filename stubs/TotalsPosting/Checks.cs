@@ -13,6 +13,8 @@ namespace Elmetor.TotalsPosting
         public CGwCheckTotal total { get; set; } = new CGwCheckTotal();
         public int rvcDbId { get; set; }
         public int workstationDbId { get; set; }
+        /// <summary>The check's lines as the posting library wrote them (JSON), kept and given back with the check; null when posted without.</summary>
+        public string lines { get; set; }
     }
 
     /// <summary>

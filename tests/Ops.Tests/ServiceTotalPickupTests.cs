@@ -39,5 +39,22 @@ namespace Ops.Tests
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
         }
+
+        /// <summary>
+        /// A check of two items (the burger with its cheese, fries) is service totalled; at the next start it is
+        /// picked up by its number and paid 20.00 in cash: its lines came back with it, so it is posted with its
+        /// 12.25 subtotal and 7.75 is given back.
+        /// </summary>
+        [Fact]
+        public void ServiceTotaledCheckIsPickedUpWithItsLinesAfterARestart()
+        {
+            ShellSession.Run(ShellSession.SignInAndBeginCheck + "MenuItem 101\nMenuItem 102\nTenderMedia 3\nSignOut\n");
+            string printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "PickUpCheckByNumber 0 1\nDialogOk\n" +
+                "AsciiData 0 20.00\nPayment 1 Cash:Cash\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("[printer Receipt Printer] Change due 7.75", printed);
+            Assert.Contains("\"SubTotal\": 12.25,", ShellSession.PostedChecks());
+        }
     }
 }

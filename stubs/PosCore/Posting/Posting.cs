@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Elmetor.PosCore.Common;
 using Elmetor.PosCore.DataStore;
@@ -14,6 +15,8 @@ using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;
 using Elmetor.PosCore.Transaction;
 using Elmetor.TotalsPosting;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using Key = Elmetor.PosCore.DataStore.DbRecords.DbKey;
 
 namespace Elmetor.PosCore.Posting
@@ -605,7 +608,6 @@ namespace Elmetor.PosCore.Posting
         private static readonly object sLock = new object();
         private static readonly HashSet<string> sOpenOnSystem = new HashSet<string>();
         private static readonly HashSet<string> sBatched = new HashSet<string>();
-        private static readonly Dictionary<string, global::Elmetor.PosCore.Checks.CheckDetail> sLines = new Dictionary<string, global::Elmetor.PosCore.Checks.CheckDetail>();
         private static readonly Dictionary<string, long> sEventDefDtl = new Dictionary<string, long>();
 
         /// <summary>
@@ -621,15 +623,47 @@ namespace Elmetor.PosCore.Posting
         }
 
         /// <summary>
-        /// The lines kept with the posted check of the guid (for its pickup); null when none were posted.
+        /// How a check's lines are written with the posted check: each line with its kind, and once (a discount's
+        /// allocations and a line's extension data name lines of the check); a line's parent and the parent's lists of
+        /// its children are left out and made again from the detail links when read.
+        /// </summary>
+        private static readonly JsonSerializerSettings sLinesSettings = new JsonSerializerSettings
+        {
+            TypeNameHandling = TypeNameHandling.Auto,
+            PreserveReferencesHandling = PreserveReferencesHandling.Objects,
+            ContractResolver = new LinesContractResolver(),
+        };
+
+        private class LinesContractResolver : DefaultContractResolver
+        {
+            private static readonly string[] sLinks = { "Parent", "Condiments", "ComboSides", "Fees", "ReferenceEntries" };
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                JsonProperty property = base.CreateProperty(member, memberSerialization);
+                property.Ignored |= typeof(CheckDetailItem).IsAssignableFrom(member.DeclaringType) && sLinks.Contains(member.Name);
+                return property;
+            }
+        }
+
+        /// <summary>
+        /// The lines the service keeps with the posted check of the guid (for its pickup), a copy of their own; null when
+        /// none were posted.
         /// </summary>
         internal static global::Elmetor.PosCore.Checks.CheckDetail PostedLines(string guid)
         {
-            global::Elmetor.PosCore.Checks.CheckDetail lines;
-            lock (sLock)
+            CGwCheck posted = FindPostedCheck(guid);
+            if (posted == null || posted.lines == null)
             {
-                return sLines.TryGetValue(CheckKey(guid), out lines) ? lines : null;
+                return null;
             }
+            global::Elmetor.PosCore.Checks.CheckDetail lines = JsonConvert.DeserializeObject<global::Elmetor.PosCore.Checks.CheckDetail>(posted.lines, sLinesSettings);
+            foreach (CheckDetailItem item in lines.Items.Where(i => i.ParentDetailLink != 0).ToList())
+            {
+                item.Parent = lines.GetItemFromDetailLink(item.ParentDetailLink);
+            }
+            lines.InitializeNextItemIdAndComboMealNum();
+            return lines;
         }
 
         /// <summary>
@@ -642,7 +676,7 @@ namespace Elmetor.PosCore.Posting
         }
 
         /// <summary>
-        /// The posting form of a check: its header and totals.
+        /// The posting form of a check: its header, totals and lines.
         /// </summary>
         private static CGwCheck ToPosted(GuestCheck check)
         {
@@ -712,6 +746,7 @@ namespace Elmetor.PosCore.Posting
             t.OrderConfirmedDateTime = check.OrderConfirmedDateTime;
             posted.rvcDbId = t.RevCtrDbId;
             posted.workstationDbId = t.WorkstationID;
+            posted.lines = check.Detail != null ? JsonConvert.SerializeObject(check.Detail, sLinesSettings) : null;
             return posted;
         }
 
@@ -762,10 +797,6 @@ namespace Elmetor.PosCore.Posting
                     }
                     if (check.Detail != null)
                     {
-                        lock (sLock)
-                        {
-                            sLines[CheckKey(check.Guid)] = check.Detail;
-                        }
                         // The deposits on the check are posted with it, under its number.
                         List<CGwDepositInfo> deposits = check.Detail.GetDepositList().Where(d => !d.LineNumVoid && d.Data != null).Select(d => d.Data).ToList();
                         foreach (CGwDepositInfo deposit in deposits)
