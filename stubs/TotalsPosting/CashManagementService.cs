@@ -1,13 +1,16 @@
 // Stand-in for the cash management service behind the check and posting service: it keeps the receptacle sessions
 // (tills, safes, bank deposits, ...) this workstation opened, the cash transactions posted to them and their counts, and
 // answers the receptacle reads from them with each session's balance. The messages are the workstation's own types, read by
-// their field names.
+// their field names. What it holds is kept in Output/CashManagement.json and read back at the first request of a start, and
+// the tills it holds on a workstation's drawers are written to that workstation's record in the local database.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Elmetor.EGatewayHandlerCommon;
+using Newtonsoft.Json;
 
 namespace Elmetor.TotalsPosting
 {
@@ -19,6 +22,7 @@ namespace Elmetor.TotalsPosting
         private static readonly Dictionary<string, object> sCounts = new Dictionary<string, object>();
         private static readonly List<object> sCountTransactions = new List<object>();
         private static long sLastTransactionId;
+        private static bool sRead;
 
         /// <summary>The transaction type (cash out) of a till assignment request that takes the till off its drawer.</summary>
         private const int CashoutTransactionType = 46;
@@ -46,6 +50,7 @@ namespace Elmetor.TotalsPosting
         public static bool Answer(object request, object response, out CGwErrorCode rc)
         {
             rc = CGwErrorCode.OK;
+            Read();
             string kind = request != null ? request.GetType().Name : string.Empty;
             switch (kind)
             {
@@ -93,6 +98,7 @@ namespace Elmetor.TotalsPosting
         /// </summary>
         public static bool PostSale(long workstationId, int drawerNumber, decimal amount, string serverBankGuid, long operatorId)
         {
+            Read();
             lock (sReceptacles)
             {
                 string bank = sReceptacles.Where(r => Guid(r) == serverBankGuid || (operatorId != 0 && Convert.ToByte(Get(r, "mReceptacleType") ?? 0) == ServerBankType
@@ -106,6 +112,7 @@ namespace Elmetor.TotalsPosting
                 }
                 sTransactions.Add(new SaleTransaction { mReceptacleGuid = guid, mAmount = amount });
                 Report(guid);
+                Save();
                 return true;
             }
         }
@@ -114,6 +121,7 @@ namespace Elmetor.TotalsPosting
         public static void PostTransaction(object transaction)
         {
             string guid = transaction == null ? null : (string)Get(transaction, "mReceptacleGuid");
+            Read();
             lock (sReceptacles)
             {
                 if (string.IsNullOrEmpty(guid) || !sReceptacles.Any(r => Guid(r) == guid))
@@ -123,6 +131,90 @@ namespace Elmetor.TotalsPosting
                 sTransactions.Add(transaction);
                 Number(transaction);
                 Report(guid);
+                Save();
+            }
+        }
+
+        /// <summary>What the service holds, as kept on disk: the messages with their types.</summary>
+        private sealed class Kept
+        {
+            public List<object> Receptacles;
+            public List<object> Transactions;
+            public Dictionary<string, string> DrawerTills;
+            public Dictionary<string, object> Counts;
+            public List<object> CountTransactions;
+            public long LastTransactionId;
+        }
+
+        private static readonly JsonSerializerSettings KeptSettings = new JsonSerializerSettings
+        {
+            TypeNameHandling = TypeNameHandling.Auto,
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+        };
+
+        private static string KeptFile
+        {
+            get { return Path.Combine(CheckAndPostingService.OutputFolder, "CashManagement.json"); }
+        }
+
+        private static void Save()
+        {
+            Kept kept = new Kept
+            {
+                Receptacles = sReceptacles, Transactions = sTransactions, DrawerTills = sDrawerTills, Counts = sCounts,
+                CountTransactions = sCountTransactions, LastTransactionId = sLastTransactionId,
+            };
+            File.WriteAllText(KeptFile, JsonConvert.SerializeObject(kept, Formatting.Indented, KeptSettings));
+        }
+
+        /// <summary>
+        /// Once a start: reads back what an earlier start kept, and writes the tills held on a workstation's drawers to its
+        /// record in the local database (read again with the record), so the workstation finds them.
+        /// </summary>
+        private static void Read()
+        {
+            lock (sReceptacles)
+            {
+                if (sRead)
+                {
+                    return;
+                }
+                sRead = true;
+                if (File.Exists(KeptFile))
+                {
+                    Kept kept = JsonConvert.DeserializeObject<Kept>(File.ReadAllText(KeptFile), KeptSettings);
+                    sReceptacles.AddRange(kept.Receptacles ?? new List<object>());
+                    sTransactions.AddRange(kept.Transactions ?? new List<object>());
+                    sCountTransactions.AddRange(kept.CountTransactions ?? new List<object>());
+                    foreach (KeyValuePair<string, string> d in kept.DrawerTills ?? new Dictionary<string, string>())
+                    {
+                        sDrawerTills[d.Key] = d.Value;
+                    }
+                    foreach (KeyValuePair<string, object> c in kept.Counts ?? new Dictionary<string, object>())
+                    {
+                        sCounts[c.Key] = c.Value;
+                    }
+                    sLastTransactionId = kept.LastTransactionId;
+                }
+            }
+            global::Elmetor.PosCore.DataStore.DataStoreClient store = global::Elmetor.PosCore.DataStore.DataStoreClient.Current;
+            if (store != null)
+            {
+                store.WriteLocal<global::Elmetor.PosCore.DataStore.DbRecords.DbWorkstation>(w => true, w =>
+                {
+                    w.DrawerOneTillGuid = DrawerTill(w.WorkstationID.Value, 1);
+                    w.DrawerTwoTillGuid = DrawerTill(w.WorkstationID.Value, 2);
+                });
+            }
+        }
+
+        /// <summary>The till session held on a workstation's drawer; none when the drawer holds none.</summary>
+        private static string DrawerTill(long workstationId, int drawerNumber)
+        {
+            string guid;
+            lock (sReceptacles)
+            {
+                return sDrawerTills.TryGetValue(workstationId + "/" + drawerNumber, out guid) ? guid : null;
             }
         }
 
@@ -183,6 +275,7 @@ namespace Elmetor.TotalsPosting
                     sDrawerTills[Get(trans, "mWorkstationID") + "/" + Get(trans, "mDrawerNumber")] = guid;
                 }
                 Report(guid);
+                Save();
             }
         }
 
@@ -201,6 +294,7 @@ namespace Elmetor.TotalsPosting
                 Set(detail, "mWorkstationID", 0L);
                 Set(detail, "mAssignedWorkstationID", 0L);
                 Console.WriteLine("[cash management] " + Name(guid) + " off the drawer");
+                Save();
             }
         }
 
@@ -233,6 +327,7 @@ namespace Elmetor.TotalsPosting
                         Report(guid);
                     }
                 }
+                Save();
             }
         }
 
@@ -259,6 +354,7 @@ namespace Elmetor.TotalsPosting
                 object detail = sReceptacles.FirstOrDefault(r => Guid(r) == guid);
                 Set(detail, "mState", (byte)2);
                 Console.WriteLine("[cash management] " + Name(guid) + " counted " + details.Sum(t => Convert.ToDecimal(Get(t, "mAmount") ?? 0m)).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+                Save();
             }
         }
 

@@ -40,7 +40,7 @@ namespace Ops.Tests
 
         /// <summary>
         /// Employee 3 (server banking: the cash follows the guest) opens a server bank (50.00) and
-        /// closes a cash check (9.25): the sale is accepted and goes to the server bank.
+        /// closes a cash check (9.25): the sale is accepted and goes to the server bank, as does a loan of 30.00.
         /// </summary>
         [Fact]
         public void ServerBankTakesTheServerBankersCashSale()
@@ -49,11 +49,13 @@ namespace Ops.Tests
                 SignInServerBanker +
                 "OpenServerBank\nDialogOk\n" +
                 "BeginCheck\nDialogOk\nMenuItem 101\nAsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
+                "AsciiData 0 30.00\nTenderMedia 7\n" +
                 "SignOut\n");
 
             Assert.Contains("< Payment: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains(" balance 59.25", printed);
+            Assert.Contains(" balance 89.25", printed);
         }
 
         /// <summary>
@@ -153,6 +155,7 @@ namespace Ops.Tests
             }
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains(" counted 50.00", printed);
+            Assert.Contains("? Request AskYesNo: Close Bailey", printed);
         }
 
         /// <summary>

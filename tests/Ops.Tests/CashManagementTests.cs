@@ -137,6 +137,24 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Till 1 is assigned and 25.00 paid into it; at the next start the drawer still holds the till, and 10.00 paid
+        /// into it brings its balance from 125.00 to 135.00.
+        /// </summary>
+        [Fact]
+        public void TillAndBalanceSurviveARestart()
+        {
+            ShellSession.Run(
+                ShellSession.SignIn +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "PayInTill\nAsciiData 0 25.00\nDialogOk\nDialogOk\n" +
+                "SignOut\n");
+            string printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "PayInTill\nAsciiData 0 10.00\nDialogOk\nDialogOk\nSignOut\n");
+
+            Assert.Contains("< PayInTill: OK", printed);
+            Assert.Contains(" balance 135.00", printed);
+        }
+
+        /// <summary>
         /// Till 1 is counted (100.00) and closed, its session reopened, and the till is put in the drawer again with
         /// the session's balance.
         /// </summary>

@@ -911,14 +911,16 @@ namespace Elmetor.PosCore.Posting
 
         /// <summary>
         /// A pickup or loan is no check: the cash a loan puts in the drawer and a pickup takes from it goes to the till (or
-        /// server bank) the drawer's cash goes to.
+        /// server bank: a server banker's, the one the operator opened) the drawer's cash goes to.
         /// </summary>
         public static PosCoreResult PostPickupLoanTotals(GuestCheck check, object offlineInfo, DbTenderMediaDetail tender, DbTenderMedia tenderMedia, JournalFormatter journal, string reference, DbEmployee employee)
         {
             decimal amount = tenderMedia.TendMedType == TenderTypes.Pickup ? -tender.Total : tender.Total;
             if (tenderMedia.AffectsCashManagement && !check.Training)
             {
-                CashManagementService.PostSale(check.LastWorkstationID, tender.DrawerNumber, amount, check.ServerBankReceptacleGuid, 0);
+                TransactionState state = check.TransState;
+                CashManagementService.PostSale(check.LastWorkstationID, tender.DrawerNumber, amount, check.ServerBankReceptacleGuid,
+                    check.AccountingMethod == CMAccountingMethod.FollowGuest && state != null && state.EmployeeSession != null ? state.EmployeeSession.OperatorId.Value : 0);
             }
             Log("PostPickupLoanTotals " + tenderMedia.Name + " " + amount.ToString(CultureInfo.InvariantCulture));
             return PosCoreResult.Success;
