@@ -574,18 +574,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             CustomerDetails = customer;
         }
 
-        /// <summary>The cash management item a tender, discount or service charge counts under (its object number as the item's);
-        /// a tender with no item of its number (a loan or pickup) moves cash, the item of the base currency.</summary>
+        /// <summary>The cash management item a tender, discount or service charge counts under (its object number as the item's).</summary>
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID GetCmItemId(DataStoreClient dataStore, object objectNumber, object itemType)
         {
             long number = DataStoreClient.AsNumber(objectNumber) ?? 0;
             DbCmItem item = dataStore == null ? null : dataStore.ReadCmItemByNum(RevenueCenterID.Value, number);
-            string kind = itemType == null ? null : itemType.ToString();
-            DbCurrencyParameters currency = dataStore == null ? null : dataStore.ReadCurrencyParameter();
-            if (item == null && (kind == "Tender" || kind == "TenderMedia") && currency != null && currency.BaseCurrency != null)
-            {
-                item = dataStore.ReadAllCmItems(RevenueCenterID.Value).FirstOrDefault(i => i.CurrencyObjNum == currency.BaseCurrency.ObjectNumber);
-            }
             return item == null ? new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.CmItemID() : item.CmItemID;
         }
 
