@@ -201,6 +201,14 @@ namespace Shell
                     // panel) hands Ops with the command: an object of the named type with the fields
                     // entered, written "TypeName{json}".
                     command.Data = ReadData(parts[2]);
+                    var scan = command.Data as FingerPrintData;
+                    if (scan != null && scan.fingerFeature != null)
+                    {
+                        // The fingerprint reader: the finger placed on it is captured and converted to its template
+                        // (ISO) before the reader's command is handed to Ops.
+                        ELMETOR.ElmetorFingerPrintDeviceSupport.ElmetorFingerPrintDeviceSupport.Instance.ResultConversionRawImageToFmd =
+                            new DPUruNet.DataResult<DPUruNet.Fmd>(new DPUruNet.Fmd(scan.fingerFeature.data, DPUruNet.Constants.Formats.Fmd.ISO, "1.0.0"));
+                    }
                 }
                 else if (parts.Length > 2 && command.Command == OpsCommandType.MagCard)
                 {
@@ -257,6 +265,11 @@ namespace Shell
             if (type == OpsCommandType.DataGridRowSelected)
             {
                 // A row touched in a dialog's grid: the grid sends the row's id in Arguments.
+                return true;
+            }
+            if (type == OpsCommandType.MagCardTest)
+            {
+                // The test swipe key sends its tracks ("track 1|track 2|track 3") in Arguments.
                 return true;
             }
             if (type == OpsCommandType.LaunchSupportPage)

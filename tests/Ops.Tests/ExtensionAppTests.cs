@@ -32,7 +32,7 @@ namespace Ops.Tests
 
         /// <summary>
         /// An application's assembly (this one, holding MenuItemPreviewApp) loaded by a key into "Events": its
-        /// menu item preview handler runs when an item is ordered.
+        /// menu item preview handler runs when an item is ordered, its menu item void handler when the item is voided.
         /// </summary>
         [Fact]
         public void ApplicationPreviewsAnOrderedItem()
@@ -40,14 +40,15 @@ namespace Ops.Tests
             string printed = ShellSession.Run(
                 ShellSession.SignInAndBeginCheck +
                 "RunExtensibilityApp 0 type=dll;appname=Events;filename=Ops.Tests.dll;function=MenuItemPreviewApp;arg=ToString\n" +
-                "MenuItem 101\n");
+                "MenuItem 101\nVoid\n");
 
             Assert.Matches(new Regex(@"> MenuItem 101\r?\n(.*\r?\n)*\[ext\] preview 1\r?\n(.*\r?\n)*< MenuItem: OK"), printed);
+            Assert.Matches(new Regex(@"> Void\r?\n(.*\r?\n)*\[ext\] void\r?\n(.*\r?\n)*< Void: OK"), printed);
         }
     }
 
     /// <summary>
-    /// An extension application that logs each menu item about to be ordered (its count).
+    /// An extension application that logs each menu item about to be ordered (its count) and each one voided.
     /// </summary>
     public class MenuItemPreviewApp : OpsExtensibilityApplication
     {
@@ -56,6 +57,11 @@ namespace Ops.Tests
             OpsMiPreviewEvent += (sender, args) =>
             {
                 Logger.Log("preview " + args.Count);
+                return EventProcessingInstruction.ContinueAsIs;
+            };
+            OpsMiVoidEvent += (sender, args) =>
+            {
+                Logger.Log("void");
                 return EventProcessingInstruction.ContinueAsIs;
             };
         }

@@ -27,5 +27,39 @@ namespace Ops.Tests
             Assert.Contains("\"Payment\": 12.25,", posted);
             Assert.Contains("\"WorkstationID\": 1,", posted);
         }
+
+        /// <summary>
+        /// Sam Server (2222) signs in by the test swipe of an employee card (the card's number on track 2) and by a
+        /// finger placed on the reader (matching the template enrolled for Sam), then rings and pays a check.
+        /// </summary>
+        [Fact]
+        public void EmployeeSignsInByTestSwipeAndByFingerprint()
+        {
+            string printed = ShellSession.Run(
+                "MagCardTest 0 |;E2222=?|\nSignOut\n" +
+                "FingerPrintReaderCommand 0 FingerPrintData{\"fingerFeature\":{\"data\":\"U0FNMg==\"}}\n" +
+                "BeginCheck\nDialogOk\nMenuItem 102\nAsciiData 0 5.00\nPayment 1 Cash:Cash\nSignOut\n");
+
+            Assert.Contains("< MagCardTest: OK", printed);
+            Assert.Contains("< FingerPrintReaderCommand: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("\"EmployeeID\": 2,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// Sam Server, put in training by the manager, signs in to the training pages (no home page error) and the
+        /// check Sam pays is posted as a training check (its status carries the training bit, 0x02).
+        /// </summary>
+        [Fact]
+        public void TrainingEmployeeUsesTrainingPagesAndPostsTrainingChecks()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn +
+                "EmployeeTraining\nDataGridChanged 0 @2 Training True\nDialogOk\nSignOut\n" +
+                "AsciiData 0 2222\nSignIn\nBeginCheck\nDialogOk\nMenuItem 102\nAsciiData 0 5.00\nPayment 1 Cash:Cash\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.DoesNotContain("Unable to find valid home page", printed);
+            Assert.Contains("\"Status\": \"Bg==\",", ShellSession.PostedChecks());
+        }
     }
 }

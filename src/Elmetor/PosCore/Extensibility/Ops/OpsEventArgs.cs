@@ -708,8 +708,9 @@ namespace Elmetor.PosCore.Extensibility.Ops
             EventType = OpsEventType.OpsMiVoidPreviewEvent;
         }
 
-        public new void SetVoidEvent()
+        public override void SetVoidEvent()
         {
+            base.SetVoidEvent();
             EventType = OpsEventType.OpsMiVoid;
         }
 
@@ -798,8 +799,9 @@ namespace Elmetor.PosCore.Extensibility.Ops
             EventType = OpsEventType.OpsDscVoidPreview;
         }
 
-        public new void SetVoidEvent()
+        public override void SetVoidEvent()
         {
+            base.SetVoidEvent();
             EventType = OpsEventType.OpsDscVoid;
         }
 
@@ -922,8 +924,9 @@ namespace Elmetor.PosCore.Extensibility.Ops
             EventType = OpsEventType.OpsSvcVoidPreview;
         }
 
-        public new void SetVoidEvent()
+        public override void SetVoidEvent()
         {
+            base.SetVoidEvent();
             EventType = OpsEventType.OpsSvcVoid;
         }
 
@@ -963,8 +966,9 @@ namespace Elmetor.PosCore.Extensibility.Ops
             EventType = OpsEventType.OpsExtensibilityVoidPreviewEvent;
         }
 
-        public new void SetVoidEvent()
+        public override void SetVoidEvent()
         {
+            base.SetVoidEvent();
             EventType = OpsEventType.OpsExtensibilityVoidEvent;
         }
 
@@ -1128,8 +1132,9 @@ namespace Elmetor.PosCore.Extensibility.Ops
             EventType = OpsEventType.OpsTmedVoidPreviewEvent;
         }
 
-        public new void SetVoidEvent()
+        public override void SetVoidEvent()
         {
+            base.SetVoidEvent();
             Void = true;
             EventType = OpsEventType.OpsTmedVoidEvent;
         }
