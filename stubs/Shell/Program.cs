@@ -265,6 +265,12 @@ namespace Shell
                 // in Arguments.
                 return true;
             }
+            if (type == OpsCommandType.SetTimedFireTime)
+            {
+                // A fire time button of the item selection dialog (timed fire, fire now) sends its change
+                // ("INCREASEFIVEMIN", "HOLD") in Arguments.
+                return true;
+            }
             var attribute = CommandAttribute(type);
             return attribute != null
                 && ((attribute.RequiredField & RequiredField.Arguments) != 0 || (attribute.AllowedField & AllowedField.Arguments) != 0)

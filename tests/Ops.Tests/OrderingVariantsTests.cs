@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Ops.Tests
@@ -51,6 +52,65 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("< SubMenuLevel: OK", printed);
             Assert.Contains("[display] Fries          $3.00", printed);
+        }
+
+        /// <summary>
+        /// Hold is turned on before the check, so the soda is held; the burger and fries follow. Fire now with the
+        /// burger chosen sends only the burger (with its cheese), and the fries set by timed fire to fire in five
+        /// minutes are not sent by the service total that follows.
+        /// </summary>
+        [Fact]
+        public void FireNowAndTimedFireSendOnlyTheItemsChosen()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn +
+                "HoldMenuItem\nBeginCheck\nDialogOk\nMenuItem 103\nHoldMenuItem\nMenuItem 101\nMenuItem 102\n" +
+                "FireNow 0 3\n@SelectedParentsText 2\nDetailSelected\nTenderMedia 0\n" +
+                "TimedFire\n@SelectedParentsText 4\nDetailSelected\nSetTimedFireTime 0 INCREASEFIVEMIN\nDialogOk\n" +
+                "TenderMedia 3\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Single(Regex.Matches(printed, @"\[order device OrderDevice1\] ==== Order"));
+            Assert.Contains("[order device OrderDevice1] Burger", printed);
+            Assert.DoesNotContain("[order device OrderDevice1] Fries", printed);
+            Assert.DoesNotContain("[order device OrderDevice1] Soda", printed);
+        }
+
+        /// <summary>
+        /// Fries and a soda are service totalled; the check picked up again, repeat round orders both once more, and
+        /// they go to the order device as a new order: 10.86 in cash (10.50 and 0.36 tax) closes the check.
+        /// </summary>
+        [Fact]
+        public void RepeatRoundOrdersThePreviousRoundAgain()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 102\nMenuItem 103\nTenderMedia 3\nPickUpCheckByNumber 0 1\nDialogOk\n" +
+                "RepeatRound\nAsciiData 0 10.86\nPayment 1 Cash:Cash\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< RepeatRound: OK", printed);
+            Assert.Equal(2, Regex.Matches(printed, @"\[order device OrderDevice1\] Soda").Count);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"SubTotal\": 10.50,", posted);
+            Assert.Contains("\"Due\": 0.00,", posted);
+        }
+
+        /// <summary>
+        /// An open food item takes the 4.50 typed before it; the salad bar, weighed with no scale attached (the zero
+        /// weight is refused), takes the 1.5 entered at 4.00: 10.50 in cash closes the check.
+        /// </summary>
+        [Fact]
+        public void OpenPriceAndWeighedItemsTakeTheAmountAndWeightEntered()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "AsciiData 0 4.50\nMenuItem 108\nMenuItem 109\nDialogOk\nAsciiData 0 1.5\nDialogOk\n" +
+                "AsciiData 0 10.50\nPayment 1 Cash:Cash\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request Error: WEIGHT_INVALID", printed);
+            Assert.Contains("[printer Receipt Printer] Salad Bar 6.00", printed);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"SubTotal\": 10.50,", posted);
+            Assert.Contains("\"Due\": 0.00,", posted);
         }
     }
 }

@@ -29,5 +29,22 @@ namespace Ops.Tests
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 8.40,", posted);
         }
+
+        /// <summary>
+        /// The 20% item discount applied to the selected burger takes 1.70 (its 8.50, not the cheese): 10.55 in cash
+        /// closes the check of burger and fries.
+        /// </summary>
+        [Fact]
+        public void ItemDiscountTakesItsShareOfTheSelectedItem()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 101\nMenuItem 102\nDetailSelected 1\nDiscount 5\nAsciiData 0 10.55\nPayment 1 Cash:Cash\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("[printer Receipt Printer] Item 20% Off -1.70", printed);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"SubTotal\": 10.55,", posted);
+            Assert.Contains("\"Due\": 0.00,", posted);
+        }
     }
 }

@@ -45,18 +45,42 @@ namespace Ops.Tests
 
         /// <summary>
         /// Orders burger (with its cheese), fries and soda, selects the fries (detail line 3) and voids: the fries are
-        /// voided, not the last item, so only the burger and the soda go to the order device.
+        /// voided, not the last item, so only the burger and the soda go to the order device; the burger's cheese
+        /// (line 2) selected and voided goes neither.
         /// </summary>
         [Fact]
         public void VoidAfterASelectionVoidsTheSelectedItem()
         {
             string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
-                "MenuItem 101", "MenuItem 102", "MenuItem 103", "DetailSelected 3", "Void", "AsciiData 0 20.00", "Payment 1 Cash:Cash", ""));
+                "MenuItem 101", "MenuItem 102", "MenuItem 103", "DetailSelected 3", "Void", "DetailSelected 2", "Void",
+                "AsciiData 0 20.00", "Payment 1 Cash:Cash", ""));
 
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("< Void: OK", printed);
             Assert.Contains("[order device OrderDevice1] Soda", printed);
             Assert.DoesNotContain("[order device OrderDevice1] Fries", printed);
+            Assert.DoesNotContain("[order device OrderDevice1]   Cheese", printed);
+        }
+
+        /// <summary>
+        /// Burger, fries and soda are service totalled; picked up again, the fries of that round are voided (selected),
+        /// and the burger entered in transaction void mode voids it with its cheese: 2.43 in cash (the soda and its
+        /// tax) closes the check; the receipt leaves the voided fries out and shows the burger voided.
+        /// </summary>
+        [Fact]
+        public void PreviousRoundAndTransactionVoidsTakeTheirItemsOff()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
+                "MenuItem 101", "MenuItem 102", "MenuItem 103", "TenderMedia 3", "PickUpCheckByNumber 0 1", "DialogOk",
+                "DetailSelected 3", "Void", "TransactionVoid", "MenuItem 101", "TransactionVoid",
+                "AsciiData 0 2.43", "Payment 1 Cash:Cash", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.DoesNotContain("[printer Receipt Printer] Fries", printed);
+            Assert.Contains("[printer Receipt Printer] Burger -8.50", printed);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"SubTotal\": 2.25,", posted);
+            Assert.Contains("\"Due\": 0.00,", posted);
         }
     }
 }

@@ -982,7 +982,8 @@ namespace Elmetor.PosCore.Checks
                     return same;
                 }
             }
-            SortedDetailBase line = new SortedDetailBase();
+            // A menu item's line is a menu item line (its hold and fire times can be set on it).
+            SortedDetailBase line = item is DbMenuItemDetail ? new MiSortedDetail() : new SortedDetailBase();
             line.DetailItem = item;
             line.DetailList.Add(item);
             line.Name = new FixedString(item.Name != null ? item.Name.ToString() : string.Empty);

@@ -764,7 +764,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool ComboSideResizable { get; set; }
         public bool CondimentEntryAssumesParentCount { get; set; }
         public int CondimentGroup { get; set; }
-        public bool CondimentVoidable { get; set; }
+        /// <summary>Whether the condiment may be voided on its own when selected; it may unless set otherwise.</summary>
+        public bool CondimentVoidable { get; set; } = true;
         public bool CondimentsFree { get; set; }
         public bool CountManuallyEntered { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.CustomLevelStateList CustomLevels { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.CustomLevelStateList();
@@ -1518,6 +1519,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool AssignCashDrawer { get; set; }
         public bool AuthDirectVoid { get; set; }
         public bool PerformDirectVoidTransaction { get; set; }
+        // Privileges to void a menu item of a previous round, to begin a transaction void and to void or return directly an item
+        // of the check (of this round, of a previous round, a return), read by GetPrivilege under their names.
+        public bool VoidMenuItemPrivilege { get; set; }
+        public bool CanVoidTransactions { get; set; }
+        public bool PerformModifyItemTransaction { get; set; }
+        public bool PerformCancellationTransaction { get; set; }
+        public bool PerformNonTenderTransaction { get; set; }
         public bool AuthEditDateTimeAutofireChk { get; set; }
         public bool AuthMenuItemRefills { get; set; }
         public bool AuthTmedInsuffBev { get; set; }

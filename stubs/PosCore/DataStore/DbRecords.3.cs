@@ -1613,7 +1613,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
         public int RoundNumber { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbRvcConfiguration RvcCfg { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter RvcParmDef { get; set; }
+        private global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter mRvcParmDef;
+
+        /// <summary>The check's revenue center parameters; until a check gives it its own, the transaction's.</summary>
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbRevenueCenterParameter RvcParmDef
+        {
+            get { return mRvcParmDef ?? (TransState != null ? TransState.RvcParm : null); }
+            set { mRvcParmDef = value; }
+        }
         public bool SalesDisabled { get; set; }
         public SortedList<int, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck.TaxByRateMap> SalesItemizerByTaxRateMap { get; set; } = new SortedList<int, global::Elmetor.PosCore.DataStore.DbRecords.GuestCheck.TaxByRateMap>();
         public decimal SalesTotal { get; set; }

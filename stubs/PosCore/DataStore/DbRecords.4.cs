@@ -405,7 +405,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             {
                 return;
             }
-            Void = parent.LineNumVoid;
+            Void = parent.Void || parent.LineNumVoid;
             Return = parent.Return;
         }
         public int SlsItmzrIndex { get; set; }

@@ -68,6 +68,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbMenuItemClass
     {
+        /// <summary>Whether item discounts may be applied to lines of the class (taken onto each line).</summary>
+        public bool AllowItmDsc { get; set; }
         public bool AllowNonPriced { get; set; }
         public bool BeverageItem { get; set; }
         /// <summary>Whether lines of the class may be gathered into a combo meal by auto combo (taken onto each line).</summary>
@@ -85,6 +87,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool PromptForSeat { get; set; }
         public bool RefReqd { get; set; }
         public bool RentalDeposit { get; set; }
+        /// <summary>Whether lines of the class are ordered again by a repeat round (taken onto each line).</summary>
+        public bool Repeatable { get; set; }
         public int SubMenuLvlIndex { get; set; }
         public bool TransDfltMain { get; set; }
         public bool TransDfltSub { get; set; }

@@ -191,6 +191,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             SalesCount = source.SalesCount;
             DecimalSalesCount = source.DecimalSalesCount;
             AbsoluteSalesCount = source.AbsoluteSalesCount;
+            // The count as a fraction (fields, which the copy of the members above leaves out).
+            Numerator = source.Numerator;
+            Denominator = source.Denominator;
             Total = source.Total;
             Seat = source.Seat;
             Name = source.Name;
@@ -199,6 +202,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             EmployeeID = source.EmployeeID;
             CopiedFromLink = source.DetailLink;
             source.CopiedToLink = DetailLink;
+            // Unless the caller keeps them, the copy is a line of this round not sent to the order devices yet.
+            if (parameters == null || !parameters.KeepRoundInformation)
+            {
+                PrevRnd = false;
+            }
+            if ((parameters == null || !parameters.KeepHoldAndFireState) && this is DbMenuItemDetail)
+            {
+                ((DbMenuItemDetail)this).HasFired = false;
+            }
             if (parameters != null && parameters.ForVoid)
             {
                 // The void entry takes back the original: its count and total negated, flagged
@@ -207,6 +219,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 VoidLink = source.VoidLink != 0 ? source.VoidLink : source.DetailLink;
                 SalesCount = -source.SalesCount;
                 DecimalSalesCount = -source.DecimalSalesCount;
+                Numerator = -source.Numerator;
                 Total = -source.Total;
             }
         }
@@ -251,9 +264,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             get { return Detail == null ? Enumerable.Empty<CheckDetailItem>() : Detail.Items; }
         }
 
+        /// <summary>The lines that count: not a line voided nor its void entry (both linked), nor a line taken off; a void
+        /// entered on its own (a direct or transaction void) counts, negative.</summary>
         private IEnumerable<CheckDetailItem> ActiveLines
         {
-            get { return Lines.Where(l => !l.Void && l.VoidLink == 0); }
+            get { return Lines.Where(l => !l.LineNumVoid && l.VoidLink == 0); }
         }
 
         public int GetHighestSeatNumber()

@@ -1043,7 +1043,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public void SetOrderDeviceSentTimeOnDetail()
         {
             DateTime now = DateTime.Now;
-            foreach (DbMenuItemDetail mi in (Detail == null ? new List<CheckDetailItem>() : Detail.Items).OfType<DbMenuItemDetail>().Where(m => !m.HasFired && !m.GetCondimentOwner().MiHold))
+            foreach (DbMenuItemDetail mi in (Detail == null ? new List<CheckDetailItem>() : Detail.Items).OfType<DbMenuItemDetail>().Where(m => !m.HasFired && !m.GetCondimentOwner().MiHold && !m.GetCondimentOwner().OnHold))
             {
                 mi.OrderDeviceSentTime = now;
                 mi.HasFired = true;

@@ -154,7 +154,9 @@ namespace Elmetor.PosCore.Printing
                         job.PrintData.Lines.Add("Change due " + MathUtils.CurrencyToString(-item.Total, BaseCurrencyDp, nfi));
                     }
                     string name = LineName(item);
-                    if (item.Void || (tender != null && !tender.CanDisplay) || string.IsNullOrEmpty(name))
+                    // As the totals count them: a line voided and its void entry (linked) are left out, a void entered on
+                    // its own shows negative.
+                    if (item.VoidLink != 0 || item.LineNumVoid || (tender != null && !tender.CanDisplay) || string.IsNullOrEmpty(name))
                     {
                         continue;
                     }
@@ -800,7 +802,7 @@ namespace Elmetor.PosCore.Printing
             else if (defs.Check != null && defs.Check.Detail != null)
             {
                 // A condiment goes with the menu item it was ordered on: held, sent or not as that item is.
-                items.AddRange(defs.Check.Detail.Items.OfType<DbMenuItemDetail>().Where(i => !i.Void && !i.GetCondimentOwner().MiHold && i.GetCondimentOwner().HasFired == reprint));
+                items.AddRange(defs.Check.Detail.Items.OfType<DbMenuItemDetail>().Where(i => !i.Void && !i.GetCondimentOwner().MiHold && !i.GetCondimentOwner().OnHold && i.GetCondimentOwner().HasFired == reprint));
             }
             if (items.Count == 0 || dataStore == null)
             {
