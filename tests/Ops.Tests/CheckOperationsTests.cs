@@ -14,7 +14,7 @@ namespace Ops.Tests
         /// <summary>
         /// Check 1 (a burger with its cheese) is service totalled; check 2 is begun and check 1 is
         /// added to it by its number, fries are ordered and check 2 is paid: the receipt holds the
-        /// lines of both, and check 1 is kept closed, added to check 2 of revenue center 1.
+        /// lines of both (the burger sent to the kitchen once), and check 1 is kept closed, added to check 2 of revenue center 1.
         /// </summary>
         [Fact]
         public void OpenCheckIsAddedToTheActiveCheck()
@@ -40,6 +40,8 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("[posting] PostAddCheck check 2", printed);
             Assert.Contains("[posting] CloseAddFromCheck check 1", printed);
+            // The burger went to the kitchen with check 1; added to check 2 it is not sent again.
+            Assert.Single(Regex.Matches(printed, @"\[order device OrderDevice1\] Burger"));
 
             string receipt = ReceiptPrints();
             foreach (string line in new[] { "Check 2", "Burger 8.50", "  Cheese 0.75", "Fries 3.00", "Subtotal 12.25", "Total due 0.00" })

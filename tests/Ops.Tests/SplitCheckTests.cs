@@ -72,7 +72,7 @@ namespace Ops.Tests
 
         /// <summary>
         /// Two fries (6.00) are service totalled, picked up again and one is split off to a line of its own: the check
-        /// holds two lines of fries at 3.00 each and is still 6.00.
+        /// holds two lines of fries at 3.00 each and is still 6.00, and the kitchen is not sent the fries again.
         /// </summary>
         [Fact]
         public void ItemSplitOffToALineOfItsOwnKeepsItsPrice()
@@ -84,6 +84,8 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("< SplitOffItem: OK", printed);
             Assert.Contains("Fries 3.00\nFries 3.00\nSubtotal 6.00", printed.Replace("\r\n", "\n"));
+            // The fries were sent with the first service total; the one split off is not sent again.
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(printed, @"\[order device OrderDevice1\] .*Fries"));
         }
     }
 }

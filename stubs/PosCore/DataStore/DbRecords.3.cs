@@ -1121,7 +1121,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             int seatOffset = seatsAfterCurrent ? GetHighestSeatNumber() : 0;
             foreach (CheckDetailItem item in fromCheck.Detail.Items.Where(i => i.ParentDetailLink == 0).ToList())
             {
-                CheckDetailItem copy = CheckDetailOrNew.AddCopyOfParentItem(item, this, new CopyItemParameters());
+                // The lines come as they were sent from their check.
+                CheckDetailItem copy = CheckDetailOrNew.AddCopyOfParentItem(item, this, new CopyItemParameters { KeepHoldAndFireState = true });
                 foreach (CheckDetailItem line in copy.GetFlattenedList())
                 {
                     line.PrevRnd = item.PrevRnd;

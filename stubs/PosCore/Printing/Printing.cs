@@ -801,8 +801,10 @@ namespace Elmetor.PosCore.Printing
             }
             else if (defs.Check != null && defs.Check.Detail != null)
             {
-                // A condiment goes with the menu item it was ordered on: held, sent or not as that item is.
-                items.AddRange(defs.Check.Detail.Items.OfType<DbMenuItemDetail>().Where(i => !i.Void && !i.GetCondimentOwner().MiHold && !i.GetCondimentOwner().OnHold && i.GetCondimentOwner().HasFired == reprint));
+                // A condiment goes with the menu item it was ordered on: held, sent or not as that item is (one treated as of
+                // a previous round, as a part split off a sent item, was sent).
+                items.AddRange(defs.Check.Detail.Items.OfType<DbMenuItemDetail>().Where(i => !i.Void && !i.GetCondimentOwner().MiHold && !i.GetCondimentOwner().OnHold
+                    && (i.GetCondimentOwner().HasFired || i.GetCondimentOwner().TreatAsPreviousRound) == reprint));
             }
             if (items.Count == 0 || dataStore == null)
             {
