@@ -374,8 +374,8 @@ namespace Elmetor.TotalsPosting
                     {
                         check.total.DeliveryEmployeeID = order.DeliveryEmployeeId;
                     }
-                    SaveChecks();
                 }
+                SaveChecks();
             }
         }
 

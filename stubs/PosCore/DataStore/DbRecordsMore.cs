@@ -338,7 +338,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             var levels = new Descriptors();
             for (int index = 0; index < 10; index++)
             {
-                levels.Add(index, new Descriptor { Name = new DbStringEntry(string.Empty) });
+                levels.Add(index, new Descriptor());
             }
             return levels;
         }

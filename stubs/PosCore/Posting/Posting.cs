@@ -879,9 +879,18 @@ namespace Elmetor.PosCore.Posting
             foreach (IGrouping<int, DbTenderMediaDetail> drawer in check.Detail.Items.OfType<DbTenderMediaDetail>()
                 .Where(t => !t.Void && (t.AffectsCashManagement || t.CmItemId.Valid || t.Total < 0)).GroupBy(t => t.DrawerNumber))
             {
-                CashManagementService.PostSale(check.LastWorkstationID, drawer.Key, drawer.Sum(t => t.Total), check.ServerBankReceptacleGuid,
-                    check.AccountingMethod == CMAccountingMethod.FollowGuest && state != null && state.EmployeeSession != null ? state.EmployeeSession.OperatorId.Value : 0);
+                PostCash(check, state, drawer.Key, drawer.Sum(t => t.Total));
             }
+        }
+
+        /// <summary>
+        /// Cash of the check taken at a drawer goes to its server bank (a check that follows the guest: the one of the
+        /// operator closing it), else to the till on the drawer.
+        /// </summary>
+        private static void PostCash(GuestCheck check, TransactionState state, int drawer, decimal amount)
+        {
+            CashManagementService.PostSale(check.LastWorkstationID, drawer, amount, check.ServerBankReceptacleGuid,
+                check.AccountingMethod == CMAccountingMethod.FollowGuest && state != null && state.EmployeeSession != null ? state.EmployeeSession.OperatorId.Value : 0);
         }
 
         public static PosCoreResult PostSaleWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, PostSaleWriteCheckParameters parameters)
@@ -918,9 +927,7 @@ namespace Elmetor.PosCore.Posting
             decimal amount = tenderMedia.TendMedType == TenderTypes.Pickup ? -tender.Total : tender.Total;
             if (tenderMedia.AffectsCashManagement && !check.Training)
             {
-                TransactionState state = check.TransState;
-                CashManagementService.PostSale(check.LastWorkstationID, tender.DrawerNumber, amount, check.ServerBankReceptacleGuid,
-                    check.AccountingMethod == CMAccountingMethod.FollowGuest && state != null && state.EmployeeSession != null ? state.EmployeeSession.OperatorId.Value : 0);
+                PostCash(check, check.TransState, tender.DrawerNumber, amount);
             }
             Log("PostPickupLoanTotals " + tenderMedia.Name + " " + amount.ToString(CultureInfo.InvariantCulture));
             return PosCoreResult.Success;

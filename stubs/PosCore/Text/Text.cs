@@ -140,15 +140,15 @@ namespace Elmetor.PosCore.Text
             {
                 return format;
             }
-            try
+            if (format.IndexOf('{') >= 0)
             {
-                if (format.IndexOf('{') >= 0)
+                try
                 {
                     return string.Format(format, args);
                 }
-            }
-            catch (FormatException)
-            {
+                catch (FormatException)
+                {
+                }
             }
             // A table text without place holders (e.g. the id's name) keeps its arguments after it.
             return format + " " + string.Join(" ", args.Select(a => Convert.ToString(a)));
