@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Ops.Tests
@@ -137,6 +139,46 @@ namespace Ops.Tests
 
             Assert.Contains("? Request Error: CannotChangeOrderType OrderOnRouteToOffice", printed);
             Assert.Contains("< OrderType: NoMessage", printed);
+        }
+
+        /// <summary>
+        /// A delivery order set ready, on route with courier 2, then on route to the office, and paid in full by the
+        /// courier: it is checked in (110), not set back to prepared.
+        /// </summary>
+        [Fact]
+        public void OrderBroughtBackAndPaidIsCheckedIn()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "DTOUpdateCustomerData 0 5557788;Grace;Hopper;;;20500;Arlington;12 Navy Yard Rd;Apt 3;VA;US",
+                "OrderType 3", "BeginCheck", "DialogOk", "MenuItem 103", "MenuItem 101", "") + OrderConfirmedAndOnRoute + string.Join("\n",
+                "DTOCheckSelectionChanged 1", "UpdateOrderStatus", "AsciiData 0 1", "DialogOk", "SignOut",
+                "AsciiData 0 2222", "SignIn", "PickUpCheckByNumber 0 1", "DialogOk", "AsciiData 0 20.00", "Payment 1 Cash:Cash", "SignOut", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("LogOrderStatusChangeJournal | OnRouteToDelivery | OrderOnRouteToOffice", printed);
+            Assert.Contains("Change due 8.32", printed);
+            Assert.Contains("\"OrderStatusID\": 110,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// A take-out order confirmed, picked up and changed to delivery: it is quoted the order method's default
+        /// delivery time (30 minutes after its pickup).
+        /// </summary>
+        [Fact]
+        public void TakeOutChangedToDeliveryIsQuotedTheDefaultTime()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "DTOUpdateCustomerData 0 5557788;Grace;Hopper;;;20500;Arlington;12 Navy Yard Rd;Apt 3;VA;US",
+                "OrderType 4", "BeginCheck", "DialogOk", "MenuItem 102", "ConfirmOrder",
+                "PickUpCheckByNumber 0 1", "DialogOk", "OrderType 3", "DialogOk", "ConfirmOrder", "SignOut", ""));
+
+            Assert.Contains("< OrderType: OK", printed);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"OrderTypeID\": 3,", posted);
+            Assert.Contains("\"DeliveryQuoteTime\": 30,", posted);
+            DateTimeOffset pickup = DateTimeOffset.Parse(Regex.Match(posted, "\"QuotedPickupDateTime\": \"([^\"]+)\"").Groups[1].Value);
+            DateTimeOffset delivery = DateTimeOffset.Parse(Regex.Match(posted, "\"QuotedDeliveryDateTime\": \"([^\"]+)\"").Groups[1].Value);
+            Assert.InRange((delivery - pickup).TotalMinutes, 29, 31);
         }
     }
 }

@@ -614,6 +614,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             OrderStatusID = t.OrderStatusID;
             RequestedPickupDateTime = t.RequestedPickupDateTime;
             QuotedPickupDateTime = t.QuotedPickupDateTime;
+            QuotedPickupDateTimeLocal = QuotedPickupDateTime.Kind == DateTimeKind.Utc ? QuotedPickupDateTime.ToLocalTime() : QuotedPickupDateTime;
             PickupQuoteTime = t.PickupQuoteTime;
             RequestedDeliveryDateTime = t.RequestedDeliveryDateTime;
             QuotedDeliveryDateTime = t.QuotedDeliveryDateTime;

@@ -73,11 +73,31 @@ namespace Elmetor.PosCore.FulfillmentOrderTypes
         }
 
         /// <summary>
-        /// The next production status of a delivery / take-out order: ordered, then prepared.
+        /// The next production status of a delivery / take-out order at a tender: an order not yet prepared goes to prepared;
+        /// paid in full, an order on route to delivery or delivered and not paid is delivered and paid (not checked in yet),
+        /// and an order the courier has brought back (on route to the office) is checked in; any other status stands.
         /// </summary>
         public static ProductionEvent GetNextDTOOrderStatus(GuestCheck check)
         {
-            return ProductionEvent.ORDER_PREPARED;
+            ProductionEvent current = check == null ? ProductionEvent.None : (ProductionEvent)check.OrderStatusID;
+            if (current < ProductionEvent.ORDER_PREPARED)
+            {
+                return ProductionEvent.ORDER_PREPARED;
+            }
+            if (!check.PaidInFull)
+            {
+                return current;
+            }
+            switch (current)
+            {
+                case ProductionEvent.OnRouteToDelivery:
+                case ProductionEvent.OrderFilledAndNotPaid:
+                    return ProductionEvent.OrderFilledAndPaidAndNotCheckedIn;
+                case ProductionEvent.OrderOnRouteToOffice:
+                    return ProductionEvent.OrderFilledAndPaidAndCheckedIn;
+                default:
+                    return current;
+            }
         }
 
         /// <summary>
@@ -91,14 +111,26 @@ namespace Elmetor.PosCore.FulfillmentOrderTypes
         }
 
         /// <summary>
-        /// The quote time of a delivery: the time re-entered when one was, else asked of the employee.
+        /// The quote time of a delivery: the time re-entered when one was, else the order method's default delivery quote
+        /// time, else asked of the employee (cancelled when none is entered).
         /// </summary>
         public static PosCoreResult GetDTODeliveryQuoteTimeAndFee(object orderMethod, bool withFee, int reEnteredTime, out int promisedTime, out DTODeliveryQuoteType quoteType,
             EmployeeSession employee, Func<Enum, Enum, long, long, int> getNumber, Func<Enum, int> askYesNoCancel)
         {
-            quoteType = DTODeliveryQuoteType.UserEntered;
-            promisedTime = reEnteredTime;
-            return promisedTime >= 0 ? PosCoreResult.Success : PosCoreResult.Cancelled;
+            if (reEnteredTime > 0)
+            {
+                quoteType = DTODeliveryQuoteType.UserEntered;
+                promisedTime = reEnteredTime;
+                return PosCoreResult.Success;
+            }
+            DbOrderMethod method = orderMethod as DbOrderMethod;
+            if (method != null && method.DefaultDeliveryQuoteTime > 0)
+            {
+                quoteType = DTODeliveryQuoteType.Prepared;
+                promisedTime = method.DefaultDeliveryQuoteTime;
+                return PosCoreResult.Success;
+            }
+            return GetDTODeliveryQuoteTimeOverride(ETitlesIds.PICKUPQUOTETIME, EPromptsIds.DELIVERYQUOTETIME, out promisedTime, out quoteType, employee, getNumber);
         }
 
         public static PosCoreResult RefreshQuoteCheckWithPickupDateTime(GuestCheck check, DataStoreClient dataStore, TransactionState state, Func<TransactionPrivileges, EAuthorizationIds, bool> checkAuth, Func<Enum, Enum, long, long, int> getNumber,
@@ -107,9 +139,27 @@ namespace Elmetor.PosCore.FulfillmentOrderTypes
             return RefreshQuote(check, offline, ref result);
         }
 
+        /// <summary>
+        /// A delivery with no time asked for is quoted its delivery time (the minutes kept on the check from the pickup).
+        /// </summary>
         public static PosCoreResult RefreshQuoteCheckWithNoPickupOrDeliveryDateTime(GuestCheck check, DataStoreClient dataStore, TransactionState state, Func<TransactionPrivileges, EAuthorizationIds, bool> checkAuth, Func<Enum, Enum, long, long, int> getNumber,
             Func<Enum, int> askYesNoCancel, ref DTOQuotingResultCode result)
         {
+            if (check != null && check.IsDeliveryCheck)
+            {
+                int promisedTime;
+                DTODeliveryQuoteType quoteType;
+                int reEnteredTime = check.DeliveryQuoteType == DTODeliveryQuoteType.UserEntered ? check.DeliveryQuoteTime : 0;
+                PosCoreResult quoted = GetDTODeliveryQuoteTimeAndFee(check.OrderMethod, true, reEnteredTime, out promisedTime, out quoteType,
+                    state != null ? state.EmployeeSession : null, getNumber, askYesNoCancel);
+                if (quoted != PosCoreResult.Success)
+                {
+                    result = DTOQuotingResultCode.None;
+                    return quoted;
+                }
+                check.DeliveryQuoteTime = promisedTime;
+                check.DeliveryQuoteType = quoteType;
+            }
             return RefreshQuote(check, false, ref result);
         }
 
