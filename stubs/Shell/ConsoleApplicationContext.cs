@@ -60,6 +60,7 @@ namespace Shell
             {
                 NameField(request, command);
                 Select(request as OpsMultipleSelectionDialogRequest, command);
+                Pick(request as OpsTeamMemberRequest, command);
                 (Ops ?? request.OpsContext).ProcessCommand(command);
             }
             if (mOpenRequests >= depth)
@@ -97,6 +98,32 @@ namespace Shell
             if (request != null && command.Command == OpsCommandType.DialogOk && command.Text != null)
             {
                 request.SelectedIndices = command.Text;
+            }
+        }
+
+        /// <summary>
+        /// What the employee list of a team member dialog does ("DialogOk 0 1"): each row picked, by index, is selected as
+        /// an entry of the list and added to the team members before the OK.
+        /// </summary>
+        private static void Pick(OpsTeamMemberRequest request, OpsCommand command)
+        {
+            if (request == null || command.Command != OpsCommandType.DialogOk || command.Text == null)
+            {
+                return;
+            }
+            var picked = new List<EmployeeInfo>();
+            foreach (string row in command.Text.Split(','))
+            {
+                int index;
+                if (int.TryParse(row, out index) && index >= 0 && index < request.EmployeeList.Count)
+                {
+                    picked.Add(request.EmployeeList[index]);
+                }
+            }
+            foreach (EmployeeInfo employee in picked)
+            {
+                request.SelectedEmployee = new EmployeeSelectionRequestEntry(employee);
+                request.AddSelectedEmployeeToTeamMememberList();
             }
         }
 

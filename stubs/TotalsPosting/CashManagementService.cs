@@ -27,6 +27,9 @@ namespace Elmetor.TotalsPosting
         /// <summary>The transaction type (cash out) of a till assignment request that takes the till off its drawer.</summary>
         private const int CashoutTransactionType = 46;
 
+        /// <summary>The transaction type of a till assignment request that takes employees off the till.</summary>
+        private const int UnassignTransactionType = 45;
+
         /// <summary>The transaction types that set a session's start amount (36; a server bank's initial deposit, 23) and adjust it (6).</summary>
         private static readonly int[] StartAmountTypes = { 36, 23, 6 };
 
@@ -75,6 +78,18 @@ namespace Elmetor.TotalsPosting
                     return true;
                 case "CGwICMOperationalCheckReq":
                     rc = ReadAssignedWorkstation(request, response);
+                    return true;
+                case "CGwAssignEmployeeToTillReq":
+                    AssignEmployees(request);
+                    return true;
+                case "CGwAssignEmployeesToMultipleTillsReq":
+                    foreach (object assignment in (IEnumerable)Get(request, "mAssignEmployeeList") ?? new object[0])
+                    {
+                        AssignEmployees(assignment);
+                    }
+                    return true;
+                case "CGwICMGetAssignedEmployeesReq":
+                    ReadAssignedEmployees(request, response);
                     return true;
                 case "CGwGetTransactionListReq":
                     ReadTransactions(request, response);
@@ -429,6 +444,51 @@ namespace Elmetor.TotalsPosting
                 Set(response, "mWorkstationId", Convert.ToInt64(drawer.Substring(0, drawer.IndexOf('/'))));
                 return CGwErrorCode.OK;
             }
+        }
+
+        /// <summary>
+        /// Assigns employees to a till session as its users, or takes them off it (an unassign transaction); the session
+        /// keeps its users.
+        /// </summary>
+        private static void AssignEmployees(object request)
+        {
+            object trans = Get(request, "mTransactionDetail");
+            string guid = (string)Get(trans, "mReceptacleGuid");
+            long[] employees = ((IEnumerable)Get(request, "mEmployeeIDList") ?? new long[0]).Cast<long>().ToArray();
+            lock (sReceptacles)
+            {
+                object detail = sReceptacles.FirstOrDefault(r => Guid(r) == guid);
+                if (detail == null)
+                {
+                    return;
+                }
+                List<long> users = AssignedEmployees(detail);
+                users = Convert.ToInt32(Get(trans, "mTransactionType") ?? 0) == UnassignTransactionType
+                    ? users.Except(employees).ToList() : users.Union(employees).ToList();
+                SetList(detail, "mAssignedEmployees", users.Cast<object>().ToList());
+                Set(detail, "mAssignedEmployeesCount", users.Count);
+                Console.WriteLine("[cash management] " + Name(guid) + " users: " + string.Join(", ", users));
+                Save();
+            }
+        }
+
+        /// <summary>The employees assigned to a till session.</summary>
+        private static void ReadAssignedEmployees(object request, object response)
+        {
+            string guid = (string)Get(request, "mReceptacleGuid");
+            List<long> users;
+            lock (sReceptacles)
+            {
+                users = AssignedEmployees(sReceptacles.FirstOrDefault(r => Guid(r) == guid));
+            }
+            SetList(response, "mEmployeeIdList", users.Cast<object>().ToList());
+            Set(response, "mCount", users.Count);
+        }
+
+        private static List<long> AssignedEmployees(object detail)
+        {
+            IEnumerable users = (IEnumerable)Get(detail, "mAssignedEmployees") ?? new long[0];
+            return users.Cast<long>().Take(Convert.ToInt32(Get(detail, "mAssignedEmployeesCount") ?? 0)).ToList();
         }
 
         private static void ReadDetails(object request, object response)

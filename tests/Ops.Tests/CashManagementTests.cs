@@ -180,5 +180,56 @@ namespace Ops.Tests
             Assert.Contains("AssignTillQuestion Till 1 1", again);
             Assert.Contains(" balance 100.00", again);
         }
+
+        /// <summary>
+        /// With till 1 on the drawer, employee 2 (row 1 of the employee list) is made a user of the till; at the next
+        /// start the till still has that user, and unassigning users from the till reads and takes employee 2 off it.
+        /// </summary>
+        [Fact]
+        public void TillUserIsKeptAndUnassigned()
+        {
+            ShellSession.Run(
+                ShellSession.SignIn +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                // employee 2 picked in the list, then "Assign Sam Server to Till 1?" - yes
+                "AssignUserToTill\nDialogOk 0 1\nDialogOk\n" +
+                "SignOut\n");
+            string printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "UnassignUsersFromTill\nDialogOk\nSignOut\n");
+
+            Assert.Contains("< UnassignUsersFromTill: OK", printed);
+            Assert.Contains("UnassignEmployeeFromTillQues Sam Server Till 1", printed);
+            Assert.Contains(" users: \n", printed.Replace("\r", ""));
+            Assert.Contains("CGwAssignEmployeeToTillReq", ShellSession.PostingLog());
+        }
+
+        /// <summary>
+        /// With the revenue center allowing one user per till (a copy of the sample), employee 2 is made the user of
+        /// till 1, and assigning another user to the till is refused.
+        /// </summary>
+        [Fact]
+        public void SecondTillUserIsRefusedWhenOneIsAllowed()
+        {
+            string data = Path.Combine(ShellSession.Folder, "Data", "DbRevenueCenterParameter.json");
+            string original = File.ReadAllText(data);
+            try
+            {
+                File.WriteAllText(data, original.Replace("\"CmParameter\": {", "\"CmParameter\": { \"RestrictASingleUserPerTill\": true,"));
+                string printed = ShellSession.Run(
+                    ShellSession.SignIn +
+                    "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                    "AssignUserToTill\nDialogOk 0 1\nDialogOk\n" +
+                    "AssignUserToTill\nDialogOk\n" +
+                    "SignOut\n");
+
+                Assert.Contains("< AssignUserToTill: OK", printed);
+                Assert.Contains(" users: 2", printed);
+                Assert.Contains("? Request Error: OneUserPerTill", printed);
+                Assert.Contains("< AssignUserToTill: OneUserPerTill", printed);
+            }
+            finally
+            {
+                File.WriteAllText(data, original);
+            }
+        }
     }
 }
