@@ -216,6 +216,11 @@ namespace Shell
                     // written "track 1|track 2|track 3" (as the test swipe, MagCardTest, takes them).
                     command.Data = Elmetor.PosCore.Common.Classes.MagStripeReaderData.FromTestString(parts[2]);
                 }
+                else if (parts.Length > 2 && parts[2].StartsWith("="))
+                {
+                    // A key set to go to a page ("NextPage 0 =2"): the host's button carries its next page.
+                    command.NextPage = int.Parse(parts[2].Substring(1), CultureInfo.InvariantCulture);
+                }
                 else if (parts.Length > 2)
                 {
                     // A key carries its text in the field the command reads: Arguments for the

@@ -87,5 +87,25 @@ namespace Ops.Tests
             // The fries were sent with the first service total; the one split off is not sent again.
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(printed, @"\[order device OrderDevice1\] .*Fries"));
         }
+
+        /// <summary>
+        /// Fries and a soda with the 10% discount (on the fries, -0.30), the soda split off to a new check: the check
+        /// holding the fries keeps its -0.30 and pays 2.70; the soda, which takes no discount, pays 2.25 and its tax.
+        /// </summary>
+        [Fact]
+        public void PercentDiscountStaysOnTheSplitCheckHoldingItsItem()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
+                "MenuItem 102", "MenuItem 103", "Discount 1", "TenderMedia 3", "PickUpCheckByNumber 0 1", "DialogOk", "SplitCheck",
+                "DetailSelected 0 @1 2", "CheckAreaSelected 0 @1/2", "SaveSplitChecks", "DialogOk",
+                "AsciiData 0 10.00", "Payment 1 Cash:Cash", "PickUpCheckByNumber 0 2", "DialogOk", "AsciiData 0 10.00", "Payment 1 Cash:Cash", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("[printer Receipt Printer] Fries 3.00\n[printer Receipt Printer] 10% Off -0.30\n", printed.Replace("\r\n", "\n"));
+            Assert.Contains("[printer Receipt Printer] Soda 2.25\n[printer Receipt Printer] Cash 10.00\n", printed.Replace("\r\n", "\n"));
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"Payment\": 2.70,", posted);
+            Assert.Contains("\"Payment\": 2.43,", posted);
+        }
     }
 }

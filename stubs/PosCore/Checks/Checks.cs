@@ -353,9 +353,12 @@ namespace Elmetor.PosCore.Checks
             return mItems.OfType<DbDiscountDetail>().Where(d => d.PrevRnd).ToList();
         }
 
+        /// <summary>
+        /// Whether a manual discount of the whole check is allocated to the item.
+        /// </summary>
         public bool HasManualSubtotalDiscount(CheckDetailItem item)
         {
-            return GetManualSubtotalDiscountList().Any();
+            return GetManualSubtotalDiscountList().Any(d => d.DiscAllocations.Any(a => a.MenuItemDetail == item || (item != null && a.MenuItemDetailLink == item.DetailLink)));
         }
 
         public List<DbServiceChargeDetail> GetServiceChargeList()

@@ -1137,13 +1137,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             DetailChanged();
         }
         /// <summary>Spreads a manual subtotal discount over the menu items given, in proportion to their totals; a
-        /// percentage discount is first worked out again on those items (discounts are negative amounts).</summary>
+        /// percentage discount is first worked out again on those items (discounts are negative amounts). Items with no
+        /// discount itemizer take no discount.</summary>
         private static void AllocateManualDiscount(DbDiscountDetail discount, List<DbMenuItemDetail> items)
         {
+            items = items.Where(m => m.DscntItmzrIndex > 0).ToList();
             decimal itemsTotal = items.Sum(m => m.Total);
             if (discount.Percentage != 0m && !discount.Amt)
             {
-                discount.Total = -Math.Round(itemsTotal * discount.Percentage / 100m, 2, MidpointRounding.AwayFromZero);
+                discount.Total = -Math.Round(itemsTotal * discount.Percentage, 2, MidpointRounding.AwayFromZero);
             }
             discount.DiscAllocations = items.Select(m => new DiscountAllocation
             {
