@@ -1843,7 +1843,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             {
                 IEnumerable<CheckDetailItem> scope = svc.Parent != null ? svc.Parent.GetFlattenedList() : (IEnumerable<CheckDetailItem>)Detail.Items;
                 decimal amount = scope.OfType<DbMenuItemDetail>().Where(mi => !mi.Void && !mi.CurrentRndVoid).Sum(mi => mi.Total);
-                svc.Total = Math.Round(amount * svc.Percentage / 100m, 2, MidpointRounding.AwayFromZero);
+                svc.Total = Math.Round(amount * svc.Percentage, 2, MidpointRounding.AwayFromZero);
             }
             DetailChanged();
         }
