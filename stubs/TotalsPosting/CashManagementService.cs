@@ -22,6 +22,8 @@ namespace Elmetor.TotalsPosting
         private static readonly Dictionary<string, object> sCounts = new Dictionary<string, object>();
         private static readonly List<object> sCountTransactions = new List<object>();
         private static long sLastTransactionId;
+        private static readonly List<object> sChangeOrders = new List<object>();
+        private static long sLastChangeOrderId;
         private static bool sRead;
 
         /// <summary>The transaction type (cash out) of a till assignment request that takes the till off its drawer.</summary>
@@ -87,6 +89,18 @@ namespace Elmetor.TotalsPosting
                 case "CGwICMWriteComboTransReq":
                     PostTransactions(request);
                     return true;
+                case "CGwICMGetChangeOrderReq":
+                    ReadChangeOrders(request, response);
+                    return true;
+                case "CGwChangeOrder":
+                    rc = KeepChangeOrder(request);
+                    return true;
+                case "CGwSubmitChangeOrder":
+                    SubmitChangeOrder(request);
+                    return true;
+                case "CGwReconcileChangeOrder":
+                    rc = ReconcileChangeOrder(request);
+                    return true;
             }
             return false;
         }
@@ -144,6 +158,8 @@ namespace Elmetor.TotalsPosting
             public Dictionary<string, object> Counts;
             public List<object> CountTransactions;
             public long LastTransactionId;
+            public List<object> ChangeOrders;
+            public long LastChangeOrderId;
         }
 
         private static readonly JsonSerializerSettings KeptSettings = new JsonSerializerSettings
@@ -163,6 +179,7 @@ namespace Elmetor.TotalsPosting
             {
                 Receptacles = sReceptacles, Transactions = sTransactions, DrawerTills = sDrawerTills, Counts = sCounts,
                 CountTransactions = sCountTransactions, LastTransactionId = sLastTransactionId,
+                ChangeOrders = sChangeOrders, LastChangeOrderId = sLastChangeOrderId,
             };
             File.WriteAllText(KeptFile, JsonConvert.SerializeObject(kept, Formatting.Indented, KeptSettings));
         }
@@ -195,6 +212,8 @@ namespace Elmetor.TotalsPosting
                         sCounts[c.Key] = c.Value;
                     }
                     sLastTransactionId = kept.LastTransactionId;
+                    sChangeOrders.AddRange(kept.ChangeOrders ?? new List<object>());
+                    sLastChangeOrderId = kept.LastChangeOrderId;
                 }
             }
             global::Elmetor.PosCore.DataStore.DataStoreClient store = global::Elmetor.PosCore.DataStore.DataStoreClient.Current;
@@ -394,6 +413,172 @@ namespace Elmetor.TotalsPosting
             List<object> items = value is IEnumerable ? ((IEnumerable)value).Cast<object>().ToList() : new List<object>();
             SetList(target, field, items);
             Set(target, field + "Count", items.Count);
+        }
+
+        /// <summary>The transaction type of a change order's cancel, and the status of a cancelled, reconciled and submitted order.</summary>
+        private const int ChangeOrderCancelType = 37;
+        private const short CancelledStatus = 0;
+        private const short ReconciledStatus = 1;
+        private const short SubmittedStatus = 2;
+
+        /// <summary>
+        /// The change orders of a safe session (or, when none is named, of the property and revenue center asked) in the
+        /// state asked (their status), as they were kept.
+        /// </summary>
+        private static void ReadChangeOrders(object request, object response)
+        {
+            string guid = (string)Get(request, "mReceptacleGUID");
+            int state = Convert.ToInt32(Get(request, "mChangeOrderState") ?? 0);
+            long item = Convert.ToInt64(Get(request, "mCmItemID") ?? 0L);
+            long[] hierarchies = new[] { Convert.ToInt64(Get(request, "mPropHierStrucId") ?? 0L), Convert.ToInt64(Get(request, "mRvcHierStrucId") ?? 0L) }
+                .Where(h => h != 0).ToArray();
+            List<object> found;
+            lock (sReceptacles)
+            {
+                found = sChangeOrders.Where(o => Convert.ToInt32(Get(o, "mChangeOrderStatus") ?? 0) == state
+                    && (string.IsNullOrEmpty(guid) ? hierarchies.Length == 0 || hierarchies.Contains(Convert.ToInt64(Get(o, "mHierStrucID") ?? 0L))
+                        : (string)Get(o, "mCmReceptacleGUID") == guid)
+                    && (item == 0 || Convert.ToInt64(Get(o, "mCmItemID") ?? 0L) == item)).Select(Copy).ToList();
+            }
+            SetList(response, "mChangeOrderDetails", found);
+            Set(response, "mChangeOrderCount", found.Count);
+        }
+
+        /// <summary>
+        /// Keeps a change order saved (a new one gets the next id; one saved before is replaced), or cancels the one kept
+        /// under its id; not found when there is none to cancel.
+        /// </summary>
+        private static CGwErrorCode KeepChangeOrder(object request)
+        {
+            object trans = ((IEnumerable)Get(request, "mTransDetailList") ?? new object[0]).Cast<object>().FirstOrDefault(t => t != null);
+            lock (sReceptacles)
+            {
+                if (trans != null && Convert.ToInt32(Get(trans, "mTransactionType") ?? 0) == ChangeOrderCancelType)
+                {
+                    object cancelled = KeptChangeOrder(request);
+                    if (cancelled == null)
+                    {
+                        return CGwErrorCode.CGwResourceNotFound;
+                    }
+                    Set(cancelled, "mChangeOrderStatus", CancelledStatus);
+                    Console.WriteLine("[cash management] change order " + Get(cancelled, "mCmChangeOrderID") + " cancelled");
+                    Save();
+                    return CGwErrorCode.OK;
+                }
+                object order = PutChangeOrder(request, null);
+                Console.WriteLine("[cash management] change order " + Get(order, "mCmChangeOrderID") + " saved " + Amount(Get(order, "mRequestedValue")));
+                Save();
+                return CGwErrorCode.OK;
+            }
+        }
+
+        /// <summary>
+        /// Submits a change order: opens the change order session it carries (empty: the order's value reaches it by the
+        /// transfer from the safe that follows) and keeps the order as submitted, in place of the one saved before.
+        /// </summary>
+        private static void SubmitChangeOrder(object request)
+        {
+            object open = Copy(Get(request, "mOpenReceptacleRequest"));
+            object detail = Get(open, "mReceptacleDetail");
+            lock (sReceptacles)
+            {
+                Set(detail, "mStartAmount", 0m);
+                OpenSession(open, "mTransactionDetail", false);
+                object order = PutChangeOrder(Get(request, "mChangeOrder"), Guid(detail));
+                Console.WriteLine("[cash management] change order " + Get(order, "mCmChangeOrderID") + " submitted " + Amount(Get(order, "mRequestedValue")));
+                Save();
+            }
+        }
+
+        /// <summary>
+        /// Reconciles a submitted change order: keeps it reconciled with the amount received, transfers that amount from its
+        /// change order session to the safe and closes the session; not found when no such order was submitted.
+        /// </summary>
+        private static CGwErrorCode ReconcileChangeOrder(object request)
+        {
+            object order = Get(request, "mChangeOrder");
+            object close = Get(request, "mCloseReceptacleRequest");
+            lock (sReceptacles)
+            {
+                object kept = KeptChangeOrder(order);
+                if (kept == null || Convert.ToInt16(Get(kept, "mChangeOrderStatus") ?? 0) != SubmittedStatus)
+                {
+                    return CGwErrorCode.CGwResourceNotFound;
+                }
+                kept = PutChangeOrder(order, (string)Get(kept, "mCmChangeOrderReceptacleGUID"));
+                Set(kept, "mChangeOrderStatus", ReconciledStatus);
+                // The workstation gives its copy of the safe session the amount received as start amount, for the transfer
+                // (SafeReceptacle.cs:660); the safe session keeps the start amount held for it.
+                string safeGuid = (string)Get(kept, "mCmReceptacleGUID");
+                object safe = sReceptacles.FirstOrDefault(r => Guid(r) == safeGuid);
+                object held = File.Exists(KeptFile) ? (JsonConvert.DeserializeObject<Kept>(File.ReadAllText(KeptFile), KeptSettings).Receptacles ?? new List<object>())
+                    .FirstOrDefault(r => Guid(r) == safeGuid) : null;
+                if (safe != null && held != null)
+                {
+                    Set(safe, "mStartAmount", Get(held, "mStartAmount"));
+                }
+                PostTransactions(Get(request, "mTransferRequest"));
+                object sent = Get(close, "mReceptacleDetail");
+                object session = sReceptacles.FirstOrDefault(r => Guid(r) == Guid(sent));
+                if (session != null && Convert.ToBoolean(Get(close, "mUpdateState") ?? false))
+                {
+                    Set(session, "mState", Get(sent, "mState"));
+                }
+                if (session != null && Convert.ToBoolean(Get(close, "mUpdateCloseTime") ?? false))
+                {
+                    Set(session, "mCloseTimeUtc", Get(sent, "mCloseTimeUtc"));
+                }
+                Console.WriteLine("[cash management] change order " + Get(kept, "mCmChangeOrderID") + " reconciled " + Amount(Get(kept, "mReconciledValue")));
+                Save();
+                return CGwErrorCode.OK;
+            }
+        }
+
+        /// <summary>The change order kept under the id the order carries; none when it has none or none is kept.</summary>
+        private static object KeptChangeOrder(object order)
+        {
+            long id = Convert.ToInt64(Get(order, "mCmChangeOrderID") ?? 0L);
+            return id == 0 ? null : sChangeOrders.FirstOrDefault(o => Convert.ToInt64(Get(o, "mCmChangeOrderID") ?? 0L) == id);
+        }
+
+        /// <summary>
+        /// Keeps a copy of the order in place of the one kept under its id (a new order gets the next id): of the safe
+        /// session its transaction names, for the value of its units, held in the change order session given.
+        /// </summary>
+        private static object PutChangeOrder(object order, string changeOrderSession)
+        {
+            object copy = Copy(order);
+            object kept = KeptChangeOrder(copy);
+            if (kept == null)
+            {
+                Set(copy, "mCmChangeOrderID", ++sLastChangeOrderId);
+            }
+            else
+            {
+                sChangeOrders.Remove(kept);
+                Set(copy, "mCmReceptacleGUID", Get(kept, "mCmReceptacleGUID"));
+            }
+            object trans = ((IEnumerable)Get(copy, "mTransDetailList") ?? new object[0]).Cast<object>().FirstOrDefault(t => t != null);
+            if (string.IsNullOrEmpty((string)Get(copy, "mCmReceptacleGUID")) && trans != null)
+            {
+                Set(copy, "mCmReceptacleGUID", Get(trans, "mReceptacleGuid"));
+            }
+            Set(copy, "mCmChangeOrderReceptacleGUID", changeOrderSession);
+            IEnumerable items = (IEnumerable)Get(copy, "mItemDetails") ?? new object[0];
+            Set(copy, "mRequestedValue", items.Cast<object>().Where(i => i != null).Sum(i => Convert.ToDecimal(Get(i, "mAmount") ?? 0m)));
+            sChangeOrders.Add(copy);
+            return copy;
+        }
+
+        /// <summary>A copy of a message, so what is kept here does not change with the sender's object (nor the sender's with it).</summary>
+        private static object Copy(object message)
+        {
+            return message == null ? null : JsonConvert.DeserializeObject(JsonConvert.SerializeObject(message, KeptSettings), message.GetType(), KeptSettings);
+        }
+
+        private static string Amount(object amount)
+        {
+            return Convert.ToDecimal(amount ?? 0m).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>Gives a transaction kept here the next detail id, as the service's database would.</summary>

@@ -518,9 +518,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         Safe,
     }
 
+    // The state of the change orders a read asks for: their status (ECMChangeOrderStatus), as the service matches it.
     public enum CMChangeOrderState
     {
-        Submitted,
+        Submitted = 2,
     }
 
     public enum CMCountType

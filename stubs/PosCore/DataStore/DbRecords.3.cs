@@ -497,9 +497,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         CMChangeOrderStatusUnsubmitted,
     }
 
+    // The state of the change orders a read asks for: their status (ECMChangeOrderStatus; a saved order is unsubmitted).
     public enum ECMGetChangeOrderState
     {
-        CMGetChangeOrderStateSaved,
+        CMGetChangeOrderStateSaved = 3,
     }
 
     public enum ECoinDispenserIds
