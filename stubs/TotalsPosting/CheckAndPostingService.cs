@@ -1,7 +1,9 @@
 // Stand-in for the check and posting service (and the enterprise behind the gateway): it answers locally from what
 // this workstation posted. Checks are kept in memory and in Output/Checks.json and can be read back by guid, number or
 // table; every request is appended to Output/Posted.log; dining table states, sign-in ids, shifts, pending
-// terminations, menu item counts, tips and group events are kept and given back.
+// terminations, menu item counts, tips and group events are kept and given back; the business dates started
+// (Output/StartOfDay.json) and the lock status of workstations and revenue centers (Output/WorkstationStatus.json)
+// are kept for the next start.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -380,6 +382,25 @@ namespace Elmetor.TotalsPosting
         }
 
         /// <summary>
+        /// Answers a request named by its workstation message type: the reads of the lock status are answered with the
+        /// status kept here, of the workstations (egwMtGetWorstationRvcStatus) or of the revenue centers locked (else).
+        /// </summary>
+        public static CGwErrorCode Handle(CGwMsgType msgType, object request, object response)
+        {
+            CGwErrorCode rc = Handle(msgType.ToString(), request, response);
+            CGwGetWorstationRvcStatusRsp status = response as CGwGetWorstationRvcStatusRsp;
+            if (status != null)
+            {
+                lock (sLock)
+                {
+                    status.WorstationRvcStatusList = Statuses
+                        .Where(s => msgType == CGwMsgType.egwMtGetWorstationRvcStatus ? s.WorkstationID != 0 : s.RvcID != 0).ToList();
+                }
+            }
+            return rc;
+        }
+
+        /// <summary>
         /// Answers a request that has no message type of its own (named in the posting log by its kind).
         /// </summary>
         public static CGwErrorCode Handle(object request, object response)
@@ -740,12 +761,20 @@ namespace Elmetor.TotalsPosting
         }
 
         /// <summary>
-        /// Answers a request carried as XML in an envelope: the menu item availability status is answered with the
-        /// special counts and unavailable items kept here.
+        /// Answers a request carried as XML in an envelope: a start of day with how it went (see StartDay), the menu
+        /// item availability status with the special counts and unavailable items kept here.
         /// </summary>
         private static CGwErrorCode AnswerEnvelope(CGwObjEnvelope request, CGwObjEnvelope response)
         {
-            var status = global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(request.serializedObject) as global::Elmetor.PosCore.DataStore.DbRecords.MenuItemAvailabilityStatus;
+            object requested = global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(request.serializedObject);
+            var startOfDay = requested as global::Elmetor.PosCore.DataStore.DbRecords.StartOfDayParam;
+            if (startOfDay != null)
+            {
+                response.serializedObject = global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(
+                    new global::Elmetor.PosCore.DataStore.DbRecords.StartOfDayResponseParam { Type = StartDay(startOfDay) });
+                return CGwErrorCode.OK;
+            }
+            var status = requested as global::Elmetor.PosCore.DataStore.DbRecords.MenuItemAvailabilityStatus;
             if (status == null)
             {
                 return CGwErrorCode.OK;
@@ -765,6 +794,59 @@ namespace Elmetor.TotalsPosting
                 }).ToList();
             response.serializedObject = global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(status);
             return CGwErrorCode.OK;
+        }
+
+        // ---- start of day ----
+
+        private static Dictionary<int, List<DateTime>> sStartedDays;
+
+        private static string StartedDaysFile
+        {
+            get { return Path.Combine(OutputFolder, "StartOfDay.json"); }
+        }
+
+        /// <summary>The business dates started, by property (object number); kept in Output/StartOfDay.json.</summary>
+        private static Dictionary<int, List<DateTime>> StartedDays
+        {
+            get
+            {
+                if (sStartedDays == null)
+                {
+                    sStartedDays = File.Exists(StartedDaysFile)
+                        ? JsonConvert.DeserializeObject<Dictionary<int, List<DateTime>>>(File.ReadAllText(StartedDaysFile))
+                        : null;
+                    sStartedDays = sStartedDays ?? new Dictionary<int, List<DateTime>>();
+                }
+                return sStartedDays;
+            }
+        }
+
+        /// <summary>
+        /// Starts the business date of the request (the date of its time in the property's zone, the workstation's own)
+        /// at its property: already performed when that date was started there, a future date pointer when a later date
+        /// was, else the date is kept as started.
+        /// </summary>
+        private static global::Elmetor.PosCore.DataStore.DbRecords.StartOfDayResponseType StartDay(global::Elmetor.PosCore.DataStore.DbRecords.StartOfDayParam request)
+        {
+            DateTime local = request.RequestDateTime.ToLocalTime();
+            DateTime date = new DateTime(local.Year, local.Month, local.Day);
+            List<DateTime> started;
+            if (!StartedDays.TryGetValue(request.Prop, out started))
+            {
+                started = new List<DateTime>();
+                StartedDays[request.Prop] = started;
+            }
+            if (started.Contains(date))
+            {
+                return global::Elmetor.PosCore.DataStore.DbRecords.StartOfDayResponseType.AlreadyPerformed;
+            }
+            if (started.Any(d => d > date))
+            {
+                return global::Elmetor.PosCore.DataStore.DbRecords.StartOfDayResponseType.FutureDatePointer;
+            }
+            started.Add(date);
+            File.WriteAllText(StartedDaysFile, JsonConvert.SerializeObject(StartedDays, Formatting.Indented));
+            return global::Elmetor.PosCore.DataStore.DbRecords.StartOfDayResponseType.Success;
         }
 
         /// <summary>Tables and groups given to checks begun and not yet posted, by check guid.</summary>
@@ -1107,7 +1189,8 @@ namespace Elmetor.TotalsPosting
         /// Keeps a workstation action posted (an envelope holding a WorkstationAction) as pending for the workstations it
         /// names, or for every workstation where it names none; the action code is the one the workstations poll for
         /// (71 lock, 72 lock revenue center, 73 lock transactions, 74 unlock, 75 reload, 76 unlock revenue center,
-        /// 77 update database, 78 unlock transactions), its value the logical id of the request.
+        /// 77 update database, 78 unlock transactions), its value the logical id of the request (a new one where it
+        /// has none). What it locks or unlocks is kept in the status (see KeepStatus).
         /// </summary>
         private static bool KeepWorkstationAction(object request)
         {
@@ -1138,13 +1221,94 @@ namespace Elmetor.TotalsPosting
                 default: return true;
             }
             IEnumerable<string> ids = action.WorkstationIds as IEnumerable<string>;
+            IEnumerable<string> rvcIds = action.RevenueCenterIds as IEnumerable<string>;
             sWorkstationActions.Add(new PendingWorkstationAction
             {
                 Code = code,
-                Value = action.RecLogicalID ?? string.Empty,
+                Value = action.RecLogicalID ?? Guid.NewGuid().ToString(),
                 WorkstationIds = ids == null ? null : ids.Select(i => long.Parse(i, CultureInfo.InvariantCulture)).ToList()
             });
+            KeepStatus(type, ids == null ? null : ids.Select(i => int.Parse(i, CultureInfo.InvariantCulture)).ToList(),
+                rvcIds == null ? null : rvcIds.Select(i => int.Parse(i, CultureInfo.InvariantCulture)).ToList());
             return true;
+        }
+
+        private static List<CGwGetWorstationRvcStatusData> sStatuses;
+
+        private static string StatusesFile
+        {
+            get { return Path.Combine(OutputFolder, "WorkstationStatus.json"); }
+        }
+
+        /// <summary>
+        /// The lock status the workstation actions left: an entry for each workstation locked or unlocked (its
+        /// transactions too) and one for each revenue center locked; kept in Output/WorkstationStatus.json.
+        /// </summary>
+        private static List<CGwGetWorstationRvcStatusData> Statuses
+        {
+            get
+            {
+                if (sStatuses == null)
+                {
+                    sStatuses = File.Exists(StatusesFile)
+                        ? JsonConvert.DeserializeObject<List<CGwGetWorstationRvcStatusData>>(File.ReadAllText(StatusesFile))
+                        : null;
+                    sStatuses = sStatuses ?? new List<CGwGetWorstationRvcStatusData>();
+                }
+                return sStatuses;
+            }
+        }
+
+        /// <summary>
+        /// Keeps what an action does to the status: locks or unlocks the revenue centers it names (every configured one
+        /// where it names none), or the workstations it names (every configured one where it names none) or their
+        /// transactions.
+        /// </summary>
+        private static void KeepStatus(global::Elmetor.PosCore.Common.Classes.WorkstationActionType type, List<int> workstationIds, List<int> rvcIds)
+        {
+            global::Elmetor.PosCore.DataStore.DataStoreClient store = global::Elmetor.PosCore.DataStore.DataStoreClient.Current;
+            switch (type)
+            {
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.LockRVC:
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.UnlockRVC:
+                    foreach (int rvc in rvcIds ?? (store == null ? new List<int>()
+                        : store.ReadAllVHierarchy().Select(h => h.RevCtrID.Value).Where(r => r != 0).Distinct().ToList()))
+                    {
+                        Statuses.RemoveAll(s => s.WorkstationID == 0 && s.RvcID == rvc);
+                        if (type == global::Elmetor.PosCore.Common.Classes.WorkstationActionType.LockRVC)
+                        {
+                            Statuses.Add(new CGwGetWorstationRvcStatusData { RvcID = rvc, IsLocked = true });
+                        }
+                    }
+                    break;
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.Lock:
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.Unlock:
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.LockTrans:
+                case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.UnlockTrans:
+                    foreach (int id in workstationIds ?? (store == null ? new List<int>()
+                        : store.ReadAllWorkstations().Select(w => (int)w.WorkstationID.Value).ToList()))
+                    {
+                        CGwGetWorstationRvcStatusData status = Statuses.FirstOrDefault(s => s.WorkstationID == id);
+                        if (status == null)
+                        {
+                            status = new CGwGetWorstationRvcStatusData { WorkstationID = id };
+                            Statuses.Add(status);
+                        }
+                        if (type == global::Elmetor.PosCore.Common.Classes.WorkstationActionType.Lock
+                            || type == global::Elmetor.PosCore.Common.Classes.WorkstationActionType.Unlock)
+                        {
+                            status.IsLocked = type == global::Elmetor.PosCore.Common.Classes.WorkstationActionType.Lock;
+                        }
+                        else
+                        {
+                            status.IsTransLocked = type == global::Elmetor.PosCore.Common.Classes.WorkstationActionType.LockTrans;
+                        }
+                    }
+                    break;
+                default:
+                    return;
+            }
+            File.WriteAllText(StatusesFile, JsonConvert.SerializeObject(Statuses, Formatting.Indented));
         }
 
         /// <summary>

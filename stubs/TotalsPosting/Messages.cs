@@ -1019,6 +1019,8 @@ namespace Elmetor.TotalsPosting
         public int SpecialCount { get; set; }
     }
 
+    [System.Xml.Serialization.XmlInclude(typeof(global::Elmetor.PosCore.Common.Classes.WorkstationActionType))]
+    [System.Xml.Serialization.XmlInclude(typeof(List<string>))]
     public class WorkstationAction
     {
         public bool NotifyWorkstations { get; set; }

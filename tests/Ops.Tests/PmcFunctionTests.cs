@@ -39,6 +39,26 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Start of day (the manager's role holds the privilege, the property has it on with its receipt) starts
+        /// today's business date: the receipt, the journal line and SOD_COMPLETE; at the next start the check and
+        /// posting service answers that the date was started already.
+        /// </summary>
+        [Fact]
+        public void StartOfDayIsDoneOncePerBusinessDate()
+        {
+            const string startOfDay = ShellSession.SignIn + "StartOfDay\nDialogOk\nDialogOk\nSignOut\n";
+            string first = ShellSession.Run(startOfDay);
+            string second = ShellSession.RunOnLastOutput(startOfDay);
+
+            Assert.Contains("[printer Receipt Printer] ==== Print Start of Day", first);
+            Assert.Contains("LogStartOfDayFromOps", first);
+            Assert.Contains("? Request Error: SOD_COMPLETE", first);
+            ShellSession.AssertAllSucceeded(first);
+            Assert.Contains("? Request Error: SOD_ALREADY_DONE_FOR_DATE", second);
+            Assert.Contains("< StartOfDay: SOD_ALREADY_DONE_FOR_DATE", second);
+        }
+
+        /// <summary>
         /// The PMC services page uploads the list of service hosts and workstations to the service
         /// log: the service log page shows one more entry afterwards.
         /// </summary>

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Ops.Tests
@@ -21,6 +23,12 @@ namespace Ops.Tests
 
         internal static string Run(string commands)
         {
+            ClearOutput();
+            return RunOnLastOutput(commands);
+        }
+
+        private static void ClearOutput()
+        {
             foreach (string folder in new[] { "Output", "Printers", "ServiceLogQueue" })
             {
                 string path = Path.Combine(Folder, folder);
@@ -29,11 +37,26 @@ namespace Ops.Tests
                     Directory.Delete(path, true);
                 }
             }
-            return RunOnLastOutput(commands);
         }
 
         /// <summary>Runs the start as Run does, but on the output folders the last start left.</summary>
         internal static string RunOnLastOutput(string commands)
+        {
+            return RunOnLastOutput(new[] { commands });
+        }
+
+        /// <summary>
+        /// Runs the start as Run does, each part of the input handed to it more than a minute (65 s) after the one
+        /// before, as the time passes at a workstation: a part after the first finds the workstation's once-a-minute
+        /// jobs (its poll for workstation actions) due again.
+        /// </summary>
+        internal static string RunAMinuteApart(params string[] parts)
+        {
+            ClearOutput();
+            return RunOnLastOutput(parts);
+        }
+
+        private static string RunOnLastOutput(string[] parts)
         {
             var start = new ProcessStartInfo("mono", "Shell.exe")
             {
@@ -44,9 +67,18 @@ namespace Ops.Tests
             };
             using (Process shell = Process.Start(start))
             {
-                shell.StandardInput.Write(commands);
+                Task<string> output = shell.StandardOutput.ReadToEndAsync();
+                for (int i = 0; i < parts.Length; i++)
+                {
+                    if (i > 0)
+                    {
+                        Thread.Sleep(65000);
+                    }
+                    shell.StandardInput.Write(parts[i]);
+                    shell.StandardInput.Flush();
+                }
                 shell.StandardInput.Close();
-                string printed = shell.StandardOutput.ReadToEnd();
+                string printed = output.Result;
                 Assert.True(shell.WaitForExit(60000));
                 return printed;
             }

@@ -30,6 +30,41 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Revenue center 1 is locked from the lock key's prompt (1 ticked): at the workstation's next poll for its
+        /// actions the employee signed in there is signed out and the lock shown; OK (switch revenue center) starts
+        /// again and the lock shows again while the employee is asked for, who signs in at the Bar (revenue center 2),
+        /// not locked: a check is begun there. The Bar unlocks revenue center 1 (listed as locked): after the next
+        /// poll the employee signs in at revenue center 1 and begins a check there.
+        /// </summary>
+        [Fact]
+        public void RevenueCenterLockTakesEffectAtThePoll()
+        {
+            string printed = ShellSession.RunAMinuteApart(
+                ShellSession.SignIn +
+                "WsLockUnlock\nAsciiData 0 3\nDialogOk\nTimer\nDialogOk 0 0\nTimer\n",
+                "Timer\n" +
+                "DialogOk\nTimer\nDialogOk\nAsciiData 0 1111\nDialogOk\nClearKey\nAsciiData 0 2\nDialogOk\n" +
+                // The second switch asked for (by the lock shown again) finds the employee signed in.
+                "Timer\nDialogOk\n" +
+                "BeginCheck\nDialogOk\nTransactionCancel\nDialogOk\n" +
+                "WsLockUnlock\nAsciiData 0 4\nDialogOk\nTimer\n@Data.Items\nDialogOk 0 0\nTimer\n",
+                "Timer\n" +
+                "SignOut\nAsciiData 0 1111\nSignInRvcPrompt\nClearKey\nAsciiData 0 1\nDialogOk\nTimer\n" +
+                "BeginCheck\nDialogOk\nTransactionCancel\nDialogOk\nSignOut\n");
+
+            int locked = printed.IndexOf("? Request AskYesNo: REVENUE_CENTER_LOCKED");
+            Assert.True(locked > printed.IndexOf("LogWorkstationControlFromOps | LockRVC"));
+            Assert.EndsWith("= page 1", printed.Substring(0, locked).TrimEnd());
+            Assert.Equal(2, printed.Split(new[] { "? Request AskYesNo: REVENUE_CENTER_LOCKED" }, System.StringSplitOptions.None).Length - 1);
+            Assert.Contains("= Data.Items: 1 - Dining Room : [MULTISELECT_LOCKED] | 2 - Bar", printed);
+            Assert.Contains("LogWorkstationControlFromOps | UnlockRVC", printed);
+            Assert.Equal(2, printed.Split(new[] { "< BeginCheck: OK" }, System.StringSplitOptions.None).Length - 1);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"rvcDbId\": 2,", posted);
+            Assert.Contains("\"rvcDbId\": 1,", posted);
+        }
+
+        /// <summary>
         /// Reload and refresh read the configuration again, reload the kitchen display's too; a check
         /// is then begun, ordered and paid from the tables read anew.
         /// </summary>

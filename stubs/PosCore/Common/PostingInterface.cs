@@ -136,7 +136,7 @@ namespace Elmetor.PosCore.Common
         public PosCoreResult SendToCheckAndPosting(CGwMsgType msgType, SerializeableBase req, SerializeableBase rsp, object offlineInfo)
         {
             Log("CheckAndPosting " + msgType + " " + (req != null ? req.GetType().Name : "null"), req);
-            return PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(req, rsp));
+            return PosCoreResult.GwErrorToResult(CheckAndPostingService.Handle(msgType, req, rsp));
         }
 
         public PosCoreResult SendToEnterprise(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp)

@@ -767,8 +767,29 @@ namespace Elmetor.PosCore.DataStore
                 || (mLockStatus.TryGetValue(LockKey(0, 0), out locked) && locked);
         }
 
+        /// <summary>
+        /// Keeps the lock status of the workstation (0: every workstation) in a revenue center (0: all of them): in each
+        /// revenue center of a list of ids given; unlocked with none named, in all revenue centers it was locked in.
+        /// </summary>
         public void UpdateLockUnlockStatus(object workstationId, object rvcId, bool locked, object queryIndex)
         {
+            IEnumerable<string> rvcIds = rvcId as IEnumerable<string>;
+            if (rvcIds != null)
+            {
+                foreach (string id in rvcIds)
+                {
+                    mLockStatus[LockKey(workstationId, id)] = locked;
+                }
+                return;
+            }
+            if (rvcId == null && !locked)
+            {
+                string prefix = LockKey(workstationId, 0).Split('/')[0] + "/";
+                foreach (string key in mLockStatus.Keys.Where(k => k.StartsWith(prefix, StringComparison.Ordinal)).ToList())
+                {
+                    mLockStatus[key] = false;
+                }
+            }
             mLockStatus[LockKey(workstationId, rvcId)] = locked;
         }
 

@@ -1563,6 +1563,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         // Order device privileges (PmcPrivileges), read by GetPrivilege under their names.
         public bool ORDER_DEVICES { get; set; }
         public bool ORDER_DEVICES_ADMIN { get; set; }
+        // Start of day privilege (PmcPrivileges.MpsStartOfDay), read by GetPrivilege under its name.
+        public bool MpsStartOfDay { get; set; }
         public bool TenderOverHalo { get; set; }
         public bool TenderPartyChk { get; set; }
         public bool ViewMenuItems { get; set; }

@@ -1194,6 +1194,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public enum StartOfDayResponseType
     {
+        Success,
         AlreadyPerformed,
         FutureDatePointer,
         GeneralError,
