@@ -42,7 +42,7 @@ namespace Ops.Tests
         /// <summary>Runs the start as Run does, but on the output folders the last start left.</summary>
         internal static string RunOnLastOutput(string commands)
         {
-            return RunOnLastOutput(new[] { commands });
+            return RunAMinuteApartOnLastOutput(commands);
         }
 
         /// <summary>
@@ -53,10 +53,11 @@ namespace Ops.Tests
         internal static string RunAMinuteApart(params string[] parts)
         {
             ClearOutput();
-            return RunOnLastOutput(parts);
+            return RunAMinuteApartOnLastOutput(parts);
         }
 
-        private static string RunOnLastOutput(string[] parts)
+        /// <summary>Runs the start as RunAMinuteApart does, but on the output folders the last start left.</summary>
+        internal static string RunAMinuteApartOnLastOutput(params string[] parts)
         {
             var start = new ProcessStartInfo("mono", "Shell.exe")
             {

@@ -31,17 +31,20 @@ namespace Ops.Tests
 
         /// <summary>
         /// Revenue center 1 is locked from the lock key's prompt (1 ticked): at the workstation's next poll for its
-        /// actions the employee signed in there is signed out and the lock shown; OK (switch revenue center) starts
-        /// again and the lock shows again while the employee is asked for, who signs in at the Bar (revenue center 2),
+        /// actions the employee signed in there is signed out and the lock shown. The next start shows the lock; OK
+        /// (switch revenue center) starts again and the lock shows again while the employee is asked for, who signs in at
+        /// the Bar (revenue center 2),
         /// not locked: a check is begun there. The Bar unlocks revenue center 1 (listed as locked): after the next
         /// poll the employee signs in at revenue center 1 and begins a check there.
         /// </summary>
         [Fact]
         public void RevenueCenterLockTakesEffectAtThePoll()
         {
-            string printed = ShellSession.RunAMinuteApart(
+            string first = ShellSession.RunAMinuteApart(
                 ShellSession.SignIn +
                 "WsLockUnlock\nAsciiData 0 3\nDialogOk\nTimer\nDialogOk 0 0\nTimer\n",
+                "Timer\n");
+            string printed = ShellSession.RunAMinuteApartOnLastOutput(
                 "Timer\n" +
                 "DialogOk\nTimer\nDialogOk\nAsciiData 0 1111\nDialogOk\nClearKey\nAsciiData 0 2\nDialogOk\n" +
                 // The second switch asked for (by the lock shown again) finds the employee signed in.
@@ -52,10 +55,12 @@ namespace Ops.Tests
                 "SignOut\nAsciiData 0 1111\nSignInRvcPrompt\nClearKey\nAsciiData 0 1\nDialogOk\nTimer\n" +
                 "BeginCheck\nDialogOk\nTransactionCancel\nDialogOk\nSignOut\n");
 
-            int locked = printed.IndexOf("? Request AskYesNo: REVENUE_CENTER_LOCKED");
-            Assert.True(locked > printed.IndexOf("LogWorkstationControlFromOps | LockRVC"));
-            Assert.EndsWith("= page 1", printed.Substring(0, locked).TrimEnd());
-            Assert.Equal(2, printed.Split(new[] { "? Request AskYesNo: REVENUE_CENTER_LOCKED" }, System.StringSplitOptions.None).Length - 1);
+            int locked = first.IndexOf("? Request AskYesNo: REVENUE_CENTER_LOCKED");
+            Assert.True(locked > first.IndexOf("LogWorkstationControlFromOps | LockRVC"));
+            Assert.EndsWith("= page 1", first.Substring(0, locked).TrimEnd());
+            Assert.Equal(1, first.Split(new[] { "? Request AskYesNo: REVENUE_CENTER_LOCKED" }, System.StringSplitOptions.None).Length - 1);
+            int lockedAtStart = printed.IndexOf("? Request AskYesNo: REVENUE_CENTER_LOCKED");
+            Assert.True(lockedAtStart >= 0 && lockedAtStart < printed.IndexOf("ChooseRevenueCenter"));
             Assert.Contains("= Data.Items: 1 - Dining Room : [MULTISELECT_LOCKED] | 2 - Bar", printed);
             Assert.Contains("LogWorkstationControlFromOps | UnlockRVC", printed);
             Assert.Equal(2, printed.Split(new[] { "< BeginCheck: OK" }, System.StringSplitOptions.None).Length - 1);

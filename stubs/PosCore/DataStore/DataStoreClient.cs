@@ -1,4 +1,4 @@
-// Stand-in for the data store client: serves the records of the sample configuration (JSON files, one per record type) by key, object number and revenue center, and keeps what Ops changes in memory.
+// Stand-in for the data store client: serves the records of the sample configuration (JSON files, one per record type) by key, object number and revenue center, and keeps what Ops changes in memory (the lock status of workstations and revenue centers in Output/LockStatus.json).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -755,8 +755,26 @@ namespace Elmetor.PosCore.DataStore
             return (AsNumber(workstationId) ?? 0) + "/" + (AsNumber(rvcId) ?? 0);
         }
 
+        /// <summary>The lock status is kept in the workstation's database, which outlives a start: Output/LockStatus.json.</summary>
+        private static string LockStatusFile
+        {
+            get { return Path.Combine(global::Elmetor.TotalsPosting.CheckAndPostingService.OutputFolder, "LockStatus.json"); }
+        }
+
+        private void ReadLockStatus()
+        {
+            if (mLockStatus.Count == 0 && File.Exists(LockStatusFile))
+            {
+                foreach (KeyValuePair<string, bool> kept in JsonConvert.DeserializeObject<Dictionary<string, bool>>(File.ReadAllText(LockStatusFile)))
+                {
+                    mLockStatus[kept.Key] = kept.Value;
+                }
+            }
+        }
+
         public bool CheckLockUnlockStatus(object workstationId, long rvcId, object queryIndex)
         {
+            ReadLockStatus();
             bool locked;
             if (mLockStatus.TryGetValue(LockKey(workstationId, rvcId), out locked) && locked)
             {
@@ -773,6 +791,7 @@ namespace Elmetor.PosCore.DataStore
         /// </summary>
         public void UpdateLockUnlockStatus(object workstationId, object rvcId, bool locked, object queryIndex)
         {
+            ReadLockStatus();
             IEnumerable<string> rvcIds = rvcId as IEnumerable<string>;
             if (rvcIds != null)
             {
@@ -780,6 +799,7 @@ namespace Elmetor.PosCore.DataStore
                 {
                     mLockStatus[LockKey(workstationId, id)] = locked;
                 }
+                File.WriteAllText(LockStatusFile, JsonConvert.SerializeObject(mLockStatus));
                 return;
             }
             if (rvcId == null && !locked)
@@ -791,6 +811,7 @@ namespace Elmetor.PosCore.DataStore
                 }
             }
             mLockStatus[LockKey(workstationId, rvcId)] = locked;
+            File.WriteAllText(LockStatusFile, JsonConvert.SerializeObject(mLockStatus));
         }
 
         // ---- enterprise ----
