@@ -38,16 +38,18 @@ namespace Ops.Tests
         }
 
         /// <summary>
-        /// The sample's pages (1 sign-in, 2 transaction, 3 in transaction): the page prompt goes to the page picked, a
-        /// page key goes to the page it carries, and a key set to a page that is not configured ends INVALID_PAGE_NBR.
+        /// The sample's pages (1 sign-in, 2 transaction, 3 in transaction): the page prompt lists them and goes to the
+        /// page picked, a page key goes to the page it carries, and a key set to a page that is not configured ends
+        /// INVALID_PAGE_NBR.
         /// </summary>
         [Fact]
         public void PageKeysAndThePagePromptGoToTheConfiguredPages()
         {
             string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
-                "NextPagePrompt", "AsciiData 0 3", "DialogOk", "NextPage 0 =2", "NextPage 0 =9", "DialogOk", "")).Replace("\r\n", "\n");
+                "NextPagePrompt", "@Entries", "AsciiData 0 3", "DialogOk", "NextPage 0 =2", "NextPage 0 =9", "DialogOk", "")).Replace("\r\n", "\n");
 
-            Assert.Contains("? Request Selection: Select next page\n> AsciiData 0 3\n> DialogOk\n= page 3 \n< NextPagePrompt: OK", printed);
+            Assert.Contains("? Request Selection: Select next page\n> @Entries\n= Entries: 1 - Sign In | 2 - Transaction | 3 - In Transaction\n", printed);
+            Assert.Contains("> AsciiData 0 3\n> DialogOk\n= page 3 \n< NextPagePrompt: OK", printed);
             Assert.Contains("> NextPage 0 =2\n= page 2 \n", printed);
             Assert.Contains("< NextPage: OK", printed);
             Assert.Contains("? Request Error: INVALID_PAGE_NBR 9\n> DialogOk\n< NextPage: INVALID_PAGE_NBR", printed);
