@@ -119,11 +119,35 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered +
                 "ConfirmOrder\nDTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 1\nDialogOk\n" +
-                "DTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 4\nDialogOk\nDialogOk\nDialogOk\nSignOut\n");
+                "DTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 4\nDialogOk\nDialogOk\nSignOut\n");
 
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("? Request DateTimeRequest: ChangeDeliveryDateTime", printed);
+            Assert.DoesNotContain("NumericSelectReason", printed);
             Assert.Contains("\"OrderStatusID\": 50,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// A confirmed delivery order set ready, then dispatched (the first entry from ready): no delivery failure reason
+        /// is asked; a delivery failure (the third entry from ready) is asked its reason.
+        /// </summary>
+        [Fact]
+        public void OnlyADeliveryFailureIsAskedItsReason()
+        {
+            string ready = "ConfirmOrder\nDTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 1\nDialogOk\n";
+            string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered + ready +
+                "DTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 1\nDialogOk\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("LogOrderStatusChangeJournal | OrderReady | Dispatched", printed);
+            Assert.DoesNotContain("NumericSelectReason", printed);
+
+            printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered + ready +
+                "DTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 3\nDialogOk\nDialogOk\nDialogOk\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request Selection: NumericSelectReason", printed);
+            Assert.Contains("LogOrderStatusChangeJournal | OrderReady | OrderDeliveryFailure", printed);
         }
 
         /// <summary>

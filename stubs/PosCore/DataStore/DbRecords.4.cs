@@ -905,12 +905,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             return status == ProductionEvent.Fired || status == ProductionEvent.OrderInKitchen || status == ProductionEvent.ORDER_PREPARED;
         }
 
-        /// <summary>The order left for delivery but has not been handed over and paid.</summary>
+        /// <summary>The delivery of the order failed: it was not handed over (the status a delivery failure reason is asked for).</summary>
         public static bool NotFullyDelivered(this ProductionEvent status)
         {
-            return status == ProductionEvent.DeliveryEmployeeAssigned || status == ProductionEvent.Dispatched
-                || status == ProductionEvent.OnRouteToDelivery || status == ProductionEvent.OrderFilledAndNotPaid
-                || status == ProductionEvent.OrderDeliveryFailure;
+            return status == ProductionEvent.OrderDeliveryFailure;
         }
     }
 
