@@ -119,11 +119,10 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered +
                 "ConfirmOrder\nDTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 1\nDialogOk\n" +
-                "DTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 4\nDialogOk\nDialogOk\nSignOut\n");
+                "DTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 4\nDialogOk\nDialogOk\nDialogOk\nSignOut\n");
 
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("? Request DateTimeRequest: ChangeDeliveryDateTime", printed);
-            Assert.DoesNotContain("NumericSelectReason", printed);
             Assert.Contains("\"OrderStatusID\": 50,", ShellSession.PostedChecks());
         }
 
@@ -132,7 +131,7 @@ namespace Ops.Tests
         /// is asked; a delivery failure (the third entry from ready) is asked its reason.
         /// </summary>
         [Fact]
-        public void OnlyADeliveryFailureIsAskedItsReason()
+        public void ADispatchedOrderIsNotAskedADeliveryFailureReason()
         {
             string ready = "ConfirmOrder\nDTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 1\nDialogOk\n";
             string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered + ready +

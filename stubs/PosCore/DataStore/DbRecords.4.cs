@@ -905,10 +905,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             return status == ProductionEvent.Fired || status == ProductionEvent.OrderInKitchen || status == ProductionEvent.ORDER_PREPARED;
         }
 
-        /// <summary>The delivery of the order failed: it was not handed over (the status a delivery failure reason is asked for).</summary>
+        /// <summary>The order came back not handed over, or handed over and not paid (the statuses a delivery failure reason is asked for).</summary>
         public static bool NotFullyDelivered(this ProductionEvent status)
         {
-            return status == ProductionEvent.OrderDeliveryFailure;
+            return status == ProductionEvent.OrderFilledAndNotPaid || status == ProductionEvent.OrderDeliveryFailure;
         }
     }
 
