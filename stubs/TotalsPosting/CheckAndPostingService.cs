@@ -2,8 +2,10 @@
 // this workstation posted. Checks are kept in memory and in Output/Checks.json and can be read back by guid, number or
 // table; every request is appended to Output/Posted.log; dining table states, sign-in ids, shifts, pending
 // terminations, menu item counts, tips and group events are kept and given back; the business dates started
-// (Output/StartOfDay.json) and the lock status of workstations and revenue centers (Output/WorkstationStatus.json)
-// are kept for the next start.
+// (Output/StartOfDay.json), the lock status of workstations and revenue centers (Output/WorkstationStatus.json),
+// dining table states (Output/DiningTables.json), shifts (Output/Shifts.json), menu item counts and items marked
+// unavailable (Output/MenuItemCounts.json, Output/UnavailableMenuItems.json) and tips (Output/Tips.json) are kept for
+// the next start.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -75,6 +77,55 @@ namespace Elmetor.TotalsPosting
         private static void SaveChecks()
         {
             File.WriteAllText(ChecksFile, JsonConvert.SerializeObject(Checks.Values.ToList(), Formatting.Indented));
+        }
+
+        // ---- state kept for the next start ----
+
+        private static bool sStateRead;
+
+        /// <summary>
+        /// Reads back, at the first use of a start, the state the last start kept: dining table states
+        /// (Output/DiningTables.json), shifts (Output/Shifts.json), menu item counts and the items marked unavailable
+        /// (Output/MenuItemCounts.json, Output/UnavailableMenuItems.json) and tips (Output/Tips.json).
+        /// </summary>
+        private static void ReadState()
+        {
+            if (sStateRead)
+            {
+                return;
+            }
+            sStateRead = true;
+            Read("DiningTables.json", sTables);
+            Read("Shifts.json", sShifts);
+            Read("MenuItemCounts.json", sMenuItemCounts);
+            Read("UnavailableMenuItems.json", sUnavailableMenuItems);
+            Read("Tips.json", sTips);
+        }
+
+        private static void SaveState()
+        {
+            Save("DiningTables.json", sTables);
+            Save("Shifts.json", sShifts);
+            Save("MenuItemCounts.json", sMenuItemCounts);
+            Save("UnavailableMenuItems.json", sUnavailableMenuItems);
+            Save("Tips.json", sTips);
+        }
+
+        private static void Read<T>(string name, ICollection<T> into)
+        {
+            string file = Path.Combine(OutputFolder, name);
+            if (File.Exists(file))
+            {
+                foreach (T item in JsonConvert.DeserializeObject<List<T>>(File.ReadAllText(file)) ?? new List<T>())
+                {
+                    into.Add(item);
+                }
+            }
+        }
+
+        private static void Save<T>(string name, IEnumerable<T> items)
+        {
+            File.WriteAllText(Path.Combine(OutputFolder, name), JsonConvert.SerializeObject(items.ToList(), Formatting.Indented));
         }
 
         // ---- deposits ----
@@ -416,7 +467,9 @@ namespace Elmetor.TotalsPosting
                 try
                 {
                     Record(what, request);
+                    ReadState();
                     CGwErrorCode rc = Answer(request, response);
+                    SaveState();
                     SetReturnCode(response, rc);
                     return rc;
                 }
@@ -1104,6 +1157,7 @@ namespace Elmetor.TotalsPosting
         {
             lock (sLock)
             {
+                ReadState();
                 sMenuItemCounts[menuItemDbId] = specialCount;
                 if (unavailable)
                 {
@@ -1113,6 +1167,7 @@ namespace Elmetor.TotalsPosting
                 {
                     sUnavailableMenuItems.Remove(menuItemDbId);
                 }
+                SaveState();
             }
         }
 
@@ -1123,6 +1178,7 @@ namespace Elmetor.TotalsPosting
         {
             lock (sLock)
             {
+                ReadState();
                 unavailable = sUnavailableMenuItems.Contains(menuItemDbId);
                 return sMenuItemCounts.TryGetValue(menuItemDbId, out specialCount) || unavailable;
             }
@@ -1132,8 +1188,10 @@ namespace Elmetor.TotalsPosting
         {
             lock (sLock)
             {
+                ReadState();
                 sMenuItemCounts.Clear();
                 sUnavailableMenuItems.Clear();
+                SaveState();
             }
         }
 

@@ -110,5 +110,19 @@ namespace Ops.Tests
             Assert.Contains("< TransactionRvcIndex: OK", printed);
             Assert.Contains("\"rvcDbId\": 2,", ShellSession.PostedChecks());
         }
+
+        /// <summary>
+        /// The revenue center's serving period is changed to Lunch; after a restart the cookie is still priced at its
+        /// lunch price of 1.50.
+        /// </summary>
+        [Fact]
+        public void ServingPeriodIsKeptOverARestart()
+        {
+            ShellSession.Run(ShellSession.SignIn + "ChangeRvcServingPeriod\nAsciiData 0 2\nDialogOk\nSignOut\n");
+            string printed = ShellSession.RunOnLastOutput(ShellSession.SignInAndBeginCheck + "MenuItem 107\nPayment 1 Cash:Cash\nSignOut\n");
+
+            Assert.Contains("[display] Cookie         $1.50", printed);
+            Assert.Contains("\"ServingPeriodID\": 2,", ShellSession.PostedChecks());
+        }
     }
 }

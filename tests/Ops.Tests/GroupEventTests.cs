@@ -47,5 +47,19 @@ namespace Ops.Tests
             Assert.Single(Regex.Matches(posted, "\"CheckNumber\": 1,"));
             Assert.Contains("\"Due\": 0.00,", posted);
         }
+
+        /// <summary>
+        /// Group event 1 is started; after a restart it is still listed to be ended (object number 1 picked) and is ended.
+        /// </summary>
+        [Fact]
+        public void StartedEventIsEndedAfterARestart()
+        {
+            ShellSession.Run(ShellSession.SignIn + "EventStartCmd 1\nDialogOk\nSignOut\n");
+            string printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "EventEndCmd\nAsciiData 0 1\nDialogOk\nDialogOk\nSignOut\n");
+
+            Assert.DoesNotContain("NoEventToEnd", printed);
+            Assert.Contains("< EventEndCmd: OK", printed);
+            Assert.Contains("LogEventEnd", printed);
+        }
     }
 }

@@ -118,5 +118,50 @@ namespace Ops.Tests
             Assert.Matches(@"Checks closed +0\r?\n", report);
             Assert.Matches(@"Net sales +0\.00\r?\n", report);
         }
+
+        /// <summary>
+        /// The current shift is incremented (1 to 2), and after a restart incremented again: it goes to 3.
+        /// </summary>
+        [Fact]
+        public void ShiftIsKeptOverARestart()
+        {
+            const string increment = ShellSession.SignIn + "IncrementCurrentEmployeeShift\nDialogOk\nDialogOk\nSignOut\n";
+            ShellSession.Run(increment);
+            string printed = ShellSession.RunOnLastOutput(increment);
+
+            Assert.Contains("< IncrementCurrentEmployeeShift: OK", printed);
+            Assert.Contains("RevCtrID 1 ShiftNumber 3", printed);
+        }
+
+        /// <summary>
+        /// Employee 1 tips out 5.00 to employee 2; after a restart the edit of their own tips still finds the tip.
+        /// </summary>
+        [Fact]
+        public void TipsAreKeptOverARestart()
+        {
+            ShellSession.Run(
+                ShellSession.SignIn +
+                "TipTrackTipOut\nAsciiData 0 5.00\nDialogOk\nDataGridRowSelected 0 2\nDialogOk\nDialogOk\nDialogCancel\nSignOut\n");
+            string printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "TipTrackEditOnlyMyTips\nDialogOk\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.DoesNotContain("NoTipsWithinTimePeriod", printed);
+            Assert.Contains("< TipTrackEditOnlyMyTips: OK", printed);
+        }
+
+        /// <summary>
+        /// The manager puts employee 2 in training; after a restart the check employee 2 pays is still a training
+        /// check (its status carries the training bit, 0x02).
+        /// </summary>
+        [Fact]
+        public void TrainingIsKeptOverARestart()
+        {
+            ShellSession.Run(ShellSession.SignIn + "EmployeeTraining\nDataGridChanged 0 @2 Training True\nDialogOk\nSignOut\n");
+            string printed = ShellSession.RunOnLastOutput(
+                "AsciiData 0 2222\nSignIn\nBeginCheck\nDialogOk\nMenuItem 102\nAsciiData 0 5.00\nPayment 1 Cash:Cash\nSignOut\n");
+
+            Assert.Contains("< Payment: OK", printed);
+            Assert.Contains("\"Status\": \"Bg==\",", ShellSession.PostedChecks());
+        }
     }
 }

@@ -36,5 +36,24 @@ namespace Ops.Tests
             Assert.Contains("\"SubTotal\": 3.00,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
         }
+
+        /// <summary>
+        /// The fries are counted with a count of 3 and one is ordered (2 left); after a restart the next order takes
+        /// the count the service kept to 1, not back to a fresh count.
+        /// </summary>
+        [Fact]
+        public void CountIsKeptOverARestart()
+        {
+            ShellSession.Run(
+                ShellSession.SignIn +
+                "MenuItemAvailability\n@MenuItemList.FilteredList\n@SelectedMenuItemIndex 1\nDialogOk\n" +
+                "@CheckMiAvailability True\n@CountAvailable 3\nDialogOk\nDialogCancel\nDialogCancel\n" +
+                "BeginCheck\nDialogOk\nMenuItem 102\nAsciiData 0 3.00\nPayment 1 Cash:Cash\nSignOut\n");
+            string printed = ShellSession.RunOnLastOutput(
+                ShellSession.SignInAndBeginCheck + "MenuItem 102\nAsciiData 0 3.00\nPayment 1 Cash:Cash\nSignOut\n");
+
+            Assert.Contains("< MenuItem: OK", printed);
+            Assert.Contains("[posting] MenuItemAvailability 1002 count 1", printed);
+        }
     }
 }

@@ -233,5 +233,18 @@ namespace Ops.Tests
             Assert.Contains("< DiningTableSetCustomState: OK", printed);
             Assert.Matches("MsgCGwUpdateDiningTableCustomState\t[^\n]*\"mCustomState\":\"VIP\"[^\n]*\"mDiningTableDbId\":1,", Posted());
         }
+
+        /// <summary>
+        /// Table 2 is merged with table 1; after a restart the unmerge still finds table 2 merged.
+        /// </summary>
+        [Fact]
+        public void MergeIsKeptOverARestart()
+        {
+            ShellSession.Run(ShellSession.SignIn + "MergeTable 0 2\nAsciiData 0 1\nDialogOk\nSignOut\n");
+            string printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "UnmergeTable 0 2\nDialogOk\nSignOut\n");
+
+            Assert.DoesNotContain("TableIsAlreadyUnmerged", printed);
+            Assert.Contains("< UnmergeTable: OK", printed);
+        }
     }
 }

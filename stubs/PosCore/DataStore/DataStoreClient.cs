@@ -1,4 +1,4 @@
-// Stand-in for the data store client: serves the records of the sample configuration (JSON files, one per record type) by key, object number and revenue center, and keeps what Ops changes in memory (the lock status of workstations and revenue centers in Output/LockStatus.json).
+// Stand-in for the data store client: serves the records of the sample configuration (JSON files, one per record type) by key, object number and revenue center, and keeps what Ops changes in memory (the lock status of workstations and revenue centers in Output/LockStatus.json; a table written to, such as employees in training or a revenue center's serving period, in Output/<record type>.json, read instead of the sample file at the next start).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -203,10 +203,11 @@ namespace Elmetor.PosCore.DataStore
                 return;
             }
             Type listType = typeof(List<>).MakeGenericType(type);
-            IList rows = (IList)JsonConvert.DeserializeObject(File.ReadAllText(file), listType);
+            bool kept = File.Exists(KeptFile(type));
+            IList rows = (IList)JsonConvert.DeserializeObject(File.ReadAllText(kept ? KeptFile(type) : file), listType);
             mTables[type] = rows ?? (IList)Activator.CreateInstance(listType);
             List<object> added;
-            if (mLocalAdds.TryGetValue(type, out added))
+            if (!kept && mLocalAdds.TryGetValue(type, out added))
             {
                 foreach (object record in added)
                 {
@@ -233,6 +234,25 @@ namespace Elmetor.PosCore.DataStore
             }
             added.Add(record);
             Table<T>().Add(record);
+            Keep(typeof(T));
+        }
+
+        /// <summary>
+        /// A table written to is kept in the workstation's database, which outlives a start: Output/&lt;record type&gt;.json,
+        /// read at the next start instead of the configuration's file.
+        /// </summary>
+        private static string KeptFile(Type type)
+        {
+            return Path.Combine(global::Elmetor.TotalsPosting.CheckAndPostingService.OutputFolder, type.Name + ".json");
+        }
+
+        private void Keep(Type type)
+        {
+            IList rows;
+            if (mTables.TryGetValue(type, out rows))
+            {
+                File.WriteAllText(KeptFile(type), JsonConvert.SerializeObject(rows, Formatting.Indented));
+            }
         }
 
         // What was written to the local database since start, by record type: it stays over the configuration when
@@ -260,6 +280,7 @@ namespace Elmetor.PosCore.DataStore
                 }
             });
             ApplyLocalWrites(typeof(T));
+            Keep(typeof(T));
         }
 
         private void ApplyLocalWrites(Type type)

@@ -2040,6 +2040,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
                 return;
             }
             sConfiguredLoaded = true;
+            if (File.Exists(EventsFile))
+            {
+                sEvents.AddRange(JsonConvert.DeserializeObject<List<global::Elmetor.PosCore.DataStore.DbRecords.GroupEventDef>>(File.ReadAllText(EventsFile))
+                    .Where(kept => !sEvents.Any(e => e.GroupEventDefID.Value == kept.GroupEventDefID.Value)));
+            }
             foreach (global::Elmetor.PosCore.DataStore.DbRecords.DbGroupEventDef rec in store.Table<global::Elmetor.PosCore.DataStore.DbRecords.DbGroupEventDef>())
             {
                 if (sEvents.Any(e => e.GroupEventDefID.Value == rec.GroupEventDefID.Value))
@@ -2062,6 +2067,20 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
                     GroupEventAreaObjNum = area == null ? 0 : area.ObjectNumber,
                     Status = StatusNotStarted,
                 });
+            }
+        }
+
+        /// <summary>The events with their status are kept in the workstation's database, which outlives a start: Output/GroupEvents.json.</summary>
+        private static string EventsFile
+        {
+            get { return Path.Combine(global::Elmetor.TotalsPosting.CheckAndPostingService.OutputFolder, "GroupEvents.json"); }
+        }
+
+        private static void SaveEvents()
+        {
+            lock (sEvents)
+            {
+                File.WriteAllText(EventsFile, JsonConvert.SerializeObject(sEvents, Formatting.Indented));
             }
         }
 
@@ -2130,6 +2149,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             }
             def.Status = StatusEnded;
             def.EndDateTime = req.mActualEndDateTimeUtc.ToLocalTime();
+            SaveEvents();
             if (rsp != null)
             {
                 rsp.mNextEventDefID = req.mNextEventDefID;
@@ -2173,6 +2193,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords.DbKey
             }
             def.Status = StatusStarted;
             def.StartDateTime = req.mActualStartDateTimeUtc.ToLocalTime();
+            SaveEvents();
             if (rsp != null)
             {
                 rsp.mReturnCode = global::Elmetor.EGatewayHandlerCommon.CGwErrorCode.OK;
