@@ -329,8 +329,11 @@ namespace Elmetor.TotalsPosting
             s.mOrderStatusID = t.OrderStatusID;
             s.mRequestedPickupDateTime = t.RequestedPickupDateTime;
             s.mQuotedPickupDateTime = t.QuotedPickupDateTime;
+            s.mActualPickupDateTime = t.ActualPickupDateTime;
+            s.mPickupPersonArrivalDateTime = t.PickupPersonArrivalDateTime;
             s.mRequestedDeliveryDateTime = t.RequestedDeliveryDateTime;
             s.mQuotedDeliveryDateTime = t.QuotedDeliveryDateTime;
+            s.mActualDeliveryDateTime = t.ActualDeliveryDateTime;
             s.mOrderConfirmedDateTime = t.OrderConfirmedDateTime;
             s.mOrderMethodObjNum = t.OrderMethodObjNum;
             s.mCustomerInformation = t.CustomerInformation;
@@ -400,7 +403,8 @@ namespace Elmetor.TotalsPosting
 
         /// <summary>
         /// Order production statuses: the status each carries is kept on its check (of several in one list the last one
-        /// stands), with the delivery employee it carries (none below 0).
+        /// stands), with the delivery employee it carries (none below 0) and the times it sets (picked up, guest arrived,
+        /// delivered).
         /// </summary>
         private static void KeepProductionStatus(string xml)
         {
@@ -426,6 +430,11 @@ namespace Elmetor.TotalsPosting
                     if (order != null && order.DeliveryEmployeeId >= 0)
                     {
                         check.total.DeliveryEmployeeID = order.DeliveryEmployeeId;
+                    }
+                    foreach (var date in order != null && order.dateEvents != null ? order.dateEvents : new List<global::Elmetor.PosCore.DataStore.DbRecords.DateEvent>())
+                    {
+                        string column = date.Column == global::Elmetor.PosCore.DataStore.DbRecords.DateEventColumnName.DeliveryDateTime ? "ActualDeliveryDateTime" : date.Column.ToString();
+                        check.total.GetType().GetProperty(column).SetValue(check.total, date.Time);
                     }
                 }
                 SaveChecks();

@@ -112,7 +112,7 @@ namespace Ops.Tests
 
         /// <summary>
         /// A confirmed delivery order set ready, then delivered and not paid (the fourth entry from ready): the delivery
-        /// time is asked from the time quoted at confirmation, and the status is posted.
+        /// time is asked from the time quoted at confirmation, and the status is posted with that time.
         /// </summary>
         [Fact]
         public void OrderDeliveredIsAskedItsDeliveryTime()
@@ -123,7 +123,9 @@ namespace Ops.Tests
 
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("? Request DateTimeRequest: ChangeDeliveryDateTime", printed);
-            Assert.Contains("\"OrderStatusID\": 50,", ShellSession.PostedChecks());
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"OrderStatusID\": 50,", posted);
+            Assert.DoesNotContain("\"ActualDeliveryDateTime\": \"0001-01-01", posted);
         }
 
         /// <summary>

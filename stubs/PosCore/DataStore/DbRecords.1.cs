@@ -1358,13 +1358,13 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         /// <summary>For reading an order status sent as XML.</summary>
         public DateEvent() { }
 
-        public DateEvent(object column, DateTime time)
+        public DateEvent(DateEventColumnName column, DateTime time)
         {
             Column = column;
             Time = time;
         }
 
-        public object Column { get; set; }
+        public DateEventColumnName Column { get; set; }
         public DateTime Time { get; set; }
     }
 
