@@ -2,8 +2,8 @@
 // this workstation posted. Checks are kept in memory and in Output/Checks.json and can be read back by guid, number or
 // table; every request is appended to Output/Posted.log; dining table states, sign-in ids, shifts, pending
 // terminations, menu item counts, tips and group events are kept and given back; the business dates started
-// (Output/StartOfDay.json) and the lock status of workstations and revenue centers (Output/WorkstationStatus.json)
-// are kept for the next start.
+// (Output/StartOfDay.json), the lock status of workstations and revenue centers (Output/WorkstationStatus.json)
+// and the active kitchen themes (Output/ActiveKitchenThemes.json) are kept for the next start.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -745,6 +745,11 @@ namespace Elmetor.TotalsPosting
                 rsp.mProviderTypeAsInt = EGatewayEnvironment.Instance.GetIntConfigValue("DatabaseProviderType", 0);
                 return CGwErrorCode.OK;
             }
+            if (request is CGwUpdateActiveKitchenThemeReq)
+            {
+                KeepActiveKitchenTheme((CGwUpdateActiveKitchenThemeReq)request);
+                return CGwErrorCode.OK;
+            }
             if (request is CGwObjEnvelope && response is CGwObjEnvelope)
             {
                 return AnswerEnvelope((CGwObjEnvelope)request, (CGwObjEnvelope)response);
@@ -761,7 +766,8 @@ namespace Elmetor.TotalsPosting
         }
 
         /// <summary>
-        /// Answers a request carried as XML in an envelope: a start of day with how it went (see StartDay), the menu
+        /// Answers a request carried as XML in an envelope: a start of day with how it went (see StartDay), the active
+        /// kitchen theme of a revenue center with the one kept (none: an empty answer), the menu
         /// item availability status with the special counts and unavailable items kept here.
         /// </summary>
         private static CGwErrorCode AnswerEnvelope(CGwObjEnvelope request, CGwObjEnvelope response)
@@ -772,6 +778,13 @@ namespace Elmetor.TotalsPosting
             {
                 response.serializedObject = global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(
                     new global::Elmetor.PosCore.DataStore.DbRecords.StartOfDayResponseParam { Type = StartDay(startOfDay) });
+                return CGwErrorCode.OK;
+            }
+            var activeTheme = requested as global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData;
+            if (activeTheme != null)
+            {
+                var kept = ActiveKitchenTheme(activeTheme.HierStrucID);
+                response.serializedObject = kept == null ? null : global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(kept);
                 return CGwErrorCode.OK;
             }
             var status = requested as global::Elmetor.PosCore.DataStore.DbRecords.MenuItemAvailabilityStatus;
@@ -794,6 +807,61 @@ namespace Elmetor.TotalsPosting
                 }).ToList();
             response.serializedObject = global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(status);
             return CGwErrorCode.OK;
+        }
+
+        // ---- active kitchen themes ----
+
+        private static Dictionary<long, global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData> sActiveKitchenThemes;
+
+        private static string ActiveKitchenThemesFile
+        {
+            get { return Path.Combine(OutputFolder, "ActiveKitchenThemes.json"); }
+        }
+
+        /// <summary>The kitchen theme set active, by revenue center hierarchy; kept in Output/ActiveKitchenThemes.json.</summary>
+        private static Dictionary<long, global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData> ActiveKitchenThemes
+        {
+            get
+            {
+                if (sActiveKitchenThemes == null)
+                {
+                    sActiveKitchenThemes = File.Exists(ActiveKitchenThemesFile)
+                        ? JsonConvert.DeserializeObject<Dictionary<long, global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData>>(File.ReadAllText(ActiveKitchenThemesFile))
+                        : null;
+                    sActiveKitchenThemes = sActiveKitchenThemes ?? new Dictionary<long, global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData>();
+                }
+                return sActiveKitchenThemes;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the kitchen theme set active for the revenue center hierarchy of the request (0: none active), with the
+        /// time it was set; a delete record forgets the one kept.
+        /// </summary>
+        private static void KeepActiveKitchenTheme(CGwUpdateActiveKitchenThemeReq request)
+        {
+            long hierStrucId = ToLong(request.mHierStrucID);
+            if (request.mDeleteRecord)
+            {
+                ActiveKitchenThemes.Remove(hierStrucId);
+            }
+            else
+            {
+                ActiveKitchenThemes[hierStrucId] = new global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData
+                {
+                    HierStrucID = hierStrucId,
+                    KdsThemeID = request.mKitchenThemeID,
+                    LastUpdateTime = request.mUpdateTime
+                };
+            }
+            File.WriteAllText(ActiveKitchenThemesFile, JsonConvert.SerializeObject(ActiveKitchenThemes, Formatting.Indented));
+        }
+
+        /// <summary>The kitchen theme kept as active for the revenue center hierarchy; null when none was set.</summary>
+        private static global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData ActiveKitchenTheme(long hierStrucId)
+        {
+            global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData kept;
+            return ActiveKitchenThemes.TryGetValue(hierStrucId, out kept) ? kept : null;
         }
 
         // ---- start of day ----

@@ -181,5 +181,19 @@ namespace Ops.Tests
             string posted = ShellSession.PostingLog();
             Assert.Matches("MsgCGwUpdateActiveKitchenTheme\t[^\n]*\"mKitchenThemeID\":1,", posted);
         }
+
+        /// <summary>
+        /// The active kitchen theme set is still active at the next start: the check and posting service gives it
+        /// back and the kitchen displays get it before anyone signs in.
+        /// </summary>
+        [Fact]
+        public void ActiveKitchenThemeIsActiveAgainAtTheNextStart()
+        {
+            ShellSession.Run(ShellSession.SignIn + "SetActiveKitchenTheme\nAsciiData 0 1\nDialogOk\nSignOut\n");
+            string printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("[kds] KdsThemeActivated 1", printed.Substring(0, printed.IndexOf("> AsciiData")));
+        }
     }
 }

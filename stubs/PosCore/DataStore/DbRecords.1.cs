@@ -70,9 +70,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     public partial class ActiveKdsThemeData
     {
         public ActiveKdsThemeData() { }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemeID KdsThemeID { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.KdsThemePeriodID KdsThemePeriodID { get; set; }
+        public long HierStrucID { get; set; }
+        public long KdsThemeID { get; set; }
+        public long KdsThemePeriodID { get; set; }
         public DateTime LastUpdateTime { get; set; }
     }
 
