@@ -1,6 +1,7 @@
 // Stand-in for the cash management service behind the check and posting service: it keeps the receptacle sessions
-// (tills, safes, bank deposits, ...) this workstation opened, the cash transactions posted to them, their counts, a till's
-// users and a safe's change orders, and answers the receptacle reads from them with each session's balance. The messages
+// (tills, safes, bank deposits, ...) this workstation opened, the cash transactions posted to them, their counts (as adjusted), a till's
+// users and a safe's change orders, and answers the receptacle reads from them with each session's balance (the status:
+// per receptacle type, its open sessions and their balances); a session closed is kept closed. The messages
 // are the workstation's own types, read by their field names. What it holds is kept in Output/CashManagement.json and read
 // back at the first request of a start, and the tills it holds on a workstation's drawers are written to that workstation's
 // record in the local database.
@@ -77,7 +78,17 @@ namespace Elmetor.TotalsPosting
                     ReadDetails(request, response);
                     return true;
                 case "CGwCMGetReceptacleReq":
-                    ReadList(request, response);
+                    if (response != null && response.GetType().GetField("mReceptacleSummaryList") != null)
+                    {
+                        ReadStatus(request, response);
+                    }
+                    else
+                    {
+                        ReadList(request, response);
+                    }
+                    return true;
+                case "CGwICMSetReceptacleDetailReq":
+                    UpdateSession(request);
                     return true;
                 case "CGwICMOperationalCheckReq":
                     rc = ReadAssignedWorkstation(request, response);
@@ -99,6 +110,9 @@ namespace Elmetor.TotalsPosting
                     return true;
                 case "CGwICMCountReq":
                     KeepCount(request);
+                    return true;
+                case "CGwICMCountClassAdjustmentReq":
+                    AdjustCount(request);
                     return true;
                 case "CGwICMTransferReq":
                 case "CGwICMTransactionReq":
@@ -132,7 +146,7 @@ namespace Elmetor.TotalsPosting
             lock (sReceptacles)
             {
                 string bank = sReceptacles.Where(r => Guid(r) == serverBankGuid || (operatorId != 0 && Convert.ToByte(Get(r, "mReceptacleType") ?? 0) == ServerBankType
-                    && Convert.ToInt64(Get(r, "mOperatorID") ?? 0L) == operatorId)).Select(Guid).FirstOrDefault();
+                    && Convert.ToInt64(Get(r, "mOperatorID") ?? 0L) == operatorId && Convert.ToByte(Get(r, "mState") ?? 0) != ClosedState)).Select(Guid).FirstOrDefault();
                 // A sale that names no workstation or drawer goes to the first till assigned at this workstation.
                 string guid = bank ?? sDrawerTills.Where(d => (workstationId == 0 || d.Key.StartsWith(workstationId + "/")) && (drawerNumber == 0 || d.Key.EndsWith("/" + drawerNumber)))
                     .OrderBy(d => d.Key).Select(d => d.Value).FirstOrDefault();
@@ -394,6 +408,35 @@ namespace Elmetor.TotalsPosting
         }
 
         /// <summary>
+        /// Adjusts the last count of a receptacle session: each class adjusted holds the amount it was adjusted to, with
+        /// its new variance, and the count takes the reference sent.
+        /// </summary>
+        private static void AdjustCount(object request)
+        {
+            string guid = (string)Get(Get(request, "mDetail"), "mReceptacleGuid");
+            lock (sReceptacles)
+            {
+                object count;
+                if (guid == null || !sCounts.TryGetValue(guid, out count))
+                {
+                    return;
+                }
+                object[] kept = ((IEnumerable)Get(count, "mClassDetails") ?? new object[0]).Cast<object>().Where(c => c != null).ToArray();
+                foreach (object adjusted in ((IEnumerable)Get(request, "mClassDetails") ?? new object[0]).Cast<object>().Where(c => c != null))
+                {
+                    object counted = kept.FirstOrDefault(c => Convert.ToInt64(Get(c, "mItemID") ?? 0L) == Convert.ToInt64(Get(adjusted, "mItemID") ?? 0L));
+                    Set(counted, "mAmount", Get(adjusted, "mAdjustment"));
+                    Set(counted, "mVariance", Get(adjusted, "mVariance"));
+                    Set(counted, "mAdjustment", Get(adjusted, "mAdjustment"));
+                    Set(counted, "mAdjustmentReasonID", Get(adjusted, "mAdjustmentReasonID"));
+                    Console.WriteLine("[cash management] " + Name(guid) + " count adjusted to " + Amount(Get(adjusted, "mAdjustment")));
+                }
+                Set(count, "mReference", Get(request, "mReference"));
+                Save();
+            }
+        }
+
+        /// <summary>
         /// The transactions of a receptacle session; read with a count answer, the session's last count.
         /// </summary>
         private static void ReadTransactions(object request, object response)
@@ -534,19 +577,44 @@ namespace Elmetor.TotalsPosting
                     Set(safe, "mStartAmount", Get(held, "mStartAmount"));
                 }
                 PostTransactions(Get(request, "mTransferRequest"));
-                object sent = Get(close, "mReceptacleDetail");
-                object session = sReceptacles.FirstOrDefault(r => Guid(r) == Guid(sent));
-                if (session != null && Convert.ToBoolean(Get(close, "mUpdateState") ?? false))
-                {
-                    Set(session, "mState", Get(sent, "mState"));
-                }
-                if (session != null && Convert.ToBoolean(Get(close, "mUpdateCloseTime") ?? false))
-                {
-                    Set(session, "mCloseTimeUtc", Get(sent, "mCloseTimeUtc"));
-                }
+                UpdateSession(close);
                 Console.WriteLine("[cash management] change order " + Get(kept, "mCmChangeOrderID") + " reconciled " + Amount(Get(kept, "mReconciledValue")));
                 Save();
                 return CGwErrorCode.OK;
+            }
+        }
+
+        /// <summary>The parts of a session a change of its detail may write, each with the flag that says it is written.</summary>
+        private static readonly string[][] SessionUpdates =
+        {
+            new[] { "mUpdateState", "mState" }, new[] { "mUpdateCloseTime", "mCloseTimeUtc" },
+            new[] { "mUpdateCountSheetId", "mCountSheetId" }, new[] { "mUpdateFailedCount", "mFailedCount" },
+            new[] { "mUpdateReference", "mReference" },
+        };
+
+        /// <summary>
+        /// Changes a session kept here as its detail sent says (a close: its state and close time; its count sheet,
+        /// failed counts or reference), each part only when the request says to write it.
+        /// </summary>
+        private static void UpdateSession(object request)
+        {
+            object sent = Get(request, "mReceptacleDetail");
+            lock (sReceptacles)
+            {
+                object session = sent == null ? null : sReceptacles.FirstOrDefault(r => Guid(r) == Guid(sent));
+                if (session == null)
+                {
+                    return;
+                }
+                foreach (string[] update in SessionUpdates.Where(u => Convert.ToBoolean(Get(request, u[0]) ?? false)))
+                {
+                    Set(session, update[1], Get(sent, update[1]));
+                }
+                if (Convert.ToByte(Get(session, "mState") ?? 0) == ClosedState)
+                {
+                    Console.WriteLine("[cash management] " + Name(Guid(session)) + " closed");
+                }
+                Save();
             }
         }
 
@@ -699,6 +767,43 @@ namespace Elmetor.TotalsPosting
             }
             SetList(response, "mReceptacleList", found);
             Set(response, "mReceptacleCount", found.Count);
+        }
+
+        /// <summary>
+        /// The status of the open sessions (of the type asked, else of every type): per receptacle type, how many are
+        /// open and the balance of each class they hold together.
+        /// </summary>
+        private static void ReadStatus(object request, object response)
+        {
+            byte type = Convert.ToByte(Get(request, "mReceptacleType") ?? 0);
+            Type summaryType = response.GetType().GetField("mReceptacleSummaryList").FieldType.GetElementType();
+            FieldInfo classList = summaryType.GetField("mClassSummaryList");
+            List<object> open;
+            lock (sReceptacles)
+            {
+                open = sReceptacles.Where(r => Convert.ToByte(Get(r, "mState") ?? 0) != ClosedState
+                    && (type == 0 || Convert.ToByte(Get(r, "mReceptacleType") ?? 0) == type)).ToList();
+            }
+            open.ForEach(SetBalances);
+            List<object> summaries = new List<object>();
+            foreach (IGrouping<byte, object> sessions in open.GroupBy(r => Convert.ToByte(Get(r, "mReceptacleType") ?? 0)).OrderBy(g => g.Key))
+            {
+                object summary = Activator.CreateInstance(summaryType);
+                Set(summary, "mReceptacleType", sessions.Key);
+                Set(summary, "mOpenSessionCount", sessions.Count());
+                List<object> classes = sessions.SelectMany(r => ((IEnumerable)Get(r, "mReceptacleBalances") ?? new object[0]).Cast<object>())
+                    .GroupBy(b => Convert.ToInt64(Get(b, "mCmItemID") ?? 0L))
+                    .Select(g =>
+                    {
+                        object balance = Activator.CreateInstance(classList.FieldType.GetElementType());
+                        Set(balance, "mCmItemID", g.Key);
+                        Set(balance, "mBalance", g.Sum(b => Convert.ToDecimal(Get(b, "mBalance") ?? 0m)));
+                        return balance;
+                    }).ToList();
+                SetList(summary, "mClassSummaryList", classes);
+                summaries.Add(summary);
+            }
+            SetList(response, "mReceptacleSummaryList", summaries);
         }
 
         private static void ReadList(object request, object response)

@@ -137,6 +137,28 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// With 20.00 paid into the safe and till 1 (100.00) in the drawer, the receptacle status is shown and printed:
+        /// one line per receptacle type with its balance, and their total.
+        /// </summary>
+        [Fact]
+        public void ReceptacleStatusShowsEachTypesBalance()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "ActivateSafe\nDialogOk\n" +
+                "PayInSafe\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "ViewReceptacleStatus\n@CashManagementStatus.ReceptacleStatusList.Count\nPrint\nDialogOk\n" +
+                "SignOut\n");
+
+            Assert.Contains("< ViewReceptacleStatus: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("= CashManagementStatus.ReceptacleStatusList.Count: 3", printed);
+            string chit = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Chit.txt"));
+            Assert.Contains("Safe\n  20.00 \nTill\n  100.00 \nTotal\n  120.00", chit.Replace("\r\n", "\n"));
+        }
+
+        /// <summary>
         /// Employee 3's server bank (50.00) is counted at its start amount and closed.
         /// </summary>
         [Fact]

@@ -36,6 +36,26 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Till 1 is counted at 100.00 and its count adjusted to 90.00, then to 80.00: the service keeps the adjusted
+        /// count, so the second adjustment starts from 90.00.
+        /// </summary>
+        [Fact]
+        public void TillCountAdjustmentIsKept()
+        {
+            string printed = ShellSession.Run(
+                SignInAndAssignTill +
+                "CountTill\nDialogOk\nAsciiData 0 100\nDialogOk\nDialogExit\n" +
+                "AdjustTillCount\nAsciiData 0 90.00\nDialogOk\n" +
+                "AdjustTillCount\nAsciiData 0 80.00\nDialogOk\n" +
+                "SignOut\n");
+
+            Assert.Contains("< AdjustTillCount: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("NewCount 90.00 PreviousCount 100.00", printed);
+            Assert.Contains("NewCount 80.00 PreviousCount 90.00", printed);
+        }
+
+        /// <summary>
         /// The safe is activated, till 1 is assigned, and 30.00 is pulled from the till: the till
         /// template names the safe as where cash pulls go, so the till keeps 70.00, the safe holds
         /// 30.00 and the cash pull chit is printed.

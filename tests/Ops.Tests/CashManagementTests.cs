@@ -182,6 +182,29 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Till 1 is counted and closed: its session is closed at the cash management service, so the dashboard lists
+        /// no till and the receptacle status no longer counts it.
+        /// </summary>
+        [Fact]
+        public void ClosedTillIsNoLongerOpen()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "CountTill\nDialogOk\nAsciiData 0 100\nDialogOk\nDialogExit\n" +
+                "CloseTill\nDialogOk\n" +
+                "ViewReceptacleStatus\n@CashManagementStatus.ReceptacleStatusList.Count\nDialogOk\n" +
+                "CashManagementDashboard\n@CashManagementInfo.TillList.Count\n" +
+                "SignOut\n");
+
+            Assert.Contains("< CloseTill: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains(" closed", printed);
+            Assert.Contains("= CashManagementStatus.ReceptacleStatusList.Count: 0", printed);
+            Assert.Contains("= CashManagementInfo.TillList.Count: 0", printed);
+        }
+
+        /// <summary>
         /// With till 1 on the drawer, employee 2 (row 1 of the employee list) is made a user of the till; at the next
         /// start the till still has that user, and unassigning users from the till reads and takes employee 2 off it.
         /// </summary>
