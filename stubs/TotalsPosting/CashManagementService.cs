@@ -1,10 +1,10 @@
 // Stand-in for the cash management service behind the check and posting service: it keeps the receptacle sessions
-// (tills, safes, bank deposits, ...) this workstation opened, the cash transactions posted to them, their counts (as adjusted), a till's
-// users and a safe's change orders, and answers the receptacle reads from them with each session's balance (the status:
-// per receptacle type, its open sessions and their balances); a session closed is kept closed. The messages
-// are the workstation's own types, read by their field names. What it holds is kept in Output/CashManagement.json and read
-// back at the first request of a start, and the tills it holds on a workstation's drawers are written to that workstation's
-// record in the local database.
+// (tills, safes, bank deposits, ...) this workstation opened (a session closed is kept closed), the cash transactions
+// posted to them, their counts (as adjusted), a till's users and a safe's change orders, and answers the receptacle reads
+// from them with each session's balance (the status: per receptacle type, its open sessions and their balances). The
+// messages are the workstation's own types, read by their field names. What it holds is kept in
+// Output/CashManagement.json and read back at the first request of a start, and the tills it holds on a workstation's
+// drawers are written to that workstation's record in the local database.
 using System;
 using System.Collections;
 using System.Collections.Generic;
