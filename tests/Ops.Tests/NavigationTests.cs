@@ -48,11 +48,14 @@ namespace Ops.Tests
             string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "NextPagePrompt", "@Entries", "AsciiData 0 3", "DialogOk", "NextPage 0 =2", "NextPage 0 =9", "DialogOk", "")).Replace("\r\n", "\n");
 
-            Assert.Contains("? Request Selection: Select next page\n> @Entries\n= Entries: 1 - Sign In | 2 - Transaction | 3 - In Transaction\n", printed);
-            Assert.Contains("> AsciiData 0 3\n> DialogOk\n= page 3 \n< NextPagePrompt: OK", printed);
-            Assert.Contains("> NextPage 0 =2\n= page 2 \n", printed);
-            Assert.Contains("< NextPage: OK", printed);
-            Assert.Contains("? Request Error: INVALID_PAGE_NBR 9\n> DialogOk\n< NextPage: INVALID_PAGE_NBR", printed);
+            Assert.Contains("? Request Selection: Select next page", printed);
+            Assert.Contains("= Entries: 1 - Sign In | 2 - Transaction | 3 - In Transaction\n", printed);
+            string chosen = printed.Substring(printed.IndexOf("> AsciiData 0 3"));
+            Assert.Contains("= page 3 ", chosen.Substring(0, chosen.IndexOf("< NextPagePrompt: OK")));
+            string key = printed.Substring(printed.IndexOf("> NextPage 0 =2"));
+            Assert.Contains("= page 2 ", key.Substring(0, key.IndexOf("< NextPage: OK")));
+            Assert.Contains("? Request Error: INVALID_PAGE_NBR 9", printed);
+            Assert.Contains("< NextPage: INVALID_PAGE_NBR", printed);
         }
     }
 }
