@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Ops.Tests
@@ -162,6 +163,28 @@ namespace Ops.Tests
 
             Assert.Contains("< Payment: OK", printed);
             Assert.Contains("\"Status\": \"Bg==\",", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// The manager gives employee 2 (2222) the ID number 6666 (5555 is Dana's): employee 2 signs in with 6666, and
+        /// after a restart 2222 is no longer known while 6666 still signs in.
+        /// </summary>
+        [Fact]
+        public void AssignedIdNumberIsKeptOverARestart()
+        {
+            string assigned = ShellSession.Run(
+                ShellSession.SignIn + "AssignEmployeeId\n@SelectedEmployee EmployeeList 1\nDialogOk\nAsciiData 0 6666\nDialogOk\nSignOut\n" +
+                "AsciiData 0 6666\nSignIn\nSignOut\n");
+            string printed = ShellSession.RunOnLastOutput("AsciiData 0 2222\nSignIn\nDialogOk\nAsciiData 0 6666\nSignIn\nSignOut\n");
+
+            Assert.Contains("< AssignEmployeeId: OK", assigned);
+            Assert.Equal(new[] { "< SignIn: OK", "< SignIn: OK" }, SignIns(assigned));
+            Assert.Equal(new[] { "< SignIn: UnknownEmployeeIDNumber", "< SignIn: OK" }, SignIns(printed));
+        }
+
+        private static string[] SignIns(string printed)
+        {
+            return printed.Split('\n').Where(l => l.StartsWith("< SignIn: ")).Select(l => l.TrimEnd()).ToArray();
         }
     }
 }

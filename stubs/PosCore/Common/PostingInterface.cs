@@ -155,10 +155,25 @@ namespace Elmetor.PosCore.Common
             return Send("CheckAndPosting", msgType, req, rsp, out rc);
         }
 
+        /// <summary>
+        /// Writes to the workstation's local database: an employee's new ID number is written to its employee record.
+        /// </summary>
         public PosCoreResult SendLocally(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp)
         {
             CGwErrorCode rc;
-            return Send("Local", msgType, req, rsp, out rc);
+            PosCoreResult result = Send("Local", msgType, req, rsp, out rc);
+            CGwUpdateEmployeeIdNumberReq idNumber = req as CGwUpdateEmployeeIdNumberReq;
+            if (result.IsSuccess && idNumber != null && mDataStore != null)
+            {
+                long employee = Convert.ToInt64(idNumber.mEmployeeDbId, CultureInfo.InvariantCulture);
+                mDataStore.WriteLocal<DbEmployee>(e => e.EmployeeID.Value == employee, e =>
+                {
+                    e.OldIdNumber = Convert.ToInt64(idNumber.mOldEmployeeIdNumber, CultureInfo.InvariantCulture);
+                    e.IdNumber = Convert.ToInt64(idNumber.mEmployeeIdNumber, CultureInfo.InvariantCulture);
+                    e.NewIdNumber = Convert.ToInt64(idNumber.mNewEmployeeIdNumber, CultureInfo.InvariantCulture);
+                });
+            }
+            return result;
         }
 
         public PosCoreResult SendLocally(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp, ref CGwErrorCode returnCode)

@@ -1565,6 +1565,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool ORDER_DEVICES_ADMIN { get; set; }
         // Start of day privilege (PmcPrivileges.MpsStartOfDay), read by GetPrivilege under its name.
         public bool MpsStartOfDay { get; set; }
+        // System and security configuration privileges (PmcPrivileges), both needed to change an employee's ID number,
+        // read by GetPrivilege under their names.
+        public bool SYSTEM_CONFIG { get; set; }
+        public bool SECURITY_CONFIGURATION { get; set; }
         public bool TenderOverHalo { get; set; }
         public bool TenderPartyChk { get; set; }
         public bool ViewMenuItems { get; set; }
