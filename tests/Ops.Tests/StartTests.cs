@@ -47,6 +47,28 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Casey Cook (4) holds only an old-format fingerprint template: signing in with it asks for the finger to be
+        /// enrolled again (four scans, no further finger). After a restart Casey signs in with the new template and
+        /// pays a check.
+        /// </summary>
+        [Fact]
+        public void FingerprintEnrolledAgainIsKeptOverARestart()
+        {
+            const string newFinger = "FingerPrintReaderCommand 0 FingerPrintData{\"fingerFeature\":{\"data\":\"Q0FTNQ==\"}}\n";
+            string enrolled = ShellSession.Run(
+                "FingerPrintReaderCommand 0 FingerPrintData{\"fingerFeature\":{\"data\":\"Q0FTNA==\"}}\nDialogOk\nDialogOk\n" +
+                newFinger + newFinger + newFinger + newFinger + "DialogCancel\nSignOut\n");
+            string printed = ShellSession.RunOnLastOutput(
+                newFinger + "BeginCheck\nDialogOk\nMenuItem 102\nAsciiData 0 5.00\nPayment 1 Cash:Cash\nSignOut\n");
+
+            Assert.Contains("? Request Error: Reset_CFP", enrolled);
+            Assert.Contains("< FingerPrintReaderCommand: OK", enrolled);
+            Assert.Contains("< FingerPrintReaderCommand: OK", printed);
+            Assert.Contains("< Payment: OK", printed);
+            Assert.Contains("\"EmployeeID\": 4,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
         /// Sam Server, put in training by the manager, signs in to the training pages (no home page error) and the
         /// check Sam pays is posted as a training check (its status carries the training bit, 0x02).
         /// </summary>

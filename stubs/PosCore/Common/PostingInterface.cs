@@ -156,13 +156,29 @@ namespace Elmetor.PosCore.Common
         }
 
         /// <summary>
-        /// Writes to the workstation's local database: an employee's new ID number is written to its employee record.
+        /// Writes to the workstation's local database: an employee's new ID number or fingerprint templates are written
+        /// to its employee record.
         /// </summary>
         public PosCoreResult SendLocally(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp)
         {
             CGwErrorCode rc;
             PosCoreResult result = Send("Local", msgType, req, rsp, out rc);
             CGwUpdateEmployeeIdNumberReq idNumber = req as CGwUpdateEmployeeIdNumberReq;
+            CGwUpdateEmployeeFingerReq finger = req as CGwUpdateEmployeeFingerReq;
+            if (result.IsSuccess && finger != null && mDataStore != null)
+            {
+                // The templates enrolled are the new templates; an old template matched is cleared when asked.
+                long employee = Convert.ToInt64(finger.mEmployeeDbId, CultureInfo.InvariantCulture);
+                mDataStore.WriteLocal<DbEmployee>(e => e.EmployeeID.Value == employee, e =>
+                {
+                    e.FingerPrintNewTemplate1 = finger.mEmployeeFingerTemplate1;
+                    e.FingerPrintNewTemplate2 = finger.mEmployeeFingerTemplate2;
+                    e.FingerPrintNewTemplate3 = finger.mEmployeeFingerTemplate3;
+                    e.FingerPrintTemplate1 = finger.mResetOldEmployeeFingerTemplate1 ? null : e.FingerPrintTemplate1;
+                    e.FingerPrintTemplate2 = finger.mResetOldEmployeeFingerTemplate2 ? null : e.FingerPrintTemplate2;
+                    e.FingerPrintTemplate3 = finger.mResetOldEmployeeFingerTemplate3 ? null : e.FingerPrintTemplate3;
+                });
+            }
             if (result.IsSuccess && idNumber != null && mDataStore != null)
             {
                 long employee = Convert.ToInt64(idNumber.mEmployeeDbId, CultureInfo.InvariantCulture);
