@@ -104,11 +104,11 @@ namespace Elmetor.TotalsPosting
 
         private static void SaveState()
         {
-            Save("DiningTables.json", sTables);
-            Save("Shifts.json", sShifts);
-            Save("MenuItemCounts.json", sMenuItemCounts);
-            Save("UnavailableMenuItems.json", sUnavailableMenuItems);
-            Save("Tips.json", sTips);
+            Save("DiningTables.json", sTables.ToList());
+            Save("Shifts.json", sShifts.ToList());
+            Save("MenuItemCounts.json", sMenuItemCounts.ToList());
+            Save("UnavailableMenuItems.json", sUnavailableMenuItems.ToList());
+            Save("Tips.json", sTips.ToList());
         }
 
         private static void Read<T>(string name, ICollection<T> into)
@@ -123,9 +123,16 @@ namespace Elmetor.TotalsPosting
             }
         }
 
-        private static void Save<T>(string name, IEnumerable<T> items)
+        private static void Save(string name, object kept)
         {
-            File.WriteAllText(Path.Combine(OutputFolder, name), JsonConvert.SerializeObject(items.ToList(), Formatting.Indented));
+            File.WriteAllText(Path.Combine(OutputFolder, name), JsonConvert.SerializeObject(kept, Formatting.Indented));
+        }
+
+        /// <summary>What is kept in Output/name, read at its first use in a start (empty when nothing was kept).</summary>
+        private static T Kept<T>(ref T kept, string name) where T : class, new()
+        {
+            string file = Path.Combine(OutputFolder, name);
+            return kept ?? (kept = (File.Exists(file) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(file)) : null) ?? new T());
         }
 
         // ---- deposits ----
@@ -875,24 +882,12 @@ namespace Elmetor.TotalsPosting
 
         private static Dictionary<long, global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData> sActiveKitchenThemes;
 
-        private static string ActiveKitchenThemesFile
-        {
-            get { return Path.Combine(OutputFolder, "ActiveKitchenThemes.json"); }
-        }
-
         /// <summary>The kitchen theme set active, by revenue center hierarchy; kept in Output/ActiveKitchenThemes.json.</summary>
         private static Dictionary<long, global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData> ActiveKitchenThemes
         {
             get
             {
-                if (sActiveKitchenThemes == null)
-                {
-                    sActiveKitchenThemes = File.Exists(ActiveKitchenThemesFile)
-                        ? JsonConvert.DeserializeObject<Dictionary<long, global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData>>(File.ReadAllText(ActiveKitchenThemesFile))
-                        : null;
-                    sActiveKitchenThemes = sActiveKitchenThemes ?? new Dictionary<long, global::Elmetor.PosCore.DataStore.DbRecords.ActiveKdsThemeData>();
-                }
-                return sActiveKitchenThemes;
+                return Kept(ref sActiveKitchenThemes, "ActiveKitchenThemes.json");
             }
         }
 
@@ -916,7 +911,7 @@ namespace Elmetor.TotalsPosting
                     LastUpdateTime = request.mUpdateTime
                 };
             }
-            File.WriteAllText(ActiveKitchenThemesFile, JsonConvert.SerializeObject(ActiveKitchenThemes, Formatting.Indented));
+            Save("ActiveKitchenThemes.json", ActiveKitchenThemes);
         }
 
         /// <summary>The kitchen theme kept as active for the revenue center hierarchy; null when none was set.</summary>
@@ -930,24 +925,12 @@ namespace Elmetor.TotalsPosting
 
         private static Dictionary<int, List<DateTime>> sStartedDays;
 
-        private static string StartedDaysFile
-        {
-            get { return Path.Combine(OutputFolder, "StartOfDay.json"); }
-        }
-
         /// <summary>The business dates started, by property (object number); kept in Output/StartOfDay.json.</summary>
         private static Dictionary<int, List<DateTime>> StartedDays
         {
             get
             {
-                if (sStartedDays == null)
-                {
-                    sStartedDays = File.Exists(StartedDaysFile)
-                        ? JsonConvert.DeserializeObject<Dictionary<int, List<DateTime>>>(File.ReadAllText(StartedDaysFile))
-                        : null;
-                    sStartedDays = sStartedDays ?? new Dictionary<int, List<DateTime>>();
-                }
-                return sStartedDays;
+                return Kept(ref sStartedDays, "StartOfDay.json");
             }
         }
 
@@ -975,7 +958,7 @@ namespace Elmetor.TotalsPosting
                 return global::Elmetor.PosCore.DataStore.DbRecords.StartOfDayResponseType.FutureDatePointer;
             }
             started.Add(date);
-            File.WriteAllText(StartedDaysFile, JsonConvert.SerializeObject(StartedDays, Formatting.Indented));
+            Save("StartOfDay.json", StartedDays);
             return global::Elmetor.PosCore.DataStore.DbRecords.StartOfDayResponseType.Success;
         }
 
@@ -1370,11 +1353,6 @@ namespace Elmetor.TotalsPosting
 
         private static List<CGwGetWorstationRvcStatusData> sStatuses;
 
-        private static string StatusesFile
-        {
-            get { return Path.Combine(OutputFolder, "WorkstationStatus.json"); }
-        }
-
         /// <summary>
         /// The lock status the workstation actions left: an entry for each workstation locked or unlocked (its
         /// transactions too) and one for each revenue center locked; kept in Output/WorkstationStatus.json.
@@ -1383,14 +1361,7 @@ namespace Elmetor.TotalsPosting
         {
             get
             {
-                if (sStatuses == null)
-                {
-                    sStatuses = File.Exists(StatusesFile)
-                        ? JsonConvert.DeserializeObject<List<CGwGetWorstationRvcStatusData>>(File.ReadAllText(StatusesFile))
-                        : null;
-                    sStatuses = sStatuses ?? new List<CGwGetWorstationRvcStatusData>();
-                }
-                return sStatuses;
+                return Kept(ref sStatuses, "WorkstationStatus.json");
             }
         }
 
@@ -1443,7 +1414,7 @@ namespace Elmetor.TotalsPosting
                 default:
                     return;
             }
-            File.WriteAllText(StatusesFile, JsonConvert.SerializeObject(Statuses, Formatting.Indented));
+            Save("WorkstationStatus.json", Statuses);
         }
 
         /// <summary>
