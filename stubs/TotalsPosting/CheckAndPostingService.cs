@@ -297,6 +297,22 @@ namespace Elmetor.TotalsPosting
             return ReadCheckTotals(filter).Select(ToSummary).ToList();
         }
 
+        /// <summary>
+        /// The summaries of every check the service still follows: the open checks, and the delivery and take-out orders
+        /// closed (paid) before their order is done with (checked in, complete, cancelled or voided), which the delivery /
+        /// take-out screen keeps listing to be given their next status.
+        /// </summary>
+        public static List<CGwCheckSummary> ReadAllCheckSummaries()
+        {
+            lock (sLock)
+            {
+                return Checks.Values.Where(c => c.total.CheckCloseTime == DateTime.MinValue
+                        || (c.total.OrderMethodObjNum != 0 && !global::Elmetor.PosCore.DataStore.DbRecords.ProductionEventExtensions.FinishedState(
+                            (global::Elmetor.PosCore.DataStore.DbRecords.ProductionEvent)c.total.OrderStatusID)))
+                    .Select(c => ToSummary(c.total)).ToList();
+            }
+        }
+
         public static CGwCheckSummary ToSummary(CGwCheckTotal t)
         {
             CGwCheckSummary s = new CGwCheckSummary();

@@ -186,6 +186,22 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// A delivery order on route to delivery with courier 2 and paid in full by the courier (delivered and paid, not
+        /// checked in) stays on the delivery screen: it is checked in there (the fifth entry of the status list).
+        /// </summary>
+        [Fact]
+        public void OrderPaidOnRouteIsCheckedInOnTheDeliveryScreen()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered + OrderConfirmedAndOnRoute + string.Join("\n",
+                "SignOut", "AsciiData 0 2222", "SignIn", "PickUpCheckByNumber 0 1", "DialogOk", "AsciiData 0 20.00", "Payment 1 Cash:Cash",
+                "SignOut", "AsciiData 0 1111", "SignIn", "DTOCheckSelectionChanged 1", "UpdateOrderStatus", "AsciiData 0 5", "DialogOk", "SignOut", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("LogOrderStatusChangeJournal | OrderFilledAndPaidAndNotCheckedIn | OrderFilledAndPaidAndCheckedIn", printed);
+            Assert.Contains("\"OrderStatusID\": 110,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
         /// A take-out order confirmed, picked up and changed to delivery: it is quoted the order method's default
         /// delivery time (30 minutes after its pickup).
         /// </summary>

@@ -35,20 +35,24 @@ namespace Elmetor.PosCore.CheckSharing
         public int MyWorkstationId { get; set; }
 
         /// <summary>
-        /// The summaries of the open checks posted to the check and posting service.
+        /// The summaries of the checks posted to the check and posting service that it still follows: the open checks and
+        /// the delivery and take-out orders paid before they are done with.
         /// </summary>
         public List<CGwCheckSummary> AllChecks
+        {
+            get { return CheckAndPostingService.ReadAllCheckSummaries(); }
+        }
+
+        /// <summary>
+        /// The summaries of the open checks posted to the check and posting service.
+        /// </summary>
+        public List<CGwCheckSummary> Checks
         {
             get { return CheckAndPostingService.ReadCheckSummaries(null); }
         }
 
-        public List<CGwCheckSummary> Checks
-        {
-            get { return AllChecks; }
-        }
-
         /// <summary>
-        /// The open checks owned by other workstations.
+        /// The checks of AllChecks owned by other workstations.
         /// </summary>
         public List<CGwCheckSummary> OtherCheckSummaries
         {
@@ -96,7 +100,7 @@ namespace Elmetor.PosCore.CheckSharing
         /// </summary>
         public bool UpdateP2POpenCheckSluData(out bool anySluExists)
         {
-            anySluExists = AllChecks.Count > 0;
+            anySluExists = Checks.Count > 0;
             return mRunning;
         }
 
@@ -168,7 +172,7 @@ namespace Elmetor.PosCore.CheckSharing
 
         public void DumpState()
         {
-            List<CGwCheckSummary> all = AllChecks;
+            List<CGwCheckSummary> all = Checks;
             AddToCSLog("Workstation " + MyWorkstationId + (mRunning ? " running" : " stopped") + ", open checks " + all.Count + ", of other workstations " + all.Count(c => c.mChkOwnerWsDbId != 0 && c.mChkOwnerWsDbId != MyWorkstationId));
         }
 
