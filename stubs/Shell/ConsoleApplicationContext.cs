@@ -305,6 +305,14 @@ namespace Shell
                 target = step == null ? null : step.GetValue(target, null);
             }
             var property = target == null ? null : target.GetType().GetProperty(names[names.Length - 1]);
+            var clicked = property != null || target == null || text != null ? null : target.GetType().GetMethod(names[names.Length - 1], Type.EmptyTypes);
+            if (clicked != null)
+            {
+                // A button whose click the view hands to a method of the page ("@AddClicked"): the method runs, and what
+                // it gives back prints.
+                Console.WriteLine("= {0}: {1}", path, clicked.Invoke(target, null));
+                return true;
+            }
             if (property == null)
             {
                 return false;

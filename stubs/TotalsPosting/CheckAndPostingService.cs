@@ -835,6 +835,45 @@ namespace Elmetor.TotalsPosting
                 KeepActiveKitchenTheme((CGwUpdateActiveKitchenThemeReq)request);
                 return CGwErrorCode.OK;
             }
+            // ---- teams: the enterprise's teams are those of the data store (the configuration's and those added since).
+            // A name is looked up in the revenue center's hierarchy (answered with the team, else nothing; the fixed
+            // name PULL_ALL_TEAMS_PER_RVC_FROM_CAP gives all its teams); a team added (MSG_ADD_TEAM_INFO_TYPE) is
+            // numbered after the teams there and given back with return code 0, for the workstation to write it.
+            var teamDataStore = global::Elmetor.PosCore.DataStore.DataStoreClient.Current;
+            if (request is CGwFindTeamByTeamNameReq && response is CGwObjEnvelope && teamDataStore != null)
+            {
+                CGwFindTeamByTeamNameReq find = (CGwFindTeamByTeamNameReq)request;
+                long hier = ToLong(find.HierID);
+                var found = new global::Elmetor.PosCore.DataStore.DbRecords.TeamMemberDataList();
+                foreach (var team in teamDataStore.Table<global::Elmetor.PosCore.DataStore.DbRecords.DbTeamDef>()
+                    .Where(t => t.HierStrucID.Value == hier
+                        && (find.TeamName == "PULL_ALL_TEAMS_PER_RVC_FROM_CAP" || string.Equals(t.TeamName, find.TeamName, StringComparison.OrdinalIgnoreCase))))
+                {
+                    found.Add(new global::Elmetor.PosCore.DataStore.DbRecords.TeamMemberData
+                    {
+                        ObjectNumber = team.ObjectNumber, TeamNumber = team.TeamNumber, TeamName = team.TeamName, HierStrucID = hier,
+                        TeamMemberList = teamDataStore.Table<global::Elmetor.PosCore.DataStore.DbRecords.DbTeamMemberDef>()
+                            .Where(m => m.TeamObjectNumber == team.ObjectNumber).Select(m => m.EmployeeID).ToList()
+                    });
+                }
+                ((CGwObjEnvelope)response).serializedObject = find.TeamName == "PULL_ALL_TEAMS_PER_RVC_FROM_CAP"
+                    ? global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(found)
+                    : found.Count == 0 ? null : global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(found[0]);
+                return CGwErrorCode.OK;
+            }
+            var addedTeam = request is CGwObjEnvelope && response is CGwObjEnvelope && teamDataStore != null
+                ? global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(((CGwObjEnvelope)request).serializedObject)
+                    as global::Elmetor.PosCore.DataStore.DbRecords.TeamMemberData
+                : null;
+            if (addedTeam != null && addedTeam.IsAddTeamMember)
+            {
+                var teams = teamDataStore.Table<global::Elmetor.PosCore.DataStore.DbRecords.DbTeamDef>();
+                addedTeam.ObjectNumber = teams.Select(t => t.ObjectNumber).DefaultIfEmpty(0).Max() + 1;
+                addedTeam.TeamNumber = teams.Select(t => t.TeamNumber).DefaultIfEmpty(0).Max() + 1;
+                addedTeam.ReturnCode = 0;
+                ((CGwObjEnvelope)response).serializedObject = global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(addedTeam);
+                return CGwErrorCode.OK;
+            }
             if (request is CGwObjEnvelope && response is CGwObjEnvelope)
             {
                 return AnswerEnvelope((CGwObjEnvelope)request, (CGwObjEnvelope)response);

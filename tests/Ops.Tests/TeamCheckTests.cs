@@ -84,5 +84,35 @@ namespace Ops.Tests
             }
             Assert.Contains("\"TeamID\": 1,", ShellSession.PostedChecks());
         }
+
+        /// <summary>
+        /// A team is added from the team dialog (its Add button) with the manager as member, then a team check is
+        /// begun for it: the check is service totalled with the new team.
+        /// </summary>
+        [Fact]
+        public void AddClickedAddsATeamForTeamChecks()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "CreateTeamMember",
+                "@AddClicked",
+                "AsciiData 0 Patio",
+                "DialogOk",
+                "DialogOk 0 0",
+                "DialogOk",
+                "DialogOk",
+                "BeginTeamCheck",
+                "DialogOk",
+                "DataGridRowSelected 0 2",
+                "DialogOk",
+                "MenuItem 101",
+                "TenderMedia 3",
+                "SignOut",
+                ""));
+
+            Assert.Contains("TEAM_SERVICE_TEAM_ADDITION | 2, patio", printed);
+            Assert.Contains("< CreateTeamMember: OK", printed);
+            Assert.Contains("< BeginTeamCheck: OK", printed);
+            Assert.Contains("\"TeamID\": 2,", ShellSession.PostedChecks());
+        }
     }
 }

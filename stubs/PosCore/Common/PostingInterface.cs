@@ -522,8 +522,31 @@ namespace Elmetor.PosCore.Common
             return Post("Enterprise", null, req);
         }
 
+        /// <summary>
+        /// Writes a team the check and posting service numbered to the local database: its definition and a member
+        /// record per employee (a team already there by object number is left as it is).
+        /// </summary>
         public PosCoreResult WriteTeamMemberListEntry(object teamMember)
         {
+            TeamMemberData team = teamMember as TeamMemberData;
+            if (team != null && team.ObjectNumber != 0 && mDataStore != null
+                && !mDataStore.Table<DbTeamDef>().Any(t => t.ObjectNumber == team.ObjectNumber))
+            {
+                mDataStore.AddLocal(new DbTeamDef
+                {
+                    TeamID = team.ObjectNumber, ObjectNumber = team.ObjectNumber, TeamNumber = team.TeamNumber,
+                    TeamName = team.TeamName, HierStrucID = team.HierStrucID
+                });
+                foreach (long employeeId in team.TeamMemberList ?? new List<long>())
+                {
+                    mDataStore.AddLocal(new DbTeamMemberDef
+                    {
+                        TeamID = team.ObjectNumber, TeamObjectNumber = team.ObjectNumber, TeamNumber = team.TeamNumber,
+                        TeamName = team.TeamName, ObjectNumber = mDataStore.Table<DbTeamMemberDef>().Count + 1,
+                        EmployeeID = employeeId, HierStrucID = team.HierStrucID
+                    });
+                }
+            }
             return Post("Local", null, teamMember);
         }
 

@@ -1538,7 +1538,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool ChangeServingPeriod { get; set; }
         public bool ApplyAutomaticDiscounts { get; set; }
         public bool AllowEmplSignInAtDiffRevCtr { get; set; }
-        // Privilege to edit a team in the team dialog (TransactionPrivileges.TeamServiceEdit), read by GetPrivilege under its name.
+        // Privileges to add and to edit a team in the team dialog (TransactionPrivileges.TeamServiceAdd / TeamServiceEdit), read
+        // by GetPrivilege under their names.
+        public bool TeamServiceAdd { get; set; }
         public bool TeamServiceEdit { get; set; }
         // Privileges to choose the check's order type (TransactionPrivileges.ORDER_ENT) and the transaction's order type
         // (TransactionPrivileges.SetOrderType), read by GetPrivilege under their names.

@@ -1403,17 +1403,18 @@ namespace Elmetor.PosCore.DataStore.DbRecords
     {
         public TeamMemberData() { }
         public bool DontNotify { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.HierStrucID HierStrucID { get; set; }
+        public long HierStrucID { get; set; }
         public bool IsAddTeamMember { get; set; }
         public bool IsDeleteTeamMember { get; set; }
         public int MaxCharsTeamName { get; set; }
         public int ObjectNumber { get; set; }
-        public string ReturnCode { get; set; }
+        public int ReturnCode { get; set; }
         public List<long> TeamMemberList { get; set; }
+        [System.Xml.Serialization.XmlIgnore]
         public object TeamMemberTipPercentage { get; set; }
         public string TeamName { get; set; }
         public int TeamNumber { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.WorkstationID WorkstationID { get; set; }
+        public int WorkstationID { get; set; }
         public char duplicatedTeamNameResolveIndicator { get; set; }
         public bool isOffline { get; set; }
     }
