@@ -5,11 +5,6 @@ namespace Ops.Tests
 {
     public class CashManagementMoreTests
     {
-        private const string SignInAndAssignTill =
-            ShellSession.SignIn +
-            // pick till 1, then "Assign the till?" - yes
-            "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n";
-
         /// <summary>
         /// Till 1 (start amount 100.00) is counted on its count sheet: the reference is left empty,
         /// 100 one-dollar notes are entered and the sheet is finished. The count is sent to the cash
@@ -20,7 +15,7 @@ namespace Ops.Tests
         {
             DeleteChits();
             string printed = ShellSession.Run(
-                SignInAndAssignTill +
+                ShellSession.SignInAndAssignTill +
                 // the count reference, then 100 notes on the sheet and done
                 "CountTill\nDialogOk\nAsciiData 0 100\nDialogOk\nDialogExit\n" +
                 "SignOut\n");
@@ -43,7 +38,7 @@ namespace Ops.Tests
         public void TillCountAdjustmentIsKept()
         {
             string printed = ShellSession.Run(
-                SignInAndAssignTill +
+                ShellSession.SignInAndAssignTill +
                 "CountTill\nDialogOk\nAsciiData 0 100\nDialogOk\nDialogExit\n" +
                 "AdjustTillCount\nAsciiData 0 90.00\nDialogOk\n" +
                 "AdjustTillCount\nAsciiData 0 80.00\nDialogOk\n" +

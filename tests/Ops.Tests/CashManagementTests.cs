@@ -14,9 +14,7 @@ namespace Ops.Tests
         public void TillBalanceFollowsAssignPayInAndCashSale()
         {
             string printed = ShellSession.Run(
-                ShellSession.SignIn +
-                // pick till 1, then "Assign the till?" - yes
-                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                ShellSession.SignInAndAssignTill +
                 // the amount, then the reference
                 "PayInTill\nAsciiData 0 25.00\nDialogOk\nDialogOk\n" +
                 "BeginCheck\nDialogOk\nMenuItem 101\nAsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
@@ -44,8 +42,7 @@ namespace Ops.Tests
         public void RemovedTillTakesNoSale()
         {
             string printed = ShellSession.Run(
-                ShellSession.SignIn +
-                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                ShellSession.SignInAndAssignTill +
                 // "Remove the till?" - yes
                 "RemoveTillFromCashDrawer\nDialogOk\n" +
                 "BeginCheck\nDialogOk\nMenuItem 101\nAsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
@@ -67,8 +64,7 @@ namespace Ops.Tests
         public void TrainingSaleLeavesTheTill()
         {
             string printed = ShellSession.Run(
-                ShellSession.SignIn +
-                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                ShellSession.SignInAndAssignTill +
                 "EmployeeTraining\nDataGridChanged 0 @2 Training True\nDialogOk\nSignOut\n" +
                 "AsciiData 0 2222\nSignIn\nBeginCheck\nDialogOk\nMenuItem 101\nAsciiData 0 20.00\nPayment 1 Cash:Cash\nSignOut\n" +
                 "AsciiData 0 1111\nSignIn\nBeginCheck\nDialogOk\nMenuItem 101\nAsciiData 0 20.00\nPayment 1 Cash:Cash\nSignOut\n");
@@ -85,8 +81,7 @@ namespace Ops.Tests
         public void NoSaleOpensTheDrawerAndPostsNoCheck()
         {
             string printed = ShellSession.Run(
-                ShellSession.SignIn +
-                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                ShellSession.SignInAndAssignTill +
                 "NoSale\n" +
                 "BeginCheck\nDialogOk\nMenuItem 101\nAsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
                 "SignOut\n");
@@ -105,8 +100,7 @@ namespace Ops.Tests
         public void TillStartAmountIsAdjusted()
         {
             string printed = ShellSession.Run(
-                ShellSession.SignIn +
-                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                ShellSession.SignInAndAssignTill +
                 "AdjustTillStartAmount\nAsciiData 0 120.00\nDialogOk\n" +
                 "AdjustTillStartAmount\nAsciiData 0 130.00\nDialogOk\n" +
                 "SignOut\n");
@@ -125,8 +119,7 @@ namespace Ops.Tests
         public void LoanAndPickupMoveTheTillBalance()
         {
             string printed = ShellSession.Run(
-                ShellSession.SignIn +
-                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                ShellSession.SignInAndAssignTill +
                 "AsciiData 0 30.00\nTenderMedia 7\nAsciiData 0 12.00\nTenderMedia 8\n" +
                 "SignOut\n");
 
@@ -144,8 +137,7 @@ namespace Ops.Tests
         public void TillAndBalanceSurviveARestart()
         {
             ShellSession.Run(
-                ShellSession.SignIn +
-                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                ShellSession.SignInAndAssignTill +
                 "PayInTill\nAsciiData 0 25.00\nDialogOk\nDialogOk\n" +
                 "SignOut\n");
             string printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "PayInTill\nAsciiData 0 10.00\nDialogOk\nDialogOk\nSignOut\n");
@@ -162,8 +154,7 @@ namespace Ops.Tests
         public void ClosedTillIsReopenedAndAssignedAgain()
         {
             string printed = ShellSession.Run(
-                ShellSession.SignIn +
-                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                ShellSession.SignInAndAssignTill +
                 "CountTill\nDialogOk\nAsciiData 0 100\nDialogOk\nDialogExit\n" +
                 // "Close?" - yes; then the till, its session and "Float the start amounts?" - no
                 "CloseTill\nDialogOk\n" +
@@ -189,8 +180,7 @@ namespace Ops.Tests
         public void ClosedTillIsNoLongerOpen()
         {
             string printed = ShellSession.Run(
-                ShellSession.SignIn +
-                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                ShellSession.SignInAndAssignTill +
                 "CountTill\nDialogOk\nAsciiData 0 100\nDialogOk\nDialogExit\n" +
                 "CloseTill\nDialogOk\n" +
                 "ViewReceptacleStatus\n@CashManagementStatus.ReceptacleStatusList.Count\nDialogOk\n" +
@@ -212,8 +202,7 @@ namespace Ops.Tests
         public void TillUserIsKeptAndUnassigned()
         {
             ShellSession.Run(
-                ShellSession.SignIn +
-                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                ShellSession.SignInAndAssignTill +
                 // employee 2 picked in the list, then "Assign Sam Server to Till 1?" - yes
                 "AssignUserToTill\nDialogOk 0 1\nDialogOk\n" +
                 "SignOut\n");
@@ -238,8 +227,7 @@ namespace Ops.Tests
             {
                 File.WriteAllText(data, original.Replace("\"CmParameter\": {", "\"CmParameter\": { \"RestrictASingleUserPerTill\": true,"));
                 string printed = ShellSession.Run(
-                    ShellSession.SignIn +
-                    "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                    ShellSession.SignInAndAssignTill +
                     "AssignUserToTill\nDialogOk 0 1\nDialogOk\n" +
                     "AssignUserToTill\nDialogOk\n" +
                     "SignOut\n");

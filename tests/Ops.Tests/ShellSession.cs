@@ -21,6 +21,9 @@ namespace Ops.Tests
         /// <summary>Signed in, then a new check begun ("Create a new check?" - yes).</summary>
         internal const string SignInAndBeginCheck = SignIn + "BeginCheck\nDialogOk\n";
 
+        /// <summary>Signed in, then till 1 put on the cash drawer (till 1 picked, then "Assign the till?" - yes).</summary>
+        internal const string SignInAndAssignTill = SignIn + "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n";
+
         internal static string Run(string commands)
         {
             ClearOutput();
