@@ -566,16 +566,6 @@ namespace Elmetor.TotalsPosting
                 }
                 kept = PutChangeOrder(order, (string)Get(kept, "mCmChangeOrderReceptacleGUID"));
                 Set(kept, "mChangeOrderStatus", ReconciledStatus);
-                // The workstation gives its copy of the safe session the amount received as start amount, for the transfer
-                // (SafeReceptacle.cs:660); the safe session keeps the start amount held for it.
-                string safeGuid = (string)Get(kept, "mCmReceptacleGUID");
-                object safe = sReceptacles.FirstOrDefault(r => Guid(r) == safeGuid);
-                object held = File.Exists(KeptFile) ? (JsonConvert.DeserializeObject<Kept>(File.ReadAllText(KeptFile), KeptSettings).Receptacles ?? new List<object>())
-                    .FirstOrDefault(r => Guid(r) == safeGuid) : null;
-                if (safe != null && held != null)
-                {
-                    Set(safe, "mStartAmount", Get(held, "mStartAmount"));
-                }
                 PostTransactions(Get(request, "mTransferRequest"));
                 UpdateSession(close);
                 Console.WriteLine("[cash management] change order " + Get(kept, "mCmChangeOrderID") + " reconciled " + Amount(Get(kept, "mReconciledValue")));
@@ -758,7 +748,7 @@ namespace Elmetor.TotalsPosting
                 found = sReceptacles.Where(r => (string.IsNullOrEmpty(guid) || Guid(r) == guid)
                     && (Convert.ToByte(Get(r, "mState") ?? 0) == ClosedState) == closed
                     && (type == 0 || Convert.ToByte(Get(r, "mReceptacleType") ?? 0) == type)
-                    && (id == 0 || Convert.ToInt64(Get(r, "mReceptacleID") ?? 0L) == id)).ToList();
+                    && (id == 0 || Convert.ToInt64(Get(r, "mReceptacleID") ?? 0L) == id)).Select(Copy).ToList();
             }
             foreach (object r in found)
             {
@@ -812,7 +802,7 @@ namespace Elmetor.TotalsPosting
             List<object> found;
             lock (sReceptacles)
             {
-                found = sReceptacles.Where(r => type == 0 || Convert.ToByte(Get(r, "mReceptacleType") ?? 0) == type).ToList();
+                found = sReceptacles.Where(r => type == 0 || Convert.ToByte(Get(r, "mReceptacleType") ?? 0) == type).Select(Copy).ToList();
             }
             foreach (object r in found)
             {
