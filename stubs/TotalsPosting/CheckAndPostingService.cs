@@ -838,7 +838,9 @@ namespace Elmetor.TotalsPosting
             // ---- teams: the enterprise's teams are those of the data store (the configuration's and those added since).
             // A name is looked up in the revenue center's hierarchy (answered with the team, else nothing; the fixed
             // name PULL_ALL_TEAMS_PER_RVC_FROM_CAP gives all its teams); a team added (MSG_ADD_TEAM_INFO_TYPE) is
-            // numbered after the teams there and given back with return code 0, for the workstation to write it.
+            // numbered after the teams there and given back with return code 0, for the workstation to write it; a team
+            // edited (neither added nor deleted) is given back as sent with return code 0, and teams deleted (a list of
+            // them) are answered with return code 0, for the workstation to write the change.
             var teamDataStore = global::Elmetor.PosCore.DataStore.DataStoreClient.Current;
             if (request is CGwFindTeamByTeamNameReq && response is CGwObjEnvelope && teamDataStore != null)
             {
@@ -861,10 +863,11 @@ namespace Elmetor.TotalsPosting
                     : found.Count == 0 ? null : global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(found[0]);
                 return CGwErrorCode.OK;
             }
-            var addedTeam = request is CGwObjEnvelope && response is CGwObjEnvelope && teamDataStore != null
-                ? global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(((CGwObjEnvelope)request).serializedObject)
-                    as global::Elmetor.PosCore.DataStore.DbRecords.TeamMemberData
+            string teamXml = request is CGwObjEnvelope && response is CGwObjEnvelope && teamDataStore != null
+                ? ((CGwObjEnvelope)request).serializedObject
                 : null;
+            var addedTeam = global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(teamXml)
+                as global::Elmetor.PosCore.DataStore.DbRecords.TeamMemberData;
             if (addedTeam != null && addedTeam.IsAddTeamMember)
             {
                 var teams = teamDataStore.Table<global::Elmetor.PosCore.DataStore.DbRecords.DbTeamDef>();
@@ -872,6 +875,20 @@ namespace Elmetor.TotalsPosting
                 addedTeam.TeamNumber = teams.Select(t => t.TeamNumber).DefaultIfEmpty(0).Max() + 1;
                 addedTeam.ReturnCode = 0;
                 ((CGwObjEnvelope)response).serializedObject = global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(addedTeam);
+                return CGwErrorCode.OK;
+            }
+            if (addedTeam != null && !addedTeam.IsDeleteTeamMember)
+            {
+                addedTeam.ReturnCode = 0;
+                ((CGwObjEnvelope)response).serializedObject = global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(addedTeam);
+                return CGwErrorCode.OK;
+            }
+            var deletedTeams = global::Elmetor.PosCore.Common.Classes.Serializer.XmlToObject(teamXml,
+                typeof(global::Elmetor.PosCore.DataStore.DbRecords.TeamMemberDataList)) as global::Elmetor.PosCore.DataStore.DbRecords.TeamMemberDataList;
+            if (deletedTeams != null && deletedTeams.Count > 0)
+            {
+                ((CGwObjEnvelope)response).serializedObject = global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(
+                    new global::Elmetor.PosCore.DataStore.DbRecords.TeamMemberData { ReturnCode = 0 });
                 return CGwErrorCode.OK;
             }
             if (request is CGwObjEnvelope && response is CGwObjEnvelope)

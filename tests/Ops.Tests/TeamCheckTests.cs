@@ -99,7 +99,6 @@ namespace Ops.Tests
                 "DialogOk",
                 "DialogOk 0 0",
                 "DialogOk",
-                "DialogOk",
                 "BeginTeamCheck",
                 "DialogOk",
                 "DataGridRowSelected 0 2",
@@ -113,6 +112,41 @@ namespace Ops.Tests
             Assert.Contains("< CreateTeamMember: OK", printed);
             Assert.Contains("< BeginTeamCheck: OK", printed);
             Assert.Contains("\"TeamID\": 2,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// The team dialog lists the dining room's employees: a team is added with Morgan and Sam and edited to add
+        /// Bailey; at the next start all teams are printed with their members and the new team is deleted; at the
+        /// start after that it is gone.
+        /// </summary>
+        [Fact]
+        public void TeamDialogAddsEditsPrintsAndDeletesTeams()
+        {
+            string added = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "CreateTeamMember",
+                "@AddClicked",
+                "AsciiData 0 Patio",
+                "DialogOk",
+                "DialogOk 0 0,1",
+                "@EditClicked",
+                "DialogOk 0 0",
+                "DialogOk",
+                "SignOut",
+                ""));
+            Assert.Contains("TEAM_SERVICE_TEAM_ADDITION | 2, patio | 2, Server, 1, Manager", added);
+            Assert.Contains("TEAM_SERVICE_MEMBER_MODIFICATION | 2, patio | 3, Banker", added);
+            Assert.Contains("\"ObjectNumber\":2,\"ReturnCode\":0,\"TeamMemberList\":[2,1],", ShellSession.PostingLog());
+
+            string selectTeams = ShellSession.SignIn + "CreateTeamMember\n@TeamList.SelectAll\n@PrintClicked\n";
+            string printed = ShellSession.RunOnLastOutput(selectTeams + "@TeamList.SelectedIndex 1\n@DeleteClicked\nDialogOk\nDialogOk\nSignOut\n");
+            Assert.Contains("[printer Chit] Dining Team\n[printer Chit]   Morgan Manager\n[printer Chit]   Sam Server\n"
+                + "[printer Chit] patio\n[printer Chit]   Bailey Banker\n[printer Chit]   Sam Server\n[printer Chit]   Morgan Manager\n",
+                printed.Replace("\r", ""));
+            Assert.Contains("TEAM_SERVICE_TEAM_DELETION | 2, patio", printed);
+            ShellSession.AssertAllSucceeded(printed);
+
+            string after = ShellSession.RunOnLastOutput(ShellSession.SignIn + "CreateTeamMember\n@TeamList.Count\nDialogOk\nSignOut\n");
+            Assert.Contains("= TeamList.Count: 1", after);
         }
     }
 }

@@ -532,32 +532,63 @@ namespace Elmetor.PosCore.Common
             if (team != null && team.ObjectNumber != 0 && mDataStore != null
                 && !mDataStore.Table<DbTeamDef>().Any(t => t.ObjectNumber == team.ObjectNumber))
             {
-                mDataStore.AddLocal(new DbTeamDef
-                {
-                    TeamID = team.ObjectNumber, ObjectNumber = team.ObjectNumber, TeamNumber = team.TeamNumber,
-                    TeamName = team.TeamName, HierStrucID = team.HierStrucID
-                });
-                foreach (long employeeId in team.TeamMemberList ?? new List<long>())
-                {
-                    mDataStore.AddLocal(new DbTeamMemberDef
-                    {
-                        TeamID = team.ObjectNumber, TeamObjectNumber = team.ObjectNumber, TeamNumber = team.TeamNumber,
-                        TeamName = team.TeamName, ObjectNumber = mDataStore.Table<DbTeamMemberDef>().Count + 1,
-                        EmployeeID = employeeId, HierStrucID = team.HierStrucID
-                    });
-                }
+                WriteTeam(team);
             }
             return Post("Local", null, teamMember);
         }
 
+        /// <summary>
+        /// Writes an edited team to the local database: the team there by object number is written anew with the name
+        /// and the members it now has.
+        /// </summary>
         public PosCoreResult UpdateTeamMemberListEntry(object teamMember)
         {
+            TeamMemberData team = teamMember as TeamMemberData;
+            if (team != null && mDataStore != null && mDataStore.Table<DbTeamDef>().Any(t => t.ObjectNumber == team.ObjectNumber))
+            {
+                RemoveTeam(team.ObjectNumber);
+                WriteTeam(team);
+            }
             return Post("Local", null, teamMember);
         }
 
+        /// <summary>
+        /// Deletes the teams of the list (by object number) from the local database, with their member records.
+        /// </summary>
         public PosCoreResult DeleteTeamsLocalDb(object teams)
         {
+            if (mDataStore != null)
+            {
+                foreach (TeamMemberData team in (teams as TeamMemberDataList) ?? new TeamMemberDataList())
+                {
+                    RemoveTeam(team.ObjectNumber);
+                }
+            }
             return Post("Local", null, teams);
+        }
+
+        private void WriteTeam(TeamMemberData team)
+        {
+            mDataStore.AddLocal(new DbTeamDef
+            {
+                TeamID = team.ObjectNumber, ObjectNumber = team.ObjectNumber, TeamNumber = team.TeamNumber,
+                TeamName = team.TeamName, HierStrucID = team.HierStrucID
+            });
+            foreach (long employeeId in team.TeamMemberList ?? new List<long>())
+            {
+                mDataStore.AddLocal(new DbTeamMemberDef
+                {
+                    TeamID = team.ObjectNumber, TeamObjectNumber = team.ObjectNumber, TeamNumber = team.TeamNumber,
+                    TeamName = team.TeamName, ObjectNumber = mDataStore.Table<DbTeamMemberDef>().Select(m => m.ObjectNumber).DefaultIfEmpty(0).Max() + 1,
+                    EmployeeID = employeeId, HierStrucID = team.HierStrucID
+                });
+            }
+        }
+
+        private void RemoveTeam(int objectNumber)
+        {
+            mDataStore.RemoveLocal<DbTeamDef>(t => t.ObjectNumber == objectNumber);
+            mDataStore.RemoveLocal<DbTeamMemberDef>(m => m.TeamObjectNumber == objectNumber);
         }
 
         public PosCoreResult AddBarcode(object barcode)

@@ -238,6 +238,21 @@ namespace Elmetor.PosCore.DataStore
         }
 
         /// <summary>
+        /// Removes the records of the local database that match, and keeps the table without them for when it is loaded
+        /// again.
+        /// </summary>
+        public void RemoveLocal<T>(Func<T, bool> match) where T : class
+        {
+            List<object> added;
+            if (mLocalAdds.TryGetValue(typeof(T), out added))
+            {
+                added.RemoveAll(record => record is T && match((T)record));
+            }
+            Table<T>().RemoveAll(record => match(record));
+            Keep(typeof(T));
+        }
+
+        /// <summary>
         /// A table written to is kept in the workstation's database, which outlives a start: Output/&lt;record type&gt;.json,
         /// read at the next start instead of the configuration's file.
         /// </summary>
