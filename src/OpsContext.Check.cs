@@ -443,7 +443,7 @@ namespace Elmetor.Ops
         }
 
         /// <summary>
-        /// True unless a foreign currency has been selected on the check session.
+        /// True unless a foreign currency has been selected on the check session for the line in conversion.
         /// </summary>
         [OpsContextIndicator(OpsContextIndicatorType.Transaction)]
         public bool IsCurrentCurrencyBase
@@ -451,7 +451,7 @@ namespace Elmetor.Ops
             get
             {
                 CheckSession cs = CS;
-                if (cs == null || cs.CurrConv == null || cs.CurrConv.Currency == null || cs.CurrConv.Conversion == null)
+                if (cs == null || !cs.LineFlags.TF_CUR_CNV_ACTIVE || cs.CurrConv == null || cs.CurrConv.Currency == null || cs.CurrConv.Conversion == null)
                     return true;
                 return (int)cs.CurrConv.Currency.CurrencyID == (int)cs.CurrencyParm.BaseCurrency.CurrencyID;
             }

@@ -200,6 +200,22 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Holds the fries, orders the burger and service totals; the check is picked up and ReFire (tender 3) is
+        /// asked for the held fries: it is let (nothing new since the pickup) and the fries go to the order device.
+        /// </summary>
+        [Fact]
+        public void ReFireOnAPickedUpCheckSendsTheHeldItemChosen()
+        {
+            string printed = Run(ShellSession.SignInAndBeginCheck +
+                "HoldMenuItem\nMenuItem 102\nHoldMenuItem\nMenuItem 101\nTenderMedia 3\nPickUpCheckByNumber 0 1\nDialogOk\n" +
+                "ReFire 0 3\n@SelectedParentsText 1\nDetailSelected\nDialogOk\n");
+
+            Assert.Contains("< ReFire: OK", printed);
+            Assert.Contains("[order device OrderDevice1] ==== Order check 1 Morgan Manager (re-fire)", printed);
+            Assert.Contains("[order device OrderDevice1] Fries", printed);
+        }
+
+        /// <summary>
         /// The order device cannot take the order (its file is a folder): the service total still
         /// succeeds, the failure is kept as an alert of check 1 naming the fries that did not
         /// print, and the failed prints command lists it (closed here with cancel).

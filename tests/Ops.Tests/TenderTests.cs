@@ -73,6 +73,22 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Pays 5.00 euros (6.25) on the euro cash tender, then 10.00 in cash: only the euro tender is converted,
+        /// the cash is tendered as 10.00 and 4.00 is given back.
+        /// </summary>
+        [Fact]
+        public void CashAfterAForeignCurrencyPaymentIsNotConverted()
+        {
+            string printed = ShellSession.Run(SignInAndOrder +
+                "CurrencyPrompt 1\nAsciiData 0 5.00\nDialogOk\nDialogOk\nPayment 6 Cash:Cash\n" +
+                "AsciiData 0 10.00\nPayment 1 Cash:Cash\n");
+
+            Assert.Contains("[printer Receipt Printer] Euro Cash 6.25", printed);
+            Assert.Contains("[printer Receipt Printer] Cash 10.00", printed);
+            Assert.Contains("[printer Receipt Printer] Change due 4.00", printed);
+        }
+
+        /// <summary>
         /// Orders a cooler rental, applies a deposit for it with the guest's name, address and phone
         /// (each typed through the field's keyboard) and pays the check: the deposit is posted with
         /// the check and found again by its id (iteration 1, month, day, check 1), and its chit

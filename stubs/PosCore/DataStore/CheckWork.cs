@@ -667,6 +667,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             IsPickup = true;
             CurrentWorkstationId = (int)DataStoreClient.GetWorkstationID();
             CalculateTotals(currencyParameter, taxParameter);
+            // The balance as taken up is the one of the rounds before; what changes it from here is new.
+            PreviousBalance = TotalDue;
             return global::Elmetor.PosCore.Common.PosCoreResult.Success;
         }
     }

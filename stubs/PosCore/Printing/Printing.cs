@@ -774,10 +774,10 @@ namespace Elmetor.PosCore.Printing
 
         /// <summary>
         /// Sends the items given (the mask), or else the check's menu items not sent yet and not on hold (on a
-        /// reprint: the ones already sent), each with its condiments. Dynamic order mode orders (on the fly, on
-        /// next, on tender) go only where the revenue center runs in dynamic order mode.
+        /// re-fire: the held ones marked to fire now), each with its condiments. Dynamic order mode orders (on the fly,
+        /// on next, on tender) go only where the revenue center runs in dynamic order mode.
         /// </summary>
-        public static void Print(object printFor, object tenderMedia, object domType, object mask, DataStoreClient dataStore, bool autoFire, bool reprint)
+        public static void Print(object printFor, object tenderMedia, object domType, object mask, DataStoreClient dataStore, bool autoFire, bool reFire)
         {
             PrintDefinitions defs = new PrintDefinitions();
             IPrintInfo info = printFor as IPrintInfo;
@@ -803,8 +803,9 @@ namespace Elmetor.PosCore.Printing
             {
                 // A condiment goes with the menu item it was ordered on: held, sent or not as that item is (one treated as of
                 // a previous round, as a part split off a sent item, was sent).
-                items.AddRange(defs.Check.Detail.Items.OfType<DbMenuItemDetail>().Where(i => !i.Void && !i.GetCondimentOwner().MiHold && !i.GetCondimentOwner().OnHold
-                    && (i.GetCondimentOwner().HasFired || i.GetCondimentOwner().TreatAsPreviousRound) == reprint));
+                items.AddRange(defs.Check.Detail.Items.OfType<DbMenuItemDetail>().Where(i => !i.Void && (reFire
+                    ? i.GetCondimentOwner().HoldAndFireStatus == global::Elmetor.PosCore.Common.HOLD_N_FIRE_STATUS.HOLD_AUTO_FIRE
+                    : !i.GetCondimentOwner().MiHold && !i.GetCondimentOwner().OnHold && !i.GetCondimentOwner().HasFired && !i.GetCondimentOwner().TreatAsPreviousRound)));
             }
             if (items.Count == 0 || dataStore == null)
             {
@@ -814,7 +815,7 @@ namespace Elmetor.PosCore.Printing
             NumberFormatInfo nfi = defs.NumberFormatting ?? NumberFormatInfo.CurrentInfo;
             List<string> lines = new List<string>();
             lines.Add("==== Order " + (defs.Check != null ? "check " + defs.Check.CheckNumber + " " : string.Empty) + (defs.Employee != null ? defs.Employee.FullName + " " : string.Empty)
-                + (autoFire ? "(auto fire) " : string.Empty) + (reprint ? "(reprint) " : string.Empty) + DateTime.Now.ToString("g", CultureInfo.CurrentCulture));
+                + (autoFire ? "(auto fire) " : string.Empty) + (reFire ? "(re-fire) " : string.Empty) + DateTime.Now.ToString("g", CultureInfo.CurrentCulture));
             foreach (DbMenuItemDetail item in items)
             {
                 lines.Add((item.ParentDetailLink != 0 ? "  " : string.Empty) + (item.SalesCount > 1 ? item.SalesCount.ToString(nfi) + " " : string.Empty) + item.Name);
