@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Ops.Tests
@@ -31,6 +32,23 @@ namespace Ops.Tests
             Assert.Contains("\"Payment\": 11.25,", posted);
             string receipt = File.ReadAllText(Path.Combine(ShellSession.Folder, "Printers", "Receipt Printer.txt"));
             Assert.Contains("2 Half Price Cookies -2.00", receipt);
+        }
+
+        /// <summary>
+        /// A burger and a cookie (half price cookies applied) are service totalled, picked up and service totalled
+        /// again: the discount of the first round stays, the validation shows the 10.25 due, and the check picked up
+        /// once more can be voided (nothing of the discount is left as new).
+        /// </summary>
+        [Fact]
+        public void AutomaticDiscountOfAPickedUpCheckStaysFromTheEarlierRound()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 101\nMenuItem 107\nAutomaticDiscountApply\nTenderMedia 3\n" +
+                "PickUpCheckByNumber 0 1\nDialogOk\nTenderMedia 3\nPickUpCheckByNumber 0 1\nDialogOk\nVoidCheck\n");
+
+            Assert.Equal(2, Regex.Matches(printed, "Half Price Cookies -1.00\nSubtotal 10.25\nTax 0.00\nTotal due 10.25").Count);
+            Assert.Equal(2, Regex.Matches(printed, "\\[printer Validation\\] 1 10.25").Count);
+            Assert.Contains("< VoidCheck: OK", printed);
         }
 
         /// <summary>

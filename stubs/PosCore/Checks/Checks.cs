@@ -740,9 +740,12 @@ namespace Elmetor.PosCore.Checks
             OnParentDetailChanged(ParentDetailChangedEventArgs.ActionType.Cancel, item);
         }
 
+        /// <summary>Removes this round's automatic discounts with the lines under them (their references).</summary>
         public bool RemoveCurrentRoundAutomaticDiscounts()
         {
-            return mItems.RemoveAll(i => !i.PrevRnd && i is DbDiscountDetail && i.AutoDiscount) > 0;
+            List<CheckDetailItem> discounts = mItems.Where(i => !i.PrevRnd && i is DbDiscountDetail && i.AutoDiscount).ToList();
+            mItems.RemoveAll(i => discounts.Any(d => i == d || IsDescendant(i, d)));
+            return discounts.Count > 0;
         }
 
         /// <summary>
