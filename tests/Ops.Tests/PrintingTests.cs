@@ -216,6 +216,19 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Check 1 (fries) is paid, then check 2 (a soda): reprinting the previous closed check reprints check 2, the
+        /// one closed last.
+        /// </summary>
+        [Fact]
+        public void ReprintPreviousClosedCheckReprintsTheCheckClosedLast()
+        {
+            string printed = Run(ShellSession.SignInAndBeginCheck + "MenuItem 102\nPayment 1 Cash:Cash\n" +
+                "BeginCheck\nDialogOk\nMenuItem 103\nPayment 1 Cash:Cash\nReprintPreviousClosedCheck\n");
+
+            Assert.Matches(@"Customer Receipt \(reprint\) [^\n]*\n\[printer Receipt Printer\] Check 2\n", printed);
+        }
+
+        /// <summary>
         /// The order device cannot take the order (its file is a folder): the service total still
         /// succeeds, the failure is kept as an alert of check 1 naming the fries that did not
         /// print, and the failed prints command lists it (closed here with cancel).

@@ -1063,7 +1063,8 @@ namespace Elmetor.PosCore.Posting
         public static PosCoreResult GetChecks(object offlineInfo, PostingInterface posting, ReadCheckParameters parameters, out CGwReadCheckTotalsRsp checks, out PosCoreResult result)
         {
             checks = new CGwReadCheckTotalsRsp();
-            checks.mTotals = ReadTotals(parameters).ToArray();
+            int count;
+            checks.mTotals = SortedPage(parameters, out count).ToArray();
             result = PosCoreResult.Success;
             return result;
         }
@@ -1076,26 +1077,38 @@ namespace Elmetor.PosCore.Posting
 
         /// <summary>
         /// The page the parameters ask for (PageNum of ChecksPerPage checks; the last page holds the last ChecksPerPage)
-        /// of the check list, in check number order (reversed for a descending sort), and the list's size.
+        /// of the check list, and the list's size.
         /// </summary>
         public static PosCoreResult ReadCheckTotals(object offlineInfo, PostingInterface posting, ReadCheckParameters parameters, out CheckTotalListContext totals)
         {
-            List<CGwCheckTotal> all = ReadTotals(parameters).OrderBy(t => t.CheckNumber).ToList();
+            totals = new CheckTotalListContext();
+            int count;
+            totals.vCheckTotals = SortedPage(parameters, out count);
+            totals.TotalCheckCount = count;
+            return PosCoreResult.Success;
+        }
+
+        /// <summary>
+        /// The page the parameters ask for of the check list in the order asked: by close time for the "CheckClose"
+        /// column, else by check number; reversed for a descending sort. Count is the list's size.
+        /// </summary>
+        private static List<CGwCheckTotal> SortedPage(ReadCheckParameters parameters, out int count)
+        {
+            List<CGwCheckTotal> all = parameters != null && parameters.SortColumnName == "CheckClose"
+                ? ReadTotals(parameters).OrderBy(t => t.CheckCloseTime).ThenBy(t => t.CheckNumber).ToList()
+                : ReadTotals(parameters).OrderBy(t => t.CheckNumber).ToList();
             if (parameters != null && parameters.SortDirection == ListSortDirection.Descending)
             {
                 all.Reverse();
             }
-            totals = new CheckTotalListContext();
-            totals.TotalCheckCount = all.Count;
+            count = all.Count;
             int size = parameters != null ? parameters.ChecksPerPage : 0;
             if (size <= 0)
             {
-                totals.vCheckTotals = all;
-                return PosCoreResult.Success;
+                return all;
             }
             int start = parameters.bLastPage ? Math.Max(0, all.Count - size) : Math.Max(0, parameters.PageNum - 1) * size;
-            totals.vCheckTotals = all.Skip(start).Take(size).ToList();
-            return PosCoreResult.Success;
+            return all.Skip(start).Take(size).ToList();
         }
 
         public static PosCoreResult ReadFilteredCheckTotals(object offlineInfo, PostingInterface posting, ReadCheckParameters parameters, CheckFilterParameters filter, out List<CGwCheckTotal> totals)
