@@ -229,6 +229,44 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// The kitchen order device's output is suspended (RedirectOrderDevice, device 1, 99 = suspend output): the
+        /// fries of the next check go to no order device.
+        /// </summary>
+        [Fact]
+        public void SuspendedOrderDeviceGetsNothing()
+        {
+            string printed = Run(ShellSession.SignIn +
+                "RedirectOrderDevice\nDataGridRowSelected 0 1\nDialogOk\nAsciiData 0 99\nDialogOk\nDialogCancel\n" +
+                "BeginCheck\nDialogOk\nMenuItem 102\nTenderMedia 3\n");
+
+            Assert.Contains("< TenderMedia: OK", printed);
+            Assert.DoesNotContain("[order device", printed);
+        }
+
+        /// <summary>
+        /// The kitchen order device is redirected to the expo device (2): the fries of the next check print there.
+        /// </summary>
+        [Fact]
+        public void RedirectedOrderDeviceSendsItsOrdersToTheOther()
+        {
+            string printed = Run(ShellSession.SignIn +
+                "RedirectOrderDevice\nDataGridRowSelected 0 1\nDialogOk\nAsciiData 0 2\nDialogOk\nDialogCancel\n" +
+                "BeginCheck\nDialogOk\nMenuItem 102\nTenderMedia 3\n");
+
+            Assert.Contains("[order device OrderDevice2] Fries", printed);
+            Assert.DoesNotContain("[order device OrderDevice1]", printed);
+        }
+
+        /// <summary>A check made a rush order and a VIP check: its kitchen order is marked RUSH and VIP.</summary>
+        [Fact]
+        public void RushAndVipAreMarkedOnTheKitchenOrder()
+        {
+            string printed = Run(ShellSession.SignInAndBeginCheck + "RushOrder\nVipCheck\nMenuItem 102\nTenderMedia 3\n");
+
+            Assert.Contains("[order device OrderDevice1] ==== Order check 1 Morgan Manager RUSH VIP ", printed);
+        }
+
+        /// <summary>
         /// The order device cannot take the order (its file is a folder): the service total still
         /// succeeds, the failure is kept as an alert of check 1 naming the fries that did not
         /// print, and the failed prints command lists it (closed here with cancel).

@@ -189,6 +189,31 @@ namespace Elmetor.PosCore.Common
                     e.NewIdNumber = Convert.ToInt64(idNumber.mNewEmployeeIdNumber, CultureInfo.InvariantCulture);
                 });
             }
+            CGwUpdateOrderDeviceTempRedirectionReq redirection = req as CGwUpdateOrderDeviceTempRedirectionReq;
+            if (result.IsSuccess && redirection != null && mDataStore != null)
+            {
+                // The device's redirection (its target, and in its option bits whether it is on) is kept on its record.
+                long? device = DataStoreClient.AsNumber(redirection.mOrderDeviceDbId);
+                mDataStore.WriteLocal<DbOrderDevice>(d => d.OrderDeviceID.Value == device, d =>
+                {
+                    d.PmcRedirectOrderDeviceID = (int)(DataStoreClient.AsNumber(redirection.mTempRedirectionOrderDeviceDbId) ?? 0);
+                    d.PmcOptionBits = new Bits(redirection.mPmcOptionBits);
+                });
+            }
+            CGwUpdateWsRoutingGroupReq routing = req as CGwUpdateWsRoutingGroupReq;
+            if (result.IsSuccess && routing != null && mDataStore != null)
+            {
+                // The routing group's order device mask is kept on the workstation's record.
+                long? workstation = DataStoreClient.AsNumber(routing.mWorkstationID);
+                long? group = DataStoreClient.AsNumber(routing.mRoutingGroupId);
+                mDataStore.WriteLocal<DbWorkstation>(w => w.WorkstationID.Value == workstation, w =>
+                {
+                    foreach (DbWorkstationRoutingGroup g in w.RoutingGroups.Where(g => g.WkstnRoutingGroupID.Value == group))
+                    {
+                        g.OrderDeviceBitMask = Convert.ToString(routing.mOrderDeviceBitMask, CultureInfo.InvariantCulture);
+                    }
+                });
+            }
             return result;
         }
 

@@ -1157,7 +1157,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrderDeviceID RedirectOrderDeviceID { get; set; }
         public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbOrderDevice"); }
         public int SecondaryBackupID { get; set; }
-        public bool TempRedirectActive { get; set; }
+        /// <summary>Whether the device's output is redirected for now (to PmcRedirectOrderDeviceID, or suspended when that
+        /// is 0): the first of its option bits, so that the option bits posted with a redirection carry it.</summary>
+        public bool TempRedirectActive
+        {
+            get { return PmcOptionBits != null && PmcOptionBits.CheckBit(1); }
+            set
+            {
+                PmcOptionBits = PmcOptionBits ?? new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
+                if (value) { PmcOptionBits.SetBit(1); } else { PmcOptionBits.ResetBit(1); }
+            }
+        }
         public int ObjectNumber { get; set; }
     }
 

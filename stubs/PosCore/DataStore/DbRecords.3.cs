@@ -184,7 +184,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool PromptForDestPrtWhenDocked { get; set; }
         public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbWorkstation"); }
         public global::Elmetor.PosCore.DataStore.DbRecords.WsRevenueCenters RevenueCenters { get; set; }
-        public List<object> RoutingGroups { get; set; }
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbWorkstationRoutingGroup> RoutingGroups { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbWorkstationRoutingGroup>();
         public int SarChkNumMax { get; set; }
         public int SarChkNumMin { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.ServiceHostID ServiceHostID { get; set; }

@@ -815,16 +815,29 @@ namespace Elmetor.PosCore.Printing
             NumberFormatInfo nfi = defs.NumberFormatting ?? NumberFormatInfo.CurrentInfo;
             List<string> lines = new List<string>();
             lines.Add("==== Order " + (defs.Check != null ? "check " + defs.Check.CheckNumber + " " : string.Empty) + (defs.Employee != null ? defs.Employee.FullName + " " : string.Empty)
-                + (autoFire ? "(auto fire) " : string.Empty) + (reFire ? "(re-fire) " : string.Empty) + DateTime.Now.ToString("g", CultureInfo.CurrentCulture));
+                + (autoFire ? "(auto fire) " : string.Empty) + (reFire ? "(re-fire) " : string.Empty)
+                + (defs.Check != null && defs.Check.TF_RUSH_ORDER ? "RUSH " : string.Empty) + (defs.Check != null && defs.Check.ChkVip ? "VIP " : string.Empty)
+                + DateTime.Now.ToString("g", CultureInfo.CurrentCulture));
             foreach (DbMenuItemDetail item in items)
             {
                 lines.Add((item.ParentDetailLink != 0 ? "  " : string.Empty) + (item.SalesCount > 1 ? item.SalesCount.ToString(nfi) + " " : string.Empty) + item.Name);
             }
 
             object rvcId = defs.RvcConfig != null ? (object)defs.RvcConfig.RevCtrID : null;
-            foreach (DbOrderDevice device in dataStore.ReadOrderDevices(rvcId).Values)
+            DbOrderDevices devices = dataStore.ReadOrderDevices(rvcId);
+            string routed = RoutedOrderDevices(dataStore.ReadWorkstationByID(new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.WorkstationID((int)DataStoreClient.GetWorkstationID())));
+            foreach (DbOrderDevice device in devices.Values)
             {
-                string name = "OrderDevice" + device.ObjectNumber.ToString(CultureInfo.InvariantCulture);
+                // The workstation's routing groups name the devices its orders go to (by object number); a device whose
+                // output is suspended gets nothing, one redirected sends its orders to the device it is redirected to.
+                if ((routed != null && (routed.Length < device.ObjectNumber || routed[device.ObjectNumber - 1] != '1'))
+                    || (device.TempRedirectActive && device.PmcRedirectOrderDeviceID == 0))
+                {
+                    continue;
+                }
+                DbOrderDevice output = device.TempRedirectActive
+                    ? devices.Values.FirstOrDefault(d => (int)d.OrderDeviceID == device.PmcRedirectOrderDeviceID) ?? device : device;
+                string name = "OrderDevice" + output.ObjectNumber.ToString(CultureInfo.InvariantCulture);
                 OrderDeviceStatus status = new OrderDeviceStatus();
                 status.Ident = System.Guid.NewGuid();
                 status.PrinterDefs = defs;
@@ -836,6 +849,21 @@ namespace Elmetor.PosCore.Printing
                     sStateList.Changed();
                 }
             }
+        }
+
+        /// <summary>
+        /// The order devices the workstation's routing groups send to: their masks joined ("1" = sends to the device of
+        /// that object number); null when the workstation has no routing group (its orders go to every device).
+        /// </summary>
+        private static string RoutedOrderDevices(DbWorkstation workstation)
+        {
+            if (workstation == null || workstation.RoutingGroups == null || workstation.RoutingGroups.Count == 0)
+            {
+                return null;
+            }
+            int size = workstation.RoutingGroups.Max(g => (g.OrderDeviceBitMask ?? string.Empty).Length);
+            return new string(Enumerable.Range(0, size)
+                .Select(i => workstation.RoutingGroups.Any(g => g.OrderDeviceBitMask != null && i < g.OrderDeviceBitMask.Length && g.OrderDeviceBitMask[i] == '1') ? '1' : '0').ToArray());
         }
 
         /// <summary>
