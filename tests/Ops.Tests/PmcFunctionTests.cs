@@ -11,6 +11,23 @@ namespace Ops.Tests
             ShellSession.SignInAndBeginCheck + "MenuItem 101\nAsciiData 0 20.00\nPayment 1 Cash:Cash\n";
 
         /// <summary>
+        /// The manager opens the routing group page, adds the expo device (list rows 0 and 1) to the workstation's
+        /// routing group and saves: the mask 11 is posted, and at the next start the fries go to both order devices.
+        /// </summary>
+        [Fact]
+        public void RoutingGroupMaskSavedIsPostedAndKept()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn +
+                "EditRoutingGroups\n@SelectedOrderDevices 0,1\nSave\nDialogOk\nClose\n");
+
+            Assert.Contains("= stacked Operations.EditRoutingGroups", printed);
+            Assert.Contains("\"mOrderDeviceBitMask\":\"11\"", ShellSession.PostingLog());
+            printed = ShellSession.RunOnLastOutput(ShellSession.SignInAndBeginCheck + "MenuItem 102\nTenderMedia 3\n");
+            Assert.Contains("[order device OrderDevice1] Fries", printed);
+            Assert.Contains("[order device OrderDevice2] Fries", printed);
+        }
+
+        /// <summary>
         /// A check is paid, then the PMC replay checks page asks the check and posting service for
         /// the checks of a wide time range and replays them: the paid check is posted once more
         /// than in the same session that only asks for the state.

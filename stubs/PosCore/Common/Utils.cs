@@ -71,7 +71,7 @@ namespace Elmetor.PosCore.Common
         }
 
         /// <summary>
-        /// "1,3" with 4 options gives "1010": a '1' at each listed (1-based) position.
+        /// "0,2" with 4 options gives "1010": a '1' at each listed position (counted from 0, as a list's selected rows).
         /// </summary>
         public static string IndexesStringToOptionBitString(string indexes, char separator, int count)
         {
@@ -79,16 +79,16 @@ namespace Elmetor.PosCore.Common
             foreach (string part in (indexes ?? string.Empty).Split(separator))
             {
                 int index;
-                if (int.TryParse(part.Trim(), out index) && index >= 1 && index <= bits.Length)
+                if (int.TryParse(part.Trim(), out index) && index >= 0 && index < bits.Length)
                 {
-                    bits[index - 1] = '1';
+                    bits[index] = '1';
                 }
             }
             return new string(bits);
         }
 
         /// <summary>
-        /// "1010" gives "1,3": the (1-based) positions of the set options.
+        /// "1010" gives "0,2": the positions (counted from 0) of the set options.
         /// </summary>
         public static string OptionBitStringToIndexesString(string bits, char separator)
         {
@@ -98,7 +98,7 @@ namespace Elmetor.PosCore.Common
             {
                 if (bits[i] == '1')
                 {
-                    indexes.Add((i + 1).ToString(CultureInfo.InvariantCulture));
+                    indexes.Add(i.ToString(CultureInfo.InvariantCulture));
                 }
             }
             return string.Join(separator.ToString(), indexes);

@@ -1575,6 +1575,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         // Order device privileges (PmcPrivileges), read by GetPrivilege under their names.
         public bool ORDER_DEVICES { get; set; }
         public bool ORDER_DEVICES_ADMIN { get; set; }
+        // Routing group privilege (PmcPrivileges.EditRoutingGroup), read by GetPrivilege under its name.
+        public bool EditRoutingGroup { get; set; }
         // Start of day privilege (PmcPrivileges.MpsStartOfDay), read by GetPrivilege under its name.
         public bool MpsStartOfDay { get; set; }
         // System and security configuration privileges (PmcPrivileges), both needed to change an employee's ID number,
