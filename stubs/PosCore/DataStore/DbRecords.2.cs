@@ -1157,7 +1157,17 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrderDeviceID RedirectOrderDeviceID { get; set; }
         public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbOrderDevice"); }
         public int SecondaryBackupID { get; set; }
-        public bool TempRedirectActive { get; set; }
+        /// <summary>Whether the device's output is redirected for now (to PmcRedirectOrderDeviceID, or suspended when that
+        /// is 0): the first of its option bits, so that the option bits posted with a redirection carry it.</summary>
+        public bool TempRedirectActive
+        {
+            get { return PmcOptionBits != null && PmcOptionBits.CheckBit(1); }
+            set
+            {
+                PmcOptionBits = PmcOptionBits ?? new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
+                if (value) { PmcOptionBits.SetBit(1); } else { PmcOptionBits.ResetBit(1); }
+            }
+        }
         public int ObjectNumber { get; set; }
     }
 
@@ -1565,6 +1575,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         // Order device privileges (PmcPrivileges), read by GetPrivilege under their names.
         public bool ORDER_DEVICES { get; set; }
         public bool ORDER_DEVICES_ADMIN { get; set; }
+        // Routing group privilege (PmcPrivileges.EditRoutingGroup), read by GetPrivilege under its name.
+        public bool EditRoutingGroup { get; set; }
         // Start of day privilege (PmcPrivileges.MpsStartOfDay), read by GetPrivilege under its name.
         public bool MpsStartOfDay { get; set; }
         // System and security configuration privileges (PmcPrivileges), both needed to change an employee's ID number,
