@@ -44,6 +44,9 @@ namespace Elmetor.TotalsPosting
         /// <summary>The receptacle type of a server bank.</summary>
         private const byte ServerBankType = 3;
 
+        /// <summary>The receptacle type of a bank deposit: its session holds the class it was opened for.</summary>
+        private const byte BankDepositType = 7;
+
         /// <summary>A cash sale posted to the till of a workstation drawer.</summary>
         private sealed class SaleTransaction
         {
@@ -257,6 +260,15 @@ namespace Elmetor.TotalsPosting
             }
         }
 
+        /// <summary>The object number of a cash management class, by its id; none when the configuration has no such class.</summary>
+        private static int ClassObjectNumber(long classId)
+        {
+            global::Elmetor.PosCore.DataStore.DataStoreClient store = global::Elmetor.PosCore.DataStore.DataStoreClient.Current;
+            global::Elmetor.PosCore.DataStore.DbRecords.DbCmItem item = store == null ? null
+                : store.ReadAllCmItems(0).FirstOrDefault(i => i.CmItemID.Value == classId);
+            return item == null ? 0 : item.ObjectNumber;
+        }
+
         /// <summary>The till session held on a workstation's drawer; none when the drawer holds none.</summary>
         private static string DrawerTill(long workstationId, int drawerNumber)
         {
@@ -274,8 +286,18 @@ namespace Elmetor.TotalsPosting
             {
                 object detail = sReceptacles.FirstOrDefault(r => Guid(r) == receptacleGuid);
                 decimal start = detail != null ? Convert.ToDecimal(Get(detail, "mStartAmount") ?? 0m) : 0m;
-                return start + sTransactions.Where(t => (string)Get(t, "mReceptacleGuid") == receptacleGuid).Sum(t => Convert.ToDecimal(Get(t, "mAmount") ?? 0m));
+                return start + sTransactions.Where(t => (string)Get(t, "mReceptacleGuid") == receptacleGuid).Sum(Posted);
             }
+        }
+
+        /// <summary>The transaction type of funds removed from a safe: the workstation sends the amount removed.</summary>
+        private const int SafeFundRetrievalType = 33;
+
+        /// <summary>What a transaction puts in its session: its amount, taken out for a safe fund retrieval.</summary>
+        private static decimal Posted(object transaction)
+        {
+            decimal amount = Convert.ToDecimal(Get(transaction, "mAmount") ?? 0m);
+            return Convert.ToInt32(Get(transaction, "mTransactionType") ?? 0) == SafeFundRetrievalType ? -Math.Abs(amount) : amount;
         }
 
         /// <summary>
@@ -299,6 +321,11 @@ namespace Elmetor.TotalsPosting
                     Set(detail, "mGuid", guid);
                 }
                 sReceptacles.RemoveAll(r => Guid(r) == guid);
+                // A new session gets the next detail id, as the service's database would; one reopened keeps its own.
+                if (Convert.ToInt64(Get(detail, "mCmReceptacleDetailID") ?? 0L) == 0)
+                {
+                    Set(detail, "mCmReceptacleDetailID", sReceptacles.Select(r => Convert.ToInt64(Get(r, "mCmReceptacleDetailID") ?? 0L)).DefaultIfEmpty(0L).Max() + 1);
+                }
                 // The session opened (activated, a safe's or bank deposit's, with no state of its own) is open; a closed one
                 // opened again (reopened) too, and no workstation holds it until it is put in a drawer.
                 byte state = Convert.ToByte(Get(detail, "mState") ?? 0);
@@ -311,6 +338,10 @@ namespace Elmetor.TotalsPosting
                 {
                     Set(detail, "mWorkstationID", Get(trans, "mWorkstationID"));
                     Set(detail, "mAssignedWorkstationID", Get(trans, "mWorkstationID"));
+                }
+                if (trans != null && Convert.ToByte(Get(detail, "mReceptacleType") ?? 0) == BankDepositType)
+                {
+                    Set(detail, "mBankDepositClassObjectNumber", ClassObjectNumber(Convert.ToInt64(Get(trans, "mClassId") ?? 0L)));
                 }
                 sReceptacles.Add(detail);
                 object starts = Get(request, "mStartAmountTransactions");
@@ -837,7 +868,7 @@ namespace Elmetor.TotalsPosting
                 return c == 0 ? cashClass : c;
             };
             decimal start = Convert.ToDecimal(Get(detail, "mStartAmount") ?? 0m);
-            Func<object, decimal> amountOf = t => Convert.ToDecimal(Get(t, "mAmount") ?? 0m);
+            Func<object, decimal> amountOf = Posted;
             List<object> balances = new List<object>();
             foreach (long cls in posted.Select(classOf).Concat(new[] { cashClass }).Where(c => c != 0).Distinct())
             {

@@ -66,8 +66,8 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                // "Open?" - yes
-                "ActivatePettyCash\nDialogOk\n" +
+                // the petty cash picked (the first of the two)
+                "ActivatePettyCash\nAsciiData 0 1\nDialogOk\n" +
                 // the amount, then the reference
                 "PayInPettyCash\nAsciiData 0 30.00\nDialogOk\nDialogOk\n" +
                 "PayOutPettyCash\nAsciiData 0 12.50\nDialogOk\nDialogOk\n" +
@@ -95,8 +95,8 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                "ActivateSafe\nDialogOk\n" +
-                "OpenBankDeposit\nDialogOk\nDialogOk\n" +
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
+                "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "DepositTillFunds\nAsciiData 0 40.00\nDialogOk\nDialogOk\n" +
                 // the amount, then "Transfer?" - yes
@@ -122,7 +122,7 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                "ActivateSafe\nDialogOk\n" +
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "CashManagementDashboard\n" +
                 "@CashManagementInfo.TillList.Count\n@CashManagementInfo.SafeList.Count\n@CashManagementInfo.BankDepositList.Count\n" +
@@ -145,7 +145,7 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                "ActivateSafe\nDialogOk\n" +
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
                 "PayInSafe\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "ViewReceptacleStatus\n@CashManagementStatus.ReceptacleStatusList.Count\nPrint\nDialogOk\n" +
@@ -188,8 +188,8 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                "ActivateSafe\nDialogOk\n" +
-                "OpenBankDeposit\nDialogOk\nDialogOk\n" +
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
+                "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "PayInSafe\nAsciiData 0 50.00\nDialogOk\nDialogOk\n" +
                 // the amount, then "Deposit?" - yes
                 "DepositSafeFunds\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +

@@ -6,8 +6,8 @@ namespace Ops.Tests
     {
         private const string SafeCounted =
             ShellSession.SignIn +
-            // "Open the safe?" - yes; 100.00 paid in (no reference); counted at 100 one-dollar notes
-            "ActivateSafe\nDialogOk\n" +
+            // the safe picked (the first of the two); 100.00 paid in (no reference); counted at 100 one-dollar notes
+            "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
             "PayInSafe\nAsciiData 0 100.00\nDialogOk\nDialogOk\n" +
             "CountSafe\nDialogOk\nAsciiData 0 100\nDialogOk\nDialogExit\n";
 

@@ -61,8 +61,8 @@ namespace Ops.Tests
             DeleteChits();
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                // "Open the safe?" - yes
-                "ActivateSafe\nDialogOk\n" +
+                // the safe picked (the first of the two)
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 // the amount, then the reference
                 "CashPull\nAsciiData 0 30.00\nDialogOk\nDialogOk\n" +
@@ -92,8 +92,8 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                // "Open the bank deposit?" - yes, no reference
-                "OpenBankDeposit\nDialogOk\nDialogOk\n" +
+                // the bank deposit picked (the first of the two), no reference
+                "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 // the amount, then "Deposit?" - yes
                 "DepositTillFunds\nAsciiData 0 40.00\nDialogOk\nDialogOk\n" +
@@ -122,7 +122,7 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                "ActivateSafe\nDialogOk\n" +
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
                 "PayInSafe\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
                 "CountSafe\nDialogOk\nAsciiData 0 20\nDialogOk\nDialogExit\n" +
                 "PayOutSafe\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +

@@ -15,8 +15,8 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                // "Open the safe?" - yes
-                "ActivateSafe\nDialogOk\n" +
+                // the safe picked (the first of the two)
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 // the amount, then "Transfer?" - yes
                 "TransferFromTillToSafe\nAsciiData 0 30.00\nDialogOk\nDialogOk\n" +
