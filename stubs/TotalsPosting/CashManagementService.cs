@@ -771,6 +771,7 @@ namespace Elmetor.TotalsPosting
             string guid = (string)Get(request, "mGuid");
             byte type = Convert.ToByte(Get(request, "mReceptacleType") ?? 0);
             long id = Convert.ToInt64(Get(request, "mReceptacleID") ?? 0L);
+            long employee = Convert.ToInt64(Get(request, "mEmployeeID") ?? 0L);
             // Closed sessions are read only when asked for, the others only when closed ones are not.
             bool closed = Convert.ToByte(Get(request, "mReceptacleState") ?? 0) == ClosedState;
             List<object> found;
@@ -779,7 +780,8 @@ namespace Elmetor.TotalsPosting
                 found = sReceptacles.Where(r => (string.IsNullOrEmpty(guid) || Guid(r) == guid)
                     && (Convert.ToByte(Get(r, "mState") ?? 0) == ClosedState) == closed
                     && (type == 0 || Convert.ToByte(Get(r, "mReceptacleType") ?? 0) == type)
-                    && (id == 0 || Convert.ToInt64(Get(r, "mReceptacleID") ?? 0L) == id)).Select(Copy).ToList();
+                    && (id == 0 || Convert.ToInt64(Get(r, "mReceptacleID") ?? 0L) == id)
+                    && (employee == 0 || HeldBy(r, employee))).Select(Copy).ToList();
             }
             foreach (object r in found)
             {
@@ -788,6 +790,19 @@ namespace Elmetor.TotalsPosting
             }
             SetList(response, "mReceptacleList", found);
             Set(response, "mReceptacleCount", found.Count);
+        }
+
+        /// <summary>Whether a session is the employee's: one an operator holds (a server bank) is its employee's, any other is anyone's.</summary>
+        private static bool HeldBy(object session, long employeeId)
+        {
+            long operatorId = Convert.ToInt64(Get(session, "mOperatorID") ?? 0L);
+            global::Elmetor.PosCore.DataStore.DataStoreClient store = global::Elmetor.PosCore.DataStore.DataStoreClient.Current;
+            if (operatorId == 0 || store == null)
+            {
+                return true;
+            }
+            global::Elmetor.PosCore.DataStore.DbRecords.DbOperator holder = store.ReadAllOperators(0).FirstOrDefault(o => o.OperatorID.Value == operatorId);
+            return holder == null || holder.EmployeeID.Value == employeeId;
         }
 
         /// <summary>

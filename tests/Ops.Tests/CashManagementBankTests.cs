@@ -181,6 +181,35 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Petty cash opened and left at 0.00 is closed; a bank deposit taking 40.00 of till 1 has its reference changed
+        /// and is reconciled (closed).
+        /// </summary>
+        [Fact]
+        public void PettyCashClosesAndBankDepositIsReferencedAndReconciled()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                // the petty cash picked, then "Close Petty Cash?" - yes
+                "ActivatePettyCash\nAsciiData 0 1\nDialogOk\nDeactivatePettyCash\nDialogOk\n" +
+                "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "DepositTillFunds\nAsciiData 0 40.00\nDialogOk\nDialogOk\n" +
+                // the new reference; then "Close Bank Deposit?" - yes
+                "AdjustBankDepositReference\nAsciiData 0 ref9\nDialogOk\n" +
+                "ReconcileBankDeposit\nDialogOk\n" +
+                "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            foreach (string command in new[] { "DeactivatePettyCash", "AdjustBankDepositReference", "ReconcileBankDeposit" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            Assert.Contains(" closed", printed.Substring(printed.IndexOf("> DeactivatePettyCash"), printed.IndexOf("> OpenBankDeposit") - printed.IndexOf("> DeactivatePettyCash")));
+            Assert.Contains(" closed", printed.Substring(printed.IndexOf("> ReconcileBankDeposit")));
+            Assert.Contains("\"mReference\": \"ref9\"", File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "CashManagement.json")));
+        }
+
+        /// <summary>
         /// 50.00 is paid into the activated safe and 20.00 of it deposited to the bank deposit: the safe keeps 30.00.
         /// </summary>
         [Fact]

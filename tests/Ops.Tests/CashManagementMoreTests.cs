@@ -142,6 +142,34 @@ namespace Ops.Tests
             Assert.Contains(" counted 20.00", printed);
         }
 
+        /// <summary>
+        /// The manager, holding the safe's fund and count privileges by number, adds 20.00 to the safe and removes 5.00
+        /// (15.00 left), counts it and adjusts the count to 12.00 and changes its count sheet, all without another's
+        /// authorization.
+        /// </summary>
+        [Fact]
+        public void ManagerAddsRemovesAndAdjustsSafeCount()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
+                // the amount, then the reference
+                "AddToSafe\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
+                "RemoveFromSafe\nAsciiData 0 5.00\nDialogOk\nDialogOk\n" +
+                "CountSafe\nDialogOk\nAsciiData 0 15\nDialogOk\nDialogExit\n" +
+                "AdjustSafeCount\nAsciiData 0 12.00\nDialogOk\n" +
+                // "Change the count sheet?" - yes
+                "AdjustSafeCountSheet\nDialogOk\n" +
+                "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.DoesNotContain("Authorization", printed);
+            string removed = printed.Substring(printed.IndexOf("> RemoveFromSafe"));
+            Assert.Contains(" balance 15.00", removed.Substring(0, removed.IndexOf("> CountSafe")));
+            Assert.Contains("NewCount 12.00 PreviousCount 15.00", printed);
+            Assert.Contains("< AdjustSafeCountSheet: OK", printed);
+        }
+
         private static void DeleteChits()
         {
             string chits = Path.Combine(ShellSession.Folder, "Printers", "Chit.txt");

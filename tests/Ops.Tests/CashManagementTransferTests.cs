@@ -40,5 +40,43 @@ namespace Ops.Tests
             string posted = ShellSession.PostingLog();
             Assert.Contains("CGwICMTransferReq", posted);
         }
+
+        /// <summary>
+        /// With both safes open, 10.00 of the first's 50.00 goes to the second; petty cash is counted on its count sheet.
+        /// Employees 6 and 3 each open a server bank (50.00): employee 3's cash pull of 20.00 goes to the safe (60.00), and
+        /// 10.00 of the 30.00 left goes to employee 6's bank (60.00).
+        /// </summary>
+        [Fact]
+        public void FundsMoveToTheSecondSafeAndAnotherServersBank()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                // the first safe picked, then "Open Safe 2?" - yes
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\nActivateSafe\nDialogOk\n" +
+                // the safe picked, the amount and the reference
+                "PayInSafe\nAsciiData 0 1\nDialogOk\nAsciiData 0 50.00\nDialogOk\nDialogOk\n" +
+                // the source safe picked, the amount, then "Transfer?" - yes
+                "TransferFromSafeToSafe\nAsciiData 0 1\nDialogOk\nAsciiData 0 10.00\nDialogOk\nDialogOk\n" +
+                "ActivatePettyCash\nAsciiData 0 1\nDialogOk\nPayInPettyCash\nAsciiData 0 30.00\nDialogOk\nDialogOk\n" +
+                "CountPettyCashSession\nDialogOk\nAsciiData 0 30\nDialogOk\nDialogExit\n" +
+                "SignOut\nAsciiData 0 7777\nSignIn\nOpenServerBank\nDialogOk\nSignOut\n" +
+                "AsciiData 0 3333\nSignIn\nOpenServerBank\nDialogOk\n" +
+                // employee 3's bank (the second open) picked each time
+                "CashPullServerBank\nAsciiData 0 2\nDialogOk\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
+                "TransferFromServerBankToServerBank\nAsciiData 0 2\nDialogOk\nAsciiData 0 10.00\nDialogOk\nDialogOk\n" +
+                "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            string toSafe = printed.Substring(printed.IndexOf("> TransferFromSafeToSafe"));
+            Assert.Contains(" balance 10.00", toSafe);
+            Assert.Contains(" balance 40.00", toSafe);
+            Assert.Contains(" counted 30.00", printed);
+            string pulled = printed.Substring(printed.IndexOf("> CashPullServerBank"));
+            Assert.Contains(" balance 60.00", pulled.Substring(0, pulled.IndexOf("> TransferFromServerBankToServerBank")));
+            Assert.Contains("? Request AskYesNo: CONFIRM_TRANSFER 10.00 Cash Bailey Jamie", printed);
+            string between = pulled.Substring(pulled.IndexOf("> TransferFromServerBankToServerBank"));
+            Assert.Contains(" balance 60.00", between);
+            Assert.Contains(" balance 20.00", between);
+        }
     }
 }
