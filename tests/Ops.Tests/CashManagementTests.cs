@@ -215,6 +215,33 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// In the Bar (revenue center 2, no cash management) the manager takes cash drawer 1, sets its till's starting
+        /// amount to 75.00 (offered again at the next adjustment) and gives the drawer back with the ID number.
+        /// </summary>
+        [Fact]
+        public void BarDrawerIsAssignedAdjustedAndUnassigned()
+        {
+            string printed = ShellSession.Run(
+                "AsciiData 0 1111\nSignInRvcPrompt\nClearKey\nAsciiData 0 2\nDialogOk\n" +
+                // "Assign cash drawer 1?" - yes
+                "AssignCashDrawer\nDialogOk\n" +
+                "AdjustTillStartingAmount\nAsciiData 0 75.00\nDialogOk\nAdjustTillStartingAmount\nDialogOk\n" +
+                // "Unassign drawer 1 from Morgan?" - yes, then the ID number
+                "UnassignCashDrawer\nDialogOk\nAsciiData 0 1111\nDialogOk\n" +
+                "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            foreach (string command in new[] { "AssignCashDrawer", "AdjustTillStartingAmount", "UnassignCashDrawer" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            string adjusted = printed.Substring(printed.IndexOf("> AdjustTillStartingAmount"));
+            Assert.Equal(2, adjusted.Split(new[] { "[cash management] till 1 starting balance 75.00" }, System.StringSplitOptions.None).Length - 1);
+            Assert.Contains("CashDrawerAssignedToEmployee", printed);
+            Assert.Contains("eidJournalTransCashMgmtJrnlUnassignCashDrawer", printed);
+        }
+
+        /// <summary>
         /// With the revenue center allowing one user per till (a copy of the sample), employee 2 is made the user of
         /// till 1, and assigning another user to the till is refused.
         /// </summary>

@@ -782,20 +782,22 @@ namespace Elmetor.PosCore.Common.Classes
         public CMResult SetTillStartingBalance(int till, string balance)
         {
             mStartingBalances[till] = balance;
+            Console.WriteLine("[cash management] till " + till + " starting balance " + balance);
             return CMResult.Success;
         }
 
         /// <summary>
-        /// The tills assigned at the workstation: a row per drawer with its till.
+        /// The tills assigned at the workstation: a row per drawer with the workstation, the drawer and its till.
         /// </summary>
         public CMResult GetWorkstationStatus(int workstationId, out DataTable status)
         {
             status = new DataTable("WorkstationStatus");
-            status.Columns.Add("Drawer", typeof(int));
-            status.Columns.Add("Till", typeof(int));
+            status.Columns.Add("workstation_seq", typeof(int));
+            status.Columns.Add("drawer_id", typeof(int));
+            status.Columns.Add("receptacle_seq", typeof(int));
             foreach (KeyValuePair<string, int> t in mTillByDrawer.Where(t => t.Key.StartsWith(workstationId + "/", StringComparison.Ordinal)))
             {
-                status.Rows.Add(int.Parse(t.Key.Substring(t.Key.IndexOf('/') + 1), CultureInfo.InvariantCulture), t.Value);
+                status.Rows.Add(workstationId, int.Parse(t.Key.Substring(t.Key.IndexOf('/') + 1), CultureInfo.InvariantCulture), t.Value);
             }
             return CMResult.Success;
         }
