@@ -44,7 +44,7 @@ namespace Ops.Tests
         /// <summary>
         /// With both safes open, 10.00 of the first's 50.00 goes to the second; petty cash is counted on its count sheet.
         /// Employees 6 and 3 each open a server bank (50.00): employee 3's cash pull of 20.00 goes to the safe (60.00), and
-        /// 10.00 of the 30.00 left goes to employee 6's bank (60.00).
+        /// the manager moves 10.00 of the 30.00 left to employee 6's bank (60.00).
         /// </summary>
         [Fact]
         public void FundsMoveToTheSecondSafeAndAnotherServersBank()
@@ -61,8 +61,9 @@ namespace Ops.Tests
                 "CountPettyCashSession\nDialogOk\nAsciiData 0 30\nDialogOk\nDialogExit\n" +
                 "SignOut\nAsciiData 0 7777\nSignIn\nOpenServerBank\nDialogOk\nSignOut\n" +
                 "AsciiData 0 3333\nSignIn\nOpenServerBank\nDialogOk\n" +
-                // employee 3's bank (the second open) picked each time
-                "CashPullServerBank\nAsciiData 0 2\nDialogOk\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
+                "CashPullServerBank\nAsciiData 0 20.00\nDialogOk\nDialogOk\nSignOut\n" +
+                ShellSession.SignIn +
+                // employee 3's bank (the second open) picked
                 "TransferFromServerBankToServerBank\nAsciiData 0 2\nDialogOk\nAsciiData 0 10.00\nDialogOk\nDialogOk\n" +
                 "SignOut\n");
 
