@@ -66,8 +66,8 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                // "Open?" - yes
-                "ActivatePettyCash\nDialogOk\n" +
+                // the petty cash picked (the first of the two)
+                "ActivatePettyCash\nAsciiData 0 1\nDialogOk\n" +
                 // the amount, then the reference
                 "PayInPettyCash\nAsciiData 0 30.00\nDialogOk\nDialogOk\n" +
                 "PayOutPettyCash\nAsciiData 0 12.50\nDialogOk\nDialogOk\n" +
@@ -95,8 +95,8 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                "ActivateSafe\nDialogOk\n" +
-                "OpenBankDeposit\nDialogOk\nDialogOk\n" +
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
+                "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "DepositTillFunds\nAsciiData 0 40.00\nDialogOk\nDialogOk\n" +
                 // the amount, then "Transfer?" - yes
@@ -122,7 +122,7 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                "ActivateSafe\nDialogOk\n" +
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "CashManagementDashboard\n" +
                 "@CashManagementInfo.TillList.Count\n@CashManagementInfo.SafeList.Count\n@CashManagementInfo.BankDepositList.Count\n" +
@@ -145,7 +145,7 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                "ActivateSafe\nDialogOk\n" +
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
                 "PayInSafe\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "ViewReceptacleStatus\n@CashManagementStatus.ReceptacleStatusList.Count\nPrint\nDialogOk\n" +
@@ -181,6 +181,35 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Petty cash opened and left at 0.00 is closed; a bank deposit taking 40.00 of till 1 has its reference changed
+        /// and is reconciled (closed).
+        /// </summary>
+        [Fact]
+        public void PettyCashClosesAndBankDepositIsReferencedAndReconciled()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                // the petty cash picked, then "Close Petty Cash?" - yes
+                "ActivatePettyCash\nAsciiData 0 1\nDialogOk\nDeactivatePettyCash\nDialogOk\n" +
+                "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "DepositTillFunds\nAsciiData 0 40.00\nDialogOk\nDialogOk\n" +
+                // the new reference; then "Close Bank Deposit?" - yes
+                "AdjustBankDepositReference\nAsciiData 0 ref9\nDialogOk\n" +
+                "ReconcileBankDeposit\nDialogOk\n" +
+                "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            foreach (string command in new[] { "DeactivatePettyCash", "AdjustBankDepositReference", "ReconcileBankDeposit" })
+            {
+                Assert.Contains("< " + command + ": OK", printed);
+            }
+            Assert.Contains(" closed", printed.Substring(printed.IndexOf("> DeactivatePettyCash"), printed.IndexOf("> OpenBankDeposit") - printed.IndexOf("> DeactivatePettyCash")));
+            Assert.Contains(" closed", printed.Substring(printed.IndexOf("> ReconcileBankDeposit")));
+            Assert.Contains("\"mReference\": \"ref9\"", File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "CashManagement.json")));
+        }
+
+        /// <summary>
         /// 50.00 is paid into the activated safe and 20.00 of it deposited to the bank deposit: the safe keeps 30.00.
         /// </summary>
         [Fact]
@@ -188,8 +217,8 @@ namespace Ops.Tests
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                "ActivateSafe\nDialogOk\n" +
-                "OpenBankDeposit\nDialogOk\nDialogOk\n" +
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
+                "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "PayInSafe\nAsciiData 0 50.00\nDialogOk\nDialogOk\n" +
                 // the amount, then "Deposit?" - yes
                 "DepositSafeFunds\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
