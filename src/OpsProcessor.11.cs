@@ -95,12 +95,14 @@ namespace Elmetor.Ops
         /// <param name="title">Title of the menu item.</param>
         /// <param name="prompt">Prompt text in the keyboard area. Use null if you do not want the default prompt displayed in the list entry view.</param>
         /// <param name="keyboardData">The keyboard input.</param>
-        internal bool GetTableNumber(out int tableNumber, Enum title, Enum prompt, KeyboardData keyboardData)
+        /// <param name="tableRvcId">The revenue center the table is in, where not the transaction's (add/transfer from another one).</param>
+        internal bool GetTableNumber(out int tableNumber, Enum title, Enum prompt, KeyboardData keyboardData, int tableRvcId = 0)
         {
             CheckSession checkSession = CheckSession;
             DataStoreClient dsc = DataStore;
             string tableName;
             DbDiningTable diningTable;
+            int rvcId = tableRvcId != 0 ? tableRvcId : (int)checkSession.TransState.RvcId;
 
             // The loop keeps prompting until a valid table is found or the user cancels. The
             // keyboard data is cleared on the first read, so every retry prompts the user.
@@ -115,7 +117,7 @@ namespace Elmetor.Ops
                     {
                         return false;
                     }
-                    if (dsc.ReadDiningTableByNum((int)checkSession.TransState.RvcId, tableNumber) == null)
+                    if (dsc.ReadDiningTableByNum(rvcId, tableNumber) == null)
                     {
                         ShowError(OpsText.EErrorIds.DiningTableNotFound);
                         continue;
@@ -136,7 +138,7 @@ namespace Elmetor.Ops
                         ShowError(OpsText.EErrorIds.InvalidTableName);
                         continue;
                     }
-                    diningTable = dsc.ReadDiningTableByName(tableName, checkSession.TransState.RvcId, CurrentLangId);
+                    diningTable = dsc.ReadDiningTableByName(tableName, rvcId, CurrentLangId);
                     if (diningTable == null)
                     {
                         ShowError(OpsText.EErrorIds.DiningTableNotFound);

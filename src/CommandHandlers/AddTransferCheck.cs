@@ -487,7 +487,7 @@ namespace Elmetor.Ops.CommandHandlers
 
             int tableNumber = 0;
 
-            if (this.GetTableNumber(out tableNumber, mTitleId, EPromptsIds.ENTERTABLE) == false)
+            if (this.GetTableNumber(out tableNumber, mTitleId, EPromptsIds.ENTERTABLE, (int)this.mRvcId) == false)
             {
                 return CommandResult.Cancelled;
             }

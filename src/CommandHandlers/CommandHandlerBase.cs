@@ -1147,9 +1147,9 @@ namespace Elmetor.Ops.CommandHandlers
 
       #region GetTableNumber
 
-      protected bool GetTableNumber(out Int32  tableNumber, Enum title, Enum prompt)
+      protected bool GetTableNumber(out Int32  tableNumber, Enum title, Enum prompt, int tableRvcId = 0)
       {
-         return OP.GetTableNumber(out tableNumber, title, prompt, KeyboardData);
+         return OP.GetTableNumber(out tableNumber, title, prompt, KeyboardData, tableRvcId);
       }
 
       internal bool GetTableNumber(out int tableNumber, out DbDiningTable diningTable, 

@@ -56,5 +56,28 @@ namespace Ops.Tests
             Assert.Contains("[posting] PostTransferCheck check 1", printed);
             Assert.Contains("\"rvcDbId\": 2,", ShellSession.PostedChecks());
         }
+
+        /// <summary>
+        /// Two checks are begun in the Bar (revenue center 2) at its tables 21 and 22, which the Dining Room has not, and
+        /// service totalled. In the Dining Room the check on table 21 is transferred by its table number in the Bar (the
+        /// command's index, 1, names the Bar), and the check on table 22 is added, by the center picked at the prompt, to
+        /// a check begun there.
+        /// </summary>
+        [Fact]
+        public void BarChecksAreTransferredAndAddedByTheirTableNumber()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "TransactionRvcIndex 2", "BeginCheckByTable 0 21", "DialogOk", "MenuItem 102", "TenderMedia 3",
+                "TransactionRvcIndex 2", "BeginCheckByTable 0 22", "DialogOk", "MenuItem 103", "TenderMedia 3",
+                "AddTransferCheckByTableRvcIndex 1", "AsciiData 0 21", "DialogOk", "DialogOk", "TenderMedia 3",
+                "BeginCheck", "DialogOk", "AddTransferCheckByTableRvcPrompt", "ClearKey", "AsciiData 0 1", "DialogOk",
+                "AsciiData 0 22", "DialogOk", "DialogOk", "TenderMedia 3", "SignOut", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.DoesNotContain("DiningTableNotFound", printed);
+            Assert.Contains("[posting] PostTransferCheck check 1", printed);
+            Assert.Contains("[posting] PostAddCheck check 3", printed);
+            Assert.Contains("[posting] CloseAddFromCheck check 2", printed);
+        }
     }
 }

@@ -66,7 +66,14 @@ namespace Elmetor.PosCore.DataStore
 
         public List<DbDiningTable> ReadAllDiningTables(long rvcId)
         {
-            return AllIn<DbDiningTable>(rvcId);
+            return DiningTablesIn(rvcId);
+        }
+
+        /// <summary>The dining tables of a revenue center: a table is defined in its revenue center's hierarchy.</summary>
+        private List<DbDiningTable> DiningTablesIn(object rvcId)
+        {
+            long hier = RevCtrID_To_HierStrucID(AsNumber(rvcId) ?? 0);
+            return AllIn<DbDiningTable>(null).Where(t => hier == 0 || t.HierStrucID.Value == hier).ToList();
         }
 
         public List<DbDiscount> ReadAllDiscounts()
@@ -397,12 +404,12 @@ namespace Elmetor.PosCore.DataStore
 
         public DbDiningTable ReadDiningTableByID(long rvcId, DiningTableID value)
         {
-            return First<DbDiningTable>(rvcId, "DiningTableID", value);
+            return Found(DiningTablesIn(rvcId).FirstOrDefault(t => FieldEquals(t, "DiningTableID", value)));
         }
 
         public DbDiningTable ReadDiningTableByNum(long rvcId, long value)
         {
-            return First<DbDiningTable>(rvcId, "ObjectNumber", value);
+            return Found(DiningTablesIn(rvcId).FirstOrDefault(t => FieldEquals(t, "ObjectNumber", value)));
         }
 
         public DbDiscount ReadDiscountByID(DscntID value)
@@ -927,7 +934,7 @@ namespace Elmetor.PosCore.DataStore
 
         public DbDiningTable ReadDiningTableByName(string tableName, object rvcId, int langId)
         {
-            return First<DbDiningTable>(rvcId, "Name", tableName);
+            return Found(DiningTablesIn(rvcId).FirstOrDefault(t => FieldEquals(t, "Name", tableName)));
         }
 
         public DbRevenueCenterParameter ReadRevenueCenterParameter(object rvcId)

@@ -1416,6 +1416,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool TRANS_CANCEL { get; set; }
         public bool PerformLoseAlreadyPreparedItemsTransaction { get; set; }
         public bool TransferCheckTo { get; set; }
+        public bool TransferCheckFrom { get; set; }
         public bool TransfChkOtherEmpl { get; set; }
         public bool Cm_AssignTillToCashDrawer { get; set; }
         public bool Cm_PayInTill { get; set; }
