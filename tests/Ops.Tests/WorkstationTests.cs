@@ -137,5 +137,20 @@ namespace Ops.Tests
             Assert.Contains("[display] Patatas fritas", printed);
             Assert.Contains("[display] Pommes frites", printed);
         }
+
+        /// <summary>
+        /// The check and posting service configured for the property on this workstation's host is reloaded (confirmed)
+        /// and refreshed.
+        /// </summary>
+        [Fact]
+        public void CheckAndPostingDataIsReloadedAndRefreshed()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + "ReloadCAPS\nDialogOk\nRefreshCAPS\nSignOut\n");
+
+            Assert.Contains("? Request AskYesNo: ReloadCAPS", printed);
+            Assert.Contains("< ReloadCAPS: OK", printed);
+            Assert.Contains("< RefreshCAPS: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+        }
     }
 }

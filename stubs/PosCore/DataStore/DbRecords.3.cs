@@ -666,7 +666,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public enum EServiceType
     {
-        CheckAndPosting,
+        // The type a check and posting service is configured under (DbService.ServiceType, as ServiceType.CAPS).
+        CheckAndPosting = 8,
     }
 
     public enum ESpecialActivity
