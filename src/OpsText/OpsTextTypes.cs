@@ -14,11 +14,14 @@ namespace Elmetor.Ops.OpsText
     }
 
     /// <summary>
-    /// Text ids of the report names: the id of a report is its report number less one.
-    /// No named ids are loaded; a report number is looked up by its value.
+    /// Text ids of the report names: the id of a report is its report number less one. Only a
+    /// report whose id is named here has a name, and only those are listed (the sample's reports).
     /// </summary>
     public enum EReportNamesIds
     {
+        RPT_TIMECARD_DETAIL = 21,
+        RPT_SYSTEM_SALES = 38,
+        RPT_EMPLOYEE_FINANCIAL = 61,
     }
 
     /// <summary>

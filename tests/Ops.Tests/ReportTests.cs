@@ -105,5 +105,22 @@ namespace Ops.Tests
                 Assert.Matches(line + @"\r?\n", report);
             }
         }
+
+        /// <summary>
+        /// The ad hoc report key with no number lists the reports defined (22, 62 and 39): each, picked from the list,
+        /// runs.
+        /// </summary>
+        [Fact]
+        public void AdHocReportListOffersTheDefinedReports()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Concat(new[] { "22", "62", "39" }.Select(
+                number => "AdHocReport\nAsciiData 0 " + number + "\nDialogOk\nRun\nClose\n")) + "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            foreach (string name in new[] { "Time Card", "Employee Financial", "System Sales" })
+            {
+                Assert.Contains("FortyColumnOutput: " + name + " |", printed);
+            }
+        }
     }
 }
