@@ -56,7 +56,8 @@ namespace Shell
             OpsRequest outer = mRequest;
             mRequest = request;
             OpsCommand command;
-            while (mOpenRequests >= depth && (command = mInput.Next()) != null)
+            // A touch that closes the dialog (a button calling CloseCurrentRequest) ends the reading for it.
+            while (mOpenRequests >= depth && (command = mInput.Next(() => mOpenRequests >= depth)) != null)
             {
                 NameField(request, command);
                 Select(request as OpsMultipleSelectionDialogRequest, command);

@@ -53,8 +53,8 @@ namespace Shell
         /// <summary>
         /// The host's delivery / take-out screen: the guest information typed into its fields
         /// (phone;first name;last name;vehicle;plate;postal code;city;address 1;address 2;state;country)
-        /// is handed to Ops for the order, and an order touched in its list (by check number) becomes
-        /// the selected one. Null for the commands that (then) go to Ops as they are.
+        /// is handed to Ops for the order, an order touched in its list (by check number) becomes
+        /// the selected one, and an order's check box in its delivery dispatch list is ticked. Null for the commands that (then) go to Ops as they are.
         /// </summary>
         private static CommandResult RunOnOrdersScreen(OpsProcessor processor, OpsCommand command)
         {
@@ -73,6 +73,20 @@ namespace Shell
                     return CommandResult.Failure;
                 }
                 orders.SetSelectedCheck(order.CheckSummaryData.Guid);
+                return CommandResult.Success;
+            }
+            if (command.Command == OpsCommandType.DTODeliveryCheckSelected)
+            {
+                // The check box of an order in the screen's delivery dispatch list, touched again to untick it.
+                var orders = processor.OpsContext.DeliveryTakeoutInfo;
+                orders.UpdateDTOCheckList();
+                var order = orders.DeliveryDispatchCheckList == null ? null
+                    : orders.DeliveryDispatchCheckList.Find(c => c.CheckSummaryData.CheckNumber == command.Number);
+                if (order == null)
+                {
+                    return CommandResult.Failure;
+                }
+                order.DeliveryCheckSelected = !order.DeliveryCheckSelected;
                 return CommandResult.Success;
             }
             if (command.Command == OpsCommandType.GuestProfileSearch)
@@ -138,6 +152,15 @@ namespace Shell
 
         public OpsCommand Next()
         {
+            return Next(null);
+        }
+
+        /// <summary>
+        /// The next command, or null at the end of the input or when a touch leaves the dialog read for closed
+        /// (open false).
+        /// </summary>
+        public OpsCommand Next(Func<bool> open)
+        {
             Dispatcher?.RunPending();
             string line;
             while ((line = mReader.ReadLine()) != null)
@@ -152,6 +175,10 @@ namespace Shell
                 {
                     string[] touched = line.Substring(1).Split(new[] { ' ' }, 2);
                     Console.WriteLine("< touch: {0}", Touch(touched[0], touched.Length > 1 ? touched[1] : null) ? "OK" : "Failure");
+                    if (open != null && !open())
+                    {
+                        return null;
+                    }
                     continue;
                 }
                 string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);

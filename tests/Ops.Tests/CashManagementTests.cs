@@ -242,5 +242,19 @@ namespace Ops.Tests
                 File.WriteAllText(data, original);
             }
         }
+
+        /// <summary>
+        /// With till 1 on the drawer, the till users dialog's allow all button allows all users on the till and closes
+        /// the dialog: the command ends OK, and the next line (the sign-out) is no longer read by the dialog.
+        /// </summary>
+        [Fact]
+        public void AllowAllUsersClosesTheTillUsersDialog()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndAssignTill + "AssignUserToTill\n@AllowAllClicked\nDialogOk\nSignOut\n");
+
+            Assert.Contains("? Request Error: AllUsersAllowed Till 1", printed);
+            Assert.Contains("< AssignUserToTill: OK", printed);
+            Assert.Contains("< SignOut: OK", printed);
+        }
     }
 }

@@ -221,5 +221,19 @@ namespace Ops.Tests
             DateTimeOffset delivery = DateTimeOffset.Parse(Regex.Match(posted, "\"QuotedDeliveryDateTime\": \"([^\"]+)\"").Groups[1].Value);
             Assert.InRange((delivery - pickup).TotalMinutes, 29, 31);
         }
+
+        /// <summary>
+        /// Two delivery orders confirmed are ticked in the delivery dispatch list and set ready together (the first
+        /// entry of the status list): both are posted with that status (10).
+        /// </summary>
+        [Fact]
+        public void OrdersTickedForDispatchAreSetReadyTogether()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered + "ConfirmOrder\n" + DeliveryOrderEntered +
+                "ConfirmOrder\nDTODeliveryCheckSelected 1\nDTODeliveryCheckSelected 2\nUpdateMultipleDeliveryOrderStatus\nAsciiData 0 1\nDialogOk\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Equal(2, Regex.Matches(ShellSession.PostedChecks(), "\"OrderStatusID\": 10,").Count);
+        }
     }
 }
