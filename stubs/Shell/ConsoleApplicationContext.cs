@@ -180,11 +180,39 @@ namespace Shell
 
         public object DisplayPage(int pageNum, string nextPanel, bool alwaysDisplayNextPagePanel)
         {
-            Console.WriteLine("= page {0} {1}", pageNum, nextPanel);
+            mPage = string.Format("= page {0} {1}", pageNum, nextPanel);
+            ShowPage(mPage);
             return pageNum;
         }
 
-        public void ReloadPageContent() { }
+        /// <summary>The line of the page shown and of the popup page over it (null when none is up).</summary>
+        private string mPage, mPopup;
+
+        /// <summary>Set by SetNoTranslationMode: the pages show their texts untranslated.</summary>
+        private bool mNoTranslation;
+
+        /// <summary>
+        /// A page shown prints as one line, marked "(no translation)" while the translation is off.
+        /// </summary>
+        private void ShowPage(string line)
+        {
+            Console.WriteLine(mNoTranslation ? line + " (no translation)" : line);
+        }
+
+        /// <summary>
+        /// The page on top (a stacked page, else the popup page, else the page) is drawn again: it prints again.
+        /// </summary>
+        public void ReloadPageContent()
+        {
+            if (mStackable.Count > 0)
+            {
+                Show(mStackable.Peek());
+            }
+            else if ((mPopup ?? mPage) != null)
+            {
+                ShowPage(mPopup ?? mPage);
+            }
+        }
 
         public void DisplayPageData(object pageData)
         {
@@ -198,11 +226,15 @@ namespace Shell
 
         public object DisplayPopupPage(int pageNum, bool forEdit)
         {
-            Console.WriteLine("= popup page {0}", pageNum);
+            mPopup = string.Format("= popup page {0}", pageNum);
+            ShowPage(mPopup);
             return pageNum;
         }
 
-        public void HidePopupPage() { }
+        public void HidePopupPage()
+        {
+            mPopup = null;
+        }
 
         public object CreatePageContainer(string name, bool canBeDestroyed)
         {
@@ -221,7 +253,8 @@ namespace Shell
 
         public object DisplayDefaultPage(string pageName, string message)
         {
-            Console.WriteLine("= default page {0} {1}", pageName, message);
+            mPage = string.Format("= default page {0} {1}", pageName, message);
+            ShowPage(mPage);
             return pageName;
         }
 
@@ -248,7 +281,7 @@ namespace Shell
         {
             var template = request as IOpsSystemTemplateContentProvider;
             string name = template != null ? template.SystemTemplate : request.GetType().Name;
-            Console.WriteLine("= stacked {0}: {1}", name, Bound(request, "Title"));
+            ShowPage(string.Format("= stacked {0}: {1}", name, Bound(request, "Title")));
             var notify = request as System.ComponentModel.INotifyPropertyChanged;
             if (notify != null && mShown.Add(request))
             {
@@ -464,7 +497,10 @@ namespace Shell
 
         public void ErrorBeep() { }
 
-        public void SetNoTranslationMode(bool doNotTranslate) { }
+        public void SetNoTranslationMode(bool doNotTranslate)
+        {
+            mNoTranslation = doNotTranslate;
+        }
 
         public void Refresh() { }
 

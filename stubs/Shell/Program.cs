@@ -226,8 +226,16 @@ namespace Shell
                 {
                     // What a screen of the host (a reservation or wait list dialog, the quick seat
                     // panel) hands Ops with the command: an object of the named type with the fields
-                    // entered, written "TypeName{json}".
-                    command.Data = ReadData(parts[2]);
+                    // entered, written "TypeName{json}", or a value entered, "{5}"; a text the screen
+                    // hands with it comes before ("checkAvailability TableRequestDO{...}", "2 {5}").
+                    string data = parts[2];
+                    int space = data.LastIndexOf(' ', data.IndexOf('{'));
+                    if (space > 0)
+                    {
+                        command.Text = data.Substring(0, space);
+                        data = data.Substring(space + 1);
+                    }
+                    command.Data = data.StartsWith("{") ? data.Substring(1, data.Length - 2) : ReadData(data);
                     var scan = command.Data as FingerPrintData;
                     if (scan != null && scan.fingerFeature != null)
                     {
@@ -255,6 +263,14 @@ namespace Shell
                     if (TakesArguments(command.Command))
                     {
                         command.Arguments = parts[2];
+                    }
+                    else if (parts[2].IndexOf('|') >= 0)
+                    {
+                        // A key with its text and its arguments, "text|arguments" (a table and a course,
+                        // "2|1"; arguments only, "|1").
+                        string[] fields = parts[2].Split(new[] { '|' }, 2);
+                        command.Text = fields[0].Length > 0 ? fields[0] : null;
+                        command.Arguments = fields[1];
                     }
                     else
                     {

@@ -359,6 +359,7 @@ namespace Elmetor.TotalsPosting
             s.mActualDeliveryDateTime = t.ActualDeliveryDateTime;
             s.mOrderConfirmedDateTime = t.OrderConfirmedDateTime;
             s.mOrderMethodObjNum = t.OrderMethodObjNum;
+            s.mIntendedPaymentMethod = t.IntendedPaymentMethod;
             s.mCustomerInformation = t.CustomerInformation;
             s.mCheckIsUnassigned = t.EmployeeID == 0;
             return s;

@@ -57,5 +57,20 @@ namespace Ops.Tests
             Assert.Contains("? Request Error: INVALID_PAGE_NBR 9", printed);
             Assert.Contains("< NextPage: INVALID_PAGE_NBR", printed);
         }
+
+        /// <summary>
+        /// A redraw prints the page on top again; with the translation turned off it is shown untranslated, and turned
+        /// on again it is not.
+        /// </summary>
+        [Fact]
+        public void RedrawShowsThePageWithTheTranslationModeSet()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn +
+                "DisableLanguageTranslation\nDialogOk\nRedrawPageContent\nEnableLanguageTranslation\nDialogOk\nRedrawPageContent\nSignOut\n").Replace("\r", "");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("> RedrawPageContent\n= page 2  (no translation)\n< RedrawPageContent: OK\n", printed);
+            Assert.Contains("> RedrawPageContent\n= page 2 \n< RedrawPageContent: OK\n", printed);
+        }
     }
 }

@@ -83,5 +83,22 @@ namespace Ops.Tests
             Assert.DoesNotContain("Unable to find valid home page", printed);
             Assert.Contains("\"Status\": \"Bg==\",", ShellSession.PostedChecks());
         }
+
+        /// <summary>
+        /// A key hands its text and its arguments ("text|arguments"): the intended payment method key (arguments only,
+        /// 1: pay at desk) sets the method on a delivery order, which is posted with it (3), and the course key sets
+        /// course 1 on table 2 (the table in its text, the course in its arguments), which is posted for the table.
+        /// </summary>
+        [Fact]
+        public void KeysHandTheirTextAndArguments()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn +
+                "DTOUpdateCustomerData 0 5550123;Ada;Lovelace;;;10115;Berlin;Main Street 1;;BE;DE\nOrderType 3\nBeginCheck\nDialogOk\n" +
+                "MenuItem 101\nAsciiData 0 9.25\nIntendedPaymentMethod 0 |1\nConfirmOrder\nDiningTableCourseNum 0 2|1\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("\"IntendedPaymentMethod\": 3,", ShellSession.PostedChecks());
+            Assert.Contains("MsgCGwUpdateDiningTableCourseNum\tCGwUpdateDiningTableCourseNumReq\t{\"mCourseNum\":1,\"mDiningTableDbId\":2,", ShellSession.PostingLog());
+        }
     }
 }

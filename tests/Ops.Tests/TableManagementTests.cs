@@ -246,5 +246,28 @@ namespace Ops.Tests
             Assert.DoesNotContain("TableIsAlreadyUnmerged", printed);
             Assert.Contains("< UnmergeTable: OK", printed);
         }
+
+        /// <summary>
+        /// A screen hands a text with a value or an object: table 2 is given 5 covers ("2 {5}"), and a reservation made
+        /// for two is moved to tomorrow for four after its availability check ("checkAvailability TableRequestDO{...}").
+        /// </summary>
+        [Fact]
+        public void CoversAreSetOnATableAndAReservationIsMoved()
+        {
+            const string guid = "6f1c3e2a-0b4d-4c1e-9a55-3d2b7e8f9a01";
+            string tomorrow = DateTime.Today.AddDays(1).AddHours(20).ToString("s");
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "GMSCurrentCoverCount 0 2 {5}",
+                "ReservationListDialogInput 0 TableRequestDO{\"RecordGuidString\":\"" + guid + "\",\"GuestName\":\"Smith\",\"ReservationCovCnt\":2,\"ReservationDate\":\"" + DateTime.Today.AddHours(19).ToString("s") + "\",\"RevCtrID\":1,\"DiningTableID\":2,\"RequestMethod\":\"P\"}",
+                "ReservationListDialogInput 0 checkAvailability TableRequestDO{\"TblRequestDtlID\":1,\"RecordGuidString\":\"" + guid + "\",\"ReservationCovCnt\":4,\"ReservationDate\":\"" + tomorrow + "\",\"RevisionNumber\":1}",
+                "SignOut",
+                ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Matches("MsgCGwUpdateDiningTableGMSCurrentCoverCount\t[^\n]*\"mDiningTableDbId\":2,[^\n]*\"mGMSCurrentCoverCount\":5,", Posted());
+            TableRequestDO reservation = Assert.Single(Kept("Reservations"));
+            Assert.Equal(4, reservation.ReservationCovCnt);
+            Assert.Equal(DateTime.Today.AddDays(1).AddHours(20), reservation.ReservationDate);
+        }
     }
 }

@@ -612,6 +612,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             PrintCount = t.PrintCount;
             TimeToFire = t.FireTime;
             OrderStatusID = t.OrderStatusID;
+            IntendedPaymentMethod = (DTOPaymentMethodType)t.IntendedPaymentMethod;
             RequestedPickupDateTime = t.RequestedPickupDateTime;
             QuotedPickupDateTime = t.QuotedPickupDateTime;
             QuotedPickupDateTimeLocal = QuotedPickupDateTime.Kind == DateTimeKind.Utc ? QuotedPickupDateTime.ToLocalTime() : QuotedPickupDateTime;

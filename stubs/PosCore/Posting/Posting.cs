@@ -738,6 +738,7 @@ namespace Elmetor.PosCore.Posting
             t.FireTime = check.TimeToFire;
             t.OrderStatusID = check.OrderStatusID;
             t.OrderMethodObjNum = check.OrderMethod != null ? check.OrderMethod.ObjectNumber : 0;
+            t.IntendedPaymentMethod = (int)check.IntendedPaymentMethod;
             t.CustomerInformation = check.CustomerDetails != null ? global::Elmetor.PosCore.Common.Classes.Serializer.ObjectToXml(check.CustomerDetails) : null;
             t.RequestedPickupDateTime = check.RequestedPickupDateTime;
             t.QuotedPickupDateTime = check.QuotedPickupDateTime;
