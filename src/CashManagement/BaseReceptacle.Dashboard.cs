@@ -54,6 +54,10 @@ namespace Elmetor.Ops.CashManagement
                 try
                 {
                     result = DepositFunds();
+                    // The close checks the session's balances as the deposit left them, not as the dashboard read them.
+                    if (result.IsSuccess)
+                        result = ReceptacleHelper.ReadReceptacleDetailFromDatabase(mReceptacleType, OpParameters.ServerBankOfflineSupported,
+                            receptacle.mGuid, 0, mOP, false, out mPreselectedReceptacle);
                     if (result.IsSuccess)
                         result = Deactivate(EActionIds.Close);
                 }
@@ -85,6 +89,8 @@ namespace Elmetor.Ops.CashManagement
 
                 Input.SelectionRequest detailView = new Input.SelectionRequest();
                 detailView.Init(mOP.Text, OpParameters.TitleId);
+                // The selection dialog reads a prompt: the receptacle's name.
+                detailView.Prompt = new FixedString(receptacle.ReceptacleName);
                 int lineNumber = 1;
                 foreach (string line in new[] { receptacle.ReceptacleName, receptacle.EmployeeName, receptacle.Status, receptacle.Workstation,
                                                 receptacle.ExpectedAmount, receptacle.CountedAmount, receptacle.OverShort })

@@ -364,6 +364,11 @@ namespace Shell
                 button.Execute(row);
                 return true;
             }
+            var list = property.GetValue(target, null) as System.Collections.IList;
+            if (list != null && text != null)
+            {
+                return Tick(list, text);
+            }
             var changed = target.GetType().GetProperty(names[names.Length - 1] + "ChangedCommand");
             if (!property.CanWrite || (text == null && changed == null))
             {
@@ -403,6 +408,34 @@ namespace Shell
             if (changedCommand != null && changedCommand.CanExecute(null))
             {
                 changedCommand.Execute(null);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// What a list whose rows carry a check box does ("@CashManagementInfo.TillList 0,1"): the rows given, by index,
+        /// are ticked (their IsSelected set) and the others unticked. False when a row is not in the list.
+        /// </summary>
+        private static bool Tick(System.Collections.IList list, string rows)
+        {
+            var ticked = new HashSet<int>();
+            foreach (string row in rows.Split(','))
+            {
+                int index;
+                if (!int.TryParse(row, out index) || index < 0 || index >= list.Count)
+                {
+                    return false;
+                }
+                ticked.Add(index);
+            }
+            for (int i = 0; i < list.Count; i++)
+            {
+                var box = list[i] == null ? null : list[i].GetType().GetProperty("IsSelected");
+                if (box == null || !box.CanWrite)
+                {
+                    return false;
+                }
+                box.SetValue(list[i], ticked.Contains(i), null);
             }
             return true;
         }

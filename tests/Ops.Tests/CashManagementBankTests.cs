@@ -201,5 +201,34 @@ namespace Ops.Tests
             Assert.Contains(" balance 20.00", deposit);
             Assert.Contains(" balance 30.00", deposit);
         }
+
+        /// <summary>
+        /// With a bank deposit open and till 1 holding a 9.25 cash sale over its 100.00 start, till 1 is ticked on the
+        /// dashboard: its detail shows its balance, 5.00 of its funds go to the bank deposit, then the other 4.25 with
+        /// the till closed (it keeps its start amount), so the dashboard lists no till.
+        /// </summary>
+        [Fact]
+        public void DashboardButtonsActOnTheTillsTicked()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "BeginCheck\nDialogOk\nMenuItem 101\nAsciiData 0 9.25\nPayment 1 Cash:Cash\n" +
+                "CashManagementDashboard\n@CashManagementInfo.TillList 0\n" +
+                "DisplayMultipleTillDetail\n@Entries\nDialogCancel\n" +
+                // the amount, then "Deposit?" - yes (and "Close?" - yes)
+                "DepositMultipleTillFunds\nAsciiData 0 5.00\nDialogOk\nDialogOk\n" +
+                "DepositTillFundsAndClose\nAsciiData 0 4.25\nDialogOk\nDialogOk\nDialogOk\n" +
+                "@CashManagementInfo.TillList.Count\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("= Entries: 1 - Till 1 | 2 - NotAssigned | 3 - OpenState | 4 - Workstation 1 | 5 - 109.25", printed);
+            Assert.Contains(" balance 5.00", printed.Substring(printed.IndexOf("> DepositMultipleTillFunds")));
+            string close = printed.Substring(printed.IndexOf("> DepositTillFundsAndClose"));
+            Assert.Contains(" balance 9.25", close);
+            Assert.Contains(" closed", close);
+            Assert.Contains("= CashManagementInfo.TillList.Count: 0", close);
+        }
     }
 }

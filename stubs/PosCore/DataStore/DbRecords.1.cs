@@ -486,13 +486,15 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public object TranCurrency { get; set; }
     }
 
+    // The session states the cash management service answers in a receptacle detail (mState): none, assigned to a drawer,
+    // counted (ready to close; the state a count adjustment requires), counted already, and open.
     public enum CM420
     {
-        ACTIVE,
-        ALREADY_COUNTED,
-        CLOSED,
-        DRAWER_ASSIGNED,
-        NO_SESSION,
+        ACTIVE = 8,
+        ALREADY_COUNTED = 5,
+        CLOSED = 2,
+        DRAWER_ASSIGNED = 1,
+        NO_SESSION = 0,
     }
 
     public partial class CMAdjustCountInfo
