@@ -54,7 +54,8 @@ namespace Shell
         /// The host's delivery / take-out screen: the guest information typed into its fields
         /// (phone;first name;last name;vehicle;plate;postal code;city;address 1;address 2;state;country)
         /// is handed to Ops for the order, an order touched in its list (by check number) becomes
-        /// the selected one, and an order's check box in its delivery dispatch list is ticked. Null for the commands that (then) go to Ops as they are.
+        /// the selected one, and an order's check box in its delivery dispatch list is ticked. Null
+        /// for the commands that (then) go to Ops as they are.
         /// </summary>
         private static CommandResult RunOnOrdersScreen(OpsProcessor processor, OpsCommand command)
         {

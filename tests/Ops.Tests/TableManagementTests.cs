@@ -269,5 +269,18 @@ namespace Ops.Tests
             Assert.Equal(4, reservation.ReservationCovCnt);
             Assert.Equal(DateTime.Today.AddDays(1).AddHours(20), reservation.ReservationDate);
         }
+
+        /// <summary>
+        /// A cookie (kitchen display course 2 in the sample) is ordered on a check at table 2 and service totalled: the
+        /// course is posted for the table.
+        /// </summary>
+        [Fact]
+        public void ServiceTotalPostsTheCourseOfTheTable()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + "BeginCheckByTable 0 2\nDialogOk\nMenuItem 107\nTenderMedia 3\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("MsgCGwUpdateDiningTableCourseNum\tCGwUpdateDiningTableCourseNumReq\t{\"mCourseNum\":2,\"mDiningTableDbId\":2,", Posted());
+        }
     }
 }

@@ -684,6 +684,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool OutOfMenuItem { get; set; }
         public int PrepTime { get; set; }
         public int PrintClassObjNum { get; set; }
+        /// <summary>The kitchen display course of the item (0: none), taken onto each line ordered.</summary>
+        public int KdsCourseNum { get; set; }
         public static void ReloadFile(global::Elmetor.PosCore.DataStore.DataStoreClient dataStore) { dataStore.ReloadFile("DbMenuItemDefinition"); }
         public int SequenceNum { get; set; }
         public int SluIndex { get; set; }
