@@ -56,7 +56,8 @@ namespace Shell
             OpsRequest outer = mRequest;
             mRequest = request;
             OpsCommand command;
-            while (mOpenRequests >= depth && (command = mInput.Next()) != null)
+            // A touch that closes the dialog (a button calling CloseCurrentRequest) ends the reading for it.
+            while (mOpenRequests >= depth && (command = mInput.Next(() => mOpenRequests >= depth)) != null)
             {
                 NameField(request, command);
                 Select(request as OpsMultipleSelectionDialogRequest, command);
@@ -179,11 +180,39 @@ namespace Shell
 
         public object DisplayPage(int pageNum, string nextPanel, bool alwaysDisplayNextPagePanel)
         {
-            Console.WriteLine("= page {0} {1}", pageNum, nextPanel);
+            mPage = string.Format("= page {0} {1}", pageNum, nextPanel);
+            ShowPage(mPage);
             return pageNum;
         }
 
-        public void ReloadPageContent() { }
+        /// <summary>The line of the page shown and of the popup page over it (null when none is up).</summary>
+        private string mPage, mPopup;
+
+        /// <summary>Set by SetNoTranslationMode: the pages show their texts untranslated.</summary>
+        private bool mNoTranslation;
+
+        /// <summary>
+        /// A page shown prints as one line, marked "(no translation)" while the translation is off.
+        /// </summary>
+        private void ShowPage(string line)
+        {
+            Console.WriteLine(mNoTranslation ? line + " (no translation)" : line);
+        }
+
+        /// <summary>
+        /// The page on top (a stacked page, else the popup page, else the page) is drawn again: it prints again.
+        /// </summary>
+        public void ReloadPageContent()
+        {
+            if (mStackable.Count > 0)
+            {
+                Show(mStackable.Peek());
+            }
+            else if ((mPopup ?? mPage) != null)
+            {
+                ShowPage(mPopup ?? mPage);
+            }
+        }
 
         public void DisplayPageData(object pageData)
         {
@@ -197,11 +226,15 @@ namespace Shell
 
         public object DisplayPopupPage(int pageNum, bool forEdit)
         {
-            Console.WriteLine("= popup page {0}", pageNum);
+            mPopup = string.Format("= popup page {0}", pageNum);
+            ShowPage(mPopup);
             return pageNum;
         }
 
-        public void HidePopupPage() { }
+        public void HidePopupPage()
+        {
+            mPopup = null;
+        }
 
         public object CreatePageContainer(string name, bool canBeDestroyed)
         {
@@ -220,7 +253,8 @@ namespace Shell
 
         public object DisplayDefaultPage(string pageName, string message)
         {
-            Console.WriteLine("= default page {0} {1}", pageName, message);
+            mPage = string.Format("= default page {0} {1}", pageName, message);
+            ShowPage(mPage);
             return pageName;
         }
 
@@ -247,7 +281,7 @@ namespace Shell
         {
             var template = request as IOpsSystemTemplateContentProvider;
             string name = template != null ? template.SystemTemplate : request.GetType().Name;
-            Console.WriteLine("= stacked {0}: {1}", name, Bound(request, "Title"));
+            ShowPage(string.Format("= stacked {0}: {1}", name, Bound(request, "Title")));
             var notify = request as System.ComponentModel.INotifyPropertyChanged;
             if (notify != null && mShown.Add(request))
             {
@@ -330,6 +364,11 @@ namespace Shell
                 button.Execute(row);
                 return true;
             }
+            var list = property.GetValue(target, null) as System.Collections.IList;
+            if (list != null && text != null)
+            {
+                return Tick(list, text);
+            }
             var changed = target.GetType().GetProperty(names[names.Length - 1] + "ChangedCommand");
             if (!property.CanWrite || (text == null && changed == null))
             {
@@ -369,6 +408,34 @@ namespace Shell
             if (changedCommand != null && changedCommand.CanExecute(null))
             {
                 changedCommand.Execute(null);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// What a list whose rows carry a check box does ("@CashManagementInfo.TillList 0,1"): the rows given, by index,
+        /// are ticked (their IsSelected set) and the others unticked. False when a row is not in the list.
+        /// </summary>
+        private static bool Tick(System.Collections.IList list, string rows)
+        {
+            var ticked = new HashSet<int>();
+            foreach (string row in rows.Split(','))
+            {
+                int index;
+                if (!int.TryParse(row, out index) || index < 0 || index >= list.Count)
+                {
+                    return false;
+                }
+                ticked.Add(index);
+            }
+            for (int i = 0; i < list.Count; i++)
+            {
+                var box = list[i] == null ? null : list[i].GetType().GetProperty("IsSelected");
+                if (box == null || !box.CanWrite)
+                {
+                    return false;
+                }
+                box.SetValue(list[i], ticked.Contains(i), null);
             }
             return true;
         }
@@ -463,7 +530,10 @@ namespace Shell
 
         public void ErrorBeep() { }
 
-        public void SetNoTranslationMode(bool doNotTranslate) { }
+        public void SetNoTranslationMode(bool doNotTranslate)
+        {
+            mNoTranslation = doNotTranslate;
+        }
 
         public void Refresh() { }
 

@@ -53,8 +53,9 @@ namespace Shell
         /// <summary>
         /// The host's delivery / take-out screen: the guest information typed into its fields
         /// (phone;first name;last name;vehicle;plate;postal code;city;address 1;address 2;state;country)
-        /// is handed to Ops for the order, and an order touched in its list (by check number) becomes
-        /// the selected one. Null for the commands that (then) go to Ops as they are.
+        /// is handed to Ops for the order, an order touched in its list (by check number) becomes
+        /// the selected one, and an order's check box in its delivery dispatch list is ticked. Null
+        /// for the commands that (then) go to Ops as they are.
         /// </summary>
         private static CommandResult RunOnOrdersScreen(OpsProcessor processor, OpsCommand command)
         {
@@ -73,6 +74,20 @@ namespace Shell
                     return CommandResult.Failure;
                 }
                 orders.SetSelectedCheck(order.CheckSummaryData.Guid);
+                return CommandResult.Success;
+            }
+            if (command.Command == OpsCommandType.DTODeliveryCheckSelected)
+            {
+                // The check box of an order in the screen's delivery dispatch list, touched again to untick it.
+                var orders = processor.OpsContext.DeliveryTakeoutInfo;
+                orders.UpdateDTOCheckList();
+                var order = orders.DeliveryDispatchCheckList == null ? null
+                    : orders.DeliveryDispatchCheckList.Find(c => c.CheckSummaryData.CheckNumber == command.Number);
+                if (order == null)
+                {
+                    return CommandResult.Failure;
+                }
+                order.DeliveryCheckSelected = !order.DeliveryCheckSelected;
                 return CommandResult.Success;
             }
             if (command.Command == OpsCommandType.GuestProfileSearch)
@@ -138,6 +153,15 @@ namespace Shell
 
         public OpsCommand Next()
         {
+            return Next(null);
+        }
+
+        /// <summary>
+        /// The next command, or null at the end of the input or when a touch leaves the dialog read for closed
+        /// (open false).
+        /// </summary>
+        public OpsCommand Next(Func<bool> open)
+        {
             Dispatcher?.RunPending();
             string line;
             while ((line = mReader.ReadLine()) != null)
@@ -152,6 +176,10 @@ namespace Shell
                 {
                     string[] touched = line.Substring(1).Split(new[] { ' ' }, 2);
                     Console.WriteLine("< touch: {0}", Touch(touched[0], touched.Length > 1 ? touched[1] : null) ? "OK" : "Failure");
+                    if (open != null && !open())
+                    {
+                        return null;
+                    }
                     continue;
                 }
                 string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
@@ -199,8 +227,16 @@ namespace Shell
                 {
                     // What a screen of the host (a reservation or wait list dialog, the quick seat
                     // panel) hands Ops with the command: an object of the named type with the fields
-                    // entered, written "TypeName{json}".
-                    command.Data = ReadData(parts[2]);
+                    // entered, written "TypeName{json}", or a value entered, "{5}"; a text the screen
+                    // hands with it comes before ("checkAvailability TableRequestDO{...}", "2 {5}").
+                    string data = parts[2];
+                    int space = data.LastIndexOf(' ', data.IndexOf('{'));
+                    if (space > 0)
+                    {
+                        command.Text = data.Substring(0, space);
+                        data = data.Substring(space + 1);
+                    }
+                    command.Data = data.StartsWith("{") ? data.Substring(1, data.Length - 2) : ReadData(data);
                     var scan = command.Data as FingerPrintData;
                     if (scan != null && scan.fingerFeature != null)
                     {
@@ -228,6 +264,14 @@ namespace Shell
                     if (TakesArguments(command.Command))
                     {
                         command.Arguments = parts[2];
+                    }
+                    else if (parts[2].IndexOf('|') >= 0)
+                    {
+                        // A key with its text and its arguments, "text|arguments" (a table and a course,
+                        // "2|1"; arguments only, "|1").
+                        string[] fields = parts[2].Split(new[] { '|' }, 2);
+                        command.Text = fields[0].Length > 0 ? fields[0] : null;
+                        command.Arguments = fields[1];
                     }
                     else
                     {
