@@ -578,6 +578,7 @@ namespace Elmetor.Ops
 
                 entry.StatusDefSetNumber = status.mStatusDefSetNumber;
                 entry.StatusDefIndex = status.mStatusDefIndex;
+                entry.CustomStates = status.mCustomStates;
             }
 
             // The server shown on the table is the one of the first check open on it.

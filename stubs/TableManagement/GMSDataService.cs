@@ -462,6 +462,38 @@ namespace Elmetor.GMSDataService
         }
 
         /// <summary>
+        /// Keeps a table suggestion on the waiting party (wait list entry or reservation) of its record guid: the table
+        /// suggested (0: none), whether the user picked it, its place in the order and the waits given. A party seated
+        /// (linked to its check, or given its seated time) keeps its table.
+        /// </summary>
+        internal static void KeepTableSuggestion(global::Elmetor.PosCore.DataStore.DbRecords.CGwGmsTableSuggestDetailReq suggestion)
+        {
+            lock (sLock)
+            {
+                TableRequestDO kept;
+                if (suggestion.RecordGuidString == null
+                    || !(WaitList.TryGetValue(suggestion.RecordGuidString, out kept) || Reservations.TryGetValue(suggestion.RecordGuidString, out kept))
+                    || kept.SeatedTime != 0 || !string.IsNullOrEmpty(kept.CheckGuidString))
+                {
+                    return;
+                }
+                kept.DiningTableID = (int)suggestion.DiningTableID;
+                kept.LastSuggestedDiningTableID = kept.DiningTableID;
+                kept.UserTblSuggest = suggestion.UserTblSuggest;
+                kept.SuggestPosition = (short)suggestion.SuggestPosition;
+                if (suggestion.EstimatedWait != null)
+                {
+                    kept.EstimatedWait = Convert.ToInt16(suggestion.EstimatedWait);
+                }
+                if (suggestion.WaitQuote != null)
+                {
+                    kept.WaitQuote = Convert.ToInt16(suggestion.WaitQuote);
+                }
+                Save();
+            }
+        }
+
+        /// <summary>
         /// The wait list of the revenue center, with the reservations due within the delay (minutes) added.
         /// </summary>
         public GMSQueryWaitlistResponse RefreshWaitList(short reservationToWaitlistDelay, int rvcId)

@@ -616,11 +616,26 @@ namespace Elmetor.TotalsPosting
             }
             if (request is CGwReadDiningTableStatusReq && response is CGwReadDiningTableStatusRsp)
             {
+                // Every dining table of the configuration has a status, open until another state is set.
+                if (global::Elmetor.PosCore.DataStore.DataStoreClient.Current != null)
+                {
+                    foreach (var table in global::Elmetor.PosCore.DataStore.DataStoreClient.Current.ReadAllDiningTables(0))
+                    {
+                        Table((long)table.DiningTableID);
+                    }
+                }
                 ((CGwReadDiningTableStatusRsp)response).mDiningTableStatusList = sTables.Values.ToList();
                 return CGwErrorCode.OK;
             }
             if (UpdateDiningTable(request))
             {
+                return CGwErrorCode.OK;
+            }
+            if (request is global::Elmetor.PosCore.DataStore.DbRecords.CGwGmsTableSuggestDetailReq)
+            {
+                // Written to the guest management records: the waiting party keeps the table suggested to it.
+                global::Elmetor.GMSDataService.GMSWorkstationClient.KeepTableSuggestion(
+                    (global::Elmetor.PosCore.DataStore.DbRecords.CGwGmsTableSuggestDetailReq)request);
                 return CGwErrorCode.OK;
             }
             if (request is CGwAddEmployeeSignInid)
@@ -1107,6 +1122,7 @@ namespace Elmetor.TotalsPosting
             {
                 status = new CGwDiningTableStatus();
                 status.mDiningTableDbId = id;
+                status.mState = "A";
                 sTables[id] = status;
             }
             return status;
@@ -1175,6 +1191,23 @@ namespace Elmetor.TotalsPosting
             {
                 CGwUpdateDiningTableGMSAltMaxCoverReqList req = (CGwUpdateDiningTableGMSAltMaxCoverReqList)request;
                 Table(req.mDiningTableDbId).mGMSAltMaximumCovers = req.mGMSAltMaximumCovers;
+                return true;
+            }
+            if (request is CGwUpdateDiningTableCustomStateReq)
+            {
+                // Each state sent replaces the table's state of its priority; an empty one clears it.
+                CGwUpdateDiningTableCustomStateReq req = (CGwUpdateDiningTableCustomStateReq)request;
+                CGwDiningTableStatus t = Table(req.mDiningTableDbId);
+                List<CGwCustomState> states = (t.mCustomStates ?? new CGwCustomState[0]).ToList();
+                foreach (CGwCustomState state in req.mCustomStates ?? new CGwCustomState[0])
+                {
+                    states.RemoveAll(s => s.mPriority == state.mPriority);
+                    if (!string.IsNullOrEmpty(state.mCustomState))
+                    {
+                        states.Add(new CGwCustomState { mPriority = state.mPriority, mCustomState = state.mCustomState });
+                    }
+                }
+                t.mCustomStates = states.OrderBy(s => s.mPriority).ToArray();
                 return true;
             }
             if (request is CGwUpdateDiningTableGMSCurrentCoverCountReqList)

@@ -148,6 +148,8 @@ namespace Elmetor.TotalsPosting
         public DateTime mCheckOpenTime;
         public int mCourseNum;
         public int mCurrentCoverCount;
+        /// <summary>The table's custom states, one a priority (none when none were set).</summary>
+        public CGwCustomState[] mCustomStates = new CGwCustomState[0];
         public int mDiningTableDbId;
         public int mEmployeeID;
         public short mGMSAltMaximumCovers;

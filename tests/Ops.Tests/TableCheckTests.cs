@@ -42,5 +42,18 @@ namespace Ops.Tests
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 9.25,", posted);
         }
+
+        /// <summary>
+        /// A check begun at table 2 gets the count seated by table management (GMSSeatedGuestCount, 4): it is posted
+        /// with 4 covers.
+        /// </summary>
+        [Fact]
+        public void SeatedGuestCountIsPostedAsCovers()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + "BeginCheckByTable 0 2\nDialogOk\nAsciiData 0 4\nGMSSeatedGuestCount\nMenuItem 101\nTenderMedia 3\n");
+
+            Assert.Contains("< GMSSeatedGuestCount: OK", printed);
+            Assert.Contains("\"Covers\": 4,", ShellSession.PostedChecks());
+        }
     }
 }

@@ -220,18 +220,43 @@ namespace Ops.Tests
         }
 
         /// <summary>
-        /// A custom state is set on table 1 and then cleared: both commands run, and the new state is posted.
+        /// A custom state is set on table 1: it is posted and kept with the table's status; at the next start the clear
+        /// finds it and posts its priority cleared, and the table keeps no state.
         /// </summary>
         [Fact]
-        public void CustomStateIsSetOnATable()
+        public void CustomStateIsKeptAndClearedAtTheNextStart()
         {
-            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
-                "DiningTableSetCustomState 0 UpdateTableCustomStateData{\"TableNumber\":1,\"Priority\":1,\"CustomState\":\"VIP\"}",
-                "DiningTableClearCustomStates 0 UpdateTableCustomStateData{\"TableNumber\":1}", ""));
-
-            ShellSession.AssertAllSucceeded(printed);
+            string printed = ShellSession.Run(ShellSession.SignIn +
+                "DiningTableSetCustomState 0 UpdateTableCustomStateData{\"TableNumber\":1,\"Priority\":1,\"CustomState\":\"VIP\"}\n");
             Assert.Contains("< DiningTableSetCustomState: OK", printed);
             Assert.Matches("MsgCGwUpdateDiningTableCustomState\t[^\n]*\"mCustomState\":\"VIP\"[^\n]*\"mDiningTableDbId\":1,", Posted());
+            Assert.Contains("\"VIP\"", File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "DiningTables.json")));
+
+            printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "DiningTableClearCustomStates 0 UpdateTableCustomStateData{\"TableNumber\":1}\n");
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Matches("MsgCGwUpdateDiningTableCustomState\t[^\n]*\"mCustomState\":\"\",\"mPriority\":1", Posted());
+            Assert.DoesNotContain("\"VIP\"", File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "DiningTables.json")));
+        }
+
+        /// <summary>
+        /// A party of two waits; as table 1 is seated Ops suggests it a table, and then the host picks table 3 for it:
+        /// the wait list entry keeps each suggestion, the last one the user's.
+        /// </summary>
+        [Fact]
+        public void TableSuggestionsAreKeptOnTheWaitListEntry()
+        {
+            const string guid = "7d2a4c1e-3b5f-4e6a-8c9d-0e1f2a3b4c5d";
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "WaitListDialogInput 0 TableRequestDO{\"RecordGuidString\":\"" + guid + "\",\"GuestName\":\"Brown\",\"CoverCnt\":2,\"RevCtrID\":1,\"RequestMethod\":\"W\"}",
+                "DiningTableSeated 0 1", ""));
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Matches("MsgCGwPostTableSuggestUpdate\t[^\n]*\"DiningTableID\":[1-3],", Posted());
+            Assert.NotEqual(0, Assert.Single(Kept("WaitList")).DiningTableID);
+
+            ShellSession.RunOnLastOutput(ShellSession.SignIn + "TableSuggest 0 CGwGmsTableSuggestDetailReq{\"TblRequestDtlID\":1,\"RecordGuidString\":\"" + guid + "\",\"DiningTableID\":3,\"UserTblSuggest\":true}\n");
+            TableRequestDO entry = Assert.Single(Kept("WaitList"));
+            Assert.Equal(3, entry.DiningTableID);
+            Assert.True(entry.UserTblSuggest);
         }
 
         /// <summary>

@@ -438,9 +438,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             ChangeDue = -ActiveLines.Where(l => l.IsTnd && l.Total < 0).Sum(l => (decimal)l.Total);
             Subtotal = SalesTotal + Discount;
             CalculateItemizersAndTax(currency, tax);
-            if (TF_COVER_KEY_USED)
+            if (TF_COVER_KEY_USED || TF_GMS_SEATING)
             {
-                // The covers entered (the guest count key) are the check's covers.
+                // The covers entered (the guest count key, or the count seated by table management) are the
+                // check's covers.
                 Covers = ManualCovers;
             }
             TotalDue = Subtotal + AutoServiceChargeTtl + Tax - Payment;
