@@ -394,16 +394,14 @@ namespace Elmetor.Ops
             {
                 if (requestType == "OpsNluSearchRequest")
                 {
-                    // The NLU dialog is refused for enhanced NLU requests, and an
-                    // invalid-operation error is shown instead.
+                    // Enhanced NLU requests (several items picked) get the enhanced NLU dialog.
                     if (!request.IsEnhancedNLU)
                     {
                         opsRequest = new OpsNluSearchRequest();
                     }
                     else
                     {
-                        ShowError(string.Format(Text.GetString(OpsText.ECommandErrorsIds.InvalidOperation), "Order Menu Items By NLU", "Menu Item NLU"));
-                        return false;
+                        opsRequest = new OpsEnhancedNluSearchRequest();
                     }
                 }
                 else

@@ -61,6 +61,7 @@ namespace Shell
                 NameField(request, command);
                 Select(request as OpsMultipleSelectionDialogRequest, command);
                 Pick(request as OpsTeamMemberRequest, command);
+                Pick(request as Elmetor.Ops.OpsRequests.OpsEnhancedNluSearchRequest, command);
                 (Ops ?? request.OpsContext).ProcessCommand(command);
             }
             if (mOpenRequests >= depth)
@@ -124,6 +125,26 @@ namespace Shell
             {
                 request.SelectedEmployee = new EmployeeSelectionRequestEntry(employee);
                 request.AddSelectedEmployeeToTeamMememberList();
+            }
+        }
+
+        /// <summary>
+        /// What the list of the enhanced NLU search does ("DialogOk 0 0,1"): the rows picked, by index, are its selected
+        /// entries before the OK.
+        /// </summary>
+        private static void Pick(Elmetor.Ops.OpsRequests.OpsEnhancedNluSearchRequest request, OpsCommand command)
+        {
+            if (request == null || command.Command != OpsCommandType.DialogOk || command.Text == null)
+            {
+                return;
+            }
+            foreach (string row in command.Text.Split(','))
+            {
+                int index;
+                if (int.TryParse(row, out index) && index >= 0 && index < request.Entries.Count)
+                {
+                    request.SelectedEntries[index] = request.Entries[index];
+                }
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Ops.Tests
@@ -79,6 +80,21 @@ namespace Ops.Tests
             Assert.DoesNotContain("Burger Meal", printed.Substring(printed.IndexOf("< UnCombo")));
             Assert.Contains("\"SubTotal\": 14.50,", ShellSession.PostedChecks());
             Assert.Contains("\"Due\": 14.68,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// In a burger meal, the soda side is selected and substituted by a soda: the meal keeps one soda, and its
+        /// 12.75 paid in cash closes the check.
+        /// </summary>
+        [Fact]
+        public void SubstitutedSideTakesTheSidesPlace()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 105\nDetailSelected 5\nSubstitute\nMenuItem 103\nAsciiData 0 12.75\nPayment 1 Cash:Cash\n");
+
+            Assert.DoesNotContain("? Request Exception", printed);
+            Assert.Contains("< Payment: OK", printed);
+            Assert.Single(Regex.Matches(printed, "\\[printer Receipt Printer\\]   Soda 0.00"));
         }
     }
 }

@@ -65,6 +65,19 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Order menu items by NLU of group 1 with nothing typed opens the group's list; the fries and the soda picked
+        /// there are both ordered.
+        /// </summary>
+        [Fact]
+        public void NluListOrdersEachMenuItemPicked()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "OrderMenuItemsByNLU 0 1\nDialogOk 0 1,2\nTenderMedia 3\n");
+
+            Assert.Contains("< OrderMenuItemsByNLU: OK", printed);
+            Assert.Contains("\"SubTotal\": 5.25,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
         /// Fries ordered on main level 2 take their level 2 price (4.00), and after going back to
         /// level 1 their level 1 price (3.00); 7.00 in cash closes the check.
         /// </summary>

@@ -631,29 +631,32 @@ namespace Elmetor.PosCore.Checks
         }
 
         /// <summary>
-        /// Puts the new combo side in the old side's place; its detail link is returned.
+        /// Files the new side under the combo meal line where the meal's sides (as the caller has set them) hold it: a
+        /// side they no longer hold (the one replaced whole) leaves the check with its lines, the new side taking its place;
+        /// else the new side follows the side before it. Its detail link is returned.
         /// </summary>
-        public int ReplaceComboSide(DbMenuItemDetail oldSide, DbMenuItemDetail newSide, GuestCheck check)
+        public int ReplaceComboSide(DbMenuItemDetail comboParent, DbMenuItemDetail newSide, GuestCheck check)
         {
-            int index = mItems.IndexOf(oldSide);
+            DbMenuItemDetail oldSide = mItems.OfType<DbMenuItemDetail>().FirstOrDefault(
+                i => i.Parent == comboParent && i.ComboMealNumber != 0 && !i.IsACondiment && !comboParent.ComboSides.Contains(i));
+            int slot = comboParent.ComboSides.IndexOf(newSide);
+            int index = oldSide != null ? mItems.IndexOf(oldSide)
+                : slot > 0 ? EndOfFamily(comboParent.ComboSides[slot - 1]) : mItems.IndexOf(comboParent) + 1;
+            if (oldSide != null)
+            {
+                mItems.RemoveAll(i => IsDescendant(i, oldSide));
+                mItems.Remove(oldSide);
+                oldSide.Parent = null;
+            }
+            // Filing the side adds it to the meal's sides; the caller has already put it in its slot.
+            List<DbMenuItemDetail> sides = comboParent.ComboSides.ToList();
             newSide.DetailLink = NextItemId();
-            newSide.ParentDetailLink = oldSide.ParentDetailLink;
-            newSide.Parent = oldSide.Parent;
-            newSide.Seat = oldSide.Seat;
-            newSide.ComboMealNumber = oldSide.ComboMealNumber;
-            if (index < 0)
-            {
-                mItems.Add(newSide);
-            }
-            else
-            {
-                mItems[index] = newSide;
-                foreach (CheckDetailItem child in mItems.Where(i => i.ParentDetailLink == oldSide.DetailLink))
-                {
-                    child.ParentDetailLink = newSide.DetailLink;
-                    child.Parent = newSide;
-                }
-            }
+            newSide.ParentDetailLink = comboParent.DetailLink;
+            newSide.Seat = comboParent.Seat;
+            newSide.Parent = comboParent;
+            comboParent.ComboSides = sides;
+            mItems.Insert(Math.Max(0, Math.Min(index, mItems.Count)), newSide);
+            OnParentDetailChanged(ParentDetailChangedEventArgs.ActionType.Update, comboParent);
             return newSide.DetailLink;
         }
 
