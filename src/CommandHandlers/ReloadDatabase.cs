@@ -185,7 +185,7 @@ namespace Elmetor.Ops.CommandHandlers
         /// </summary>
         protected override CommandResult RunCommand()
         {
-            if (!this.OP.AskQuestion(EConfirmIds.Reload))
+            if (this.Prompt && !this.OP.AskQuestion(EConfirmIds.Reload))
             {
                 return CommandResult.Cancelled;
             }

@@ -135,5 +135,19 @@ namespace Ops.Tests
             Assert.Contains("UpdateOrderDeviceTempRedirection", redirects[2]);
             ShellSession.AssertAllSucceeded(printed);
         }
+
+        /// <summary>
+        /// Cancel order without a question on a new check with a burger: the check is cancelled and the employee signs
+        /// out.
+        /// </summary>
+        [Fact]
+        public void CancelOrderNoPromptCancelsANewCheck()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "MenuItem 101\nCancelOrderNoPrompt\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< CancelOrderNoPrompt: OK", printed);
+            Assert.Contains("< SignOut: OK", printed);
+        }
     }
 }

@@ -96,6 +96,19 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Reload without a question reloads the configuration at once; the employee then signs in.
+        /// </summary>
+        [Fact]
+        public void ReloadDatabaseNoPromptAsksNothing()
+        {
+            string printed = ShellSession.Run("ReloadDatabaseNoPrompt\n" + ShellSession.SignIn);
+
+            Assert.DoesNotContain("? Request AskYesNo: Reload", printed);
+            Assert.Contains("< ReloadDatabaseNoPrompt: OK", printed);
+            Assert.Contains("< SignIn: OK", printed);
+        }
+
+        /// <summary>
         /// The second language, picked at the prompt for the guest check and customer display,
         /// shows the fries under their French name; language 1 brings the English name back.
         /// </summary>

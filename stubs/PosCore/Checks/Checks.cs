@@ -720,8 +720,10 @@ namespace Elmetor.PosCore.Checks
 
         // ---- removing
 
+        /// <summary>Removes the item with the lines filed under it (a menu item's condiments go with it).</summary>
         public void RemoveItem(CheckDetailItem item)
         {
+            mItems.RemoveAll(i => IsDescendant(i, item));
             mItems.Remove(item);
         }
 
