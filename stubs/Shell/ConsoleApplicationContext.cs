@@ -314,18 +314,20 @@ namespace Shell
         /// </summary>
         public bool Touch(string path, string text)
         {
-            if (mStackable.Count == 0 && mRequest == null)
+            // With no dialog or page open, the line touches the main screens, which show what Ops' context holds
+            // ("@TableManagement.WaitListSelectedKey 1": the wait list entry touched on the table screen).
+            object target = (object)mRequest ?? (mStackable.Count > 0 ? mStackable.Peek() : Ops);
+            if (target == null)
             {
                 return false;
             }
-            object target = (object)mRequest ?? mStackable.Peek();
             string[] names = path.Split('.');
             for (int i = 0; i < names.Length - 1 && target != null; i++)
             {
-                var step = target.GetType().GetProperty(names[i]);
+                var step = PropertyOf(target, names[i]);
                 target = step == null ? null : step.GetValue(target, null);
             }
-            var property = target == null ? null : target.GetType().GetProperty(names[names.Length - 1]);
+            var property = target == null ? null : PropertyOf(target, names[names.Length - 1]);
             var clicked = property != null || target == null || text != null ? null : target.GetType().GetMethod(names[names.Length - 1], Type.EmptyTypes);
             if (clicked != null)
             {
@@ -392,6 +394,13 @@ namespace Shell
                 changedCommand.Execute(null);
             }
             return true;
+        }
+
+        /// <summary>The property of that name the screen binds to: a public one, else one Ops shows its host.</summary>
+        private static System.Reflection.PropertyInfo PropertyOf(object target, string name)
+        {
+            return target.GetType().GetProperty(name)
+                ?? target.GetType().GetProperty(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
         }
 
         /// <summary>

@@ -260,6 +260,32 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// A party waits (table 2 then closed); the manager picks it on the table screen and suggests table 3 for it: no
+        /// authorization is asked, and the entry keeps table 3 as the user's suggestion. At the next start the suggestion
+        /// is taken back, and that is posted.
+        /// </summary>
+        [Fact]
+        public void ManagerSuggestsATableForAWaitingParty()
+        {
+            const string guid = "2e4b6d8f-1a3c-4e5f-9b7d-6c8e0a2b4d6f";
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "WaitListDialogInput 0 TableRequestDO{\"RecordGuidString\":\"" + guid + "\",\"GuestName\":\"Brown\",\"CoverCnt\":2,\"RevCtrID\":1,\"RequestMethod\":\"W\"}",
+                "DiningTableClose 0 2", "@TableManagement.WaitListSelectedKey 1", "DiningTableUserSuggested 0 3", ""));
+
+            Assert.DoesNotContain("Authorization", printed);
+            Assert.Contains("< DiningTableUserSuggested: OK", printed);
+            TableRequestDO entry = Assert.Single(Kept("WaitList"));
+            Assert.Equal(3, entry.DiningTableID);
+            Assert.True(entry.UserTblSuggest);
+
+            printed = ShellSession.RunOnLastOutput(ShellSession.SignIn +
+                "WaitListGreet 0 GMSGreetWaitlistRequest{\"TableRequestDO\":{\"RecordGuidString\":\"" + guid + "\"}}\n" +
+                "@TableManagement.WaitListSelectedKey 1\nDiningTableUserUnsuggested 0 3\n");
+            Assert.Contains("< DiningTableUserUnsuggested: OK", printed);
+            Assert.Matches("MsgCGwPostTableSuggestUpdate\t[^\n]*\"DiningTableID\":0,[^\n]*\"SuggestPosition\":0,[^\n]*\"UserTblSuggest\":false", Posted());
+        }
+
+        /// <summary>
         /// Table 2 is merged with table 1; after a restart the unmerge still finds table 2 merged.
         /// </summary>
         [Fact]
