@@ -54,27 +54,20 @@ namespace Elmetor.Ops.CommandHandlers
 
             ConvertCheck.CopyCheckDetail(gstChk, selectedCheck);
 
-            foreach (CGwCheckSummary chkSumEntry in P2PCheckInfoRepository.Instance.OtherCheckSummaries)
-            {
-                // GUIDs are compared as strings, the same form used for CheckGuid above.
-                if (chkSumEntry.mGuid.ToString() == this.InitiatingCommand.Data.ToString())
-                {
-                    selSumEntry = this.OP.GetCheckSummaryData(this.OP.OpsContext.WorkstationID, chkSumEntry);
+            // The summary shown is the one of the check read (a closed check, or one of this workstation, is in no
+            // list of the other workstations' checks).
+            selSumEntry = this.OP.GetCheckSummaryData(this.OP.OpsContext.WorkstationID, selectedCheck.total);
 
-                    selSumEntry.IsOpenCheck = false;
+            selSumEntry.IsOpenCheck = false;
 
-                    var sortDTL = new SortedCheckDetail(this.OP.OpsNumberFormatInfo);
-                    sortDTL.Init(gstChk, this.CS.RvcParm, this.OP.DataStore);
+            var sortDTL = new SortedCheckDetail(this.OP.OpsNumberFormatInfo);
+            sortDTL.Init(gstChk, this.CS.RvcParm, this.OP.DataStore);
 
-                    // The static processor must be set before the sorted-detail handler is
-                    // attached, because the handler uses it when the dialog requests detail.
-                    Elmetor.Ops.Operations.TransferTable.Common.m_OpsProcessor = this.OP;
-                    selSumEntry.RequestSortedDetail += new RequestSortedDetailHandler(Elmetor.Ops.Operations.TransferTable.Common.csd_RequestSortedDetail);
-                    break;
-                }
-            }
+            // The static processor must be set before the sorted-detail handler is
+            // attached, because the handler uses it when the dialog requests detail.
+            Elmetor.Ops.Operations.TransferTable.Common.m_OpsProcessor = this.OP;
+            selSumEntry.RequestSortedDetail += new RequestSortedDetailHandler(Elmetor.Ops.Operations.TransferTable.Common.csd_RequestSortedDetail);
 
-            // When no summary matches the GUID, selSumEntry is still null here.
             OpsDTOCheckPreviewDialogRequest dtcpr = new OpsDTOCheckPreviewDialogRequest(selSumEntry, OP.Text);
 
             if (this.OP.RunRequest(dtcpr))

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Ops.Tests
@@ -86,6 +87,30 @@ namespace Ops.Tests
             Assert.Contains("\"VoidedCheck\": true,", posted);
             Assert.Contains("\"SubTotal\": 0.0,", posted);
             Assert.Contains("\"Payment\": 0.0,", posted);
+        }
+
+        /// <summary>
+        /// A check paid (1), one service totalled (2) and a delivery order paid (3) are each viewed by their guid: the
+        /// preview shows the check.
+        /// </summary>
+        [Fact]
+        public void ViewCheckByGuidShowsClosedOpenAndDeliveryChecks()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 101\nAsciiData 0 20.00\nPayment 1 Cash:Cash\nBeginCheck\nDialogOk\nMenuItem 102\nTenderMedia 3\n" +
+                "DTOUpdateCustomerData 0 5550123;Ada;Lovelace;;;10115;Berlin;Main Street 1;;BE;DE\n" +
+                "OrderType 3\nBeginCheck\nDialogOk\nMenuItem 101\nAsciiData 0 9.25\nPayment 1 Cash:Cash\nDialogOk\nSignOut\n");
+            string views = ShellSession.SignIn;
+            foreach (Match check in Regex.Matches(printed, "PostSaleWriteCheck check \\d ([0-9a-f-]+)"))
+            {
+                views += "ViewCheckByGuid 0 @ClosedChecks " + check.Groups[1].Value + "\n@Data.CheckNumber\nDialogOk\n";
+            }
+
+            printed = ShellSession.RunOnLastOutput(views);
+            foreach (string number in new[] { "1", "2", "3" })
+            {
+                Assert.Contains("= Data.CheckNumber: " + number, printed);
+            }
         }
     }
 }
