@@ -62,6 +62,7 @@ namespace Shell
                 NameField(request, command);
                 Select(request as OpsMultipleSelectionDialogRequest, command);
                 Pick(request as OpsTeamMemberRequest, command);
+                Pick(request as Elmetor.Ops.OpsRequests.OpsEnhancedNluSearchRequest, command);
                 (Ops ?? request.OpsContext).ProcessCommand(command);
             }
             if (mOpenRequests >= depth)
@@ -125,6 +126,26 @@ namespace Shell
             {
                 request.SelectedEmployee = new EmployeeSelectionRequestEntry(employee);
                 request.AddSelectedEmployeeToTeamMememberList();
+            }
+        }
+
+        /// <summary>
+        /// What the list of the enhanced NLU search does ("DialogOk 0 0,1"): the rows picked, by index, are its selected
+        /// entries before the OK.
+        /// </summary>
+        private static void Pick(Elmetor.Ops.OpsRequests.OpsEnhancedNluSearchRequest request, OpsCommand command)
+        {
+            if (request == null || command.Command != OpsCommandType.DialogOk || command.Text == null)
+            {
+                return;
+            }
+            foreach (string row in command.Text.Split(','))
+            {
+                int index;
+                if (int.TryParse(row, out index) && index >= 0 && index < request.Entries.Count)
+                {
+                    request.SelectedEntries[index] = request.Entries[index];
+                }
             }
         }
 
@@ -327,18 +348,20 @@ namespace Shell
         /// </summary>
         public bool Touch(string path, string text)
         {
-            if (mStackable.Count == 0 && mRequest == null)
+            // With no dialog or page open, the line touches the main screens, which show what Ops' context holds
+            // ("@TableManagement.WaitListSelectedKey 1": the wait list entry touched on the table screen).
+            object target = (object)mRequest ?? (mStackable.Count > 0 ? mStackable.Peek() : Ops);
+            if (target == null)
             {
                 return false;
             }
-            object target = (object)mRequest ?? mStackable.Peek();
             string[] names = path.Split('.');
             for (int i = 0; i < names.Length - 1 && target != null; i++)
             {
-                var step = target.GetType().GetProperty(names[i]);
+                var step = PropertyOf(target, names[i]);
                 target = step == null ? null : step.GetValue(target, null);
             }
-            var property = target == null ? null : target.GetType().GetProperty(names[names.Length - 1]);
+            var property = target == null ? null : PropertyOf(target, names[names.Length - 1]);
             var clicked = property != null || target == null || text != null ? null : target.GetType().GetMethod(names[names.Length - 1], Type.EmptyTypes);
             if (clicked != null)
             {
@@ -410,6 +433,13 @@ namespace Shell
                 changedCommand.Execute(null);
             }
             return true;
+        }
+
+        /// <summary>The property of that name the screen binds to: a public one, else one Ops shows its host.</summary>
+        private static System.Reflection.PropertyInfo PropertyOf(object target, string name)
+        {
+            return target.GetType().GetProperty(name)
+                ?? target.GetType().GetProperty(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
         }
 
         /// <summary>
