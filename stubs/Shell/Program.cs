@@ -221,6 +221,11 @@ namespace Shell
                     // A key set to go to a page ("NextPage 0 =2"): the host's button carries its next page.
                     command.NextPage = int.Parse(parts[2].Substring(1), CultureInfo.InvariantCulture);
                 }
+                else if (parts.Length > 2 && key != null && (key.RequiredField & RequiredField.Index) != 0)
+                {
+                    // A key that carries a number and an index (CustomMenuLevel 1 2: the level, then its entry).
+                    command.Index = long.Parse(parts[2], CultureInfo.InvariantCulture);
+                }
                 else if (parts.Length > 2)
                 {
                     // A key carries its text in the field the command reads: Arguments for the

@@ -540,7 +540,8 @@ namespace Elmetor.TotalsPosting
                 CGwCheck check = ReadCheck(req.Guid);
                 if (check == null)
                 {
-                    return CGwErrorCode.GWERR_GUEST_CHK_NOT_FOUND;
+                    // A check begun on the workstation and not posted yet carries the ID when it is posted.
+                    return req.Guid == null ? CGwErrorCode.GWERR_GUEST_CHK_NOT_FOUND : CGwErrorCode.OK;
                 }
                 check.total.AlternateID = req.AlternateID;
                 SaveChecks();

@@ -613,6 +613,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbMenuItemClass : DbRecordBase
     {
+        // Taken onto the line ordered (DbMenuItemDetail.Set): the items of the class may be refilled.
+        public bool RefillAllowed { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.Bits AllowedCondiments { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.Bits();
         public bool Cndmnt { get; set; }
         public bool CndmntQty { get; set; }
@@ -897,7 +899,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool PromptToLookUpDefinitionWithRepeat { get; set; }
         public int RecipeNameID { get; set; }
         public bool RefillAllowed { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry RefillDescriptor { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry RefillDescriptor { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry();
         public decimal RelativeCount { get; set; }
         public bool RentalDeposit { get; set; }
         public bool Repeatable { get; set; }
@@ -1449,6 +1451,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool CASH_MANAGEMENT_DASHBOARD { get; set; }
         public bool WorkstationLockUnlock { get; set; }
         public bool Tender_Edit_Close { get; set; }
+        public bool AppClose { get; set; }
+        public bool AppMinimize { get; set; }
         public bool StoredValueAddValuePmt { get; set; }
         public bool StoredValueCheckBalance { get; set; }
         public bool StoredValueRedeemValue { get; set; }

@@ -259,7 +259,7 @@ namespace Elmetor.PosCore.Transaction
     }
 
     /// <summary>
-    /// The menu levels of the revenue center and the main and sub level in use (1 and 1 at first).
+    /// The menu levels of the revenue center (main, sub and custom levels, each with its entries).
     /// </summary>
     public class RvcMenuLevels
     {
@@ -270,32 +270,28 @@ namespace Elmetor.PosCore.Transaction
             get { return mLevels; }
         }
 
-        public int CurrentMain { get; set; } = 1;
-        public int CurrentSub { get; set; } = 1;
-
         public void Load(DataStoreClient dataStore, int revenueCenterId)
         {
             mLevels.Clear();
-            mLevels.AddRange(dataStore.ReadMainMenuLevels(revenueCenterId).OfType<object>().OfType<DbMenuLevel>());
-            mLevels.AddRange(dataStore.ReadSubMenuLevels(revenueCenterId).OfType<object>().OfType<DbMenuLevel>());
+            mLevels.AddRange(dataStore.AllIn<DbMenuLevel>(revenueCenterId));
         }
 
         /// <summary>
-        /// The menu level of the number (1-based); null where none.
+        /// The menu level of the object number; null where none.
         /// </summary>
         public DbMenuLevel Read(int number)
         {
-            return number >= 1 && number <= mLevels.Count ? mLevels[number - 1] : null;
+            return mLevels.FirstOrDefault(l => l.ObjectNumber == number);
         }
 
         public DbMenuLevel ReadMain()
         {
-            return Read(CurrentMain);
+            return mLevels.FirstOrDefault(l => l.MenuLevelType == MenuLevelType.Main);
         }
 
         public DbMenuLevel ReadSub()
         {
-            return Read(CurrentSub);
+            return mLevels.FirstOrDefault(l => l.MenuLevelType == MenuLevelType.Sub);
         }
 
         public DbMenuLevel ReadCurrentSubLevel()
