@@ -1771,7 +1771,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool Training { get; set; }
         public global::Elmetor.PosCore.Transaction.TransactionState TransState { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbEmployee TransactionEmployee { get; set; }
-        public global::Elmetor.PosCore.DataStore.DbRecords.RvcOrderType TransactionOrderType { get; set; }
+        public global::Elmetor.PosCore.DataStore.DbRecords.RvcOrderType TransactionOrderType { get; set; } = new global::Elmetor.PosCore.DataStore.DbRecords.RvcOrderType();
         public long TransferToEmployeeId { get; set; }
         /// <summary>The check's CRM link line for the record and account of the link given (null when there is none).</summary>
         private DbExtensibilityDataDetail FindCRMLinkDetail(global::Elmetor.PosCore.Checks.CRMLink link)

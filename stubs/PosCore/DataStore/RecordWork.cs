@@ -422,6 +422,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             IsPickup = false;
             IsSplit = false;
             AddedInCheckCount = 0;
+            // No order type of the transaction's own (a blank one) until one is chosen.
+            TransactionOrderType = new RvcOrderType();
             SetCheckEmployee(session, true);
             // The check belongs to the session's revenue center (the employee's when the session has none yet).
             RevenueCenterID = session == null ? new global::Elmetor.PosCore.DataStore.DbRecords.DbKey.RevCtrID()
