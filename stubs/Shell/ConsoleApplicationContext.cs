@@ -32,7 +32,10 @@ namespace Shell
             Console.WriteLine("! " + message);
         }
 
-        public void MinimizeApplication() { }
+        public void MinimizeApplication()
+        {
+            Console.WriteLine("* minimize application");
+        }
 
         public void CloseApplication()
         {

@@ -941,11 +941,16 @@ namespace Elmetor.PosCore.Printing
     }
 
     /// <summary>
-    /// The link to a KDS controller service. No controller is reached from here: requests are answered as not connected.
+    /// The link to a KDS controller service: the controller and its backup answer here, keeping whether the backup is
+    /// the active one. A status query (message 0, no payload) is answered with it; an update (message 1,
+    /// KdsUpdateActiveControllerReq) sets it.
     /// </summary>
     public class KdsMessaging
     {
+        private const int GetBackupStatus = 0;
+        private const int UpdateBackupStatus = 1;
         private static int sNextOrderId = 1;
+        private static bool sBackupIsActive;
         private readonly string mUrl;
 
         private KdsMessaging(string url)
@@ -962,7 +967,34 @@ namespace Elmetor.PosCore.Printing
         {
             Console.WriteLine("[kds] request to " + mUrl);
             response = null;
-            return global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC.EGATEWAY_CONNECTION_FAILED;
+            byte[] answer;
+            if (request.mMsgType == GetBackupStatus)
+            {
+                answer = Serialized(new KdsGetBackupStatusRsp { mKdsRC = KdsRC.KDS_RC_SUCCESS, mBackupIsActive = sBackupIsActive });
+            }
+            else if (request.mMsgType == UpdateBackupStatus)
+            {
+                var update = new KdsUpdateActiveControllerReq();
+                update.Deserialize(new MemoryStream(request.mData, request.mOffset, request.mLength));
+                sBackupIsActive = update.mBackupIsActive;
+                Console.WriteLine("[kds] controller " + update.mKdsControllerID + (sBackupIsActive ? " backup active" : " primary active"));
+                answer = new byte[0];
+            }
+            else
+            {
+                return global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC.EGATEWAY_CONNECTION_FAILED;
+            }
+            response = new NetDatagram(request.mMsgType, request.mTarget, request.mServiceClass, answer, 0, answer.Length);
+            return global::Elmetor.LES.EGateway.EGatewayDefs.EGatewayRC.EGR_OK;
+        }
+
+        private static byte[] Serialized(SerializeableBase message)
+        {
+            using (var stream = new MemoryStream())
+            {
+                message.Serialize(stream);
+                return stream.ToArray();
+            }
         }
 
         /// <summary>
