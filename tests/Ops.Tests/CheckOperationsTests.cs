@@ -152,5 +152,50 @@ namespace Ops.Tests
             Assert.Contains("\"SubTotal\": 6.25,", posted);
             Assert.Contains("\"Payment\": 6.25,", posted);
         }
+
+        /// <summary>
+        /// The manager runs the check jobs that need a privilege, each without an authorization: a check ID, a custom
+        /// menu level, a price override (fries at 2.50), an item's and the check's order type, automatic discounts
+        /// turned off (the third cookie keeps its price), the automatic service charge turned on and exempted, then on
+        /// the check picked up the covers changed, the automatic discounts removed and the soda refilled twice (free);
+        /// a transaction return (fries at -3.00), a waste check with its reason, an autofire check with its fire time,
+        /// and that check added from revenue center 1 into a check of revenue center 2.
+        /// </summary>
+        [Fact]
+        public void ManagerRunsTheCheckJobsThatNeedAPrivilege()
+        {
+            string fireTime = System.DateTime.Now.AddHours(2).ToString("yyyy-MM-dd HH:mm", System.Globalization.CultureInfo.InvariantCulture);
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
+                "GuestCheckID", "AsciiData 0 Smith", "DialogOk", "CustomMenuLevel 1 2",
+                "MenuItem 103", "MenuItem 102", "AsciiData 0 2.50", "PriceOverride", "MenuItemOrderType 2", "OrderType 2",
+                "MenuItem 107", "MenuItem 107", "AutomaticDiscountApply", "AutomaticDiscountToggle", "MenuItem 107",
+                "ServiceCharge 2", "AutoServiceChargeExempt", "TenderMedia 3",
+                "PickUpCheckByNumber 0 1", "DialogOk", "AsciiData 0 4", "GuestCount", "AutomaticDiscountRemove",
+                "RefillAuto", "@SelectedParentsText 1", "DetailSelected", "DialogOk",
+                "RefillInteractive", "@SelectedParentsText 1", "DetailSelected", "DialogOk", "TenderMedia 3",
+                "BeginCheck", "DialogOk", "TransactionReturn", "MenuItem 102", "Payment 1 Cash:Cash",
+                "DeclareWaste", "DialogOk", "MenuItem 102", "AsciiData 0 1", "DialogOk", "TenderMedia 3",
+                "AutofireCheck", "@SelectedDateTime " + fireTime, "DialogOk", "DialogOk", "MenuItem 101", "TenderMedia 3",
+                "TransactionRvc", "ClearKey", "AsciiData 0 2", "DialogOk", "BeginCheck", "DialogOk",
+                "AddTransferCheckByNumberRvcPrompt", "ClearKey", "AsciiData 0 1", "DialogOk", "AsciiData 0 4", "DialogOk", "DialogOk",
+                "TenderMedia 3", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.DoesNotContain("Authorization", printed);
+            Assert.Contains("[display] Fries          $2.50", printed);
+            Assert.Contains("LogOrderTypeChangeJournal", printed);
+            Assert.Contains("[display] Cookie         $2.00 | TotalDue      $12.87", printed);
+            Assert.Contains("[display] ASCExempt            | TotalDue      $10.93", printed);
+            Assert.Contains("LogGuestCountChangedJournal", printed);
+            Assert.Matches(new Regex(@"Cookie 2.00\r?\nSoda 0.00\r?\nSoda 0.00\r?\nSubtotal 10.75"), printed);
+            Assert.Contains("[display] 1 Fries       $-3.00", printed);
+            Assert.Contains("? Request Selection: EnterReasonCode", printed);
+            Assert.Contains("LogCheckAddTransferJournal | Check 4", printed);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"AlternateID\": \"smith\",", posted);
+            Assert.Contains("\"Covers\": 4,", posted);
+            Assert.Contains("\"FireTime\": \"" + System.DateTime.Parse(fireTime, System.Globalization.CultureInfo.InvariantCulture).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm"), posted);
+            Assert.Contains("\"rvcDbId\": 2,", posted);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Ops.Tests
@@ -185,6 +186,35 @@ namespace Ops.Tests
         private static string[] SignIns(string printed)
         {
             return printed.Split('\n').Where(l => l.StartsWith("< SignIn: ")).Select(l => l.TrimEnd()).ToArray();
+        }
+
+        /// <summary>
+        /// The manager runs the tip, cashier, kitchen controller and application jobs that need a privilege, each
+        /// without an authorization: direct and indirect tips declared for Sam, all tips edited, cashier 1 assigned
+        /// and its shift incremented, the kitchen controller's backup activated and the primary restored, the
+        /// application minimized and closed.
+        /// </summary>
+        [Fact]
+        public void ManagerRunsTheTipCashierKitchenAndApplicationJobs()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "DirectTipsOther", "AsciiData 0 4.00", "DialogOk", "AsciiData 0 2222", "DialogOk",
+                "IndirectTipsOther", "AsciiData 0 3.00", "DialogOk", "AsciiData 0 2222", "DialogOk",
+                "TipTrackEdit", "DialogOk",
+                "AsciiData 0 1", "Cashier", "IncrementCurrentCashierShift", "DialogOk", "DialogOk",
+                "ActivateBackupKdsController", "DialogOk", "RestorePrimaryKdsController", "DialogOk",
+                "MinimizeApplication", "DialogOk", "CloseApplication", "DialogOk", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.DoesNotContain("Request NumericEntry: Authorization", printed);
+            Assert.Contains("LogDeclareTipJournal | 2 Sam Server | 4.00 | DeclaredDirectTips", printed);
+            Assert.Contains("LogDeclareTipJournal | 2 Sam Server | 3.00 | DeclaredIndirectTips", printed);
+            Assert.Matches(new Regex(@"> TipTrackEdit\r?\n(.*\r?\n)*\? Request Employee\r?\n"), printed);
+            Assert.Contains("LogCashierJournal | 1 Cashier 1 | CashierAssign", printed);
+            Assert.Contains("RevCtrID 1 ShiftNumber 2", printed);
+            Assert.Matches(new Regex(@"\[kds\] controller 1 backup active\r?\n(.*\r?\n)*\[kds\] controller 1 primary active"), printed);
+            Assert.Contains("* minimize application", printed);
+            Assert.Contains("* close application", printed);
         }
     }
 }
