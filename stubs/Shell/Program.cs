@@ -221,7 +221,7 @@ namespace Shell
                     // A key set to go to a page ("NextPage 0 =2"): the host's button carries its next page.
                     command.NextPage = int.Parse(parts[2].Substring(1), CultureInfo.InvariantCulture);
                 }
-                else if (parts.Length > 2 && key != null && (key.RequiredField & RequiredField.Index) != 0)
+                else if (parts.Length > 2 && key != null && key.RequiredField == (RequiredField.Number | RequiredField.Index))
                 {
                     // A key that carries a number and an index (CustomMenuLevel 1 2: the level, then its entry).
                     command.Index = long.Parse(parts[2], CultureInfo.InvariantCulture);

@@ -158,8 +158,8 @@ namespace Ops.Tests
         /// menu level, a price override (fries at 2.50), an item's and the check's order type, automatic discounts
         /// turned off (the third cookie keeps its price), the automatic service charge turned on and exempted, then on
         /// the check picked up the covers changed, the automatic discounts removed and the soda refilled twice (free);
-        /// a transaction return (fries at -3.00), a waste check with its reason, an autofire check with its fire time,
-        /// and that check added from revenue center 1 into a check of revenue center 2.
+        /// a transaction return (the burger with its cheese at -9.25), a waste check with its reason, an autofire check
+        /// with its fire time, and that check added from revenue center 1 into a check of revenue center 2.
         /// </summary>
         [Fact]
         public void ManagerRunsTheCheckJobsThatNeedAPrivilege()
@@ -173,7 +173,7 @@ namespace Ops.Tests
                 "PickUpCheckByNumber 0 1", "DialogOk", "AsciiData 0 4", "GuestCount", "AutomaticDiscountRemove",
                 "RefillAuto", "@SelectedParentsText 1", "DetailSelected", "DialogOk",
                 "RefillInteractive", "@SelectedParentsText 1", "DetailSelected", "DialogOk", "TenderMedia 3",
-                "BeginCheck", "DialogOk", "TransactionReturn", "MenuItem 102", "Payment 1 Cash:Cash",
+                "BeginCheck", "DialogOk", "TransactionReturn", "MenuItem 101", "Payment 1 Cash:Cash",
                 "DeclareWaste", "DialogOk", "MenuItem 102", "AsciiData 0 1", "DialogOk", "TenderMedia 3",
                 "AutofireCheck", "@SelectedDateTime " + fireTime, "DialogOk", "DialogOk", "MenuItem 101", "TenderMedia 3",
                 "TransactionRvc", "ClearKey", "AsciiData 0 2", "DialogOk", "BeginCheck", "DialogOk",
@@ -188,7 +188,7 @@ namespace Ops.Tests
             Assert.Contains("[display] ASCExempt            | TotalDue      $10.93", printed);
             Assert.Contains("LogGuestCountChangedJournal", printed);
             Assert.Matches(new Regex(@"Cookie 2.00\r?\nSoda 0.00\r?\nSoda 0.00\r?\nSubtotal 10.75"), printed);
-            Assert.Contains("[display] 1 Fries       $-3.00", printed);
+            Assert.Contains("[display] 1 Burger      $-8.50 | TotalDue      $-9.25", printed);
             Assert.Contains("? Request Selection: EnterReasonCode", printed);
             Assert.Contains("LogCheckAddTransferJournal | Check 4", printed);
             string posted = ShellSession.PostedChecks();

@@ -79,11 +79,12 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                     Name = data.MiMaster.Name;
                 }
             }
+            // The count with its sign as given: a void or return is negated by the caller (with the total), or, for a
+            // default condiment, afterwards together with its total.
             int count = data.Count == 0 ? 1 : data.Count;
-            SetCount(data.Return ? -Math.Abs(count) : count);
+            SetCount(count);
             // The count as a fraction (numerator over denominator); a whole count is count over 1.
-            int numerator = data.Numerator == 0 ? count : data.Numerator;
-            Numerator = data.Return ? -Math.Abs(numerator) : numerator;
+            Numerator = data.Numerator == 0 ? count : data.Numerator;
             Denominator = data.Denominator == 0 ? 1 : data.Denominator;
             Total = data.Total;
             Return = data.Return;
