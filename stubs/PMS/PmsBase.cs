@@ -1,4 +1,4 @@
-// Stand-in for the property management (PMS) interface base: result codes and the link that carries messages to an interface host; the local host records each message in the output folder and answers it by echoing it back.
+// Stand-in for the property management (PMS) interface base: result codes and the link that carries messages to an interface host; the local host records each message in the output folder; a table management interface's message is answered by the table management system (InterfaceHosts.cs), any other is echoed back.
 using System;
 using Elmetor.LES.Interface;
 using SimphonyUtilities;
@@ -29,11 +29,14 @@ namespace Elmetor.PMS.PmsBase
 
     /// <summary>
     /// The link to an interface host at GatewayURL. The local host writes each message it
-    /// receives to pms.txt in the output folder and, unless the message is send-only, replies with
-    /// the message itself.
+    /// receives to pms.txt in the output folder and, unless the message is send-only, replies: the
+    /// table management system (service type 3) with its answer, any other host with the message itself.
     /// </summary>
     public class InterfaceCommunication
     {
+        /// <summary>The service type of a table management system interface.</summary>
+        private const short TableManagementServiceType = 3;
+
         public string GatewayURL { get; set; }
 
         public PmsResult TxPmsCmd(ref string request, ref string response, InterfaceDefinition interfaceDefinition,
@@ -48,7 +51,14 @@ namespace Elmetor.PMS.PmsBase
                 DateTime.Now, workstationId, interfaceDefinition.Name, interfaceDefinition.ObjectNumber,
                 GatewayURL, request, Environment.NewLine));
 
-            response = txOnly ? string.Empty : request;
+            if (txOnly)
+            {
+                response = string.Empty;
+            }
+            else
+            {
+                response = interfaceDefinition.ServiceType == TableManagementServiceType ? TableManagementHost.Answer(request) : request;
+            }
             return PmsResult.Success;
         }
     }

@@ -66,7 +66,7 @@ namespace SimphonyUtilities
         }
     }
 
-    /// <summary>The folder the stand-in devices and logs write to: OPS_OUTPUT_DIR, else "output" beside the running assembly.</summary>
+    /// <summary>The folder the stand-in devices and logs write to: OPS_OUTPUT_DIR, else "Output" beside the running assembly.</summary>
     internal static class OutputFolder
     {
         public static string Path
@@ -76,7 +76,7 @@ namespace SimphonyUtilities
                 string dir = Environment.GetEnvironmentVariable("OPS_OUTPUT_DIR");
                 if (string.IsNullOrEmpty(dir))
                 {
-                    dir = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "output");
+                    dir = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Output");
                 }
                 Directory.CreateDirectory(dir);
                 return dir;

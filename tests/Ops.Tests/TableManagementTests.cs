@@ -246,5 +246,27 @@ namespace Ops.Tests
             Assert.DoesNotContain("TableIsAlreadyUnmerged", printed);
             Assert.Contains("< UnmergeTable: OK", printed);
         }
+
+        /// <summary>
+        /// Table 1 is marked clean through the table management interface, a check is begun on it and service
+        /// totalled, and the check is transferred to table 3: the table management system keeps table 1 clean and
+        /// the check on table 3, where it is picked up.
+        /// </summary>
+        [Fact]
+        public void TableManagementSystemKeepsTheTableStatusAndTheTransferredCheck()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "TMSClean", "AsciiData 0 1", "DialogOk",
+                "BeginCheckByTable 0 1", "DialogOk", "MenuItem 101", "TenderMedia 3",
+                "TMSTransfer", "AsciiData 0 1", "DialogOk", "DialogOk", "AsciiData 0 3", "DialogOk",
+                "PickupCheckByTable 0 3", "DialogOk", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< TMSTransfer: OK", printed);
+            Assert.Contains("< PickUpCheckByTable: OK", printed);
+            string kept = File.ReadAllText(Path.Combine(ShellSession.Folder, "Output", "TableManagementSystem.json"));
+            Assert.Matches("\"Table\": \"1\",\\s*\"Status\": \"BUS_TABLE\"", kept);
+            Assert.Matches("\"Table\": \"3\",\\s*\"Status\": null,\\s*\"Checks\": \\[\\s*\"1\"", kept);
+        }
     }
 }

@@ -659,7 +659,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
 
         /// <summary>Sends an inquiry to the PMS interface host. As with the PMS link stand-in, the local host records the
-        /// message (the inquiry data as key=value pairs) in pms.txt in the output folder and answers by echoing it.</summary>
+        /// message (the inquiry data as key=value pairs) in pms.txt in the output folder; the hotel system answers with the
+        /// guest it holds for the reference number (AccountId), after the inquiry's command letter and a space: the
+        /// reference and the guest's name, 16 characters a row. A reference it holds no guest for finds no room.</summary>
         public global::Elmetor.PosCore.DataStore.DbRecords.PmsBase.PmsResult PmsInquire(ref string response, bool offlinePosting, object pmsData, object pmsInterface)
         {
             IDictionary data = pmsData as IDictionary;
@@ -676,8 +678,19 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             string request = string.Join("|", pairs);
             global::SimphonyUtilities.OutputFolder.Append("pms.txt", string.Format("{0:yyyy-MM-dd HH:mm:ss} inquire{1}: {2}{3}",
                 DateTime.Now, offlinePosting ? " (offline)" : string.Empty, request, Environment.NewLine));
-            response = request;
-            return offlinePosting ? PmsResult.OfflinePosting : PmsResult.Success;
+            if (offlinePosting)
+            {
+                response = request;
+                return PmsResult.OfflinePosting;
+            }
+            global::Elmetor.PMS.PmsBase.HotelGuest guest = global::Elmetor.PMS.PmsBase.HotelHost.Guest(Convert.ToString(data["AccountId"]));
+            if (guest == null)
+            {
+                response = string.Empty;
+                return PmsResult.NoRoomFound;
+            }
+            response = "I " + guest.Reference.PadRight(16) + guest.Name;
+            return PmsResult.Success;
         }
         public enum PmsResult
         {
