@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Ops.Tests
@@ -79,6 +80,80 @@ namespace Ops.Tests
             Assert.DoesNotContain("Burger Meal", printed.Substring(printed.IndexOf("< UnCombo")));
             Assert.Contains("\"SubTotal\": 14.50,", ShellSession.PostedChecks());
             Assert.Contains("\"Due\": 14.68,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// The burger meal is ordered and sized up (ComboSize 2): its fries, the side that can be resized, go to the
+        /// large size and cost 1.00 in the meal, so the check is 13.75.
+        /// </summary>
+        [Fact]
+        public void ComboSizeResizesTheMealsSide()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "MenuItem 105\nComboSize 2\nTenderMedia 3\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< ComboSize: OK", printed);
+            Assert.Contains("  Fries 1.00", printed);
+            Assert.Contains("\"SubTotal\": 13.75,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// The size is chosen before the burger meal is ordered (ComboOrderSize 2): the meal is ordered large, its fries
+        /// at the large side's 1.00, so the check is 13.75.
+        /// </summary>
+        [Fact]
+        public void ComboOrderSizeOrdersTheMealAtThatSize()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "ComboOrderSize 2\nMenuItem 105\nTenderMedia 3\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("  Fries 1.00", printed);
+            Assert.Contains("\"SubTotal\": 13.75,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// The kids meal waits for its side (fries or soda); an alternate side is asked for and the cookie, of the
+        /// side group's alternate group, goes into the meal as its side, where it costs nothing: the check is the meal's
+        /// 7.00 with the burger's cheese, 7.75.
+        /// </summary>
+        [Fact]
+        public void AlternateSideFromTheAlternateGroupGoesIntoTheMeal()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "MenuItem 110\nComboAlternateSide\nMenuItem 107\nTenderMedia 3\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("  Cookie 0.00", printed);
+            Assert.Contains("\"SubTotal\": 7.75,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// Two burger meals are ordered as two meals; with bulk order on, the two are one meal line of quantity 2.
+        /// </summary>
+        [Fact]
+        public void BulkOrderOrdersTheMealsAsOneLine()
+        {
+            string apart = ShellSession.Run(ShellSession.SignInAndBeginCheck + "AsciiData 0 2\nMenuItem 105\nTenderMedia 3\n");
+            string bulk = ShellSession.Run(ShellSession.SignInAndBeginCheck + "ComboBulkOrder\nAsciiData 0 2\nMenuItem 105\nTenderMedia 3\n");
+
+            Assert.Equal(2, Regex.Matches(apart, "\nBurger Meal 12.00").Count);
+            Assert.Contains("\n2 Burger Meal 24.00", bulk);
+            ShellSession.AssertAllSucceeded(bulk);
+        }
+
+        /// <summary>
+        /// The burger meal is service totalled, the check picked up and a second meal ordered; UnComboAll, which the
+        /// sample's extension data turns on, breaks both meals into their items at their own prices.
+        /// </summary>
+        [Fact]
+        public void UnComboAllBreaksEveryMealOfTheCheck()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 105\nTenderMedia 3\nPickUpCheckByNumber 0 1\nDialogOk\nMenuItem 105\nUnComboAll\nTenderMedia 3\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< UnComboAll: OK", printed);
+            Assert.DoesNotContain("Burger Meal", printed.Substring(printed.IndexOf("< UnComboAll")));
+            Assert.Contains("\"SubTotal\": 29.00,", ShellSession.PostedChecks());
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Ops.Tests
@@ -117,7 +118,7 @@ namespace Ops.Tests
 
         /// <summary>
         /// Commands that read values a record holds even when the sample leaves them out: the seat filter page opens
-        /// (the check's seats printed this session), the search by second name opens (no item has one), and consumer
+        /// (the check's seats printed this session), the search by second name opens, and consumer
         /// pay with no options says no pay type is enabled.
         /// </summary>
         [Fact]
@@ -194,6 +195,35 @@ namespace Ops.Tests
 
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("[kds] KdsThemeActivated 1", printed.Substring(0, printed.IndexOf("> AsciiData")));
+        }
+
+        /// <summary>
+        /// Master group 1 orders the fries, its master item.
+        /// </summary>
+        [Fact]
+        public void MasterGroupOrdersItsMenuItem()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "MenuItemMasterGroup 1\nTenderMedia 3\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("[display] Fries          $3.00", printed);
+        }
+
+        /// <summary>
+        /// The searches by second and third name list the hot dog by its second name (Frank) and its third (Wiener);
+        /// picking it orders the hot dog, each time with its required cheese.
+        /// </summary>
+        [Fact]
+        public void SecondAndThirdNameSearchesOrderTheItemOfThatName()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "OrderMenuItemByName2\n@Entries\n@SelectedEntry Entries 0\nDialogOk\nMenuItem 104\n" +
+                "OrderMenuItemByName3\n@Entries\n@SelectedEntry Entries 0\nDialogOk\nMenuItem 104\nTenderMedia 3\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("= Entries: 111 - Frank", printed);
+            Assert.Contains("= Entries: 111 - Wiener", printed);
+            Assert.Equal(2, Regex.Matches(printed, "\nHot Dog 5.00").Count);
         }
     }
 }

@@ -112,5 +112,19 @@ namespace Ops.Tests
             Assert.Contains("\"SubTotal\": 10.50,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
         }
+
+        /// <summary>
+        /// The hot dog's class requires a topping and pops up condiment page 4 when ordered; with the cheese on it,
+        /// RecallPopupCondimentOrderer opens that page again.
+        /// </summary>
+        [Fact]
+        public void PopupCondimentPageIsRecalled()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "MenuItem 111\nMenuItem 104\nRecallPopupCondimentOrderer\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< RecallPopupCondimentOrderer: OK", printed);
+            Assert.Contains("> RecallPopupCondimentOrderer\n= popup page 4", printed.Replace("\r\n", "\n"));
+        }
     }
 }

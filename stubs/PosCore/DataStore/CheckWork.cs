@@ -641,6 +641,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 lines.SetAllDtlToPrevLastRound();
                 Detail = lines;
             }
+            // The check taken up begins the round after the one it was last posted in.
+            RoundNumber = posted.total.RoundNumber + 1;
             RvcParmDef = rvcParameter;
             if (rvcParameter != null && rvcParameter.RevCtrID.Value != 0 && rvcParameter.RevCtrID != RevenueCenterID)
             {

@@ -893,10 +893,11 @@ namespace Elmetor.PosCore.DataStore
             return First<DbEmployee>(null, "IdNumber", idNumber);
         }
 
-        // Always null: the sample configuration defines no extension data properties on any table.
+        /// <summary>The value of the extension data property kept for the table (null when none is kept).</summary>
         public object ReadExtensionDataProperty(DbTableID tableId, string propertyName)
         {
-            return null;
+            DbExtensionDataProperty property = Table<DbExtensionDataProperty>().FirstOrDefault(p => p.Name == propertyName && GetTableSchemaID(p.TableName).Value == tableId.Value);
+            return property == null ? null : property.Value;
         }
 
         public int ReadMenuItemMasterObjNumByIDCached(object masterId)

@@ -635,7 +635,11 @@ namespace Elmetor.PosCore.DataStore
             Type type = RecordType(tableName);
             if (type == null)
             {
-                return new DbTableID();
+                // A database table the sample keeps no records of, named by the extension data kept for it: numbered
+                // after the record tables.
+                List<string> named = Table<DbExtensionDataProperty>().Select(p => p.TableName).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+                int at = named.FindIndex(n => string.Equals(n, tableName, StringComparison.OrdinalIgnoreCase));
+                return at < 0 ? new DbTableID() : new DbTableID(mTables.Count + at + 1);
             }
             int index = mTables.Keys.ToList().IndexOf(type);
             return new DbTableID(index + 1);

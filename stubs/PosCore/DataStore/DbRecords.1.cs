@@ -1660,7 +1660,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool Discountable { get; set; }
         public global::Elmetor.PosCore.DataStore.DbRecords.DbStringEntry Name { get; set; }
         public int ObjectNumber { get; set; }
-        public List<object> SubstituteGroups { get; set; }
+        /// <summary>The groups whose items may stand in for this group's when an alternate side is asked for.</summary>
+        public List<global::Elmetor.PosCore.DataStore.DbRecords.DbSubstitutionGroup> SubstituteGroups { get; set; } = new List<global::Elmetor.PosCore.DataStore.DbRecords.DbSubstitutionGroup>();
     }
 
     public partial class DbComboGroupMenuItem : DbRecordBase

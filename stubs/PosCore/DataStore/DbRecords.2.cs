@@ -315,6 +315,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
     }
 
+    /// <summary>A property of the extension data kept for a database table (by its schema name), with its value.</summary>
+    public partial class DbExtensionDataProperty : DbRecordBase
+    {
+        public string TableName { get; set; }
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+
     public partial class DbExtensionApplication : DbRecordBase
     {
         public bool AllowReloadOfScriptsWithDlls { get; set; }
@@ -838,7 +846,11 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         }
         public bool IsRemovableOnTheFlyComboMeal { get; set; }
         public bool IsSelectable { get; set; }
-        public bool IsSizedComboMeal { get; set; }
+        /// <summary>A line of a sized meal: it carries the meal's size.</summary>
+        public bool IsSizedComboMeal
+        {
+            get { return ComboMealSize != 0; }
+        }
         public bool IsTimedFireItem { get; set; }
         public decimal ItemWeight { get; set; }
         public int KdsCourseNum { get; set; }
@@ -1792,7 +1804,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public partial class DbSubstitutionGroup : DbRecordBase
     {
-        public object AlternateComboGroup { get; set; }
+        /// <summary>The id of the alternate combo group.</summary>
+        public long AlternateComboGroup { get; set; }
     }
 
     public static partial class DbTEAM_DEF

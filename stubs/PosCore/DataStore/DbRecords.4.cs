@@ -1165,7 +1165,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
 
     public enum SluType
     {
-        Condiment,
+        /// <summary>The lookup type of condiment screens (DbScreenLookup.LOOKUP_CONDIMENT).</summary>
+        Condiment = 1,
     }
 
     public partial class SortAndConsolidateParameters
