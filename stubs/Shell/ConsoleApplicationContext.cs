@@ -224,7 +224,10 @@ namespace Shell
             return pageName;
         }
 
-        public void SetEngagePage(object container, string name) { }
+        public void SetEngagePage(object container, string name)
+        {
+            Console.WriteLine("= engage page " + name);
+        }
 
         public bool PushStackableRequest(IOpsStackableRequest request)
         {

@@ -16,6 +16,9 @@ namespace Shell
         private static int Main(string[] args)
         {
             int workstationId = args.Length > 0 ? int.Parse(args[0], CultureInfo.InvariantCulture) : 1;
+            // The workstation's registry, as Windows 8.1 holds it (Registry/ beside the program): Mono reads it as the
+            // machine's.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Registry"));
             var input = new CommandReader(Console.In);
             // The host's dispatcher on this, the command thread: work handed to it runs before the next line is read.
             input.Dispatcher = new CommandThreadDispatcher();

@@ -38,9 +38,9 @@ namespace Ops.Tests
         }
 
         /// <summary>
-        /// The sample's pages (1 sign-in, 2 transaction, 3 in transaction): the page prompt lists them and goes to the
-        /// page picked, a page key goes to the page it carries, and a key set to a page that is not configured ends
-        /// INVALID_PAGE_NBR.
+        /// The sample's pages (1 sign-in, 2 transaction, 3 in transaction, 4 condiments): the page prompt lists them and
+        /// goes to the page picked, a page key goes to the page it carries, and a key set to a page that is not configured
+        /// ends INVALID_PAGE_NBR.
         /// </summary>
         [Fact]
         public void PageKeysAndThePagePromptGoToTheConfiguredPages()
@@ -49,13 +49,26 @@ namespace Ops.Tests
                 "NextPagePrompt", "@Entries", "AsciiData 0 3", "DialogOk", "NextPage 0 =2", "NextPage 0 =9", "DialogOk", "")).Replace("\r\n", "\n");
 
             Assert.Contains("? Request Selection: Select next page", printed);
-            Assert.Contains("= Entries: 1 - Sign In | 2 - Transaction | 3 - In Transaction\n", printed);
+            Assert.Contains("= Entries: 1 - Sign In | 2 - Transaction | 3 - In Transaction | 4 - Condiments\n", printed);
             string chosen = printed.Substring(printed.IndexOf("> AsciiData 0 3"));
             Assert.Contains("= page 3 ", chosen.Substring(0, chosen.IndexOf("< NextPagePrompt: OK")));
             string key = printed.Substring(printed.IndexOf("> NextPage 0 =2"));
             Assert.Contains("= page 2 ", key.Substring(0, key.IndexOf("< NextPage: OK")));
             Assert.Contains("? Request Error: INVALID_PAGE_NBR 9", printed);
             Assert.Contains("< NextPage: INVALID_PAGE_NBR", printed);
+        }
+
+        /// <summary>
+        /// The Bar assigns a hub page: in the Bar, Hub opens the hub page in the engagement container.
+        /// </summary>
+        [Fact]
+        public void HubOpensTheHubPage()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + "TransactionRvcIndex 2\nHub\n");
+
+            Assert.Contains("= engage page Hub", printed);
+            Assert.Contains("= container Engage", printed);
+            Assert.Contains("< Hub: OK", printed);
         }
     }
 }
