@@ -45,6 +45,26 @@ namespace Ops.Tests
             Assert.Matches(new Regex(@"> MenuItem 101\r?\n(.*\r?\n)*\[ext\] preview 1\r?\n(.*\r?\n)*< MenuItem: OK"), printed);
             Assert.Matches(new Regex(@"> Void\r?\n(.*\r?\n)*\[ext\] void\r?\n(.*\r?\n)*< Void: OK"), printed);
         }
+
+        /// <summary>
+        /// The sample's prompt application (CheckPromptApp of the stand-in library), run from a key, puts a list prompt
+        /// on the check ("Inside"); the line is selected and EditPromptDetails answers it with its third entry: the check
+        /// prints the line as "Bar" and is posted with the answer.
+        /// </summary>
+        [Fact]
+        public void PromptPutOnTheCheckByAnApplicationIsEdited()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "RunExtensibilityApp 0 type=dll;appname=Events;filename=Stubs.dll;function=CheckPromptApp;arg=AddPrompt\n" +
+                "DetailSelected 1\nEditPromptDetails\nAsciiData 0 2\nDialogOk\nTenderMedia 3\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request Selection: Where is the guest seated?", printed);
+            Assert.Matches(new Regex(@"Check 1\r?\nBar\r?\n"), printed);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("DisplayName\\\":\\\"Bar", posted);
+            Assert.Contains("<returnValue>Bar</returnValue>", posted);
+        }
     }
 
     /// <summary>

@@ -216,22 +216,34 @@ namespace Elmetor.PosCore.Extensibility
             {
                 return false;
             }
-            bool handled = false;
-            IExecutionContext previous = ExecutionContext.CurrentExecutionContext;
-            ExecutionContext.CurrentExecutionContext = this;
-            try
+            return RunAsCurrent(() =>
             {
+                bool handled = false;
                 foreach (EventMonitorDelegate handler in list.ToList())
                 {
                     handler(sender, args);
                     handled = true;
                 }
+                return handled;
+            });
+        }
+
+        /// <summary>
+        /// Runs the application's code with this context as the current one (ExecutionContext.CurrentExecutionContext),
+        /// as the application's handlers and the code a key runs find it.
+        /// </summary>
+        public T RunAsCurrent<T>(Func<T> code)
+        {
+            IExecutionContext previous = ExecutionContext.CurrentExecutionContext;
+            ExecutionContext.CurrentExecutionContext = this;
+            try
+            {
+                return code();
             }
             finally
             {
                 ExecutionContext.CurrentExecutionContext = previous;
             }
-            return handled;
         }
     }
 
@@ -387,7 +399,8 @@ namespace Elmetor.PosCore.Extensibility
         }
 
         /// <summary>
-        /// Calls a public method (with no arguments, or with the argument given) of a class of a loaded assembly.
+        /// Calls a public method (with no arguments, or with the argument given) of a class of a loaded assembly, with the
+        /// application's context as the current one.
         /// </summary>
         public object ExecuteManagedAssemblyCode(object argument, string assemblyName, string className, string methodName)
         {
@@ -404,7 +417,7 @@ namespace Elmetor.PosCore.Extensibility
                     continue;
                 }
                 object target = m.IsStatic ? null : (mApplications.FirstOrDefault(o => t.IsInstanceOfType(o)) ?? Activator.CreateInstance(t));
-                return m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { argument });
+                return Context.RunAsCurrent(() => m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { argument }));
             }
             return null;
         }
