@@ -485,10 +485,10 @@ namespace Elmetor.PosCore.Extensibility
         {
         }
 
-        public ExtensibilityDataInfo(string dataName, string dataType, string data)
+        public ExtensibilityDataInfo(string displayName, string dataName, string data)
         {
+            DisplayName = displayName;
             ExtensibilityDataName = dataName;
-            ExtensibilityDataType = dataType;
             StringData = data;
         }
 
