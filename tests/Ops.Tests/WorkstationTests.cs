@@ -134,21 +134,24 @@ namespace Ops.Tests
         }
 
         /// <summary>
-        /// Languages 3 and 4 are changed to by their keys, for the operator display and for the guest check and customer
-        /// display: the fries show under their Spanish, then their German name.
+        /// Languages 3 and 4 are changed to by their keys, for the operator display (the language the main screens show is
+        /// Spanish, then German) and for the guest check and customer display: the fries show under their Spanish, then
+        /// their German name.
         /// </summary>
         [Fact]
         public void ThirdAndFourthLanguagesAreChangedTo()
         {
             string printed = ShellSession.Run(
                 ShellSession.SignIn +
-                "ChangeToLanguage3\nChangeToLanguage4\nChangeToPrintLanguage3\n" +
+                "ChangeToLanguage3\n@CurrentLangObjNum\nChangeToLanguage4\n@CurrentLangObjNum\nChangeToPrintLanguage3\n" +
                 "BeginCheck\nDialogOk\nMenuItem 102\nChangeToPrintLanguage4\n" +
                 "TransactionCancel\nDialogOk\nSignOut\n");
 
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("[display] Patatas fritas", printed);
             Assert.Contains("[display] Pommes frites", printed);
+            Assert.Contains("= CurrentLangObjNum: 3", printed);
+            Assert.Contains("= CurrentLangObjNum: 4", printed);
         }
 
         /// <summary>
