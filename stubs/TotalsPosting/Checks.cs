@@ -49,6 +49,9 @@ namespace Elmetor.TotalsPosting
         public decimal Due { get; set; }
         public decimal Payment { get; set; }
         public decimal PendingAutoDiscount { get; set; }
+        /// <summary>The check's own options, kept with its header: its automatic discounts turned off, a VIP check.</summary>
+        public bool AutomaticDiscountsDisabled { get; set; }
+        public bool ChkVip { get; set; }
         public bool IsClosedCheckVoid { get; set; }
         public bool VoidedCheck { get; set; }
         public int AddedToCheckNum { get; set; }

@@ -52,6 +52,21 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// A cookie is service totalled in the dining room, which works out automatic discounts only on their key: picked
+        /// up and service totalled again, it is still 2.00 (the check keeps its automatic discounts off, so no half price
+        /// discount is added as new at pickup).
+        /// </summary>
+        [Fact]
+        public void PickedUpCheckKeepsItsAutomaticDiscountsOff()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 107\nTenderMedia 3\nPickUpCheckByNumber 0 1\nDialogOk\nTenderMedia 3\n");
+
+            Assert.DoesNotContain("Half Price Cookies", printed);
+            Assert.Equal(2, Regex.Matches(printed, "\\[printer Validation\\] 1 2.00").Count);
+        }
+
+        /// <summary>
         /// The discount typed by its lookup number (1, the 10% discount) takes 0.85 off the burger: 8.40 is paid.
         /// </summary>
         [Fact]

@@ -257,13 +257,18 @@ namespace Ops.Tests
             Assert.DoesNotContain("[order device OrderDevice1]", printed);
         }
 
-        /// <summary>A check made a rush order and a VIP check: its kitchen order is marked RUSH and VIP.</summary>
+        /// <summary>
+        /// A check made a rush order and a VIP check: its kitchen order is marked RUSH and VIP; picked up, the soda of
+        /// its next round is still marked VIP (the check stays a VIP check).
+        /// </summary>
         [Fact]
         public void RushAndVipAreMarkedOnTheKitchenOrder()
         {
-            string printed = Run(ShellSession.SignInAndBeginCheck + "RushOrder\nVipCheck\nMenuItem 102\nTenderMedia 3\n");
+            string printed = Run(ShellSession.SignInAndBeginCheck + "RushOrder\nVipCheck\nMenuItem 102\nTenderMedia 3\n" +
+                "PickUpCheckByNumber 0 1\nDialogOk\nMenuItem 103\nTenderMedia 3\n");
 
             Assert.Contains("[order device OrderDevice1] ==== Order check 1 Morgan Manager RUSH VIP ", printed);
+            Assert.Matches(@"\[order device OrderDevice1\] ==== Order check 1 Morgan Manager VIP [^\n]*\n\[order device OrderDevice1\] Soda", printed);
         }
 
         /// <summary>

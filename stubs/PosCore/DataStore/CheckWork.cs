@@ -602,6 +602,8 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             TotalDue = t.Due;
             Payment = t.Payment;
             PendingAutoDiscount = t.PendingAutoDiscount;
+            AutomaticDiscountsDisabled = t.AutomaticDiscountsDisabled;
+            ChkVip = t.ChkVip;
             VoidedCheck = t.VoidedCheck;
             AddedToCheckNum = t.AddedToCheckNum;
             AddedToRevCtrID = t.AddedToRevCtrID;

@@ -726,6 +726,8 @@ namespace Elmetor.PosCore.Posting
             t.Due = check.TotalDue;
             t.Payment = check.Payment;
             t.PendingAutoDiscount = check.PendingAutoDiscount;
+            t.AutomaticDiscountsDisabled = check.AutomaticDiscountsDisabled;
+            t.ChkVip = check.ChkVip;
             t.IsClosedCheckVoid = check.ClosedCheckVoid;
             t.VoidedCheck = check.VoidedCheck;
             t.AddedToCheckNum = check.AddedToCheckNum;
