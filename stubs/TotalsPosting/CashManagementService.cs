@@ -1,6 +1,6 @@
 // Stand-in for the cash management service behind the check and posting service: it keeps the receptacle sessions
 // (tills, safes, bank deposits, ...) this workstation opened (a session closed is kept closed), the cash transactions
-// posted to them, their counts (as adjusted), a till's users and a safe's change orders, and answers the receptacle reads
+// posted to them, their counts (as adjusted), a till's users (or that it allows all users) and a safe's change orders, and answers the receptacle reads
 // from them with each session's balance (the status: per receptacle type, its open sessions and their balances). The
 // messages are the workstation's own types, read by their field names. What it holds is kept in
 // Output/CashManagement.json and read back at the first request of a start, and the tills it holds on a workstation's
@@ -26,6 +26,8 @@ namespace Elmetor.TotalsPosting
         private static long sLastTransactionId;
         private static readonly List<object> sChangeOrders = new List<object>();
         private static long sLastChangeOrderId;
+        /// <summary>The sessions that allow all users (their status), by guid.</summary>
+        private static readonly HashSet<string> sAllowAllUsers = new HashSet<string>();
         private static bool sRead;
 
         /// <summary>The transaction type (cash out) of a till assignment request that takes the till off its drawer.</summary>
@@ -193,6 +195,7 @@ namespace Elmetor.TotalsPosting
             public long LastTransactionId;
             public List<object> ChangeOrders;
             public long LastChangeOrderId;
+            public List<string> AllowAllUsers;
         }
 
         private static readonly JsonSerializerSettings KeptSettings = new JsonSerializerSettings
@@ -212,7 +215,7 @@ namespace Elmetor.TotalsPosting
             {
                 Receptacles = sReceptacles, Transactions = sTransactions, DrawerTills = sDrawerTills, Counts = sCounts,
                 CountTransactions = sCountTransactions, LastTransactionId = sLastTransactionId,
-                ChangeOrders = sChangeOrders, LastChangeOrderId = sLastChangeOrderId,
+                ChangeOrders = sChangeOrders, LastChangeOrderId = sLastChangeOrderId, AllowAllUsers = sAllowAllUsers.ToList(),
             };
             File.WriteAllText(KeptFile, JsonConvert.SerializeObject(kept, Formatting.Indented, KeptSettings));
         }
@@ -247,6 +250,7 @@ namespace Elmetor.TotalsPosting
                     sLastTransactionId = kept.LastTransactionId;
                     sChangeOrders.AddRange(kept.ChangeOrders ?? new List<object>());
                     sLastChangeOrderId = kept.LastChangeOrderId;
+                    sAllowAllUsers.UnionWith(kept.AllowAllUsers ?? new List<string>());
                 }
             }
             global::Elmetor.PosCore.DataStore.DataStoreClient store = global::Elmetor.PosCore.DataStore.DataStoreClient.Current;
@@ -615,7 +619,7 @@ namespace Elmetor.TotalsPosting
 
         /// <summary>
         /// Changes a session kept here as its detail sent says (a close: its state and close time; its count sheet,
-        /// failed counts or reference), each part only when the request says to write it.
+        /// failed counts, reference or status), each part only when the request says to write it.
         /// </summary>
         private static void UpdateSession(object request)
         {
@@ -630,6 +634,18 @@ namespace Elmetor.TotalsPosting
                 foreach (string[] update in SessionUpdates.Where(u => Convert.ToBoolean(Get(request, u[0]) ?? false)))
                 {
                     Set(session, update[1], Get(sent, update[1]));
+                }
+                if (Convert.ToBoolean(Get(request, "mUpdateStatus") ?? false))
+                {
+                    // The status: whether the session allows all users (the detail shows it, not in a field).
+                    if (Convert.ToBoolean(sent.GetType().GetProperty("IsAllowUsers").GetValue(sent, null)))
+                    {
+                        sAllowAllUsers.Add(Guid(session));
+                    }
+                    else
+                    {
+                        sAllowAllUsers.Remove(Guid(session));
+                    }
                 }
                 if (Convert.ToByte(Get(session, "mState") ?? 0) == ClosedState)
                 {
@@ -787,6 +803,7 @@ namespace Elmetor.TotalsPosting
             {
                 Set(r, "mBalance", Balance(Guid(r)));
                 SetBalances(r);
+                SetStatus(r);
             }
             SetList(response, "mReceptacleList", found);
             Set(response, "mReceptacleCount", found.Count);
@@ -854,9 +871,19 @@ namespace Elmetor.TotalsPosting
             {
                 Set(r, "mBalance", Balance(Guid(r)));
                 SetBalances(r);
+                SetStatus(r);
             }
             SetList(response, "mReceptacleDetailList", found);
             Set(response, "mCount", found.Count);
+        }
+
+        /// <summary>A session read answers with its status: it allows all users when so kept.</summary>
+        private static void SetStatus(object detail)
+        {
+            if (sAllowAllUsers.Contains(Guid(detail)))
+            {
+                detail.GetType().GetMethod("SetAllowAllUsers").Invoke(detail, null);
+            }
         }
 
         /// <summary>

@@ -272,16 +272,19 @@ namespace Ops.Tests
 
         /// <summary>
         /// With till 1 on the drawer, the till users dialog's allow all button allows all users on the till and closes
-        /// the dialog: the command ends OK, and the next line (the sign-out) is no longer read by the dialog.
+        /// the dialog: the command ends OK, and the next line (the sign-out) is no longer read by the dialog. After a
+        /// restart the till still allows all users.
         /// </summary>
         [Fact]
         public void AllowAllUsersClosesTheTillUsersDialog()
         {
             string printed = ShellSession.Run(ShellSession.SignInAndAssignTill + "AssignUserToTill\n@AllowAllClicked\nDialogOk\nSignOut\n");
+            string restarted = ShellSession.RunOnLastOutput(ShellSession.SignIn + "AssignUserToTill\n@ReceptacleDetail.IsAllowUsers\nDialogCancel\n");
 
             Assert.Contains("? Request Error: AllUsersAllowed Till 1", printed);
             Assert.Contains("< AssignUserToTill: OK", printed);
             Assert.Contains("< SignOut: OK", printed);
+            Assert.Contains("= ReceptacleDetail.IsAllowUsers: True", restarted);
         }
     }
 }
