@@ -216,5 +216,20 @@ namespace Ops.Tests
             Assert.Contains("* minimize application", printed);
             Assert.Contains("* close application", printed);
         }
+
+        /// <summary>
+        /// The manager assigns cashier 1 and signs out; at the next start the manager signs in with that cashier and
+        /// increments its shift.
+        /// </summary>
+        [Fact]
+        public void AssignedCashierIsKeptForTheNextStart()
+        {
+            ShellSession.AssertAllSucceeded(ShellSession.Run(ShellSession.SignIn + "AsciiData 0 1\nCashier\nSignOut\n"));
+
+            string printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + "IncrementCurrentCashierShift\nDialogOk\nDialogOk\n");
+
+            Assert.Contains("< IncrementCurrentCashierShift: OK", printed);
+            Assert.Contains("RevCtrID 1 ShiftNumber 2", printed);
+        }
     }
 }

@@ -157,7 +157,7 @@ namespace Elmetor.PosCore.Common
 
         /// <summary>
         /// Writes to the workstation's local database: an employee's new ID number or fingerprint templates are written
-        /// to its employee record.
+        /// to its employee record, and a cashier assigned to an employee to its operator record of that revenue center.
         /// </summary>
         public PosCoreResult SendLocally(EMsgTypes msgType, SerializeableBase req, SerializeableBase rsp)
         {
@@ -199,6 +199,15 @@ namespace Elmetor.PosCore.Common
                     d.PmcRedirectOrderDeviceID = (int)(DataStoreClient.AsNumber(redirection.mTempRedirectionOrderDeviceDbId) ?? 0);
                     d.PmcOptionBits = new Bits(redirection.mPmcOptionBits);
                 });
+            }
+            CGwUpdateEmplCashierReq cashier = req as CGwUpdateEmplCashierReq;
+            if (result.IsSuccess && cashier != null && mDataStore != null)
+            {
+                // The cashier is kept on the employee's operator record of the revenue center the hierarchy names.
+                long? employee = DataStoreClient.AsNumber(cashier.mEmployeeDbId);
+                int rvc = mDataStore.HierStrucID_To_RevCtrID(DataStoreClient.AsNumber(cashier.mRvcHierStrucId) ?? 0);
+                mDataStore.WriteLocal<DbOperator>(o => o.EmployeeID.Value == employee && o.RevCtrID.Value == rvc,
+                    o => o.CashierID = DataStoreClient.AsNumber(cashier.mCashierDbId) ?? 0);
             }
             CGwUpdateWsRoutingGroupReq routing = req as CGwUpdateWsRoutingGroupReq;
             if (result.IsSuccess && routing != null && mDataStore != null)
