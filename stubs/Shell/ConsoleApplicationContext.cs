@@ -53,6 +53,11 @@ namespace Shell
         public void OpenRequest(OpsRequest request)
         {
             Console.WriteLine("? " + request.ToAutoTestRaisingString());
+            if (request is OpsEmployeeRequest)
+            {
+                // As the employee dialog shows: its list shows each employee's number and name (read from the record).
+                Console.WriteLine("= EmployeeList: " + Bound(request, "EmployeeList"));
+            }
             // As the SIM input dialog does when it shows: it draws its entries, the first one taking the input.
             (request as Elmetor.Ops.SIM.Input.OpsSimInputRequest)?.DisplayChar();
             int depth = ++mOpenRequests;

@@ -468,7 +468,8 @@ namespace Elmetor.TotalsPosting
         }
 
         /// <summary>
-        /// The transactions of a receptacle session; read with a count answer, the session's last count.
+        /// The transactions of a receptacle session (copies, as a service answers them: the workstation adds a deposit's
+        /// adjustments onto the deposit it reads); read with a count answer, the session's last count.
         /// </summary>
         private static void ReadTransactions(object request, object response)
         {
@@ -491,7 +492,7 @@ namespace Elmetor.TotalsPosting
                 FieldInfo f = response == null ? null : response.GetType().GetField("mTransactionDetails");
                 Type element = f == null ? typeof(object) : f.FieldType.GetElementType() ?? typeof(object);
                 List<object> found = sTransactions.Concat(sCountTransactions)
-                    .Where(t => element.IsInstanceOfType(t) && (string)Get(t, "mReceptacleGuid") == guid).ToList();
+                    .Where(t => element.IsInstanceOfType(t) && (string)Get(t, "mReceptacleGuid") == guid).Select(Copy).ToList();
                 SetList(response, "mTransactionDetails", found);
                 Set(response, "mTransactionDetailsCount", found.Count);
             }

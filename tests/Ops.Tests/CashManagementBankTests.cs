@@ -210,6 +210,28 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// 60.00 of till 1 goes to a bank deposit, whose deposit is adjusted to 38.00, then to 37.00: the second
+        /// adjustment starts from 38.00 and the deposit holds 37.00.
+        /// </summary>
+        [Fact]
+        public void BankDepositAdjustedTwiceHoldsTheLastAmount()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "DepositTillFunds\nAsciiData 0 60.00\nDialogOk\nDialogOk\n" +
+                // "Adjust the deposit of 60.00?" - yes, then the new amount
+                "AdjustBankDepositAmount\nDialogOk\nAsciiData 0 38.00\nDialogOk\n" +
+                "AdjustCashDeposit\nDialogOk\nAsciiData 0 37.00\nDialogOk\n" +
+                "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request AskYesNo: CashToAdjust Bank Deposit - 38.00", printed);
+            Assert.Contains(" balance 37.00", printed.Substring(printed.IndexOf("> AdjustCashDeposit")));
+        }
+
+        /// <summary>
         /// 50.00 is paid into the activated safe and 20.00 of it deposited to the bank deposit: the safe keeps 30.00.
         /// </summary>
         [Fact]

@@ -79,5 +79,30 @@ namespace Ops.Tests
             Assert.Contains(" balance 60.00", between);
             Assert.Contains(" balance 20.00", between);
         }
+
+        /// <summary>
+        /// Employee 3 closes her server bank at 50.00, opens another, pays 7.00 into it and reopens the closed one (no
+        /// float): the manager picks her in the employee list and consolidates her two banks into the new one (107.00).
+        /// </summary>
+        [Fact]
+        public void ServerBanksOfOneEmployeeAreConsolidated()
+        {
+            string printed = ShellSession.Run(
+                "AsciiData 0 3333\nSignIn\nOpenServerBank\nDialogOk\n" +
+                "CountServerBank\nDialogOk\nAsciiData 0 50\nDialogOk\nDialogExit\nCloseServerBank\nDialogOk\n" +
+                "OpenServerBank\nDialogOk\nPayInServerBank\nAsciiData 0 7.00\nDialogOk\nDialogOk\n" +
+                // "Float the start amounts?" - no
+                "ReopenServerBankSession\nDialogCancel\nSignOut\n" +
+                // employee 3 picked, the bank kept (the first), then "Consolidate Bailey's banks?" - yes
+                ShellSession.SignIn + "ConsolidateServerBanks\nDataGridRowSelected 0 3\nDialogOk\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "SignOut\n");
+
+            Assert.Contains("< ConsolidateServerBanks: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("= EmployeeList: 3: Bailey Banker", printed);
+            string consolidated = printed.Substring(printed.IndexOf("> ConsolidateServerBanks"));
+            Assert.Contains(" balance 107.00", consolidated);
+            Assert.Contains(" balance 0.00", consolidated);
+        }
     }
 }
