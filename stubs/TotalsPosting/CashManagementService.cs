@@ -407,6 +407,14 @@ namespace Elmetor.TotalsPosting
                         Report(guid);
                     }
                 }
+                // A session consolidated into another (the source of a consolidate transfer) is closed.
+                foreach (object merged in sTransactions.Skip(before).Where(t => Convert.ToBoolean(Get(t, "mIsTransferSourceReceptacle") ?? false)
+                    && Convert.ToByte(Get(t, "mTransferType") ?? 0) == (byte)Elmetor.PosCore.DataStore.DbRecords.CMTransferType.CONSOLIDATE).ToList())
+                {
+                    object session = sReceptacles.FirstOrDefault(r => Guid(r) == (string)Get(merged, "mReceptacleGuid"));
+                    Set(session, "mState", ClosedState);
+                    Console.WriteLine("[cash management] " + Name(Guid(session)) + " closed");
+                }
                 Save();
             }
         }

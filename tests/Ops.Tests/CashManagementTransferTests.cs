@@ -82,7 +82,8 @@ namespace Ops.Tests
 
         /// <summary>
         /// Employee 3 closes her server bank at 50.00, opens another, pays 7.00 into it and reopens the closed one (no
-        /// float): the manager picks her in the employee list and consolidates her two banks into the new one (107.00).
+        /// float): the manager picks her in the employee list and consolidates her two banks into the new one (107.00); the
+        /// other is closed.
         /// </summary>
         [Fact]
         public void ServerBanksOfOneEmployeeAreConsolidated()
@@ -103,6 +104,7 @@ namespace Ops.Tests
             string consolidated = printed.Substring(printed.IndexOf("> ConsolidateServerBanks"));
             Assert.Contains(" balance 107.00", consolidated);
             Assert.Contains(" balance 0.00", consolidated);
+            Assert.Contains(" closed", consolidated);
         }
     }
 }
