@@ -411,6 +411,14 @@ namespace Elmetor.TotalsPosting
                         Report(guid);
                     }
                 }
+                // A session consolidated into another (the source of a consolidate transfer) is closed.
+                foreach (object merged in sTransactions.Skip(before).Where(t => Convert.ToBoolean(Get(t, "mIsTransferSourceReceptacle") ?? false)
+                    && Convert.ToByte(Get(t, "mTransferType") ?? 0) == (byte)Elmetor.PosCore.DataStore.DbRecords.CMTransferType.CONSOLIDATE).ToList())
+                {
+                    object session = sReceptacles.FirstOrDefault(r => Guid(r) == (string)Get(merged, "mReceptacleGuid"));
+                    Set(session, "mState", ClosedState);
+                    Console.WriteLine("[cash management] " + Name(Guid(session)) + " closed");
+                }
                 Save();
             }
         }
@@ -472,7 +480,8 @@ namespace Elmetor.TotalsPosting
         }
 
         /// <summary>
-        /// The transactions of a receptacle session; read with a count answer, the session's last count.
+        /// The transactions of a receptacle session (copies, as a service answers them: the workstation adds a deposit's
+        /// adjustments onto the deposit it reads); read with a count answer, the session's last count.
         /// </summary>
         private static void ReadTransactions(object request, object response)
         {
@@ -495,7 +504,7 @@ namespace Elmetor.TotalsPosting
                 FieldInfo f = response == null ? null : response.GetType().GetField("mTransactionDetails");
                 Type element = f == null ? typeof(object) : f.FieldType.GetElementType() ?? typeof(object);
                 List<object> found = sTransactions.Concat(sCountTransactions)
-                    .Where(t => element.IsInstanceOfType(t) && (string)Get(t, "mReceptacleGuid") == guid).ToList();
+                    .Where(t => element.IsInstanceOfType(t) && (string)Get(t, "mReceptacleGuid") == guid).Select(Copy).ToList();
                 SetList(response, "mTransactionDetails", found);
                 Set(response, "mTransactionDetailsCount", found.Count);
             }
