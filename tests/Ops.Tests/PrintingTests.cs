@@ -200,6 +200,26 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// An autofire check (the burger, to fire at the next whole minute at least 10 s ahead) is held at its service
+        /// total: nothing goes to the order device. The workstation's autofire poll (every 30 s) fires it when its time
+        /// comes: the burger goes with its cheese, marked auto fire.
+        /// </summary>
+        [Fact]
+        public void AutofireCheckGoesToTheOrderDeviceAtItsFireTime()
+        {
+            System.DateTime now = System.DateTime.Now;
+            System.DateTime fire = now.AddSeconds(now.Second < 50 ? 60 - now.Second : 120 - now.Second);
+            string printed = ShellSession.RunAMinuteApart(ShellSession.SignIn + "AutofireCheck\n@SelectedDateTime "
+                + fire.ToString("yyyy-MM-dd HH:mm", System.Globalization.CultureInfo.InvariantCulture)
+                + "\nDialogOk\nDialogOk\nMenuItem 101\nTenderMedia 3\n", "Timer\n", "Timer\n");
+
+            int serviceTotal = printed.IndexOf("< TenderMedia: OK");
+            Assert.True(serviceTotal > 0);
+            Assert.True(printed.IndexOf("[order device") > serviceTotal);
+            Assert.Matches(@"\[order device OrderDevice1\] ==== Order check 1 Morgan Manager \(auto fire\) [^\n]*\n\[order device OrderDevice1\] Burger", printed);
+        }
+
+        /// <summary>
         /// Holds the fries, orders the burger and service totals; the check is picked up and ReFire (tender 3) is
         /// asked for the held fries: it is let (nothing new since the pickup) and the fries go to the order device.
         /// </summary>

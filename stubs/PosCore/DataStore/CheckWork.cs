@@ -613,6 +613,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             FirstPrintTime = t.FirstPrintTime;
             PrintCount = t.PrintCount;
             TimeToFire = t.FireTime;
+            // A check posted with a fire time is still an autofire check, held until it is fired.
+            AutoFireCheck = DoNotPostTtl = t.FireTime != DateTime.MinValue;
+            WasAutoFireCheck |= AutoFireCheck;
             OrderStatusID = t.OrderStatusID;
             IntendedPaymentMethod = (DTOPaymentMethodType)t.IntendedPaymentMethod;
             RequestedPickupDateTime = t.RequestedPickupDateTime;

@@ -206,13 +206,16 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         {
             AutoFireCheck = false;
             AutofireMissed = false;
+            DoNotPostTtl = false;
             TimeToFire = default(DateTime);
         }
 
         public void SetAutofireFields(DateTime timeToFire, object state)
         {
+            // The check is held (not posted to the order devices) until its fire time.
             AutoFireCheck = true;
             WasAutoFireCheck = true;
+            DoNotPostTtl = true;
             TimeToFire = timeToFire;
         }
 

@@ -773,8 +773,8 @@ namespace Elmetor.PosCore.Printing
         }
 
         /// <summary>
-        /// Sends the items given (the mask), or else the check's menu items not sent yet and not on hold (on a
-        /// re-fire: the held ones marked to fire now), each with its condiments. Dynamic order mode orders (on the fly,
+        /// Sends the items given (the mask), or else the check's menu items not sent yet and not on hold (on an
+        /// autofire: held ones too; on a re-fire: the held ones marked to fire now), each with its condiments. Dynamic order mode orders (on the fly,
         /// on next, on tender) go only where the revenue center runs in dynamic order mode.
         /// </summary>
         public static void Print(object printFor, object tenderMedia, object domType, object mask, DataStoreClient dataStore, bool autoFire, bool reFire)
@@ -802,10 +802,12 @@ namespace Elmetor.PosCore.Printing
             else if (defs.Check != null && defs.Check.Detail != null)
             {
                 // A condiment goes with the menu item it was ordered on: held, sent or not as that item is (one treated as of
-                // a previous round, as a part split off a sent item, was sent).
+                // a previous round, as a part split off a sent item, was sent). An autofire check fired at its time sends
+                // the items held for it (a check with timed-fire items keeps its other held items).
                 items.AddRange(defs.Check.Detail.Items.OfType<DbMenuItemDetail>().Where(i => !i.Void && (reFire
                     ? i.GetCondimentOwner().HoldAndFireStatus == global::Elmetor.PosCore.Common.HOLD_N_FIRE_STATUS.HOLD_AUTO_FIRE
-                    : !i.GetCondimentOwner().MiHold && !i.GetCondimentOwner().OnHold && !i.GetCondimentOwner().HasFired && !i.GetCondimentOwner().TreatAsPreviousRound)));
+                    : ((autoFire && defs.Check.WasAutoFireCheck) || (!i.GetCondimentOwner().MiHold && !i.GetCondimentOwner().OnHold)) && !i.GetCondimentOwner().HasFired
+                        && !i.GetCondimentOwner().TreatAsPreviousRound)));
             }
             if (items.Count == 0 || dataStore == null)
             {
