@@ -117,18 +117,14 @@ namespace Shell
         /// </summary>
         private static void Pick(OpsTeamMemberRequest request, OpsCommand command)
         {
-            if (request == null || command.Command != OpsCommandType.DialogOk || command.Text == null)
+            if (request == null)
             {
                 return;
             }
             var picked = new List<EmployeeInfo>();
-            foreach (string row in command.Text.Split(','))
+            foreach (int index in PickedRows(command, request.EmployeeList.Count))
             {
-                int index;
-                if (int.TryParse(row, out index) && index >= 0 && index < request.EmployeeList.Count)
-                {
-                    picked.Add(request.EmployeeList[index]);
-                }
+                picked.Add(request.EmployeeList[index]);
             }
             foreach (EmployeeInfo employee in picked)
             {
@@ -143,18 +139,32 @@ namespace Shell
         /// </summary>
         private static void Pick(Elmetor.Ops.OpsRequests.OpsEnhancedNluSearchRequest request, OpsCommand command)
         {
-            if (request == null || command.Command != OpsCommandType.DialogOk || command.Text == null)
+            if (request == null)
             {
                 return;
             }
-            foreach (string row in command.Text.Split(','))
+            foreach (int index in PickedRows(command, request.Entries.Count))
             {
-                int index;
-                if (int.TryParse(row, out index) && index >= 0 && index < request.Entries.Count)
+                request.SelectedEntries[index] = request.Entries[index];
+            }
+        }
+
+        /// <summary>The rows of a list of that many rows an OK picks ("DialogOk 0 0,1"), by index; none for another command.</summary>
+        private static List<int> PickedRows(OpsCommand command, int count)
+        {
+            var rows = new List<int>();
+            if (command.Command == OpsCommandType.DialogOk && command.Text != null)
+            {
+                foreach (string row in command.Text.Split(','))
                 {
-                    request.SelectedEntries[index] = request.Entries[index];
+                    int index;
+                    if (int.TryParse(row, out index) && index >= 0 && index < count)
+                    {
+                        rows.Add(index);
+                    }
                 }
             }
+            return rows;
         }
 
         /// <summary>

@@ -810,9 +810,7 @@ namespace Elmetor.TotalsPosting
             }
             foreach (object r in found)
             {
-                Set(r, "mBalance", Balance(Guid(r)));
-                SetBalances(r);
-                SetStatus(r);
+                SetAnswered(r);
             }
             SetList(response, "mReceptacleList", found);
             Set(response, "mReceptacleCount", found.Count);
@@ -878,12 +876,18 @@ namespace Elmetor.TotalsPosting
             }
             foreach (object r in found)
             {
-                Set(r, "mBalance", Balance(Guid(r)));
-                SetBalances(r);
-                SetStatus(r);
+                SetAnswered(r);
             }
             SetList(response, "mReceptacleDetailList", found);
             Set(response, "mCount", found.Count);
+        }
+
+        /// <summary>A session read is answered with its balance, the balance of each class it holds and its status.</summary>
+        private static void SetAnswered(object detail)
+        {
+            Set(detail, "mBalance", Balance(Guid(detail)));
+            SetBalances(detail);
+            SetStatus(detail);
         }
 
         /// <summary>A session read answers with its status: it allows all users when so kept.</summary>
