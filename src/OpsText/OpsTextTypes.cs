@@ -19,7 +19,7 @@ namespace Elmetor.Ops.OpsText
     /// </summary>
     public enum EReportNamesIds
     {
-        RPT_TIMECARD_DETAIL = 21,
+        RPT_TIMECARD_DETAIL = 10,
         RPT_SYSTEM_SALES = 38,
         RPT_EMPLOYEE_FINANCIAL = 61,
     }

@@ -2,7 +2,9 @@
 namespace Elmetor.LES.SimphonyConstants
 {
     /// <summary>
-    /// Client report numbers; each _OFFSET1000 member is its report's number plus 1000.
+    /// Client report numbers; each _OFFSET1000 member is its report's number plus 1000. The time card is an employee
+    /// labor detail report (11), and 12, 29 and 42 are the other labor reports Ops names by number, so no other report
+    /// takes them.
     /// </summary>
     public enum WsAutosequenceClientReportNumber
     {
@@ -16,8 +18,8 @@ namespace Elmetor.LES.SimphonyConstants
         RPT_ECM_COUNTING_SESSION_CLOSING_DETAILED = 8,
         RPT_ECM_COUNTING_SESSION_STATUS = 9,
         RPT_ECM_COUNTING_SESSION_STATUS_DETAIL = 10,
-        RPT_ECM_COUNTING_SESSION_VARIANCE = 11,
-        RPT_EOD = 12,
+        RPT_ECM_COUNTING_SESSION_VARIANCE = 22,
+        RPT_EOD = 24,
         RPT_EVENT_BALANCE_DUE = 13,
         RPT_EVENT_DEPOSIT_STATUS = 14,
         RPT_EVENT_HEADCOUNT = 15,
@@ -27,7 +29,7 @@ namespace Elmetor.LES.SimphonyConstants
         RPT_EVENT_STATUS = 19,
         RPT_EVENT_STATUS_DETAIL = 20,
         RPT_REMOVED_RECEPTACLES = 21,
-        RPT_TIMECARD_DETAIL = 22,
+        RPT_TIMECARD_DETAIL = 11,
         RPT_UNRESOLVED_COUNTING_SESSION_VARIANCES = 23,
         RPT_SYSTEM_SALES = 39,
         RPT_EMPLOYEE_FINANCIAL = 62,

@@ -382,6 +382,20 @@ namespace Shell
                 var step = PropertyOf(target, names[i]);
                 target = step == null ? null : step.GetValue(target, null);
             }
+            string[] keyed = names[names.Length - 1].TrimEnd(']').Split('[');
+            if (keyed.Length == 2 && target != null && text != null && PropertyOf(target, keyed[0]) != null)
+            {
+                // A field bound to an entry of a keyed list, as a binding path names it ("@ReportMetaData[EmplID] 1": the
+                // employee picked on the report page), is given the text typed.
+                object entries = PropertyOf(target, keyed[0]).GetValue(target, null);
+                var entry = entries == null ? null : entries.GetType().GetProperty("Item", new[] { typeof(string) });
+                if (entry == null || !entry.CanWrite)
+                {
+                    return false;
+                }
+                entry.SetValue(entries, text, new object[] { keyed[1] });
+                return true;
+            }
             var property = target == null ? null : PropertyOf(target, names[names.Length - 1]);
             var clicked = property != null || target == null || text != null ? null : target.GetType().GetMethod(names[names.Length - 1], Type.EmptyTypes);
             if (clicked != null)

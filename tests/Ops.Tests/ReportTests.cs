@@ -107,20 +107,38 @@ namespace Ops.Tests
         }
 
         /// <summary>
-        /// The ad hoc report key with no number lists the reports defined (22, 62 and 39): each, picked from the list,
-        /// runs.
+        /// The ad hoc report key with no number lists the reports defined (11, 62 and 39): each, picked from the list,
+        /// runs (the time card, which needs its employee and dates, in TimeCardFromTheListPrintsThePunches).
         /// </summary>
         [Fact]
         public void AdHocReportListOffersTheDefinedReports()
         {
-            string printed = ShellSession.Run(ShellSession.SignIn + string.Concat(new[] { "22", "62", "39" }.Select(
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Concat(new[] { "62", "39" }.Select(
                 number => "AdHocReport\nAsciiData 0 " + number + "\nDialogOk\nRun\nClose\n")) + "SignOut\n");
 
             ShellSession.AssertAllSucceeded(printed);
-            foreach (string name in new[] { "Time Card", "Employee Financial", "System Sales" })
+            foreach (string name in new[] { "Employee Financial", "System Sales" })
             {
                 Assert.Contains("FortyColumnOutput: " + name + " |", printed);
             }
+        }
+
+        /// <summary>
+        /// Employee 1 clocks in, then picks the time card (11, an employee labor detail report) from the ad hoc report
+        /// list, with employee 1 and today on the report page: the printout lists the punch and the hours.
+        /// </summary>
+        [Fact]
+        public void TimeCardFromTheListPrintsThePunches()
+        {
+            string printed;
+            string report = RunAndReadReport("ClockIn\nAsciiData 0 1111\nDialogOk\n" + ShellSession.SignIn +
+                "AdHocReport\nAsciiData 0 11\nDialogOk\n@ReportMetaData[EmplID] 1\n" +
+                "@ReportMetaData[StartDateTime] " + System.DateTime.UtcNow.ToString("yyyy-MM-dd") + "\n" +
+                "@ReportMetaData[EndDateTime] " + System.DateTime.UtcNow.AddDays(1).ToString("yyyy-MM-dd") + "\nRun\nPrint\n", out printed);
+
+            Assert.Contains("Time Card", report);
+            Assert.Matches(@"  \d\d/\d\d \d\d:\d\d- job 1", report);
+            Assert.Matches(@"Total hours +0\.00", report);
         }
     }
 }
