@@ -197,5 +197,19 @@ namespace Ops.Tests
             Assert.Contains("\"FireTime\": \"" + System.DateTime.Parse(fireTime, System.Globalization.CultureInfo.InvariantCulture).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm"), posted);
             Assert.Contains("\"rvcDbId\": 2,", posted);
         }
+
+        /// <summary>
+        /// A waste check (fries with its reason) closes at its service total: posted closed, it is no open check to pick up.
+        /// </summary>
+        [Fact]
+        public void WasteCheckClosesAtItsServiceTotal()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn +
+                "DeclareWaste\nDialogOk\nMenuItem 102\nAsciiData 0 1\nDialogOk\nTenderMedia 3\nPickUpCheckByNumber 0 1\nDialogOk\n");
+
+            Assert.Contains("< TenderMedia: OK", printed);
+            Assert.Contains("< PickUpCheckByNumber: CHK_LST_EMPTY", printed);
+            Assert.DoesNotContain("\"CheckCloseTime\": \"0001-01-01T00:00:00\"", ShellSession.PostedChecks());
+        }
     }
 }

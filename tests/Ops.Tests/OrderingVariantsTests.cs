@@ -126,5 +126,16 @@ namespace Ops.Tests
             Assert.Contains("< RecallPopupCondimentOrderer: OK", printed);
             Assert.Contains("> RecallPopupCondimentOrderer\n= popup page 4", printed.Replace("\r\n", "\n"));
         }
+
+        /// <summary>
+        /// Order type 2 set on the fries a second time is taken back: the item already has it, nothing changes.
+        /// </summary>
+        [Fact]
+        public void SameOrderTypeSetTwiceOnAnItemIsTakenBack()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "MenuItem 102\nMenuItemOrderType 2\nMenuItemOrderType 2\n");
+
+            Assert.Matches(new Regex(@"< MenuItemOrderType: OK\r?\n> MenuItemOrderType 2\r?\n< MenuItemOrderType: NoMessage"), printed);
+        }
     }
 }

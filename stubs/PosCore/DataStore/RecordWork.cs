@@ -945,9 +945,10 @@ namespace Elmetor.PosCore.DataStore.DbRecords
             return !IsACondiment && !IsComboMealSide && CountSplittable();
         }
 
-        /// <summary>Takes the order type's overrides onto the item (its order type index).</summary>
+        /// <summary>Takes the order type's overrides onto the item (its order type id and index).</summary>
         public void SetOrderType(RvcOrderType orderType)
         {
+            OrderTypeID = orderType == null ? global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrdTypeID.NotDefined : orderType.OrdTypeID;
             OrderTypeIndex = orderType == null ? 0 : (int)orderType.OrdTypeIndex;
         }
 

@@ -864,6 +864,11 @@ namespace Elmetor.PosCore.Posting
         public static PosCoreResult PostSaleWriteCheck(object offlineInfo, DataStoreClient dataStore, TransactionState state, GuestCheck check, JournalFormatter journal)
         {
             PostCashToTill(check, state);
+            if (check != null && check.IsWasteActive && check.CheckCloseTime == DateTime.MinValue)
+            {
+                // A waste check takes no payment: it closes once posted (its service total or print).
+                check.SetClosedTimeNow();
+            }
             return Keep("PostSaleWriteCheck", check, null, offlineInfo);
         }
 
