@@ -107,5 +107,23 @@ namespace Ops.Tests
             Assert.Contains("\"Payment\": 2.70,", posted);
             Assert.Contains("\"Payment\": 2.43,", posted);
         }
+
+        /// <summary>
+        /// Fries, soda and a cookie with half price cookies (-1.00, kept by the service total), the soda and the cookie split
+        /// off to a new check: the discount of the earlier round goes with the cookie, so check 1 pays 3.00, check 2 3.43.
+        /// </summary>
+        [Fact]
+        public void AutomaticDiscountOfAnEarlierRoundGoesWithItsItem()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + string.Join("\n",
+                "MenuItem 102", "MenuItem 103", "MenuItem 107", "AutomaticDiscountApply", "TenderMedia 3", "PickUpCheckByNumber 0 1",
+                "DialogOk", "SplitCheck", "DetailSelected 0 @1 2,3", "CheckAreaSelected 0 @1/2", "SaveSplitChecks", "DialogOk",
+                "AsciiData 0 10.00", "Payment 1 Cash:Cash", "PickUpCheckByNumber 0 2", "DialogOk", "AsciiData 0 10.00", "Payment 1 Cash:Cash", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"Payment\": 3.00,", posted);
+            Assert.Contains("\"Payment\": 3.43,", posted);
+        }
     }
 }

@@ -1314,6 +1314,9 @@ namespace Elmetor.Ops.Operations.Check
                     }
 
                     List<CheckDetailItem> discounts = FindItemDiscount(sortedDetailItem);
+                    // An automatic discount of an earlier round was posted and is not stripped or
+                    // searched again (only this round's are), so it goes with the item it discounts.
+                    discounts.AddRange(src.GuestCheck.Detail.GetActiveDiscountList().Where(d => d.AutoDiscount && d.DiscAllocations.Any(a => a.MenuItemDetail == dtl || a.MenuItemDetailLink == dtl.DetailLink)));
 
                     // Every linked item is added to the destination before any is removed from the
                     // source. RemoveDetailItem looks up the source line by sort index and detail
