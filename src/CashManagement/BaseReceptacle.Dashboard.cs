@@ -99,7 +99,8 @@ namespace Elmetor.Ops.CashManagement
                 }
                 foreach (CGwICMTransactionDetail transaction in transactions)
                 {
-                    detailView.Add(lineNumber++, ReceptacleHelper.GetTransactionName(transaction, mOP));
+                    // A transaction with no account, vendor or reference has no name: its amount stands for it.
+                    detailView.Add(lineNumber++, ReceptacleHelper.GetTransactionName(transaction, mOP) ?? new FixedString(mOP.CurrencyToString(transaction.mAmount)));
                 }
                 if (!mOP.RunRequest(detailView))
                     return CommandResult.Cancelled;

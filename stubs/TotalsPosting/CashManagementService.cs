@@ -39,9 +39,10 @@ namespace Elmetor.TotalsPosting
         /// <summary>The transaction types that set a session's start amount (36; a server bank's initial deposit, 23) and adjust it (6).</summary>
         private static readonly int[] StartAmountTypes = { 36, 23, 6 };
 
-        /// <summary>The states of an open and a closed session.</summary>
+        /// <summary>The states of an open, a closed and a counted session.</summary>
         private const byte OpenState = 8;
         private const byte ClosedState = 3;
+        private const byte CountedState = 2;
 
         /// <summary>The receptacle type of a server bank.</summary>
         private const byte ServerBankType = 3;
@@ -324,6 +325,16 @@ namespace Elmetor.TotalsPosting
                     guid = (string)Get(trans, "mReceptacleGuid");
                     Set(detail, "mGuid", guid);
                 }
+                // The session keeps who opened it and when (as kept; a new one: the employee and time of its opening transaction).
+                object kept = sReceptacles.FirstOrDefault(r => Guid(r) == guid);
+                if (Convert.ToInt64(Get(detail, "mOpeningEmployeeID") ?? 0L) == 0)
+                {
+                    Set(detail, "mOpeningEmployeeID", kept != null ? Get(kept, "mOpeningEmployeeID") : Get(trans, "mEmployeeID"));
+                }
+                if ((DateTime)(Get(detail, "mStartTimeUtc") ?? DateTime.MinValue) == DateTime.MinValue)
+                {
+                    Set(detail, "mStartTimeUtc", kept != null ? Get(kept, "mStartTimeUtc") : Get(trans, "mTransTimeUtc"));
+                }
                 sReceptacles.RemoveAll(r => Guid(r) == guid);
                 // A new session gets the next detail id, as the service's database would; one reopened keeps its own.
                 if (Convert.ToInt64(Get(detail, "mCmReceptacleDetailID") ?? 0L) == 0)
@@ -444,7 +455,7 @@ namespace Elmetor.TotalsPosting
                     sCountTransactions.Add(t);
                 }
                 object detail = sReceptacles.FirstOrDefault(r => Guid(r) == guid);
-                Set(detail, "mState", (byte)2);
+                Set(detail, "mState", CountedState);
                 Console.WriteLine("[cash management] " + Name(guid) + " counted " + details.Sum(t => Convert.ToDecimal(Get(t, "mAmount") ?? 0m)).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
                 Save();
             }
@@ -924,6 +935,12 @@ namespace Elmetor.TotalsPosting
             };
             decimal start = Convert.ToDecimal(Get(detail, "mStartAmount") ?? 0m);
             Func<object, decimal> amountOf = Posted;
+            object count;
+            lock (sReceptacles)
+            {
+                sCounts.TryGetValue(guid ?? string.Empty, out count);
+            }
+            object[] countedClasses = ((IEnumerable)Get(count, "mClassDetails") ?? new object[0]).Cast<object>().Where(c => c != null).ToArray();
             List<object> balances = new List<object>();
             foreach (long cls in posted.Select(classOf).Concat(new[] { cashClass }).Where(c => c != 0).Distinct())
             {
@@ -938,6 +955,11 @@ namespace Elmetor.TotalsPosting
                 Set(balance, "mBalance", held);
                 // What the class holds can be pulled from it.
                 Set(balance, "mCashPullAmount", held);
+                // The class's last count (as adjusted): the amount counted, its over/short and what it was adjusted to.
+                object counted = countedClasses.FirstOrDefault(c => Convert.ToInt64(Get(c, "mItemID") ?? 0L) == cls);
+                Set(balance, "mLastCountedAmount", Get(counted, "mAmount"));
+                Set(balance, "mOverShortAmount", Get(counted, "mVariance"));
+                Set(balance, "mAdjustedCountAmount", Get(counted, "mAdjustment"));
                 balances.Add(balance);
             }
             SetList(detail, "mReceptacleBalances", balances);

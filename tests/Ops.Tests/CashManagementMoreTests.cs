@@ -178,5 +178,45 @@ namespace Ops.Tests
                 File.Delete(chits);
             }
         }
+
+        /// <summary>
+        /// With a bank deposit opened and till 1 counted at 95.00, the dashboard's detail of the till shows it counted with its
+        /// transactions (the 100.00 start amount and the count), and the detail of the deposit shows who opened it.
+        /// </summary>
+        [Fact]
+        public void DashboardShowsTheCountedTillAndWhoOpenedTheDeposit()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "CountTill\nDialogOk\nAsciiData 0 95\nDialogOk\nDialogExit\n" +
+                "CashManagementDashboard\n@CashManagementInfo.TillList 0\nDisplayMultipleTillDetail\n@Entries\nDialogCancel\n" +
+                "@CashManagementInfo.BankDepositList 0\nDisplayMultipleBankDepositDetail\n@Entries\nDialogCancel\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("3 - CountedState | 4 - Workstation 1 | 5 - 100.00 | 6 - 0.00 | 7 - 0.00 | 8 - 100.00 | 9 - 95.00", printed);
+            Assert.Contains("= Entries: 1 - Bank Deposit | 2 - Morgan Manager", printed);
+        }
+
+        /// <summary>
+        /// Bailey's server bank counted at 50.00 is closed and opened again beside a second one counted at 95.00 (50.00
+        /// expected): the consolidation list shows when each was opened, and the dashboard's detail of the bank kept shows
+        /// its count and over/short.
+        /// </summary>
+        [Fact]
+        public void ServerBankCountsAndTimesAreShown()
+        {
+            string count = "CountServerBank\nDialogOk\nAsciiData 0 {0}\nDialogOk\nDialogExit\n";
+            string printed = ShellSession.Run(
+                "AsciiData 0 3333\nSignIn\nOpenServerBank\nDialogOk\n" + string.Format(count, 50) + "CloseServerBank\nDialogOk\n" +
+                "OpenServerBank\nDialogOk\n" + string.Format(count, 95) + "ReopenServerBankSession\nDialogCancel\nSignOut\n" +
+                ShellSession.SignIn + "ConsolidateServerBanks\nDataGridRowSelected 0 3\nDialogOk\n@Entries\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
+                "CashManagementDashboard\n@CashManagementInfo.ServerBankList 0\nDisplayMultipleServerBankDetail\n@Entries\nDialogCancel\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("ClosedAtText - " + System.DateTime.Now.ToString("d"), printed);
+            Assert.Contains("| 6 - 95.00 | 7 - 45.00", printed);
+        }
     }
 }

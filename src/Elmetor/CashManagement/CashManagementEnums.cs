@@ -39,10 +39,11 @@ namespace Elmetor.CashManagement
     {
         Invalid = 0,
         Assigned = 1,
-        Available = 2,
+        Available = 5,
         Closed = 3,
         Countable = 4,
-        Counted = 5,
+        // A counted session: the state the service answers after a count, which a count adjustment requires.
+        Counted = 2,
         Deposited = 6,
         NotClosed = 7,
         Open = 8,
