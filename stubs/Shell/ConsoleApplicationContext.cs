@@ -219,6 +219,8 @@ namespace Shell
 
         public object DisplayPage(int pageNum, string nextPanel, bool alwaysDisplayNextPagePanel)
         {
+            // A page shown takes the place of the popup page over the page before it.
+            mPopup = null;
             mPage = string.Format("= page {0} {1}", pageNum, nextPanel);
             ShowPage(mPage);
             return pageNum;
@@ -292,6 +294,7 @@ namespace Shell
 
         public object DisplayDefaultPage(string pageName, string message)
         {
+            mPopup = null;
             mPage = string.Format("= default page {0} {1}", pageName, message);
             ShowPage(mPage);
             return pageName;
@@ -350,11 +353,28 @@ namespace Shell
                 var texts = new List<string>();
                 foreach (object item in items)
                 {
-                    texts.Add(Convert.ToString(item));
+                    texts.Add(Shown(item));
                 }
                 return string.Join(" | ", texts);
             }
             return value == null ? string.Empty : string.Join(" | ", value.ToString().Replace("\r", "").TrimEnd().Split('\n'));
+        }
+
+        /// <summary>
+        /// What a row of a list shows: its text, else (a record with no text of its own) its name, as the lists of records
+        /// show them ("Kitchen", "Fries").
+        /// </summary>
+        private static string Shown(object item)
+        {
+            string text = Convert.ToString(item);
+            var name = item == null || text != item.GetType().ToString() ? null : item.GetType().GetProperty("Name");
+            return name == null ? text : Convert.ToString(name.GetValue(item, null));
+        }
+
+        /// <summary>A command's result as the shell prints it: OK, else the error's id.</summary>
+        internal static string Printed(CommandResult result)
+        {
+            return result.IsSuccess ? "OK" : result.Id.ToString();
         }
 
         /// <summary>
@@ -387,8 +407,9 @@ namespace Shell
             if (clicked != null)
             {
                 // A button whose click the view hands to a method of the page ("@AddClicked"): the method runs, and what
-                // it gives back prints.
-                Console.WriteLine("= {0}: {1}", path, clicked.Invoke(target, null));
+                // it gives back prints (a command's result as the shell prints it).
+                object result = clicked.Invoke(target, null);
+                Console.WriteLine("= {0}: {1}", path, result is CommandResult ? Printed((CommandResult)result) : result);
                 return true;
             }
             if (property == null)

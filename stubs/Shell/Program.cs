@@ -42,7 +42,7 @@ namespace Shell
             {
                 CommandResult result = RunOnOrdersScreen((OpsProcessor)processor, command)
                     ?? processor.OpsContext.ProcessCommand(command);
-                Console.WriteLine("< {0}: {1}", command.Command, result.IsSuccess ? "OK" : result.Id.ToString());
+                Console.WriteLine("< {0}: {1}", command.Command, ConsoleApplicationContext.Printed(result));
             }
 
             processor.Stop();

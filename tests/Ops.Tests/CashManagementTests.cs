@@ -282,6 +282,7 @@ namespace Ops.Tests
             string restarted = ShellSession.RunOnLastOutput(ShellSession.SignIn + "AssignUserToTill\n@ReceptacleDetail.IsAllowUsers\nDialogCancel\n");
 
             Assert.Contains("? Request Error: AllUsersAllowed Till 1", printed);
+            Assert.Contains("= AllowAllClicked: OK", printed);
             Assert.Contains("< AssignUserToTill: OK", printed);
             Assert.Contains("< SignOut: OK", printed);
             Assert.Contains("= ReceptacleDetail.IsAllowUsers: True", restarted);

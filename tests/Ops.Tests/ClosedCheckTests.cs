@@ -103,7 +103,7 @@ namespace Ops.Tests
             string views = ShellSession.SignIn;
             foreach (Match check in Regex.Matches(printed, "PostSaleWriteCheck check \\d ([0-9a-f-]+)"))
             {
-                views += "ViewCheckByGuid 0 @ClosedChecks " + check.Groups[1].Value + "\n@Data.CheckNumber\nDialogOk\n";
+                views += "ViewCheckByGuid 0 @ClosedChecks " + check.Groups[1].Value + "\n@Data.CheckNumber\n@Data.SortedDetail.List\nDialogOk\n";
             }
 
             printed = ShellSession.RunOnLastOutput(views);
@@ -111,6 +111,7 @@ namespace Ops.Tests
             {
                 Assert.Contains("= Data.CheckNumber: " + number, printed);
             }
+            Assert.Contains("= Data.SortedDetail.List: Burger | ", printed);
         }
     }
 }

@@ -85,5 +85,21 @@ namespace Ops.Tests
             Assert.Contains("= container Engage", printed);
             Assert.Contains("< Hub: OK", printed);
         }
+
+        /// <summary>
+        /// A redraw prints the hot dog's condiment popup while it is up, and the page shown after it once the check is
+        /// paid and after the sign-out.
+        /// </summary>
+        [Fact]
+        public void RedrawAfterAPopupPrintsThePageShownSince()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 111\nMenuItem 104\nRedrawPageContent\nPayment 1 Cash:Cash\nRedrawPageContent\nSignOut\nRedrawPageContent\n").Replace("\r", "");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("> RedrawPageContent\n= popup page 4\n", printed);
+            Assert.Contains("> RedrawPageContent\n= page 2 \n", printed);
+            Assert.Contains("> RedrawPageContent\n= page 1 \n", printed);
+        }
     }
 }

@@ -18,9 +18,10 @@ namespace Ops.Tests
         public void RoutingGroupMaskSavedIsPostedAndKept()
         {
             string printed = ShellSession.Run(ShellSession.SignIn +
-                "EditRoutingGroups\n@SelectedOrderDevices 0,1\nSave\nDialogOk\nClose\n");
+                "EditRoutingGroups\n@OrderDevices\n@SelectedOrderDevices 0,1\nSave\nDialogOk\nClose\n");
 
             Assert.Contains("= stacked Operations.EditRoutingGroups", printed);
+            Assert.Contains("= OrderDevices: Kitchen | Expo", printed);
             Assert.Contains("\"mOrderDeviceBitMask\":\"11\"", ShellSession.PostingLog());
             printed = ShellSession.RunOnLastOutput(ShellSession.SignInAndBeginCheck + "MenuItem 102\nTenderMedia 3\n");
             Assert.Contains("[order device OrderDevice1] Fries", printed);
