@@ -99,8 +99,7 @@ namespace Elmetor.Ops.CashManagement
                 }
                 foreach (CGwICMTransactionDetail transaction in transactions)
                 {
-                    // A transaction with no account, vendor or reference has no name: its amount stands for it.
-                    detailView.Add(lineNumber++, ReceptacleHelper.GetTransactionName(transaction, mOP) ?? new FixedString(mOP.CurrencyToString(transaction.mAmount)));
+                    detailView.Add(lineNumber++, ReceptacleHelper.GetTransactionName(transaction, mOP));
                 }
                 if (!mOP.RunRequest(detailView))
                     return CommandResult.Cancelled;

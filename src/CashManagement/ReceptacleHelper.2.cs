@@ -624,10 +624,7 @@ namespace Elmetor.Ops.CashManagement
                 transactionName = new FixedString(detail.mReference);
             }
 
-            // The amount is a fallback only for cash drops with no name from any source. Any other
-            // transaction type with no account, vendor or reference returns null, so callers must
-            // handle a null name.
-            if (transactionName == null && detail.mTransactionType == (int)CMTransactionType.CashDrop)
+            if (transactionName == null)
             {
                 transactionName = new FixedString(OP.CurrencyToString(detail.mAmount));
             }
