@@ -1008,13 +1008,14 @@ namespace Elmetor.PosCore.Checks
 
         private void Format(SortedDetailBase line, NumberFormatInfo numberFormat)
         {
-            CheckDetailFormatOverride h = CheckDetailFormatOverride;
-            if (h != null && line.DetailItem != null && h(line.DetailItem, line))
-            {
-                return;
-            }
             line.FormattedCount = line.Count > 1 ? line.Count.ToString(CultureInfo.InvariantCulture) : string.Empty;
             line.FormattedAmount = global::Elmetor.PosCore.Common.MathUtils.CurrencyToString(line.Amount, mDecimalPlaces, numberFormat);
+            // The override (an extension's format) starts from the count and amount formatted.
+            CheckDetailFormatOverride h = CheckDetailFormatOverride;
+            if (h != null && line.DetailItem != null)
+            {
+                h(line.DetailItem, line);
+            }
         }
 
         public SortedDetailBase FindEntry(CheckDetailItem item)
