@@ -362,13 +362,30 @@ namespace Shell
 
         /// <summary>
         /// What a row of a list shows: its text, else (a record with no text of its own) its name, as the lists of records
-        /// show them ("Kitchen", "Fries").
+        /// show them ("Kitchen", "Fries"), else its text columns, as a grid shows them (the dashboard's sessions).
         /// </summary>
         private static string Shown(object item)
         {
             string text = Convert.ToString(item);
-            var name = item == null || text != item.GetType().ToString() ? null : item.GetType().GetProperty("Name");
-            return name == null ? text : Convert.ToString(name.GetValue(item, null));
+            if (item == null || text != item.GetType().ToString())
+            {
+                return text;
+            }
+            var name = item.GetType().GetProperty("Name");
+            if (name != null)
+            {
+                return Convert.ToString(name.GetValue(item, null));
+            }
+            var columns = new List<string>();
+            foreach (var column in item.GetType().GetProperties())
+            {
+                string value = column.PropertyType == typeof(string) && column.GetIndexParameters().Length == 0 ? (string)column.GetValue(item, null) : null;
+                if (!string.IsNullOrEmpty(value))
+                {
+                    columns.Add(column.Name + " " + value);
+                }
+            }
+            return columns.Count == 0 ? text : string.Join(", ", columns);
         }
 
         /// <summary>A command's result as the shell prints it: OK, else the error's id.</summary>

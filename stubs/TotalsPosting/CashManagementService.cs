@@ -335,6 +335,11 @@ namespace Elmetor.TotalsPosting
                 {
                     Set(detail, "mStartTimeUtc", kept != null ? Get(kept, "mStartTimeUtc") : Get(trans, "mTransTimeUtc"));
                 }
+                if ((DateTime)(Get(detail, "mBusinessDate") ?? DateTime.MinValue) == DateTime.MinValue)
+                {
+                    // The business date it was opened on (the local date of its start).
+                    Set(detail, "mBusinessDate", kept != null ? Get(kept, "mBusinessDate") : ((DateTime)(Get(detail, "mStartTimeUtc") ?? DateTime.UtcNow)).ToLocalTime().Date);
+                }
                 sReceptacles.RemoveAll(r => Guid(r) == guid);
                 // A new session gets the next detail id, as the service's database would; one reopened keeps its own.
                 if (Convert.ToInt64(Get(detail, "mCmReceptacleDetailID") ?? 0L) == 0)

@@ -181,7 +181,7 @@ namespace Ops.Tests
 
         /// <summary>
         /// With a bank deposit opened and till 1 counted at 95.00, the dashboard's detail of the till shows it counted with its
-        /// transactions (the 100.00 start amount and the count), and the detail of the deposit shows who opened it.
+        /// transactions (the 100.00 start amount and the count), and the deposit's row and detail show when and who opened it.
         /// </summary>
         [Fact]
         public void DashboardShowsTheCountedTillAndWhoOpenedTheDeposit()
@@ -191,12 +191,13 @@ namespace Ops.Tests
                 "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
                 "CountTill\nDialogOk\nAsciiData 0 95\nDialogOk\nDialogExit\n" +
-                "CashManagementDashboard\n@CashManagementInfo.TillList 0\nDisplayMultipleTillDetail\n@Entries\nDialogCancel\n" +
+                "CashManagementDashboard\n@CashManagementInfo.BankDepositList\n@CashManagementInfo.TillList 0\nDisplayMultipleTillDetail\n@Entries\nDialogCancel\n" +
                 "@CashManagementInfo.BankDepositList 0\nDisplayMultipleBankDepositDetail\n@Entries\nDialogCancel\nSignOut\n");
 
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("3 - CountedState | 4 - Workstation 1 | 5 - 100.00 | 6 - 0.00 | 7 - 0.00 | 8 - 100.00 | 9 - 95.00", printed);
             Assert.Contains("= Entries: 1 - Bank Deposit | 2 - Morgan Manager", printed);
+            Assert.Contains("BusinessDate " + System.DateTime.Now.ToString("d") + ", DateOpened ", printed);
         }
 
         /// <summary>
