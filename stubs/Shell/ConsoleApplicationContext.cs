@@ -420,11 +420,12 @@ namespace Shell
                 target = step == null ? null : step.GetValue(target, null);
             }
             string[] keyed = names[names.Length - 1].TrimEnd(']').Split('[');
-            if (keyed.Length == 2 && target != null && text != null && PropertyOf(target, keyed[0]) != null)
+            var keyedList = keyed.Length == 2 && target != null && text != null ? PropertyOf(target, keyed[0]) : null;
+            if (keyedList != null)
             {
                 // A field bound to an entry of a keyed list, as a binding path names it ("@ReportMetaData[EmplID] 1": the
                 // employee picked on the report page), is given the text typed.
-                object entries = PropertyOf(target, keyed[0]).GetValue(target, null);
+                object entries = keyedList.GetValue(target, null);
                 var entry = entries == null ? null : entries.GetType().GetProperty("Item", new[] { typeof(string) });
                 if (entry == null || !entry.CanWrite)
                 {

@@ -338,7 +338,7 @@ namespace Elmetor.TotalsPosting
                 if ((DateTime)(Get(detail, "mBusinessDate") ?? DateTime.MinValue) == DateTime.MinValue)
                 {
                     // The business date it was opened on (the local date of its start).
-                    Set(detail, "mBusinessDate", kept != null ? Get(kept, "mBusinessDate") : ((DateTime)(Get(detail, "mStartTimeUtc") ?? DateTime.UtcNow)).ToLocalTime().Date);
+                    Set(detail, "mBusinessDate", ((DateTime)(Get(detail, "mStartTimeUtc") ?? DateTime.MinValue)).ToLocalTime().Date);
                 }
                 sReceptacles.RemoveAll(r => Guid(r) == guid);
                 // A new session gets the next detail id, as the service's database would; one reopened keeps its own.
@@ -480,10 +480,9 @@ namespace Elmetor.TotalsPosting
                 {
                     return;
                 }
-                object[] kept = ((IEnumerable)Get(count, "mClassDetails") ?? new object[0]).Cast<object>().Where(c => c != null).ToArray();
                 foreach (object adjusted in ((IEnumerable)Get(request, "mClassDetails") ?? new object[0]).Cast<object>().Where(c => c != null))
                 {
-                    object counted = kept.FirstOrDefault(c => Convert.ToInt64(Get(c, "mItemID") ?? 0L) == Convert.ToInt64(Get(adjusted, "mItemID") ?? 0L));
+                    object counted = CountedClass(count, Convert.ToInt64(Get(adjusted, "mItemID") ?? 0L));
                     Set(counted, "mAmount", Get(adjusted, "mAdjustment"));
                     Set(counted, "mVariance", Get(adjusted, "mVariance"));
                     Set(counted, "mAdjustment", Get(adjusted, "mAdjustment"));
@@ -928,9 +927,11 @@ namespace Elmetor.TotalsPosting
             }
             string guid = Guid(detail);
             List<object> posted;
+            object count;
             lock (sReceptacles)
             {
                 posted = sTransactions.Where(t => (string)Get(t, "mReceptacleGuid") == guid).ToList();
+                sCounts.TryGetValue(guid ?? string.Empty, out count);
             }
             long cashClass = posted.Select(t => Convert.ToInt64(Get(t, "mCashClassId") ?? 0L)).FirstOrDefault(c => c != 0);
             Func<object, long> classOf = t =>
@@ -940,12 +941,6 @@ namespace Elmetor.TotalsPosting
             };
             decimal start = Convert.ToDecimal(Get(detail, "mStartAmount") ?? 0m);
             Func<object, decimal> amountOf = Posted;
-            object count;
-            lock (sReceptacles)
-            {
-                sCounts.TryGetValue(guid ?? string.Empty, out count);
-            }
-            object[] countedClasses = ((IEnumerable)Get(count, "mClassDetails") ?? new object[0]).Cast<object>().Where(c => c != null).ToArray();
             List<object> balances = new List<object>();
             foreach (long cls in posted.Select(classOf).Concat(new[] { cashClass }).Where(c => c != 0).Distinct())
             {
@@ -961,7 +956,7 @@ namespace Elmetor.TotalsPosting
                 // What the class holds can be pulled from it.
                 Set(balance, "mCashPullAmount", held);
                 // The class's last count (as adjusted): the amount counted, its over/short and what it was adjusted to.
-                object counted = countedClasses.FirstOrDefault(c => Convert.ToInt64(Get(c, "mItemID") ?? 0L) == cls);
+                object counted = CountedClass(count, cls);
                 Set(balance, "mLastCountedAmount", Get(counted, "mAmount"));
                 Set(balance, "mOverShortAmount", Get(counted, "mVariance"));
                 Set(balance, "mAdjustedCountAmount", Get(counted, "mAdjustment"));
@@ -981,6 +976,13 @@ namespace Elmetor.TotalsPosting
         {
             string guid = (string)Get(detail, "mGuid");
             return string.IsNullOrEmpty(guid) ? (string)Get(detail, "mReceptacleGuid") : guid;
+        }
+
+        /// <summary>The class of a count with the item id given (null: the count holds none).</summary>
+        private static object CountedClass(object count, long itemId)
+        {
+            return ((IEnumerable)Get(count, "mClassDetails") ?? new object[0]).Cast<object>()
+                .FirstOrDefault(c => c != null && Convert.ToInt64(Get(c, "mItemID") ?? 0L) == itemId);
         }
 
         private static object Get(object target, string field)
