@@ -60,8 +60,10 @@ namespace Elmetor.Ops
             if (_isActive)
             {
                 Stop();
-                // Throws if _alertList is still null, which happens when GetPersistedAlerts has
-                // not run since the processor became active.
+                // _alertList is still null when GetPersistedAlerts has not run since the
+                // processor became active; an empty list is used then.
+                if (_alertList == null)
+                    _alertList = new List<AlertData>();
                 _alertList.Clear();
                 SaveAlerts(_alertList);
             }
