@@ -114,6 +114,7 @@ namespace Elmetor.Ops {
             if (NeedANewTransactionState) 
             {
                 _transState = SetTransactionState(_rvcConfig);
+                _printInfo = null;
             }
         }
 
@@ -358,8 +359,8 @@ namespace Elmetor.Ops {
         {
             try 
             {
-                // The employee session is checked here because InitializeTransactionDefinitions
-                // can fail without stopping ProcessCheck.
+                // The employee session is checked here as well; ProcessCheck stops when
+                // InitializeTransactionDefinitions cannot build one.
                 if(_transState.EmployeeSession == null) 
                 {
                     OpsLogger.LogAlways("TimedfireCheckProcessor: failed to create employee session for check " + guestCheck.CheckNumber);
@@ -382,16 +383,19 @@ namespace Elmetor.Ops {
                         subItem.SetItemHoldStatus(false);
                     }
                 }
-                DoPrinting();
-                
                 JournalFormatter jf1;
                 jf1 = new JournalFormatter(_transState);
                 guestCheck.SetOrderDeviceSentTimeOnDetail();
                 guestCheck.SetHoldCheckStatusBit();
-                if (PostTotals.PostSaleWriteCheck(new AutoFireOfflineInfo(_isOnline()), _dataStoreClient, _transState, guestCheck, jf1).IsSuccess) 
+                var result = PostTotals.PostSaleWriteCheck(new AutoFireOfflineInfo(_isOnline()), _dataStoreClient, _transState, guestCheck, jf1);
+                if (result.IsFailed) 
                 {
-                    jf1.LogTransactionJournal(guestCheck, _transState.EmployeeSession.Employee, PrintInformation, _tenderMedia);
+                    ClearCheckOpenOnSystem(guestCheck);
+                    OpsLogger.LogAlways(string.Format("TimedfireCheckProcessor: failed to write check {0} rc={1}", guestCheck.CheckNumber, result));
+                    return;
                 }
+                jf1.LogTransactionJournal(guestCheck, _transState.EmployeeSession.Employee, PrintInformation, _tenderMedia);
+                DoPrinting();
                 OpsLogger.LogAlways("TimedfireItemProcessor: check " + guestCheck.CheckNumber + " fired successfully.");
             }
             catch(Exception e) 
@@ -401,7 +405,7 @@ namespace Elmetor.Ops {
         }
 
         /// <summary>
-        /// PrintInfo is built once and is tied to the first _transState. It is not rebuilt when the
+        /// PrintInfo is built on demand and is tied to the current _transState. It is rebuilt when the
         /// revenue center's state changes.
         /// </summary>
         public PrintInfo PrintInformation 
@@ -441,9 +445,10 @@ namespace Elmetor.Ops {
         private void ProcessCheck(CGwCheck cgwCheck) 
         {
             try {
-                // The return value is ignored. If no employee session could be built, the stale or
-                // null session on _transState is used.
-                InitializeTransactionDefinitions(cgwCheck);
+                // If no employee session could be built, the check is not processed.
+                if (!InitializeTransactionDefinitions(cgwCheck)) {
+                    return;
+                }
                 DbServingPeriod servingPeriod = _dataStoreClient.ReadServingPeriodByID(_transState.RvcId.Value, new ServingPeriodID(cgwCheck.total.ServingPeriodID));
                 GuestCheck guestCheck = new GuestCheck();
                 guestCheck.TransState = _transState;
