@@ -35,7 +35,8 @@ namespace Elmetor.Ops
             string barcodeString;
             barcodeString = scannerData.BarcodeString;
             MenuItemOrderer.Log( m_Handler.OP, "Scanner received {0}", barcodeString );
-            ValidateBarcodeString( scannerData, out barcode );
+            CommandResult validateRc = ValidateBarcodeString( scannerData, out barcode );
+            if( validateRc.IsFailed ) { return validateRc; }
             MenuItemOrderer.Log( m_Handler.OP, "Scanner adjusted string >{0}<  barcode={1}", barcodeString, barcode );
             List<DbBarcode> Barcodes = m_Handler.DS.ReadBarcodesByCode( (int)m_Handler.OP.CurrentWsRvcId, barcode );
             // Sorting by ascending object number makes the pick repeatable when several
