@@ -176,9 +176,10 @@ namespace Elmetor.Ops.CashManagement
             // each receptacle has a class, a bank deposit class is needed for the item for transaction detail but the class for receptacle is used for classID in journal
             transactionDetail.mCashClassId = ReceptacleHelper.GetCashCmClassId(mOP);
             // The transaction's class is the receptacle's bank deposit class, looked up by object
-            // number; a missing item would throw on the next line.
+            // number; a missing item leaves the class unset.
             DbCmItem item = mOP.DataStore.ReadCmItemByNum((int)mOP.CurrentWsRvcId, (int)fromReceptacleDetail.mBankDepositClassObjectNumber);
-            transactionDetail.mClassId = item.CmItemID;
+            if (item != null)
+                transactionDetail.mClassId = item.CmItemID;
             transactionDetail.mReasonId = reasonCode.DescID;
             req.mUpdateReference = true;
             receptacleDetail.mReference = toReference;
