@@ -424,11 +424,13 @@ namespace Elmetor.Ops.CashManagement
 
             CGwICMTransactionDetail transaction = ReceptacleHelper.GetNewTransactionDetail(receptacleDetail, CMTransactionType.ttTransCloseReceptacle, mOP);
             // A bank deposit closes against the class stored on its session, looked up by object
-            // number. Every other type closes against the cash class.
+            // number; a class that can no longer be read leaves the class unset. Every other type
+            // closes against the cash class.
             if (receptacleDetail.mReceptacleType == (int)CMReceptacleType.btBankDeposits)
             {
                 DbCmItem bankDepositClass = mOP.DataStore.ReadCmItemByNum((int)mOP.CurrentWsRvcId, (int)receptacleDetail.mBankDepositClassObjectNumber);
-                transaction.mClassId = bankDepositClass.CmItemID;
+                if (bankDepositClass != null)
+                    transaction.mClassId = bankDepositClass.CmItemID;
             }
             else
             {
