@@ -207,6 +207,8 @@ namespace Elmetor.Ops.CashManagement
                                 balancingClass = primaryCurrencyClass;
                             else
                                 balancingClass = mOP.DataStore.ReadCmItemByID(mOP.CurrentWsRvcId, new CmItemID(balance.mCmItemID));
+                            if (balancingClass == null)
+                                continue;
 
                             tmpStartAmount = new ClassStartAmount(balancingClass ,balance.mStartAmount, false);
                             tmpStartAmount.SourceReceptacleNum = 0;
