@@ -350,7 +350,7 @@ namespace Elmetor.Ops.CashManagement
 
             var cashPullTransferInfo = new CashPullTransferInfo(mOP, selectedReceptacle, cashPullReceptacleDetail, cmItem, EActionIds.CashPull);
             cashPullTransferInfo.Reference = referenceJournalString;
-            ReceptacleHelper.SaveTransferInDatabase(cashPullTransferInfo, cashPullAmount);
+            result = ReceptacleHelper.SaveTransferInDatabase(cashPullTransferInfo, cashPullAmount);
             if (result.IsFailed)
                 return result;
 
