@@ -240,12 +240,12 @@ namespace Elmetor.Ops.CashManagement
                 return CommandResult.Success;
             }
             DbCmTemplateClass templateClass = null;
-            // Unlike the check above, the ID is compared straight to the class object number as a
-            // long, with no item lookup.
-            var cmItemIdAsLong = (long)cmItemId;
+            // The item is read first to turn the ID into its object number; an item that cannot
+            // be read matches no template class.
+            var cmItem = mOP.DataStore.ReadCmItemByID((int)mOP.CurrentWsRvcId, cmItemId);
             foreach (DbCmTemplateClass tclass in receptacleTemplate.TemplateClasses)
             {
-                if (tclass.CmItemObjNum == cmItemIdAsLong)
+                if (cmItem != null && tclass.CmItemObjNum == cmItem.ObjectNumber)
                 {
                     templateClass = tclass;
                     break;
