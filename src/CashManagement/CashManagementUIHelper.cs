@@ -323,7 +323,7 @@ namespace Elmetor.Ops.CashManagement
             // Add Drawer 2 (value)
             cashDrawerSelector.Add(2, new TranslatableFormatter(EPromptsIds.DRAWER_NUMBER, OP.Text, 2), 2);    // The value is the drawer number
 
-            if (OP.RunRequest( cashDrawerSelector ))
+            if (OP.RunRequest( cashDrawerSelector ) && cashDrawerSelector.SelectedEntry != null)
             {
                 // Both the entry number and the value passed to Add are the drawer number, so the
                 // cast yields 1 or 2.
