@@ -460,7 +460,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                 }
             }
 
-            return CommandResult.Success;
+            return result;
         }
         #endregion HandleCommand
         
