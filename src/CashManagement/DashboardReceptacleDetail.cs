@@ -195,6 +195,7 @@ namespace Elmetor.Ops.CashManagement
                 if (_isSelected != value)
                 {
                     _isSelected = value;
+                    OnPropertyChanged("IsSelected");
                 }
             }
         }
