@@ -212,10 +212,6 @@ namespace Elmetor.Ops.CashManagement
             {
                 request.mDetail.mStartAmount = sourceBalance.mStartAmount;
             }
-            // The source start amount is set from the receptacle detail here, after the
-            // class-balance branch above has run, so the value chosen by that branch is
-            // overwritten.
-            request.mDetail.mStartAmount = transferInfo.SourceReceptacleDetail.mStartAmount;
 
             request.mDetail.mDrawerNumber = (byte)ReceptacleHelper.GetDrawerNumber(transferInfo.OP, transferInfo.SourceReceptacleDetail.mGuid);
             request.mDetail.mCurrentReceptacleState = transferInfo.SourceReceptacleDetail.mState;
