@@ -35,7 +35,7 @@ namespace Elmetor.Ops.CashManagement {
             // Can not transfer receptacles because after transferring from receptacle "A" there is not "A" (now destination) as Transfer To...
             if (OP.OfflineState.IsOfflineState) {
                 OP.ShowError(new CommandResult(OpsText.EErrorIds.eDrawerMsgCannotExecuteCommandDuringMaintenance));
-                return CommandResult.Success;
+                return CommandResult.Cancelled;
             }
 
             //
