@@ -345,6 +345,7 @@ namespace Elmetor.Ops.CashManagement
                 {
                     List<ClassCashPullBalance> cashPullBalList = new List<ClassCashPullBalance>();
 
+                    if (receptDetail.mReceptacleBalances != null) // Null only for till Receptacle type
                     foreach (CGwReceptacleDetailBalance receptBalance in receptDetail.mReceptacleBalances)
                     {
                         ClassCashPullBalance classCashPull = new ClassCashPullBalance(receptBalance.mCmItemID,
