@@ -67,10 +67,9 @@ namespace Elmetor.Ops.CashManagement
             CGwICMGetAssignedEmployeesResp devResp = OP.DataModelInterface.GetAssigned_Employees(CMEGatewayTransactionType.CM, OP.SecurityValues, req.mReceptacleGuid, 0, 0, OP.OperationsSystemsLocationID, null, null);
             if (devResp?.mAssignedEmployeeList != null)
             {
-                // Only the first assigned employee from the response is returned, so the list
-                // holds zero or one entry. The employee argument is not used to filter the
-                // request.
-                var employeesInfo = devResp.mAssignedEmployeeList.FirstOrDefault();
+                // Only the first assigned employee from the response that matches the employee
+                // argument is returned, so the list holds zero or one entry.
+                var employeesInfo = devResp.mAssignedEmployeeList.FirstOrDefault(e => e != null && e.mEmployeeID == req.mEmployeeID);
                 if (employeesInfo != null)
                 {
                     assignedEmployeeList.Add(employeesInfo);
