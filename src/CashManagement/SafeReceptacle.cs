@@ -591,9 +591,9 @@ namespace Elmetor.Ops.CashManagement
             changeOrderParams.changeOrder.mTransDetailList[0].mClassId = changeOrderParams.cmClass.CmItemID;
             changeOrderParams.changeOrder.mTransDetailList[0].mReference = changeOrderParams.changeOrder.mReference;
 
-            ReceptacleHelper.WriteToCmServiceDatabase(mOP, EMsgTypes.CM_SAVE_CHANGEORDER_REQ, changeOrderParams.changeOrder, resp, ref resp.mReturnCode);
+            CommandResult result = ReceptacleHelper.WriteToCmServiceDatabase(mOP, EMsgTypes.CM_SAVE_CHANGEORDER_REQ, changeOrderParams.changeOrder, resp, ref resp.mReturnCode);
 
-            return CommandResult.Success;
+            return result;
         }
 
         private CommandResult SubmitChangeOrderToDatabase(ref ChangeOrderParameters changeOrderParams, ref CGwRsp resp)
