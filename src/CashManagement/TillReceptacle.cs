@@ -1047,8 +1047,8 @@ namespace Elmetor.Ops.CashManagement
                     currentTillHasEmployee = false;
                 }
 
-                // currentTillEmployees is dereferenced even when it is null.
-                if (currentTillEmployees.Count == 0)
+                // currentTillEmployees is dereferenced only when it is not null.
+                else if (currentTillEmployees.Count == 0)
                 {
                     currentTillHasEmployee = false;
                 }
