@@ -150,7 +150,6 @@ namespace Elmetor.Ops
                     row.id = cashier.CashierId.ToString();
                     row.columns.Add(cashier.CashierNumber);
                     row.columns.Add(cashier.CashierName);
-                    row.columns.Add(cashier.CashierName);
                     row.columns.Add(cashier.RevenueCenter.RevenueCenterName);
                     itemList.Add(row);
                 }
