@@ -553,7 +553,7 @@ namespace Elmetor.Ops
         {
             get
             {
-                return m_TableNameDbStringEntry.GetText(LangID);
+                return m_TableNameDbStringEntry != null ? m_TableNameDbStringEntry.GetText(LangID) : string.Empty;
             }
         }
 
