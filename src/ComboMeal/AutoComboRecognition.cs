@@ -848,7 +848,10 @@ namespace Elmetor.Ops.ComboMeal
             // CheckComboParentAdded rejects anything that is not a combo parent.
             DbMenuItemDetail comboParent = CS.GuestCheck.Detail.GetLastItem() as DbMenuItemDetail;
 
-            comboParent.AutoComboOnTheFly = OnTheFly;
+            if (comboParent != null)
+            {
+                comboParent.AutoComboOnTheFly = OnTheFly;
+            }
 
             result = CheckComboParentAdded(comboParent, originalDetailCount);
             if (result.IsFailed)
@@ -983,11 +986,13 @@ namespace Elmetor.Ops.ComboMeal
             request.ShowNumericButtons = false;
 
             int number = 1;
+            List<DbCombo> shown = new List<DbCombo>();
             foreach (DbCombo temp in list)
             {
                 if (showAll || !temp.ExcludeFromComboMealChoices)
                 {
                     request.Add(number++, temp.Name);
+                    shown.Add(temp);
                 }
             }
 
@@ -1012,9 +1017,9 @@ namespace Elmetor.Ops.ComboMeal
             }
 
             // A selected number outside the list leaves combo null but still returns success.
-            if (request.SelectedEntry.Number > 0 && request.SelectedEntry.Number <= list.Count)
+            if (request.SelectedEntry.Number > 0 && request.SelectedEntry.Number <= shown.Count)
             {
-                combo = list[(int)request.SelectedEntry.Number - 1];
+                combo = shown[(int)request.SelectedEntry.Number - 1];
             }
 
             return CommandResult.Success;
@@ -1197,6 +1202,7 @@ namespace Elmetor.Ops.ComboMeal
             request.TranslatableMenuItemHeader = new TransTextString(ETitlesIds.MENU_ITEM, OP.Text);
 
             int num = 1;
+            List<ComboAndAutoComboData> shown = new List<ComboAndAutoComboData>();
             List<ComboMealItemsList> comboMealItems = new List<ComboMealItemsList>();
             List<ComboMealItemsList> savings = new List<ComboMealItemsList>();
 
@@ -1207,6 +1213,7 @@ namespace Elmetor.Ops.ComboMeal
                 {
                     // show the name of the combo.
                     selRequest.Add(num, temp.Combo.Name);
+                    shown.Add(temp);
 
                     // get the menu items
                     // also calculate the savings of the combo over ala carte
@@ -1244,11 +1251,10 @@ namespace Elmetor.Ops.ComboMeal
                 return CommandResult.Cancelled;
             }
 
-            // list indices match dialog numbers only when no entries are excluded, since num
-            // counts shown entries alone.
-            if (request.ResultingSelectedEntry.Number > 0 && request.ResultingSelectedEntry.Number <= list.Count)
+            // dialog numbers index the shown entries, since num counts shown entries alone.
+            if (request.ResultingSelectedEntry.Number > 0 && request.ResultingSelectedEntry.Number <= shown.Count)
             {
-                combo = list[(int)request.ResultingSelectedEntry.Number - 1];
+                combo = shown[(int)request.ResultingSelectedEntry.Number - 1];
             }
 
             return CommandResult.Success;
