@@ -187,12 +187,12 @@ namespace Elmetor.Ops.ComboMeal
             _changedProperties.Clear();
 
             // STEP 1: SAVE the CURRENT STATE.
-            bool CurArrayActive = false;
-            bool CurArrayAlternateSideActive = false;
-            int CurArrayObjectNumber = 0;
-            int CurArraySideGroupsRemaining = 0;
-            // With no active transaction the saved values stay at their defaults. A reset
-            // therefore reports a change only if the comparison below differs from false/0.
+            bool CurArrayActive = Active;
+            bool CurArrayAlternateSideActive = AlternateSideActive;
+            int CurArrayObjectNumber = ObjectNumber;
+            int CurArraySideGroupsRemaining = RemainingSideCount;
+            // The saved values hold the previous state even with no active transaction. A reset
+            // therefore reports a change if any previous value differs from false/0.
             if (_opsProcessor.CheckTransactionIsActive)
             {
                 CheckSession session = _opsProcessor.CheckSession;
