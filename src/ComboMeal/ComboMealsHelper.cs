@@ -222,6 +222,7 @@ namespace Elmetor.Ops.ComboMeal
                             {
                                 OP.CheckSession.CurrentChildItem = side.DetailLink;
                             }
+                            break;
                         }
                     }
                 }
@@ -773,9 +774,14 @@ namespace Elmetor.Ops.ComboMeal
             // Remove items that were auto-ordered inside combo.
             for (int i = originalDetailCount; i < CS.GuestCheck.Detail.Count; i++)
             {
-                // Removal can shift later lines into index i while i still advances, so some added
-                // lines may remain. Change this with care.
+                // Removal shifts later lines into index i, so i is stepped back to revisit that
+                // index whenever lines were removed.
+                int countBefore = CS.GuestCheck.Detail.Count;
                 CS.GuestCheck.Detail.RemoveParentItem(CS.GuestCheck.Detail.Items[i], true);
+                if (CS.GuestCheck.Detail.Count < countBefore)
+                {
+                    i--;
+                }
             }
         }
 
