@@ -141,7 +141,7 @@ namespace Elmetor.Ops.ComboMeal
                     return CommandResult.Cancelled;
                 }
                 // Lines count in group units, e.g. a line of 4 with group quantity 2 adds 2.
-                comboMealsState.SideGroups[comboMealsState.SideGroups.Count - 1].CountOrdered += Math.Abs(sideDtl.Numerator) / cgmi.Quantity;
+                comboMealsState.SideGroups[comboMealsState.SideGroups.Count - 1].CountOrdered += Math.Abs(sideDtl.Numerator) / Math.Max(1, cgmi.Quantity);
                 comboMealsState.SideGroups[comboMealsState.SideGroups.Count - 1].CountNeeded = comboMealsState.SideGroups[comboMealsState.SideGroups.Count - 1].CountOrdered;
             }
             if (comboMealsState.SideGroups.Count == 0)
