@@ -100,8 +100,8 @@ namespace Elmetor.Ops.ComboMeal
 
         /// <summary>
         /// Puts the original side back after a substitution that had already removed it, either
-        /// over the same side number or ahead of the first higher one, keeping ComboSides ordered
-        /// by side number.
+        /// over the same side number, ahead of the first higher one or at the end, keeping
+        /// ComboSides ordered by side number.
         /// </summary>
         internal static void UndoChanges(OpsProcessor OP)
         {
@@ -114,21 +114,27 @@ namespace Elmetor.Ops.ComboMeal
                     MiDtl replaced = miDtl.Parent as MiDtl;
                     if (replaced != null)
                     {
-                        // If no side number is equal or higher the loop ends without inserting
-                        // anything.
+                        // If no side number is equal or higher the side is added at the end.
+                        bool placed = false;
                         for (int i = 0; i < replaced.ComboSides.Count; i++)
                         {
                             MiDtl current = replaced.ComboSides[i];
                             if (current.ComboMealSideNumber == miDtl.ComboMealSideNumber)
                             {
                                 replaced.ComboSides[i] = miDtl;
+                                placed = true;
                                 break;
                             }
                             else if (current.ComboMealSideNumber > miDtl.ComboMealSideNumber)
                             {
                                 replaced.ComboSides.Insert(i, miDtl);
+                                placed = true;
                                 break;
                             }
+                        }
+                        if (!placed)
+                        {
+                            replaced.ComboSides.Add(miDtl);
                         }
                     }
                 }
