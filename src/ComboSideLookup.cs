@@ -131,7 +131,7 @@ namespace Elmetor.Ops
                         }
                     }
                     else
-                        addedAny = false;
+                        continue;
                 }
             }
 
