@@ -141,6 +141,7 @@ namespace Elmetor.Ops.CommandHandlers
             catch(Exception ex)
             {
                 OpsLogger.LogAlways("ActiveBackupRestorePrimaryKdsController: Exception thrown: " + ex.Message);
+                return CommandResult.Failure;
             }
             finally
             {
@@ -149,8 +150,8 @@ namespace Elmetor.Ops.CommandHandlers
                 OP.ApplicationContext.EndProgress(progress);
             }
 
-            // Not reached from the error returns inside the try. It is reached after a caught
-            // exception, which still returns the earlier success result.
+            // Not reached from the error returns inside the try, nor after a caught exception,
+            // which returns a failure result.
             OP.OpsContext.KdsControllerBackupStateChanged = true;
             return commandResult;
         }
