@@ -46,10 +46,10 @@ namespace Elmetor.Ops.CommandHandlers
                     // read report number from keyboard
                     if (KeyboardData.Read(out reportNumber, 1, 999999999, OP.OpsNumberFormatInfo) == false)
                     {
-                        // On a bad or out-of-range entry the error is shown and the command still
-                        // goes on with whatever value the read left behind.
+                        // On a bad or out-of-range entry the error is shown and the command stops.
                         KeyboardData.Clear();
                         OP.ShowError(KeyboardData.LastReadResult);
+                        return CommandResult.Cancelled;
                     }
                     KeyboardData.Clear();
                 }
