@@ -119,8 +119,9 @@ namespace Elmetor.Ops.CommandHandlers
                 }
                 else
                 {
-                    // The check has already been picked up at this point, and this return does not
-                    // release it.
+                    // The check has already been picked up at this point, so it is released before
+                    // returning.
+                    AbortAddOrTransferCheck(check);
                     return new CommandResult(EErrorIds.EMPLOYEEDBREADERR);
                 }
             }
