@@ -180,7 +180,8 @@ namespace Elmetor.Ops.CommandHandlers
                 }
             }
             //Save the Till association in the database
-            OP.CashManagement.SaveTillSession(till, (long)CS.RvcParm.HierStrucID, empl.EmployeeID.Value, OP.UwsDef.WorkstationID.Value, drawerId);
+            if (till != 0)
+                OP.CashManagement.SaveTillSession(till, (long)CS.RvcParm.HierStrucID, empl.EmployeeID.Value, OP.UwsDef.WorkstationID.Value, drawerId);
         }
     }  
 };
