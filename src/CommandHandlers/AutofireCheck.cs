@@ -34,7 +34,7 @@ namespace Elmetor.Ops.CommandHandlers
             {
                 return result;
             }
-            // Success is returned even when beginning the check fails; only a successful begin
+            // The result of beginning the check is returned to the caller; only a successful begin
             // sets the flag and reschedules the time to fire.
             result = base.RunCommand();
             if (result.IsSuccess)
@@ -47,8 +47,8 @@ namespace Elmetor.Ops.CommandHandlers
                     ChangePickupOrDeliveryDateTime.HandleNewPickupOrDeliveryDateTime(CS.GuestCheck.TimeToFire, OP, this);
                 }
             }
-            logger.End(CommandResult.Success);
-            return CommandResult.Success;
+            logger.End(result);
+            return result;
         }
 
     }
