@@ -632,11 +632,6 @@ namespace Elmetor.Ops.CommandHandlers
     {
         protected override CommandResult AllowCommand()
         {
-            if (!KeyboardData.IsEmpty && KeyboardData.Text != null && KeyboardData.Text == "1702")
-            {
-                return CommandResult.Success;
-            }
-
             if (!CS.EmplSession.RolePrivileges.AuthorizeForWasteCheck)
             {
                 if (PromptUserForAuthorizeEmployeeAndSet().IsFailed)
