@@ -259,6 +259,11 @@ namespace Elmetor.Ops.CommandHandlers
             }
 
             lResult = new CommandResult(lPostResult);
+            if (lResult.IsFailed)
+            {
+                TransState = ETransState.NewLineInit;
+                return lResult;
+            }
 
             // fix for itweb defect #1525
             // once an order has been canceled, even if it has a check number, the check pers record 
