@@ -317,9 +317,10 @@ namespace Elmetor.Ops.CommandHandlers.CashManagementHandlers.Utils
                     return result;
             }
 
-            // This assumes GuestCheck is not null, although the lookup above allows for a null
+            // This is skipped when there is no guest check, as the lookup above allows for a null
             // guest check.
-            if (OP.EmplSession.Operator.CMAccountingMethodID == CMAccountingMethod.OPERATOR_ID_ACCOUNTING_METHOD)
+            if (OP.CheckSession.GuestCheck != null &&
+                OP.EmplSession.Operator.CMAccountingMethodID == CMAccountingMethod.OPERATOR_ID_ACCOUNTING_METHOD)
             {
                 OP.CheckSession.GuestCheck.AccountingMethod = OP.EmplSession.Operator.CMAccountingMethodID;
             }
