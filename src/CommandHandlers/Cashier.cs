@@ -66,7 +66,6 @@ namespace Elmetor.Ops.CommandHandlers
             // The state tests run first, so an employee who is not signed in or a transaction
             // already begun stops the command before the offline check or any prompt.
             CommandResult cmdResult = TestState(CommandHandlerBase.TestEmployeeSignedIn | 
-                                                CommandHandlerBase.TestCashierActive | 
                                                 CommandHandlerBase.TestTransNotBegun);
             if (cmdResult.IsFailed)
             {
