@@ -209,8 +209,13 @@ namespace Elmetor.Ops.CommandHandlers
             catch (Exception ex)
             {
                 // Any exception is only logged, and the command still reports success. Items
-                // already repriced keep their new totals.
+                // already repriced keep their new totals, and the check is still re-sorted and
+                // recalculated.
                 OpsLogger.LogAlways("Exception while changing the price levels message : " + ex.Message);
+                CS.DoSortCheckDetail = true;
+                CS.DoCalculateTotals = true;
+                CS.DoBakeryTax = true;
+                CS.PriceLevelChangeActive = true;
             }            
             return CommandResult.Success;
         }
