@@ -910,7 +910,7 @@ namespace Elmetor.Ops.CommandHandlers
             }
             else
             {
-                CS.TaxParm.ForeignOptionBits.CheckBit(1);
+                CS.TaxParm.ForeignOptionBits.ResetBit(1);
             }
             // Tax exemption applied by TAX_EXEMPT would otherwise carry into the next check.
             CS.GuestCheck.TaxExempt.ResetAll();
