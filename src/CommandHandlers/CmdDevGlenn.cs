@@ -99,9 +99,12 @@ namespace Elmetor.Ops.CommandHandlers
                 object fmlObj = obj;
                 if (obj is WeakReference)
                 {
-                    // A collected weak reference yields a null Target, and the GetType call below
-                    // would then throw.
+                    // A collected weak reference yields a null Target; such entries are skipped.
                     fmlObj = ((WeakReference)obj).Target;
+                    if (fmlObj == null)
+                    {
+                        continue;
+                    }
                 }
                 Type type = fmlObj.GetType();
                 sb.Append(indent);
