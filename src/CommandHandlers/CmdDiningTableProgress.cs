@@ -727,10 +727,10 @@ namespace Elmetor.Ops.CommandHandlers
 					{
 						countAfterOverride = 0;
 					}
-					else if(OP.OpsContext.TableManagement.IsEnableJoinSeatingCapacity)
+					else if(merge && OP.OpsContext.TableManagement.IsEnableJoinSeatingCapacity)
 					{
-						// When join seating capacity is enabled, the value the user entered is
-						// used in place of the computed sum.
+						// When join seating capacity is enabled during a merge, the value the user
+						// entered is used in place of the computed sum.
 						countAfterOverride = coverCountOverride;
 					}
 					else	// not resetting then set it
@@ -898,7 +898,8 @@ namespace Elmetor.Ops.CommandHandlers
 								}
 							}
 
-							alertReq.mCheckGuid = CS.GuestCheck.Guid;
+							if (OP.CheckTransactionIsActive)
+								alertReq.mCheckGuid = CS.GuestCheck.Guid;
 							alertReq.mRVCHierStrucId = (long)dt.HierStrucID;
 							alertReq.mHeirStrucId = (long)dt.HierStrucID;
 							alertReq.mDeleteRecords = false;
@@ -907,7 +908,7 @@ namespace Elmetor.Ops.CommandHandlers
 
 							foreach (CheckSummaryData chkSum in OP.OpsContext.FullCheckSummaryDataList)
 							{
-								if (t.TableNumber == chkSum.TableNumber)
+								if (t.TableNumber == chkSum.TableNumber && OP.CheckTransactionIsActive)
 								{
 									// The lookup uses the Guid of the active check, not the Guid
 									// of the matched summary check. It is done at most once.
