@@ -166,7 +166,7 @@ namespace Elmetor.Ops.CommandHandlers
             {
                 return new CommandResult(OpsText.EErrorIds.INVALID_COMBO_MEAL_ITEM);
             }
-            else if (!MenuItemSatisfiesMainGroupRequirement(miDtl, comboList[0], out comboGroup, out groupMenuItem, out mealSize))
+            else if (!MenuItemSatisfiesMainGroupRequirement(miDtl, combo_def, out comboGroup, out groupMenuItem, out mealSize))
             {
                 return new CommandResult(OpsText.EErrorIds.INVALID_COMBO_MEAL_ITEM);
             }
