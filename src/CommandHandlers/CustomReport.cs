@@ -61,6 +61,7 @@ namespace Elmetor.Ops.CommandHandlers
                     {
                         KeyboardData.Clear();
                         OP.ShowError(KeyboardData.LastReadResult);
+                        return CommandResult.Cancelled;
                     }
 
                     KeyboardData.Clear();
