@@ -1723,9 +1723,9 @@ namespace Elmetor.Ops.CommandHandlers
                 if (!CanDiscountSameItem(CS.OpsProc.DataStore, discountDef, priorDsc.DscntID))
                 {
                     // A prior discount that is item-exclusive with this one zeroes the price. The
-                    // loop still goes on, so later discounts can push it below zero.
+                    // loop stops here, so later discounts can't push it below zero.
                     price = 0;
-                    continue;
+                    break;
                 }
 
                 price -= priorDsc.Allocation.Total;
