@@ -143,8 +143,8 @@ namespace Elmetor.Ops.CommandHandlers
             }
 
             // The first discount in ascending object-number order that passes the menu-level check
-            // wins.
-            foreach (DbDiscount d in sortedDiscountsByNLE.Values)
+            // wins; discounts that activate automatically on any check come last, as the list leaves them out.
+            foreach (DbDiscount d in sortedDiscountsByNLE.Values.OrderBy(d => d.ActivationType == DiscountAutoActivitation.AutoAnyCheck))
             {
                 if (CheckDiscountMenuLevels(d).IsSuccess)
                 {
