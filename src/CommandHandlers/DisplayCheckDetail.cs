@@ -44,8 +44,11 @@ namespace Elmetor.Ops.CommandHandlers
 
            //Get data from Data Store and collect DbRolePrivilege records as a RolePrivilegeSet
            Operations.Check.DisplayCheckDetail displayCheckDetail = new Operations.Check.DisplayCheckDetail(OP);
-           displayCheckDetail.RolePrivilegeSet =
-               OP.DataStore.ReadRolePrivilegesByEmployee(authEmpDef.EmployeeID);
+           if (authEmpDef != null)
+           {
+               displayCheckDetail.RolePrivilegeSet =
+                   OP.DataStore.ReadRolePrivilegesByEmployee(authEmpDef.EmployeeID);
+           }
 
            // The operation runs later from the request stack.
            OP.PushStackableRequest(displayCheckDetail);
