@@ -5,6 +5,7 @@ using Elmetor.PosCore.DataStore;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.Text;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml.Serialization;
 
@@ -128,8 +129,8 @@ internal class EditPromptDetails : CommandHandlerBase
                             {
                                 // An unparsable stored date falls back to now for the initial
                                 // value only; Value keeps its default.
-                                dateRequest.InitialValue= Convert.ToDateTime(prompt.returnValue);
-								dateRequest.Value = Convert.ToDateTime(prompt.returnValue);
+                                dateRequest.InitialValue= Convert.ToDateTime(prompt.returnValue, CultureInfo.InvariantCulture);
+								dateRequest.Value = Convert.ToDateTime(prompt.returnValue, CultureInfo.InvariantCulture);
                             } catch 
                             {
                                 dateRequest.InitialValue=DateTime.Now; 
