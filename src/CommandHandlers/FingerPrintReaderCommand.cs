@@ -40,7 +40,7 @@ namespace Elmetor.Ops.CommandHandlers {
             if (OP.GetEngageDisplayed() && OP.IsHubPageDisplayed) {
                 DeviceDataMessage deviceDataMessage = new DeviceDataMessage();
                 deviceDataMessage.DeviceType = "FINGERPRINT";
-                deviceDataMessage.Data = fingerPrintData.fingerFeature.ToString();
+                deviceDataMessage.Data = fingerPrintData?.fingerFeature.ToString();
                 OP.EngageClientApplication.PostMessage(deviceDataMessage);
                 return CommandResult.Success;
             }
