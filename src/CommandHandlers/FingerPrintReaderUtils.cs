@@ -304,8 +304,11 @@ namespace Elmetor.Ops.CommandHandlers
                 }
             }
 
-            // If the dialog cleared SelectedEmployee, this call throws rather than returning
-            // Cancelled.
+            // If the dialog cleared SelectedEmployee, Cancelled is returned.
+            if (request.SelectedEmployee == null)
+            {
+                return CommandResult.Cancelled;
+            }
             request.SelectedEmployee.GetEmployeeInfo();
             DbEmployee employee = request.SelectedEmployee.m_emplDef;
             if (employee == null)
