@@ -191,9 +191,8 @@ namespace Elmetor.Ops.CommandHandlers
                 decos.Add(item);
             }
             _majorGroupDecorations.List = decos;
-            // The matching here uses CourseMatch, so header state is worked out from items sharing
-            // the decoration's KdsCourseNum, not its major group.
-            SetDecorationOnMatch(_majorGroupDecorations.List, CourseMatch);
+            // Header state is worked out from items sharing the decoration's major group.
+            SetDecorationOnMatch(_majorGroupDecorations.List, (left, right) => left is DecorationSortedDetail && right != null && ((DecorationSortedDetail)left).MajorGroup == right.MajorGroup);
             return _majorGroupDecorations;
         }
 
@@ -218,8 +217,8 @@ namespace Elmetor.Ops.CommandHandlers
                 decos.Add(item);
             }
             _familyGroupDecorations.List = decos;
-            // As with major groups, header state is worked out with CourseMatch.
-            SetDecorationOnMatch(_familyGroupDecorations.List, CourseMatch);
+            // As with major groups, header state is worked out from items sharing the decoration's family group.
+            SetDecorationOnMatch(_familyGroupDecorations.List, (left, right) => left is DecorationSortedDetail && right != null && ((DecorationSortedDetail)left).FamilyGroup == right.FamilyGroup);
             return _familyGroupDecorations;
         }
 
