@@ -88,8 +88,12 @@ namespace Elmetor.Ops.CommandHandlers
                 }
 
                 // Assumes the selected detail is a menu item. Other detail types become null here
-                // and throw on the next line.
+                // and return an error.
                 DbMenuItemDetail item = cdi as DbMenuItemDetail;
+                if (item == null)
+                {
+                    return new CommandResult(OpsText.EErrorIds.NO_ACTIVE_ITEM_TO_INTERROGATE);
+                }
                 // A voided item only gets a message and still returns Success.
                 if (item.Void)
                 {
