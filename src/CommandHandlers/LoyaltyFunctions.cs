@@ -1368,7 +1368,12 @@ namespace Elmetor.Ops.CommandHandlers
 
             if (eventArgs != null)
             {
-                PerformStoredValueOperation(eventArgs.Data, eventArgs.StoredValueFunctionName);
+                // A failure that left no failure code (the stored value command copies its 0, -2
+                // or -3 back when it runs) is reported as -3.
+                if (!PerformStoredValueOperation(eventArgs.Data, eventArgs.StoredValueFunctionName) && eventArgs.Data != null && eventArgs.Data.ResultCode == 0)
+                {
+                    eventArgs.Data.ResultCode = -3;
+                }
             }
             else
             {
@@ -1675,9 +1680,9 @@ namespace Elmetor.Ops.CommandHandlers
                                     {
                                         try
                                         {
-                                            // The result is only logged. The handler that calls
-                                            // this method ignores the return value and does not
-                                            // set a result code.
+                                            // The result is logged and returned. The handler that
+                                            // calls this method sets -3 on a failure that left no
+                                            // failure code.
                                             if (StoredValueFunctions.RunStoredValueCommand(this, loyaltyModuleData, storedValueModuleName, storedValueFunctionName, storedValueSettingsObjectNumber).IsSuccess)
                                             {
                                                 success = true;
@@ -2726,8 +2731,11 @@ namespace Elmetor.Ops.CommandHandlers
             /// </summary>
             public void UnSubscribeToCloseCheckEvent()
             {
-                // Works only after SubscribeToCloseCheckEvent has created _executionEnvironment.
-                // Otherwise this throws NullReferenceException.
+                // Does nothing unless SubscribeToCloseCheckEvent has created _executionEnvironment.
+                if (_executionEnvironment == null)
+                {
+                    return;
+                }
                 _executionEnvironment.Context.UnSubscribeFromEvent("OpsCloseCheckEvent", _checkForAllowCloseCheck);
                 _opsProcessor.OpsExecutionEnvironments.DestroyExecutionEnvironment("CheckClosingListener");
             }
