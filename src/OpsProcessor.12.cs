@@ -624,6 +624,9 @@ namespace Elmetor.Ops
             // The start time is in minutes past midnight for today's period. For example, 13:00 is
             // 780 and 05:00 is 300.
             int curStartTime = calendarData.GetStartTimeForDate(busDate, 0);
+            // A negative start begins the period before midnight, e.g. -120 is 22:00 (1320).
+            if (curStartTime < 0)
+                curStartTime += MINUTES_IN_DAY;
             // A start of 720 (noon) or later means the period is labelled with the next day's
             // date. With a 22:00 start (1320), a clock of 23:15 (1395) gives tomorrow, and 21:00
             // (1260) gives today.

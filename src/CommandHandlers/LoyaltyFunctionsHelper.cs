@@ -451,6 +451,8 @@ namespace Elmetor.Ops.CommandHandlers
 				data.CheckDetailPayment = new List<LoyaltyCheckSummaryDetailPayment>();
 				data.CheckDetailSalesItemizer = new List<LoyaltyCheckSummaryDetailSalesItemizer>();
 
+				bool discountAllocationsAdded = false;
+
 				foreach (Elmetor.PosCore.Extensibility.Ops.CheckDetailItem detail in loyaltyHandler.OP.OpsContext.CheckDetail)
 				{
 					switch (detail.DetailType)
@@ -526,10 +528,12 @@ namespace Elmetor.Ops.CommandHandlers
 
 								data.CheckDetailDiscount.Add(loyaltyCheckSummaryDiscount);
 
-								// Re-create AmountDueBySeat
+								// Re-create AmountDueBySeat once, since it covers every discount line
+								bool recreateAmountDue = !discountAllocationsAdded;
+								discountAllocationsAdded = true;
 								foreach (Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem checkDetailItem in loyaltyHandler.CS.GuestCheck.Detail.GetFlattenedList())
 								{
-									if (checkDetailItem is DbDiscountDetail)
+									if (recreateAmountDue && checkDetailItem is DbDiscountDetail)
 									{
 										foreach (DiscountAllocation discountAllocation in ((DbDiscountDetail)checkDetailItem).DiscAllocations)
 										{
@@ -652,17 +656,18 @@ namespace Elmetor.Ops.CommandHandlers
 					int totalMinutesInTheDay = businessDate.Hour * 60 + businessDate.Minute;
 					int startMinuteOfDay = financialCalendarData.GetStartTimeForDate(businessDate, 0);
 					// A negative start minute means the business day begins before midnight of the
-					// calendar date; adding 1440 maps it into 0..1439, e.g. -120 becomes 1320
-					// (22:00).
+					// calendar date, e.g. -120 is 22:00 the evening before; from 1440 plus the start
+					// minute on, the current time belongs to the next business date.
 					if (startMinuteOfDay < 0)
 					{
-						startMinuteOfDay = 1440 + startMinuteOfDay;
+						if (totalMinutesInTheDay >= 1440 + startMinuteOfDay)
+							businessDate = businessDate.AddDays(1);
 					}
 
 					// Before the start minute, the current time still belongs to the previous
 					// business date, e.g. a start of 240 (04:00) and a time of 01:30 (90) give
 					// yesterday's date.
-					if (totalMinutesInTheDay < startMinuteOfDay)
+					else if (totalMinutesInTheDay < startMinuteOfDay)
 						businessDate = businessDate.AddDays(-1);
 					data.BusinessDate = businessDate;
 				}

@@ -609,11 +609,13 @@ namespace Elmetor.Ops.CommandHandlers
 	                int flsdEndTime = financialCalendarData.GetStartTimeForDate(currentLocalTime, 0);
 	                if (flsdEndTime < 0)
 	                {
-		                // A negative start time is moved into the 0..1439 range by adding a day's
-		                // worth of minutes. For example, -120 becomes 1320, which is 22:00.
-		                flsdEndTime = 1440 /*24hours * 60mins*/ + flsdEndTime;
+		                // A negative start time means the business day begins before midnight, e.g.
+		                // -120 is 22:00 the evening before; from then on the time belongs to the next
+		                // business date.
+		                if (currentLocalTimeInMinutes >= 1440 /*24hours * 60mins*/ + flsdEndTime)
+			                currentLocalTime = currentLocalTime.AddDays(1);
 	                }
-	                if (currentLocalTimeInMinutes < flsdEndTime)
+	                else if (currentLocalTimeInMinutes < flsdEndTime)
 	                {
 		                // Before the business day's start time, the transaction still belongs to
 		                // the previous business date. For example, at 02:00 (120) with a start of
