@@ -19,9 +19,8 @@ namespace Elmetor.Ops.CommandHandlers
 
             if (!KeyboardData.IsEmpty)
             {
-                // A typed value is accepted anywhere from 0 to 999999999, with no check against
-                // how many levels are configured.
-                if (KeyboardData.Read(out level, 0, 999999999, OP.OpsNumberFormatInfo))
+                // A typed value is accepted from 0 up to the highest configured level index.
+                if (KeyboardData.Read(out level, 0, CS.RvcDesc.MainMenuLevels.Length - 1, OP.OpsNumberFormatInfo))
                 {
                     KeyboardData.Clear();
                     return CommandResult.Success;
