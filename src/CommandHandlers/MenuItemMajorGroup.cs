@@ -57,8 +57,8 @@ namespace Elmetor.Ops.CommandHandlers
         {
             majorGroupNum = 0;
 
-            // A number typed in advance skips the group list; the value read is not stored, so
-            // majorGroupNum stays zero and the typed entry is consumed.
+            // A number typed in advance skips the group list and is used as the major group
+            // number; the typed entry is consumed.
             if (!this.KeyboardData.IsEmpty)
             {
                 int menuItemNumber;
@@ -68,6 +68,7 @@ namespace Elmetor.Ops.CommandHandlers
                     return this.KeyboardData.LastReadResult;
                 }
 
+                majorGroupNum = menuItemNumber;
                 this.KeyboardData.Clear();
                 return CommandResult.Success;
             }
