@@ -105,9 +105,9 @@ namespace Elmetor.Ops.CommandHandlers
                     return new CommandResult(EErrorIds.TableNotFound);
 
                 // An empty MergeableAssignments list allows any table; otherwise the target must
-                // be listed. The list is matched on DiningTableID, not on the table number.
+                // be listed. The list is matched on the table's object number.
                 if (mergeableTable.MergeableAssignments.Count > 0 &&
-                    !mergeableTable.MergeableAssignments.Any(m => m.MergeableTableObjNum == (int)mergedTotable.DiningTableID)) 
+                    !mergeableTable.MergeableAssignments.Any(m => m.MergeableTableObjNum == (int)mergedTotable.ObjectNumber)) 
                     return new CommandResult(EErrorIds.IsNotAlreadyMergeable);
 
                 mergedTotableId = (int)mergedTotable.DiningTableID;
