@@ -136,7 +136,7 @@ namespace Elmetor.Ops.CommandHandlers
                     return CommandResult.Cancelled;
                 }
 
-                nluNumber.Add((int)request.SelectedEntry.Number);
+                nluNumber.Add(request.SelectedEntry.Number);
             }
 
             foreach (var items in request.SelectedEntries.Values)
