@@ -112,6 +112,11 @@ namespace Elmetor.Ops.CommandHandlers
                     // The name is read from the target type's ID, even though the variable name
                     // suggests the old one. It fills the confirmation prompts. When the record is
                     // missing, the prompts show an empty name.
+                    if (CS.RvcParm.OrderTypes.GetByIndex(this.newOrderTypeNumber) == null)
+                    {
+                        return CommandResult.Success;
+                    }
+
                     DbOrderType oldOrderType = DS.ReadOrderTypeByID(CS.RvcParm.OrderTypes.GetByIndex(this.newOrderTypeNumber).OrdTypeID);
 
                     ITranslatableString oldOrderTypeName = new FixedString(string.Empty);
