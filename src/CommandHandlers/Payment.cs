@@ -1018,6 +1018,13 @@ namespace Elmetor.Ops.CommandHandlers
                                 bool pmssuccess = PrePmsPosting(data as PayableTenderedBase);
                                 InterfacingSucceeded = InterfacingSucceeded && pmssuccess;
                                 InterfaceErrMsg += "Pms Pre-Posting:" + (pmssuccess ? "Success" : "Failed") + ";";
+                                if (!pmssuccess)
+                                {
+                                    _result = CommandResult.Cancelled;
+                                    data = OP.PaymentRouter.AbortPayment(_transNum);
+                                    logger.Log(string.Format("Payment was aborted, {0}.", InterfaceErrMsg));
+                                    break;
+                                }
                             }
                             else
                             {
@@ -1305,7 +1312,7 @@ namespace Elmetor.Ops.CommandHandlers
                         // A failed signature check has already voided the card payment, so nothing
                         // is saved.
                         _result = CheckSignature(pCcD);
-                        if (_result.IsFailed) { return; }
+                        if (_result.IsFailed || _result.IsCancelled) { return; }
 
                         var exp = ((PayableCCDebit)pb).ExpirationDate;
                         string saveErrors = null;
@@ -2512,6 +2519,11 @@ namespace Elmetor.Ops.CommandHandlers
 
                             SetSelection(e.Data, selReq);
 
+                            // A cancelled selection is reported to the module as cancelled.
+                            if (e.Data is not null && selReq.SelectedEntry is null)
+                            {
+                                break;
+                            }
                             return CommandResult.Success;
                         }
                         break;
