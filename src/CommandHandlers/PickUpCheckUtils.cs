@@ -110,12 +110,8 @@ namespace Elmetor.Ops.CommandHandlers
 			{
 				return CommandResult.Cancelled;
 			}
-			// A null selection counts as a cancel, and it is tested before paging. A page request
-			// that has no selected check therefore cancels instead of paging.
-			if (checkRequest.SelectedCheck == null)
-			{
-				return CommandResult.Cancelled;
-			}
+			// A null selection counts as a cancel, and it is tested after paging, so a page
+			// request that has no selected check still pages.
 			if (checkRequest.NextPage)
 			{
 				return CommandResult.Next;
@@ -123,6 +119,10 @@ namespace Elmetor.Ops.CommandHandlers
 			if (checkRequest.PrevPage)
 			{
 				return CommandResult.Previous;
+			}
+			if (checkRequest.SelectedCheck == null)
+			{
+				return CommandResult.Cancelled;
 			}
 			checkSummary = checkRequest.SelectedCheck.CheckSummary;
 			ownerWsId = checkRequest.SelectedCheck.OwnerWorkstationId;
@@ -257,14 +257,14 @@ namespace Elmetor.Ops.CommandHandlers
             session.InitSortedDetail();
             session.SortCheckDetail();
 
-            // The training mode state comes from the check as stored, before a new check is marked
-            // for training below.
-            session.TransState.TrainingModeActive = session.GuestCheck.Training;
+            // The training mode state comes from the check after a new check is marked for
+            // training below.
             if (session.GuestCheck.TmsNewChk && employeeInTraining)
             {
                 // Set training flag only for new checks
                 session.GuestCheck.Training = true;
             }
+            session.TransState.TrainingModeActive = session.GuestCheck.Training;
 
             // TmsNewChk is consumed here. It moves into the session flag and is then cleared on
             // the check, so the training rule above applies only on the first pickup.
@@ -422,11 +422,11 @@ namespace Elmetor.Ops.CommandHandlers
             catch (Exception e)
             {
                 LogUtils.LogAlways("ReadCheckWithOverrides exception", e);
+                return CommandResult.Cancelled;
             }
 
-            // After an exception, pcr still holds the last value it was given, which is Success if
-            // the exception came after line 330. Callers cannot tell that case apart from a
-            // successful read.
+            // An exception ends the pickup as cancelled, so pcr is returned only when the read
+            // completed without one.
             return new CommandResult(pcr);
         }
 
