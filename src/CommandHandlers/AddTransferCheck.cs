@@ -1126,7 +1126,12 @@ namespace Elmetor.Ops.CommandHandlers
 
             CS.LoadEventsData();
 
-            return PickUpCheckUtils.InitializeStateOnCheckPickup(this, employeeInTraining, result, overrideOpenOnSystem, overrideOwnedByOfflineUws);
+            result = PickUpCheckUtils.InitializeStateOnCheckPickup(this, employeeInTraining, result, overrideOpenOnSystem, overrideOwnedByOfflineUws);
+            if (result.IsFailed)
+            {
+                this.AbortCheckPickup();
+            }
+            return result;
         }
 
         private CommandResult PromptAndSetDiningTable(CommandResult result)

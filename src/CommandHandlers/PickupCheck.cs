@@ -266,10 +266,12 @@ namespace Elmetor.Ops.CommandHandlers
 
             // postamble to PickUpCheckAndSetCheckEmployee
             result = PickUpCheckUtils.InitializeStateOnCheckPickup(this, employeeInTraining, result, overrideOpenOnSystem, overrideOwnedByOfflineUws); 
-            // This failure returns without calling AbortCheckPickup, unlike the failures before
-            // and after it.
+            // This failure calls AbortCheckPickup, like the failures before and after it.
             if (result.IsFailed)
+            {
+                AbortCheckPickup();
                 return result;
+            }
 
 
             // The final event must be raised only after initialization succeeds, so subscribers
