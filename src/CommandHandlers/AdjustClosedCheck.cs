@@ -80,7 +80,10 @@ namespace Elmetor.Ops.CommandHandlers
             res = VerifyPaymentNotBatched(CS.GuestCheck, OP, InitiatingCommand.Arguments);
 
             if (res.IsFailed)
+            {
+                AbortClosedCheckPickup();
                 return res;
+            }
 
             // swap in the check employee
             CS.GuestCheck.SetCheckEmployee(checkEmpl);

@@ -126,6 +126,7 @@ namespace Elmetor.Ops.CommandHandlers
             overallResult = ReopenClosedCheck.VerifyPaymentNotBatched(CS.GuestCheck, OP, this.InitiatingCommand.Arguments);
             if (overallResult.IsFailed)
             {
+                AbortClosedCheckPickup();
                 return overallResult;
             }
 

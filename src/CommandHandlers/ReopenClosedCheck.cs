@@ -159,6 +159,7 @@ namespace Elmetor.Ops.CommandHandlers
       result = VerifyPaymentNotBatched(CS.GuestCheck, OP, InitiatingCommand.Arguments);
       if (result.IsFailed)
       {
+        AbortClosedCheckPickup();
         return result;
       }
 
