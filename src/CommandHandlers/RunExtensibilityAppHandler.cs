@@ -149,12 +149,12 @@ namespace Elmetor.Ops.CommandHandlers
             // A relative file name is first tried in the context's dll folder, then falls back to
             // the install folder. The fallback is used without checking that the file exists
             // there.
-            if (!string.IsNullOrEmpty(FileName) && !Path.IsPathRooted(FileName))
+            if (environment != null && !string.IsNullOrEmpty(FileName) && !Path.IsPathRooted(FileName))
             {
                 // Get the Application's current install folder.
 
                 String appRootPath = GetApplicationPath();
-                // This dereferences environment before the null test further down.
+                // Only reached when an environment was found.
                 string dllPath = ApplicationManager.GetDllPath(appRootPath, environment.Context.Name);
 
                 // Now scan to see if we can find the assembly
