@@ -285,10 +285,11 @@ namespace Elmetor.Ops.CommandHandlers
                 }
 
                 DbRvcFormatParameter fmt = CS.RvcParm.Format;
+                nluTmds = tmdsList.Values;
                 if (fmt.HelpSort == 1)
                 {
                     // HelpSort 1 orders the pick list by name in the current language and 2 by
-                    // lookup number. Any other value keeps the lookup-keyed list built below,
+                    // lookup number. Any other value keeps the lookup-keyed list set above,
                     // which the list from ListTmedWithNlu, keyed by object number, is not.
                     nluTmds = tmdsList.Values.OrderBy(tmd => tmd.Name.GetString(CS.CurrentLangId)).ToList();
                 }
@@ -297,10 +298,8 @@ namespace Elmetor.Ops.CommandHandlers
                     nluTmds = tmdsList.Values.OrderBy(tmd => tmd.Nlu).ToList();
                 }
 
-                // When HelpSort is 1 or 2, nluTmds here holds only the de-duplicated entries that
-                // passed the menu level check. With any other value it is still the full list from
-                // ListTmedWithNlu, so duplicates and entries that fail the menu level check reach
-                // the pick list too.
+                // Whatever HelpSort is, nluTmds here holds only the de-duplicated entries that
+                // passed the menu level check.
                 foreach (DbTenderMedia nluTmd in nluTmds)
                 {
                     tenderMediaNluQuery.Add(nluTmd.Nlu, nluTmd.Name);
