@@ -19,9 +19,9 @@ namespace Elmetor.Ops.CommandHandlers
 
             if (!KeyboardData.IsEmpty)
             {
-                // A typed value is accepted anywhere from 0 to 999999999, with no check against
-                // how many sub levels exist.
-                if (KeyboardData.Read(out level, 0, 999999999, OP.OpsNumberFormatInfo))
+                // A typed value is accepted only within the same range of sub levels that the
+                // selection list offers.
+                if (KeyboardData.Read(out level, 1, CS.RvcDesc.SubMenuLevels.Length - 2, OP.OpsNumberFormatInfo))
                 {
                     KeyboardData.Clear();
                     return CommandResult.Success;
