@@ -166,7 +166,7 @@ namespace Elmetor.Ops.CommandHandlers
       sb.Append(' ');                                              // 01
       sb.AppendFormat("{0}{1}", m_strMsg, FS);                     // 02
       sb.AppendFormat("{0:D3}{1}", GetRevenueCenter() % 1000, FS); // 03
-      sb.AppendFormat("{0}{1}", FormatTable(tbl), FS);             // 05 - include table for message queue
+      sb.AppendFormat("{0}{1}", GetFormattedTable(tbl), FS);       // 05 - include table for message queue
       AddMessageFields(ifDef, sb);                                 //08/09
 
       com = new InterfaceCommunication();
