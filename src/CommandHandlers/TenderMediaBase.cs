@@ -1809,7 +1809,10 @@ namespace Elmetor.Ops.CommandHandlers
                             Image signatureImage = null;
                             using (MemoryStream ms = new MemoryStream(pcd.SignatureImage))
                             {
-                                signatureImage = Image.FromStream(ms);
+                                using (Image streamImage = Image.FromStream(ms))
+                                {
+                                    signatureImage = new Bitmap(streamImage);
+                                }
                             }
 
 
@@ -1858,7 +1861,10 @@ namespace Elmetor.Ops.CommandHandlers
                             Image signatureImage = null;
                             using (MemoryStream ms = new MemoryStream(pp.SignatureImage))
                             {
-                                signatureImage = Image.FromStream(ms);
+                                using (Image streamImage = Image.FromStream(ms))
+                                {
+                                    signatureImage = new Bitmap(streamImage);
+                                }
                             }
                             using (MemoryStream msCombine = new MemoryStream())
                             {
