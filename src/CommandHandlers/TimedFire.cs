@@ -197,7 +197,7 @@ namespace Elmetor.Ops.CommandHandlers
                 var toReset = _savedTimedFireState[mi.DetailLink];
 
                 // A bool entry clears the fire time and sets the saved hold flag; a TimeSpan entry
-                // restores only the fire time and leaves the hold flag as it is now.
+                // puts the item back on hold and restores its fire time.
                 if (toReset is bool)
                 {
                     mi.TimedFireTimeSpan = TimeSpan.Zero;
@@ -205,6 +205,7 @@ namespace Elmetor.Ops.CommandHandlers
                 }
                 else if (toReset is TimeSpan)
                 {
+                    mi.SetItemHoldStatus(true);
                     mi.TimedFireTimeSpan = (TimeSpan)toReset;
                 }
             }
