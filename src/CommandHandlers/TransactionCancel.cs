@@ -206,7 +206,7 @@ namespace Elmetor.Ops.CommandHandlers
                // Just in case last round was 'paid to fire' one and also the cancel is for 
                // cancel last round that was 'paid to fire', ask to cancel again the last 
                // round that was 'paid to fire' to clear all the tendered amounts
-               int lastFiredRound = CS.GuestCheck.Detail.Items.Where(x => x.FireNowTenderMediaID != 0).FirstOrDefault().FireNowTenderMediaID;
+               int lastFiredRound = CS.GuestCheck.Detail.Items.Where(x => x.FireNowTenderMediaID != 0).FirstOrDefault()?.FireNowTenderMediaID ?? 0;
 
                //Void all the current round items after cancelling paid to fire media.
                CS.GuestCheck.Detail.GetActiveCurrentRoundParentList().ToList().Where(x => !x.PrevRnd).ToList().ForEach(item =>
@@ -224,7 +224,8 @@ namespace Elmetor.Ops.CommandHandlers
                OpsCommand opsCommand = new OpsCommand();
                opsCommand.Command = OpsCommandType.TenderMedia;
                opsCommand.Number = lastFiredRound;
-               OP.QueueCommand(opsCommand);
+               if (lastFiredRound != 0)
+                  OP.QueueCommand(opsCommand);
 
                return CommandResult.Success;
             }
@@ -457,6 +458,10 @@ namespace Elmetor.Ops.CommandHandlers
             {
                OP.Journal.LogRoundCancelJournal(CS.GuestCheck, cancelTotal);
             }
+         }
+         else
+         {
+            result = OP.CancelCheckOpenOnSystem(info, CS.GuestCheck, CS.GuestCheck.TF_REOPENED_CHECK || CS.GuestCheck.TF_CLSD_CHK_EDIT);
          }
 
          return result;
