@@ -45,10 +45,10 @@ namespace Elmetor.Ops.CommandHandlers
                 return CommandResult.Success;
             }
 
-            // The check continues only if some parent menu item is not from a previous round.
+            // The check continues only if some parent menu item is from a previous round.
             foreach (CheckDetailItem recordDetail in cs.GuestCheck.Detail.GetParentList())
             {
-                if (recordDetail is DbMenuItemDetail && !recordDetail.PrevRnd)
+                if (recordDetail is DbMenuItemDetail && recordDetail.PrevRnd)
                 {
                     hasPreviousRoundMeal = true;
                     break;
