@@ -573,9 +573,9 @@ namespace Elmetor.Ops.CommandHandlers
                 if (_selectedOrderStatus == ProductionEvent.OrderFilledAndPaidAndNotCheckedIn
                     && !OP.AskQuestion(OpsText.EConfirmIds.ConfirmNotCheckedIn))
                 {
-                    // Declining the not-checked-in confirmation returns Success without asking for
-                    // a time. The status is still posted, with no delivery time.
-                    return CommandResult.Success;
+                    // Declining the not-checked-in confirmation cancels the command, so no status
+                    // is posted.
+                    return CommandResult.Cancelled;
                 }
                 // The quoted time is cast from a nullable value, so the check must carry one here.
                 DateTime quotedDeliveryDateTime = (DateTime)_selectedDtoCheck.CheckSummaryData.QuotedDeliveryDateTimeLocal;
@@ -753,7 +753,7 @@ namespace Elmetor.Ops.CommandHandlers
                 if (_selectedOrderStatus == ProductionEvent.OrderFilledAndPaidAndNotCheckedIn
                     && !OP.AskQuestion(OpsText.EConfirmIds.ConfirmNotCheckedIn))
                 {
-                    return CommandResult.Success;
+                    return CommandResult.Cancelled;
                 }
                 // With several checks there is no single quoted time, so the window is centred on
                 // now. The Now button is then always shown and the latest allowed time is one hour
