@@ -207,8 +207,8 @@ namespace Elmetor.Ops
 
 
         /// <summary>
-        /// This path runs without going through ProcessCommand. A lock taken in RunCommand is never
-        /// released here, because the local flag is dropped.
+        /// This path runs without going through ProcessCommand. A lock taken in RunCommand is
+        /// released here, using the local flag.
         /// </summary>
         void AbortTransaction()
         {
@@ -220,7 +220,15 @@ namespace Elmetor.Ops
             ((TransactionCancel)commandHandler).NoUserConfirmation = true;
 
             InitCommandHandler(commandHandler, command);
-            RunCommand(ref commandHandler, ref command, ref exclusiveCommandHandlerAccessGranted);
+            try
+            {
+                RunCommand(ref commandHandler, ref command, ref exclusiveCommandHandlerAccessGranted);
+            }
+            finally
+            {
+                if (exclusiveCommandHandlerAccessGranted)
+                    System.Threading.Monitor.Exit(_commandHandlerStackProtector);
+            }
         }
 
 
@@ -731,7 +739,7 @@ namespace Elmetor.Ops
         void DoAutoSignOut(OpsCommand command)
         {
             // The suspend command and the sign-out command share one access flag, but each
-            // RunCommand call sets its own copy. Locks taken here are not released by this method.
+            // RunCommand call sets its own copy. A lock taken for sign-out is released by this method.
             CommandResult result;
             bool exclusiveCommandHandlerAccessGranted = false;
 
@@ -770,7 +778,15 @@ namespace Elmetor.Ops
                     {
                         commandHandler = new SignOut();
                         InitCommandHandler(commandHandler, command);
-                        RunCommand(ref commandHandler, ref command, ref exclusiveCommandHandlerAccessGranted);
+                        try
+                        {
+                            RunCommand(ref commandHandler, ref command, ref exclusiveCommandHandlerAccessGranted);
+                        }
+                        finally
+                        {
+                            if (exclusiveCommandHandlerAccessGranted)
+                                System.Threading.Monitor.Exit(_commandHandlerStackProtector);
+                        }
                     }
                 }
             }
@@ -797,7 +813,15 @@ namespace Elmetor.Ops
             // The CreateCommandHandler result is ignored. A null handler would make RunCommand
             // throw.
             CreateCommandHandler(ref commandHandler, ref command);
-            result = RunCommand(ref commandHandler, ref command, ref exclusiveCommandHandlerAccessGranted);
+            try
+            {
+                result = RunCommand(ref commandHandler, ref command, ref exclusiveCommandHandlerAccessGranted);
+            }
+            finally
+            {
+                if (exclusiveCommandHandlerAccessGranted)
+                    System.Threading.Monitor.Exit(_commandHandlerStackProtector);
+            }
             commandHandler = null; // Destroy the handler right away
             return result;
         }
