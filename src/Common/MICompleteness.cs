@@ -54,7 +54,7 @@ namespace Elmetor.Ops.Common
                         int sluIndex = condimentGroupNum;
                         var group = lookups.FirstOrDefault(item => sluIndex == item.SluIndex);
 
-                        return new CommandResult(OpsText.EErrorIds.CondimentRequired, group.Name.GetText(mOP.CurrentLangId), parentDtl.ExpandedName);
+                        return new CommandResult(OpsText.EErrorIds.CondimentRequired, group != null ? group.Name.GetText(mOP.CurrentLangId) : string.Empty, parentDtl.ExpandedName);
                     }
                     else
                     {
