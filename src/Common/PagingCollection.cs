@@ -220,6 +220,7 @@ namespace Elmetor.Ops.Common
 		public void Sort()
 		{
 			m_listItems.Sort();
+			setPageData();
 		}
 
 		/// <summary>
@@ -229,6 +230,7 @@ namespace Elmetor.Ops.Common
 		public void Sort(Comparison<T> comparison)
 		{
 			m_listItems.Sort(comparison);
+			setPageData();
 		}
 
 		/// <summary>
@@ -238,6 +240,7 @@ namespace Elmetor.Ops.Common
 		public void Sort(IComparer<T> comparer)
 		{
 			m_listItems.Sort(comparer);
+			setPageData();
 		}
 
 		/// <summary>
@@ -246,6 +249,7 @@ namespace Elmetor.Ops.Common
 		public void Sort(int index, int count, IComparer<T> comparer)
 		{
 			m_listItems.Sort(index, count, comparer);
+			setPageData();
 		}
 		#endregion Public methods
 
@@ -284,6 +288,7 @@ namespace Elmetor.Ops.Common
 			m_listItems.Clear();
 			raisePropertyChanged("PageCount");
 			this.CurrentPage = 1;
+			setPageData();
 		}
 
 		/// <summary>
@@ -363,6 +368,7 @@ namespace Elmetor.Ops.Common
 			set
 			{
 				m_listItems[index] = value;
+				setPageData();
 			}
 		}
 
@@ -378,9 +384,9 @@ namespace Elmetor.Ops.Common
 		/// </summary>
 		public void Insert(int index, T item)
 		{
-			// Insert and RemoveAt do not refresh the page buffer or raise any event, unlike Add
-			// and Remove.
+			// Insert and RemoveAt refresh the page buffer, like Add and Remove.
 			m_listItems.Insert(index, item);
+			setPageData();
 		}
 
 		/// <summary>
@@ -389,6 +395,8 @@ namespace Elmetor.Ops.Common
 		public void RemoveAt(int index)
 		{
 			m_listItems.RemoveAt(index);
+			fixPageNumber();
+			setPageData();
 		}
 
 		/// <summary>
@@ -466,18 +474,18 @@ namespace Elmetor.Ops.Common
 			// Calc page data
 			nStartIndex = (CurrentPage - 1) * PageSize;
 			// nCopyNum may be zero or negative past the end of the list; the buffer is then left
-			// cleared and no Reset is sent.
+			// cleared.
 			nCopyNum = Math.Min(PageSize, m_listItems.Count - nStartIndex);
 			// Copy page data
 			Array.Clear(m_arrPage, 0, PageSize);
 			if (nCopyNum > 0)
 			{
 				m_listItems.CopyTo(nStartIndex, m_arrPage, 0, nCopyNum);
-				// If collection needs an update - update it
-				if (CollectionChanged != null && !LockUpdate)
-				{
-					CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-				}
+			}
+			// If collection needs an update - update it
+			if (CollectionChanged != null && !LockUpdate)
+			{
+				CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 			}
 		}
 		#endregion Private methods
