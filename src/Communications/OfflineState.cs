@@ -284,12 +284,16 @@ namespace Elmetor.Ops.Communications
             if ( ! OP.OfflineState.IsConnected())
                 return new CommandResult(OpsText.EErrorIds.networkProblem);
 
-            // The state is set to Online before the ping, so a failed ping still leaves the
-            // terminal online while reporting networkProblem.
+            // The state is set to Online before the ping, and a failed ping restores the
+            // previous state while reporting networkProblem.
+            State previousState = m_State;
             m_State = State.Online;
 
 			if (!PingCAPSTotalsPosting())
+            {
+                m_State = previousState;
                 return new CommandResult(OpsText.EErrorIds.networkProblem);
+            }
             // This call and the refreshes below run only when the posting ping succeeds.
             OP.CheckAuthentication(true);
 
