@@ -32,6 +32,8 @@ namespace Elmetor.Ops
                 // condiments are looked up.
                 DbMenuItemDetail miDetail = _op.CheckSession.GuestCheck.Detail.GetItemFromDetailLink(detailLink) as DbMenuItemDetail;
 
+                ClearAllData();
+
                 if(miDetail != null)
                 {
                     miDetail.MainMenuLvlIndex = (short)mainMenuLevel;
