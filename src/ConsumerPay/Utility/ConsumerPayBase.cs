@@ -101,7 +101,7 @@ namespace Elmetor.Ops.ConsumerPay.Utility
             {
                 if (_previousPanel == null)
                 {
-                    _previousPanel = new RelayCommand<object>(GoToPreviousPanel);
+                    _previousPanel = new RelayCommand<object>(GoToPreviousPanel, AllowPreviousKeyPress);
                 }
                 return _previousPanel;
             }
