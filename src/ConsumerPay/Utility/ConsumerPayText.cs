@@ -39,6 +39,7 @@ namespace Elmetor.Ops.ConsumerPay.Utility
                     {
                         RaisePropertyChanged(key);
                     }
+                    RaisePropertyChanged("ReadyForNextPayment");
                 }
             }
         }
