@@ -120,7 +120,8 @@ namespace Elmetor.Ops.DTO
                 //Same employee
                 if (check.CheckSummaryData.EmployeeId == _deliveryTakeoutInfo.GetOpsProcessor().EmplSession.EmployeeId)
                 {
-                    if (!_deliveryTakeoutInfo.GetOpsProcessor().EmplSession.RolePrivileges.BeginChk)
+                    if (_deliveryTakeoutInfo.GetOpsProcessor().EmplSession.RolePrivileges != null &&
+                        !_deliveryTakeoutInfo.GetOpsProcessor().EmplSession.RolePrivileges.BeginChk)
                     {
                         return false;
                     }
@@ -185,7 +186,9 @@ namespace Elmetor.Ops.DTO
 
             if (compareRes == 0)
             {
-                compareRes = left.CheckSummaryData.CheckSummary.mOrderStatusVersion.CompareTo(right.CheckSummaryData.CheckSummary.mOrderStatusVersion);
+                compareRes = (left.CheckSummaryData == null || right.CheckSummaryData == null)
+                    ? (left.CheckSummaryData != null).CompareTo(right.CheckSummaryData != null)
+                    : left.CheckSummaryData.CheckSummary.mOrderStatusVersion.CompareTo(right.CheckSummaryData.CheckSummary.mOrderStatusVersion);
             }
 
             if (compareRes == 0)
