@@ -268,9 +268,8 @@ namespace Elmetor.Ops.DTO
         {
             DTOCheckList previousDeliveryDispatchCheckList = this.DeliveryDispatchCheckList;
             IEnumerable<DTOCheck> deliveryChecksInMaster = _masterChecksList.Where(dtoCheck => (dtoCheck.IsDeliveryCheck && !dtoCheck.CheckSummaryData.IsAutofireCheck));
-            // With no delivery checks, the previous dispatch list stays in place rather than being
-            // cleared.
-            if (deliveryChecksInMaster.Any())
+            // With no delivery checks and no previous dispatch list, the dispatch list stays unset.
+            if (deliveryChecksInMaster.Any() || previousDeliveryDispatchCheckList != null)
             {
                 this.DeliveryDispatchCheckList = new DTOCheckList(this, 100, Text.AllChecks, DTOCheckListWorkflowType.Delivery, deliveryChecksInMaster.ToList(),true);
             }
@@ -374,7 +373,7 @@ namespace Elmetor.Ops.DTO
 
             checksInMaster.FindAll(c => c.IsUnpicked).ForEach(c => c.IndicateCheckIsUnpicked());
 
-            _nextUnpickedCheckAlertDateTime = checksInMaster.FindAll(c => c.QuotedPickupDateTimeLocal.AddMinutes(c.CheckSummaryData.OrderMethod.UnpickedOrderAlertTime) > currentDateTime).DefaultIfEmpty(new DTOCheck()).Min(c => c.QuotedPickupDateTimeLocal);
+            _nextUnpickedCheckAlertDateTime = checksInMaster.FindAll(c => c.QuotedPickupDateTimeLocal.AddMinutes(c.CheckSummaryData.OrderMethod.UnpickedOrderAlertTime) > currentDateTime).Select(c => c.QuotedPickupDateTimeLocal.AddMinutes(c.CheckSummaryData.OrderMethod.UnpickedOrderAlertTime)).DefaultIfEmpty(new DTOCheck().QuotedPickupDateTimeLocal).Min();
         }
 
         
