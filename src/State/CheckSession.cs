@@ -1650,7 +1650,7 @@ namespace Elmetor.Ops.State
 								}
 								else
 								{
-									menuItemDetail.TaxEnabled = menuItemDetail.OriginalTaxRates;
+									menuItemDetail.TaxEnabled = new TaxRates(menuItemDetail.OriginalTaxRates.ToString());
 								}
 							}
 						}

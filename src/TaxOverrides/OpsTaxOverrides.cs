@@ -167,7 +167,7 @@ namespace Elmetor.Ops.TaxOverrides
                                     // Items below the threshold that are neither parents nor in
                                     // BTList get their original rates back, undoing any earlier
                                     // override.
-                                    dbtl.TaxEnabled = dbtl.OriginalTaxRates;
+                                    dbtl.TaxEnabled = new Elmetor.PosCore.DataStore.DbRecords.TaxRates(dbtl.OriginalTaxRates.ToString());
                                 }
                             }
                         }

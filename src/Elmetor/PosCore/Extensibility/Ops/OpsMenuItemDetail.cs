@@ -440,10 +440,10 @@ namespace Elmetor.PosCore.Extensibility.Ops
                 }
                 else
                 {
-                    // A time that is now or already past clears the timer and flips the hold
-                    // status. This happens whatever the current status is.
+                    // A time that is now or already past clears the timer and releases the hold.
+                    // This happens whatever the current status is.
                     mDtlMi.TimedFireTimeSpan = TimeSpan.Zero;
-                    mDtlMi.SetItemHoldStatus(!mDtlMi.MiHold);
+                    mDtlMi.SetItemHoldStatus(false);
                 }
             }
         }
@@ -825,8 +825,9 @@ namespace Elmetor.PosCore.Extensibility.Ops
 
         public override void RestoreTaxRates()
         {
-            // Assigns the original rates object itself, and no serving period mask is applied.
-            mDtlMi.TaxEnabled = mDtlMi.OriginalTaxRates;
+            // Assigns a copy of the original rates, so later edits leave them intact; no serving period
+            // mask is applied.
+            mDtlMi.TaxEnabled = new Elmetor.PosCore.DataStore.DbRecords.TaxRates(mDtlMi.OriginalTaxRates.ToString());
         }
 
         private void ApplyServingPeriodTaxMask()
