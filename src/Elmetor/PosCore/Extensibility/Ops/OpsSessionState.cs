@@ -173,6 +173,10 @@ namespace Elmetor.PosCore.Extensibility.Ops {
                             && ((this.mCS.GuestCheck != null) 
                             && ((this.mCS.GuestCheck.Detail != null) 
                             && (this.mCheckDetailBase != this.mCS.GuestCheck.Detail.Items))))) {
+                    this.mCurrentChildDetailItem = null;
+                    this.mCurrentChildDetailItemLink = 0;
+                    this.mCurrentParentDetailItem = null;
+                    this.mCurrentParentDetailItemLink = 0;
                     this.mCheckDetailBase = this.mCS.GuestCheck.Detail.Items;
                     this.mCheckDetail = new OpsArrayAccessorEncapsulator<Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem, CheckDetailItem, GuestCheck>(this.mCheckDetailBase, this.mCS.GuestCheck);
                 }
