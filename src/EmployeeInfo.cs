@@ -635,7 +635,7 @@ namespace Elmetor.Ops
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.RevenueCenterID.GetHashCode();
         }
     }
 }
