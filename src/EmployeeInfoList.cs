@@ -566,7 +566,7 @@ namespace Elmetor.Ops
                     {
                         // This compares against the employee's home revenue center only, which is
                         // loaded through EmployeeInfo.RevenueCenter on first use.
-                        revCenterFound = Filter.RevenueCenter.RevenueCenterID == entry.RevenueCenter.RevenueCenterID;
+                        revCenterFound = entry.RevenueCenter != null && Filter.RevenueCenter.RevenueCenterID == entry.RevenueCenter.RevenueCenterID;
                     }
                     else
                     {
