@@ -950,11 +950,11 @@ namespace Elmetor.Ops.Hardware
 
         private string FormatTotalDue(Text text, decimal totalDue, string currSymbol, int currencyDp, int columns)
         {
-            totalDue = m_op.UwsDef.DisplayNonRoundedTotalDueAmountOnRearDisplay ? m_op.CheckSession.GuestCheck.NonRoundedAmountDue : totalDue;
+            totalDue = m_op.UwsDef.DisplayNonRoundedTotalDueAmountOnRearDisplay ? ToCurrentCurrency(m_op.CheckSession.GuestCheck.NonRoundedAmountDue) : totalDue;
 
             if (DiscountLineActive())
             {
-                var line = FormatDual(text.ShortDiscText, GetDiscountTotal(), text.ShortTotalDueText, totalDue, columns, currSymbol, currencyDp, m_op.OpsContext.CurrencySymbolOnRight);
+                var line = FormatDual(text.ShortDiscText, ToCurrentCurrency(GetDiscountTotal()), text.ShortTotalDueText, totalDue, columns, currSymbol, currencyDp, m_op.OpsContext.CurrencySymbolOnRight);
                 // An empty FormatDual result means both amounts do not fit, so only the total due
                 // is shown.
                 if (line.Length == 0)
@@ -974,6 +974,11 @@ namespace Elmetor.Ops.Hardware
             return m_op.CheckSession.GuestCheck.CurrentBaseTotals.DiscountTotal;
         }
 
+        private decimal ToCurrentCurrency(decimal amount)
+        {
+            return m_op.OpsContext.IsCurrentCurrencyBase ? amount : m_op.OpsContext.ConvertAmountToForeignCurrency(amount);
+        }
+
         private bool DiscountLineActive()
         {
             return m_op.CheckSession.UwsDef.ShowDiscountsOnCustDisp && GetDiscountTotal() != 0;
@@ -983,7 +988,7 @@ namespace Elmetor.Ops.Hardware
         {
             if (DiscountLineActive())
             {
-                return FormatNameAndTotal(m_text.DiscountTtlText, GetDiscountTotal());
+                return FormatNameAndTotal(m_text.DiscountTtlText, ToCurrentCurrency(GetDiscountTotal()));
             }
             return string.Empty;
         }
@@ -996,7 +1001,7 @@ namespace Elmetor.Ops.Hardware
             }
             if (totalDue != 0)
             {
-                totalDue = m_op.UwsDef.DisplayNonRoundedTotalDueAmountOnRearDisplay ? m_op.CheckSession.GuestCheck.NonRoundedAmountDue : totalDue;
+                totalDue = m_op.UwsDef.DisplayNonRoundedTotalDueAmountOnRearDisplay ? ToCurrentCurrency(m_op.CheckSession.GuestCheck.NonRoundedAmountDue) : totalDue;
                 var line = FormatDual(text.ShortPaidText, payment, text.ShortTotalDueText, totalDue, columns, currSymbol, currencyDp, m_op.OpsContext.CurrencySymbolOnRight);
                 if (line.Length == 0)
                 {
