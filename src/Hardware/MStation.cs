@@ -103,7 +103,8 @@ namespace Elmetor.Ops.Hardware
         {
             // Loads the stored record first so the other drawer's assignment and both tills are
             // kept when writing back.
-            ReadStationRam(propertyObjNum);
+            if (ReadStationRam(propertyObjNum) == MSTATION_RAM_DATA_STATUS.ReadFailed)
+                return;
             // Drawer numbers other than 1 or 2 change nothing, but the record is still written.
             switch (cashDrawer)
             {
@@ -164,7 +165,8 @@ namespace Elmetor.Ops.Hardware
         {
             // Reads before changing one slot so the other till and both drawer assignments survive
             // the write.
-            ReadStationRam(propertyObjNum);
+            if (ReadStationRam(propertyObjNum) == MSTATION_RAM_DATA_STATUS.ReadFailed)
+                return;
             switch (drawerNumber)
             {
                 case 1:
