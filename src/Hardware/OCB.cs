@@ -90,9 +90,10 @@ namespace Elmetor.Ops.Hardware
                 // loaded.
                 if (OrderConfB == null)
                 {
-                    OrderConfB = new OCB();
-                    OrderConfB.mOp = op;
-                    OrderConfB.InitValues();
+                    OCB newOcb = new OCB();
+                    newOcb.mOp = op;
+                    newOcb.InitValues();
+                    OrderConfB = newOcb;
                 }
 
                 if (clearOCB)
@@ -102,11 +103,19 @@ namespace Elmetor.Ops.Hardware
                     // Blocks until any earlier clear job has released the handle. This keeps two
                     // clears from rebuilding the shared buffers at the same time.
                     handle.WaitOne();
-                    op.CheckSession.SortedDetail.ClearDetail();
-                    // Rebuilds from the now empty detail, so every line becomes blanks.
-                    OrderConfB.FillOCBDisplayList();
-                    OrderConfB.FormatData();
-                    JobProcessor.QueueJob(new CreateClearOCBJob(op, OCB.handle, nDelay));
+                    try
+                    {
+                        op.CheckSession.SortedDetail.ClearDetail();
+                        // Rebuilds from the now empty detail, so every line becomes blanks.
+                        OrderConfB.FillOCBDisplayList();
+                        OrderConfB.FormatData();
+                        JobProcessor.QueueJob(new CreateClearOCBJob(op, OCB.handle, nDelay));
+                    }
+                    catch
+                    {
+                        handle.Set();
+                        throw;
+                    }
                 }
                 else if (OrderConfB.FillOCBDisplayList() > 0)
                 {
@@ -116,9 +125,12 @@ namespace Elmetor.Ops.Hardware
             }
             catch (Exception ex)
             {
-                // If the exception came from building the first instance, m_logger may not be set
-                // yet, and this line throws again.
-                OrderConfB.m_logger.Log(String.Format("OCB.UpdateData exception {0}", ex));
+                // If the exception came from building the first instance, there is no logger yet
+                // and nothing is logged.
+                if (OrderConfB != null && OrderConfB.m_logger != null)
+                {
+                    OrderConfB.m_logger.Log(String.Format("OCB.UpdateData exception {0}", ex));
+                }
             }
         }
 
@@ -372,8 +384,7 @@ namespace Elmetor.Ops.Hardware
                 }
             }
 
-            // A voided item still takes a row count but writes no text, so that row keeps its
-            // earlier contents.
+            // A voided item still takes a row count but writes no text, so that row is blanked.
             if (OCBINDEX != 0 && !item.Void)
             {
                 string itemName = GetItemName(sortedMi);
@@ -394,6 +405,12 @@ namespace Elmetor.Ops.Hardware
                 }
 
                 CreateOCBItemLine(itemName, count, amount);                
+            }
+            else if (OCBINDEX != 0)
+            {
+                StringBuilder blank = mOCBDisplayList[OCBINDEX - 1];
+                blank.Length = 0;
+                blank.Append(' ', ITEMLINEMAXLENGTH);
             }
         }
 
@@ -450,8 +467,11 @@ namespace Elmetor.Ops.Hardware
             String itemName = FormatDiscountString(item.Name.ToString() == null ? String.Empty : item.Name.ToString());
             string amount = GetPriceString(sortedDsc);
             // Drops the first character of the formatted amount. An empty amount, when the
-            // discount is 0, makes Remove throw; FormatItemInfo catches that and stops filling.
-            amount = amount.Remove(0, 1);
+            // discount is 0, is left as it is.
+            if (amount.Length > 0)
+            {
+                amount = amount.Remove(0, 1);
+            }
             string count = GetItemCount(sortedDsc);
             CreateOCBItemLine(itemName, count, amount);
 
