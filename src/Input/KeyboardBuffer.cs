@@ -335,7 +335,7 @@ namespace Elmetor.Ops.Input
             get
             {
                 // If a format is used, reformat the combined buffer.
-                if (this.DisplayedFormat != null)
+                if (this.DisplayedFormat != null && !this.KeyboardMasked)
                 {
                     Int32 sourceIndex = 0;
                     Int32 formatIndex = 0;
@@ -576,6 +576,8 @@ namespace Elmetor.Ops.Input
                     }
                     return true;
                 }
+
+                return true;
             }
             else if (command.Command == OpsCommandType.Shift)
             {
