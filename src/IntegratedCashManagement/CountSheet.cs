@@ -158,7 +158,7 @@ namespace Elmetor.Ops.IntegratedCashManagement
 
         public string DisplayVariance
         {
-            get { return m_OP.CurrencyToString(Variance); }
+            get { return m_OP.CurrencyToString(Counted - Expected); }
         }
 
         public decimal Balance { get; set; }
