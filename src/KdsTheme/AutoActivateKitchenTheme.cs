@@ -12,15 +12,18 @@ namespace Elmetor.Ops.KdsTheme
     {
         OpsProcessor m_OP = null;
         /// <summary>
-        /// Period chosen on the previous Execute of this instance; Run builds a new instance each
-        /// call, so there it is always 0 and autoThemeOff is never set.
+        /// Period chosen on the previous Execute; Run builds a new instance each call and carries
+        /// this value over through s_LastPeriodID.
         /// </summary>
         long m_OrigPeriodID = 0;
+        static long s_LastPeriodID = 0;
 
         public static void Run(OpsProcessor op)
         {
             AutoActivateKitchenTheme autoActivateKitchenTheme = new AutoActivateKitchenTheme(op);
+            autoActivateKitchenTheme.m_OrigPeriodID = s_LastPeriodID;
             autoActivateKitchenTheme.Execute();
+            s_LastPeriodID = autoActivateKitchenTheme.m_OrigPeriodID;
         }
 
         public AutoActivateKitchenTheme(OpsProcessor op)
