@@ -263,6 +263,7 @@ namespace Elmetor.Ops
 		private static void ClearMenuItemAvailabilityStatusFromMemory(OpsProcessor OP)
 		{
 			// Reset all MI info in offlinedatastore 
+			if (OP.MenuItemSummaryList == null) return;
 			foreach (MenuItemSummaryEntry definition in OP.MenuItemSummaryList.Values)
 			{
 				var menuItemDef = OP.DataStore.ReadMenuItemDefinitionByID((int)OP.CurrentWsRvcId,
@@ -499,9 +500,11 @@ namespace Elmetor.Ops
 					return result;
 
 				// Recorded only after the posting update succeeds, so a rollback never reverses an
-				// update that failed. Add throws if the same definition instance was already
-				// recorded earlier in the same sale.
-				menuItems.Add(mdef, salesCount);
+				// update that failed. A definition recorded earlier in the same sale has its
+				// amounts accumulated.
+				int recordedCount;
+				menuItems.TryGetValue(mdef, out recordedCount);
+				menuItems[mdef] = recordedCount + salesCount;
                 //Do it in the OPSProcessor
                 MenuItemAvailabilityFunctions.UpdateOneMenuItemStatus(new MenuItemSummaryEntry(mdef), OP);
 			}
