@@ -630,7 +630,7 @@ namespace Elmetor.Ops
                 DbStringEntry sluName = new DbStringEntry();
                 // An index of zero, or one with no cached SLU, leaves an empty name rather than
                 // failing.
-                if (menuItemDef.SluIndex > 0 && m_SluList.ContainsKey(menuItemDef.SluIndex))
+                if (menuItemDef != null && menuItemDef.SluIndex > 0 && m_SluList.ContainsKey(menuItemDef.SluIndex))
                 {
                     sluName = m_SluList[menuItemDef.SluIndex].Name;
                 }
@@ -981,7 +981,7 @@ namespace Elmetor.Ops
         {
             get
             {
-                return m_SluName.GetText(m_LangId);
+                return m_SluName != null ? m_SluName.GetText(m_LangId) : string.Empty;
             }
         }
 
