@@ -195,9 +195,8 @@ namespace Elmetor.Ops
                         getWhere = (tempPV != null && ((PaymentVoucherData)tempPV).VoucherPrintStatus == VoucherStatus.VoucherPrintPending);
                     }
                     // A card alias is taken only once, so a second voucher for the same card is
-                    // skipped. When getAuthsForReversal is set, this test runs even when tempPV is
-                    // null, and it then reads CardAlias from that null voucher.
-                    if ((getWhere || getAuthsForReversal) && payVouchersRead.Find(pv => pv.CardAlias == tempPV.CardAlias) == null)
+                    // skipped. Detail items that do not hold a voucher are never listed.
+                    if (tempPV != null && (getWhere || getAuthsForReversal) && payVouchersRead.Find(pv => pv.CardAlias == tempPV.CardAlias) == null)
                     {
                         PayableBase tempPayable = GetPayableObjectFromVoucher(detailItem);
                         payVouchersRead.Add(tempPV);
