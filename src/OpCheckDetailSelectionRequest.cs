@@ -266,17 +266,16 @@ namespace Elmetor.Ops
                 {
                     (dbMenuItemDetail as DbMenuItemDetail).SetItemTemporaryHold(true);
                 }
-                // Fire is given TenderMediaID, not command.Number, so the fallback above does not
-                // change what is fired.
+                // Fire is given command.Number, so the fallback above decides what is fired.
                 FireNowProcessor fireNowProcessor = new FireNowProcessor(OpsContext.OpsProcessor, false);
-                 ExecutionResult fireResult = fireNowProcessor.Fire(TenderMediaID);
+                 ExecutionResult fireResult = fireNowProcessor.Fire((int)command.Number);
                 if (fireResult.IsSuccess)
                 {
                     // The selected parents are tagged with the tender media only when the fire
                     // succeeded.
                     foreach (CheckDetailItem detailItem in dbMediator.Detail.GetParentList().Where(item => detailLinksToFire.Contains(item.DetailLink)))
                     {
-                        detailItem.FireNowTenderMediaID = TenderMediaID;
+                        detailItem.FireNowTenderMediaID = (int)command.Number;
                     }
                 }
                 // Unselected items are released from temporary hold whether or not the fire
