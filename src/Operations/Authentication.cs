@@ -104,7 +104,7 @@ namespace Elmetor.Ops.Operations
                     return new CommandResult(EErrorIds.AUTHENTICATIONFAILED);
                 }
 
-                if (rc == EGatewayRC.EGATEWAY_SUCCESS)
+                if (rc != EGatewayRC.EGATEWAY_SUCCESS)
                 {
                     State.AuthenticationStatus = AuthenticationStatus.AUTHENTICATION_UNAVAILABLE;
                 }
