@@ -369,9 +369,13 @@ namespace Elmetor.Ops.Operations.Check
             // the check's original value.
             PosCoreResult retVal = PostTotals.PostCancelOrderAndWriteCheck(info, DS, CS.TransState, CS.GuestCheck, OP.Journal, dbTotalDue, CS.BaseCurrencyDp);
             OP.SetReadyPrompt();
-            // The posting result is wrapped but not checked, so this method returns true whatever
-            // PostCancelOrderAndWriteCheck reports.
-            new CommandResult(retVal);
+            // The posting result is wrapped and checked, so this method returns false when
+            // PostCancelOrderAndWriteCheck reports a failure.
+            if (new CommandResult(retVal).IsFailed)
+            {
+                LogWithCheckIdentification("System Cancel Order failed (posting or writing the check failed)");
+                return false;
+            }
             return true;
         }
 
