@@ -138,7 +138,7 @@ namespace Elmetor.Ops.Operations.Check
 
                         if (newListItem.LangID == TransText.LanguageId)
                         {
-                            CurrentLangIndex = i;
+                            CurrentLangIndex = _languages.Count - 1;
                         }
                     }
                     // i advances even for languages that are skipped, so it tracks the store
@@ -1260,7 +1260,10 @@ namespace Elmetor.Ops.Operations.Check
 
             //update check
             this.CheckDetailAreaView.CheckNumber = TransText.GetTranslatedNumerals(OpsContext.CheckNumberText);
-            this.CheckDetailAreaView.CheckTotalDue = TransText.GetTranslatedNumerals(OpsContext.ConvertToBaseCurrencyString(ActiveTransaction.TotalDue));
+            if (ActiveTransaction != null)
+            {
+                this.CheckDetailAreaView.CheckTotalDue = TransText.GetTranslatedNumerals(OpsContext.ConvertToBaseCurrencyString(ActiveTransaction.TotalDue));
+            }
 
             //update next pay
             this.SetNextPaymentScreen();
