@@ -1256,15 +1256,6 @@ namespace Elmetor.Ops.Operations.Check
             SplitCheckItem destination = _allChecks[destinationkey];
             SplitCheckItem src = _allChecks[this.SourceKey];
 
-            // Automatic discounts are stripped from both checks before items move, then searched
-            // again on both once the items are in place. Otherwise a discount earned by the old
-            // grouping of items would travel with them or stay behind.
-            if (_isAutoDiscountOn)
-            {
-                src.CS.RemoveCurrentRoundAutomaticDiscountsPermanently();
-                destination.CS.RemoveCurrentRoundAutomaticDiscountsPermanently();
-            }
-
             // Here -1 means move the whole quantity. A positive value is the quantity the operator
             // chose, and 0 means the prompt was cancelled.
             int nCount = -1;
@@ -1284,6 +1275,15 @@ namespace Elmetor.Ops.Operations.Check
             {
                 // Nothing was selected
                 return true;
+            }
+
+            // Automatic discounts are stripped from both checks before items move, then searched
+            // again on both once the items are in place. Otherwise a discount earned by the old
+            // grouping of items would travel with them or stay behind.
+            if (_isAutoDiscountOn)
+            {
+                src.CS.RemoveCurrentRoundAutomaticDiscountsPermanently();
+                destination.CS.RemoveCurrentRoundAutomaticDiscountsPermanently();
             }
 
             SetUnitPriceOnManualSubtotalDiscountAllocations(src.GuestCheck);
