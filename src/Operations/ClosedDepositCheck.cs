@@ -47,8 +47,8 @@ namespace Elmetor.Ops.Operations
                 return cr;
             }
 
-            // Set only once the pickup has succeeded; CleanupOnFailure cancels the open check only
-            // when this is true.
+            // Also set by the pickup as soon as the check is open on the system; CleanupOnFailure
+            // cancels the open check only when this is true.
             mClosedCheckOpened = true;
 
             // A failure from here on leaves mClosedCheckOpened true, so CleanupOnFailure will
@@ -95,6 +95,8 @@ namespace Elmetor.Ops.Operations
             result = ccs.GetClosedCheck(deposit.Data.mCheckGuid, mClosedCheck, true);
             if (result.IsFailed)
                 return result;
+
+            mClosedCheckOpened = true;
 
             // A check with no outstanding deposit cannot hold an open deposit to return, so this
             // is reported as DepositNotFound.
