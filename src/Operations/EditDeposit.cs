@@ -421,8 +421,6 @@ namespace Elmetor.Ops.Operations
                 m_DepositInfo.DepositDetail.Data.mDescription = Description;
                 m_DepositInfo.DepositDetail.Data.mDepositNotes = Notes;
                 m_DepositInfo.DepositDetail.Data.mDepositAmount = DepositAmount;
-                // Every save clears the return time, even if only a note was edited.
-                m_DepositInfo.DepositDetail.Data.mReturnDateTimeUtc = DateTime.MinValue;
             }
             return CommandResult.Success;
         }
