@@ -84,6 +84,8 @@ namespace Elmetor.Ops.Operations
         protected DbKey.EmployeeID mAuthorizingEmployeeId;
         /// <summary>Name of revenue center for clocking in</summary>
         protected DbStringEntry mClockInRvcName;
+        /// <summary>Object number of revenue center for clocking in</summary>
+        private int mClockInRvcObjectNumber;
 
         /// <summary>flag to track if we ask user if they are going on break</summary>
         protected bool mGoingOnBreak;
@@ -366,7 +368,9 @@ namespace Elmetor.Ops.Operations
             }
             else
             {
+                mClockInRvcObjectNumber = rvcObjectNumber;
                 result = ClockIn(ref status, ref selectedJob, rvcObjectNumber);
+                rvcObjectNumber = mClockInRvcObjectNumber;
             }
             if (result.IsFailed)
                 return result;
@@ -440,6 +444,7 @@ namespace Elmetor.Ops.Operations
                 result = GetRevenueCenter(ref revenueCenterObjectNumber);
                 if (result.IsFailed)
                     return result;
+                mClockInRvcObjectNumber = revenueCenterObjectNumber;
             }
             return CommandResult.Success;
         }  // ClockIn
@@ -581,7 +586,7 @@ namespace Elmetor.Ops.Operations
             lastPunch.IndirectTips = (double)mIndirectTips;
             lastPunch.SelectedBreak = breakRule;
             lastPunch.CashTips = (double)mDirectTips;
-            lastPunch.JobCode = mEmplInfo.SelectedJob.JobID;
+            lastPunch.JobCode = (mEmplInfo.SelectedJob != null) ? mEmplInfo.SelectedJob.JobID : 0;
             if (mEmployeeShift != null)
             {
                 lastPunch.ShiftNumber = mEmployeeShift.ShiftNumber;
