@@ -475,6 +475,7 @@ namespace Elmetor.Ops.Operations.MenuItem
                 // loaded yet this write is dropped, and the later call sets it again.
                 ObjectNumber = data.ObjectNumber;
                 SetCurrentBarcodeInfo(barcodeData);
+                m_SelectedRecord = GetCurrentBarcodeIndex();
                 return true;               
             }
         }
@@ -680,12 +681,11 @@ namespace Elmetor.Ops.Operations.MenuItem
             {
                 m_BarcodData.MiMasterObjNumber = m_MenuItemInfo.MenuItemMasterNumber;
                 m_BarcodData.MiDefSeqNum = m_MenuItemInfo.SequenceNumber;
-                // Runs before SetPricesByDef, so it indexes the previous item's price list when
-                // that list is non-empty. The new list is loaded just after.
-                SelectedMenuItemPriceIndex = 0;
-                OnPropertyChanged("MenuItem");
                 // add menu item prices
                 SetPricesByDef();
+                // Runs after SetPricesByDef, so it indexes the new item's price list.
+                SelectedMenuItemPriceIndex = 0;
+                OnPropertyChanged("MenuItem");
             }
         }
         /// <summary>
@@ -984,6 +984,7 @@ namespace Elmetor.Ops.Operations.MenuItem
         protected virtual CommandResult AssignNewBarcode() 
         {
             CommandResult result = CommandResult.Cancelled;
+            if (m_BarcodData == null) { return result; }
             NumericRequest numericRequest = new NumericRequest();
             // Input may be typed or scanned; negative numbers are rejected.
             numericRequest.Init(OpsProcessor.Text, OpsText.ETitlesIds.EditBarcode, OpsText.EPromptsIds.BarcodeEnter, NumberRange.BarcodeRange2);
