@@ -871,6 +871,7 @@ namespace Elmetor.Ops.Operations.MenuItem
                     // Several prices can share one hierarchy id; this list stops the same price
                     // table being queued twice.
                     List<long> alreadyUpdatedPrices = new List<long>();
+                    if (m_MenuItemData.MenuItemPriceList != null)
                     foreach (MenuItemPrice price in m_MenuItemData.MenuItemPriceList)
                     {
                         if (alreadyUpdatedPrices.Contains(price.HierStrucID) == false)
