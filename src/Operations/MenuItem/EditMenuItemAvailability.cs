@@ -163,15 +163,24 @@ namespace Elmetor.Ops.Operations.MenuItem
         /// </summary>
         public override CommandResult HandleCommand(OpsCommand command)
         {
+            CommandResult saveResult;
             switch (command.Command)
             {
                 case OpsCommandType.DialogPrev:
-                    CheckToSave();
+                    saveResult = CheckToSave();
+                    if (saveResult.IsFailed)
+                    {
+                        return saveResult;
+                    }
                     PreviousMenuItem();
                     break;
 
                 case OpsCommandType.DialogNext:
-                    CheckToSave();
+                    saveResult = CheckToSave();
+                    if (saveResult.IsFailed)
+                    {
+                        return saveResult;
+                    }
                     NextMenuItem();
                     break;
 
@@ -180,7 +189,11 @@ namespace Elmetor.Ops.Operations.MenuItem
 
                 case OpsCommandType.DialogCancel:
                 case OpsCommandType.Close:
-                    CheckToSave();
+                    saveResult = CheckToSave();
+                    if (saveResult.IsFailed)
+                    {
+                        return saveResult;
+                    }
                     ClosePage();
                     break;
 
@@ -334,12 +347,14 @@ namespace Elmetor.Ops.Operations.MenuItem
         /// <summary>
         /// The user is asked only when IsDirty finds a difference.
         /// </summary>
-        private void CheckToSave()
+        private CommandResult CheckToSave()
         {
             if (IsDirty() && OP.AskQuestion(OpsText.ESelectMenuItemIds.ConfirmUpdate))
             {
-                Save();
+                return Save();
             }
+
+            return CommandResult.Success;
         }
 
         /// <summary>
