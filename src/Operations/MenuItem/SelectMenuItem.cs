@@ -235,8 +235,7 @@ namespace Elmetor.Ops.Operations.MenuItem
                             break;
 
                         case "ClearAvailSettingsAllItems":
-                            ClearAllMenuItemAvailabilitySettings();
-                            break;
+                            return ClearAllMenuItemAvailabilitySettings();
 
                         case "ExpandFilter":
                             FilterExpanded = true;
