@@ -3127,7 +3127,7 @@ namespace Elmetor.Ops.CommandHandlers
             {
                 return new CommandResult( EErrorIds.noCashierMainLevel);
             }
-            else if (!tmedDef.SubLevels.CheckBit(CS.ActiveMainLevel))
+            else if (!tmedDef.SubLevels.CheckBit(CS.ActiveSubLevel))
             {
                 return new CommandResult(EErrorIds.noCashierSubLevel);
             }

@@ -132,7 +132,7 @@ namespace Elmetor.Ops.Operations
             {
                 return false;
             }
-            if (!svcDef.SubLevels.CheckBit(OP.CheckSession.ActiveMainLevel))
+            if (!svcDef.SubLevels.CheckBit(OP.CheckSession.ActiveSubLevel))
             {
                 return false;
             }
