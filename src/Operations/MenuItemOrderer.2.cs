@@ -290,9 +290,13 @@ namespace Elmetor.Ops.Operations
             decimal unitTotal = CalculateUnitTotal(m_ParentMiDetail);
             var childDetailTotal = new ChildDetailPriceTotal(m_ParentMiDetail, null);
             result = CalculateCountTotal(childDetailTotal, countSpecification, m_ParentMiClass, unitTotal);
+            if (result.IsFailed)
+            {
+                return result;
+            }
             // The delta is read from the detail after CalculateCountTotal has run, so a count it
-            // changed or clamped is what the condiments follow. The result of CalculateCountTotal
-            // is overwritten by the condiment step that comes next.
+            // changed or clamped is what the condiments follow. A failed CalculateCountTotal
+            // returns before the condiment step.
             var delta = m_ParentMiDetail.SalesCount - oldSalesCount;
             if (LogEnabled)
             {
