@@ -56,6 +56,8 @@ namespace Elmetor.Ops.Operations
                             break;
                         defidx++;
                     }
+                    if (defidx == defs.Count)
+                        continue;
                 }
                 parentClass = DS.ReadMenuItemClassByNum(OP.CurrentWsRvcId, defs[defidx].MenuItemClassObjNum);
                 if (parentClass != null)
@@ -363,9 +365,12 @@ namespace Elmetor.Ops.Operations
             Log(OP, "ReadPrices found {0} items in the price array", priceArray == null ? "null" : priceArray.Count.ToString());
             if (priceArray == null || priceArray.Count == 0)
             {
-                // This uncached read is only logged; the result still comes from the cached list.
+                // When the cached list is missing or empty, the uncached read is used instead.
                 List<DbMenuItemPrice> priceArray2 = OP.DataStore.ReadMenuItemPricesByDef(OP.CurrentWsRvcId, miDefId);
                 Log(OP, "ReadPrices2 found {0} items in the price array", priceArray2 == null ? "null" : priceArray2.Count.ToString());
+                priceArray = priceArray2;
+                if (priceArray == null)
+                    return result;
             }
             foreach (DbMenuItemPrice item in priceArray)
             {
@@ -579,7 +584,7 @@ namespace Elmetor.Ops.Operations
                     return new CommandResult(OpsText.EErrorIds.WeighFirstToPriceInquire);
                 }
                 // CalculateCountTotal runs only for its checks and side effects. The amount shown
-                // below is rebuilt from the price record, not from mipt.Total.
+                // below is rebuilt from the unit price, not from mipt.Total.
                 MiInstancePriceTotal mipt = new MiInstancePriceTotal(m_MiData, m_ParentMiDetail);
                 CommandResult cr = CalculateCountTotal(mipt, m_CountSpecification, m_MiData.MiClass, m_MiData.UnitTotal, new MenuItemNumberParameters(0), m_MiData);
                 if (cr.IsFailed)
@@ -587,10 +592,10 @@ namespace Elmetor.Ops.Operations
                     return cr;
                 }
                 int countToUse = m_MiData.Count;
-                // Uses the price record, not UnitTotal. For a weighed item the price applies to
+                // Uses UnitTotal, the price record's price or a barcode's price. For a weighed item the price applies to
                 // net weight. For example, 4.00 with weight 2.5 and tare 0.5 gives 8.00, and a
                 // count of 3 shows 24.00.
-                decimal valueToUse = m_MiData.MiPrice.Price;
+                decimal valueToUse = m_MiData.UnitTotal;
                 if (m_MiData.MiClass.WeighedItem)
                 {
                     valueToUse *= (m_MiData.ItemWeight - m_MiData.TareWeight);
