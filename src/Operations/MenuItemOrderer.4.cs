@@ -216,7 +216,7 @@ namespace Elmetor.Ops.Operations
             decimal dWeightMultiplier = 1.0M;
 
             // The factors are rounded approximations. For example, 500 g in pounds gives 500 *
-            // 0.002 = 1.0, not 1.102, so small rounding errors grow with the weight.
+            // 0.002205 = 1.1025, not 1.1023, so small rounding errors grow with the weight.
             if (OP.TransactionState.PropertyParm.General.ItemWeightsInOunces)
             {
                 if (strUnit == WEIGH_UNIT_GRAM)
@@ -238,7 +238,7 @@ namespace Elmetor.Ops.Operations
             else
             {
                 if (strUnit == WEIGH_UNIT_GRAM)
-                    dWeightMultiplier = 0.002M;
+                    dWeightMultiplier = 0.002205M;
                 if (strUnit == WEIGH_UNIT_KILO)
                     dWeightMultiplier = 2.205M;
                 if (strUnit == WEIGH_UNIT_OUNCE)
