@@ -632,8 +632,8 @@ namespace Elmetor.Ops.Operations
                     break;
             }
 
-            // Success is returned here no matter which result the ordering branch produced.
-            return CommandResult.Success;
+            // The result of the ordering branch is returned to the caller.
+            return rc;
         }
 
         private bool CheckCondimentAllowed(DbMenuItemClass parentClass, DbMenuItemClass condimentClass, string prefix)
