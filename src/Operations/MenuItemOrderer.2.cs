@@ -354,19 +354,18 @@ namespace Elmetor.Ops.Operations
                 var oldDenominator = condDetail.Denominator;
                 var oldTotal = condDetail.Total;
 
-                // Dividing by the parent's old count gives the condiment's share per single
-                // parent. With a parent going from 2 to 5 (delta 3), months is 2, and a condiment
-                // count of 4 becomes 4 + (4/2)*3 = 10.
+                // Multiplying by the delta before dividing by the parent's old count keeps the
+                // condiment's share per parent. With a parent going from 2 to 5 (delta 3), months
+                // is 2, and a condiment count of 4 becomes 4 + 4*3/2 = 10.
                 var months = parentDetail.SalesCount - delta;
 
-                var count = condDetail.SalesCount / months;
-                condDetail.SalesCount += count*delta;
+                var count = condDetail.SalesCount * delta / months;
+                condDetail.SalesCount += count;
 
-                // The numerator is divided before it is multiplied, so any remainder of the
-                // integer division is lost. For example, a numerator of 3 over an old count of 2
-                // gives 1, then 1 * 5 = 5.
-                condDetail.Numerator = condDetail.Numerator/months;
-                condDetail.Numerator = condDetail.Numerator * parentDetail.SalesCount;
+                // The numerator is multiplied before it is divided, so a count that is not a
+                // multiple of the parent's is not cut to zero. For example, a numerator of 3 over
+                // an old count of 2 gives 3 * 5 / 2 = 7.
+                condDetail.Numerator = condDetail.Numerator * parentDetail.SalesCount / months;
 
                 // The total is scaled by the same per-parent share as the count. Since Total is
                 // divided rather than truncated, any remainder stays proportional.

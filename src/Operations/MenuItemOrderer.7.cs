@@ -684,12 +684,12 @@ namespace Elmetor.Ops.Operations
             {
                 foreach (DbMenuItemDetail condiment in menuItemDetail.Condiments)
                 {
-                    // Integer arithmetic: the division runs before the multiply, so a condiment
-                    // count smaller than the parent's count truncates to zero. Example: condiment
-                    // 3, parent 2, new sales 4 gives 3/2=1, then 1*4=4, not 6. A parent SalesCount
+                    // Integer arithmetic: the multiply runs before the division, so the condiment
+                    // count scales with the parent. Example: condiment 3, parent 2, new sales 4
+                    // gives 3*4=12, then 12/2=6. A parent SalesCount
                     // of zero throws DivideByZeroException.
-                    int newCondSalesCount = condiment.SalesCount / 
-                                            menuItemDetail.SalesCount * salesCount;
+                    int newCondSalesCount = condiment.SalesCount * salesCount /
+                                            menuItemDetail.SalesCount;
                     crMenuItemCheck = MenuItemAvailabilityFunctions.CheckMenuItemAvailability(OP, condiment.MenuItemDefID, newCondSalesCount);
                     if (crMenuItemCheck.IsFailed)
                         break;
