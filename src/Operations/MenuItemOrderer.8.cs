@@ -238,7 +238,7 @@ namespace Elmetor.Ops.Operations
                 {
                     // The sign of the original count is kept, so a voided condiment stays negative
                     // after autofill.
-                    condDetail.SetCount(Math.Sign(condDetail.SalesCount) > 0 ? +min : -min);
+                    condDetail.SetCount(Math.Sign(condDetail.SalesCount) >= 0 ? +min : -min);
                 }
             }
 
