@@ -681,7 +681,7 @@ namespace Elmetor.Ops.Operations
                     // check, and its name is shown in the error.
                     var sluInfo = DS.ReadAllScreenLookupsCached((int)OP.CheckSession.RvcConfig.RevCtrID,
                         SluScreenId.EditItem, OP.WsDeviceType).FirstOrDefault(item => m_RequiredCondimentGroupSluIndex == item.SluIndex);
-                    return new CommandResult(EErrorIds.MnuItmCndGrpNotComplete, new object[] { sluInfo.Name.GetText(OP.CurrentLangId), miDetail.ExpandedName });
+                    return new CommandResult(EErrorIds.MnuItmCndGrpNotComplete, new object[] { sluInfo != null ? (object)sluInfo.Name.GetText(OP.CurrentLangId) : string.Empty, miDetail.ExpandedName });
                 }
                 else
                 {
