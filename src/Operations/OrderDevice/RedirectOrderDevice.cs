@@ -120,7 +120,7 @@ namespace Elmetor.Ops.Operations.OrderDevice
         /// </summary>
         private void ApplyRedirection(OpsCommand command)
         {
-            DbOrderDevice orderDevice = this.Request.SelectedOrderDevice.GetOrderDevice();
+            DbOrderDevice orderDevice = this.Request.SelectedOrderDevice?.GetOrderDevice();
 
             if (orderDevice == null)
                 return;
