@@ -1275,7 +1275,7 @@ namespace Elmetor.Ops.Operations.Reports
                 if (m_ReportMetaData["DTFormat"] != null &&
                     m_ReportMetaData["DTFormat"] == "")
                 {
-                    string sqldateFormat = "yyyy/MM/ddd";
+                    string sqldateFormat = "yyyy/MM/dd";
 
                     if (LocaleIDToRDLDateFoematTable.ContainsKey(m_ReportMetaData.LocaleID))
                     {
