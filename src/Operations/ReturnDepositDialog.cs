@@ -327,11 +327,13 @@ namespace Elmetor.Ops.Operations
             {
                 m_SelectedIndex--;
                 // SetDepositInfo fails for entries already settled, so paging recurses past them;
-                // if none remain before, the index is left on a settled entry while the previous
-                // deposit stays shown.
+                // if none remain before, the index returns to the deposit still shown.
                 if (!SetDepositInfo())
                 {
+                    int skipped = m_SelectedIndex;
                     PreviousDeposit();
+                    if (m_SelectedIndex == skipped)
+                        m_SelectedIndex++;
                     return;
                 }
             }
@@ -346,7 +348,10 @@ namespace Elmetor.Ops.Operations
                 m_SelectedIndex++;
                 if (!SetDepositInfo())
                 {
+                    int skipped = m_SelectedIndex;
                     NextDeposit();
+                    if (m_SelectedIndex == skipped)
+                        m_SelectedIndex--;
                     return;
                 }
             }
@@ -557,7 +562,11 @@ namespace Elmetor.Ops.Operations
         private void CheckToSave()
         {
             if (IsDirty() && OP.AskQuestion(OpsText.EEditDepositsIds.SaveTheDeposit))
-                Save();
+            {
+                CommandResult result = Save();
+                if (result.IsFailed)
+                    OP.ShowError(result);
+            }
         }
 
         /// <summary>
@@ -593,8 +602,7 @@ namespace Elmetor.Ops.Operations
         {
             var depositsDbInfo = new List<DbDepositDetail>();
 
-            // Prints the list entry at the index, which may differ from the shown deposit when
-            // paging skipped past settled entries.
+            // Prints the list entry at the index of the shown deposit.
             if (m_SelectedIndex >= 0 && m_FilteredDepositList != null)
             {
                 var depDef = m_FilteredDepositList.GetSelectedDepositDef(m_SelectedIndex);
