@@ -23,6 +23,7 @@ namespace Elmetor.Ops.Operations
 
         bool mCheckAlreadyActive;
         bool mNewCheckOpened;
+        CommandResult mRentalDepositsResult = CommandResult.Success;
 
         State.CheckSession CS { get { return OP.CheckSession; } }
         DataStoreClient DS { get { return OP.DataStore; } }
@@ -122,6 +123,10 @@ namespace Elmetor.Ops.Operations
             // Rental deposits from the closed check are posted after the return item, at the
             // negated closed-check total.
             AddRentalDepositsFromClosedCheck();
+            if (mRentalDepositsResult.IsFailed)
+            {
+                return mRentalDepositsResult;
+            }
 
             // When nothing remains to post, Order* returned early without a reference, so the
             // reference is added to the last parent item here instead.
@@ -155,6 +160,7 @@ namespace Elmetor.Ops.Operations
 
         private void AddRentalDepositsFromClosedCheck()
         {
+            mRentalDepositsResult = CommandResult.Success;
             foreach(CheckDetailItem rentalDeposit in mClosedDepositCheck.FindAllRentalDepositsOnTheClosedCheck())
             {
                 if (rentalDeposit is DbMenuItemDetail)
@@ -170,7 +176,13 @@ namespace Elmetor.Ops.Operations
                         // closed-check total unchanged.
                         miParms.Price = -miParms.Price;
                     }
-                    MenuItemOrderer.OrderByMenuItemNum(OP, new Input.KeyboardData(), miParms);
+                    CommandResult miResult = MenuItemOrderer.OrderByMenuItemNum(OP, new Input.KeyboardData(), miParms);
+                    if (miResult.IsFailed)
+                    {
+                        OpsLogger.LogAlways(string.Format("Error {0} ordering rental deposit menu item", miResult.ToLogString()));
+                        mRentalDepositsResult = miResult;
+                        return;
+                    }
                 }
                 else if (rentalDeposit is DbServiceChargeDetail)
                 {
@@ -182,7 +194,13 @@ namespace Elmetor.Ops.Operations
                     serviceCharge.InitiatingCommand.Number = scDbDetail.ObjectNumber;
                     serviceCharge.OverridePrice = true;
                     serviceCharge.Total = -scDbDetail.Total;
-                    serviceCharge.Run();
+                    CommandResult scResult = serviceCharge.Run();
+                    if (scResult.IsFailed)
+                    {
+                        OpsLogger.LogAlways(string.Format("Error {0} ordering rental deposit service charge", scResult.ToLogString()));
+                        mRentalDepositsResult = scResult;
+                        return;
+                    }
                 }
             }
         }
