@@ -484,7 +484,7 @@ namespace Elmetor.Ops.Operations
             // Display prompt of Posting Totals
             OP.SetPromptArea(EPromptsIds.PostingTotals);
 
-            PosCoreResult pc = PostTotals.PosTipDeclared(offlineInfo, this, OP.TransactionState.PostingInterface, mTipType == TipType.Edit);
+            PosCoreResult pc = PostTotals.PosTipDeclared(offlineInfo, this, OP.TransactionState.PostingInterface, IsEditType);
 
             // Set prompt back to Ready
             OP.SetReadyPrompt();
