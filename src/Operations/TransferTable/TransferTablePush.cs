@@ -523,6 +523,7 @@ namespace Elmetor.Ops.Operations.TransferTable
                 {
                     //// Cancel the transfer on the menuitems - clear the transfer id in the database.
                     PostTotals.UpdateCheckHeaderTransferFlag(new AppOfflineInfo(this.OP), this.OP.TransactionState, newCheckSummary.Guid, 0);
+                    newCheckSummary.TransferToEmployeeId = 0;
 
                     ActiveCheck newActiveCheck = new ActiveCheck(this.OP);
                     newActiveCheck.IsSelected = false;
