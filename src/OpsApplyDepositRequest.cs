@@ -122,11 +122,10 @@ namespace Elmetor.Ops
         /// </summary>
         public bool IsEntryValid
         {
-            // The four required customer fields must be non-empty and the amount non-zero; this
-            // reads DepositAmount.Value directly, so DepositAmount must be set before it is
-            // checked.
+            // The four required customer fields must be non-empty and the amount set and non-zero;
+            // an amount that has not been set yet counts as invalid.
             get { return (!String.IsNullOrEmpty(CustomerFirstName) && !String.IsNullOrEmpty(CustomerLastName)
-                        && !String.IsNullOrEmpty(CustomerPhone) && !String.IsNullOrEmpty(CustomerAddress1) && DepositAmount.Value != 0); }
+                        && !String.IsNullOrEmpty(CustomerPhone) && !String.IsNullOrEmpty(CustomerAddress1) && DepositAmount != null && DepositAmount.Value != 0); }
         }
 
         public string CustomerFirstName
