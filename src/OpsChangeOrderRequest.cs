@@ -716,7 +716,7 @@ namespace Elmetor.Ops
 
             foreach (DbCmParLevelItem parLevelItem in todaysParLevelItems)
             {
-                DbCmItemItem itemUnit = itemUnits.Where(iu => iu.ObjectNumber == parLevelItem.CmItemUnitObjNum).First();
+                DbCmItemItem itemUnit = itemUnits.Where(iu => iu.ObjectNumber == parLevelItem.CmItemUnitObjNum).FirstOrDefault();
                 if (itemUnit == null)
                 {
                     continue;
@@ -859,7 +859,7 @@ namespace Elmetor.Ops
                 CommandResult result = ReceptacleHelper.ReadFromCmServiceDatabase(mOP, EMsgTypes.MSG_CGW_ICM_GET_TRANSACTIONLIST_REQUEST, transactionRequest, transactionResponse, ref transactionResponse.mReturnCode);
                 // If the service read fails, the method returns here, so the day is not set and no
                 // list is built.
-                if (result.IsFailed) { return; }
+                if (result.IsFailed) { m_Initialized = false; return; }
 
                 m_CountResp = transactionResponse;
 
