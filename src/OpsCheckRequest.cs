@@ -311,9 +311,8 @@ namespace Elmetor.Ops
                 var checkListByDate = new List<CheckSummaryData>();
                 if (_CheckList != null && _CheckList.Count > 0)
                 {
-                    // Rows are ordered newest-open first here, whatever order the page came back
-                    // in.
-                    checkListByDate = _CheckList.OrderByDescending(x => x.CheckOpenTime).ToList();
+                    // Rows keep the order the page came back in from the host.
+                    checkListByDate = _CheckList;
                 }
 
                 foreach (CheckSummaryData check in checkListByDate)
