@@ -109,7 +109,7 @@ namespace Elmetor.Ops
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked(((CondimentGroup * 397) ^ DefinitionSequence) * 397 ^ ObjectNumber);
         }
 
         /// <summary>
