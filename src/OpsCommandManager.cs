@@ -85,6 +85,7 @@ namespace Elmetor.Ops
             OpsCommandLegacyKeyCodeAttribute oplkc = attr as OpsCommandLegacyKeyCodeAttribute;
 
             LegacyMapping.Add(opsCommandType, oplkc);
+            OpsCommandToFunctionMap[opsCommandType] = new KeyMapping() { Type = oplkc.Type, Number = oplkc.Number };
             
             // Type 0 with Number 0 keys the entry by the command's own enum value. Type 0 or a
             // function-key type with a positive Number keys it by Number. When two commands claim
@@ -113,16 +114,6 @@ namespace Elmetor.Ops
             // number equals that value. Range then decides whether Number is decoded.
             FunctionToOpsCommandMap[(int) opsCommandType] = mapping;
           }
-          else if (attr is OpsCommandLegacyKeyCodeAttribute)
-          {
-            OpsCommandLegacyKeyCodeAttribute oplkc = attr as OpsCommandLegacyKeyCodeAttribute;
-            KeyMapping mapping = new KeyMapping();
-            mapping.Type = oplkc.Type;
-            mapping.Number = oplkc.Number;
-
-            OpsCommandToFunctionMap[opsCommandType] = mapping;
-          }
-
           else if (attr is OpsCommandAttributeAttribute)
           {
             try
@@ -521,7 +512,7 @@ namespace Elmetor.Ops
       }
 
       // Make certain we have an interface in slot linkIndex
-      if (ops.TransactionState.RvcParm.InterfaceLinks.Count <= 7)
+      if (linkIndex < ops.TransactionState.RvcParm.InterfaceLinks.Count)
       {
         DbInterfaceLink iflink = ops.TransactionState.RvcParm.InterfaceLinks[linkIndex];
         if (iflink == null)
