@@ -675,8 +675,15 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		}
 		// The cast to int truncates toward zero, so 7.50 with a 0.25 multiplier gives 30, but 7.60
 		// also gives 30; UpdateAmount catches that remainder by multiplying back. Amounts whose
-		// quotient exceeds int.MaxValue overflow the cast.
-		result = (int)(amount / entry.Multiplier);
+		// quotient exceeds int.MaxValue give a count of 0.
+		try
+		{
+			result = (int)(amount / entry.Multiplier);
+		}
+		catch (OverflowException)
+		{
+			CMLogger.LogAlways("CountSheet: Denominated Entry: Amount entered invalid.");
+		}
 		return result;
 	}
 
