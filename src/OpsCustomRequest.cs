@@ -180,6 +180,7 @@ namespace Elmetor.Ops
                 }
                 m_KeyboardBuffer = control as KeyboardBuffer;
                 m_textboxId = textboxId;
+                m_hashCode = 0;
             }
         }
 
@@ -213,6 +214,7 @@ namespace Elmetor.Ops
                         m_KeyboardBuffer.Add(text);
                     }
                     m_hashCode = code;
+                    m_textboxId = null;
                 }
             }
             else
@@ -220,6 +222,8 @@ namespace Elmetor.Ops
                 // With no buffer, keyboard commands are not captured and fall through to the later
                 // branches.
                 m_KeyboardBuffer = null;
+                m_hashCode = 0;
+                m_textboxId = null;
             }
 
         }
@@ -335,7 +339,7 @@ namespace Elmetor.Ops
             {
                 // Result is set before OkToClose, so an override can inspect it. It stays set even
                 // when the close is refused.
-                Result = m_KeyboardBuffer.ResultText;
+                Result = m_KeyboardBuffer != null ? m_KeyboardBuffer.ResultText : null;
                 if (OkToClose())
                 {
                     Success = true;
