@@ -142,15 +142,15 @@ namespace Elmetor.Ops
 
         /// <summary>
         /// Required fields are first name, last name, phone and address, plus a non-zero amount;
-        /// alternate phone, description and notes are optional. A null DepositAmount would throw
-        /// here, so it must be set before this is read.
+        /// alternate phone, description and notes are optional. A null DepositAmount counts as
+        /// not valid.
         /// </summary>
         public bool IsEntryValid
         {
             get
             {
                 //check for all mandatory fields and Amount is not zero
-                return (!string.IsNullOrEmpty(CustomerFirstName) && !string.IsNullOrEmpty(CustomerLastName) && !string.IsNullOrEmpty(CustomerPhone) && !string.IsNullOrEmpty(CustomerAddress1) && DepositAmount.Value != 0);
+                return (!string.IsNullOrEmpty(CustomerFirstName) && !string.IsNullOrEmpty(CustomerLastName) && !string.IsNullOrEmpty(CustomerPhone) && !string.IsNullOrEmpty(CustomerAddress1) && DepositAmount != null && DepositAmount.Value != 0);
             }
         }
 
@@ -254,10 +254,12 @@ namespace Elmetor.Ops
             }
             set
             {
-                // This setter raises no IsEntryValid change, so a binding on IsEntryValid is not
-                // refreshed when only the amount changes.
+                // This setter also raises DepositAmountString and IsEntryValid, so their bindings
+                // refresh when only the amount changes.
                 _DepositAmount = value;
                 OnPropertyChanged("DepositAmount");
+                OnPropertyChanged("DepositAmountString");
+                OnPropertyChanged("IsEntryValid");
             }
         }
 
