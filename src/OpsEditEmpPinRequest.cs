@@ -150,9 +150,8 @@ namespace Elmetor.Ops
 			else if (command.Command == OpsCommandType.DialogOk)
 			{
 				DialogResult = true;
-				// OK also reports Cancelled; callers must read DialogResult, not the return value,
-				// to tell OK from cancel.
-				result = CommandResult.Cancelled;
+				// OK reports Success; DialogResult also tells OK from cancel.
+				result = CommandResult.Success;
 				OpsContext.CloseCurrentRequest();
 			}
 			else

@@ -71,8 +71,8 @@ namespace Elmetor.Ops
             {
                 #region Ok
                 DialogResult = true;
-                // OK returns Cancelled as well; DialogResult is the only sign that OK was pressed.
-                retResult = CommandResult.Cancelled;
+                // OK reports Success; DialogResult also tells OK from cancel.
+                retResult = CommandResult.Success;
                 this.OpsContext.CloseCurrentRequest();
                 #endregion
             }

@@ -50,7 +50,7 @@ namespace Elmetor.Ops
             else if (command.Command == OpsCommandType.DialogOk)
             {
                 DialogResult = true;
-                // Unlike the PIN dialog, OK returns Success here, so the return value alone
+                // As in the PIN dialog, OK returns Success here, so the return value alone
                 // separates OK from cancel.
                 result = CommandResult.Success;
                 OpsContext.CloseCurrentRequest();
