@@ -25,6 +25,12 @@ namespace Elmetor.Ops
         /// </summary>
         bool m_resetOnFirstKey;
 
+        /// <summary>
+        /// The maximum length in effect before a formatted amount was prefilled, restored when the
+        /// first key clears the prefilled text.
+        /// </summary>
+        int? m_maxCountBeforeAmount;
+
         public string Title
         {
             get
@@ -135,6 +141,7 @@ namespace Elmetor.Ops
         internal void SetBufferLength(int bufferLength)
         {
             m_KeyboardBuffer.KeyboardMaxCount = bufferLength;
+            m_maxCountBeforeAmount = null;
         }
         internal void SetDisplayedFormat(string value)
         {
@@ -148,7 +155,11 @@ namespace Elmetor.Ops
         internal void StuffBufferWithFormatedAmount(decimal value)
         {
             String formatedValue = this.OpsContext.ConvertToBaseCurrencyString(value);
-            this.SetBufferLength(formatedValue.Length);
+            if (m_maxCountBeforeAmount == null)
+            {
+                m_maxCountBeforeAmount = m_KeyboardBuffer.KeyboardMaxCount;
+            }
+            m_KeyboardBuffer.KeyboardMaxCount = formatedValue.Length;
             this.StuffBuffer(formatedValue, true);
         }
 
@@ -192,6 +203,11 @@ namespace Elmetor.Ops
                 {
                     m_resetOnFirstKey = false;
                     m_KeyboardBuffer.Reset();
+                    if (m_maxCountBeforeAmount != null)
+                    {
+                        m_KeyboardBuffer.KeyboardMaxCount = m_maxCountBeforeAmount.Value;
+                        m_maxCountBeforeAmount = null;
+                    }
                 }
 
                 m_KeyboardBuffer.IsDefaultKeyboard = this.OpsContext.DefaultKeyboardState;
