@@ -296,7 +296,7 @@ namespace Elmetor.Ops
                     }
                     else
                     {
-                        DbOrderDevice redirectOrderDevice = m_orderDeviceRevCtr != null ? m_ds.ReadOrderDeviceByID(m_orderDeviceRevCtr.RevenueCenterID, m_OrderDeviceDef.RedirectOrderDeviceID) : null;
+                        DbOrderDevice redirectOrderDevice = m_ds.ReadOrderDeviceByID(RevenueCenter.RevenueCenterID, m_OrderDeviceDef.RedirectOrderDeviceID);
                         if (redirectOrderDevice == null)
                         {
                             return m_OP.Text.GetString(OpsText.EPMCTEXTIds.NonePmcText, m_OP.CurrentLangId);
