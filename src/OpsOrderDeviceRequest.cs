@@ -97,9 +97,9 @@ namespace Elmetor.Ops
                 {
                     _OrderDeviceList = value;
                 }
-                // The event names the private field rather than the OrderDeviceList property, so a
-                // binding on OrderDeviceList receives no change from this setter.
-                OnPropertyChanged("_OrderDeviceList");
+                // The event names the OrderDeviceList property, so a binding on OrderDeviceList
+                // receives the change from this setter.
+                OnPropertyChanged("OrderDeviceList");
             }
         }
 
