@@ -312,12 +312,12 @@ namespace Elmetor.Ops
                     return false;
                 }
 
-                privilege = false;
+                privilege = true;
                 for (int i = 0; i < pp.Length; i++)
                 {
-                    if (rolePrivileges.GetPrivilege(pp[i]))
+                    if (!rolePrivileges.GetPrivilege(pp[i]))
                     {
-                        privilege = true;
+                        privilege = false;
                         break;
                     }
                 }
