@@ -451,7 +451,7 @@ namespace Elmetor.Ops
                 sb.Append(sortedDetailItem.Name);
             }
 
-            if (sortedDetailItem.DetailItem.DetailType == DtlType.MenuItemDetail)
+            else if (sortedDetailItem.DetailItem.DetailType == DtlType.MenuItemDetail)
             {
                 DbMenuItemDetail mid = sortedDetailItem.DetailItem as DbMenuItemDetail;
                 if (mid.ExpandedName1 != null)
