@@ -197,9 +197,8 @@ namespace Elmetor.Ops
                             DefaultPage = false;
                             SetEngageDisplayed();
                         }
-                        // Reached only when no welcome page was found; an exception before this
-                        // point skips the sign-in page, leaves reason null and so shows no error
-                        // page.
+                        // Reached only when no welcome page was found; after an exception before
+                        // this point, Engage is disabled and the sign-in page is set below.
                         if (DefaultPage)
                         {
                             pageNumber = FindDefaultPage(EMC.Data.Constants.StateType.Login);
@@ -248,7 +247,7 @@ namespace Elmetor.Ops
                         this.EngageDisabled = true;
                     }
                 }
-                else if (DefaultPage)
+                if (EngageDisabled && DefaultPage)
                 {
                     int pageNumber = FindDefaultPage(EMC.Data.Constants.StateType.Login);
                     if (pageNumber == 0 && pa != null && pa.DefaultSignInPageObjNum != 0)
