@@ -77,11 +77,10 @@ namespace Elmetor.Ops
         /// <returns>True if a value is returned</returns>
         internal bool RunRequest(AlphaRequestExtensibility request)
         {
-            // A null TransactionState only disables the translate button here. Line 103 still
-            // dereferences the current CheckSession, so this method requires an open check
-            // session.
+            // A null TransactionState only disables the translate button here. With no open check
+            // session, caps lock is not turned on at start.
             bool translationEnabled = TransactionState == null ? false : TransactionState.Languages.MoreThanOneDefined;
-            bool isCapsLockLock = OpsContext.OpsProcessor.CheckSession.RvcParm.Format.EnableCapsLockOnStart;
+            bool isCapsLockLock = OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.RvcParm.Format.EnableCapsLockOnStart;
             // Each pass builds a new dialog, because a rejected entry source has to show its error
             // and then prompt again from a clean request.
             while (true) // We need this while loop so that if the user enter more than one source for the data, like scanner and manual input. We will take the first one we get.
