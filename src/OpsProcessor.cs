@@ -399,6 +399,7 @@ namespace Elmetor.Ops
             // stood.
             if (allSections != null && allSections.Count > 0)
             {
+                this.employeeColorPool.Clear();
                 foreach (DbTMSSection section in allSections)
                 {
                     this.employeeColorPool.Add(section.SectionColor);
