@@ -112,6 +112,7 @@ namespace Elmetor.Ops
                     opsRequest.StuffBuffer(request.InitialValue);
                 }
                 ((ICommandProcessor)opsRequest).Initialize();
+                ElmetorFingerPrintDeviceSupport.Instance.ResultConversionRawImageToFmd = null;
                 OpenRequest(opsRequest);
                 if (!opsRequest.Success)
                 {

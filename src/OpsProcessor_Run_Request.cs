@@ -216,6 +216,7 @@ namespace Elmetor.Ops
                         else
                         {
                             ShowError(validatedData.ValidationResult);
+                            continue;
                         }
                     }
                     // Added for Fingerprint
@@ -840,6 +841,7 @@ namespace Elmetor.Ops
                 // separator is the one in force when the dialog opens, whatever Initialize did to
                 // it.
                 Nrequest.DecimalSeparator = request.DecimalSeparator;
+                ElmetorFingerPrintDeviceSupport.Instance.ResultConversionRawImageToFmd = null;
                 OpenRequest(Nrequest);
 
                 if (Nrequest.Success)
@@ -990,6 +992,7 @@ namespace Elmetor.Ops
                     Nrequest.StuffBuffer(request.InitialValue.Value.ToString());
                 }
                 ((ICommandProcessor)Nrequest).Initialize();
+                ElmetorFingerPrintDeviceSupport.Instance.ResultConversionRawImageToFmd = null;
                 OpenRequest(Nrequest);
 
                 if (Nrequest.Success)
