@@ -112,6 +112,7 @@ namespace Elmetor.Ops.OpsRequests
             if (searchQuery != null && searchQuery.Count > 0)
             {
                 SelectionRequestEntry First_entry = null;
+                var exactMatches = new List<SelectionRequestEntry>();
 
                 if (searchByNumberEnabled)
                 {
@@ -119,10 +120,11 @@ namespace Elmetor.Ops.OpsRequests
                     foreach (var entry in searchQuery)
                     {
                         // Example: typing "12" puts entry 12 first and also lists 112 and 120. If
-                        // several entries share the number, the last one wins.
+                        // several entries share the number, all of them are listed first.
                         if (entry.Number.ToString() == integer.ToString())
                         {
                             First_entry = entry;
+                            exactMatches.Add(entry);
                         }
                         else
                         {
@@ -145,6 +147,7 @@ namespace Elmetor.Ops.OpsRequests
                         if (entry.CompareName.ToString() == searchText_lower)
                         {
                             First_entry = entry;
+                            exactMatches.Add(entry);
                         }
                         else
                         {
@@ -156,11 +159,11 @@ namespace Elmetor.Ops.OpsRequests
                     }
                 }
 
-                // The exact match is excluded from the loop's additions, so inserting it here does
+                // The exact matches are excluded from the loop's additions, so inserting them here does
                 // not create a duplicate.
                 if (First_entry != null)
                 {
-                    Entries.Insert(0, First_entry);
+                    Entries.InsertRange(0, exactMatches);
                 }
             }
         }
