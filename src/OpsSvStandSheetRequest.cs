@@ -352,6 +352,11 @@ namespace Elmetor.Ops
                     continue;
                 }
 
+                if (item == null)
+                {
+                    break;
+                }
+
                 switch (SelectedColumnIndex)
                 {
                     case 3:
@@ -389,6 +394,11 @@ namespace Elmetor.Ops
                 {
                     Index++;
                     continue;
+                }
+
+                if (item == null)
+                {
+                    break;
                 }
 
                 switch (SelectedColumnIndex)
