@@ -164,11 +164,10 @@ namespace Elmetor.Ops
                 OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.NoEmployeesAvailable);
                 return CommandResult.Cancelled;
             }
-            // The cap is checked with == rather than >=, so it holds only while every path into
-            // the member list goes through here; AddAll and a replaced EmployeeTeamMemberList skip
-            // this check. The one slot freed by a single removal lets exactly one more add
-            // through.
-            if (_EmployeeTeamMemberList.Count == 32)
+            // The cap is checked with >=, so a member list already at or past the limit, such as
+            // a replaced EmployeeTeamMemberList, refuses further adds. The one slot freed by a
+            // single removal lets exactly one more add through.
+            if (_EmployeeTeamMemberList.Count >= 32)
             {
                 OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.MaxTeamMembersReached);
                 return CommandResult.Cancelled;
@@ -198,11 +197,37 @@ namespace Elmetor.Ops
 		/// </summary>
 		public virtual CommandResult AddAllEmployeesToTeamMemberList()
 		{
+            //Check if a team check is being shared in this order, they should not be allowed to call in.
+            if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.TF_CLSD_CHK_EDIT)
+            {
+                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnThisCheck);
+                return CommandResult.Cancelled;
+            }
+
+            //Check if a team check is being reopened, as members should not be allowed to be added.
+            else if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.ReopenedFromCheckNum > 0)
+            {
+                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnSharedCheck);
+                return CommandResult.Cancelled;
+            }
+
+            if (!OpsContext.OpsProcessor.CheckEmployeeTransAuth(PosCore.DataStore.TransactionPrivileges.TeamService, OpsText.EAuthorizationIds.TeamService))
+            {
+                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.WaitStaffNotAuth);
+                return CommandResult.Cancelled;
+            }
+
 			if (_EmployeeList.Count == 0)
 			{
 				OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.NoEmployeesAvailable);
 				return CommandResult.Cancelled;
 			}
+
+            if (_EmployeeTeamMemberList.Count + _EmployeeList.Count > 32)
+            {
+                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.MaxTeamMembersReached);
+                return CommandResult.Cancelled;
+            }
 
             // Each entry goes to index 0, so the employees land in the team list in reverse of
             // their picker order. For picker order A, B, C, the team list reads C, B, A ahead of
@@ -321,6 +346,26 @@ namespace Elmetor.Ops
 		/// </summary>
 		public virtual CommandResult RemoveAllEmployeesFromTeamMememberList()
 		{
+            //Check if a team check is being shared in this order, they should not be allowed to call in.
+            if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.TF_CLSD_CHK_EDIT)
+            {
+                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnThisCheck);
+                return CommandResult.Cancelled;
+            }
+
+            //Check if a team check is being reopened, as members should not be allowed to be added.
+            else if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.ReopenedFromCheckNum > 0)
+            {
+                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnSharedCheck);
+                return CommandResult.Cancelled;
+            }
+
+            if (!OpsContext.OpsProcessor.CheckEmployeeTransAuth(PosCore.DataStore.TransactionPrivileges.TeamService, OpsText.EAuthorizationIds.TeamService))
+            {
+                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.WaitStaffNotAuth);
+                return CommandResult.Cancelled;
+            }
+
 			if (_EmployeeTeamMemberList.Count == 0)
 			{
 				OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.NoTeamMembersToRemove);
@@ -328,13 +373,23 @@ namespace Elmetor.Ops
 			}
 
             // Members return to the top of the picker in reverse order, as in AddAll; the team
-            // list is cleared only after the loop ends.
+            // list is cleared only after the loop ends. The check owner stays in the team.
+            EmployeeInfo checkOwner = null;
             foreach (EmployeeInfo eInfo in _EmployeeTeamMemberList)
             {
+                if (CheckTeamEmployee != null && eInfo.EmployeeId.Equals((Int64)CheckTeamEmployee.EmployeeID))
+                {
+                    checkOwner = eInfo;
+                    continue;
+                }
                 _EmployeeList.Insert(0, eInfo);
             }
 
 			_EmployeeTeamMemberList.Clear();
+            if (checkOwner != null)
+            {
+                _EmployeeTeamMemberList.Insert(0, checkOwner);
+            }
 			_EmployeeTeamMemberList.RenderingUIListAfterEmployeeAddedRemovedAsTeamMember();
 			_EmployeeList.RenderingUIListAfterEmployeeAddedRemovedAsTeamMember();
 			// Only SelectedEmployee is cleared; SelectedEmployeeToRemove can still hold an
