@@ -131,8 +131,8 @@ namespace Elmetor.Ops.PMC.Diagnostics
                             // Each reply is read into 200 bytes; one longer than that fails the
                             // receive and ends discovery.
                             byte[] recvData = new byte[200];
-                            // When no bytes are waiting, recv still holds the size of the last
-                            // reply, so that buffer is parsed again.
+                            // When no bytes are waiting, recv stays zero for this round.
+                            recv = 0;
                             if(sendPacket.Available >0)
                             {
                                 try
