@@ -40,7 +40,7 @@ namespace Elmetor.Ops.PMC.Diagnostics
             {
                 var retList = new List<DataGridRow>();
                 //number of entris to traverse
-                int entryCount = mListDiscoverPkts.Count;
+                int entryCount = mListDiscoverPkts == null ? 0 : mListDiscoverPkts.Count;
                 for (int i = 0; i < entryCount; i++)
                 {
                     CDiscoverPacket discoverEntry = mListDiscoverPkts[i];
