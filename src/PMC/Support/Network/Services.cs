@@ -6,6 +6,7 @@ using Elmetor.Ops.Posting.ServiceLog;
 using SimphonyUtilities.Formatting;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Threading;
 using EGatewayDB;
 
 namespace Elmetor.Ops.PMC.Support.Network
@@ -407,9 +408,9 @@ namespace Elmetor.Ops.PMC.Support.Network
             List<ServiceHostEntry> list = GetCurrentList();
             foreach ( ServiceHostEntry entry in list )
             {
-                // This is a plain increment, while JobComplete decrements. The counter is raised
+                // This is an atomic increment, and JobComplete decrements atomically. The counter is raised
                 // before each submit so the busy check covers jobs that finish early.
-                m_PingAllCount++;
+                Interlocked.Increment( ref m_PingAllCount );
                 ApplicationPingJob job = new ApplicationPingJob( this.OpsProcessor, entry, this, GetTimeout() );
                 job.Submit();
             }
@@ -420,7 +421,7 @@ namespace Elmetor.Ops.PMC.Support.Network
             List<ServiceHostEntry> list = GetCurrentList();
             foreach ( ServiceHostEntry entry in list )
             {
-                m_PingAllCount++;
+                Interlocked.Increment( ref m_PingAllCount );
                 IcmpPingJob job = new IcmpPingJob( this.OpsProcessor, entry, this, GetTimeout() );
                 job.Submit();
             }
@@ -428,10 +429,16 @@ namespace Elmetor.Ops.PMC.Support.Network
         public void JobComplete( ServiceHostEntry entry )
         {
             // The check keeps the counter from going below zero if extra completions arrive.
-            if ( m_PingAllCount > 0 )
+            int count;
+            do
             {
-                --m_PingAllCount;
+                count = m_PingAllCount;
+                if ( count <= 0 )
+                {
+                    return;
+                }
             }
+            while ( Interlocked.CompareExchange( ref m_PingAllCount, count - 1, count ) != count );
         }
     }
 }
