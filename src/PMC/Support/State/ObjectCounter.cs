@@ -289,12 +289,13 @@ namespace Elmetor.Ops.PMC.Support.State
             _Depth++;
 
             //--------------
-            int thisNumber = 1;
+            int thisNumber = 0;
 
             if ((obj != null) && (!_ObjectsToIgnore.Contains(obj)) && (!_FoundObjects.Contains(obj)))
             {
                 _FoundObjects.Add(obj);
                 _TotalObjects++;
+                thisNumber = 1;
 
                 // Pushed here and popped at the end of this branch, so the path always matches the
                 // current recursion stack.
@@ -464,7 +465,7 @@ namespace Elmetor.Ops.PMC.Support.State
 
                     // Value-type fields are skipped whole, so objects held inside structs are
                     // never reached.
-                    if (field.FieldType.IsClass)
+                    if (field.FieldType.IsClass || field.FieldType.IsInterface)
                     {
                         object subobj = field.GetValue(obj);
                         if (subobj != null)
