@@ -16,7 +16,10 @@ namespace Elmetor.Ops.PMC.Support.Workstation
     {
         const string RootDirectory = ".";
 
-        public WsFileEntries ExplorerDirectoryFiles;
+        public WsFileEntries ExplorerDirectoryFiles
+        {
+            get { return m_WsDirectoryEntries.ExplorerDirectoryFiles; }
+        }
 
         public override string Title
         {
@@ -127,7 +130,7 @@ namespace Elmetor.Ops.PMC.Support.Workstation
         {
             m_WsDirectoryEntries = new WsDirectoryEntries();
             m_WsDirectoryEntries.Create();
-            // Taken once here, at the root, since m_CurrentDirectory is still empty at this point.
+            // Taken here at the root, since m_CurrentDirectory is still empty, and again on each folder change.
             m_WsDirectoryEntries.ExplorerDirectoryFiles = WsFileEntries.Create(GetExplorerDirectory());
         }
 
@@ -145,6 +148,7 @@ namespace Elmetor.Ops.PMC.Support.Workstation
 
         private void SignalExplorerDirectoryChanged()
         {
+            m_WsDirectoryEntries.ExplorerDirectoryFiles = WsFileEntries.Create(GetExplorerDirectory());
             OnPropertyChanged("ExplorerDirectories");
             OnPropertyChanged("ExplorerDirectoryFiles");
             OnPropertyChanged("ExplorerDirectory");
