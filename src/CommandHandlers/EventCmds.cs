@@ -97,7 +97,7 @@ internal class EventEndCmd : CommandHandlerBase
         CommandResult rslt = CommandResult.Cancelled;
 
         //Default: Authenticated employee is the end event authorizer.
-        DbKey.EmployeeID authorizingEmployeeId = OP.EmplSession.EmployeeId;
+        DbKey.EmployeeID authorizingEmployeeId = OP.EmplSession != null ? OP.EmplSession.EmployeeId : DbKey.EmployeeID.NotDefined;
 
         if (IsAutoTriggered() == false)
         {

@@ -163,7 +163,7 @@ namespace Elmetor.Ops.Posting
                 // If the signed-in operator's current event detail belongs to the event that just
                 // ended, the operator's selection is cleared. A detail ID of zero or less means no
                 // event is selected.
-                if ( OP.EmplSession.OperatorActive && OP.EmplSession.Operator.GroupEventDefDtlID > 0 )
+                if ( OP.EmplSession != null && OP.EmplSession.OperatorActive && OP.EmplSession.Operator.GroupEventDefDtlID > 0 )
                 {
                     // verify
                     DbGroupEventDefDtl defDtl = OP.DataStore.ReadGroupEventDefDtlByID( new GroupEventDefDtlID( OP.EmplSession.Operator.GroupEventDefDtlID ) );
