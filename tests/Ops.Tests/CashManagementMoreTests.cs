@@ -219,5 +219,23 @@ namespace Ops.Tests
             Assert.Contains("ClosedAtText - " + System.DateTime.Now.ToString("d"), printed);
             Assert.Contains("| 6 - 95.00 | 7 - 45.00", printed);
         }
+
+        /// <summary>
+        /// The safe holds 20.00 and is counted at 15: the count sheet shows a variance of -5.00 (counted less
+        /// expected).
+        /// </summary>
+        [Fact]
+        public void SafeCountSheetShowsTheVarianceAsAnAmount()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "ActivateSafe\nAsciiData 0 1\nDialogOk\n" +
+                "AddToSafe\nAsciiData 0 20.00\nDialogOk\nDialogOk\n" +
+                "CountSafe\nDialogOk\nAsciiData 0 15\nDialogOk\n@CountSheet.DisplayVariance\nDialogExit\n" +
+                "SignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("= CountSheet.DisplayVariance: -5.00", printed);
+        }
     }
 }

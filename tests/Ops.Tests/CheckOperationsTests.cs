@@ -211,5 +211,30 @@ namespace Ops.Tests
             Assert.Contains("< PickUpCheckByNumber: CHK_LST_EMPTY", printed);
             Assert.DoesNotContain("\"CheckCloseTime\": \"0001-01-01T00:00:00\"", ShellSession.PostedChecks());
         }
+
+        /// <summary>
+        /// The check detail view, which needs no one signed in, opens with no one signed in.
+        /// </summary>
+        [Fact]
+        public void CheckDetailOpensWithNoEmployeeSignedIn()
+        {
+            string printed = ShellSession.Run("DisplayCheckDetail\nClose\n");
+
+            Assert.Contains("= stacked Operations.ViewCheckDetail: Check Detail Screen", printed);
+            ShellSession.AssertAllSucceeded(printed);
+        }
+
+        /// <summary>
+        /// On a check with order type 1, order type 9 (not configured) is refused as invalid.
+        /// </summary>
+        [Fact]
+        public void UnconfiguredOrderTypeIsRefusedOnACheckWithAnOrderType()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 101\nOrderType 1\nOrderType 9\nDialogOk\nTransactionCancel\nDialogOk\n");
+
+            Assert.Contains("< OrderType: OK", printed);
+            Assert.Contains("< OrderType: OrderTypeInvalid", printed);
+        }
     }
 }

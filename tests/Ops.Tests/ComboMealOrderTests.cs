@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -169,6 +170,57 @@ namespace Ops.Tests
             Assert.Contains("< UnComboAll: OK", printed);
             Assert.DoesNotContain("Burger Meal", printed.Substring(printed.IndexOf("< UnComboAll")));
             Assert.Contains("\"SubTotal\": 29.00,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// The burger meal is service totalled and the check picked up with nothing new ordered; UnComboAll breaks the
+        /// meal of the earlier round into its items at their own prices.
+        /// </summary>
+        [Fact]
+        public void UnComboAllBreaksAMealOfAnEarlierRound()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 105\nTenderMedia 3\nPickUpCheckByNumber 0 1\nDialogOk\nUnComboAll\nTenderMedia 3\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.DoesNotContain("Burger Meal", printed.Substring(printed.IndexOf("< UnComboAll")));
+            Assert.Contains("\"SubTotal\": 14.50,", ShellSession.PostedChecks());
+        }
+
+        /// <summary>
+        /// With meal choices shown on auto combo, the burger meal kept out of the choices and the kids meal open to auto
+        /// combo (a copy of the sample), a burger, fries and a soda are auto comboed: the one meal offered, the kids
+        /// meal, is the one ordered, at its 7.00 with the cheese's 0.75 and the soda's own 2.25.
+        /// </summary>
+        [Fact]
+        public void AutoComboOrdersTheMealPickedAmongTheMealsOffered()
+        {
+            string combos = Path.Combine(ShellSession.Folder, "Data", "DbCombo.json");
+            string parameters = Path.Combine(ShellSession.Folder, "Data", "DbRevenueCenterParameter.json");
+            string originalCombos = File.ReadAllText(combos);
+            string originalParameters = File.ReadAllText(parameters);
+            try
+            {
+                File.WriteAllText(combos, originalCombos.Replace("\"Priority\": 1,", "\"Priority\": 1, \"ExcludeFromComboMealChoices\": true,")
+                    .Replace(", \"NoAutoCombo\": true", ""));
+                File.WriteAllText(parameters, originalParameters.Replace("\"General\": { \"Name\": \"Dining Room\",",
+                    "\"General\": { \"ShowAutoComboMealChoices\": true, \"Name\": \"Dining Room\","));
+                string printed = ShellSession.Run(
+                    ShellSession.SignInAndBeginCheck +
+                    "MenuItem 101\nMenuItem 102\nMenuItem 103\n" +
+                    "AutoCombo\nDialogOk\nTenderMedia 3\n");
+
+                ShellSession.AssertAllSucceeded(printed);
+                Assert.Contains("? Request ComboSelection: WHICH_COMBO_MEAL", printed);
+                Assert.Contains("\nKids Meal 7.00", printed);
+                Assert.DoesNotContain("Burger Meal", printed);
+                Assert.Contains("\"SubTotal\": 10.00,", ShellSession.PostedChecks());
+            }
+            finally
+            {
+                File.WriteAllText(combos, originalCombos);
+                File.WriteAllText(parameters, originalParameters);
+            }
         }
     }
 }

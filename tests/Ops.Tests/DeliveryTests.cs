@@ -235,5 +235,20 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Equal(2, Regex.Matches(ShellSession.PostedChecks(), "\"OrderStatusID\": 10,").Count);
         }
+
+        /// <summary>
+        /// A delivery order on route to delivery with courier 2 is set delivered and paid, not checked in (the fourth entry
+        /// of the status list), and the confirmation is answered no: no status is posted and the order stays on route.
+        /// </summary>
+        [Fact]
+        public void DeclinedNotCheckedInPostsNoStatus()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + DeliveryOrderEntered + OrderConfirmedAndOnRoute + string.Join("\n",
+                "DTOCheckSelectionChanged 1", "UpdateOrderStatus", "AsciiData 0 4", "DialogOk", "DialogCancel", "SignOut", ""));
+
+            Assert.Contains("? Request AskYesNo: ConfirmNotCheckedIn", printed);
+            Assert.DoesNotContain("LogOrderStatusChangeJournal | OnRouteToDelivery |", printed);
+            Assert.Contains("\"OrderStatusID\": 40,", ShellSession.PostedChecks());
+        }
     }
 }

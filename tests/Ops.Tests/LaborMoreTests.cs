@@ -231,5 +231,23 @@ namespace Ops.Tests
             Assert.Contains("< IncrementCurrentCashierShift: OK", printed);
             Assert.Contains("RevCtrID 1 ShiftNumber 2", printed);
         }
+
+        /// <summary>
+        /// Employee 1 tips out 5.00 to employee 2, then edits their own tip to 7.00: the reversal of the 5.00 and the
+        /// 7.00 are both posted as edits.
+        /// </summary>
+        [Fact]
+        public void OwnTipEditIsPostedAsAnEdit()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn +
+                "TipTrackTipOut\nAsciiData 0 5.00\nDialogOk\nDataGridRowSelected 0 2\nDialogOk\nDialogOk\nDialogCancel\n" +
+                "TipTrackEditOnlyMyTips\n@SelectedEmployee EmployeeList 0\n@SelectedTip EmployeeTipList 0\n@EditTipTotal\n" +
+                "AsciiData 0 7.00\nDialogOk\nDialogOk\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            string edit = printed.Substring(printed.IndexOf("> TipTrackEditOnlyMyTips"));
+            Assert.Equal(2, Regex.Matches(edit, @"\[posting\] PosTipDeclared \(edit\)").Count);
+            Assert.DoesNotMatch(@"\[posting\] PosTipDeclared\r?\n", edit);
+        }
     }
 }

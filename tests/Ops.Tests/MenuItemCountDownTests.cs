@@ -55,5 +55,27 @@ namespace Ops.Tests
             Assert.Contains("< MenuItem: OK", printed);
             Assert.Contains("[posting] MenuItemAvailability 1002 count 1", printed);
         }
+
+        /// <summary>
+        /// The cheese is counted with a count of 10; a burger with its cheese and a second cheese (two lines of the
+        /// same counted item) is copied: both cheeses of the copy are counted (7 left) and 20.00 in cash closes the
+        /// check with both burgers.
+        /// </summary>
+        [Fact]
+        public void CopiedItemWithTheSameCountedCondimentTwiceIsCountedForEach()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "MenuItemAvailability\n@MenuItemList.FilteredList\n@SelectedMenuItemIndex 3\nDialogOk\n" +
+                "@CheckMiAvailability True\n@CountAvailable 10\nDialogOk\nDialogCancel\nDialogCancel\n" +
+                "BeginCheck\nDialogOk\nMenuItem 101\nMenuItem 104\nCopyItem\nAsciiData 0 20.00\nPayment 1 Cash:Cash\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< CopyItem: OK", printed);
+            Assert.Contains("[posting] MenuItemAvailability 1004 count 7", printed);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"SubTotal\": 20.00,", posted);
+            Assert.Contains("\"Due\": 0.00,", posted);
+        }
     }
 }

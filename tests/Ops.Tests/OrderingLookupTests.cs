@@ -238,5 +238,20 @@ namespace Ops.Tests
             Assert.Contains("= Entries: 111 - Wiener", printed);
             Assert.Equal(2, Regex.Matches(printed, "\nHot Dog 5.00").Count);
         }
+
+        /// <summary>
+        /// A main level typed past the levels there are (99) is refused as out of range, and the
+        /// list of levels is offered instead.
+        /// </summary>
+        [Fact]
+        public void MainMenuLevelTypedPastTheLevelsIsRefused()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn +
+                "AsciiData 0 99\nMainMenuLevelNlu\nDialogOk\nDialogCancel\nSignOut\n");
+
+            Assert.Contains("? Request Error: VALUE_OUT_OF_RANGE 0 9", printed);
+            Assert.Contains("? Request Selection: SelectNLU", printed);
+            Assert.Contains("< SignOut: OK", printed);
+        }
     }
 }

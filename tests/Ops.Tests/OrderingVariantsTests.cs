@@ -137,5 +137,19 @@ namespace Ops.Tests
 
             Assert.Matches(new Regex(@"< MenuItemOrderType: OK\r?\n> MenuItemOrderType 2\r?\n< MenuItemOrderType: NoMessage"), printed);
         }
+
+        /// <summary>
+        /// Sub level 12 typed before the sub level lookup, past the sample's levels: it is refused as out of range and
+        /// the list of sub levels opens, and the fries then ordered are rung up.
+        /// </summary>
+        [Fact]
+        public void SubLevelTypedPastTheLevelsIsRefused()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + "AsciiData 0 12\nSubMenuLevelNlu\nDialogCancel\nDialogCancel\nMenuItem 102\n");
+
+            Assert.Contains("? Request Error: VALUE_OUT_OF_RANGE 1 8", printed);
+            Assert.DoesNotContain("? Request Exception", printed);
+            Assert.Contains("< MenuItem: OK", printed);
+        }
     }
 }

@@ -51,6 +51,23 @@ namespace Ops.Tests
             Assert.Contains("< SignOut: OK", printed);
         }
 
+        /// <summary>The directories page lists the files of the folder walked into (Registry), not those of the root.</summary>
+        [Fact]
+        public void DirectoriesPageListsTheFilesOfTheFolderWalkedInto()
+        {
+            string open = ShellSession.SignIn + "PMC\nLaunchSupportPage 0 Launch.Workstation.Directories\n@ExplorerDirectories\n";
+            string listed = ShellSession.Run(open + "Close\nClose\nSignOut\n");
+            string folders = listed.Split('\n').First(l => l.StartsWith("= ExplorerDirectories: ")).Substring(23).TrimEnd('\r');
+            int registry = System.Array.IndexOf(folders.Split(new[] { " | " }, System.StringSplitOptions.None), "Registry");
+
+            string printed = ShellSession.Run(open + "@ExplorerCurrentDirectory " + registry + "\n@ExplorerDirectoryFiles\nClose\nClose\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            string files = printed.Split('\n').First(l => l.StartsWith("= ExplorerDirectoryFiles: "));
+            Assert.Contains("FileName last-btime,", files);
+            Assert.DoesNotContain("FileName Shell.exe,", files);
+        }
+
         /// <summary>Entries in the queue folder plus those sent, as the service log page gives them.</summary>
         private static int Entries(string status)
         {

@@ -355,5 +355,34 @@ namespace Ops.Tests
             Assert.Matches("\"Table\": \"1\",\\s*\"Status\": \"BUS_TABLE\"", kept);
             Assert.Matches("\"Table\": \"3\",\\s*\"Status\": null,\\s*\"Checks\": \\[\\s*\"1\"", kept);
         }
+
+        /// <summary>
+        /// With join seating capacity on (a copy of the sample), tables 2 (4 covers) and 3 (6 covers) are merged into
+        /// table 1 (4 covers) with cover counts entered, and table 2 is unmerged: table 1 keeps table 3, so its
+        /// combined cover count is posted as 10, not 0.
+        /// </summary>
+        [Fact]
+        public void UnmergingOneOfTwoTablesPostsTheParentsRemainingCoverCount()
+        {
+            string data = Path.Combine(ShellSession.Folder, "Data", "DbRevenueCenterParameter.json");
+            string original = File.ReadAllText(data);
+            try
+            {
+                File.WriteAllText(data, original.Replace("\"GMS\": {", "\"GMS\": { \"EnableJoinSeatingCapacity\": true,"));
+                string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                    "DiningTableMerge 0 2|1", "AsciiData 0 9", "DialogOk",
+                    "DiningTableMerge 0 3|1", "AsciiData 0 12", "DialogOk",
+                    "DiningTableUnmerge 0 2", "SignOut", ""));
+
+                ShellSession.AssertAllSucceeded(printed);
+                Assert.Contains("< DiningTableUnmerge: OK", printed);
+                string unmerge = Posted().Substring(Posted().LastIndexOf("\"mDiningTableDbId\":2,"));
+                Assert.Matches("MsgCGwUpdateDiningTableMerge\t[^\n]*\"mDiningTableDbId\":1,[^\n]*\"mMergeParentTableCount\":10,", unmerge);
+            }
+            finally
+            {
+                File.WriteAllText(data, original);
+            }
+        }
     }
 }
