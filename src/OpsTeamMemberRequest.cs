@@ -127,6 +127,34 @@ namespace Elmetor.Ops
         #region Commands
 
         /// <summary>
+        /// A shared or reopened check, or an employee without team service authorization, may not change the team;
+        /// the reason is shown.
+        /// </summary>
+        private bool TeamChangeAllowed()
+        {
+            //Check if a team check is being shared in this order, they should not be allowed to call in.
+            if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.TF_CLSD_CHK_EDIT)
+            {
+                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnThisCheck);
+                return false;
+            }
+
+            //Check if a team check is being reopened, as members should not be allowed to be added.
+            else if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.ReopenedFromCheckNum > 0)
+            {
+                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnSharedCheck);
+                return false;
+            }
+
+            if (!OpsContext.OpsProcessor.CheckEmployeeTransAuth(PosCore.DataStore.TransactionPrivileges.TeamService, OpsText.EAuthorizationIds.TeamService))
+            {
+                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.WaitStaffNotAuth);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Add the currently selected employee to the team member absence count display
         /// </summary>
         /// <remarks>
@@ -135,25 +163,10 @@ namespace Elmetor.Ops
         /// </remarks>
         public virtual CommandResult AddSelectedEmployeeToTeamMememberList()
         {
-            //Check if a team check is being shared in this order, they should not be allowed to call in.
-            if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.TF_CLSD_CHK_EDIT)
+            if (!TeamChangeAllowed())
             {
-                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnThisCheck);
                 return CommandResult.Cancelled;
             }
-
-            //Check if a team check is being reopened, as members should not be allowed to be added.
-            else if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.ReopenedFromCheckNum > 0)
-            {
-                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnSharedCheck);
-                return CommandResult.Cancelled;
-            }
-
-            if (!OpsContext.OpsProcessor.CheckEmployeeTransAuth(PosCore.DataStore.TransactionPrivileges.TeamService, OpsText.EAuthorizationIds.TeamService))
-                {
-                    OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.WaitStaffNotAuth);
-                    return CommandResult.Cancelled;
-                }
             if (SelectedEmployee == null)
             {
                 OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.NoEmployeesSelected);
@@ -197,23 +210,8 @@ namespace Elmetor.Ops
 		/// </summary>
 		public virtual CommandResult AddAllEmployeesToTeamMemberList()
 		{
-            //Check if a team check is being shared in this order, they should not be allowed to call in.
-            if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.TF_CLSD_CHK_EDIT)
+            if (!TeamChangeAllowed())
             {
-                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnThisCheck);
-                return CommandResult.Cancelled;
-            }
-
-            //Check if a team check is being reopened, as members should not be allowed to be added.
-            else if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.ReopenedFromCheckNum > 0)
-            {
-                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnSharedCheck);
-                return CommandResult.Cancelled;
-            }
-
-            if (!OpsContext.OpsProcessor.CheckEmployeeTransAuth(PosCore.DataStore.TransactionPrivileges.TeamService, OpsText.EAuthorizationIds.TeamService))
-            {
-                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.WaitStaffNotAuth);
                 return CommandResult.Cancelled;
             }
 
@@ -252,23 +250,8 @@ namespace Elmetor.Ops
 		/// </summary>
 		public virtual CommandResult RemoveSelectedEmployeeFromTeamMememberList()
 		{
-            //Check if a team check is being shared in this order, they should not be allowed to call in.
-            if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.TF_CLSD_CHK_EDIT)
+            if (!TeamChangeAllowed())
             {
-                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnThisCheck);
-                return CommandResult.Cancelled;
-            }
-
-            //Check if a team check is being reopened, as members should not be allowed to be added.
-            else if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.ReopenedFromCheckNum > 0)
-            {
-                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnSharedCheck);
-                return CommandResult.Cancelled;
-            }
-
-            if (!OpsContext.OpsProcessor.CheckEmployeeTransAuth(PosCore.DataStore.TransactionPrivileges.TeamService, OpsText.EAuthorizationIds.TeamService))
-            {
-                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.WaitStaffNotAuth);
                 return CommandResult.Cancelled;
             }
 
@@ -346,23 +329,8 @@ namespace Elmetor.Ops
 		/// </summary>
 		public virtual CommandResult RemoveAllEmployeesFromTeamMememberList()
 		{
-            //Check if a team check is being shared in this order, they should not be allowed to call in.
-            if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.TF_CLSD_CHK_EDIT)
+            if (!TeamChangeAllowed())
             {
-                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnThisCheck);
-                return CommandResult.Cancelled;
-            }
-
-            //Check if a team check is being reopened, as members should not be allowed to be added.
-            else if (OpsContext.OpsProcessor.CheckSession != null && OpsContext.OpsProcessor.CheckSession.GuestCheck.ReopenedFromCheckNum > 0)
-            {
-                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.UnauthorizedToCallInOnSharedCheck);
-                return CommandResult.Cancelled;
-            }
-
-            if (!OpsContext.OpsProcessor.CheckEmployeeTransAuth(PosCore.DataStore.TransactionPrivileges.TeamService, OpsText.EAuthorizationIds.TeamService))
-            {
-                OpsContext.OpsProcessor.ShowMessage(OpsText.EErrorIds.WaitStaffNotAuth);
                 return CommandResult.Cancelled;
             }
 
