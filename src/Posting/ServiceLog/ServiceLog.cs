@@ -137,7 +137,7 @@ namespace Elmetor.Ops.Posting.ServiceLog
                 {
                     m_sb.Append(Separator);
                 }
-                m_sb.AppendFormat("{0}{1}{2}", '\"', s, '\"');
+                m_sb.AppendFormat("{0}{1}{2}", '\"', Escape(s), '\"');
             }
             m_sb.AppendLine();
             // Sets the column count that every later Add is checked against. Until Titles is
@@ -155,14 +155,19 @@ namespace Elmetor.Ops.Posting.ServiceLog
                     "EServiceLogCsvWriter expected {0} columns, encountered {1}",
                     m_NumColumns, values.Length));
             }
-            // Values are wrapped in quotes but embedded quotes are not doubled, so a value
-            // containing a quote or a line break changes how the row is read.
-            m_sb.AppendFormat("\"{0}\"", values[0]);
+            // Values are wrapped in quotes and embedded quotes are doubled, so a value
+            // containing a quote or a line break stays within its own field.
+            m_sb.AppendFormat("\"{0}\"", Escape(values[0]));
             for (int i = 1; i < values.Length; i++)
             {
-                m_sb.AppendFormat(",\"{0}\"", values[i]);
+                m_sb.AppendFormat(",\"{0}\"", Escape(values[i]));
             }
             m_sb.AppendLine();
+        }
+
+        private static string Escape(object value)
+        {
+            return Convert.ToString(value).Replace("\"", "\"\"");
         }
 
         public string Contents { get { return m_sb.ToString(); } }
