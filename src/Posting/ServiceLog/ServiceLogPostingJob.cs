@@ -150,7 +150,7 @@ namespace Elmetor.Ops.Posting.ServiceLog
             using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
             {
                 entry.Request.Serialize(stream);
-                entryBytes = stream.GetBuffer();
+                entryBytes = stream.ToArray();
 
                 // Size and count limits are checked before a file name is chosen, so a rejected
                 // entry never touches the disk.
@@ -168,7 +168,7 @@ namespace Elmetor.Ops.Posting.ServiceLog
                     // collision, it waits 10 ms and retries, up to 500 times (about 5 s).
                     fileName = String.Format("{0}/REQ {1}-{2}", m_FileDirectory, DateTime.Now.ToString("yyyy-MM-dd hh.mm.ss.fff"), threadId);
 
-                    if (!File.Exists(fileName))
+                    if (!File.Exists(fileName + ".req"))
                         break;
 
                     Thread.Sleep(10);
@@ -367,10 +367,13 @@ namespace Elmetor.Ops.Posting.ServiceLog
             Int64 size;
             CGwWriteServiceLogReq req = new CGwWriteServiceLogReq();
 
-            using (MemoryStream stream = new MemoryStream(ReadAllBytes(filename)))
+            byte[] fileBytes = ReadAllBytes(filename);
+            using (MemoryStream stream = new MemoryStream(fileBytes ?? new byte[0]))
             {
                 try
                 {
+                    if (fileBytes == null)
+                        throw new IOException("unable to read file");
                     req.Deserialize(stream);
                     size = stream.Length;
                 }
