@@ -70,7 +70,7 @@ namespace Elmetor.Ops.Posting.ServiceLog
                 WsFileEntry entry = new WsFileEntry();
                 entry.FileName = System.IO.Path.GetFileName(fileName);
 
-                string fmtCT = "yy/MM/dd hh:mm:ss";
+                string fmtCT = "yy/MM/dd HH:mm:ss";
 
                 entry.CreationTimeText = fileInfo.CreationTime.ToString(fmtCT);
                 entry.LastModifiedTimeText = fileInfo.LastWriteTime.ToString(fmtCT);
