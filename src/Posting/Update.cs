@@ -153,7 +153,7 @@ namespace Elmetor.Ops.Posting
                 return commandResult;
             }
             DbEmployee.ReloadInstance(OP.DataStore);
-            CS.EmplSession.Employee.BankDeclared = true;
+            CS.EmplSession.Employee.BankDeclared = state;
             return CommandResult.Success;
         }
         /// <summary>
