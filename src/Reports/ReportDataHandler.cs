@@ -395,8 +395,13 @@ namespace Elmetor.Ops.Reports
             }
             else
             {
-                // Throws KeyNotFoundException if the mapped Oracle number is not in
-                // ReportDictionary, because only the requested number was checked above.
+                // The mapped Oracle number may not be in ReportDictionary, because only the
+                // requested number was checked above.
+                if (!ReportingCommon.ReportDictionary.ContainsKey(reportNumber))
+                {
+                    l_Logger.End();
+                    return null;
+                }
                 var cachedReport = ReportingCommon.ReportDictionary[reportNumber];
                 var name = GetReportNameFromOpsText(wsReportNumber);
                 
