@@ -470,7 +470,7 @@ namespace Elmetor.Ops.SIM.Commands
                                             fileLockReq, fileLockRsp, out ipmResult, out timedOutOrServiceDidNotRespond);
 
                 // A service error code takes priority over a transport failure id.
-                if (fileLockRsp.mCommonRsp.mErrorCode > 0)
+                if (fileLockRsp.mCommonRsp != null && fileLockRsp.mCommonRsp.mErrorCode > 0)
                 {
                     OpsSimGlobal.FileIoError.SetErrno((int)fileLockRsp.mCommonRsp.mErrorCode);
                 }
@@ -561,7 +561,7 @@ namespace Elmetor.Ops.SIM.Commands
 
         /// <summary>
         /// Sends a whole local file to the service. Returns 0 on success, otherwise a transport id,
-        /// the service status, or a Win32 error.
+        /// -1 when no response body came back, the service status, or a Win32 error.
         /// </summary>
         internal int PutFile(string localFileName, string remoteFileName)
         {
@@ -603,6 +603,10 @@ namespace Elmetor.Ops.SIM.Commands
                             if (ipmResult != null && ipmResult.IsFailed)
                             {
                                 errorCode = (int)ipmResult.Id;
+                            }
+                            else if (filePutFileRsp.mCommonRsp == null)
+                            {
+                                errorCode = -1;
                             }
                             else if (filePutFileRsp.mCommonRsp.mStatus != (int)CSimCommonRsp.SIM_EG_RESULT.SIM_SUCCESS)
                             {
