@@ -210,8 +210,8 @@ namespace Elmetor.Ops.SIM.Commands
         }
 
         /// <summary>
-        /// Codes 17 and 18 switch double size on and off inside the line and are not printed. Every
-        /// other character is printed, which also includes the red codes 19 and 20.
+        /// Codes 17 and 18 switch double size on and off inside the line and are not printed. The
+        /// red codes 19 and 20 are not printed either. Every other character is printed.
         /// </summary>
         private void EnabledMultipleDwOnDwOffTextSizeWithinALine(string line,
                                                                  PosPrinterData.TextAttribute textAttrib,
@@ -229,6 +229,9 @@ namespace Elmetor.Ops.SIM.Commands
                         break;
                     case 18:
                         enable2xSize = false;
+                        break;
+                    case 19:
+                    case 20:
                         break;
 
                     default:
