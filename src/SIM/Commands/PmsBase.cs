@@ -254,6 +254,12 @@ namespace Elmetor.Ops.SIM.Commands
 
             int seqNum = 0;
 
+            if (strHexResponse == null || strHexResponse.Length < (Global.MsgFormat != MsgFormatEnum.ASCII_NORETRY ? 4 : 2))
+            {
+                OP.ShowError(OpsText.EErrorIds.errPmsCommandError);
+                return PmsResult.FAILURE;
+            }
+
             string respBuffer;
             // Every format except ASCII_NORETRY drops the first character of the response before
             // reading the sequence number.
@@ -262,7 +268,7 @@ namespace Elmetor.Ops.SIM.Commands
             else
                 respBuffer = strHexResponse;
 
-            // Assumes the reply holds at least two characters of sequence number; for formats
+            // The reply holds at least two characters of sequence number; for formats
             // other than ASCII_NORETRY, at least three before the payload.
             seqNum = Elmetor.PosCore.Extensibility.SIM.Utilities.ConvertStringToInt(respBuffer.Substring(0, 2));
             if (Global.MsgFormat == MsgFormatEnum.ASCII_NORETRY)
