@@ -22,6 +22,7 @@ namespace Elmetor.Ops.SIM.Input
 
         public DateTime startTime;
         private int count;
+        private DateTime nextPollTime;
         #endregion
 
         #region Initialization
@@ -43,10 +44,13 @@ namespace Elmetor.Ops.SIM.Input
             int secondsLimit = 5 * 60;
             if (command.Command == OpsCommandType.Timer && CheckPollStatus != null)
             {
+                if (DateTime.Now < nextPollTime)
+                    return CommandResult.Success;
+
                 if (CheckPollStatus())
                 {
-                    // The request is closed after the time limit, but the sleep below still runs
-                    // for this tick.
+                    // The request is closed after the time limit, but the next poll time is still
+                    // set for this tick.
                     if ((DateTime.Now - startTime).TotalSeconds >= secondsLimit)
                         OpsContext.CloseCurrentRequest();
                     
@@ -56,8 +60,8 @@ namespace Elmetor.Ops.SIM.Input
                     if (count < waitTable.Length)
                         waitTime = waitTable[count];
 
-                    // This blocks the thread handling commands for the whole wait.
-                    Thread.Sleep(waitTime);
+                    // Timer commands before this time are skipped without polling.
+                    nextPollTime = DateTime.Now.AddMilliseconds(waitTime);
                 }
                 else
                 {
