@@ -318,7 +318,7 @@ namespace Elmetor.Ops.SIM
                 if (m_op == null)
                 {
                     // this is needed so that results of currency functions are always displayed with 2 decimal places when counting from parts or checking the results of TrimUnits or CountToMoney
-                    global.CurrentCultureInfo = new CultureInfo(0);
+                    global.CurrentCultureInfo = CultureInfo.InvariantCulture;
                     return;
                 }
 
