@@ -415,12 +415,12 @@ namespace Elmetor.Ops.SIM
                 if (c == 0x10 && (i < str.Length - 1 && str[i + 1] == '0'))
                 {
                     sb.Append(c);
-                    sb.Append(str[i++]);
+                    sb.Append(str[++i]);
                 }
                 else if (c < 32 || (c >= 0x7B && c <= 0x7F))
                 {
                     sb.Append('\u0010');
-                    sb.Append(str[i++]);
+                    sb.Append(c);
                 }
                 else
                 {
