@@ -23,7 +23,7 @@ namespace Elmetor.Ops.SIM.SystemVariables
             set
             {
                 // Non-integer values and indexes GetDetailValue rejects leave the item unchanged.
-                if (GetDetailValue(index) && value.IsInteger)
+                if (GetDetailValue(index) && value.IsInteger && checkDetailItem.DetailType == DtlType.MenuItem)
                 {
                     DbMenuItemDetail dbMenuItemDetail = checkDetailItem as DbMenuItemDetail;
                     TimeSpan maxSpan = TimeSpan.FromSeconds(Convert.ToDouble(value.Int));
