@@ -14,9 +14,9 @@ namespace Elmetor.Ops.SIM.SystemVariables
 					OP.CheckSession != null &&
 					OP.CheckSession.GuestCheck != null)
 				{
-					// Sets bits 1 through the seat filter count, so three filtered seats set bits
-					// 1 to 3. Bit 0 is never set by this loop.
-					for (int seatIndex = 1; seatIndex <= OP.CheckSession.GuestCheck.Detail.SeatFilter.Count; seatIndex++)
+					// Sets the bit of each filtered seat number, so filtered seats 2 and 5 set bits
+					// 2 and 5.
+					foreach (int seatIndex in OP.CheckSession.GuestCheck.Detail.SeatFilter)
 					{
 						value.SetBit(seatIndex);
 					}
