@@ -56,9 +56,9 @@ namespace Elmetor.Ops.SIM.SystemVariables
 						else if (dbOrdDev != null)
 						{
 							// Returns the primary printer's object number, or 0 if that printer
-							// record is missing. The secondary backup ID is stored unconverted.
+							// record is missing. The secondary backup ID is converted the same way.
 							returnValue = ConvertPrinterIdToObjNum((int)dbOrdDev.PrimaryID);
-							OpsSimGlobal.PrintOrdrBackup = (int)dbOrdDev.SecondaryBackupID;
+							OpsSimGlobal.PrintOrdrBackup = ConvertPrinterIdToObjNum((int)dbOrdDev.SecondaryBackupID);
 						}
 					}
 				}
