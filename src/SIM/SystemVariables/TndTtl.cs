@@ -38,9 +38,14 @@ namespace Elmetor.Ops.SIM.SystemVariables
                 OpsTmedEventArgs opsArgs = Global.EventMonitorArgs as OpsTmedEventArgs;
                 if (opsArgs != null)
                 {
-                    // Stores the raw value with no sign handling, so reading back during a void
-                    // returns it negated.
-                    opsArgs.Total = value.Dec;
+                    // Voided tenders are stored with the sign reversed, matching the getter.
+                    decimal total = value.Dec;
+                    if (opsArgs.Void)
+                    {
+                        total *= -1;
+                    }
+
+                    opsArgs.Total = total;
                 }
             }
         }
