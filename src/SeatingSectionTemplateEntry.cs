@@ -36,11 +36,20 @@ namespace Elmetor.Ops
 
         /// <summary>
         /// MemberwiseClone copies fields one level deep. A copy made from the wrapper constructor
-        /// shares the same _mTMSSeating, so a key set on the copy also changes the original.
+        /// takes the wrapper's key values into its own fields and does not keep the wrapper.
         /// </summary>
         public SeatingSectionTemplateEntry DeepCopy()
         {
             SeatingSectionTemplateEntry entry = (SeatingSectionTemplateEntry)this.MemberwiseClone();
+            if (_mTMSSeating != null)
+            {
+                entry._mTMSSeating = null;
+                entry.SeatingID = this.SeatingID;
+                entry.HierStrucID = this.HierStrucID;
+                entry.TemplateID = this.TemplateID;
+                entry.DiningTableID = this.DiningTableID;
+                entry.SectionID = this.SectionID;
+            }
             return entry;
         }
 
