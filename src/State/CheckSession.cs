@@ -838,12 +838,12 @@ namespace Elmetor.Ops.State
 			GuestCheck.Detail.GetServiceTotalList();
 			bool isFirst = true;
 
-			// Both branches hide the line, so every service total ends up hidden.
+			// Only the last service total is shown; every earlier one is hidden.
 			foreach (var last in Enumerable.Reverse(GuestCheck.Detail.GetServiceTotalList()))
 			{
 				if (isFirst)
 				{
-					last.CanDisplay = false;
+					last.CanDisplay = true;
 					isFirst = false;
 				}
 				else
