@@ -127,7 +127,7 @@ namespace  Elmetor.Ops.State
             {
                 // its not on a table & its a group
                 object[] oa = { check.CheckNumber, GetSeparator(checkEmpl), GetCheckEmplName(checkEmpl) };
-                m_TranslatableString = new TranslatableFormatter(OpsText.EActionIds.ActionBeginCheck, tt, oa);
+                m_TranslatableString = new TranslatableFormatter(OpsText.EActionIds.ActionBeginCheckFromId, tt, oa);
             }
 
         }
