@@ -508,8 +508,8 @@ namespace Elmetor.Ops.TableManagement
             updateWorkloadCommand.Command = OpsCommandType.UpdateEmployeeWorkload;
             CGwTmsEmployeeWorkload employeeWorkload = new CGwTmsEmployeeWorkload();
             employeeWorkload.OperatorID = operatorID;
-            employeeWorkload.CheckCount = 0;
-            employeeWorkload.CoverCount = 0;
+            employeeWorkload.CheckCount = checkCount;
+            employeeWorkload.CoverCount = coverCount;
             employeeWorkload.LastAssignmentTime = DateTime.Now;
             employeeWorkload.WorkstationID = _opsContext.WorkstationID;
             updateWorkloadCommand.Data = employeeWorkload;
