@@ -15,10 +15,10 @@ namespace Elmetor.Ops
         {
             string name1 = data1.TableName;
             string name2 = data2.TableName;
-            // A null TableName on data1 throws here, since CompareTo is called on it directly.
-            if (name1.CompareTo(name2) != 0)
+            // A null TableName sorts before any non-null name.
+            if (string.Compare(name1, name2) != 0)
             {
-                return name1.CompareTo(name2);
+                return string.Compare(name1, name2);
             }
 
             if (!string.IsNullOrEmpty(name1) && !string.IsNullOrEmpty(name2))
