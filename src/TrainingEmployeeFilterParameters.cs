@@ -88,8 +88,8 @@ namespace Elmetor.Ops
             LastName = null;
             // Clear keeps an entry rather than null. A chosen revenue centre becomes a -1 "all"
             // entry with the same text source and language. Otherwise, including an existing -1
-            // entry, it becomes an ID 0 entry whose name is empty. Either way the filter does not
-            // read as clear afterwards.
+            // entry, it becomes an ID 0 entry whose name is empty. Either way the filter reads
+            // as clear afterwards.
             if (RevenueCenter != null && RevenueCenter.RevenueCenterID > 0)
             {
                 RevenueCenter = new TrainingEmployeeRevenueCenter(RevenueCenter.m_translatedText, RevenueCenter.m_langId, -1);
@@ -105,8 +105,8 @@ namespace Elmetor.Ops
         {
             get
             {
-                // Any revenue centre entry, even -1 or 0, makes the filter active.
-                return (string.IsNullOrEmpty(FirstName) && string.IsNullOrEmpty(LastName) && RevenueCenter == null && SignedIn == false);
+                // Only a revenue centre entry with a positive ID makes the filter active.
+                return (string.IsNullOrEmpty(FirstName) && string.IsNullOrEmpty(LastName) && (RevenueCenter == null || RevenueCenter.RevenueCenterID <= 0) && SignedIn == false);
             }
         }
 

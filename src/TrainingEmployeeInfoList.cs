@@ -196,8 +196,8 @@ namespace Elmetor.Ops
                 return;
             }
 
-            // Entry -1 is the "all revenue centres" choice and is always first. Selecting it makes
-            // Filter non-clear, so FilteredList uses the matching path from then on.
+            // Entry -1 is the "all revenue centres" choice and is always first. Selecting it leaves
+            // Filter clear, as it restricts no revenue centre.
             EmployeeRevenueCenters.Add(new TrainingEmployeeRevenueCenter(op.Text, op.CurrentLangId, -1));
             Filter.RevenueCenter = EmployeeRevenueCenters[0];
 
