@@ -85,7 +85,7 @@ namespace Elmetor.Ops
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return RevenueCenterID.GetHashCode();
         }
 
         public override string ToString()
