@@ -256,15 +256,25 @@ namespace Elmetor.Ops
             {
                 ValidateDateFilter();
             }
+            int checkNumber = 0;
+            long depositId = 0;
+            if ((!string.IsNullOrEmpty(Filter.CheckNumber) && !int.TryParse(Filter.CheckNumber, out checkNumber)) ||
+                (!string.IsNullOrEmpty(Filter.DepositId) && !long.TryParse(Filter.DepositId, out depositId)))
+            {
+                m_OP.m_DepositDetails.Clear();
+                m_OP.ShowError(OpsText.EErrorIds.ERR_PMS_NO_DEPOSIT);
+                OnPropertyChanged("FilteredList");
+                return CommandResult.Cancelled;
+            }
             CGwFindDepositReq req = new CGwFindDepositReq();
             // Empty and null both map to 0, which is how "no check number" is sent. Non-numeric
-            // text makes Convert throw FormatException.
-            req.CheckNumber = (Filter.CheckNumber == "") ? 0 : Convert.ToInt32(Filter.CheckNumber);
+            // text is reported above and no request is sent.
+            req.CheckNumber = checkNumber;
             req.Firstname = Filter.CustomerFirstName;
             req.Lastname = Filter.CustomerLastName;
             req.PhoneNumber = Filter.CustomerPhone;
             req.Description = Filter.Description;
-            req.DepositId = (Filter.DepositId == "") ? 0 : Convert.ToInt64(Filter.DepositId);
+            req.DepositId = depositId;
             // DateTime.MinValue is passed through unconverted so it stays the "no bound" value;
             // converting it could shift it by the UTC offset.
             req.StartDateTimeUtc = (Filter.StartDateTime == DateTime.MinValue) ? Filter.StartDateTime : Filter.StartDateTime.ToUniversalTime();
