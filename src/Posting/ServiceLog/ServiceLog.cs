@@ -82,9 +82,9 @@ namespace Elmetor.Ops.Posting.ServiceLog
                 {
                     FileInfo fileInfo = new FileInfo(file);
                     entry.Size = fileInfo.Length.ToString("N0");
-                    // "hh" is a 12-hour clock with no AM/PM marker, so morning and evening times
-                    // of the same day display alike. Sorting uses the DateTime key, not this text.
-                    string format = "yy/MM/dd hh:mm:ss";
+                    // "HH" is a 24-hour clock, so morning and evening times of the same day
+                    // display apart. Sorting uses the DateTime key, not this text.
+                    string format = "yy/MM/dd HH:mm:ss";
                     entry.LastModified = fileInfo.LastWriteTime.ToString(format);
                     // The sorted list keys on the write time, so two log files with the same
                     // LastWriteTime keep only the one seen last. The assignment indexer is used

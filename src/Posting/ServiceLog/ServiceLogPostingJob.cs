@@ -92,7 +92,7 @@ namespace Elmetor.Ops.Posting.ServiceLog
                     FileInfo fi = new FileInfo(fileName);
 
                     string line = string.Format("   [{0}] File \"{1}\", Size ({2}), Date ({3})", 
-                        count++, Path.GetFileName(fileName), fi.Length, fi.CreationTime.ToString("yyyy-MM-dd hh:mm:ss"));
+                        count++, Path.GetFileName(fileName), fi.Length, fi.CreationTime.ToString("yyyy-MM-dd HH:mm:ss"));
                     sb.AppendLine(line);
 
                     totalSize += fi.Length;
