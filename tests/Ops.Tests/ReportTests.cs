@@ -140,5 +140,29 @@ namespace Ops.Tests
             Assert.Matches(@"  \d\d/\d\d \d\d:\d\d- job 1", report);
             Assert.Matches(@"Total hours +0\.00", report);
         }
+
+        /// <summary>
+        /// With the data store on Oracle (setting "DatabaseProvider"), report 62 is looked up by its Oracle number,
+        /// which the sample does not define: the report is not loaded, as a report number not defined is.
+        /// </summary>
+        [Fact]
+        public void ReportWithNoOracleDefinitionIsNotLoaded()
+        {
+            string settings = Path.Combine(ShellSession.Folder, "EGatewaySettings.json");
+            string original = File.ReadAllText(settings);
+            try
+            {
+                File.WriteAllText(settings, original.Replace("\"DatabaseProvider\": \"SQLite\"", "\"DatabaseProvider\": \"Oracle\""));
+                string printed = ShellSession.Run(ShellSession.SignIn + "AdHocReport 62\nDialogOk\nSignOut\n");
+
+                Assert.Contains("? Request Error: REPORT_NOT_LOADED 62", printed);
+                Assert.Contains("< AdHocReport: REPORT_NOT_LOADED", printed);
+                Assert.Contains("< SignOut: OK", printed);
+            }
+            finally
+            {
+                File.WriteAllText(settings, original);
+            }
+        }
     }
 }
