@@ -44,7 +44,7 @@ namespace Elmetor.Ops.SIM.Commands
                 MsgSimFileRequestSysCmd, sysCmdReq, sysCmdRsp, out result, out communicationDown);
 
             //Only wait if the SendEGatewayRequestToService call is successful
-            if(result != null && result.IsSuccess && (sysCmdRsp.mCommonRsp.mStatus == StatusSuccess))
+            if(result != null && result.IsSuccess && sysCmdRsp.mCommonRsp != null && (sysCmdRsp.mCommonRsp.mStatus == StatusSuccess))
             {
                 OpsSimSystemRequest request = new OpsSimSystemRequest();
                 request.TranslatableTitle = new FixedString(OpsSimGlobal.WindowTitle);
