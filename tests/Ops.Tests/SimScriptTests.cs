@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Ops.Tests
@@ -23,6 +24,33 @@ namespace Ops.Tests
             Assert.Contains("< SimInquire: OK", printed);
             Assert.Contains("< Payment: OK", printed);
             ShellSession.AssertAllSucceeded(printed);
+        }
+
+        /// <summary>
+        /// A script line printed with the red codes (19 on, 20 off) around a word, by a copy of the sample script with
+        /// an inquire 3 that prints it on the receipt printer: the codes switch red on and off and are not printed.
+        /// </summary>
+        [Fact]
+        public void PrintedScriptLineLeavesOutTheRedCodes()
+        {
+            string script = Path.Combine(ShellSession.Folder, "Data", "Sample.isl");
+            string original = File.ReadAllText(script);
+            try
+            {
+                File.WriteAllText(script, original + "\nevent inq : 3\n    StartPrint 1\n    PrintLine \"Total \u0013DUE\u0014 now\"\n    EndPrint\nendevent\n");
+                string printed = ShellSession.Run(
+                    ShellSession.SignInAndBeginCheck +
+                    "SimInquire 0 Sample:3\n" +
+                    "SignOut\n");
+
+                Assert.Contains("< SimInquire: OK", printed);
+                string[] lines = File.ReadAllLines(Path.Combine(ShellSession.Folder, "Printers", "Receipt Printer.txt"));
+                Assert.Contains("Total DUE now", lines);
+            }
+            finally
+            {
+                File.WriteAllText(script, original);
+            }
         }
     }
 }
