@@ -15,3 +15,8 @@ event inq : 2
     InfoMessage "Due ", @TtlDue
     LoadKybdMacro key(1, item)
 endevent
+
+// Inquire 3 shows the seats in the check's seat filter, bit n set for seat n.
+event inq : 3
+    InfoMessage "Seats ", @Filter_Mask
+endevent

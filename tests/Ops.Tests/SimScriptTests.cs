@@ -28,7 +28,7 @@ namespace Ops.Tests
 
         /// <summary>
         /// A script line printed with the red codes (19 on, 20 off) around a word, by a copy of the sample script with
-        /// an inquire 3 that prints it on the receipt printer: the codes switch red on and off and are not printed.
+        /// an inquire 4 that prints it on the receipt printer: the codes switch red on and off and are not printed.
         /// </summary>
         [Fact]
         public void PrintedScriptLineLeavesOutTheRedCodes()
@@ -37,10 +37,10 @@ namespace Ops.Tests
             string original = File.ReadAllText(script);
             try
             {
-                File.WriteAllText(script, original + "\nevent inq : 3\n    StartPrint 1\n    PrintLine \"Total \u0013DUE\u0014 now\"\n    EndPrint\nendevent\n");
+                File.WriteAllText(script, original + "\nevent inq : 4\n    StartPrint 1\n    PrintLine \"Total \u0013DUE\u0014 now\"\n    EndPrint\nendevent\n");
                 string printed = ShellSession.Run(
                     ShellSession.SignInAndBeginCheck +
-                    "SimInquire 0 Sample:3\n" +
+                    "SimInquire 0 Sample:4\n" +
                     "SignOut\n");
 
                 Assert.Contains("< SimInquire: OK", printed);
@@ -51,6 +51,31 @@ namespace Ops.Tests
             {
                 File.WriteAllText(script, original);
             }
+        }
+
+        /// <summary>
+        /// Inquire 3 of the sample script shows @Filter_Mask: with items on seats 2 and 5 and both
+        /// seats put in the seat filter, the mask has bits 2 and 5 set (bit n for seat n), not the
+        /// first two bits.
+        /// </summary>
+        [Fact]
+        public void FilterMaskHasTheBitsOfTheFilteredSeats()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignInAndBeginCheck +
+                "AsciiData 0 2\nSeatNumber\nMenuItem 101\n" +
+                "AsciiData 0 5\nSeatNumber\nMenuItem 102\n" +
+                "AsciiData 0 2\nAddToSeatFilter\n" +
+                "AsciiData 0 5\nAddToSeatFilter\n" +
+                "SimInquire 0 Sample:3\nDialogOk\n" +
+                "ClearSeatFilter\n" +
+                "AsciiData 0 20.00\nPayment 1 Cash:Cash\n" +
+                "SignOut\n");
+
+            Assert.Contains("? Request Error: Seats 01001" + new string('0', 59), printed);
+            Assert.Contains("< SimInquire: OK", printed);
+            Assert.Contains("< Payment: OK", printed);
+            ShellSession.AssertAllSucceeded(printed);
         }
     }
 }
