@@ -89,6 +89,20 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// On an open check: a cooler rental ordered, a deposit applied for it with the guest's name, address and
+        /// phone (each typed through the field's keyboard), and the check paid.
+        /// </summary>
+        private const string DepositForACoolerRental =
+            "MenuItem 106\n" +
+            "ApplyDeposit\n" +
+            "PopupAlphaNumericKeyboard 0 @FirstName\nAsciiData 0 Ada\nDialogOk\n" +
+            "PopupAlphaNumericKeyboard 0 @LastName\nAsciiData 0 Byron\nDialogOk\n" +
+            "PopupAlphaNumericKeyboard 0 @Address\nAsciiData 0 1 Main Street\nDialogOk\n" +
+            "PopupNumericKeyboard 0 @Phone\nAsciiData 0 5551234\nDialogOk\n" +
+            "DialogOk\n" +
+            "AsciiData 0 25.00\nPayment 1 Cash:Cash\n";
+
+        /// <summary>
         /// Orders a cooler rental, applies a deposit for it with the guest's name, address and phone
         /// (each typed through the field's keyboard) and pays the check: the deposit is posted with
         /// the check and found again by its id (iteration 1, month, day, check 1), and its chit
@@ -101,14 +115,7 @@ namespace Ops.Tests
             long depositId = 10000000000L + today.Month * 100000000L + today.Day * 1000000L + 1;
             string printed = ShellSession.Run(
                 ShellSession.SignInAndBeginCheck +
-                "MenuItem 106\n" +
-                "ApplyDeposit\n" +
-                "PopupAlphaNumericKeyboard 0 @FirstName\nAsciiData 0 Ada\nDialogOk\n" +
-                "PopupAlphaNumericKeyboard 0 @LastName\nAsciiData 0 Byron\nDialogOk\n" +
-                "PopupAlphaNumericKeyboard 0 @Address\nAsciiData 0 1 Main Street\nDialogOk\n" +
-                "PopupNumericKeyboard 0 @Phone\nAsciiData 0 5551234\nDialogOk\n" +
-                "DialogOk\n" +
-                "AsciiData 0 25.00\nPayment 1 Cash:Cash\n" +
+                DepositForACoolerRental +
                 "ShowDeposit 0 " + depositId + "\nPrintDeposit\n" +
                 // leave the deposit page without saving it
                 "DialogCancel\nDialogCancel\n" +
@@ -169,6 +176,31 @@ namespace Ops.Tests
             string posted = ShellSession.PostedChecks();
             Assert.Contains("\"Due\": 0.00,", posted);
             Assert.Contains("\"Payment\": 12.25,", posted);
+        }
+
+        /// <summary>
+        /// A deposit is applied to check 1 and paid; on the deposit search its id (eleven digits) is
+        /// typed into the check number field: the search answers that there is no such deposit, and
+        /// the check number 1 then finds the deposit.
+        /// </summary>
+        [Fact]
+        public void DepositSearchByACheckNumberTooLongFindsNoneThenFindsTheCheck()
+        {
+            DateTime today = DateTime.Now;
+            long depositId = 10000000000L + today.Month * 100000000L + today.Day * 1000000L + 1;
+            string printed = ShellSession.Run(
+                ShellSession.SignInAndBeginCheck +
+                DepositForACoolerRental +
+                "ShowDeposit\n" +
+                "@DepositList.Filter.CheckNumber " + depositId + "\nOperationCommand\nDialogOk\n@DepositList.FilteredCount\n" +
+                "@DepositList.Filter.CheckNumber 1\nOperationCommand\n@DepositList.FilteredCount\n" +
+                "DialogCancel\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.DoesNotContain("? Request Exception", printed);
+            Assert.Contains("? Request Error: ERR_PMS_NO_DEPOSIT", printed);
+            Assert.Contains("= DepositList.FilteredCount: 0", printed);
+            Assert.Contains("= DepositList.FilteredCount: 1", printed);
         }
     }
 }
