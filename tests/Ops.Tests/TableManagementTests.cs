@@ -30,7 +30,9 @@ namespace Ops.Tests
         public void ReservationIsMadeGreetedAndSeatedAtItsTable()
         {
             const string guid = "6f1c3e2a-0b4d-4c1e-9a55-3d2b7e8f9a01";
-            string when = DateTime.Today.AddHours(19.5).ToString("s");
+            // Not due while the test runs (the sample moves a reservation to the wait list at its time, where the table
+            // suggestion gives it a free table).
+            string when = DateTime.Now.AddHours(1).ToString("s");
             string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "ReservationListDialogInput 0 TableRequestDO{\"RecordGuidString\":\"" + guid + "\",\"GuestName\":\"Smith\",\"ReservationCovCnt\":2,\"CoverCnt\":2,\"ReservationDate\":\"" + when + "\",\"RevCtrID\":1,\"DiningTableID\":2,\"RequestMethod\":\"P\"}",
                 "DiningTableReserve 0 2",
