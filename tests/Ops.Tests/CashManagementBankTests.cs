@@ -281,25 +281,5 @@ namespace Ops.Tests
             Assert.Contains(" closed", close);
             Assert.Contains("= CashManagementInfo.TillList.Count: 0", close);
         }
-
-        /// <summary>
-        /// With a bank deposit open, 40.00 of till 1's funds (it starts with 100.00) is deposited: the till's side of
-        /// the transfer posted carries the till's start amount for the cash class, 100.00.
-        /// </summary>
-        [Fact]
-        public void TillDepositPostsTheTillsClassStartAmount()
-        {
-            string printed = ShellSession.Run(
-                ShellSession.SignIn +
-                "OpenBankDeposit\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
-                "AssignTillToCashDrawer\nAsciiData 0 1\nDialogOk\nDialogOk\n" +
-                "DepositTillFunds\nAsciiData 0 40.00\nDialogOk\nDialogOk\n" +
-                "SignOut\n");
-
-            ShellSession.AssertAllSucceeded(printed);
-            string posted = ShellSession.PostingLog();
-            string transfer = posted.Substring(posted.LastIndexOf("CGwICMTransferReq"));
-            Assert.Contains("\"mStartAmount\":100.00", transfer.Substring(transfer.IndexOf("\"mDetail\"")));
-        }
     }
 }

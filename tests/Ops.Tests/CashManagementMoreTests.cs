@@ -85,7 +85,8 @@ namespace Ops.Tests
 
         /// <summary>
         /// A bank deposit is opened for the cash class, till 1 is assigned, and 40.00 of the till's
-        /// funds is deposited: the deposit holds 40.00 and the till keeps 60.00.
+        /// funds is deposited: the deposit holds 40.00 and the till keeps 60.00, and the till's side of the transfer
+        /// posted carries the till's start amount for the cash class, 100.00.
         /// </summary>
         [Fact]
         public void TillFundsGoToBankDeposit()
@@ -110,6 +111,8 @@ namespace Ops.Tests
             string posted = ShellSession.PostingLog();
             Assert.Contains("CGwOpenReceptacleReq", posted);
             Assert.Contains("CGwICMTransferReq", posted);
+            string transfer = posted.Substring(posted.LastIndexOf("CGwICMTransferReq"));
+            Assert.Contains("\"mStartAmount\":100.00", transfer.Substring(transfer.IndexOf("\"mDetail\"")));
         }
 
         /// <summary>
