@@ -1,196 +1,222 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Elmetor.Ops.Operations;
-using Elmetor.Ops.OpsText;
-using Elmetor.PosCore;
-using Elmetor.PosCore.DataStore;
+using Elmetor.Ops.State;
 using Elmetor.PosCore.DataStore.DbRecords;
+using Elmetor.PosCore.DataStore;
+using Elmetor.Ops.OpsText;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
-using Elmetor.PosCore.Text;
 
 namespace Elmetor.Ops.CommandHandlers
 {
     /// <summary>
-    /// Reprices current-round items that are mapped to a sub level, using the active sub level.
+    /// Switches the active price sub level for the open check, then reprices current-round menu
+    /// items that qualify. Items from earlier rounds, with fees, discounts, service charge
+    /// itemizers, weighed, open or zero totals keep their price.
     /// </summary>
     internal class ChangePriceSubLevelNLU : SubMenuLevelNlu
     {
         protected override CommandResult RunCommand()
         {
+            // Repricing needs a check to work on, so the command fails before any authorization
+            // prompt.
             if (!CS.GuestCheck.CheckTransactionIsActive)
             {
-                return new CommandResult(EErrorIds.CHANGE_LEVEL_TRANSACTION_INACTIVE);
+                return new CommandResult(EErrorIds.NoTransaction);
             }
 
-            if(!OP.CheckEmployeeTransAuth(TransactionPrivileges.CHANGE_PRICE_LEVEL_SUB, EAuthorizationIds.CHANGE_PRICE_LEVEL_SUB))
+            if (!OP.CheckEmployeeTransAuth(TransactionPrivileges.ChangeMenu, EAuthorizationIds.ChangeMenu))
+            {
                 return CommandResult.Cancelled;
-
-            if (CS.GuestCheck.FilteringActive)
-            {
-                //If filtering is in progress we don't want to change price level we just want to filter by the specified mail level;
-                return CommandResult.Success;
             }
 
-            int newSubLevel;
-            // The argument 1 marks this call as a price change.
-            CommandResult getLevelResult = GetMenuLevel(out newSubLevel, 1/*'ChangePrice'*/);
-            if (getLevelResult.IsFailed)
-                return getLevelResult;
-
+            int menuLevel;
+            // GetMenuLevel reports its own failure result, which is passed back unchanged.
+            CommandResult cmdResult = GetMenuLevel(out menuLevel);
+            if (cmdResult.IsFailed)
+            {
+                return cmdResult;
+            }
             MenuItemOrderer.StartOperation(OP, "Change price sub menu level");
-            DbMenuLevel dbMenuLevel = CS.TransState.RvcMenuLevels.ReadCurrentSubLevel();
-            if (dbMenuLevel != null)
+            DbMenuLevel newLevel = CS.TransState.RvcMenuLevels.ReadSub();
+            // Pressing the level that is already active may revert to the default level. A
+            // negative result means the revert was handled and nothing else should run.
+            if (newLevel != null && CS.ActiveSubLevel == menuLevel)
             {
-                // Choosing the sub level that is already active may revert to the default; a
-                // negative result means nothing is left to do.
-                if (CS.ActiveSubLevel1 == newSubLevel)
+                menuLevel = CustomMenuLevel.CheckToRevertToDefault(this, newLevel, menuLevel, "ChangePriceSubMenuLevel");
+                if (menuLevel < 0)
                 {
-                    newSubLevel = CustomMenuLevel.CheckToRevertToDefault(this, dbMenuLevel, newSubLevel, "ChangePriceSubMenuLevel");
-                    if (newSubLevel < 0)
-                        return CommandResult.Success;
+                    return CommandResult.Success;
+                }
+            }
+            // Kept so that a failed parent switch or master group order can put the previous level
+            // back.
+            int prevActiveSubLevel = CS.ActiveSubLevel;
+            CS.ActiveSubLevel = menuLevel;
+
+            CustomMenuLevel.SettingMenuLevel(this, newLevel, "ChangePriceSubMenuLevel", menuLevel);
+            if (newLevel != null)
+            {
+                cmdResult = MenuItemOrderer.CheckToSwitchParentByLevel(this, newLevel, menuLevel);
+                if (cmdResult.IsFailed)
+                {
+                    CS.ActiveSubLevel = prevActiveSubLevel;
+                    return cmdResult;
                 }
             }
 
-            // The previous sub level is kept so that a failed check can restore it.
-            int currentLevel = CS.ActiveSubLevel1;
-            CS.ActiveSubLevel1 = newSubLevel;
-            CustomMenuLevel.SettingMenuLevel(this, dbMenuLevel, "ChangePriceSubLevel", newSubLevel);
+            // Indexes SubMenuLevels by menuLevel, so menuLevel must be a valid index by this
+            // point.
+            OP.LastAction = new Elmetor.Ops.State.Action(OP.Text, EActionIds.RvcSubMenu, CS.RvcDesc.SubMenuLevels[menuLevel].Name);
 
-            if (dbMenuLevel != null)
+            // Needed to allow an order device print configured with "print modified items only" to print the current line.
+            CS.TF_OVERRIDE_MENU_LVL = true;
+
+            if (newLevel != null)
             {
-                getLevelResult = MenuItemOrderer.CheckToSwitchParentByLevel(this, dbMenuLevel, newSubLevel);
-                if (getLevelResult.IsFailed)
+                cmdResult = MenuItemOrderer.CheckToOrderMasterGroupByLevel(this, newLevel, menuLevel);
+                if (cmdResult.IsFailed)
                 {
-                    CS.ActiveSubLevel1 = currentLevel;
-                    return getLevelResult;
+                    CustomMenuLevel.LogMasterGroupFailure(this, newLevel, "ChangePriceSubMenuLevel", cmdResult);
+                    CS.ActiveSubLevel = prevActiveSubLevel;
+                    return cmdResult;
                 }
             }
 
-            // Unlike the main-level command, this does not set the menu level override flag.
-            OP.LastAction = new State.Action(Elmetor.Ops.OpsText.EActionIds.MENU_LEVEL, CS.RvcDesc.SubMenuLevels[newSubLevel].Name);
-
-            if (dbMenuLevel != null)
-            {
-                getLevelResult = MenuItemOrderer.CheckToOrderMasterGroupByLevel(this, dbMenuLevel, newSubLevel);
-                if (getLevelResult.IsFailed)
-                {
-                    CustomMenuLevel.LogMasterGroupFailure(this, dbMenuLevel, "ChangePriceSubLevelNLU", getLevelResult);
-                    CS.ActiveSubLevel1 = currentLevel;
-                    return getLevelResult;
-                }
-            }
-
-            if (CS.LineFlags.InquireActive())
+            // Only when line inquiry is active does the transaction go back to assembling the
+            // line.
+            if (CS.LineFlags.InquireActive() == true)
             {
                 TransState = ETransState.AssembleLine;
             }
-            #region Change price
+            
+            //Iterate thorugh menu item detail in the check and for each item without fees, 
+            //call ReadMenuItemPricesByDefCached and update to the new price. 
             try
             {
-                IEnumerable<CheckDetailItem> list = CS.GuestCheck.Detail.GetCurrentRoundDiscountList();
-                var currentRoundDiscountList = new List<int>();
-                foreach (CheckDetailItem item in list)
+                // Collects the detail links of items that have current-round discount allocations.
+                // Those items keep their price.
+                IEnumerable<CheckDetailItem> discountLevelObjects = CS.GuestCheck.Detail.GetCurrentRoundDiscountList();
+                List<int> discAllocDetailLinks = new List<int>();
+                foreach (CheckDetailItem item in discountLevelObjects)
                 {
-                    if (item is DbDiscountDetail)
-                    {
-                        currentRoundDiscountList.AddRange(
-                        (item as DbDiscountDetail).DiscAllocations.Select(link => link.MenuItemDetailLink));
-                    }
+                    if(item is DbDiscountDetail)
+                        discAllocDetailLinks.AddRange((item as DbDiscountDetail).DiscAllocations.Select(link => link.MenuItemDetailLink));
                 }
 
-                IEnumerable<CheckDetailItem> items = CS.GuestCheck.Detail.GetCurrentRoundServiceChargeList();
-                var currentRoundServiceCharges = new List<int>();
-                foreach (CheckDetailItem item in items)
+                IEnumerable<CheckDetailItem> serviceChargeLevelObjects = CS.GuestCheck.Detail.GetCurrentRoundServiceChargeList();
+                List<int> activeSvcChargeItemizers = new List<int>();
+                foreach (CheckDetailItem item in serviceChargeLevelObjects)
                 {
                     if (item is DbServiceChargeDetail)
                     {
-                        for (int i = 0; i < ServiceChargeItemizers.NumSvcItemizers; i++)
-                            if ((item as DbServiceChargeDetail).SvcItemizers.ItemizerIndexActive(i))
-                                currentRoundServiceCharges.Add(i + 1);
+                        // Itemizer ids are stored one-based, so index 0 becomes id 1. This matches
+                        // the SvcChgItmzrID values compared below.
+                        for (int itemizerId = 0; itemizerId < ServiceChargeItemizers.NumSvcItemizers; itemizerId++)
+                        {
+                            if ((item as DbServiceChargeDetail).SvcItemizers.ItemizerIndexActive(itemizerId))
+                            {
+                                activeSvcChargeItemizers.Add(itemizerId + 1);
+                            }
+                        }
                     }
                 }
 
-                foreach (CheckDetailItem checkDetailItem in CS.GuestCheck.Detail.GetFlattenedMenuItemList())
+                foreach (CheckDetailItem subLevelObject in CS.GuestCheck.Detail.GetFlattenedMenuItemList())
                 {
-                    var menuItem = checkDetailItem as DbMenuItemDetail;
-                    if (menuItem == null)
+                    if (subLevelObject is DbMenuItemDetail)
                     {
-                        continue;
-                    }
-                    // Only current-round items mapped to a sub level are eligible. There is no fee
-                    // check here, unlike the main-level command.
-                    if (!menuItem.PrevRnd &&
-                        menuItem.MapPriceToSublvl &&
-                        currentRoundDiscountList.IndexOf(menuItem.DetailLink) == -1 &&
-                        currentRoundServiceCharges.IndexOf(menuItem.SvcChgItmzrID.Value) == -1 &&
-                        !menuItem.WeighedItem &&
-                        !menuItem.Open &&
-                        menuItem.Total > 0)
-                    {
-                        // Combo parents are included here. When a side price matches, it
-                        // overwrites any group price set just above.
-                        if (menuItem.IsComboMealMainOrSide)
+                        DbMenuItemDetail menuItem = (subLevelObject as DbMenuItemDetail);
+                        // SvcChgItmzrID.Value is read without a null check, so every item that
+                        // reaches this test must have a value.
+                        if (!menuItem.PrevRnd && menuItem.MapPriceToSublvl && activeSvcChargeItemizers.IndexOf(menuItem.SvcChgItmzrID.Value) == -1) // Skip item in tend or on the fees list
                         {
-                            //find by group id plus detailid
-                            var prices = OP.DataStore.ReadComboGroupMenuItemPriceByDetailID(OP.CurrentWsRvcId, menuItem.ComboGroupDetailID);
-                            foreach (DbComboGroupMenuItemPrice priceGroup in prices)
+                            if (menuItem.Fees == null || menuItem.Fees.Count <= 0) // Skip items with fees to preserve the remaining fees resetting process.
                             {
-                                if (priceGroup.MenuLvlIndex == 0 ||
-                                    priceGroup.MenuLvlIndex == CS.ActiveSubLevel1)
+                                if (discAllocDetailLinks.IndexOf(menuItem.DetailLink) == -1 // Used to skip items with active discounts as they must maintain original open price. 
+                                    && menuItem.WeighedItem == false //Dont modify open price of weighed items
+                                    && menuItem.Open == false  //Dont modify open price of open items
+                                    && menuItem.Total > 0)   //Dont modify open price of zero priced items
                                 {
-                                    ((CheckDetailItem)menuItem).Total = priceGroup.Price * ((CheckDetailItem)menuItem).DecimalSalesCount;
-                                    menuItem.WeighedItemsUnitPrice = priceGroup.Price;
-                                    menuItem.ComboMealSidePrepCost = priceGroup.PrepCost;
-                                    break;
-                                }
-                            }
-                            var priceSides = OP.DataStore.ReadComboSidePriceBySideID(OP.CurrentWsRvcId, new ComboSideID(menuItem.ComboMealSideId));
-                            foreach (DbComboSidePrice priceSide in priceSides)
-                            {
-                                if (priceSide.MenuLvlIndex == 0 ||
-                                    priceSide.MenuLvlIndex == CS.ActiveSubLevel1)
-                                {
-                                    ((CheckDetailItem)menuItem).Total = priceSide.Price * ((CheckDetailItem)menuItem).DecimalSalesCount;
-                                    menuItem.ComboMealSidePrepCost = priceSide.PrepCost;
-                                    menuItem.WeighedItemsUnitPrice = priceSide.Price;
+                                    // Combo mains and sides are priced from combo group prices,
+                                    // with combo side prices as the fallback. Combo parents and
+                                    // plain items use menu item prices.
+                                    if (menuItem.IsComboMealMainOrSide && !menuItem.IsComboMealParent)
+                                    {
+                                        bool matched = false;
+                                        foreach (DbComboGroupMenuItemPrice price in OP.DataStore.ReadComboGroupMenuItemPriceByDetailID(OP.CurrentWsRvcId,menuItem.ComboGroupDetailID))
+                                        {
+                                            // Takes the first row whose level is either 0 or the
+                                            // active sub level, in whatever order the store
+                                            // returns them. An earlier level-0 row wins over a
+                                            // later row for the exact level.
+                                            if (price.MenuLvlIndex == 0 || price.MenuLvlIndex == CS.ActiveSubLevel)
+                                            {
+                                                // Total is unit price times count, for example 2.50
+                                                // × 3 = 7.50.
+                                                menuItem.Total = (price.Price * menuItem.DecimalSalesCount);
+                                                menuItem.ComboMealSidePrepCost = price.PrepCost;
+                                                menuItem.WeighedItemsUnitPrice = price.Price;
+                                                matched = true;
+                                                break;
+                                            }
+                                        }
 
-                                    break;
-                                }
-                            }
-
-                        }
-                        else
-                        {
-
-                            var prices = OP.DataStore.ReadMenuItemPricesByDefCached(OP.CurrentWsRvcId, menuItem.MenuItemDefID);
-                            foreach (DbMenuItemPrice price in prices)
-                            {
-                                if (price.MenuLvlIndex == 0 ||
-                                    price.MenuLvlIndex == CS.ActiveSubLevel1)
-                                {
-                                    ((CheckDetailItem)menuItem).Total = price.Price * ((CheckDetailItem)menuItem).DecimalSalesCount;
-                                    menuItem.WeighedItemsUnitPrice = price.Price;
-                                    break;
+                                        // When neither source has a matching row, the item keeps
+                                        // its old price.
+                                        if (!matched) //look for combo side price only when we did not find a match from ComboGroupMenuItemPrice
+                                        {
+                                            foreach (DbComboSidePrice price in OP.DataStore.ReadComboSidePriceBySideID(OP.CurrentWsRvcId, new ComboSideID(menuItem.ComboMealSideId)))
+                                            {
+                                                if (price.MenuLvlIndex == 0 || price.MenuLvlIndex == CS.ActiveSubLevel)
+                                                {
+                                                    menuItem.Total = (price.Price * menuItem.DecimalSalesCount);
+                                                    menuItem.ComboMealSidePrepCost = price.PrepCost;
+                                                    menuItem.WeighedItemsUnitPrice = price.Price;
+                                                    matched = true;
+                                                    break;
+                                                }
+                                            }
+                                        }
+                                    }
+                                    else 
+                                    {
+                                        foreach (DbMenuItemPrice itemPrice in OP.DataStore.ReadMenuItemPricesByDefCached(OP.CurrentWsRvcId, menuItem.MenuItemDefID))
+                                        {
+                                            if (itemPrice.MenuLvlIndex == 0 || itemPrice.MenuLvlIndex == CS.ActiveSubLevel)
+                                            {
+                                                menuItem.Total = (itemPrice.Price * menuItem.DecimalSalesCount);
+                                                menuItem.WeighedItemsUnitPrice = itemPrice.Price;
+                                                menuItem.MenuItemPriceID = itemPrice.MenuItemPriceID;
+                                                break;
+                                            }
+                                        }
+                                    }
                                 }
                             }
                         }
                     }
                 }
 
+                // These flags ask for a re-sort and a recalculation of totals and tax after the
+                // prices have changed.
                 CS.DoSortCheckDetail = true;
                 CS.DoCalculateTotals = true;
                 CS.DoBakeryTax = true;
                 CS.PriceLevelChangeActive = true;
-                
             }
-            catch(System.Exception ex)
+            catch (Exception ex)
             {
-                // An exception is logged and the command still reports success, with the new sub
-                // level kept.
+                // Any exception is only logged, and the command still reports success. Items
+                // already repriced keep their new totals, and the check is still re-sorted and
+                // recalculated.
                 OpsLogger.LogAlways("Exception while changing the price levels message : " + ex.Message);
-            }
-
-            #endregion
+                CS.DoSortCheckDetail = true;
+                CS.DoCalculateTotals = true;
+                CS.DoBakeryTax = true;
+                CS.PriceLevelChangeActive = true;
+            }            
             return CommandResult.Success;
         }
     }
