@@ -1115,23 +1115,23 @@ namespace Elmetor.Ops.Posting
         /// </summary>
         private static long FormConfirmationNumber(string key)
         {
-            int num = 8;
-            byte[] array = new byte[num];
+            int slotCount = 8;
+            byte[] slots = new byte[slotCount];
             for (int i = 0; i < key.Length; i++)
             {
-                array[i % num] += (byte)key[i];
+                slots[i % slotCount] += (byte)key[i];
             }
             // The eight slots are read as one 64-bit integer in machine byte order. The result is
             // then folded into the range minConfirmationNumber..maxConfirmationNumber. For
             // example, a value of 123456 gives 10000 + 123456 % 90000 = 10000 + 33456 = 43456.
-            long num2 = BitConverter.ToInt64(array, 0);
-            if (num2 < 0)
+            long slotsValue = BitConverter.ToInt64(slots, 0);
+            if (slotsValue < 0)
             {
-                num2 *= -1;
+                slotsValue *= -1;
             }
             // The modulus is max - min + 1 = 90000, so the result stays between 10000 and 99999
-            // inclusive for any non-negative num2.
-            return minConfirmationNumber + num2 % (maxConfirmationNumber - minConfirmationNumber + 1);
+            // inclusive for any non-negative slotsValue.
+            return minConfirmationNumber + slotsValue % (maxConfirmationNumber - minConfirmationNumber + 1);
         }
 
         /// <summary>
