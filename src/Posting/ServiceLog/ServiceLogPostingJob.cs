@@ -386,9 +386,9 @@ namespace Elmetor.Ops.Posting.ServiceLog
                         File.Delete(filename);
                         m_QueuedFiles.Remove(filename);
                     }
-                    catch (Exception ex2)
+                    catch (Exception deleteEx)
                     {
-                        OpsLogger.LogAlways(String.Format("ServiceLogQueue unable to delete [{0}], {1}, now we are invalid", filename, ex2.Message));
+                        OpsLogger.LogAlways(String.Format("ServiceLogQueue unable to delete [{0}], {1}, now we are invalid", filename, deleteEx.Message));
                         this.Valid = false;
                         return false;
                     }
