@@ -658,12 +658,12 @@ namespace Elmetor.Ops.CashManagement
                 {
                     mRequestAttempts++;
                     CMLogger.GeneralLog(() => $"Attempt {mRequestAttempts} showed unprocessed messages in MREQUESTS");
-                    object disposable = null;
+                    object messageDialog = null;
                     try
                     {
                         // The dialog is only shown after the first check fails, so a clean queue
                         // returns without any visible delay.
-                        disposable = OP.ApplicationContext.StartMessageDialogExt(OP.GetOpsText(OpsText.ETitlesIds.RequestPending), OP.GetOpsText(OpsText.EPromptsIds.PromptOutstandingMsg));
+                        messageDialog = OP.ApplicationContext.StartMessageDialogExt(OP.GetOpsText(OpsText.ETitlesIds.RequestPending), OP.GetOpsText(OpsText.EPromptsIds.PromptOutstandingMsg));
                         while (mRequestAttempts < maxMRequestAttempts)
                         {
                             CMLogger.GeneralLog(() => "Check to see if there are any unprocessed messages in MREQUESTS");
@@ -683,7 +683,7 @@ namespace Elmetor.Ops.CashManagement
                         // The dialog is closed in finally, so it is dismissed even if a check
                         // throws. The error result is only set when the loop ended with messages
                         // still pending.
-                        OP.ApplicationContext.EndProgress(disposable);
+                        OP.ApplicationContext.EndProgress(messageDialog);
 
                         if (!requestsProcessed)
                         {
