@@ -177,7 +177,7 @@ namespace Elmetor.Ops.CashManagement
             transactionDetail.mCashClassId = ReceptacleHelper.GetCashCmClassId(mOP);
             // The transaction's class is the receptacle's bank deposit class, looked up by object
             // number; a missing item leaves the class unset.
-            DbCmItem item = mOP.DataStore.ReadCmItemByNum((int)mOP.CurrentWsRvcId, (int)fromReceptacleDetail.mBankDepositClassObjectNumber);
+            DbCmItem item = mOP.DataStore.ReadCmItemByNum((int)mOP.CurrentWsRvcId, fromReceptacleDetail.mBankDepositClassObjectNumber);
             if (item != null)
                 transactionDetail.mClassId = item.CmItemID;
             transactionDetail.mReasonId = reasonCode.DescID;

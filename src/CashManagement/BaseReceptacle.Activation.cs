@@ -428,7 +428,7 @@ namespace Elmetor.Ops.CashManagement
             // closes against the cash class.
             if (receptacleDetail.mReceptacleType == (int)CMReceptacleType.btBankDeposits)
             {
-                DbCmItem bankDepositClass = mOP.DataStore.ReadCmItemByNum((int)mOP.CurrentWsRvcId, (int)receptacleDetail.mBankDepositClassObjectNumber);
+                DbCmItem bankDepositClass = mOP.DataStore.ReadCmItemByNum((int)mOP.CurrentWsRvcId, receptacleDetail.mBankDepositClassObjectNumber);
                 if (bankDepositClass != null)
                     transaction.mClassId = bankDepositClass.CmItemID;
             }

@@ -381,7 +381,7 @@ namespace Elmetor.Ops.CashManagement
                 // for each of them; the request object is changed in place and the caller's req
                 // carries this list afterwards. With no local receptacles the list is left as it
                 // was.
-                req.mReceptacleGuidCount = (int)localResp.mReceptacleCount;
+                req.mReceptacleGuidCount = localResp.mReceptacleCount;
                 req.mReceptacleGuidList = new string[localResp.mReceptacleCount];
                 
                 for (int i = 0; i < localResp.mReceptacleCount; i++)
