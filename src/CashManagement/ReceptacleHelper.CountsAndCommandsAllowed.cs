@@ -652,8 +652,7 @@ namespace Elmetor.Ops.CashManagement
             // against any count sheet item.
             transactionDetail.mCountSheetName = countSheetName;
 
-            CommandResult result = UpdateReceptacleDetails(receptacleDetail, transactionDetail, Elmetor.CashManagement.CMTransactionType.AdjustCount, false, OP);
-            return result;
+            return UpdateReceptacleDetails(receptacleDetail, transactionDetail, Elmetor.CashManagement.CMTransactionType.AdjustCount, false, OP);
         }
 
         internal static CommandResult GetLastCountTransaction(string guid, Elmetor.CashManagement.CMReceptacleType receptacleType, OpsProcessor OP, out CGwICMTransactionDetail transactionDetail)

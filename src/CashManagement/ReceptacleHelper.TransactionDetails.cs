@@ -292,8 +292,7 @@ namespace Elmetor.Ops.CashManagement
                 operationReceptacleType = CMReceptacleType.ServerBank;
             }
 
-            var commandResult = ReceptacleHelper.WriteToLocalOrCmServiceDatabase(transferInfo.OP, operationReceptacleType, EMsgTypes.MsgICM_PostTransfer, request, response, ref response.mReturnCode);
-            return commandResult;
+            return ReceptacleHelper.WriteToLocalOrCmServiceDatabase(transferInfo.OP, operationReceptacleType, EMsgTypes.MsgICM_PostTransfer, request, response, ref response.mReturnCode);
         }
 
         /// <summary>
@@ -341,8 +340,7 @@ namespace Elmetor.Ops.CashManagement
                     CMReceptacleType.Safe;
 
             var response = new CGwRsp();
-            var commandResult = ReceptacleHelper.WriteToLocalOrCmServiceDatabase(mOP, operationReceptacleType, EMsgTypes.MsgICM_PostTransfer, request, response, ref response.mReturnCode);
-            return commandResult;
+            return ReceptacleHelper.WriteToLocalOrCmServiceDatabase(mOP, operationReceptacleType, EMsgTypes.MsgICM_PostTransfer, request, response, ref response.mReturnCode);
         }
 
         #endregion

@@ -1087,8 +1087,7 @@ namespace Elmetor.Ops.Posting
             SectionLayout dtl = new SectionLayout();
             dtl.RecordGuid = RecordGuid;
             CGwGMSEnvelope req = GMSSerialize.ToGMSEnvelope<SectionLayout>("ClearGMSSeatingSectionLayoutAssignments", dtl, op.UwsDef.WorkstationID);
-            CommandResult result = WriteToLocalDbAndQueueToPosting(op, EMsgTypes.MsgCGwTmsSendGmsData, req, notifyOtherWorkstationsImmediately: false);
-            return result;
+            return WriteToLocalDbAndQueueToPosting(op, EMsgTypes.MsgCGwTmsSendGmsData, req, notifyOtherWorkstationsImmediately: false);
         }
 
         internal static CommandResult DeleteGMSSeatingSectionLayout(OpsProcessor op, string RecordGuid)
@@ -1096,15 +1095,13 @@ namespace Elmetor.Ops.Posting
             SectionLayout dtl = new SectionLayout();
             dtl.RecordGuid = RecordGuid;
             CGwGMSEnvelope req = GMSSerialize.ToGMSEnvelope<SectionLayout>("DeleteGMSSeatingSectionLayout", dtl, op.UwsDef.WorkstationID);
-            CommandResult result = WriteToLocalDbAndQueueToPosting(op, EMsgTypes.MsgCGwTmsSendGmsData, req, notifyOtherWorkstationsImmediately: false);
-            return result;
+            return WriteToLocalDbAndQueueToPosting(op, EMsgTypes.MsgCGwTmsSendGmsData, req, notifyOtherWorkstationsImmediately: false);
         }
 
         internal static CommandResult PostSectionLayoutTable(OpsProcessor OP, SectionLayoutTable dtl)
         {
             CGwGMSEnvelope req = GMSSerialize.ToGMSEnvelope<SectionLayoutTable>("PostSectionLayoutTable", dtl, OP.UwsDef.WorkstationID);
-            CommandResult result = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwTmsSendGmsData, req, notifyOtherWorkstationsImmediately: false);
-            return result;
+            return WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwTmsSendGmsData, req, notifyOtherWorkstationsImmediately: false);
         }
 
         /// <summary>

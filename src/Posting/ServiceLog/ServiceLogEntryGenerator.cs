@@ -427,8 +427,7 @@ namespace Elmetor.Ops.Posting.ServiceLog
                     rec.ExceptionCountText,
                 });
             }
-            string result = tab.Contents;
-            return result;
+            return tab.Contents;
         }
 
         public static string FormatMessageStats()
