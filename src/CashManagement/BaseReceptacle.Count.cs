@@ -181,7 +181,7 @@ namespace Elmetor.Ops.CashManagement
 
             // State checks run in order: closed, then unresolved, then anything not counted; only
             // state 2 may be adjusted.
-            if (item.mState == 3)
+            if (item.mState == (byte)CMReceptacleState.Closed)
             {
                 return new CommandResult(OpsText.EErrorIds.cmCannotAdjustClosedSession);
             }
@@ -192,7 +192,7 @@ namespace Elmetor.Ops.CashManagement
                 return new CommandResult(OpsText.EErrorIds.ICMUnresolvedStatus, new object[] { receptacleName });
             }
 
-            if (item.mState != 2)
+            if (item.mState != (byte)CMReceptacleState.Counted)
             {
                 return new CommandResult(notCountedErrorId);
             }
