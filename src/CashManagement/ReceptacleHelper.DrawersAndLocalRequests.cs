@@ -482,7 +482,7 @@ namespace Elmetor.Ops.CashManagement
             template = null;
 
             // Get the template that is linked to the last transaction
-            if (receptacleDetail?.mReceptacleType == 3)
+            if (receptacleDetail?.mReceptacleType == (byte)CMReceptacleType.ServerBank)
             {
                 // Get the special template used for Server Banks
                 template = GetServerBankTemplate(op, receptacleDetail);
