@@ -163,7 +163,7 @@ namespace Elmetor.Ops.CashManagement.Dashboard
             // refreshTypes means "reload everything".
             bool callRefreshLists = false;
             List<CMReceptacleType> refreshTypes = new List<CMReceptacleType>();
-            OpsCommand command2;
+            OpsCommand forwardedCommand;
             CommandResult result = CommandResult.Success;
 
             //Dont include the refresh function.
@@ -204,9 +204,9 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                         {
                             // Each selected row's detail is put into Data before the command is
                             // sent for that row.
-                            command2 = command;
-                            command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
+                            forwardedCommand = command;
+                            forwardedCommand.Data = dptc.ReceptacleDetail;
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(forwardedCommand);
 
                             if (result.IsSuccess)
                             {
@@ -225,9 +225,9 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                     {
                         if (dptc.IsSelected == true)
                         {
-                            command2 = command;
-                            command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
+                            forwardedCommand = command;
+                            forwardedCommand.Data = dptc.ReceptacleDetail;
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(forwardedCommand);
 
                             if (result.IsSuccess)
                             {
@@ -244,9 +244,9 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                     {
                         if (dptc.IsSelected == true)
                         {
-                            command2 = command;
-                            command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
+                            forwardedCommand = command;
+                            forwardedCommand.Data = dptc.ReceptacleDetail;
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(forwardedCommand);
 
                             if (result.IsSuccess)
                             {
@@ -267,9 +267,9 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                     {
                         if (dptc.IsSelected == true)
                         {
-                            command2 = command;
-                            command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
+                            forwardedCommand = command;
+                            forwardedCommand.Data = dptc.ReceptacleDetail;
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(forwardedCommand);
 
                             if (result.IsSuccess)
                             {
@@ -305,9 +305,9 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                         }
                     }
 
-                    command2 = command;
-                    command2.Data = dptsdCol;
-                    result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
+                    forwardedCommand = command;
+                    forwardedCommand.Data = dptsdCol;
+                    result = this.OpsProcessor.ProcessCommandPriorProcessor(forwardedCommand);
 
                     // Refreshes whatever the result, because part of a multi-till deposit may have
                     // been stored before a failure.
@@ -329,9 +329,9 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                         }
                     }
 
-                    command2 = command;
-                    command2.Data = dptlCol;
-                    result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
+                    forwardedCommand = command;
+                    forwardedCommand.Data = dptlCol;
+                    result = this.OpsProcessor.ProcessCommandPriorProcessor(forwardedCommand);
                     break;
 
 
@@ -345,9 +345,9 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                     {
                         if (dptc.IsSelected == true)
                         {
-                            command2 = command;
-                            command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
+                            forwardedCommand = command;
+                            forwardedCommand.Data = dptc.ReceptacleDetail;
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(forwardedCommand);
 
                             if (result.IsSuccess)
                             {
@@ -378,9 +378,9 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                         }
                     }
 
-                    command2 = command;
-                    command2.Data = sbrdCol;
-                    result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
+                    forwardedCommand = command;
+                    forwardedCommand.Data = sbrdCol;
+                    result = this.OpsProcessor.ProcessCommandPriorProcessor(forwardedCommand);
 
                     // Refreshes whatever the result, as for the till deposit above.
                     callRefreshLists = true;
@@ -399,9 +399,9 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                         }
                     }
 
-                    command2 = command;
-                    command2.Data = sbrlCol;
-                    result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
+                    forwardedCommand = command;
+                    forwardedCommand.Data = sbrlCol;
+                    result = this.OpsProcessor.ProcessCommandPriorProcessor(forwardedCommand);
                     break;
 
 
@@ -411,9 +411,9 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                     {
                         if (dptc.IsSelected == true)
                         {
-                            command2 = command;
-                            command2.Data = dptc.ReceptacleDetail;
-                            result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
+                            forwardedCommand = command;
+                            forwardedCommand.Data = dptc.ReceptacleDetail;
+                            result = this.OpsProcessor.ProcessCommandPriorProcessor(forwardedCommand);
 
                             if (result.IsSuccess)
                             {
@@ -435,9 +435,9 @@ namespace Elmetor.Ops.CashManagement.Dashboard
                         }
                     }
 
-                    command2 = command;
-                    command2.Data = bdlCol;
-                    result = this.OpsProcessor.ProcessCommandPriorProcessor(command2);
+                    forwardedCommand = command;
+                    forwardedCommand.Data = bdlCol;
+                    result = this.OpsProcessor.ProcessCommandPriorProcessor(forwardedCommand);
                     break;
             }
 
