@@ -39,16 +39,16 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateUwsCashDrawer(OpsProcessor OP, int drawerNumber, EmployeeID employeeId, Elmetor.Ops.State.CheckSession CS, bool updateLocalOnly)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwUpdateUwsCashDrawerReq cGwUpdateUwsCashDrawerReq = new CGwUpdateUwsCashDrawerReq();
-            cGwUpdateUwsCashDrawerReq.mCashDrawerIndex = (short)drawerNumber;
-            cGwUpdateUwsCashDrawerReq.mEmployeeDbId = employeeId;
-            cGwUpdateUwsCashDrawerReq.mWorkstationDbId = OP.UwsDef.WorkstationID;
-            cGwUpdateUwsCashDrawerReq.mDontNotify = true;
+            CGwUpdateUwsCashDrawerReq req = new CGwUpdateUwsCashDrawerReq();
+            req.mCashDrawerIndex = (short)drawerNumber;
+            req.mEmployeeDbId = employeeId;
+            req.mWorkstationDbId = OP.UwsDef.WorkstationID;
+            req.mDontNotify = true;
             if (updateLocalOnly)
             {
-                return WriteToLocalDb(OP, EMsgTypes.MsgCGwUpdateUwsCashDrawer, cGwUpdateUwsCashDrawerReq);
+                return WriteToLocalDb(OP, EMsgTypes.MsgCGwUpdateUwsCashDrawer, req);
             }
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwUpdateUwsCashDrawer, cGwUpdateUwsCashDrawerReq, notifyOtherWorkstationsImmediately: false);
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwUpdateUwsCashDrawer, req, notifyOtherWorkstationsImmediately: false);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -75,10 +75,10 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateUwsCashier(OpsProcessor OP, int cashierNumber, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwUpdateUwsCashierReq cGwUpdateUwsCashierReq = new CGwUpdateUwsCashierReq();
-            cGwUpdateUwsCashierReq.mCashierObj = cashierNumber;
-            cGwUpdateUwsCashierReq.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwUpdateUwsCashier, cGwUpdateUwsCashierReq, notifyOtherWorkstationsImmediately: false);
+            CGwUpdateUwsCashierReq req = new CGwUpdateUwsCashierReq();
+            req.mCashierObj = cashierNumber;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwUpdateUwsCashier, req, notifyOtherWorkstationsImmediately: false);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -95,12 +95,12 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateEmplCashier(OpsProcessor OP, EmployeeID employeeId, CashierID cashierId, HierStrucID rvcHierStrucId, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwUpdateEmplCashierReq cGwUpdateEmplCashierReq = new CGwUpdateEmplCashierReq();
-            cGwUpdateEmplCashierReq.mCashierDbId = cashierId;
-            cGwUpdateEmplCashierReq.mEmployeeDbId = employeeId;
-            cGwUpdateEmplCashierReq.mRvcHierStrucId = rvcHierStrucId;
-            cGwUpdateEmplCashierReq.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwUpdateEmplCashier, cGwUpdateEmplCashierReq, notifyOtherWorkstationsImmediately: false);
+            CGwUpdateEmplCashierReq req = new CGwUpdateEmplCashierReq();
+            req.mCashierDbId = cashierId;
+            req.mEmployeeDbId = employeeId;
+            req.mRvcHierStrucId = rvcHierStrucId;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwUpdateEmplCashier, req, notifyOtherWorkstationsImmediately: false);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -120,11 +120,11 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateEmployeeRvc(OpsProcessor OP, long employeeId, RevCtrID rvcId, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwUpdateEmplRvcReq cGwUpdateEmplRvcReq = new CGwUpdateEmplRvcReq();
-            cGwUpdateEmplRvcReq.mEmployeeDbId = employeeId;
-            cGwUpdateEmplRvcReq.mRevCtrDbId = rvcId;
-            cGwUpdateEmplRvcReq.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwUpdateEmplRvc, cGwUpdateEmplRvcReq, notifyOtherWorkstationsImmediately: false);
+            CGwUpdateEmplRvcReq req = new CGwUpdateEmplRvcReq();
+            req.mEmployeeDbId = employeeId;
+            req.mRevCtrDbId = rvcId;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwUpdateEmplRvc, req, notifyOtherWorkstationsImmediately: false);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -143,11 +143,11 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateEmplBank(OpsProcessor OP, EmployeeID employeeId, bool state, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwSetEmplBankDeclaredReq cGwSetEmplBankDeclaredReq = new CGwSetEmplBankDeclaredReq();
-            cGwSetEmplBankDeclaredReq.mBankDeclared = state;
-            cGwSetEmplBankDeclaredReq.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            cGwSetEmplBankDeclaredReq.mEmployeeDbId = employeeId;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwSetEmplBankDeclared, cGwSetEmplBankDeclaredReq, notifyOtherWorkstationsImmediately: false);
+            CGwSetEmplBankDeclaredReq req = new CGwSetEmplBankDeclaredReq();
+            req.mBankDeclared = state;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            req.mEmployeeDbId = employeeId;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwSetEmplBankDeclared, req, notifyOtherWorkstationsImmediately: false);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -265,30 +265,30 @@ namespace Elmetor.Ops.Posting
                 // copy through CheckMenuItemAvailable.
                 if (!appOfflineInfo.IsOffline)
                 {
-                    CGwCheckMenuItemAvailableReq cGwCheckMenuItemAvailableReq = new CGwCheckMenuItemAvailableReq();
-                    cGwCheckMenuItemAvailableReq.mMenuItemDbId = miDef.MenuItemDefID;
+                    CGwCheckMenuItemAvailableReq req = new CGwCheckMenuItemAvailableReq();
+                    req.mMenuItemDbId = miDef.MenuItemDefID;
                     // The count is narrowed to a short. Values outside -32768..32767 lose their
                     // high bits in this cast.
-                    cGwCheckMenuItemAvailableReq.mOrderCount = (short)count;
-                    cGwCheckMenuItemAvailableReq.mWorkstationDbId = OP.UwsDef.WorkstationID;
-                    cGwCheckMenuItemAvailableReq.mDontNotify = false;
-                    CGwCheckMenuItemAvailableRsp cGwCheckMenuItemAvailableRsp = new CGwCheckMenuItemAvailableRsp();
-                    posCoreResult = postingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwCheckMenuItemAvailable, cGwCheckMenuItemAvailableReq, cGwCheckMenuItemAvailableRsp, appOfflineInfo);
+                    req.mOrderCount = (short)count;
+                    req.mWorkstationDbId = OP.UwsDef.WorkstationID;
+                    req.mDontNotify = false;
+                    CGwCheckMenuItemAvailableRsp rsp = new CGwCheckMenuItemAvailableRsp();
+                    posCoreResult = postingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwCheckMenuItemAvailable, req, rsp, appOfflineInfo);
                     if (posCoreResult.IsFailed)
                     {
                         return new CommandResult(posCoreResult);
                     }
-                    if (cGwCheckMenuItemAvailableRsp == null)
+                    if (rsp == null)
                     {
                         return new CommandResult(new PosCoreResult(EPosCoreResultIds.ErrorMessageResponseFailed));
                     }
                     // The remaining count is taken before the return code is checked. A gateway
                     // error therefore still reports the remaining count through the out parameter,
                     // while SpecialCount stays unchanged.
-                    itemsRemaining = cGwCheckMenuItemAvailableRsp.mRemainingCount;
-                    if (cGwCheckMenuItemAvailableRsp.mReturnCode != 0)
+                    itemsRemaining = rsp.mRemainingCount;
+                    if (rsp.mReturnCode != 0)
                     {
-                        return new CommandResult(PosCoreResult.GwErrorToResult(cGwCheckMenuItemAvailableRsp.mReturnCode));
+                        return new CommandResult(PosCoreResult.GwErrorToResult(rsp.mReturnCode));
                     }
                     // The local availability cache is updated only after a zero return code, so it
                     // follows the value confirmed by check and posting.
@@ -314,13 +314,13 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateEmployeePIN(OpsProcessor OP, EmployeeID employeeId, string oldPIN, string PIN, string newPIN, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwUpdateEmployeePinReq cGwUpdateEmployeePinReq = new CGwUpdateEmployeePinReq();
-            cGwUpdateEmployeePinReq.mEmployeeDbId = employeeId.Value;
-            cGwUpdateEmployeePinReq.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            cGwUpdateEmployeePinReq.mOldEmployeePin = oldPIN;
-            cGwUpdateEmployeePinReq.mEmployeePin = PIN;
-            cGwUpdateEmployeePinReq.mNewEmployeePin = newPIN;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateEmployeePin, cGwUpdateEmployeePinReq, notifyOtherWorkstationsImmediately: false);
+            CGwUpdateEmployeePinReq req = new CGwUpdateEmployeePinReq();
+            req.mEmployeeDbId = employeeId.Value;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            req.mOldEmployeePin = oldPIN;
+            req.mEmployeePin = PIN;
+            req.mNewEmployeePin = newPIN;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateEmployeePin, req, notifyOtherWorkstationsImmediately: false);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -338,27 +338,27 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateEmployeeFingerPrint(OpsProcessor OP, EmployeeID employeeId, byte[] fingerPrint1, byte[] fingerPrint2, byte[] fingerPrint3, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwUpdateEmployeeFingerReq cGwUpdateEmployeeFingerReq = new CGwUpdateEmployeeFingerReq();
-            cGwUpdateEmployeeFingerReq.mEmployeeDbId = employeeId.Value;
-            cGwUpdateEmployeeFingerReq.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            cGwUpdateEmployeeFingerReq.mEmployeeFingerTemplate1 = fingerPrint1;
-            cGwUpdateEmployeeFingerReq.mEmployeeFingerTemplate2 = fingerPrint2;
-            cGwUpdateEmployeeFingerReq.mEmployeeFingerTemplate3 = fingerPrint3;
+            CGwUpdateEmployeeFingerReq req = new CGwUpdateEmployeeFingerReq();
+            req.mEmployeeDbId = employeeId.Value;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            req.mEmployeeFingerTemplate1 = fingerPrint1;
+            req.mEmployeeFingerTemplate2 = fingerPrint2;
+            req.mEmployeeFingerTemplate3 = fingerPrint3;
             if (fingerPrint1 != null && fingerPrint1.Length != 0)
             {
-                cGwUpdateEmployeeFingerReq.DataLength1 = fingerPrint1.Length;
+                req.DataLength1 = fingerPrint1.Length;
             }
             if (fingerPrint2 != null && fingerPrint2.Length != 0)
             {
-                cGwUpdateEmployeeFingerReq.DataLength2 = fingerPrint2.Length;
+                req.DataLength2 = fingerPrint2.Length;
             }
             if (fingerPrint3 != null && fingerPrint3.Length != 0)
             {
-                cGwUpdateEmployeeFingerReq.DataLength3 = fingerPrint3.Length;
+                req.DataLength3 = fingerPrint3.Length;
             }
             // The template-matching column is reset before the request is written.
-            FingerPrintReaderUtils.ResetNeurotechTemplateMatchingColumn(cGwUpdateEmployeeFingerReq);
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateEmployeeFinger, cGwUpdateEmployeeFingerReq, notifyOtherWorkstationsImmediately: true);
+            FingerPrintReaderUtils.ResetNeurotechTemplateMatchingColumn(req);
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateEmployeeFinger, req, notifyOtherWorkstationsImmediately: true);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -379,17 +379,17 @@ namespace Elmetor.Ops.Posting
             {
                 return new CommandResult(EErrorIds.OfflineOpNotAllowed);
             }
-            CGwReadEmployeeShiftsReq cGwReadEmployeeShiftsReq = new CGwReadEmployeeShiftsReq();
-            cGwReadEmployeeShiftsReq.mWorkstationDbId = OP.UwsDef.WorkstationID;
-            cGwReadEmployeeShiftsReq.mPropertyHierStrucID = OP.UwsDef.HierStrucID;
-            CGwReadEmployeeShiftsRsp cGwReadEmployeeShiftsRsp = new CGwReadEmployeeShiftsRsp();
-            PosCoreResult posCoreResult = OP.PostingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwReadEmployeeShifts, cGwReadEmployeeShiftsReq, cGwReadEmployeeShiftsRsp, appOfflineInfo);
+            CGwReadEmployeeShiftsReq req = new CGwReadEmployeeShiftsReq();
+            req.mWorkstationDbId = OP.UwsDef.WorkstationID;
+            req.mPropertyHierStrucID = OP.UwsDef.HierStrucID;
+            CGwReadEmployeeShiftsRsp rsp = new CGwReadEmployeeShiftsRsp();
+            PosCoreResult posCoreResult = OP.PostingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwReadEmployeeShifts, req, rsp, appOfflineInfo);
             if (posCoreResult.IsFailed)
             {
                 return new CommandResult(posCoreResult);
             }
             returnList.Clear();
-            returnList.AddRange(cGwReadEmployeeShiftsRsp.mEmplShiftData);
+            returnList.AddRange(rsp.mEmplShiftData);
             return CommandResult.Success;
         }
 
@@ -406,42 +406,42 @@ namespace Elmetor.Ops.Posting
             {
                 return new CommandResult(EErrorIds.OfflineOpNotAllowed);
             }
-            CGwUpdateEmployeeShiftReq cGwUpdateEmployeeShiftReq = new CGwUpdateEmployeeShiftReq();
-            cGwUpdateEmployeeShiftReq.mWorkstationDbId = OP.UwsDef.WorkstationID;
-            cGwUpdateEmployeeShiftReq.mHierStrucID = OP.TransactionState.RvcParm.HierStrucID;
+            CGwUpdateEmployeeShiftReq req = new CGwUpdateEmployeeShiftReq();
+            req.mWorkstationDbId = OP.UwsDef.WorkstationID;
+            req.mHierStrucID = OP.TransactionState.RvcParm.HierStrucID;
             // The reset-on-business-date flag is the inverse of the NoIncEmpShift option of the
             // revenue center.
-            cGwUpdateEmployeeShiftReq.mResetOnBusDateChange = !OP.TransactionState.RvcParm.General.NoIncEmpShift;
-            cGwUpdateEmployeeShiftReq.mEmployeeInstanceID = employeeInstId;
-            cGwUpdateEmployeeShiftReq.mQueryOnly = true;
-            cGwUpdateEmployeeShiftReq.mDontNotify = true;
-            CGwUpdateShiftRsp cGwUpdateShiftRsp = new CGwUpdateShiftRsp();
+            req.mResetOnBusDateChange = !OP.TransactionState.RvcParm.General.NoIncEmpShift;
+            req.mEmployeeInstanceID = employeeInstId;
+            req.mQueryOnly = true;
+            req.mDontNotify = true;
+            CGwUpdateShiftRsp rsp = new CGwUpdateShiftRsp();
             // Seeded with the current UTC time, so LastIncUTC has a value if the reply leaves it
             // unchanged.
-            cGwUpdateShiftRsp.mLastIncUTC = DateTime.UtcNow;
-            PosCoreResult posCoreResult = OP.PostingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwUpdateEmployeeShift, cGwUpdateEmployeeShiftReq, cGwUpdateShiftRsp, appOfflineInfo);
+            rsp.mLastIncUTC = DateTime.UtcNow;
+            PosCoreResult posCoreResult = OP.PostingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwUpdateEmployeeShift, req, rsp, appOfflineInfo);
             if (posCoreResult.IsFailed)
             {
                 return new CommandResult(posCoreResult);
             }
             shiftInfo = new ShiftInfo();
-            shiftInfo.ShiftNumber = cGwUpdateShiftRsp.mShiftNumber;
-            shiftInfo.RevCtrID = cGwUpdateShiftRsp.mRevCtrID;
-            shiftInfo.JobID = cGwUpdateShiftRsp.mJobID;
-            shiftInfo.LastIncUTC = cGwUpdateShiftRsp.mLastIncUTC;
+            shiftInfo.ShiftNumber = rsp.mShiftNumber;
+            shiftInfo.RevCtrID = rsp.mRevCtrID;
+            shiftInfo.JobID = rsp.mJobID;
+            shiftInfo.LastIncUTC = rsp.mLastIncUTC;
             // The same request is reused as a local write. QueryOnly is cleared and the reset flag
             // is turned off so that only the central values are stored locally, with no second
             // reset.
-            if (empShiftNum != cGwUpdateShiftRsp.mShiftNumber)
+            if (empShiftNum != rsp.mShiftNumber)
             {
-                cGwUpdateEmployeeShiftReq.mShiftNumber = cGwUpdateShiftRsp.mShiftNumber;
-                cGwUpdateEmployeeShiftReq.mRevCtrID = cGwUpdateShiftRsp.mRevCtrID;
-                cGwUpdateEmployeeShiftReq.mJobID = cGwUpdateShiftRsp.mJobID;
-                cGwUpdateEmployeeShiftReq.mLastIncUTC = cGwUpdateShiftRsp.mLastIncUTC;
-                cGwUpdateEmployeeShiftReq.mResetOnBusDateChange = false;
-                cGwUpdateEmployeeShiftReq.mQueryOnly = false;
-                cGwUpdateEmployeeShiftReq.mDontNotify = true;
-                CommandResult commandResult = WriteShiftToLocalDb(OP, EMsgTypes.MsgCGwUpdateEmployeeShift, cGwUpdateEmployeeShiftReq);
+                req.mShiftNumber = rsp.mShiftNumber;
+                req.mRevCtrID = rsp.mRevCtrID;
+                req.mJobID = rsp.mJobID;
+                req.mLastIncUTC = rsp.mLastIncUTC;
+                req.mResetOnBusDateChange = false;
+                req.mQueryOnly = false;
+                req.mDontNotify = true;
+                CommandResult commandResult = WriteShiftToLocalDb(OP, EMsgTypes.MsgCGwUpdateEmployeeShift, req);
                 if (commandResult.IsFailed)
                 {
                     return commandResult;
@@ -464,16 +464,16 @@ namespace Elmetor.Ops.Posting
             {
                 return new CommandResult(EErrorIds.OfflineOpNotAllowed);
             }
-            CGwUpdateEmployeeShiftReq cGwUpdateEmployeeShiftReq = new CGwUpdateEmployeeShiftReq();
-            cGwUpdateEmployeeShiftReq.mWorkstationDbId = OP.UwsDef.WorkstationID;
-            cGwUpdateEmployeeShiftReq.mEmployeeInstanceID = employee.EmployeeInstanceID;
-            cGwUpdateEmployeeShiftReq.mShiftNumber = shiftInfo.ShiftNumber;
-            cGwUpdateEmployeeShiftReq.mRevCtrID = shiftInfo.RevCtrID;
-            cGwUpdateEmployeeShiftReq.mJobID = shiftInfo.JobID;
-            cGwUpdateEmployeeShiftReq.mLastIncUTC = DateTime.UtcNow;
-            cGwUpdateEmployeeShiftReq.mIncrement = true;
-            CGwUpdateShiftRsp cGwUpdateShiftRsp = new CGwUpdateShiftRsp();
-            PosCoreResult posCoreResult = OP.PostingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwUpdateEmployeeShift, cGwUpdateEmployeeShiftReq, cGwUpdateShiftRsp, appOfflineInfo);
+            CGwUpdateEmployeeShiftReq req = new CGwUpdateEmployeeShiftReq();
+            req.mWorkstationDbId = OP.UwsDef.WorkstationID;
+            req.mEmployeeInstanceID = employee.EmployeeInstanceID;
+            req.mShiftNumber = shiftInfo.ShiftNumber;
+            req.mRevCtrID = shiftInfo.RevCtrID;
+            req.mJobID = shiftInfo.JobID;
+            req.mLastIncUTC = DateTime.UtcNow;
+            req.mIncrement = true;
+            CGwUpdateShiftRsp rsp = new CGwUpdateShiftRsp();
+            PosCoreResult posCoreResult = OP.PostingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwUpdateEmployeeShift, req, rsp, appOfflineInfo);
             if (posCoreResult.IsFailed)
             {
                 // An offline posting failure is reported as the offline-not-allowed error rather
@@ -486,12 +486,12 @@ namespace Elmetor.Ops.Posting
             }
             // The local write stores the number returned centrally. Increment is cleared so that
             // the local store does not advance it a second time.
-            cGwUpdateEmployeeShiftReq.mShiftNumber = cGwUpdateShiftRsp.mShiftNumber;
-            cGwUpdateEmployeeShiftReq.mIncrement = false;
-            cGwUpdateEmployeeShiftReq.mDontNotify = true;
-            shiftInfo.ShiftNumber = cGwUpdateShiftRsp.mShiftNumber;
-            shiftInfo.LastIncUTC = cGwUpdateShiftRsp.mLastIncUTC;
-            CommandResult commandResult = WriteShiftToLocalDb(OP, EMsgTypes.MsgCGwUpdateEmployeeShift, cGwUpdateEmployeeShiftReq);
+            req.mShiftNumber = rsp.mShiftNumber;
+            req.mIncrement = false;
+            req.mDontNotify = true;
+            shiftInfo.ShiftNumber = rsp.mShiftNumber;
+            shiftInfo.LastIncUTC = rsp.mLastIncUTC;
+            CommandResult commandResult = WriteShiftToLocalDb(OP, EMsgTypes.MsgCGwUpdateEmployeeShift, req);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -518,35 +518,35 @@ namespace Elmetor.Ops.Posting
             {
                 return new CommandResult(EErrorIds.OfflineOpNotAllowed);
             }
-            CGwUpdateCashierShiftReq cGwUpdateCashierShiftReq = new CGwUpdateCashierShiftReq();
-            cGwUpdateCashierShiftReq.mWorkstationDbId = OP.UwsDef.WorkstationID;
-            cGwUpdateCashierShiftReq.mHierStrucID = OP.TransactionState.RvcParm.HierStrucID;
-            cGwUpdateCashierShiftReq.mResetOnBusDateChange = !OP.TransactionState.RvcParm.General.NoIncCshrShift;
-            cGwUpdateCashierShiftReq.mCashierID = cashierId;
-            cGwUpdateCashierShiftReq.mQueryOnly = true;
-            cGwUpdateCashierShiftReq.mDontNotify = true;
-            CGwUpdateShiftRsp cGwUpdateShiftRsp = new CGwUpdateShiftRsp();
-            cGwUpdateShiftRsp.mLastIncUTC = DateTime.UtcNow;
-            PosCoreResult posCoreResult = OP.PostingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwUpdateCashierShift, cGwUpdateCashierShiftReq, cGwUpdateShiftRsp, appOfflineInfo);
+            CGwUpdateCashierShiftReq req = new CGwUpdateCashierShiftReq();
+            req.mWorkstationDbId = OP.UwsDef.WorkstationID;
+            req.mHierStrucID = OP.TransactionState.RvcParm.HierStrucID;
+            req.mResetOnBusDateChange = !OP.TransactionState.RvcParm.General.NoIncCshrShift;
+            req.mCashierID = cashierId;
+            req.mQueryOnly = true;
+            req.mDontNotify = true;
+            CGwUpdateShiftRsp rsp = new CGwUpdateShiftRsp();
+            rsp.mLastIncUTC = DateTime.UtcNow;
+            PosCoreResult posCoreResult = OP.PostingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwUpdateCashierShift, req, rsp, appOfflineInfo);
             if (posCoreResult.IsFailed)
             {
                 return new CommandResult(posCoreResult);
             }
             shiftInfo = new ShiftInfo();
-            shiftInfo.ShiftNumber = cGwUpdateShiftRsp.mShiftNumber;
-            shiftInfo.RevCtrID = cGwUpdateShiftRsp.mRevCtrID;
-            shiftInfo.JobID = cGwUpdateShiftRsp.mJobID;
-            shiftInfo.LastIncUTC = cGwUpdateShiftRsp.mLastIncUTC;
-            if (cashierShiftNum != cGwUpdateShiftRsp.mShiftNumber)
+            shiftInfo.ShiftNumber = rsp.mShiftNumber;
+            shiftInfo.RevCtrID = rsp.mRevCtrID;
+            shiftInfo.JobID = rsp.mJobID;
+            shiftInfo.LastIncUTC = rsp.mLastIncUTC;
+            if (cashierShiftNum != rsp.mShiftNumber)
             {
-                cGwUpdateCashierShiftReq.mShiftNumber = cGwUpdateShiftRsp.mShiftNumber;
-                cGwUpdateCashierShiftReq.mRevCtrID = cGwUpdateShiftRsp.mRevCtrID;
-                cGwUpdateCashierShiftReq.mJobID = cGwUpdateShiftRsp.mJobID;
-                cGwUpdateCashierShiftReq.mLastIncUTC = cGwUpdateShiftRsp.mLastIncUTC;
-                cGwUpdateCashierShiftReq.mResetOnBusDateChange = false;
-                cGwUpdateCashierShiftReq.mQueryOnly = false;
-                cGwUpdateCashierShiftReq.mDontNotify = true;
-                CommandResult commandResult = WriteShiftToLocalDb(OP, EMsgTypes.MsgCGwUpdateCashierShift, cGwUpdateCashierShiftReq);
+                req.mShiftNumber = rsp.mShiftNumber;
+                req.mRevCtrID = rsp.mRevCtrID;
+                req.mJobID = rsp.mJobID;
+                req.mLastIncUTC = rsp.mLastIncUTC;
+                req.mResetOnBusDateChange = false;
+                req.mQueryOnly = false;
+                req.mDontNotify = true;
+                CommandResult commandResult = WriteShiftToLocalDb(OP, EMsgTypes.MsgCGwUpdateCashierShift, req);
                 if (commandResult.IsFailed)
                 {
                     return commandResult;
@@ -568,16 +568,16 @@ namespace Elmetor.Ops.Posting
             {
                 return new CommandResult(EErrorIds.OfflineOpNotAllowed);
             }
-            CGwUpdateCashierShiftReq cGwUpdateCashierShiftReq = new CGwUpdateCashierShiftReq();
-            cGwUpdateCashierShiftReq.mWorkstationDbId = OP.UwsDef.WorkstationID;
-            cGwUpdateCashierShiftReq.mCashierID = (int)cashier.CashierID;
-            cGwUpdateCashierShiftReq.mShiftNumber = shiftInfo.ShiftNumber;
-            cGwUpdateCashierShiftReq.mRevCtrID = shiftInfo.RevCtrID;
-            cGwUpdateCashierShiftReq.mJobID = shiftInfo.JobID;
-            cGwUpdateCashierShiftReq.mLastIncUTC = DateTime.UtcNow;
-            cGwUpdateCashierShiftReq.mIncrement = true;
-            CGwUpdateShiftRsp cGwUpdateShiftRsp = new CGwUpdateShiftRsp();
-            PosCoreResult posCoreResult = OP.PostingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwUpdateCashierShift, cGwUpdateCashierShiftReq, cGwUpdateShiftRsp, appOfflineInfo);
+            CGwUpdateCashierShiftReq req = new CGwUpdateCashierShiftReq();
+            req.mWorkstationDbId = OP.UwsDef.WorkstationID;
+            req.mCashierID = (int)cashier.CashierID;
+            req.mShiftNumber = shiftInfo.ShiftNumber;
+            req.mRevCtrID = shiftInfo.RevCtrID;
+            req.mJobID = shiftInfo.JobID;
+            req.mLastIncUTC = DateTime.UtcNow;
+            req.mIncrement = true;
+            CGwUpdateShiftRsp rsp = new CGwUpdateShiftRsp();
+            PosCoreResult posCoreResult = OP.PostingInterface.SendToCheckAndPosting(EMsgTypes.MsgCGwUpdateCashierShift, req, rsp, appOfflineInfo);
             if (posCoreResult.IsFailed)
             {
                 if (appOfflineInfo.IsOffline && posCoreResult.Id == EPosCoreResultIds.PostingOffline)
@@ -586,12 +586,12 @@ namespace Elmetor.Ops.Posting
                 }
                 return new CommandResult(posCoreResult);
             }
-            cGwUpdateCashierShiftReq.mShiftNumber = cGwUpdateShiftRsp.mShiftNumber;
-            cGwUpdateCashierShiftReq.mIncrement = false;
-            cGwUpdateCashierShiftReq.mDontNotify = true;
-            shiftInfo.ShiftNumber = cGwUpdateShiftRsp.mShiftNumber;
-            shiftInfo.LastIncUTC = cGwUpdateShiftRsp.mLastIncUTC;
-            CommandResult commandResult = WriteShiftToLocalDb(OP, EMsgTypes.MsgCGwUpdateCashierShift, cGwUpdateCashierShiftReq);
+            req.mShiftNumber = rsp.mShiftNumber;
+            req.mIncrement = false;
+            req.mDontNotify = true;
+            shiftInfo.ShiftNumber = rsp.mShiftNumber;
+            shiftInfo.LastIncUTC = rsp.mLastIncUTC;
+            CommandResult commandResult = WriteShiftToLocalDb(OP, EMsgTypes.MsgCGwUpdateCashierShift, req);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -611,10 +611,10 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult AddSignIdToList(OpsProcessor OP, EmployeeID employeeId, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwAddEmployeeSignInid cGwAddEmployeeSignInid = new CGwAddEmployeeSignInid();
-            cGwAddEmployeeSignInid.mEmployeeDbId = employeeId.Value;
-            cGwAddEmployeeSignInid.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsAddEmployeeSignInid, cGwAddEmployeeSignInid, notifyOtherWorkstationsImmediately: true);
+            CGwAddEmployeeSignInid req = new CGwAddEmployeeSignInid();
+            req.mEmployeeDbId = employeeId.Value;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsAddEmployeeSignInid, req, notifyOtherWorkstationsImmediately: true);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -629,10 +629,10 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult RemoveSignInIdFromList(OpsProcessor OP, EmployeeID employeeId, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwRemoveSignInId cGwRemoveSignInId = new CGwRemoveSignInId();
-            cGwRemoveSignInId.mEmployeeDbId = employeeId.Value;
-            cGwRemoveSignInId.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsRemoveSignInId, cGwRemoveSignInId, notifyOtherWorkstationsImmediately: true);
+            CGwRemoveSignInId req = new CGwRemoveSignInId();
+            req.mEmployeeDbId = employeeId.Value;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsRemoveSignInId, req, notifyOtherWorkstationsImmediately: true);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -648,13 +648,13 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateEmployeeId(OpsProcessor OP, DbEmployee employee, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwUpdateEmployeeIdNumberReq cGwUpdateEmployeeIdNumberReq = new CGwUpdateEmployeeIdNumberReq();
-            cGwUpdateEmployeeIdNumberReq.mEmployeeDbId = employee.EmployeeID.Value;
-            cGwUpdateEmployeeIdNumberReq.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            cGwUpdateEmployeeIdNumberReq.mOldEmployeeIdNumber = employee.OldIdNumber;
-            cGwUpdateEmployeeIdNumberReq.mEmployeeIdNumber = employee.IdNumber;
-            cGwUpdateEmployeeIdNumberReq.mNewEmployeeIdNumber = employee.NewIdNumber;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateEmployeeIdNumber, cGwUpdateEmployeeIdNumberReq, notifyOtherWorkstationsImmediately: true);
+            CGwUpdateEmployeeIdNumberReq req = new CGwUpdateEmployeeIdNumberReq();
+            req.mEmployeeDbId = employee.EmployeeID.Value;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            req.mOldEmployeeIdNumber = employee.OldIdNumber;
+            req.mEmployeeIdNumber = employee.IdNumber;
+            req.mNewEmployeeIdNumber = employee.NewIdNumber;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateEmployeeIdNumber, req, notifyOtherWorkstationsImmediately: true);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -670,13 +670,13 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateOrderDeviceTempRedirection(OpsProcessor OP, string pmcOptionBits, OrderDeviceID orderDeviceId, OrderDeviceID tempRedirectOrderDeviceId, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwUpdateOrderDeviceTempRedirectionReq cGwUpdateOrderDeviceTempRedirectionReq = new CGwUpdateOrderDeviceTempRedirectionReq();
-            cGwUpdateOrderDeviceTempRedirectionReq.mOrderDeviceDbId = orderDeviceId;
-            cGwUpdateOrderDeviceTempRedirectionReq.mTempRedirectionOrderDeviceDbId = tempRedirectOrderDeviceId;
-            cGwUpdateOrderDeviceTempRedirectionReq.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            cGwUpdateOrderDeviceTempRedirectionReq.mPmcOptionBits = pmcOptionBits;
-            cGwUpdateOrderDeviceTempRedirectionReq.mDontNotify = false;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateOrderDeviceTempRedirection, cGwUpdateOrderDeviceTempRedirectionReq, notifyOtherWorkstationsImmediately: false);
+            CGwUpdateOrderDeviceTempRedirectionReq req = new CGwUpdateOrderDeviceTempRedirectionReq();
+            req.mOrderDeviceDbId = orderDeviceId;
+            req.mTempRedirectionOrderDeviceDbId = tempRedirectOrderDeviceId;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            req.mPmcOptionBits = pmcOptionBits;
+            req.mDontNotify = false;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateOrderDeviceTempRedirection, req, notifyOtherWorkstationsImmediately: false);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -688,12 +688,12 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdatePrinterLocalOptionBits(OpsProcessor OP, string localOptionBits, PrinterID printerId, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwUpdatePrinterLocalOptionBitsReq cGwUpdatePrinterLocalOptionBitsReq = new CGwUpdatePrinterLocalOptionBitsReq();
-            cGwUpdatePrinterLocalOptionBitsReq.mPrinterDbId = printerId;
-            cGwUpdatePrinterLocalOptionBitsReq.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            cGwUpdatePrinterLocalOptionBitsReq.mLocalOptionBits = localOptionBits;
-            cGwUpdatePrinterLocalOptionBitsReq.mDontNotify = false;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwUpdatePrinterLocalOptionBits, cGwUpdatePrinterLocalOptionBitsReq, notifyOtherWorkstationsImmediately: false);
+            CGwUpdatePrinterLocalOptionBitsReq req = new CGwUpdatePrinterLocalOptionBitsReq();
+            req.mPrinterDbId = printerId;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            req.mLocalOptionBits = localOptionBits;
+            req.mDontNotify = false;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwUpdatePrinterLocalOptionBits, req, notifyOtherWorkstationsImmediately: false);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -709,12 +709,12 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateEmpTrainingStatus(OpsProcessor OP, DbEmployee employee, Elmetor.Ops.State.CheckSession CS)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwUpdateEmployeeTrainingReq cGwUpdateEmployeeTrainingReq = new CGwUpdateEmployeeTrainingReq();
-            cGwUpdateEmployeeTrainingReq.mEmployeeInstanceID = employee.EmployeeInstanceID.Value;
-            cGwUpdateEmployeeTrainingReq.mWorkstationDbId = CS.UwsDef.WorkstationID;
-            cGwUpdateEmployeeTrainingReq.mTraining = employee.Training;
-            cGwUpdateEmployeeTrainingReq.mDontNotify = false;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateEmployeeTraining, cGwUpdateEmployeeTrainingReq, notifyOtherWorkstationsImmediately: true);
+            CGwUpdateEmployeeTrainingReq req = new CGwUpdateEmployeeTrainingReq();
+            req.mEmployeeInstanceID = employee.EmployeeInstanceID.Value;
+            req.mWorkstationDbId = CS.UwsDef.WorkstationID;
+            req.mTraining = employee.Training;
+            req.mDontNotify = false;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateEmployeeTraining, req, notifyOtherWorkstationsImmediately: true);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -769,13 +769,13 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateRvcServingPeriod(OpsProcessor op, HierStrucID hierStrucId, ServingPeriodID servingPeriodDbId, WorkstationID workstationID, byte autoServingPeriod)
         {
             PostingInterface postingInterface = op.TransactionState.PostingInterface;
-            CGwUpdateRvcServingPeriodReq cGwUpdateRvcServingPeriodReq = new CGwUpdateRvcServingPeriodReq();
-            cGwUpdateRvcServingPeriodReq.mHierStrucId = hierStrucId;
-            cGwUpdateRvcServingPeriodReq.mServingPeriodDbId = (int)servingPeriodDbId;
-            cGwUpdateRvcServingPeriodReq.mWorkstationDbId = (int)workstationID;
-            cGwUpdateRvcServingPeriodReq.mAutoServingPeriod = autoServingPeriod;
-            cGwUpdateRvcServingPeriodReq.mDontNotify = false;
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(op, EMsgTypes.MsgCGwDataOpsUpdateRvcServingPeriod, cGwUpdateRvcServingPeriodReq, notifyOtherWorkstationsImmediately: false);
+            CGwUpdateRvcServingPeriodReq req = new CGwUpdateRvcServingPeriodReq();
+            req.mHierStrucId = hierStrucId;
+            req.mServingPeriodDbId = (int)servingPeriodDbId;
+            req.mWorkstationDbId = (int)workstationID;
+            req.mAutoServingPeriod = autoServingPeriod;
+            req.mDontNotify = false;
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(op, EMsgTypes.MsgCGwDataOpsUpdateRvcServingPeriod, req, notifyOtherWorkstationsImmediately: false);
             if (commandResult.IsFailed)
             {
                 return commandResult;
@@ -795,15 +795,15 @@ namespace Elmetor.Ops.Posting
             AppOfflineInfo appOfflineInfo = new AppOfflineInfo(op);
             appOfflineInfo.AppCanCancel = true;
             bool appUserCanceled;
-            CGwRsp req2 = new CGwRsp();
+            CGwRsp rsp = new CGwRsp();
             op.SetPromptArea(EPromptsIds.SendTimecardInfo);
-            PosCoreResult posCoreResult = postingInterface.SendMessage(EMsgTypes.MsgCGwDataOpsWriteTimecardInfo, req, req2, appOfflineInfo, out appUserCanceled);
+            PosCoreResult posCoreResult = postingInterface.SendMessage(EMsgTypes.MsgCGwDataOpsWriteTimecardInfo, req, rsp, appOfflineInfo, out appUserCanceled);
             op.SetReadyPrompt();
             if (posCoreResult.IsFailed)
             {
                 return new CommandResult(posCoreResult);
             }
-            req2 = new CGwRsp();
+            rsp = new CGwRsp();
             return CommandResult.Success;
         }
 
@@ -1167,16 +1167,16 @@ namespace Elmetor.Ops.Posting
             TableRequestDO tableRequestDO = req.TableRequestDO;
             req.WorkstationID = op.UwsDef.WorkstationID;
             InitializeFields(ref tableRequestDO);
-            GMSCreateReservationResponse gMSCreateReservationResponse = op.GMSDataServiceClient.CreateReservation(req);
-            if (gMSCreateReservationResponse != null && gMSCreateReservationResponse.DataOperationsEntryResponse != null)
+            GMSCreateReservationResponse response = op.GMSDataServiceClient.CreateReservation(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSCreateReservationResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSCreateReservationResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSCreateReservationResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1188,16 +1188,16 @@ namespace Elmetor.Ops.Posting
             // Defaults are applied on update as well, so a record without a valid GUID receives
             // one, and a confirmation number when it has covers.
             InitializeFields(ref tableRequestDO);
-            GMSUpdateReservationResponse gMSUpdateReservationResponse = op.GMSDataServiceClient.UpdateReservation(req);
-            if (gMSUpdateReservationResponse != null && gMSUpdateReservationResponse.DataOperationsEntryResponse != null)
+            GMSUpdateReservationResponse response = op.GMSDataServiceClient.UpdateReservation(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSUpdateReservationResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSUpdateReservationResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSUpdateReservationResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1205,16 +1205,16 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult MoveReservation(OpsProcessor op, GMSMoveReservationRequest request)
         {
             request.WorkstationID = op.UwsDef.WorkstationID;
-            GMSMoveReservationResponse gMSMoveReservationResponse = op.GMSDataServiceClient.MoveReservation(request);
-            if (gMSMoveReservationResponse != null && gMSMoveReservationResponse.DataOperationsEntryResponse != null)
+            GMSMoveReservationResponse response = op.GMSDataServiceClient.MoveReservation(request);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSMoveReservationResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSMoveReservationResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSMoveReservationResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1222,16 +1222,16 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult AbandonReservation(OpsProcessor op, GMSAbandonReservationRequest req)
         {
             req.WorkstationID = op.UwsDef.WorkstationID;
-            GMSAbandonReservationResponse gMSAbandonReservationResponse = op.GMSDataServiceClient.AbandonReservation(req);
-            if (gMSAbandonReservationResponse != null && gMSAbandonReservationResponse.DataOperationsEntryResponse != null)
+            GMSAbandonReservationResponse response = op.GMSDataServiceClient.AbandonReservation(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSAbandonReservationResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSAbandonReservationResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSAbandonReservationResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1239,16 +1239,16 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult ApproveReservation(OpsProcessor op, GMSApproveReservationRequest req)
         {
             req.WorkstationID = op.UwsDef.WorkstationID;
-            GMSApproveReservationResponse gMSApproveReservationResponse = op.GMSDataServiceClient.ApproveReservation(req);
-            if (gMSApproveReservationResponse != null && gMSApproveReservationResponse.DataOperationsEntryResponse != null)
+            GMSApproveReservationResponse response = op.GMSDataServiceClient.ApproveReservation(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSApproveReservationResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSApproveReservationResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSApproveReservationResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1256,16 +1256,16 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult GreetReservation(OpsProcessor op, GMSGreetReservationRequest req)
         {
             req.WorkstationID = op.UwsDef.WorkstationID;
-            GMSGreetReservationResponse gMSGreetReservationResponse = op.GMSDataServiceClient.GreetReservation(req);
-            if (gMSGreetReservationResponse != null && gMSGreetReservationResponse.DataOperationsEntryResponse != null)
+            GMSGreetReservationResponse response = op.GMSDataServiceClient.GreetReservation(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSGreetReservationResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSGreetReservationResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSGreetReservationResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1273,16 +1273,16 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult CancelReservation(OpsProcessor op, GMSCancelReservationRequest req)
         {
             req.WorkstationID = op.UwsDef.WorkstationID;
-            GMSCancelReservationResponse gMSCancelReservationResponse = op.GMSDataServiceClient.CancelReservation(req);
-            if (gMSCancelReservationResponse != null && gMSCancelReservationResponse.DataOperationsEntryResponse != null)
+            GMSCancelReservationResponse response = op.GMSDataServiceClient.CancelReservation(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSCancelReservationResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSCancelReservationResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSCancelReservationResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1290,16 +1290,16 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult NoShowReservation(OpsProcessor op, GMSNoShowReservationRequest req)
         {
             req.WorkstationID = op.UwsDef.WorkstationID;
-            GMSNoShowReservationResponse gMSNoShowReservationResponse = op.GMSDataServiceClient.NoShowReservation(req);
-            if (gMSNoShowReservationResponse != null && gMSNoShowReservationResponse.DataOperationsEntryResponse != null)
+            GMSNoShowReservationResponse response = op.GMSDataServiceClient.NoShowReservation(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSNoShowReservationResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSNoShowReservationResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSNoShowReservationResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1315,16 +1315,16 @@ namespace Elmetor.Ops.Posting
             TableRequestDO tableRequestDO = req.TableRequestDO;
             req.WorkstationID = op.UwsDef.WorkstationID;
             InitializeFields(ref tableRequestDO);
-            GMSCreateWaitlistResponse gMSCreateWaitlistResponse = op.GMSDataServiceClient.CreateWaitList(req);
-            if (gMSCreateWaitlistResponse != null && gMSCreateWaitlistResponse.DataOperationsEntryResponse != null)
+            GMSCreateWaitlistResponse response = op.GMSDataServiceClient.CreateWaitList(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSCreateWaitlistResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSCreateWaitlistResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSCreateWaitlistResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1332,16 +1332,16 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult AbandonWaitListEntry(OpsProcessor op, GMSAbandonWaitlistRequest req)
         {
             req.WorkstationID = op.UwsDef.WorkstationID;
-            GMSAbandonWaitlistResponse gMSAbandonWaitlistResponse = op.GMSDataServiceClient.AbandonWaitList(req);
-            if (gMSAbandonWaitlistResponse != null && gMSAbandonWaitlistResponse.DataOperationsEntryResponse != null)
+            GMSAbandonWaitlistResponse response = op.GMSDataServiceClient.AbandonWaitList(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSAbandonWaitlistResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSAbandonWaitlistResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSAbandonWaitlistResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1349,16 +1349,16 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult NoShowWaitListEntry(OpsProcessor op, GMSNoShowWaitlistRequest req)
         {
             req.WorkstationID = op.UwsDef.WorkstationID;
-            GMSNoShowWaitlistResponse gMSNoShowWaitlistResponse = op.GMSDataServiceClient.NoShowWaitList(req);
-            if (gMSNoShowWaitlistResponse != null && gMSNoShowWaitlistResponse.DataOperationsEntryResponse != null)
+            GMSNoShowWaitlistResponse response = op.GMSDataServiceClient.NoShowWaitList(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSNoShowWaitlistResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSNoShowWaitlistResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSNoShowWaitlistResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1366,16 +1366,16 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult GreetWaitListEntry(OpsProcessor op, GMSGreetWaitlistRequest req)
         {
             req.WorkstationID = op.UwsDef.WorkstationID;
-            GMSGreetWaitlistResponse gMSGreetWaitlistResponse = op.GMSDataServiceClient.GreetWaitList(req);
-            if (gMSGreetWaitlistResponse != null && gMSGreetWaitlistResponse.DataOperationsEntryResponse != null)
+            GMSGreetWaitlistResponse response = op.GMSDataServiceClient.GreetWaitList(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSGreetWaitlistResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSGreetWaitlistResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSGreetWaitlistResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1383,16 +1383,16 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult CancelWaitListEntry(OpsProcessor op, GMSCancelWaitlistRequest req)
         {
             req.WorkstationID = op.UwsDef.WorkstationID;
-            GMSCancelWaitlistResponse gMSCancelWaitlistResponse = op.GMSDataServiceClient.CancelWaitList(req);
-            if (gMSCancelWaitlistResponse != null && gMSCancelWaitlistResponse.DataOperationsEntryResponse != null)
+            GMSCancelWaitlistResponse response = op.GMSDataServiceClient.CancelWaitList(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSCancelWaitlistResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSCancelWaitlistResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSCancelWaitlistResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1402,16 +1402,16 @@ namespace Elmetor.Ops.Posting
             TableRequestDO tableRequestDO = req.TableRequestDO;
             req.WorkstationID = op.UwsDef.WorkstationID;
             InitializeFields(ref tableRequestDO);
-            GMSUpdateWaitlistResponse gMSUpdateWaitlistResponse = op.GMSDataServiceClient.UpdateWaitList(req);
-            if (gMSUpdateWaitlistResponse != null && gMSUpdateWaitlistResponse.DataOperationsEntryResponse != null)
+            GMSUpdateWaitlistResponse response = op.GMSDataServiceClient.UpdateWaitList(req);
+            if (response != null && response.DataOperationsEntryResponse != null)
             {
-                if (gMSUpdateWaitlistResponse.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
+                if (response.DataOperationsEntryResponse.GMSResultCode == GMSResultCode.Success)
                 {
                     CommandResult commandResult = CommandResult.Success;
-                    commandResult.Data = gMSUpdateWaitlistResponse;
+                    commandResult.Data = response;
                     return commandResult;
                 }
-                return TableManagementContext.ShowDOResponseError(gMSUpdateWaitlistResponse.DataOperationsEntryResponse.GMSResultCode);
+                return TableManagementContext.ShowDOResponseError(response.DataOperationsEntryResponse.GMSResultCode);
             }
             return CommandResult.Failure;
         }
@@ -1425,39 +1425,39 @@ namespace Elmetor.Ops.Posting
         {
             CommandResult commandResult = CommandResult.Failure;
             GMSCreateWaitlistRequest waitListEntry = new GMSCreateWaitlistRequest();
-            CommandResult commandResult2 = GetWaitListEntryByCheckGuid(op, req.CheckGuidString);
-            if (commandResult2.IsFailed)
+            CommandResult lookupResult = GetWaitListEntryByCheckGuid(op, req.CheckGuidString);
+            if (lookupResult.IsFailed)
             {
                 return CommandResult.Failure;
             }
-            waitListEntry.TableRequestDO = (TableRequestDO)commandResult2.Data;
+            waitListEntry.TableRequestDO = (TableRequestDO)lookupResult.Data;
             if (waitListEntry != null && waitListEntry.TableRequestDO.IsRecordGuidStringValid())
             {
                 waitListEntry.TableRequestDO.CheckGuidString = string.Empty;
                 waitListEntry.TableRequestDO.SeatedTime = 0;
-                GMSUpdateWaitlistRequest req2 = new GMSUpdateWaitlistRequest
+                GMSUpdateWaitlistRequest updateRequest = new GMSUpdateWaitlistRequest
                 {
                     TableRequestDO = waitListEntry.TableRequestDO
                 };
-                commandResult = UpdateWaitListEntry(op, req2);
+                commandResult = UpdateWaitListEntry(op, updateRequest);
                 if (commandResult.IsFailed)
                 {
                     LogUtils.Log(ELogLevel.LOG_ERROR, "CommandResult for PostWaitListEntryUpdate failed during UnseatWaitListEntry attempt.");
                     return commandResult;
                 }
-                CGwUpdateDiningTableProgressReq cGwUpdateDiningTableProgressReq = new CGwUpdateDiningTableProgressReq();
+                CGwUpdateDiningTableProgressReq progressReq = new CGwUpdateDiningTableProgressReq();
                 // The open and last service times are set to MinValue and progress to null, which
                 // clears the table's progress.
-                cGwUpdateDiningTableProgressReq.mCheckOpenTime = DateTime.MinValue;
-                cGwUpdateDiningTableProgressReq.mLastServiceTime = DateTime.MinValue;
-                cGwUpdateDiningTableProgressReq.mProgress = null;
-                cGwUpdateDiningTableProgressReq.mDiningTableDbId = waitListEntry.TableRequestDO.DiningTableID;
-                cGwUpdateDiningTableProgressReq.mWorkstationDbId = op.UwsDef.WorkstationID;
-                CommandResult commandResult3 = DiningTableProgress(op, cGwUpdateDiningTableProgressReq);
-                if (commandResult3.IsFailed)
+                progressReq.mCheckOpenTime = DateTime.MinValue;
+                progressReq.mLastServiceTime = DateTime.MinValue;
+                progressReq.mProgress = null;
+                progressReq.mDiningTableDbId = waitListEntry.TableRequestDO.DiningTableID;
+                progressReq.mWorkstationDbId = op.UwsDef.WorkstationID;
+                CommandResult progressResult = DiningTableProgress(op, progressReq);
+                if (progressResult.IsFailed)
                 {
                     LogUtils.Log(ELogLevel.LOG_ERROR, "CommandResult for DiningTableProgress failed during UnseatWaitListEntry attempt.");
-                    return commandResult3;
+                    return progressResult;
                 }
             }
             return commandResult;
@@ -1476,24 +1476,24 @@ namespace Elmetor.Ops.Posting
         /// </summary>
         internal static CommandResult GetWaitListEntryByCheckGuid(OpsProcessor op, string CheckGuid)
         {
-            GMSQueryWaitlistResponse gMSQueryWaitlistResponse = null;
+            GMSQueryWaitlistResponse response = null;
             try
             {
-                gMSQueryWaitlistResponse = op.GMSDataServiceClient.QueryWaitListByCheckGuid(CheckGuid, op.OpsContext.RvcID);
-                if (gMSQueryWaitlistResponse != null && gMSQueryWaitlistResponse.DataOperationsQueryResponse != null)
+                response = op.GMSDataServiceClient.QueryWaitListByCheckGuid(CheckGuid, op.OpsContext.RvcID);
+                if (response != null && response.DataOperationsQueryResponse != null)
                 {
-                    if (gMSQueryWaitlistResponse.DataOperationsQueryResponse.GMSResultCode == GMSResultCode.Success)
+                    if (response.DataOperationsQueryResponse.GMSResultCode == GMSResultCode.Success)
                     {
-                        if (gMSQueryWaitlistResponse.DataOperationsQueryResponse.ResultSet != null && gMSQueryWaitlistResponse.DataOperationsQueryResponse.ResultSet.Count > 0)
+                        if (response.DataOperationsQueryResponse.ResultSet != null && response.DataOperationsQueryResponse.ResultSet.Count > 0)
                         {
                             CommandResult commandResult = CommandResult.Success;
-                            commandResult.Data = gMSQueryWaitlistResponse.DataOperationsQueryResponse.ResultSet[0];
+                            commandResult.Data = response.DataOperationsQueryResponse.ResultSet[0];
                             return commandResult;
                         }
                     }
                     else
                     {
-                        return TableManagementContext.ShowDOResponseError(gMSQueryWaitlistResponse.DataOperationsQueryResponse.GMSResultCode);
+                        return TableManagementContext.ShowDOResponseError(response.DataOperationsQueryResponse.GMSResultCode);
                     }
                 }
             }
@@ -1640,12 +1640,12 @@ namespace Elmetor.Ops.Posting
         internal static CommandResult UpdateUwsCashDrawers(OpsProcessor OP)
         {
             PostingInterface postingInterface = OP.TransactionState.PostingInterface;
-            CGwICMUpdateUwsAfterReload cGwICMUpdateUwsAfterReload = new CGwICMUpdateUwsAfterReload();
-            cGwICMUpdateUwsAfterReload.mWorkstationId = OP.UwsDef.WorkstationID;
-            cGwICMUpdateUwsAfterReload.mDrawer1Guid = OP.UwsDef.DrawerOneTillGuid;
-            cGwICMUpdateUwsAfterReload.mDrawer2Guid = OP.UwsDef.DrawerTwoTillGuid;
+            CGwICMUpdateUwsAfterReload req = new CGwICMUpdateUwsAfterReload();
+            req.mWorkstationId = OP.UwsDef.WorkstationID;
+            req.mDrawer1Guid = OP.UwsDef.DrawerOneTillGuid;
+            req.mDrawer2Guid = OP.UwsDef.DrawerTwoTillGuid;
             CGwRsp rsp = new CGwRsp();
-            PosCoreResult posCoreResult = OP.PostingInterface.SendLocally(EMsgTypes.MsgCGwCashMgmtDataUpdateCashDrawers, cGwICMUpdateUwsAfterReload, rsp, ref rsp.mReturnCode);
+            PosCoreResult posCoreResult = OP.PostingInterface.SendLocally(EMsgTypes.MsgCGwCashMgmtDataUpdateCashDrawers, req, rsp, ref rsp.mReturnCode);
             if (posCoreResult.IsFailed)
             {
                 return new CommandResult(posCoreResult);
@@ -1669,9 +1669,9 @@ namespace Elmetor.Ops.Posting
                 MakeUnavailable = makeUnavailable,
                 IsSelfAvailability = isSelfAvailbility
             };
-            CGwObjEnvelope cGwObjEnvelope = new CGwObjEnvelope();
-            cGwObjEnvelope.serializedObject = Serializer.ObjectToXml(data);
-            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateDeliveryEmpAvailability, cGwObjEnvelope, notifyOtherWorkstationsImmediately: true);
+            CGwObjEnvelope envelope = new CGwObjEnvelope();
+            envelope.serializedObject = Serializer.ObjectToXml(data);
+            CommandResult commandResult = WriteToLocalDbAndQueueToPosting(OP, EMsgTypes.MsgCGwDataOpsUpdateDeliveryEmpAvailability, envelope, notifyOtherWorkstationsImmediately: true);
             if (commandResult.IsFailed)
             {
                 return commandResult;
