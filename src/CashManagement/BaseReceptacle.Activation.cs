@@ -504,10 +504,10 @@ namespace Elmetor.Ops.CashManagement
             if (result.IsFailed)
                 return result;
             //  Get the current unadjusted balance for the selected class
-            CGwReceptacleDetailBalance classBalance2 = ReceptacleHelper.GetReceptacleClassBalance(info.ReceptacleDetail, info.AdjustedClass);
+            CGwReceptacleDetailBalance adjustedClassBalance = ReceptacleHelper.GetReceptacleClassBalance(info.ReceptacleDetail, info.AdjustedClass);
             // The entry prompt starts from the current start amount of the chosen class.
             // PreviousAmount keeps the original for the journal and the log.
-            info.PreviousAmount = classBalance2.mStartAmount;
+            info.PreviousAmount = adjustedClassBalance.mStartAmount;
             info.StartAmount = info.PreviousAmount;
 
             // Get amended start amount from user

@@ -79,7 +79,7 @@ namespace Elmetor.Ops.CashManagement
             bool newChangeOrder = true;
             bool reconcileChangeOrder = false;
             CGwChangeOrder changeOrderToReconcile = new CGwChangeOrder();
-            CGwChangeOrder newChangeOrder_v2 = new CGwChangeOrder();
+            CGwChangeOrder changeOrderToEnter = new CGwChangeOrder();
 
             if (changeOrderResp.mChangeOrderCount > 0)
             {
@@ -90,8 +90,8 @@ namespace Elmetor.Ops.CashManagement
                         newChangeOrder = false;
                         // Only the first saved order returned for this safe is used. Resuming it
                         // needs the submit privilege, checked just above.
-                        newChangeOrder_v2 = changeOrderResp.mChangeOrderDetails.FirstOrDefault();
-                        newChangeOrder_v2.mTrackChanges = trackChangeOrder;
+                        changeOrderToEnter = changeOrderResp.mChangeOrderDetails.FirstOrDefault();
+                        changeOrderToEnter.mTrackChanges = trackChangeOrder;
                     }
                     else
                     {
@@ -119,7 +119,7 @@ namespace Elmetor.Ops.CashManagement
             ChangeOrderParameters changeOrderParms = new ChangeOrderParameters
             {
                 sourceReceptacleDetail = sourceReceptacleDetail,
-                changeOrder = newChangeOrder_v2,
+                changeOrder = changeOrderToEnter,
                 detailList = new List<CGwChangeOrderItems>(),
                 allowedParLevels = new List<DbCmParLevel>()
             };
