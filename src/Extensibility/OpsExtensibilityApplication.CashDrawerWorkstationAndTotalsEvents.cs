@@ -46,15 +46,15 @@ namespace Elmetor.Ops.Extensibility
         {
             // The cast must name the same delegate type the accessors store, or it throws
             // InvalidCastException on dispatch.
-            OpsOpenCashDrawerEventDelegate delegate2 = (OpsOpenCashDrawerEventDelegate) _EventTable[OpsEventType.OpsOpenCashDrawerEvent];
-            if (delegate2 != null)
+            OpsOpenCashDrawerEventDelegate handlers = (OpsOpenCashDrawerEventDelegate) _EventTable[OpsEventType.OpsOpenCashDrawerEvent];
+            if (handlers != null)
             {
                 // With several handlers, the multicast call runs them in the order they were added
                 // and returns only the last handler's instruction; earlier answers are discarded.
                 // If a handler throws, the handlers after it do not run and the exception leaves
                 // this method. When args is not an OpsOpenCashDrawerEventArgs, the "as" cast hands
                 // the handlers null rather than throwing.
-                return delegate2(sender, args as OpsOpenCashDrawerEventArgs);
+                return handlers(sender, args as OpsOpenCashDrawerEventArgs);
             }
             // No handler left, either never added or all removed, means the event is let through
             // with Continue.
@@ -79,10 +79,10 @@ namespace Elmetor.Ops.Extensibility
         {
             // Same snapshot-then-invoke rule as the open-drawer dispatcher. A null chain yields
             // Continue.
-            OpsCloseCashDrawerEventDelegate delegate2 = (OpsCloseCashDrawerEventDelegate) _EventTable[OpsEventType.OpsCloseCashDrawerEvent];
-            if (delegate2 != null)
+            OpsCloseCashDrawerEventDelegate handlers = (OpsCloseCashDrawerEventDelegate) _EventTable[OpsEventType.OpsCloseCashDrawerEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsCloseCashDrawerEventArgs);
+                return handlers(sender, args as OpsCloseCashDrawerEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -105,10 +105,10 @@ namespace Elmetor.Ops.Extensibility
         {
             // Same snapshot-then-invoke rule. With several handlers, only the last one's
             // instruction is returned.
-            OpsAssignCashDrawerEventDelegate delegate2 = (OpsAssignCashDrawerEventDelegate) _EventTable[OpsEventType.OpsAssignCashDrawerEvent];
-            if (delegate2 != null)
+            OpsAssignCashDrawerEventDelegate handlers = (OpsAssignCashDrawerEventDelegate) _EventTable[OpsEventType.OpsAssignCashDrawerEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsAssignCashDrawerEventArgs);
+                return handlers(sender, args as OpsAssignCashDrawerEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -130,10 +130,10 @@ namespace Elmetor.Ops.Extensibility
         private EventProcessingInstruction OnOpsUnassignCashDrawerEvent(object sender, EventMonitorArgs args)
         {
             // Same snapshot-then-invoke rule. Args of another type reach the handlers as null.
-            OpsUnassignCashDrawerEventDelegate delegate2 = (OpsUnassignCashDrawerEventDelegate) _EventTable[OpsEventType.OpsUnassignCashDrawerEvent];
-            if (delegate2 != null)
+            OpsUnassignCashDrawerEventDelegate handlers = (OpsUnassignCashDrawerEventDelegate) _EventTable[OpsEventType.OpsUnassignCashDrawerEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsUnassignCashDrawerEventArgs);
+                return handlers(sender, args as OpsUnassignCashDrawerEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -155,10 +155,10 @@ namespace Elmetor.Ops.Extensibility
         private EventProcessingInstruction OnOpsStartSimEvent(object sender, EventMonitorArgs args)
         {
             // Same snapshot-then-invoke rule. The start event uses its own OpsStartSimEvent key.
-            OpsStartSimEventDelegate delegate2 = (OpsStartSimEventDelegate) _EventTable[OpsEventType.OpsStartSimEvent];
-            if (delegate2 != null)
+            OpsStartSimEventDelegate handlers = (OpsStartSimEventDelegate) _EventTable[OpsEventType.OpsStartSimEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsStartSimEventArgs);
+                return handlers(sender, args as OpsStartSimEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -180,10 +180,10 @@ namespace Elmetor.Ops.Extensibility
         private EventProcessingInstruction OnOpsWorkstationUpEvent(object sender, EventMonitorArgs args)
         {
             // Same snapshot-then-invoke rule. A null chain yields Continue.
-            OpsWorkstationUpEventDelegate delegate2 = (OpsWorkstationUpEventDelegate) _EventTable[OpsEventType.OpsWorkstationUpEvent];
-            if (delegate2 != null)
+            OpsWorkstationUpEventDelegate handlers = (OpsWorkstationUpEventDelegate) _EventTable[OpsEventType.OpsWorkstationUpEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsWorkstationUpEventArgs);
+                return handlers(sender, args as OpsWorkstationUpEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -210,12 +210,12 @@ namespace Elmetor.Ops.Extensibility
         private EventProcessingInstruction OnOpsExitSimEvent(object sender, EventMonitorArgs args)
         {
             // The chain is read from the OpsStopSimEvent entry, the same one the accessors write.
-            OpsExitSimEventDelegate delegate2 = (OpsExitSimEventDelegate) _EventTable[OpsEventType.OpsStopSimEvent];
-            if (delegate2 != null)
+            OpsExitSimEventDelegate handlers = (OpsExitSimEventDelegate) _EventTable[OpsEventType.OpsStopSimEvent];
+            if (handlers != null)
             {
                 // The args are cast to OpsStopSimEventArgs. That type must match what is raised
                 // for OpsStopSimEvent, or the handlers receive null.
-                return delegate2(sender, args as OpsStopSimEventArgs);
+                return handlers(sender, args as OpsStopSimEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -237,10 +237,10 @@ namespace Elmetor.Ops.Extensibility
         private EventProcessingInstruction OnOpsWorkstationDownEvent(object sender, EventMonitorArgs args)
         {
             // Same snapshot-then-invoke rule. A null chain yields Continue.
-            OpsWorkstationDownEventDelegate delegate2 = (OpsWorkstationDownEventDelegate) _EventTable[OpsEventType.OpsWorkstationDownEvent];
-            if (delegate2 != null)
+            OpsWorkstationDownEventDelegate handlers = (OpsWorkstationDownEventDelegate) _EventTable[OpsEventType.OpsWorkstationDownEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsWorkstationDownEventArgs);
+                return handlers(sender, args as OpsWorkstationDownEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -263,10 +263,10 @@ namespace Elmetor.Ops.Extensibility
         {
             // Same snapshot-then-invoke rule. Only the last handler's instruction decides how the
             // override proceeds.
-            OpsDiscountOverrideEventDelegate delegate2 = (OpsDiscountOverrideEventDelegate) _EventTable[OpsEventType.OpsDiscountOverrideEvent];
-            if (delegate2 != null)
+            OpsDiscountOverrideEventDelegate handlers = (OpsDiscountOverrideEventDelegate) _EventTable[OpsEventType.OpsDiscountOverrideEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsDiscountOverrideEventArgs);
+                return handlers(sender, args as OpsDiscountOverrideEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -288,10 +288,10 @@ namespace Elmetor.Ops.Extensibility
         private EventProcessingInstruction OnOpsChangeDueEvent(object sender, EventMonitorArgs args)
         {
             // Same snapshot-then-invoke rule. Only the last handler's answer is returned.
-            OpsChangeDueEventDelegate delegate2 = (OpsChangeDueEventDelegate) _EventTable[OpsEventType.OpsChangeDueEvent];
-            if (delegate2 != null)
+            OpsChangeDueEventDelegate handlers = (OpsChangeDueEventDelegate) _EventTable[OpsEventType.OpsChangeDueEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsChangeDueEventArgs);
+                return handlers(sender, args as OpsChangeDueEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -313,10 +313,10 @@ namespace Elmetor.Ops.Extensibility
         private EventProcessingInstruction OnOpsTaxDueEvent(object sender, EventMonitorArgs args)
         {
             // Same snapshot-then-invoke rule. Only the last handler's answer is returned.
-            OpsTaxDueEventDelegate delegate2 = (OpsTaxDueEventDelegate) _EventTable[OpsEventType.OpsTaxDueEvent];
-            if (delegate2 != null)
+            OpsTaxDueEventDelegate handlers = (OpsTaxDueEventDelegate) _EventTable[OpsEventType.OpsTaxDueEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsTaxDueEventArgs);
+                return handlers(sender, args as OpsTaxDueEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -338,10 +338,10 @@ namespace Elmetor.Ops.Extensibility
         private EventProcessingInstruction OnOpsTotalDueEvent(object sender, EventMonitorArgs args)
         {
             // Same snapshot-then-invoke rule. Only the last handler's answer is returned.
-            OpsTotalDueEventDelegate delegate2 = (OpsTotalDueEventDelegate) _EventTable[OpsEventType.OpsTotalDueEvent];
-            if (delegate2 != null)
+            OpsTotalDueEventDelegate handlers = (OpsTotalDueEventDelegate) _EventTable[OpsEventType.OpsTotalDueEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsTotalDueEventArgs);
+                return handlers(sender, args as OpsTotalDueEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -363,10 +363,10 @@ namespace Elmetor.Ops.Extensibility
         private EventProcessingInstruction OnOpsReadyEvent(object sender, EventMonitorArgs args)
         {
             // Same snapshot-then-invoke rule. A null chain yields Continue.
-            OpsReadyEventDelegate delegate2 = (OpsReadyEventDelegate) _EventTable[OpsEventType.OpsReadyEvent];
-            if (delegate2 != null)
+            OpsReadyEventDelegate handlers = (OpsReadyEventDelegate) _EventTable[OpsEventType.OpsReadyEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsReadyEventArgs);
+                return handlers(sender, args as OpsReadyEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -388,10 +388,10 @@ namespace Elmetor.Ops.Extensibility
         private EventProcessingInstruction OnOpsAutomaticDiscountEvent(object sender, EventMonitorArgs args)
         {
             // Same snapshot-then-invoke rule. Only the last handler's answer is returned.
-            OpsAutomaticDiscountEventDelegate delegate2 = (OpsAutomaticDiscountEventDelegate) _EventTable[OpsEventType.OpsAutomaticDiscountEvent];
-            if (delegate2 != null)
+            OpsAutomaticDiscountEventDelegate handlers = (OpsAutomaticDiscountEventDelegate) _EventTable[OpsEventType.OpsAutomaticDiscountEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsAutomaticDiscountEventArgs);
+                return handlers(sender, args as OpsAutomaticDiscountEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -413,10 +413,10 @@ namespace Elmetor.Ops.Extensibility
         private EventProcessingInstruction OnOpsReportGeneratedEvent(object sender, EventMonitorArgs args)
         {
             // Same snapshot-then-invoke rule. Args of another type reach the handlers as null.
-            OpsReportGeneratedEventDelegate delegate2 = (OpsReportGeneratedEventDelegate) _EventTable[OpsEventType.OpsReportGeneratedEvent];
-            if (delegate2 != null)
+            OpsReportGeneratedEventDelegate handlers = (OpsReportGeneratedEventDelegate) _EventTable[OpsEventType.OpsReportGeneratedEvent];
+            if (handlers != null)
             {
-                return delegate2(sender, args as OpsReportGeneratedEventArgs);
+                return handlers(sender, args as OpsReportGeneratedEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
@@ -439,13 +439,13 @@ namespace Elmetor.Ops.Extensibility
 
         private EventProcessingInstruction OnOpsReportGeneratedPreviewEvent(object sender, EventMonitorArgs args)
         {
-            OpsReportGeneratedPreviewEventDelegate delegate2 = (OpsReportGeneratedPreviewEventDelegate) _EventTable[OpsEventType.OpsReportGeneratedPreviewEvent];
-            if (delegate2 != null)
+            OpsReportGeneratedPreviewEventDelegate handlers = (OpsReportGeneratedPreviewEventDelegate) _EventTable[OpsEventType.OpsReportGeneratedPreviewEvent];
+            if (handlers != null)
             {
                 // The preview args are cast to OpsReportGeneratedEventArgs, the same type the
                 // report event uses. If the raised args are not of that type or derived from it,
                 // the handlers receive null.
-                return delegate2(sender, args as OpsReportGeneratedEventArgs);
+                return handlers(sender, args as OpsReportGeneratedEventArgs);
             }
             return EventProcessingInstruction.Continue;
         }
