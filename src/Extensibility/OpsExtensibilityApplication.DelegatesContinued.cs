@@ -5,7 +5,7 @@ namespace Elmetor.Ops.Extensibility
 {
     public abstract partial class OpsExtensibilityApplication : ExtensibilityAssemblyBase
     {
-        // The rest of the handler delegates, continuing the list in OpsExtensibilityApplication.10.cs.
+        // The rest of the handler delegates, continuing the list in OpsExtensibilityApplication.EventInfoAndDelegates.cs.
         // Each takes the argument type its On... dispatcher passes on. The sign-in, sign-out and
         // transaction cancel events hand their final event the preview argument type, and the
         // closed check void preview hands on OpsVoidCheckEventArgs.
