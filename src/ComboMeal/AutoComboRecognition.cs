@@ -1201,24 +1201,24 @@ namespace Elmetor.Ops.ComboMeal
             request.TranslatablePrompt = new TransTextString(EPromptsIds.WHICH_COMBO_MEAL, OP.Text);
             request.TranslatableMenuItemHeader = new TransTextString(ETitlesIds.MENU_ITEM, OP.Text);
 
-            int num = 1;
+            int entryNumber = 1;
             List<ComboAndAutoComboData> shown = new List<ComboAndAutoComboData>();
             List<ComboMealItemsList> comboMealItems = new List<ComboMealItemsList>();
             List<ComboMealItemsList> savings = new List<ComboMealItemsList>();
 
             // list has all of the combos.
-            foreach (ComboAndAutoComboData temp in list)
+            foreach (ComboAndAutoComboData candidate in list)
             {
-                if (showAll || !temp.Combo.ExcludeFromComboMealChoices)
+                if (showAll || !candidate.Combo.ExcludeFromComboMealChoices)
                 {
                     // show the name of the combo.
-                    selRequest.Add(num, temp.Combo.Name);
-                    shown.Add(temp);
+                    selRequest.Add(entryNumber, candidate.Combo.Name);
+                    shown.Add(candidate);
 
                     // get the menu items
                     // also calculate the savings of the combo over ala carte
-                    FillComboMenuItems(temp, comboMealItems, savings, num);
-                    num++;
+                    FillComboMenuItems(candidate, comboMealItems, savings, entryNumber);
+                    entryNumber++;
                 }
             }
 
@@ -1251,7 +1251,7 @@ namespace Elmetor.Ops.ComboMeal
                 return CommandResult.Cancelled;
             }
 
-            // dialog numbers index the shown entries, since num counts shown entries alone.
+            // dialog numbers index the shown entries, since entryNumber counts shown entries alone.
             if (request.ResultingSelectedEntry.Number > 0 && request.ResultingSelectedEntry.Number <= shown.Count)
             {
                 combo = shown[(int)request.ResultingSelectedEntry.Number - 1];
@@ -1306,12 +1306,12 @@ namespace Elmetor.Ops.ComboMeal
             }
 
             // add the combo cost
-            ComboMealItemsList list1 = new ComboMealItemsList(comboData.Combo.Name.GetText(OP.CurrentLangId), OP.CurrencyToString(comboPrice), number);
-            savings.Add(list1);
+            ComboMealItemsList comboCostLine = new ComboMealItemsList(comboData.Combo.Name.GetText(OP.CurrentLangId), OP.CurrencyToString(comboPrice), number);
+            savings.Add(comboCostLine);
 
             // Add the displayed savings in
-            ComboMealItemsList list2 = new ComboMealItemsList(OP.Text.GetString(EPromptsIds.COMBO_SAVINGS, OP.CurrentLangId), OP.CurrencyToString(savingsPrice - comboPrice), number);
-            savings.Add(list2);
+            ComboMealItemsList savingsLine = new ComboMealItemsList(OP.Text.GetString(EPromptsIds.COMBO_SAVINGS, OP.CurrentLangId), OP.CurrencyToString(savingsPrice - comboPrice), number);
+            savings.Add(savingsLine);
         }
 
         /// Add all the remaining Sides for the request dialog.
