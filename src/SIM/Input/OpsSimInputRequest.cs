@@ -1156,12 +1156,12 @@ namespace Elmetor.Ops.SIM.Input
                 // Spaces inside the track 1 account are dropped and the length is recomputed.
                 // Without this, the length and digit checks below would reject a spaced number.
                 string[] splitA = t1_acct.Split(new[] { ' ' });
-                System.Text.StringBuilder b2 = new System.Text.StringBuilder();
-                for (int i2 = 0; i2 < splitA.Length; i2++)
+                System.Text.StringBuilder accountBuilder = new System.Text.StringBuilder();
+                for (int i = 0; i < splitA.Length; i++)
                 {
-                    b2.Append(splitA[i2]);
+                    accountBuilder.Append(splitA[i]);
                 }
-                t1_acct = b2.ToString();
+                t1_acct = accountBuilder.ToString();
                 t1_acct_len = t1_acct.Length;
 
                 // get t1 expiry
