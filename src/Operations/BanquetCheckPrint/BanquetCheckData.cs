@@ -1100,8 +1100,7 @@ namespace Elmetor.Ops.Operations.BanquetCheckPrint
         {
             // Translated labels are cut to the given number of characters so they fit their space
             // on the page. For example, a limit of 20 keeps the first 20 characters.
-            string strValue = new string(oOPC.OpsContext.OpsTranslatedText.GetString(ePrintId).Take(nLimit).ToArray());
-            return strValue;
+            return new string(oOPC.OpsContext.OpsTranslatedText.GetString(ePrintId).Take(nLimit).ToArray());
         }
 
         /// <summary>

@@ -222,8 +222,7 @@ namespace Elmetor.Ops.SIM.SystemVariables
 
         public decimal GetDetailTotal()
         {
-            decimal dtlTotal = 0m;
-            return dtlTotal;
+            return 0m;
         }
 
         /// <summary>
