@@ -26,7 +26,7 @@ namespace Elmetor.Ops.Extensibility
                 // it in the list twice, and it then runs twice per event.
                 this._EventTable[OpsEventType.OnOpsCommandPreviewEvent] =
                     (OpsCommandPreviewEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsCommandPreviewEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsCommandPreviewEvent], value);
             }
             remove
             {
@@ -36,7 +36,7 @@ namespace Elmetor.Ops.Extensibility
                 // added leaves the stored delegate as it was.
                 this._EventTable[OpsEventType.OnOpsCommandPreviewEvent] =
                     (OpsCommandPreviewEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsCommandPreviewEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsCommandPreviewEvent], value);
                 // This call receives only the handler and not the event type. Any matching it does
                 // on its side rests on the handler that was passed to SubscribeToEvent.
                 this.UnsubscribeFromEvent(value);
@@ -71,13 +71,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsCommandEvent, new EventMonitorDelegate(OnOpsCommandEvent), value);
                 this._EventTable[OpsEventType.OnOpsCommandEvent] =
                     (OpsCommandEventDelegate)Delegate.Combine((Delegate)this._EventTable[OpsEventType.OnOpsCommandEvent],
-                        (Delegate)value);
+                        value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsCommandEvent] =
                     (OpsCommandEventDelegate)Delegate.Remove((Delegate)this._EventTable[OpsEventType.OnOpsCommandEvent],
-                        (Delegate)value);
+                        value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -104,13 +104,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsReceiptCountEvent, new EventMonitorDelegate(OnOpsReceiptCountEvent), value);
                 this._EventTable[OpsEventType.OnOpsReceiptCountEvent] =
                     (OpsReceiptCountEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsReceiptCountEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsReceiptCountEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsReceiptCountEvent] =
                     (OpsReceiptCountEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsReceiptCountEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsReceiptCountEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -138,13 +138,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsCustomReceiptEvent, new EventMonitorDelegate(OnOpsCustomReceiptEvent), value);
                 this._EventTable[OpsEventType.OnOpsCustomReceiptEvent] =
                     (OpsCustomReceiptEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsCustomReceiptEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsCustomReceiptEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsCustomReceiptEvent] =
                     (OpsCustomReceiptEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsCustomReceiptEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsCustomReceiptEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -168,13 +168,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsFormatCheckNumberEvent, new EventMonitorDelegate(OnOpsFormatCheckNumberEvent), value);
                 this._EventTable[OpsEventType.OnOpsFormatCheckNumberEvent] =
                     (OpsFormatCheckNumberEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsFormatCheckNumberEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsFormatCheckNumberEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsFormatCheckNumberEvent] =
                     (OpsFormatCheckNumberEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsFormatCheckNumberEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsFormatCheckNumberEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -198,13 +198,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsVoidReasonEvent, new EventMonitorDelegate(OnOpsVoidReasonEvent), value);
                 this._EventTable[OpsEventType.OnOpsVoidReasonEvent] =
                     (OpsVoidReasonEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsVoidReasonEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsVoidReasonEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsVoidReasonEvent] =
                     (OpsVoidReasonEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsVoidReasonEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsVoidReasonEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -231,13 +231,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsCustomOrderDeviceGenerationEvent, new EventMonitorDelegate(OnOpsCustomOrderDeviceEventArgs), value);
                 this._EventTable[OpsEventType.OnOpsCustomOrderDeviceGenerationEvent] =
                     (OpsCustomOrderDeviceEventArgsDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsCustomOrderDeviceGenerationEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsCustomOrderDeviceGenerationEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsCustomOrderDeviceGenerationEvent] =
                     (OpsCustomOrderDeviceEventArgsDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsCustomOrderDeviceGenerationEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsCustomOrderDeviceGenerationEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -264,13 +264,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsVoucherEvent, new EventMonitorDelegate(OnOpsVoucherEvent), value);
                 this._EventTable[OpsEventType.OnOpsVoucherEvent] =
                     (OpsVoucherEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsVoucherEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsVoucherEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsVoucherEvent] =
                     (OpsVoucherEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsVoucherEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsVoucherEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -291,13 +291,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsAuthorizationEvent, new EventMonitorDelegate(OnOpsAuthorizationEvent), value);
                 this._EventTable[OpsEventType.OnOpsAuthorizationEvent] =
                     (OpsAuthorizationEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsAuthorizationEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsAuthorizationEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsAuthorizationEvent] =
                     (OpsAuthorizationEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsAuthorizationEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsAuthorizationEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -324,13 +324,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsAuthorizationPreviewEvent, new EventMonitorDelegate(OnOpsAuthorizationPreviewEvent), value);
                 this._EventTable[OpsEventType.OnOpsAuthorizationPreviewEvent] =
                     (OpsAuthorizationPreviewEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsAuthorizationPreviewEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsAuthorizationPreviewEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsAuthorizationPreviewEvent] =
                     (OpsAuthorizationPreviewEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsAuthorizationPreviewEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsAuthorizationPreviewEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -355,13 +355,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsChangeServingPeriodEvent, new EventMonitorDelegate(OnOpsChangeServingPeriodEvent), value);
                 this._EventTable[OpsEventType.OnOpsChangeServingPeriodEvent] =
                     (OpsChangeServingPeriodEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsChangeServingPeriodEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsChangeServingPeriodEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsChangeServingPeriodEvent] =
                     (OpsChangeServingPeriodEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsChangeServingPeriodEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsChangeServingPeriodEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -386,13 +386,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsChangeServingPeriodPreviewEvent, new EventMonitorDelegate(OnOpsChangeServingPeriodPreviewEvent), value);
                 this._EventTable[OpsEventType.OnOpsChangeServingPeriodPreviewEvent] =
                     (OpsChangeServingPeriodPreviewEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsChangeServingPeriodPreviewEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsChangeServingPeriodPreviewEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsChangeServingPeriodPreviewEvent] =
                     (OpsChangeServingPeriodPreviewEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsChangeServingPeriodPreviewEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsChangeServingPeriodPreviewEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -418,13 +418,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsNoSaleEvent, new EventMonitorDelegate(OnOpsNoSaleEvent), value);
                 this._EventTable[OpsEventType.OnOpsNoSaleEvent] =
                     (OpsNoSaleEventDelegate)Delegate.Combine((Delegate)this._EventTable[OpsEventType.OnOpsNoSaleEvent],
-                        (Delegate)value);
+                        value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsNoSaleEvent] =
                     (OpsNoSaleEventDelegate)Delegate.Remove((Delegate)this._EventTable[OpsEventType.OnOpsNoSaleEvent],
-                        (Delegate)value);
+                        value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -450,13 +450,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsNoSalePreviewEvent, new EventMonitorDelegate(OnOpsNoSalePreviewEvent), value);
                 this._EventTable[OpsEventType.OnOpsNoSalePreviewEvent] =
                     (OpsNoSalePreviewEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsNoSalePreviewEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsNoSalePreviewEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsNoSalePreviewEvent] =
                     (OpsNoSalePreviewEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsNoSalePreviewEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsNoSalePreviewEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -482,13 +482,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsOrderTypeChangedEvent, new EventMonitorDelegate(OnOpsOrderTypeChangedEvent), value);
                 this._EventTable[OpsEventType.OnOpsOrderTypeChangedEvent] =
                     (OpsOrderTypeChangedEventDelegate)Delegate.Combine((Delegate)this._EventTable[OpsEventType.OnOpsOrderTypeChangedEvent],
-                        (Delegate)value);
+                        value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsOrderTypeChangedEvent] =
                     (OpsOrderTypeChangedEventDelegate)Delegate.Remove((Delegate)this._EventTable[OpsEventType.OnOpsOrderTypeChangedEvent],
-                        (Delegate)value);
+                        value);
                 this.UnsubscribeFromEvent(value);
             }
         }
@@ -513,13 +513,13 @@ namespace Elmetor.Ops.Extensibility
                 this.SubscribeToEvent(OpsEventType.OnOpsOrderTypeChangedPreviewEvent, new EventMonitorDelegate(OnOpsOrderTypeChangedPreviewEvent), value);
                 this._EventTable[OpsEventType.OnOpsOrderTypeChangedPreviewEvent] =
                     (OpsOrderTypeChangedPreviewEventDelegate)Delegate.Combine(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsOrderTypeChangedPreviewEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsOrderTypeChangedPreviewEvent], value);
             }
             remove
             {
                 this._EventTable[OpsEventType.OnOpsOrderTypeChangedPreviewEvent] =
                     (OpsOrderTypeChangedPreviewEventDelegate)Delegate.Remove(
-                        (Delegate)this._EventTable[OpsEventType.OnOpsOrderTypeChangedPreviewEvent], (Delegate)value);
+                        (Delegate)this._EventTable[OpsEventType.OnOpsOrderTypeChangedPreviewEvent], value);
                 this.UnsubscribeFromEvent(value);
             }
         }
