@@ -318,7 +318,7 @@ namespace Elmetor.Ops.Operations.Check
             }
 
             //Manual Subtotal Discount
-            if ((int)_splitType == 0)
+            if (_splitType == SplitType.SplitCheck)
             {
                 sourceItem.GuestCheck.Detail.CleanUpSplitCheckManualSubtotalDiscounts();
                 destinationItem.GuestCheck.Detail.CleanUpSplitCheckManualSubtotalDiscounts();
@@ -605,7 +605,7 @@ namespace Elmetor.Ops.Operations.Check
             }
 
             //Manual Subtotal Discount
-            if ((int)_splitType == 0)
+            if (_splitType == SplitType.SplitCheck)
             {
                 sourceItem.GuestCheck.Detail.CleanUpSplitCheckManualSubtotalDiscounts();
                 sourceItem.GuestCheck.CalculateManualSubtotalDiscountsForSplitCheck();
