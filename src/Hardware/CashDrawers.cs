@@ -349,7 +349,7 @@ namespace Elmetor.Ops.Hardware
             if (OP.DeviceManager.IsDellTablet())
             {
                 // only the front office can change this
-                if ((int)OP.MStation.ReadStationRam(OP.TransactionState.PropertyParm.ObjectNumber) == 0)
+                if (OP.MStation.ReadStationRam(OP.TransactionState.PropertyParm.ObjectNumber) == MSTATION_RAM_DATA_STATUS.Success)
                 {
                     drawer1EmplId = new DbKey.EmployeeID(OP.MStation.CashDrawer1EmplId);
                     drawer2EmplId = new DbKey.EmployeeID(OP.MStation.CashDrawer2EmplId);
@@ -404,7 +404,7 @@ namespace Elmetor.Ops.Hardware
             if (OP.DeviceManager.IsDellTablet())
             {
                 // only the front office can change this
-                if ((int)OP.MStation.ReadStationRam(OP.TransactionState.PropertyParm.ObjectNumber) == 0)
+                if (OP.MStation.ReadStationRam(OP.TransactionState.PropertyParm.ObjectNumber) == MSTATION_RAM_DATA_STATUS.Success)
                 {
                     tillOneGuid = OP.MStation.TillOneGuid;
                     tillTwoGuid = OP.MStation.TillTwoGuid;
