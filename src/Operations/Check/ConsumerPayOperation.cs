@@ -221,7 +221,7 @@ namespace Elmetor.Ops.Operations.Check
                 ConsumerPayView.ReviewVisible = true;
 
                 // Tip seed is forced to 0 when tipping is off.
-                uint tipSeed = (uint)(tipEnable ? tipPercent : 0);
+                uint tipSeed = tipEnable ? tipPercent : 0;
 
                 TipSelectorView = new TipSelectorModel
                 {

@@ -131,7 +131,7 @@ namespace Elmetor.Ops.SIM.Commands
             {
                 foreach (int key in this.OpsSimGlobal.WindowEntries.Keys)
                 {
-                    SimWindowEntry entry = (SimWindowEntry)this.OpsSimGlobal.WindowEntries[key];
+                    SimWindowEntry entry = this.OpsSimGlobal.WindowEntries[key];
                     WindowEntry winEntry = new WindowEntry();
                     winEntry.Row = entry.Row;
                     winEntry.Col = entry.Col;
@@ -266,11 +266,11 @@ namespace Elmetor.Ops.SIM.Commands
 
             foreach (int key in opsRequest.Entries.Keys)
             {
-                WindowEntry entry = (WindowEntry)opsRequest.Entries[key];
+                WindowEntry entry = opsRequest.Entries[key];
 
                 if (this.OpsSimGlobal.WindowEntries.ContainsKey(key))
                 {
-                    SimWindowEntry simEntry = (SimWindowEntry)this.OpsSimGlobal.WindowEntries[key];
+                    SimWindowEntry simEntry = this.OpsSimGlobal.WindowEntries[key];
 
                     if (simEntry.HasValue && simEntry.VarInst != null)
                     {
@@ -467,7 +467,7 @@ namespace Elmetor.Ops.SIM.Commands
                 // "". For example, field 2, start 3, length 4 on "AB^CDEFGHI" gives "EFGH".
                 if (parts.Length >= ioFormatType.field && ioFormatType.field > 0 && ioFormatType.start > 0)
                 {
-                    string p = (string)parts[ioFormatType.field - 1];
+                    string p = parts[ioFormatType.field - 1];
 
                     s = p.Length >= ioFormatType.start ? p.Substring(ioFormatType.start - 1) : "";
 

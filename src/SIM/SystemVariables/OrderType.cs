@@ -8,8 +8,8 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                // Enum value cast to its integer order type number.
-                return new value_type((int)OP.OpsContext.OrderTypeNumber);
+                // The current order type number.
+                return new value_type(OP.OpsContext.OrderTypeNumber);
             }
         }
     }
