@@ -7,18 +7,18 @@ namespace Elmetor.Ops.SIM.SystemVariables
     {
         internal override value_type Value {
             get {
-                decimal num = default(decimal);
+                decimal autoSvcTotal = default(decimal);
                 if (OP.CheckSession != null && OP.CheckSession.GuestCheck != null)
                 {
-                    num = OP.CheckSession.GuestCheck.AutoServiceChargeTtl;
+                    autoSvcTotal = OP.CheckSession.GuestCheck.AutoServiceChargeTtl;
                 }
                 // During a tender event with totals, the event's auto service charge overrides the
                 // check's value; with neither source it stays 0.
                 if (base.Global.EventMonitorArgs is OpsTmedEventArgs args && args.PmsTotals != null)
                 {
-                    num = args.PmsTotals.AutoServiceCharge;
+                    autoSvcTotal = args.PmsTotals.AutoServiceCharge;
                 }
-                return new value_type(num);
+                return new value_type(autoSvcTotal);
             }
         }
     }

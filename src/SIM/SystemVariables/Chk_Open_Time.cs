@@ -8,14 +8,14 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                string str = "";
+                string openTime = "";
                 if (OP.CheckSession != null && OP.CheckSession.GuestCheck != null)
                 {
                     // Converted to local time and formatted two-digit year first as month, so it
                     // reads like 03/15/24 14:05:09. With no check it is empty.
-                    str = $"{OP.CheckSession.GuestCheck.CheckOpenTime.ToLocalTime():MM/dd/yy HH:mm:ss}";
+                    openTime = $"{OP.CheckSession.GuestCheck.CheckOpenTime.ToLocalTime():MM/dd/yy HH:mm:ss}";
                 }
-                return new value_type(str);
+                return new value_type(openTime);
             }
         }
     }

@@ -10,15 +10,15 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                int num = 0;
+                int openSeconds = 0;
                 if (OP.CheckTransactionIsActive && OP.CheckSession != null &&
                     OP.CheckSession.GuestCheck != null)
                 {
                     // Seconds since the Unix epoch; 0 when no check transaction is active. The
                     // cast to int truncates fractions.
-                    num = (int)(OP.CheckSession.GuestCheck.CheckOpenTime - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+                    openSeconds = (int)(OP.CheckSession.GuestCheck.CheckOpenTime - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
                 }
-                return new value_type(num);
+                return new value_type(openSeconds);
             }
         }
     }

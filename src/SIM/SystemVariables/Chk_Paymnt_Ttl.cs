@@ -8,14 +8,14 @@ namespace Elmetor.Ops.SIM.SystemVariables
         internal override value_type Value
         {
             get {
-                decimal num = default(decimal);
+                decimal payment = default(decimal);
                 // Parsed with the base currency's decimal places; 0 outside an active check or
                 // when no payment text exists.
                 if (OP.CheckTransactionIsActive && OP.OpsContext.CheckPayment != null)
                 {
-                    MathUtils.StringToCurrency(OP.OpsContext.CheckPayment, out num, OP.OpsContext.CurrentBaseCurrencyDp);
+                    MathUtils.StringToCurrency(OP.OpsContext.CheckPayment, out payment, OP.OpsContext.CurrentBaseCurrencyDp);
                 }
-                return new value_type(num);
+                return new value_type(payment);
             }
         }
     }

@@ -12,13 +12,13 @@ namespace Elmetor.Ops.SIM.SystemVariables
                 // Option indexes run 1 through 12 inclusive; anything else throws even when no
                 // check is open.
                 CheckSystemVariableTokenIndex(index, 1, 12);
-                bool flag = false;
+                bool bitSet = false;
                 if (OP.CheckTransactionIsActive && OP.CheckSession != null && OP.CheckSession.GuestCheck != null)
                 {
                     // Outside an active check every bit reads 0.
-                    flag = OP.CheckSession.GuestCheck.CheckEmployee.OptionBits.CheckBit(index);
+                    bitSet = OP.CheckSession.GuestCheck.CheckEmployee.OptionBits.CheckBit(index);
                 }
-                return new value_type(flag ? 1 : 0);
+                return new value_type(bitSet ? 1 : 0);
             }
         }
     }

@@ -9,14 +9,14 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                int num = 0;
+                int isCombo = 0;
                 // Only menu-item details carry combo flags; any other detail type, or an index
                 // GetDetailValue rejects, yields 0.
                 if (GetDetailValue(index) && checkDetailItem.DetailType == DtlType.MenuItem)
                 {
-                    num = (checkDetailItem as DbMenuItemDetail).IsComboMealMainOrSide ? 1 : 0;
+                    isCombo = (checkDetailItem as DbMenuItemDetail).IsComboMealMainOrSide ? 1 : 0;
                 }
-                return new value_type(num);
+                return new value_type(isCombo);
             }
         }
     }

@@ -9,14 +9,14 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                int num = 0;
+                int isComboMain = 0;
                 // Non-menu-item details and indexes GetDetailValue rejects report 0 rather than
                 // throwing, so scripts can loop over every detail.
                 if (GetDetailValue(index) && checkDetailItem.DetailType == DtlType.MenuItem)
                 {
-                    num = (checkDetailItem as DbMenuItemDetail).IsComboMealMain ? 1 : 0;
+                    isComboMain = (checkDetailItem as DbMenuItemDetail).IsComboMealMain ? 1 : 0;
                 }
-                return new value_type(num);
+                return new value_type(isComboMain);
             }
         }
     }

@@ -9,14 +9,14 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                int num = 0;
+                int isComboParent = 0;
                 // Only menu-item details can be a combo parent; every other detail type or a
                 // rejected index reports 0.
                 if (GetDetailValue(index) && checkDetailItem.DetailType == DtlType.MenuItem)
                 {
-                    num = (checkDetailItem as DbMenuItemDetail).IsComboMealParent ? 1 : 0;
+                    isComboParent = (checkDetailItem as DbMenuItemDetail).IsComboMealParent ? 1 : 0;
                 }
-                return new value_type(num);
+                return new value_type(isComboParent);
             }
         }
     }

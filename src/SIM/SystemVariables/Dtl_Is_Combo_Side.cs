@@ -9,14 +9,14 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                int num = 0;
+                int isComboSide = 0;
                 // Returns 1 only for a menu-item detail flagged as a combo side; other detail
                 // types and rejected indexes give 0.
                 if (GetDetailValue(index) && checkDetailItem.DetailType == DtlType.MenuItem)
                 {
-                    num = (checkDetailItem as DbMenuItemDetail).IsComboMealSide ? 1 : 0;
+                    isComboSide = (checkDetailItem as DbMenuItemDetail).IsComboMealSide ? 1 : 0;
                 }
-                return new value_type(num);
+                return new value_type(isComboSide);
             }
         }
     }

@@ -9,13 +9,13 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                int num = 0;
+                int onHold = 0;
                 if (GetDetailValue(index) &&
                     checkDetailItem.DetailType == DtlType.MenuItem)
                 {
-                    num = ((checkDetailItem as DbMenuItemDetail).OnHold ? 1 : 0);
+                    onHold = ((checkDetailItem as DbMenuItemDetail).OnHold ? 1 : 0);
                 }
-                return new value_type(num);
+                return new value_type(onHold);
             }
             set
             {

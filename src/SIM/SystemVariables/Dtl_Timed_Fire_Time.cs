@@ -11,14 +11,14 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                int num = 0;
+                int fireSeconds = 0;
                 if (GetDetailValue(index) && checkDetailItem.DetailType == DtlType.MenuItem)
                 {
                     // Reported in whole seconds; Convert.ToInt32 rounds to the nearest second,
                     // ties to even, so 90.5 s reads as 90.
-                    num = Convert.ToInt32((checkDetailItem as DbMenuItemDetail).TimedFireTimeSpan.TotalSeconds);
+                    fireSeconds = Convert.ToInt32((checkDetailItem as DbMenuItemDetail).TimedFireTimeSpan.TotalSeconds);
                 }
-                return new value_type(num);
+                return new value_type(fireSeconds);
             }
             set
             {

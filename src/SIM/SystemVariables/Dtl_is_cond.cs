@@ -9,14 +9,14 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                int num = 0;
+                int isCondiment = 0;
                 // Condiment status exists only on menu-item details; other detail types and
                 // indexes GetDetailValue rejects report 0.
                 if (GetDetailValue(index) && checkDetailItem.DetailType == DtlType.MenuItem)
                 {
-                    num = (checkDetailItem as DbMenuItemDetail).IsACondiment ? 1 : 0;
+                    isCondiment = (checkDetailItem as DbMenuItemDetail).IsACondiment ? 1 : 0;
                 }
-                return new value_type(num);
+                return new value_type(isCondiment);
             }
         }
     }

@@ -11,16 +11,16 @@ namespace Elmetor.Ops.SIM.SystemVariables
         internal override value_type this[int index]
         {
             get {
-                int num = 0;
+                int langId = 0;
                 // With no languages every index returns 0 without a range check; otherwise the
                 // index must be 1 to Count.
                 if (OP.TransactionState != null && OP.TransactionState.Languages != null && OP.TransactionState.Languages.Count != 0)
                 {
                     CheckSystemVariableTokenIndex(index, 1, OP.TransactionState.Languages.Count);
                     // Script indexes are 1-based, so index 1 reads list entry 0.
-                    num = OP.TransactionState.Languages.Values[index - 1].LangID.Value;
+                    langId = OP.TransactionState.Languages.Values[index - 1].LangID.Value;
                 }
-                return new value_type(num);
+                return new value_type(langId);
             }
         }
     }

@@ -11,7 +11,7 @@ namespace Elmetor.Ops.SIM.SystemVariables
         internal override value_type this[int index]
         {
             get {
-                string str = string.Empty;
+                string langName = string.Empty;
                 // With no languages every index returns an empty string unchecked; otherwise the
                 // index must be 1 to Count.
                 if (OP.TransactionState != null && OP.TransactionState.Languages != null && OP.TransactionState.Languages.Count != 0)
@@ -19,9 +19,9 @@ namespace Elmetor.Ops.SIM.SystemVariables
                     CheckSystemVariableTokenIndex(index, 1, OP.TransactionState.Languages.Count);
                     // The 1-based index maps to entry index - 1, and the name is given in the
                     // terminal's current language.
-                    str = OP.TransactionState.Languages.Values[index - 1].Name.GetText((long)OP.CurrentLangId);
+                    langName = OP.TransactionState.Languages.Values[index - 1].Name.GetText((long)OP.CurrentLangId);
                 }
-                return new value_type(str);
+                return new value_type(langName);
             }
         }
     }

@@ -12,13 +12,13 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                int num = 0;
+                int detailCount = 0;
                 if (!OpsSimGlobal.UseSortedDetail && OP.CheckSession != null &&
                     OP.CheckSession.GuestCheck != null && OP.CheckSession.GuestCheck.CheckTransactionIsActive)
                 {
-                    num = OpsSimGlobal.NumTransactionDetail;
+                    detailCount = OpsSimGlobal.NumTransactionDetail;
                 }
-                return new value_type(num);
+                return new value_type(detailCount);
             }
         }
     }

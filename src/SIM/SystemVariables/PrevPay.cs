@@ -9,12 +9,12 @@ namespace Elmetor.Ops.SIM.SystemVariables
             get {
                 // The payment is stored as text and parsed with the base currency's decimal
                 // places; it stays 0 when absent.
-                decimal num = default(decimal);
+                decimal payment = default(decimal);
                 if (this.OP.OpsContext.CheckPayment != null)
                 {
-                    MathUtils.StringToCurrency(this.OP.OpsContext.CheckPayment, out num, this.OP.OpsContext.CurrentBaseCurrencyDp);
+                    MathUtils.StringToCurrency(this.OP.OpsContext.CheckPayment, out payment, this.OP.OpsContext.CurrentBaseCurrencyDp);
                 }
-                return new value_type(num);
+                return new value_type(payment);
             }
         }
     }

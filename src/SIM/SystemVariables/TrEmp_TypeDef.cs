@@ -10,15 +10,15 @@ namespace Elmetor.Ops.SIM.SystemVariables
         {
             get
             {
-                int num = 0;
+                int bitSet = 0;
                 // With no employee signed in every bit reads 0 and the index is not checked;
                 // otherwise it must be 1 through 12.
                 if (OP.EmplSession != null)
                 {
                     CheckSystemVariableTokenIndex(index, 1, 12);
-                    num = (OP.EmplSession.Employee.OptionBits.CheckBit(index) ? 1 : 0);
+                    bitSet = (OP.EmplSession.Employee.OptionBits.CheckBit(index) ? 1 : 0);
                 }
-                return new value_type(num);
+                return new value_type(bitSet);
             }
         }
     }
