@@ -366,9 +366,9 @@ namespace Elmetor.Ops.Operations
             if (priceArray == null || priceArray.Count == 0)
             {
                 // When the cached list is missing or empty, the uncached read is used instead.
-                List<DbMenuItemPrice> priceArray2 = OP.DataStore.ReadMenuItemPricesByDef(OP.CurrentWsRvcId, miDefId);
-                Log(OP, "ReadPrices2 found {0} items in the price array", priceArray2 == null ? "null" : priceArray2.Count.ToString());
-                priceArray = priceArray2;
+                List<DbMenuItemPrice> uncachedPriceArray = OP.DataStore.ReadMenuItemPricesByDef(OP.CurrentWsRvcId, miDefId);
+                Log(OP, "ReadPrices2 found {0} items in the price array", uncachedPriceArray == null ? "null" : uncachedPriceArray.Count.ToString());
+                priceArray = uncachedPriceArray;
                 if (priceArray == null)
                     return result;
             }
