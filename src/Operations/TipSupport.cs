@@ -345,14 +345,14 @@ namespace Elmetor.Ops.Operations
         private List<EmployeeInfo> TipTrackOperators(bool verifyParticipation)
         {
             List<EmployeeInfo> empList = new List<EmployeeInfo>();
-            var empList2 = OP.DataStore.ReadAllEmployees();
+            var allEmployees = OP.DataStore.ReadAllEmployees();
             var empOperatorList = OP.DataStore.ReadAllOperators((int)OP.CurrentWsRvcId);
             var operatorMap = OP.DataStore.GetOperatorList(); // this is done to get the revenue centers the employees related to
 
             // Only employees who are operators in the current workstation revenue center are
             // included, and only those with a role privilege set. Each one must also have an entry
             // in operatorMap, or the indexer throws.
-            empList2.Where(e => empOperatorList.Any(eo => eo.EmployeeID == e.EmployeeID))
+            allEmployees.Where(e => empOperatorList.Any(eo => eo.EmployeeID == e.EmployeeID))
                     .ToList()
                     .ForEach(e =>
                     {

@@ -753,8 +753,8 @@ namespace Elmetor.Ops.Operations.BanquetCheckPrint
                         totalTnd += sortedlist[n].Amount;
                            
                         // Track deposit tender amounts
-                        DbTenderMedia tndMedia1 = oOPC.DataStore.ReadTenderMediaByNum((int)tndDetail.ItemObjectNumber);
-                        DbReportGroup rpGroup = oOPC.DataStore.ReadReportGroupByNum(tndMedia1.RptGrpObjNum);
+                        DbTenderMedia tenderMedia = oOPC.DataStore.ReadTenderMediaByNum((int)tndDetail.ItemObjectNumber);
+                        DbReportGroup rpGroup = oOPC.DataStore.ReadReportGroupByNum(tenderMedia.RptGrpObjNum);
                         if (rpGroup != null)
                         {
                             // A tender counts as a deposit only when its report group exists, has

@@ -1520,16 +1520,16 @@ namespace Elmetor.Ops.Operations.Check
                             {
                                 foreach (MiSortedDetail comboItemBinding in (comboItem as MiSortedDetail).Condiments)
                                 {
-                                    var order2 = OrderItemFromSortedDetail(comboItemBinding);
-                                    if (order2.Quantity > 1)
+                                    var condimentOrder = OrderItemFromSortedDetail(comboItemBinding);
+                                    if (condimentOrder.Quantity > 1)
                                     {
-                                        order2.Name = IndentSpace(8) + TransText.GetTranslatedNumerals(order2.Quantity.ToString()) + IndentSpace(2) + order2.Name;
+                                        condimentOrder.Name = IndentSpace(8) + TransText.GetTranslatedNumerals(condimentOrder.Quantity.ToString()) + IndentSpace(2) + condimentOrder.Name;
                                     }
                                     else
                                     {
-                                        order2.Name = IndentSpace(12) + order2.Name;
+                                        condimentOrder.Name = IndentSpace(12) + condimentOrder.Name;
                                     }
-                                    CheckDetailAreaView.OrderItems.Add(order2);
+                                    CheckDetailAreaView.OrderItems.Add(condimentOrder);
                                 }
                             }
                         }
@@ -1666,20 +1666,20 @@ namespace Elmetor.Ops.Operations.Check
                             {
                                 foreach (MiSortedDetail comboItemBinding in (comboItem as MiSortedDetail).Condiments)
                                 {
-                                    var order2 = OrderItemFromSortedDetail(comboItemBinding);
-                                    if (order2.Quantity > 1)
+                                    var condimentOrder = OrderItemFromSortedDetail(comboItemBinding);
+                                    if (condimentOrder.Quantity > 1)
                                     {
-                                        tmp = IndentSpace(8) + TransText.GetTranslatedNumerals(order2.Quantity.ToString()) + IndentSpace(2) + order2.Name;
+                                        tmp = IndentSpace(8) + TransText.GetTranslatedNumerals(condimentOrder.Quantity.ToString()) + IndentSpace(2) + condimentOrder.Name;
                                     }
                                     else
                                     {
-                                        tmp = IndentSpace(12) + order2.Name;
+                                        tmp = IndentSpace(12) + condimentOrder.Name;
                                     }
 
-                                    order2.Name = order2.TotalPrice;
-                                    order2.TotalPrice = tmp;
+                                    condimentOrder.Name = condimentOrder.TotalPrice;
+                                    condimentOrder.TotalPrice = tmp;
 
-                                    CheckDetailAreaView.OrderItems.Add(order2);
+                                    CheckDetailAreaView.OrderItems.Add(condimentOrder);
                                 }
                             }
                         }

@@ -377,12 +377,12 @@ namespace Elmetor.Ops.Operations.Check
             SourceKey = seatKey;
             SplitCheckItem destinationItem = _allChecks[SourceKey];
             SplitCheckItem sourceItem = _allChecks[SplitCheckItem1.CheckID];
-            IList<object> itemlist1 = new List<object>();
+            IList<object> check1Items = new List<object>();
 
             //Save the check1 tray
             for (int i = 0; i < sourceItem.SortedDetail.List.Count; i++)
             {
-                itemlist1.Add(sourceItem.SortedDetail.List[i]);
+                check1Items.Add(sourceItem.SortedDetail.List[i]);
             }
 
             //Check tray toggle will get clears as the delete tray calls all clear on arg. 
@@ -399,7 +399,7 @@ namespace Elmetor.Ops.Operations.Check
             SourceKey = SplitCheckItem1.CheckID;
 
             //Restore the check1 tray
-            sourceItem.SelectedSortedDetails.AddRange(itemlist1);
+            sourceItem.SelectedSortedDetails.AddRange(check1Items);
 
             //Take the check1 items to the selected tray
             MoveCheckDetail(seatKey, true, false);

@@ -430,8 +430,8 @@ namespace Elmetor.Ops.Operations.Check
             // never reads childTotals.
             if (miDtl is DbMenuItemDetail)
             {
-                DbMenuItemDetail miDtl1 = miDtl as DbMenuItemDetail;
-                surchargeTotals = SplitTotals(miDtl1.Surcharge, splitCount, currencyScaleFactor);
+                DbMenuItemDetail menuItemDtl = miDtl as DbMenuItemDetail;
+                surchargeTotals = SplitTotals(menuItemDtl.Surcharge, splitCount, currencyScaleFactor);
 
                 int i = 0;
                 foreach (var itemDtl in miDtl.GetFlattenedListOfComboSidesCondimentsAndFees())

@@ -1410,7 +1410,7 @@ namespace Elmetor.Ops.Operations.Reports
                 this.OpsProcessor.ApplicationContext.StartingLongOperation();
                 logger.AppendTiming(ref tick, "StartingLongOperation");//for performance debugging
 
-                ReportCommunications rc1 = new ReportCommunications(60, m_ReportUrl);
+                ReportCommunications reportCommunications = new ReportCommunications(60, m_ReportUrl);
                 // When this workstation hosts the posting service itself, the handler runs
                 // in-process with Offline forced false, and neither the remote call nor the
                 // fallback is tried.
@@ -1432,11 +1432,11 @@ namespace Elmetor.Ops.Operations.Reports
                     if (!clonedMetaData.Offline)
                     {
                         // 1. Try to get report from CAPS
-                        ret = rc1.RunRemoteReport(clonedMetaData, EMsgTypes.LGW_RESOLVE_SERVICE_LOCATION_REQ, ref rc);
+                        ret = reportCommunications.RunRemoteReport(clonedMetaData, EMsgTypes.LGW_RESOLVE_SERVICE_LOCATION_REQ, ref rc);
                         logger.AppendTiming(ref tick, "RunReport: CAPS remote");//for performance debugging
                         if (ret == null)
                         {
-                            OpsLogger.LogAlways(string.Format("Failed to get report from CAPS [{0}]", rc1.ErrorString));
+                            OpsLogger.LogAlways(string.Format("Failed to get report from CAPS [{0}]", reportCommunications.ErrorString));
                         }
                     }
 
