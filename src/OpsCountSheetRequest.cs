@@ -246,19 +246,19 @@ public class OpsCountSheetRequest : OpsEntryRequest
 	{
 		get
 		{
-			List<TotalsGrid> list = new List<TotalsGrid>();
+			List<TotalsGrid> totalsGrids = new List<TotalsGrid>();
 			foreach (TotalsPageEntry entry in SelectedTotalGroup.Entries)
 			{
 				TotalsGrid totalsGrid = new TotalsGrid();
-				Item value = CountSheet.Items.ElementAt(entry.LookupItemIndex).Value;
-				totalsGrid.Name = value.DbItem.Name.GetText(LanguageId);
-				totalsGrid.DisplayCounted = value.DisplayCounted;
-				totalsGrid.DisplayExpected = value.DisplayExpected;
-				totalsGrid.DisplayVariance = value.DisplayVariance;
-				totalsGrid.ReasonName = value.ReasonName;
-				list.Add(totalsGrid);
+				Item item = CountSheet.Items.ElementAt(entry.LookupItemIndex).Value;
+				totalsGrid.Name = item.DbItem.Name.GetText(LanguageId);
+				totalsGrid.DisplayCounted = item.DisplayCounted;
+				totalsGrid.DisplayExpected = item.DisplayExpected;
+				totalsGrid.DisplayVariance = item.DisplayVariance;
+				totalsGrid.ReasonName = item.ReasonName;
+				totalsGrids.Add(totalsGrid);
 			}
-			return (from i in list
+			return (from i in totalsGrids
 				select new { i.Name, i.DisplayCounted, i.DisplayExpected, i.DisplayVariance, i.ReasonName }).ToList();
 		}
 	}
@@ -726,22 +726,22 @@ public class OpsCountSheetRequest : OpsEntryRequest
 			{
 				if (SelectedPage == CountSheet.Pages.ElementAt(CountSheet.Pages.Count - 1))
 				{
-					int num = -1;
+					int previousTotalIndex = -1;
 					if (SelectedCountSheetEntryTotalIndex > 0)
 					{
 						// Steps back to the previous class that is a stop. If there is none, it
 						// leaves the totals page for the last group on the page before.
-						for (int num2 = SelectedCountSheetEntryTotalIndex - 1; num2 >= 0; num2--)
+						for (int index = SelectedCountSheetEntryTotalIndex - 1; index >= 0; index--)
 						{
-							TotalsPageEntry totalsPageEntry = (TotalsPageEntry)SelectedTotalGroup.Entries.ElementAt(num2);
+							TotalsPageEntry totalsPageEntry = (TotalsPageEntry)SelectedTotalGroup.Entries.ElementAt(index);
 							if (m_OnlyTotalsWithVariance && CountSheet.Items.ElementAt(totalsPageEntry.LookupItemIndex).Value.Variance == decimal.Zero)
 							{
 								continue;
 							}
-							num = num2;
+							previousTotalIndex = index;
 							break;
 						}
-						if (num < 0)
+						if (previousTotalIndex < 0)
 						{
 							SelectedCountSheetEntryTotalIndex = 0;
 							MoveToPreviousGroup();
@@ -749,7 +749,7 @@ public class OpsCountSheetRequest : OpsEntryRequest
 						}
 						else
 						{
-							SelectedCountSheetEntryTotalIndex = num;
+							SelectedCountSheetEntryTotalIndex = previousTotalIndex;
 						}
 						UpdateTotalEntry();
 					}
@@ -871,8 +871,8 @@ public class OpsCountSheetRequest : OpsEntryRequest
 
 	private int FindNextTotal(int currentIndex)
 	{
-		int num = -1;
-		bool flag = false;
+		int nextIndex = -1;
+		bool foundStop = false;
 		for (int i = currentIndex + 1; i < SelectedTotalGroup.Entries.Count; i++)
 		{
 			TotalsPageEntry totalsPageEntry = (TotalsPageEntry)SelectedTotalGroup.Entries.ElementAt(i);
@@ -888,20 +888,20 @@ public class OpsCountSheetRequest : OpsEntryRequest
 			// stops. NextEnabled is turned on when at least one stop exists after currentIndex.
 			if (CountSheet.Items.ElementAt(totalsPageEntry.LookupItemIndex).Value.Variance != decimal.Zero || !m_OnlyTotalsWithVariance)
 			{
-				flag = true;
-				if (num == -1)
+				foundStop = true;
+				if (nextIndex == -1)
 				{
-					num = i;
+					nextIndex = i;
 				}
 			}
 		}
 		// When nothing qualifies, the result falls back to index 0 rather than −1, so callers
 		// always get a usable index when the group has entries.
-		if (num == -1)
+		if (nextIndex == -1)
 		{
-			num = 0;
+			nextIndex = 0;
 		}
-		if (flag)
+		if (foundStop)
 		{
 			NextEnabled = true;
 		}
@@ -910,7 +910,7 @@ public class OpsCountSheetRequest : OpsEntryRequest
 			NextEnabled = false;
 		}
 		OnPropertyChanged("NextEnabled");
-		return num;
+		return nextIndex;
 	}
 
 	private void InitializeTotalsPage()
@@ -961,20 +961,20 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		{
 			// The position is taken before removal, so the selection stays at the same place, or
 			// moves to the new last entry when the removed entry was at the end.
-			int num = SelectedGroup.Entries.IndexOf(SelectedCountSheetEntry);
+			int entryIndex = SelectedGroup.Entries.IndexOf(SelectedCountSheetEntry);
 			SelectedGroup.Entries.Remove(entry);
 			IGroup selectedGroup = SelectedGroup;
 			// Setting the group to null and back forces the setter to run again, which refreshes
 			// the derived group properties and the entry area.
 			SelectedGroup = null;
 			SelectedGroup = selectedGroup;
-			if (num > SelectedGroup.Entries.Count - 1)
+			if (entryIndex > SelectedGroup.Entries.Count - 1)
 			{
 				SelectedCountSheetEntry = SelectedGroup.Entries.LastOrDefault();
 			}
 			else
 			{
-				SelectedCountSheetEntry = SelectedGroup.Entries.ElementAt(num);
+				SelectedCountSheetEntry = SelectedGroup.Entries.ElementAt(entryIndex);
 			}
 			SelectedCountSheetEntryIndex = SelectedGroup.Entries.IndexOf(SelectedCountSheetEntry);
 		}
@@ -1023,11 +1023,11 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		{
 			return;
 		}
-		int num = CountSheet.Pages.IndexOf(SelectedPage);
-		if (num > 0)
+		int pageIndex = CountSheet.Pages.IndexOf(SelectedPage);
+		if (pageIndex > 0)
 		{
 			setFirst = false;
-			SelectedPage = CountSheet.Pages.ElementAt(num - 1);
+			SelectedPage = CountSheet.Pages.ElementAt(pageIndex - 1);
 			setFirst = true;
 			SelectedGroup = SelectedPage.Groups.Last();
 			SetLastGroupEntry();
@@ -1060,10 +1060,10 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		{
 			return;
 		}
-		int num = SelectedPage.Groups.IndexOf(SelectedGroup);
-		if (num > 0)
+		int groupIndex = SelectedPage.Groups.IndexOf(SelectedGroup);
+		if (groupIndex > 0)
 		{
-			SelectedGroup = SelectedPage.Groups.ElementAt(num - 1);
+			SelectedGroup = SelectedPage.Groups.ElementAt(groupIndex - 1);
 			if (SelectedGroup is NonDenominatedGroup && SelectedCountSheetEntryIndex < 0)
 			{
 				InsertNonDenominatedEntry();
@@ -1103,10 +1103,10 @@ public class OpsCountSheetRequest : OpsEntryRequest
 			return;
 		}
 		ICountSheetEntry countSheetEntry = m_SelectedCountSheetEntry;
-		int num = SelectedCountSheetEntryIndex - 1;
+		int previousEntryIndex = SelectedCountSheetEntryIndex - 1;
 		if (SelectedCountSheetEntryIndex > 0)
 		{
-			SelectedCountSheetEntryIndex = num;
+			SelectedCountSheetEntryIndex = previousEntryIndex;
 			if (SelectedCountSheetEntry is NonDenominatedEntry { Amount: var amount })
 			{
 				if (amount == 0m)
@@ -1132,10 +1132,10 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		{
 			return;
 		}
-		int num = CountSheet.Pages.IndexOf(SelectedPage);
-		if (num < CountSheet.Pages.Count - 1)
+		int pageIndex = CountSheet.Pages.IndexOf(SelectedPage);
+		if (pageIndex < CountSheet.Pages.Count - 1)
 		{
-			SelectedPage = CountSheet.Pages.ElementAt(num + 1);
+			SelectedPage = CountSheet.Pages.ElementAt(pageIndex + 1);
 			if (SelectedPage.Groups.Any())
 			{
 				SelectedGroup = SelectedPage.Groups.FirstOrDefault();
@@ -1155,12 +1155,12 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		{
 			return;
 		}
-		int num = SelectedPage.Groups.IndexOf(SelectedGroup);
-		if (num < SelectedPage.Groups.Count - 1)
+		int groupIndex = SelectedPage.Groups.IndexOf(SelectedGroup);
+		if (groupIndex < SelectedPage.Groups.Count - 1)
 		{
 			if (SelectedPage.Groups.Any())
 			{
-				SelectedGroup = SelectedPage.Groups.ElementAt(num + 1);
+				SelectedGroup = SelectedPage.Groups.ElementAt(groupIndex + 1);
 				if (SelectedGroup is NonDenominatedGroup && !SelectedGroup.Entries.Any())
 				{
 					InsertNonDenominatedEntry();
@@ -1200,10 +1200,10 @@ public class OpsCountSheetRequest : OpsEntryRequest
 			}
 			return;
 		}
-		int num = SelectedCountSheetEntryIndex + 1;
+		int nextEntryIndex = SelectedCountSheetEntryIndex + 1;
 		if (SelectedGroup != null && SelectedCountSheetEntryIndex < SelectedGroup.Entries.Count - 1)
 		{
-			SelectedCountSheetEntryIndex = num;
+			SelectedCountSheetEntryIndex = nextEntryIndex;
 			m_AmountActive = true;
 		}
 		else if (SelectedGroup is NonDenominatedGroup nonDenominatedGroup)
@@ -1221,7 +1221,7 @@ public class OpsCountSheetRequest : OpsEntryRequest
 			else if (nonDenominatedGroup.AllowMultipleEntries)
 			{
 				InsertNonDenominatedEntry();
-				SelectedCountSheetEntryIndex = num;
+				SelectedCountSheetEntryIndex = nextEntryIndex;
 				m_AmountActive = true;
 				CurrentOperationTextColor = "Black";
 			}
@@ -1268,11 +1268,11 @@ public class OpsCountSheetRequest : OpsEntryRequest
 					}
 				}
 				OnPropertyChanged("CountedItems");
-				int num = SelectedCountSheetEntryTotalIndex;
+				int totalIndex = SelectedCountSheetEntryTotalIndex;
 				// Resetting to 0 and back forces the setter to run again, reloading the reason and
 				// ReasonsEnabled for the same class.
 				SelectedCountSheetEntryTotalIndex = 0;
-				SelectedCountSheetEntryTotalIndex = num;
+				SelectedCountSheetEntryTotalIndex = totalIndex;
 				OnPropertyChanged("SelectedCountSheetEntryTotalIndex");
 				break;
 			}
@@ -1433,27 +1433,27 @@ public class OpsCountSheetRequest : OpsEntryRequest
 			StuffBufferWithFormatedAmount(entry.Total);
 			return false;
 		}
-		long num = CalculateCount(entry, resultant);
+		long count = CalculateCount(entry, resultant);
 		// This rejects amounts that are not a whole number of the denomination. For a 0.25
 		// multiplier, 7.60 gives a count of 30, and 30 × 0.25 = 7.50, which is not 7.60, so the
 		// entry is refused and the old total is shown again.
-		if (resultant != (decimal)num * entry.Multiplier)
+		if (resultant != (decimal)count * entry.Multiplier)
 		{
 			CurrentOperationTextColor = "Red";
 			StuffBufferWithFormatedAmount(entry.Total);
 			return false;
 		}
-		entry.Count = num;
+		entry.Count = count;
 		entry.Total = resultant;
 		return true;
 	}
 
 	private bool UpdateCount(DenominatedEntry entry)
 	{
-		long num = 0L;
+		long count = 0L;
 		// A count is limited to 0…int.MaxValue even though it is read as a long, because
 		// CalculateCount later casts to int.
-		CommandResult commandResult = Utility.ReadLongNumericValue(EntryArea, 0L, 2147483647L, ref num, OpsContext.OpsProcessor.OpsNumberFormatInfo);
+		CommandResult commandResult = Utility.ReadLongNumericValue(EntryArea, 0L, 2147483647L, ref count, OpsContext.OpsProcessor.OpsNumberFormatInfo);
 		if (commandResult.IsFailed)
 		{
 			if (commandResult.Id == EErrorIds.InvalidRangeValueWithMin)
@@ -1464,15 +1464,15 @@ public class OpsCountSheetRequest : OpsEntryRequest
 			StuffBuffer(entry.Count.ToString());
 			return false;
 		}
-		decimal num2 = CalculateTotal(entry, num);
-		if (num2 < 0m)
+		decimal total = CalculateTotal(entry, count);
+		if (total < 0m)
 		{
 			CurrentOperationTextColor = "Red";
 			StuffBuffer(entry.Count.ToString());
 			return false;
 		}
-		entry.Count = num;
-		entry.Total = num2;
+		entry.Count = count;
+		entry.Total = total;
 		return true;
 	}
 
@@ -1480,9 +1480,9 @@ public class OpsCountSheetRequest : OpsEntryRequest
 	{
 		// Counted is reset to zero first; without this, the += below would add to the totals from
 		// the previous pass.
-		foreach (Item value2 in CountSheet.Items.Values)
+		foreach (Item item in CountSheet.Items.Values)
 		{
-			value2.Counted = decimal.Zero;
+			item.Counted = decimal.Zero;
 		}
 		foreach (Page page in CountSheet.Pages)
 		{
@@ -1495,11 +1495,11 @@ public class OpsCountSheetRequest : OpsEntryRequest
 			}
 		}
 		ShowReasons = false;
-		foreach (Item value in CountSheet.Items.Values)
+		foreach (Item item in CountSheet.Items.Values)
 		{
 			if (!ShowReasons && ShowBlindTotals)
 			{
-				ShowReasons = value.Variance != decimal.Zero;
+				ShowReasons = item.Variance != decimal.Zero;
 			}
 		}
 		OnPropertyChanged("CountSheet");
@@ -1547,9 +1547,9 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		// for blind totals that have a nonzero variance.
 		if (ShowReasons && OpsContext.OpsProcessor.CheckSession.RvcParm.CmParameter.RequireReasonOnOverShort)
 		{
-			foreach (Item value in CountSheet.Items.Values)
+			foreach (Item item in CountSheet.Items.Values)
 			{
-				if (value.ReasonID <= 0 && value.Variance != decimal.Zero)
+				if (item.ReasonID <= 0 && item.Variance != decimal.Zero)
 				{
 					OpsContext.OpsProcessor.ShowError(EErrorIds.ReasonRequired);
 					return false;
@@ -1612,25 +1612,25 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		// A MaxCountAttempts of 0 counts as one attempt for the "attempts left" figure in the
 		// messages. With 3 attempts and FailedCount 1 before this check, the message shows 3 − 1 −
 		// 1 = 1 attempt left.
-		int num = ((CountSheet.DbCmCountCashThreshold.MaxCountAttempts > 0) ? CountSheet.DbCmCountCashThreshold.MaxCountAttempts : 1);
-		StringBuilder stringBuilder = new StringBuilder();
-		bool flag = false;
-		bool flag2 = false;
-		StringBuilder stringBuilder2 = new StringBuilder();
+		int maxAttempts = ((CountSheet.DbCmCountCashThreshold.MaxCountAttempts > 0) ? CountSheet.DbCmCountCashThreshold.MaxCountAttempts : 1);
+		StringBuilder underMinClassNames = new StringBuilder();
+		bool varianceOverMax = false;
+		bool varianceUnderMin = false;
+		StringBuilder overMaxClassNames = new StringBuilder();
 		List<DbCmItem> allClasses = new List<DbCmItem>();
 		ReceptacleHelper.GetAvailableCmClasses(CountSheet.OP, false, false, out allClasses, null, EErrorIds.FailedReceiveCashMagClasses);
 		foreach (DbCmItem item in allClasses)
 		{
-			foreach (Item value in CountSheet.Items.Values)
+			foreach (Item countedItem in CountSheet.Items.Values)
 			{
-				if (value.DbItem.CmItemID != item.CmItemID)
+				if (countedItem.DbItem.CmItemID != item.CmItemID)
 				{
 					continue;
 				}
 				decimal maxThreshold = default(decimal);
 				decimal minThreshold = default(decimal);
-				bool flag3 = value.IsBalancingClass;
-				if (flag3)
+				bool hasThreshold = countedItem.IsBalancingClass;
+				if (hasThreshold)
 				{
 					maxThreshold = CountSheet.DbCmCountCashThreshold.MaxThreshold;
 					minThreshold = CountSheet.DbCmCountCashThreshold.MinThreshold;
@@ -1640,68 +1640,68 @@ public class OpsCountSheetRequest : OpsEntryRequest
 				// balancing class. Only the first match is used.
 				foreach (DbCmCashCountThresholdClass cashCountThresholdClass in CountSheet.DbCmCountCashThreshold.CashCountThresholdClasses)
 				{
-					if (cashCountThresholdClass.CmItemObjNum != value.DbItem.ObjectNumber)
+					if (cashCountThresholdClass.CmItemObjNum != countedItem.DbItem.ObjectNumber)
 					{
 						continue;
 					}
-					flag3 = true;
+					hasThreshold = true;
 					maxThreshold = cashCountThresholdClass.MaxThreshold;
 					minThreshold = cashCountThresholdClass.MinThreshold;
 					break;
 				}
-				if (!flag3)
+				if (!hasThreshold)
 				{
 					continue;
 				}
-				if (value.Variance > maxThreshold)
+				if (countedItem.Variance > maxThreshold)
 				{
-					flag = true;
-					stringBuilder2.Append(value.Name);
-					stringBuilder2.Append(", ");
-					value.ThresholdExceeded = true;
-					value.ThresholdNameID = CountSheet.DbCmCountCashThreshold.NameID;
+					varianceOverMax = true;
+					overMaxClassNames.Append(countedItem.Name);
+					overMaxClassNames.Append(", ");
+					countedItem.ThresholdExceeded = true;
+					countedItem.ThresholdNameID = CountSheet.DbCmCountCashThreshold.NameID;
 					// ThresholdVariance is only added to, so each failed validation appends
 					// another variance for the same item across attempts.
-					value.ThresholdVariance.Add(value.Variance);
+					countedItem.ThresholdVariance.Add(countedItem.Variance);
 				}
 				// MinThreshold is held as a positive size, so a shortage fails when the variance
 				// drops below its negative. With MinThreshold 5, a variance of −6 fails and −5
 				// passes.
-				if (value.Variance < -minThreshold)
+				if (countedItem.Variance < -minThreshold)
 				{
-					flag2 = true;
-					stringBuilder.Append(value.Name);
-					stringBuilder.Append(", ");
-					value.ThresholdExceeded = true;
-					value.ThresholdNameID = CountSheet.DbCmCountCashThreshold.NameID;
-					value.ThresholdVariance.Add(value.Variance);
+					varianceUnderMin = true;
+					underMinClassNames.Append(countedItem.Name);
+					underMinClassNames.Append(", ");
+					countedItem.ThresholdExceeded = true;
+					countedItem.ThresholdNameID = CountSheet.DbCmCountCashThreshold.NameID;
+					countedItem.ThresholdVariance.Add(countedItem.Variance);
 				}
 			}
 		}
 		// A variance above the maximum is shown with the CountLessThanMinThreshold message, and a
-		// variance below the minimum with CountAboveMaxThreshold. Check the message texts before
-		// renaming either flag.
-		if (flag)
+		// variance below the minimum with CountAboveMaxThreshold. The flags are named by the
+		// variance they test, not by the message ids.
+		if (varianceOverMax)
 		{
 			// Removes the trailing ", " added after the last class name. This only runs when at
 			// least one name was appended, so the length is always at least 2 here.
-			stringBuilder2.Remove(stringBuilder2.Length - 2, 2);
-			object[] args = new object[2] { num - CountSheet.FailedCount - 1, stringBuilder2 };
-			OpsContext.OpsProcessor.ShowError(EErrorIds.CountLessThanMinThreshold, args);
+			overMaxClassNames.Remove(overMaxClassNames.Length - 2, 2);
+			object[] overMaxArgs = new object[2] { maxAttempts - CountSheet.FailedCount - 1, overMaxClassNames };
+			OpsContext.OpsProcessor.ShowError(EErrorIds.CountLessThanMinThreshold, overMaxArgs);
 			OnPropertyChanged("SelectedReason");
 		}
-		if (flag2)
+		if (varianceUnderMin)
 		{
-			stringBuilder.Remove(stringBuilder.Length - 2, 2);
-			object[] args2 = new object[2]
+			underMinClassNames.Remove(underMinClassNames.Length - 2, 2);
+			object[] underMinArgs = new object[2]
 			{
-				num - CountSheet.FailedCount - 1,
-				stringBuilder
+				maxAttempts - CountSheet.FailedCount - 1,
+				underMinClassNames
 			};
 			OnPropertyChanged("SelectedReason");
-			OpsContext.OpsProcessor.ShowError(EErrorIds.CountAboveMaxThreshold, args2);
+			OpsContext.OpsProcessor.ShowError(EErrorIds.CountAboveMaxThreshold, underMinArgs);
 		}
-		if (flag || flag2)
+		if (varianceOverMax || varianceUnderMin)
 		{
 			return false;
 		}
@@ -1710,11 +1710,11 @@ public class OpsCountSheetRequest : OpsEntryRequest
 
 	private void LogFailedAttempt()
 	{
-		CGwICMCountReq iCMCountReq = ReceptacleHelper.BuildCountRequest(OpsContext.OpsProcessor, CountSheet, CountSheet.ReceptacleDetail, isSave: false);
-		iCMCountReq.mFailedCount = CountSheet.FailedCount;
+		CGwICMCountReq countRequest = ReceptacleHelper.BuildCountRequest(OpsContext.OpsProcessor, CountSheet, CountSheet.ReceptacleDetail, isSave: false);
+		countRequest.mFailedCount = CountSheet.FailedCount;
 		ITranslatableString receptacleName = ReceptacleHelper.GetReceptacleName(CountSheet.ReceptacleDetail, OpsContext.OpsProcessor, false, false);
-		Elmetor.PosCore.Posting.JournalFormatter.ICMTillCountData cMTillCountData = ReceptacleHelper.BuildCountJournalData(OpsContext.OpsProcessor, CountSheet, iCMCountReq, receptacleName);
-		OpsContext.OpsProcessor.Journal.LogICMFailedCountJournal(cMTillCountData);
+		Elmetor.PosCore.Posting.JournalFormatter.ICMTillCountData countJournalData = ReceptacleHelper.BuildCountJournalData(OpsContext.OpsProcessor, CountSheet, countRequest, receptacleName);
+		OpsContext.OpsProcessor.Journal.LogICMFailedCountJournal(countJournalData);
 	}
 
 	private bool ValidateSave()
