@@ -130,7 +130,7 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		OnPropertyChanged("NextEnabled");
 	}
 
-	public int MinWidth => (int)((double)OpsContext.WindowWidth * 0.8);
+	public int MinWidth => (int)(OpsContext.WindowWidth * 0.8);
 
 	public bool AssignedToWorksation { get; set; }
 
@@ -1437,7 +1437,7 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		// This rejects amounts that are not a whole number of the denomination. For a 0.25
 		// multiplier, 7.60 gives a count of 30, and 30 × 0.25 = 7.50, which is not 7.60, so the
 		// entry is refused and the old total is shown again.
-		if (resultant != (decimal)count * entry.Multiplier)
+		if (resultant != count * entry.Multiplier)
 		{
 			CurrentOperationTextColor = "Red";
 			StuffBufferWithFormatedAmount(entry.Total);
