@@ -1453,7 +1453,7 @@ public class OpsCountSheetRequest : OpsEntryRequest
 		long count = 0L;
 		// A count is limited to 0…int.MaxValue even though it is read as a long, because
 		// CalculateCount later casts to int.
-		CommandResult commandResult = Utility.ReadLongNumericValue(EntryArea, 0L, 2147483647L, ref count, OpsContext.OpsProcessor.OpsNumberFormatInfo);
+		CommandResult commandResult = Utility.ReadLongNumericValue(EntryArea, 0L, int.MaxValue, ref count, OpsContext.OpsProcessor.OpsNumberFormatInfo);
 		if (commandResult.IsFailed)
 		{
 			if (commandResult.Id == EErrorIds.InvalidRangeValueWithMin)
