@@ -616,14 +616,14 @@ namespace Elmetor.Ops
         internal bool GetNumberFromUser(Enum title, Enum prompt, long min, long max, out int result)
         {
             result = 0;
-            long result1 = 0;
+            long number = 0;
 
-            if (!GetNumberFromUser(title, prompt, min, max, null, out result1))
+            if (!GetNumberFromUser(title, prompt, min, max, null, out number))
             {
                 return false;
             }
 
-            result = (int)result1;
+            result = (int)number;
             return true;
         }
 
@@ -661,14 +661,14 @@ namespace Elmetor.Ops
         internal bool GetNumberFromUser(Enum title, Enum prompt, long min, long max, long? initialValue, out int result)
         {
             result = 0;
-            long result1 = 0;
+            long number = 0;
 
-            if (!GetNumberFromUser(title, prompt, min, max, initialValue, out result1))
+            if (!GetNumberFromUser(title, prompt, min, max, initialValue, out number))
             {
                 return false;
             }
 
-            result = (int)result1;
+            result = (int)number;
 
             return true;
         }

@@ -543,16 +543,16 @@ namespace Elmetor.Ops {
             }
             sb.AppendFormat("Exception type: {0}\n", ex.GetType().ToString());
             // Walks the whole inner-exception chain, adding one section for each level.
-            for (Exception ex2 = ex.InnerException; ex2 != null; ex2 = ex2.InnerException)
+            for (Exception inner = ex.InnerException; inner != null; inner = inner.InnerException)
             {
                 sb.AppendLine();
                 sb.AppendLine("================================");
                 sb.AppendLine("Inner exception message:");
                 sb.AppendLine();
-                sb.AppendLine(ex2.Message);
+                sb.AppendLine(inner.Message);
                 sb.AppendLine();
-                sb.AppendLine(ex2.StackTrace);
-                sb.AppendFormat("Inner exception type: {0}\n", ex2.GetType().ToString());
+                sb.AppendLine(inner.StackTrace);
+                sb.AppendFormat("Inner exception type: {0}\n", inner.GetType().ToString());
             }
             req.StackTrace = sb.ToString();
 
