@@ -264,20 +264,20 @@ namespace Elmetor.Ops
             this.DataStore.WorkstationID = this.m_WorkstationID;
             this.DataStore.InitDataStore(localDbSettings, eGatewayUrl, false, new DataStoreClient.ShowErrorMessage(this.ShowErrorMessageDlg));
             this.CurrentLangId = this.DataStore.DefaultLangID;
-            AppSettings instance = AppSettings.GetInstance();
+            AppSettings appSettings = AppSettings.GetInstance();
             // Flags are enabled only by the exact lower-case string "true". "True" or "1" leave
             // them off.
-            this.ForceDbDownloadOnStartup = instance.GetValue(AppSettingsKeyConstants.OPS_DB_DOWNLOAD_ON_STARTUP, "false") == "true";
-            this.FakeWeightFromScale = instance.GetValue(AppSettingsKeyConstants.OPS_FAKE_WEIGHT_FROM_SCALE, "false") == "true";
-            this.CashManagementData.AllowCashManagmentOnCE = instance.GetValue(AppSettingsKeyConstants.ALLOW_CASH_MANAGEMENT_ON_CE, "false") == "true";
-            this.OpsNoCMLite = instance.GetValue(AppSettingsKeyConstants.OPS_NO_CM_LITE, "false") == "true";
-            this.mSendDocEventsToFilePrinters = instance.GetValue(AppSettingsKeyConstants.OPS_SEND_DOC_EVENTS_TO_FILE_PRINTERS, "false") == "true";
+            this.ForceDbDownloadOnStartup = appSettings.GetValue(AppSettingsKeyConstants.OPS_DB_DOWNLOAD_ON_STARTUP, "false") == "true";
+            this.FakeWeightFromScale = appSettings.GetValue(AppSettingsKeyConstants.OPS_FAKE_WEIGHT_FROM_SCALE, "false") == "true";
+            this.CashManagementData.AllowCashManagmentOnCE = appSettings.GetValue(AppSettingsKeyConstants.ALLOW_CASH_MANAGEMENT_ON_CE, "false") == "true";
+            this.OpsNoCMLite = appSettings.GetValue(AppSettingsKeyConstants.OPS_NO_CM_LITE, "false") == "true";
+            this.mSendDocEventsToFilePrinters = appSettings.GetValue(AppSettingsKeyConstants.OPS_SEND_DOC_EVENTS_TO_FILE_PRINTERS, "false") == "true";
             this.mDelayDockEventHandling = true;
-            this.DebugQuebecSrm = instance.GetValue(AppSettingsKeyConstants.OPS_DEBUG_QUEBEC_SRM, 0);
-            this.QuebecSrmCertification = instance.GetValue(AppSettingsKeyConstants.OPS_QUEBEC_SRM_CERTIFICATION, 0);
-            this.JournalPrinterNumber = instance.GetValue(AppSettingsKeyConstants.OPS_JOURNAL_PRINTER, 0);
-            GuestCheckPrintParameters.PretendPrinterIsASlipPrinter = instance.GetValue(AppSettingsKeyConstants.OPS_PRETEND_PRINTER_IS_A_SLIP_PRINTER, "false") == "true";
-            this.OpsContext.CheckSummaryUpdater.SetDeferInterval(instance.GetValue(AppSettingsKeyConstants.OPEN_CHECK_SLU_DELAY, AppSettingsKeyConstants.DEFAULT_OPEN_CHECK_SLU_DELAY_SECONDS));
+            this.DebugQuebecSrm = appSettings.GetValue(AppSettingsKeyConstants.OPS_DEBUG_QUEBEC_SRM, 0);
+            this.QuebecSrmCertification = appSettings.GetValue(AppSettingsKeyConstants.OPS_QUEBEC_SRM_CERTIFICATION, 0);
+            this.JournalPrinterNumber = appSettings.GetValue(AppSettingsKeyConstants.OPS_JOURNAL_PRINTER, 0);
+            GuestCheckPrintParameters.PretendPrinterIsASlipPrinter = appSettings.GetValue(AppSettingsKeyConstants.OPS_PRETEND_PRINTER_IS_A_SLIP_PRINTER, "false") == "true";
+            this.OpsContext.CheckSummaryUpdater.SetDeferInterval(appSettings.GetValue(AppSettingsKeyConstants.OPEN_CHECK_SLU_DELAY, AppSettingsKeyConstants.DEFAULT_OPEN_CHECK_SLU_DELAY_SECONDS));
             this.CheckAuthentication(false);
             this.UpdateStartupProgress(Elmetor.PosCore.Text.StartupMessages.CheckingDatabaseVersion);
             OpsLogger.LogGCSweepTime("OpsProcessor - Before DB download");
@@ -285,8 +285,8 @@ namespace Elmetor.Ops
             this.DbWorkstationID = this.DataStore.InitializeForWorkstation(this.m_WorkstationID, this.ApplicationContext, new DataStoreClient.ShowErrorMessage(this.ShowErrorMessageDlg), true, this.ForceDbDownloadOnStartup, true, true);
             // Environment.TickCount is in milliseconds and the division truncates. For example,
             // 2999 ms is logged as 2 seconds.
-            int num = Environment.TickCount - tickCount;
-            OpsLogger.LogAlways(string.Format("OPS initialize datastore: {0} seconds", (object)(num / 1000)));
+            int elapsedMs = Environment.TickCount - tickCount;
+            OpsLogger.LogAlways(string.Format("OPS initialize datastore: {0} seconds", (object)(elapsedMs / 1000)));
             OpsLogger.LogGCSweepTime("OpsProcessor - After DB download");
             DbWorkstation dbworkstation = this.DataStore.ReadWorkstationByID(this.DbWorkstationID);
             int? defaultRevCtrId = dbworkstation.DefaultRevCtrID.Value;
