@@ -286,7 +286,7 @@ namespace Elmetor.Ops
             // Environment.TickCount is in milliseconds and the division truncates. For example,
             // 2999 ms is logged as 2 seconds.
             int elapsedMs = Environment.TickCount - tickCount;
-            OpsLogger.LogAlways(string.Format("OPS initialize datastore: {0} seconds", (object)(elapsedMs / 1000)));
+            OpsLogger.LogAlways(string.Format("OPS initialize datastore: {0} seconds", elapsedMs / 1000));
             OpsLogger.LogGCSweepTime("OpsProcessor - After DB download");
             DbWorkstation dbworkstation = this.DataStore.ReadWorkstationByID(this.DbWorkstationID);
             int? defaultRevCtrId = dbworkstation.DefaultRevCtrID.Value;
@@ -296,11 +296,11 @@ namespace Elmetor.Ops
       {
         {
           "EOD_SETTLEMENT",
-          (Delegate) new RunGenericHandler(this.DataStore.RunEODSettlement)
+          new RunGenericHandler(this.DataStore.RunEODSettlement)
         },
         {
           "EXPORT_RELIABILITY",
-          (Delegate) new RunGenericHandler(this.RunExportReliabilityWS)
+          new RunGenericHandler(this.RunExportReliabilityWS)
         }
       };
             // The scheduler is created before the two event subscriptions below, because both of
