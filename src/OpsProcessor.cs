@@ -206,8 +206,7 @@ namespace Elmetor.Ops
         {
             // int.Parse throws on a non-numeric setting, and that exception reaches the
             // constructor; a missing setting defaults to "0".
-            var delay = int.Parse(Elmetor.LES.MWS.Utils.AppSettings.GetInstance().GetValue(AppSettingsKeyConstants.PCD_DELAY, "0"));
-            return delay;
+            return int.Parse(Elmetor.LES.MWS.Utils.AppSettings.GetInstance().GetValue(AppSettingsKeyConstants.PCD_DELAY, "0"));
         }
 
 

@@ -721,8 +721,7 @@ namespace Elmetor.Ops
         {
             get
             {
-                DbDepositDetail retValue = m_DepositDtl;
-                return retValue;
+                return m_DepositDtl;
             }
         }
 
