@@ -105,11 +105,11 @@ namespace Elmetor.Ops {
 
             if (args is OpsCommandPreviewEventArgs)
             {
-                cmd = ((OpsCommandPreviewEventArgs)args).Command as OpsCommand;
+                cmd = ((OpsCommandPreviewEventArgs)args).Command;
             }
             else if (args is OpsCommandEventArgs)
             {
-                cmd = ((OpsCommandEventArgs)args).Command as OpsCommand;
+                cmd = ((OpsCommandEventArgs)args).Command;
             }
 
             CLogger LogTime = new CLogger(cmd == null ? "SIM Event: " + args.EventID :
