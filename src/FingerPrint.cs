@@ -94,7 +94,7 @@ namespace Elmetor.Ops
         /// </summary>
         private string FingerprintAlreadyEnrolledAskUserToRetry(ref string str_Status)
         {
-            if (this.OpsContext.OpsProcessor.AskQuestion((OpsText.EFingerPrintErrorIds)OpsText.EFingerPrintErrorIds.EMP_ID_ALREADY_ENROLLED))
+            if (this.OpsContext.OpsProcessor.AskQuestion(OpsText.EFingerPrintErrorIds.EMP_ID_ALREADY_ENROLLED))
             {
                 m_scanNum = 1;
                 // The returned prompt shows the count of scans still held; this method does not
@@ -138,7 +138,7 @@ namespace Elmetor.Ops
             str_Status = string.Empty;
             if (m_FingerNo < m_TotalAllowedFingers)
             {
-                if (this.OpsContext.OpsProcessor.AskQuestion((OpsText.EPromptsIds)OpsText.EPromptsIds.ENROLLMENT_ADDITIONAL_PROMPT))
+                if (this.OpsContext.OpsProcessor.AskQuestion(OpsText.EPromptsIds.ENROLLMENT_ADDITIONAL_PROMPT))
                 {
                     ElmetorFingerPrintDeviceSupport.ElmetorFingerPrintDeviceSupport.Instance.PreenrollmentFmds.Clear();
                     ElmetorFingerPrintDeviceSupport.ElmetorFingerPrintDeviceSupport.Instance.EnrolledFmd = null;
@@ -158,7 +158,7 @@ namespace Elmetor.Ops
         {
             ElmetorFingerPrintDeviceSupport.ElmetorFingerPrintDeviceSupport.Instance.PreenrollmentFmds.Clear();
             ElmetorFingerPrintDeviceSupport.ElmetorFingerPrintDeviceSupport.Instance.EnrolledFmd = null;
-            if (this.OpsContext.OpsProcessor.AskQuestion((OpsText.EFingerPrintErrorIds)OpsText.EFingerPrintErrorIds.TEMPLATES_DONT_MATCH))
+            if (this.OpsContext.OpsProcessor.AskQuestion(OpsText.EFingerPrintErrorIds.TEMPLATES_DONT_MATCH))
             {
                 m_scanNum = 1;
                 str_Status = this.SetLabelText(ref m_prompt);
@@ -207,7 +207,7 @@ namespace Elmetor.Ops
                 if (ElmetorFingerPrintDeviceSupport.ElmetorFingerPrintDeviceSupport.Instance.VerifyFeatures(feature, f) == 0)
                 {
                     //entered wrong fp template ask to retry
-                    if (this.OpsContext.OpsProcessor.AskQuestion((OpsText.EFingerPrintErrorIds)OpsText.EFingerPrintErrorIds.EMP_ID_ALREADY_ENROLLED))
+                    if (this.OpsContext.OpsProcessor.AskQuestion(OpsText.EFingerPrintErrorIds.EMP_ID_ALREADY_ENROLLED))
                     {
                         m_scanNum = 1;
                         m_result = null;
@@ -227,7 +227,7 @@ namespace Elmetor.Ops
             if (Ops.CommandHandlers.FingerPrintReaderUtils.GetEmployeeNeurotechTemplate(feature, this.OpsContext.OpsProcessor.DataStore, ref id))
             {
                 //entered wrong fp template ask to retry
-                if (this.OpsContext.OpsProcessor.AskQuestion((OpsText.EFingerPrintErrorIds)OpsText.EFingerPrintErrorIds.EMP_ID_ALREADY_ENROLLED))
+                if (this.OpsContext.OpsProcessor.AskQuestion(OpsText.EFingerPrintErrorIds.EMP_ID_ALREADY_ENROLLED))
                 {
                     m_scanNum = 1;
                     m_result = null;
@@ -257,7 +257,7 @@ namespace Elmetor.Ops
 
                         if (m_FingerNo < m_TotalAllowedFingers)
                         {
-                            if (this.OpsContext.OpsProcessor.AskQuestion((OpsText.EPromptsIds)OpsText.EPromptsIds.ENROLLMENT_ADDITIONAL_PROMPT))
+                            if (this.OpsContext.OpsProcessor.AskQuestion(OpsText.EPromptsIds.ENROLLMENT_ADDITIONAL_PROMPT))
                             {
                                 m_scanNum = 1;
                                 m_FingerNo++;
@@ -283,7 +283,7 @@ namespace Elmetor.Ops
                     else
                     {
                         //entered wrong fp template ask to retry
-                        if (this.OpsContext.OpsProcessor.AskQuestion((OpsText.EFingerPrintErrorIds)OpsText.EFingerPrintErrorIds.TEMPLATES_DONT_MATCH))
+                        if (this.OpsContext.OpsProcessor.AskQuestion(OpsText.EFingerPrintErrorIds.TEMPLATES_DONT_MATCH))
                         {
                             m_scanNum = 1;
                             m_result = null;

@@ -192,7 +192,7 @@ namespace Elmetor.Ops
                     bool getWhere = tempPV != null;
                     if (getOnlyInitAuths)
                     {
-                        getWhere = (tempPV != null && ((PaymentVoucherData)tempPV).VoucherPrintStatus == VoucherStatus.VoucherPrintPending);
+                        getWhere = (tempPV != null && tempPV.VoucherPrintStatus == VoucherStatus.VoucherPrintPending);
                     }
                     // A card alias is taken only once, so a second voucher for the same card is
                     // skipped. Detail items that do not hold a voucher are never listed.

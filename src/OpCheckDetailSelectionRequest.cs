@@ -264,7 +264,7 @@ namespace Elmetor.Ops
 
                 foreach (DbMenuItemDetail dbMenuItemDetail in nonFireItems.Where(mi => mi is DbMenuItemDetail))
                 {
-                    (dbMenuItemDetail as DbMenuItemDetail).SetItemTemporaryHold(true);
+                    dbMenuItemDetail.SetItemTemporaryHold(true);
                 }
                 // Fire is given command.Number, so the fallback above decides what is fired.
                 FireNowProcessor fireNowProcessor = new FireNowProcessor(OpsContext.OpsProcessor, false);
@@ -282,7 +282,7 @@ namespace Elmetor.Ops
                 // succeeded.
                 foreach (DbMenuItemDetail dbMenuItemDetail in nonFireItems.Where(mi => mi is DbMenuItemDetail))
                 {
-                    (dbMenuItemDetail as DbMenuItemDetail).SetItemTemporaryHold(false);
+                    dbMenuItemDetail.SetItemTemporaryHold(false);
                 }
                 // In test mode the dialog stays open so the caller can inspect its state.
                 if(!this.mIsInTestMode)
@@ -409,9 +409,9 @@ namespace Elmetor.Ops
             {
                 foreach (SortedDetailBase sortedItem in (command.Data as object[]).Where(item => item is SortedDetailBase))
                 {
-                    if (!_selectedSortedDetail.Contains(sortedItem as SortedDetailBase))
+                    if (!_selectedSortedDetail.Contains(sortedItem))
                     {
-                        _selectedSortedDetail.Add(sortedItem as SortedDetailBase);
+                        _selectedSortedDetail.Add(sortedItem);
                     }
                 }
             }

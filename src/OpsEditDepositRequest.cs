@@ -391,7 +391,7 @@ namespace Elmetor.Ops
                                 OpsText.EEditDepositsIds.EditDepositsKeyboardTitlePhone,
                                 OpsText.EEditDepositsIds.Phone);
                 // The largest 14-digit number, which matches the buffer length below.
-                l_numReq.Maximum = (long)99999999999999; //14 chars
+                l_numReq.Maximum = 99999999999999; //14 chars
                 // An empty phone is mapped to null so Convert.ToInt64 yields 0 instead of
                 // throwing; a non-numeric stored phone would still throw.
                 l_numReq.InitialValue = Convert.ToInt64(this.CustomerPhone == string.Empty ? null : this.CustomerPhone);
@@ -414,7 +414,7 @@ namespace Elmetor.Ops
                 l_numReq.Init(this.OpsContext.OpsProcessor.Text,
                                 OpsText.EEditDepositsIds.EditDepositsKeyboardTitlePhone,
                                 OpsText.EEditDepositsIds.Phone);
-                l_numReq.Maximum = (long)99999999999999; //14 chars
+                l_numReq.Maximum = 99999999999999; //14 chars
                 l_numReq.InitialValue = Convert.ToInt64(this.CustomerAltPhone == string.Empty ? null : this.CustomerAltPhone);
                 l_numReq.BufferLength = 14;
 
@@ -490,7 +490,7 @@ namespace Elmetor.Ops
             CommandResult result = CommandResult.Success;
 
             // Read the value
-            result = Utility.ReadLongNumericValue(Value, 0, (long)99999999999999, ref numValue, OpsContext.OpsProcessor.OpsNumberFormatInfo);
+            result = Utility.ReadLongNumericValue(Value, 0, 99999999999999, ref numValue, OpsContext.OpsProcessor.OpsNumberFormatInfo);
 
             // Validation failed? Show the error.
             if (result.IsFailed)

@@ -70,7 +70,7 @@ namespace Elmetor.Ops
             {
                 if (_selectedEmployee != value)
                 {
-                    _selectedEmployee = (EmployeeInfo)value;
+                    _selectedEmployee = value;
                 }
                 OnPropertyChanged(OpsEditTipTrackRequest.SelectedEmployeeEvent);
             }

@@ -32,7 +32,7 @@ namespace Elmetor.Ops
         {
             get
             {
-                return (Elmetor.Ops.OpsText.EECMMultiUserSelectIds)OpsText.EECMMultiUserSelectIds.EECMSaveWithNoEmployeesPromptID;
+                return OpsText.EECMMultiUserSelectIds.EECMSaveWithNoEmployeesPromptID;
             }
         }
 
