@@ -49,7 +49,7 @@ namespace Elmetor.Ops
         {
             // Language 0 is treated as language 1, so a caller never ends up with an unset
             // language.
-            if (langId == 0) langId = 1;
+            if (langId == 0) langId = EN_US_LANGID;
 
             this.GuestCheckAndCustomerDisplayLangId = langId;
 
@@ -71,7 +71,7 @@ namespace Elmetor.Ops
 
         internal void SetDisplayLanguage(int langId)
         {
-            if (langId == 0) langId = 1;
+            if (langId == 0) langId = EN_US_LANGID;
 
             this.CurrentLangId = langId;
             this.CurrentLocaleId = this.GetLanguagesLocaleID(langId);
