@@ -2906,11 +2906,11 @@ namespace Elmetor.Ops.CommandHandlers
                     ti.AuthorizingEmployeeId = emplId;
                 }
             }
-            CommandResult result2 = CheckBusinessLogic(ti);
+            CommandResult result = CheckBusinessLogic(ti);
 
-            if (result2.IsFailed || result2.IsCancelled)
+            if (result.IsFailed || result.IsCancelled)
             {
-                return result2;
+                return result;
             }
 
             return CommandResult.Success;
