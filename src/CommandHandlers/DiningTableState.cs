@@ -57,22 +57,22 @@ namespace Elmetor.Ops.CommandHandlers
                 return new CommandResult(EErrorIds.INVALID_VALUE);
             }
 
-            int num;
-            if (!CF.TryParse(InitiatingCommand.Text, out num))
+            int tableNumber;
+            if (!CF.TryParse(InitiatingCommand.Text, out tableNumber))
             {
                 return new CommandResult(EErrorIds.INVALID_VALUE);
             }
 
-            bool flag = false;
+            bool stateChanged = false;
             foreach (TableSummaryEntry tableSummaryEntry in OpsContext.TableSummaryData.Values)
             {
                 if (tableSummaryEntry.IsDiningTableSelected ||
-                    tableSummaryEntry.TableNumber == num)
+                    tableSummaryEntry.TableNumber == tableNumber)
                 {
                     tableSummaryEntry.IsDiningTableSelected = false;
                     if (tableSummaryEntry.State != state)
                     {
-                        flag = true;
+                        stateChanged = true;
                         DbDiningTable diningTable = DS.ReadDiningTableByNum((int)OP.CurrentWsRvcId,
                                                                             tableSummaryEntry.TableNumber);
                         if (diningTable == null)
@@ -108,7 +108,7 @@ namespace Elmetor.Ops.CommandHandlers
             }
 
             // Refreshes the wait list and display only when at least one table's state changed.
-            if (flag)
+            if (stateChanged)
             {
                 OP.UpdateWaitList();
                 OpsContext.SetTablesSummariesChangedSpecific();

@@ -61,16 +61,16 @@ namespace Elmetor.Ops.CommandHandlers
                 return new CommandResult(EErrorIds.INVALID_VALUE);
             }
 
-            int num;
-            if (!CF.TryParse(InitiatingCommand.Text, out num))
+            int tableNumber;
+            if (!CF.TryParse(InitiatingCommand.Text, out tableNumber))
             {
                 return new CommandResult(EErrorIds.INVALID_VALUE);
             }
 
-            var flag = false;
+            var tableFound = false;
             foreach (TableSummaryEntry tableSummaryEntry in OpsContext.TableSummaryData.Values)
             {
-                if (tableSummaryEntry.TableNumber == num)
+                if (tableSummaryEntry.TableNumber == tableNumber)
                 {
                     // A table present in the summary but not in the data store for this revenue
                     // center aborts the whole command.
@@ -78,17 +78,17 @@ namespace Elmetor.Ops.CommandHandlers
                     {
                         return new CommandResult(EErrorIds.TABLENOTFOUND);
                     }
-                    flag = true;
+                    tableFound = true;
                     TableRequestDO selectedWaitListEntry = OpsContext.TableManagement.GetSelectedWaitListEntry();
                     if (selectedWaitListEntry != null)
                     {
                         // Marks the table the party was previously linked to as changed, so its
                         // display drops the old suggestion.
-                        foreach (TableSummaryEntry tableSummaryEntry2 in OpsContext.TableSummaryData.Values)
+                        foreach (TableSummaryEntry linkedTableEntry in OpsContext.TableSummaryData.Values)
                         {
-                            if (tableSummaryEntry2.DiningTableID == selectedWaitListEntry.DiningTableID)
+                            if (linkedTableEntry.DiningTableID == selectedWaitListEntry.DiningTableID)
                             {
-                                tableSummaryEntry2.DataChanged = true;
+                                linkedTableEntry.DataChanged = true;
                                 break;
                             }
                         }
@@ -129,7 +129,7 @@ namespace Elmetor.Ops.CommandHandlers
 
             // Refreshes the wait list and table display only when the table number matched a known
             // table.
-            if (flag)
+            if (tableFound)
             {
                 OP.UpdateWaitList();
                 OpsContext.SetTablesSummariesChangedSpecific();
