@@ -38,14 +38,14 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Count Sheet Safe")));
+      CMLogger.LightLog(() => string.Format("Adjust Count Sheet Safe"));
       // The safe receptacle is built per command and titled with the count-sheet title; its result
       // is returned unchanged.
       CommandResult commandResult = new Elmetor.Ops.CashManagement.SafeReceptacle(this.OP, ETitlesIds.CountSheetTitle).AdjustCountSheet();
       // The failure text is rendered in the default language so log lines read the same whatever
       // the operator's language.
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Count Sheet Safe failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Adjust Count Sheet Safe failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

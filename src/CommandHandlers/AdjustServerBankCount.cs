@@ -27,7 +27,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Count Server Bank")));
+      CMLogger.LightLog(() => string.Format("Adjust Count Server Bank"));
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.AdjustCountTitle);
       serverBankReceptacle.OpParameters.ServerBankOfflineSupported = true;
       serverBankReceptacle.OpParameters.RequireOperatorToBeAssigned = !this.OP.EmplSession.Operator.AllowAssignedReceptacleAccess;
@@ -35,7 +35,7 @@ namespace Elmetor.Ops.CommandHandlers
       // till handler passes its own id.
       CommandResult commandResult = serverBankReceptacle.AdjustCount(EErrorIds.NoServerBankCountsAdjustedError);
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Count Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Adjust Count Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

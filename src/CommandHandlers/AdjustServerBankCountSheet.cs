@@ -39,14 +39,14 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Count Sheet Server Bank")));
+      CMLogger.LightLog(() => string.Format("Adjust Count Sheet Server Bank"));
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.CountSheetTitle);
       // Offline support is never set here, which fits offline use being refused above.
       serverBankReceptacle.OpParameters.RequireOperatorToBeAssigned = !this.OP.CheckSession.EmplSession.Operator.AllowAssignedReceptacleAccess;
       // The result is only logged and returned; a failure does not throw.
       CommandResult commandResult = serverBankReceptacle.AdjustCountSheet();
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Count Sheet Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Adjust Count Sheet Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

@@ -27,7 +27,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Start Amount Server Bank")));
+      CMLogger.LightLog(() => string.Format("Adjust Start Amount Server Bank"));
       // The receptacle title and the adjustment title passed to AdjustStartingAmount are different
       // values.
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.ServerBankStartAmTitle);
@@ -37,7 +37,7 @@ namespace Elmetor.Ops.CommandHandlers
       // adjustment.
       CommandResult commandResult = serverBankReceptacle.AdjustStartingAmount(ETitlesIds.SrvBankStaAmAdjustTitle, EActionIds.AdjustServerBankStartingAmount);
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Start Amount Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Adjust Start Amount Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

@@ -35,7 +35,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Count Till")));
+      CMLogger.LightLog(() => string.Format("Adjust Count Till"));
       Elmetor.Ops.CashManagement.TillReceptacle tillReceptacle = new Elmetor.Ops.CashManagement.TillReceptacle(this.OP, ETitlesIds.AdjustCountTitle);
       // As in CountTill, no workstation assignment is required.
       tillReceptacle.OpParameters.RequireWorkstationAssignment = false;
@@ -43,7 +43,7 @@ namespace Elmetor.Ops.CommandHandlers
       // Supplies the till-specific error id for the case where no counts were adjusted.
       CommandResult commandResult = tillReceptacle.AdjustCount(EErrorIds.NoCountesAdjustedError);
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Count Till failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Adjust Count Till failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

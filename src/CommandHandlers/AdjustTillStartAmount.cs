@@ -45,13 +45,13 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Starting Amount Till")));
+      CMLogger.LightLog(() => string.Format("Adjust Starting Amount Till"));
       Elmetor.Ops.CashManagement.TillReceptacle tillReceptacle = new Elmetor.Ops.CashManagement.TillReceptacle(this.OP, ETitlesIds.TillStaAmTitle);
       tillReceptacle.OpParameters.RequireOperatorToBeAssigned = !this.OP.EmplSession.Operator.AllowAssignedReceptacleAccess;
       // The same title is used for the receptacle and for the adjustment, with the till action id.
       CommandResult commandResult = tillReceptacle.AdjustStartingAmount(ETitlesIds.TillStaAmTitle, EActionIds.AdjustTillStartingAmount);
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Adjust Starting Amount Till failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Adjust Starting Amount Till failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

@@ -27,7 +27,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Cash Pull Server Bank")));
+      CMLogger.LightLog(() => string.Format("Cash Pull Server Bank"));
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.ServerBankCashPullTitle);
       serverBankReceptacle.OpParameters.ServerBankOfflineSupported = true;
       // The assignment rule is inverted from the operator flag: when assigned access is allowed,
@@ -36,7 +36,7 @@ namespace Elmetor.Ops.CommandHandlers
       // Parameters are fixed before the call, and the result is returned as is.
       CommandResult commandResult = serverBankReceptacle.CashPull();
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Cash Pull Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Cash Pull Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

@@ -27,7 +27,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Close Server Bank")));
+      CMLogger.LightLog(() => string.Format("Close Server Bank"));
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.ServerBankCloseTitle);
       serverBankReceptacle.OpParameters.ServerBankOfflineSupported = true;
       // Operators allowed assigned-receptacle access skip the requirement to be assigned to this
@@ -36,7 +36,7 @@ namespace Elmetor.Ops.CommandHandlers
       // Both parameters are set before Deactivate so that its checks see them.
       CommandResult commandResult = serverBankReceptacle.Deactivate(EActionIds.Close);
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Close Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Close Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

@@ -50,7 +50,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Consolidate Server Banks")));
+      CMLogger.LightLog(() => string.Format("Consolidate Server Banks"));
       // One server-bank receptacle drives the consolidation of the sessions.
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.ConsServerBanksTitle);
       serverBankReceptacle.OpParameters.RequireOperatorToBeAssigned = !this.OP.CheckSession.EmplSession.Operator.AllowAssignedReceptacleAccess;
@@ -59,7 +59,7 @@ namespace Elmetor.Ops.CommandHandlers
       // language.
       CommandResult commandResult = serverBankReceptacle.ConsolidateSessions();
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Consolidate Server Banks failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Consolidate Server Banks failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

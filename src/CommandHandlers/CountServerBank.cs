@@ -27,7 +27,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Count Server Bank")));
+      CMLogger.LightLog(() => string.Format("Count Server Bank"));
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.CountTitle);
       // The operator is read through CheckSession here, where close and cash pull read
       // OP.EmplSession directly.
@@ -36,7 +36,7 @@ namespace Elmetor.Ops.CommandHandlers
       // Offline support and the assignment rule must both be set before Count runs.
       CommandResult commandResult = serverBankReceptacle.Count();
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Count Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Count Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

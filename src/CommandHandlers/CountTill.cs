@@ -36,7 +36,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Count Till")));
+      CMLogger.LightLog(() => string.Format("Count Till"));
       Elmetor.Ops.CashManagement.TillReceptacle tillReceptacle = new Elmetor.Ops.CashManagement.TillReceptacle(this.OP, ETitlesIds.CountTitle);
       // Workstation assignment is switched off, so a till can be counted without that assignment.
       tillReceptacle.OpParameters.RequireWorkstationAssignment = false;
@@ -44,7 +44,7 @@ namespace Elmetor.Ops.CommandHandlers
       tillReceptacle.OpParameters.RequireOperatorToBeAssigned = !this.OP.EmplSession.Operator.AllowAssignedReceptacleAccess;
       CommandResult commandResult = tillReceptacle.Count();
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Count Till failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Count Till failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

@@ -27,7 +27,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Deposit Cash Server Bank")));
+      CMLogger.LightLog(() => string.Format("Deposit Cash Server Bank"));
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.DepSrvBank);
       serverBankReceptacle.OpParameters.ServerBankOfflineSupported = true;
       // Set before DepositFunds; an operator without assigned-receptacle access must be assigned
@@ -36,7 +36,7 @@ namespace Elmetor.Ops.CommandHandlers
       // Deposit takes no extra arguments; all options travel in OpParameters.
       CommandResult commandResult = serverBankReceptacle.DepositFunds();
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Deposit Cash Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Deposit Cash Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

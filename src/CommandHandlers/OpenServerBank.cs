@@ -27,7 +27,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Open Server Bank")));
+      CMLogger.LightLog(() => string.Format("Open Server Bank"));
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.ServerBank);
       // This must be set before Open runs, or Open reads the receptacle's own default rather than
       // offline support.
@@ -35,7 +35,7 @@ namespace Elmetor.Ops.CommandHandlers
       // Unlike close, open leaves RequireOperatorToBeAssigned at the receptacle's default.
       CommandResult commandResult = serverBankReceptacle.Open();
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Open Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Open Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

@@ -42,7 +42,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Paid In Server Bank")));
+      CMLogger.LightLog(() => string.Format("Paid In Server Bank"));
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.SrvBankPayInTitle);
       serverBankReceptacle.OpParameters.RequireOperatorToBeAssigned = !this.OP.EmplSession.Operator.AllowAssignedReceptacleAccess;
       serverBankReceptacle.OpParameters.ServerBankOfflineSupported = true;
@@ -50,7 +50,7 @@ namespace Elmetor.Ops.CommandHandlers
       // variants; mixing them with pay-out values would record mismatched entries.
       CommandResult commandResult = serverBankReceptacle.PayInPayOut(CMTransactionType.PayIn, EJournalIds.PayInSrvBank, JournalType.PayInSrvBank, EActionIds.PayIn, EPrintingIds.PayIn);
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Paid In Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Paid In Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

@@ -41,7 +41,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Paid Out Server Bank")));
+      CMLogger.LightLog(() => string.Format("Paid Out Server Bank"));
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.SrvBankPayOutTitle);
       serverBankReceptacle.OpParameters.RequireOperatorToBeAssigned = !this.OP.EmplSession.Operator.AllowAssignedReceptacleAccess;
       serverBankReceptacle.OpParameters.ServerBankOfflineSupported = true;
@@ -49,7 +49,7 @@ namespace Elmetor.Ops.CommandHandlers
       // these values.
       CommandResult commandResult = serverBankReceptacle.PayInPayOut(CMTransactionType.PayOut, EJournalIds.PayOutSrvBank, JournalType.PayOutSrvBank, EActionIds.PayOut, EPrintingIds.PayOut);
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Paid Out Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Paid Out Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

@@ -38,7 +38,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Reopen Server Bank")));
+      CMLogger.LightLog(() => string.Format("Reopen Server Bank"));
       Elmetor.Ops.CashManagement.ServerBankReceptacle serverBankReceptacle = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.SrvBankReopenSessionTitle);
       serverBankReceptacle.OpParameters.RequireOperatorToBeAssigned = !this.OP.CheckSession.EmplSession.Operator.AllowAssignedReceptacleAccess;
       // Offline support is still set on the receptacle, but the AllowedOffline override above
@@ -47,7 +47,7 @@ namespace Elmetor.Ops.CommandHandlers
       // The operator assignment rule is read through CheckSession before the reopen runs.
       CommandResult commandResult = serverBankReceptacle.ReopenSession();
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Reopen Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Reopen Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
   }

@@ -40,14 +40,14 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Transfer from Safe")));
+      CMLogger.LightLog(() => string.Format("Transfer from Safe"));
       // The source is always the safe; the destination comes from the subclass.
       SafeReceptacle safeReceptacle = new SafeReceptacle(this.OP, ETitlesIds.SafeTitle);
       // The destination is created fresh on each run, so no receptacle state carries over between
       // commands.
       CommandResult commandResult = safeReceptacle.Transfer(this.SetDestinationReceptacle(), EActionIds.Transfer);
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Transfer from Safe failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Transfer from Safe failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
 

@@ -39,7 +39,7 @@ namespace Elmetor.Ops.CommandHandlers
 
     protected override CommandResult RunCommand()
     {
-      CMLogger.LightLog((Func<string>) (() => string.Format("Transfer from Server Bank")));
+      CMLogger.LightLog(() => string.Format("Transfer from Server Bank"));
       // The source carries the assignment rule set through an object initializer;
       // ServerBankOfflineSupported is not set, unlike the other server-bank commands.
       CommandResult commandResult = new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.SafeTitle)
@@ -50,7 +50,7 @@ namespace Elmetor.Ops.CommandHandlers
       }.Transfer(this.SetDestinationReceptacle(), EActionIds.Transfer);
       // The destination is created per run and may be null.
       if (commandResult.IsFailed)
-        CMLogger.LightLog((Func<string>) (() => string.Format("Transfer from Server Bank failed: {0}", (object) commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID))));
+        CMLogger.LightLog(() => string.Format("Transfer from Server Bank failed: {0}", commandResult.Format().GetString(this.OP.TransactionState.Languages.DefaultLangID)));
       return commandResult;
     }
 
