@@ -712,8 +712,7 @@ namespace Elmetor.Ops.CommandHandlers
         public CommandResult ApplyCardToCheck(Elmetor.CommandModule.Loyalty.ILoyaltyModule loyaltyModule, Elmetor.CommandModule.Loyalty.LoyaltyModuleData loyaltyModuleData)
         {
             SetCurrentFunction(loyaltyModuleData, Elmetor.CommandModule.Loyalty.LoyaltyFunction.ApplyCardToCheck);
-            CommandResult result = LoyaltyFunctionsHelper.ExecuteService(loyaltyModule, loyaltyModuleData, this);
-            return result;
+            return LoyaltyFunctionsHelper.ExecuteService(loyaltyModule, loyaltyModuleData, this);
         }
 
         /// <summary>
@@ -840,9 +839,7 @@ namespace Elmetor.Ops.CommandHandlers
         {
             // Always returns COMMAND_NOT_FOUND without calling the module, even though
             // AllowedWithNoTransaction permits LoadConfiguration.
-            CommandResult result = new CommandResult(OpsText.EErrorIds.COMMAND_NOT_FOUND);
-
-            return result;
+            return new CommandResult(OpsText.EErrorIds.COMMAND_NOT_FOUND);
         }
 
         /// <summary>

@@ -317,9 +317,7 @@ namespace Elmetor.Ops.CommandHandlers
         /// </summary>
         protected override CommandResult AllowCommand()
         {
-            CommandResult result = base.AllowCommand();
-
-            return result;
+            return base.AllowCommand();
         }
 
         protected override CommandResult RunCommand()

@@ -366,8 +366,7 @@ namespace Elmetor.Ops.CommandHandlers
         /// </summary>
         protected virtual CommandResult CanRateBeExempted()
         {
-            CommandResult result = CommandResult.Success;
-            return result;
+            return CommandResult.Success;
         }
 
         /// <summary>

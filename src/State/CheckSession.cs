@@ -2182,9 +2182,7 @@ namespace Elmetor.Ops.State
 		public bool Print2Vouchers()
 		{
 			// ask if the operator wants 2 copies
-			bool ret = m_OpsProcessor.AskQuestion(EPromptsIds.HOW_MANY_VOUCHERS);
-
-			return ret;
+			return m_OpsProcessor.AskQuestion(EPromptsIds.HOW_MANY_VOUCHERS);
 		}
 
 		#endregion
