@@ -907,13 +907,13 @@ namespace Elmetor.Ops.CommandHandlers
 
             // Entry 1 is the workstation's current RVC and is preselected. Entry 2 appears only
             // when the employee's RVC is served here, so choosing 2 selects the employee's RVC.
-            request.Add(1, OP.TransactionState.RvcParm.Name);
+            request.Add(USE_WORKSTATION_RVC, OP.TransactionState.RvcParm.Name);
 
             request.PreSelectFirstEntry();
 
             if (OP.UwsDef.RevenueCenters.IsRvcInList(empl.RevCtrID))
             {
-                request.Add(2, OP.GetRevenueCenterName(empl.RevCtrID));
+                request.Add(USE_EMPLOYEE_RVC, OP.GetRevenueCenterName(empl.RevCtrID));
             }
 
             if (!OP.RunRequest(request))
@@ -926,7 +926,7 @@ namespace Elmetor.Ops.CommandHandlers
                 return CommandResult.Cancelled;
             }
 
-            useEmployeesRvc = request.SelectedEntry.Number == 2;
+            useEmployeesRvc = request.SelectedEntry.Number == USE_EMPLOYEE_RVC;
 
             return CommandResult.Success;
         }
