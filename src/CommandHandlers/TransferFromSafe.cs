@@ -9,7 +9,7 @@ namespace Elmetor.Ops.CommandHandlers
   {
     protected override BaseReceptacle SetDestinationReceptacle()
     {
-      return (BaseReceptacle) null;
+      return null;
     }
   }
 }

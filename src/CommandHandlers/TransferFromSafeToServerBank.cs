@@ -10,7 +10,7 @@ namespace Elmetor.Ops.CommandHandlers
   {
     protected override BaseReceptacle SetDestinationReceptacle()
     {
-      return (BaseReceptacle) new ServerBankReceptacle(this.OP, ETitlesIds.SafeTitle);
+      return new ServerBankReceptacle(this.OP, ETitlesIds.SafeTitle);
     }
   }
 }

@@ -10,7 +10,7 @@ namespace Elmetor.Ops.CommandHandlers
   {
     protected override BaseReceptacle SetDestinationReceptacle()
     {
-      return (BaseReceptacle) new TillReceptacle(this.OP, ETitlesIds.SafeTitle);
+      return new TillReceptacle(this.OP, ETitlesIds.SafeTitle);
     }
   }
 }

@@ -10,7 +10,7 @@ namespace Elmetor.Ops.CommandHandlers
   {
     protected override BaseReceptacle SetDestinationReceptacle()
     {
-      return (BaseReceptacle) new SafeReceptacle(this.OP, ETitlesIds.SafeTitle);
+      return new SafeReceptacle(this.OP, ETitlesIds.SafeTitle);
     }
   }
 }

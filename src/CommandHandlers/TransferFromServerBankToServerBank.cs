@@ -11,7 +11,7 @@ namespace Elmetor.Ops.CommandHandlers
   {
     protected override BaseReceptacle SetDestinationReceptacle()
     {
-      return (BaseReceptacle) new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.SafeTitle);
+      return new Elmetor.Ops.CashManagement.ServerBankReceptacle(this.OP, ETitlesIds.SafeTitle);
     }
   }
 }
