@@ -273,7 +273,7 @@ namespace Elmetor.Ops.CommandHandlers
                 {
                     DbOrderType orderType = DS.ReadOrderTypeByID(CS.GuestCheck.OrderTypeID);
                     return new CommandResult (EErrorIds.CANT_ADD_XFER_TO_DTO_CHECK,
-                     orderType.Name.GetText((int)OP.CurrentLangId));
+                     orderType.Name.GetText(OP.CurrentLangId));
                 }
                 return AddCheck();
             }
@@ -447,10 +447,10 @@ namespace Elmetor.Ops.CommandHandlers
                 if (OP.CheckSession.GuestCheck.CheckTransactionIsActive)
                 {
                     return new CommandResult(EErrorIds.CANT_ADD_XFER_TO_DTO_CHECK,
-                    orderType.Name.GetText((int)OP.CurrentLangId));
+                    orderType.Name.GetText(OP.CurrentLangId));
                 }
                 return new CommandResult(EErrorIds.CANT_ADD_XFER_CHECK_TYPE_IS_DTO,
-                    orderType.Name.GetText((int)OP.CurrentLangId));
+                    orderType.Name.GetText(OP.CurrentLangId));
 
             }
             return result;
@@ -483,7 +483,7 @@ namespace Elmetor.Ops.CommandHandlers
             if (this.TransactionActive && CS.GuestCheck.IsDTOCheck)
             {
                 DbOrderType orderType = DS.ReadOrderTypeByID(CS.GuestCheck.OrderTypeID);
-                return new CommandResult(EErrorIds.CANT_ADD_XFER_TO_DTO_CHECK,orderType.Name.GetText((int)OP.CurrentLangId));
+                return new CommandResult(EErrorIds.CANT_ADD_XFER_TO_DTO_CHECK,orderType.Name.GetText(OP.CurrentLangId));
             }
 
             int tableNumber = 0;
@@ -508,10 +508,10 @@ namespace Elmetor.Ops.CommandHandlers
                 DbOrderType orderType = DS.ReadOrderTypeByID(new OrdTypeID(checkSummary.mOrderTypeDbId));
                 if (OP.CheckSession.GuestCheck.CheckTransactionIsActive)
                 {
-                    return new CommandResult(EErrorIds.CANT_ADD_XFER_TO_DTO_CHECK,orderType.Name.GetText((int)OP.CurrentLangId));
+                    return new CommandResult(EErrorIds.CANT_ADD_XFER_TO_DTO_CHECK,orderType.Name.GetText(OP.CurrentLangId));
                 }
                 return new CommandResult(EErrorIds.CANT_ADD_XFER_CHECK_TYPE_IS_DTO, 
-                     orderType.Name.GetText((int)OP.CurrentLangId));
+                     orderType.Name.GetText(OP.CurrentLangId));
             }
             return result;
         }
@@ -534,10 +534,10 @@ namespace Elmetor.Ops.CommandHandlers
 
                 if (OP.CheckSession.GuestCheck.CheckTransactionIsActive)
                 {
-                    return new CommandResult(EErrorIds.CANT_ADD_XFER_TO_DTO_CHECK,orderType.Name.GetText((int)OP.CurrentLangId));
+                    return new CommandResult(EErrorIds.CANT_ADD_XFER_TO_DTO_CHECK,orderType.Name.GetText(OP.CurrentLangId));
                 }
                 return new CommandResult(EErrorIds.CANT_ADD_XFER_CHECK_TYPE_IS_DTO,
-                     orderType.Name.GetText((int)OP.CurrentLangId));
+                     orderType.Name.GetText(OP.CurrentLangId));
             }
 
             return result;

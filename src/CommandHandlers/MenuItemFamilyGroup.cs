@@ -112,7 +112,7 @@ namespace Elmetor.Ops.CommandHandlers
 
                 // Cleared after a good read too, so the next step (item number) prompts instead of
                 // reusing this value.
-                familyGroupNum = (int)keyboardFamilyGroupNum;
+                familyGroupNum = keyboardFamilyGroupNum;
 
                 // Clear keyboard data
                 this.KeyboardData.Clear();
@@ -160,7 +160,7 @@ namespace Elmetor.Ops.CommandHandlers
                     return this.KeyboardData.LastReadResult;
                 }
 
-                menuItemObjectNumber = (int)keyboardMiObjectNum;
+                menuItemObjectNumber = keyboardMiObjectNum;
 
                 // Clear keyboard data
                 this.KeyboardData.Clear();

@@ -1678,7 +1678,7 @@ namespace Elmetor.Ops.CommandHandlers
                     AddReferenceEntryToGuestCheck(voidedPan, parent);
                 }
 
-                var pcd = new DbReferenceDetail(((ElectronicCardPaymentBase)pb as ElectronicCardPaymentBase).PrintableAccountNumberMasked,
+                var pcd = new DbReferenceDetail(((ElectronicCardPaymentBase)pb).PrintableAccountNumberMasked,
                     CheckDetailItem.StatusValue.NoStatus, DbReferenceDetail.RefSubType.TenderReference);
                 CS.GuestCheck.AddNewReference(parent, pcd);
             }

@@ -625,7 +625,7 @@ namespace Elmetor.Ops.DTO
                     }
                     // The label is formatted with the size of the Any list, or 0 if there is no
                     // Any list.
-                    text = String.Format(this.Text.CourierControlLabel, (int)allCount);
+                    text = String.Format(this.Text.CourierControlLabel, allCount);
                 }
                 return text;
             }

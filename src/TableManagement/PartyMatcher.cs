@@ -583,7 +583,7 @@ namespace Elmetor.Ops.TableManagement
             }
 
             // efficiency
-            int EfficiencyMetric = 100 - (int)(server.ServerEfficiency - server.CoverCount);
+            int EfficiencyMetric = 100 - (server.ServerEfficiency - server.CoverCount);
 
             Score = Score + (EfficiencyMetric * _tuningParameters.ServerEfficiencyWeight);
             server.ServerScore = (int)Score;
