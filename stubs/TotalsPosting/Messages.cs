@@ -174,14 +174,12 @@ namespace Elmetor.TotalsPosting
 
     public class CGwEmployeeInformationReq : Elmetor.PosCore.Common.SerializeableBase
     {
-        // METHOD Serialize: call(1)x1  (MemoryStream)
         public long mIDNumber;
         public object mLangID;
     }
 
     public class CGwEmployeeInformationRsp : Elmetor.PosCore.Common.SerializeableBase
     {
-        // METHOD Deserialize: call(1)x1  (MemoryStream)
         public string mCheckName;
         public long mCheckNameID;
         public string mEMCPreferences;
@@ -324,7 +322,6 @@ namespace Elmetor.TotalsPosting
 
     public class CGwGroupEventStatusUpdate : Elmetor.PosCore.Common.SerializeableBase
     {
-        // METHOD Deserialize: call(1)x1  (MemoryStream)
         public int mGroupEventDefID;
         public int mStatus;
     }
@@ -524,7 +521,6 @@ namespace Elmetor.TotalsPosting
 
     public class CGwSelectEmplCurrentEventReq : Elmetor.PosCore.Common.SerializeableBase
     {
-        // METHOD Deserialize: call(1)x1  (MemoryStream)
         public object mEmployeeID;
         public long mGroupEventDefDtlID;
         public long mOperatorID;
