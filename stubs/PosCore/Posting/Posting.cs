@@ -168,9 +168,9 @@ namespace Elmetor.PosCore.Posting
             Write("AddICMStartingAmount", value, amount, number);
         }
 
-        public void BuildICMActivateReceptacle(object text, string text2, object value, bool flag)
+        public void BuildICMActivateReceptacle(object receptacleName, string reference, object receptacleType, bool isStarted)
         {
-            Write("BuildICMActivateReceptacle", text, text2, value, flag);
+            Write("BuildICMActivateReceptacle", receptacleName, reference, receptacleType, isStarted);
         }
 
         public void BuildICMAssignToTill(object text, int number)
@@ -187,9 +187,9 @@ namespace Elmetor.PosCore.Posting
             Write("GetNoOpenReceptacleEntry", detail);
         }
 
-        public void LogAuthorizationType(object check, object employee, object text, string text2, object employee2, out string text3)
+        public void LogAuthorizationType(object check, object employee, object prompt, string authenticationTypes, object authorizingEmployee, out string journalEntries)
         {
-            text3 = Write("LogAuthorizationType", check, employee, text, text2, employee2);
+            journalEntries = Write("LogAuthorizationType", check, employee, prompt, authenticationTypes, authorizingEmployee);
         }
 
         public void LogCaVoucherJournal(object check, object value, object voucher)
@@ -197,14 +197,14 @@ namespace Elmetor.PosCore.Posting
             Write("LogCaVoucherJournal", check, value, voucher);
         }
 
-        public void LogCashDrawerJournal(object offlineInfo, int number, object value, object value2, object value3)
+        public void LogCashDrawerJournal(object offlineInfo, int drawer, object employee, object journalType, object journalId)
         {
-            Write("LogCashDrawerJournal", offlineInfo, number, value, value2, value3);
+            Write("LogCashDrawerJournal", offlineInfo, drawer, employee, journalType, journalId);
         }
 
-        public void LogCashierJournal(object cashier, object value, object value2)
+        public void LogCashierJournal(object cashier, object journalType, object journalId)
         {
-            Write("LogCashierJournal", cashier, value, value2);
+            Write("LogCashierJournal", cashier, journalType, journalId);
         }
 
         public void LogCashierShiftChange(object rvcParm, object shift, object cashier)
@@ -212,9 +212,9 @@ namespace Elmetor.PosCore.Posting
             Write("LogCashierShiftChange", rvcParm, shift, cashier);
         }
 
-        public void LogCheckAddTransferJournal(object check, object check2, object employee, object value, object state)
+        public void LogCheckAddTransferJournal(object check, object currentCheck, object originalEmployee, object employee, object state)
         {
-            Write("LogCheckAddTransferJournal", check, check2, employee, value, state);
+            Write("LogCheckAddTransferJournal", check, currentCheck, originalEmployee, employee, state);
         }
 
         public void LogCheckPrepQuoteOverrideJournal(object check, object value, int number)
@@ -237,14 +237,14 @@ namespace Elmetor.PosCore.Posting
             Write("LogConfirmOrderJournal", check, value);
         }
 
-        public void LogDeclareTipJournal(object employee, decimal amount, object value, object value2, object employee2)
+        public void LogDeclareTipJournal(object employee, decimal amount, object journalId, object transferEmployee, object declaringEmployee)
         {
-            Write("LogDeclareTipJournal", employee, amount, value, value2, employee2);
+            Write("LogDeclareTipJournal", employee, amount, journalId, transferEmployee, declaringEmployee);
         }
 
-        public void LogDeclareTipJournal(object employee, object value, object journalId, object employee2, object employee3, decimal? amount)
+        public void LogDeclareTipJournal(object employee, object tipTotal, object journalId, object transferEmployee, object declaringEmployee, decimal? amount)
         {
-            Write("LogDeclareTipJournal", employee, value, journalId, employee2, employee3, amount);
+            Write("LogDeclareTipJournal", employee, tipTotal, journalId, transferEmployee, declaringEmployee, amount);
         }
 
         public void LogDeliveryDateTimeChangeJournal(object check, DateTime time, object value)
@@ -357,9 +357,9 @@ namespace Elmetor.PosCore.Posting
             Write("LogSetActiveKitchenThemeJournal", theme);
         }
 
-        public void LogSplitCheckJournal(object check, object check2, object value, object session)
+        public void LogSplitCheckJournal(object check, object newCheck, object employee, object session)
         {
-            Write("LogSplitCheckJournal", check, check2, value, session);
+            Write("LogSplitCheckJournal", check, newCheck, employee, session);
         }
 
         public void LogStartOfDayFromOps(object value)
@@ -383,9 +383,9 @@ namespace Elmetor.PosCore.Posting
             Write("LogTransactionJournal", Text(check, langId), employee, session, tenderMedia, items);
         }
 
-        public void LogUpdateActiveKdsJournal(object controller, bool flag, bool flag2)
+        public void LogUpdateActiveKdsJournal(object controller, bool backupIsActive, bool autoActivated)
         {
-            Write("LogUpdateActiveKdsJournal", controller, flag, flag2);
+            Write("LogUpdateActiveKdsJournal", controller, backupIsActive, autoActivated);
         }
 
         public void LogWorkstationControlFromOps(object value)
@@ -403,9 +403,9 @@ namespace Elmetor.PosCore.Posting
             Write("AddICMBankDepositsClass", text);
         }
 
-        public void LogICMAdjustCashDepositAmount(string text, string text2, string text3)
+        public void LogICMAdjustCashDepositAmount(string oldAmount, string newAmount, string className)
         {
-            Write("LogICMAdjustCashDepositAmount", text, text2, text3);
+            Write("LogICMAdjustCashDepositAmount", oldAmount, newAmount, className);
         }
 
         public void LogICMAdjustCountJournal(object value)
@@ -413,9 +413,9 @@ namespace Elmetor.PosCore.Posting
             Write("LogICMAdjustCountJournal", value);
         }
 
-        public void LogICMAdjustCountSheet(object value, long value2, long value3, int number, long value4)
+        public void LogICMAdjustCountSheet(object receptacleName, long previousCountSheetId, long countSheetId, int drawer, long sessionId)
         {
-            Write("LogICMAdjustCountSheet", value, value2, value3, number, value4);
+            Write("LogICMAdjustCountSheet", receptacleName, previousCountSheetId, countSheetId, drawer, sessionId);
         }
 
         public void LogICMAdjustReceptacleReference(object value)
@@ -428,9 +428,9 @@ namespace Elmetor.PosCore.Posting
             Write("LogICMAdjustReceptacleStartingAmount", value);
         }
 
-        public void LogICMCashPull(object value, object value2, decimal amount, int number, long value3, int number2)
+        public void LogICMCashPull(object receptacleName, object className, decimal amount, int drawer, long sessionId, int decimalPlaces)
         {
-            Write("LogICMCashPull", value, value2, amount, number, value3, number2);
+            Write("LogICMCashPull", receptacleName, className, amount, drawer, sessionId, decimalPlaces);
         }
 
         public void LogICMChangeOrder(object value)
@@ -448,9 +448,9 @@ namespace Elmetor.PosCore.Posting
             Write("LogICMFailedCountJournal", value);
         }
 
-        public void LogICMPaidInOut(object value, object value2, object value3)
+        public void LogICMPaidInOut(object paidInOutData, object journalId, object journalType)
         {
-            Write("LogICMPaidInOut", value, value2, value3);
+            Write("LogICMPaidInOut", paidInOutData, journalId, journalType);
         }
 
         public void LogICMQuickStart(object value)
@@ -463,19 +463,19 @@ namespace Elmetor.PosCore.Posting
             Write("LogICMReopenedReceptacle", value);
         }
 
-        public void LogReFire(object value, object value2)
+        public void LogReFire(object detailLinks, object check)
         {
-            Write("LogReFire", value, value2);
+            Write("LogReFire", detailLinks, check);
         }
 
-        public void LogTeamServiceTeamMemberJournal(object value, object value2, object value3, object value4, object value5)
+        public void LogTeamServiceTeamMemberJournal(object journalId, object teams, object membersAdded, object membersRemoved, object employee)
         {
-            Write("LogTeamServiceTeamMemberJournal", value, value2, value3, value4, value5);
+            Write("LogTeamServiceTeamMemberJournal", journalId, teams, membersAdded, membersRemoved, employee);
         }
 
-        public void PrintliststaydownTeams(object value, object value2, object value3, object value4)
+        public void PrintliststaydownTeams(object employee, object journalId, object results, object employeeNames)
         {
-            Write("PrintliststaydownTeams", value, value2, value3, value4);
+            Write("PrintliststaydownTeams", employee, journalId, results, employeeNames);
         }
 
         public class ICMAdjustReceptacle
