@@ -1382,7 +1382,7 @@ namespace Elmetor.TotalsPosting
             rsp.mLastName = employee.LastName;
             rsp.mCheckName = employee.CheckName;
             rsp.mEmployeeName = ((employee.FirstName ?? string.Empty) + " " + (employee.LastName ?? string.Empty)).Trim();
-            rsp.mLangID = (int)employee.LangID.Value;
+            rsp.mLangID = employee.LangID.Value;
             rsp.mHierStrucID = employee.HierStrucID.Value;
             return rsp;
         }
@@ -1499,7 +1499,7 @@ namespace Elmetor.TotalsPosting
                 case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.LockTrans:
                 case global::Elmetor.PosCore.Common.Classes.WorkstationActionType.UnlockTrans:
                     foreach (int id in workstationIds ?? (store == null ? new List<int>()
-                        : store.ReadAllWorkstations().Select(w => (int)w.WorkstationID.Value).ToList()))
+                        : store.ReadAllWorkstations().Select(w => w.WorkstationID.Value).ToList()))
                     {
                         CGwGetWorstationRvcStatusData status = Statuses.FirstOrDefault(s => s.WorkstationID == id);
                         if (status == null)

@@ -578,7 +578,7 @@ namespace Elmetor.PosCore.Checks
         {
             AddChild(parent, data);
             DbExtensibilityDataDetailList list = new DbExtensibilityDataDetailList();
-            list.AddRange(mItems.OfType<DbExtensibilityDataDetail>().Where(d => ((CheckDetailItem)d).ParentDetailLink == parent.DetailLink));
+            list.AddRange(mItems.OfType<DbExtensibilityDataDetail>().Where(d => d.ParentDetailLink == parent.DetailLink));
             return list;
         }
 
@@ -927,7 +927,7 @@ namespace Elmetor.PosCore.Checks
             IEnumerable<CheckDetailItem> parents = items.Where(i => i.ParentDetailLink == 0);
             if (ViewBySeat)
             {
-                parents = parents.OrderBy(i => (int)i.Seat);
+                parents = parents.OrderBy(i => i.Seat);
             }
             foreach (CheckDetailItem parent in parents.ToList())
             {
@@ -982,7 +982,7 @@ namespace Elmetor.PosCore.Checks
             if (consolidate && !item.Void)
             {
                 SortedDetailBase same = List.FirstOrDefault(l => l.Consolidated || (l.DetailItem != null && !l.DetailItem.Void && l.DetailItem.IsMi && item.IsMi
-                    && l.DetailItem.ItemObjectNumber == item.ItemObjectNumber && l.DetailItem.Total * item.SalesCount == item.Total * l.DetailItem.SalesCount && (int)l.Seat == (int)item.Seat));
+                    && l.DetailItem.ItemObjectNumber == item.ItemObjectNumber && l.DetailItem.Total * item.SalesCount == item.Total * l.DetailItem.SalesCount && l.Seat == item.Seat));
                 if (same != null && same.DetailItem != null && same.DetailItem.ItemObjectNumber == item.ItemObjectNumber)
                 {
                     same.Consolidated = true;
@@ -1167,7 +1167,7 @@ namespace Elmetor.PosCore.Checks
 
         public int GetGuestCheckAttendence()
         {
-            return mCheck != null ? (int)mCheck.Covers : 0;
+            return mCheck != null ? mCheck.Covers : 0;
         }
 
         public object GetGuestCheckServingPeriod()

@@ -1215,7 +1215,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 {
                     continue;
                 }
-                DbDiscountDetail copy = (DbDiscountDetail)CheckDetailOrNew.AddCopyOfParentItem(discount, this, parameters ?? new CopyItemParameters());
+                DbDiscountDetail copy = CheckDetailOrNew.AddCopyOfParentItem(discount, this, parameters ?? new CopyItemParameters());
                 AllocateManualDiscount(copy, Detail.Items.OfType<DbMenuItemDetail>().Where(IsActiveLine).ToList());
                 added.Add(copy);
             }

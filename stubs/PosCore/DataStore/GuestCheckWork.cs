@@ -75,7 +75,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         /// <summary>Adds a copy of the line (with its children) at the end of the check.</summary>
         public T AddCopyOfParentItem<T>(T item) where T : CheckDetailItem
         {
-            T copy = CheckDetailOrNew.AddCopyOfParentItem(item, this, new CopyItemParameters()) as T;
+            T copy = CheckDetailOrNew.AddCopyOfParentItem(item, this, new CopyItemParameters());
             DetailChanged();
             return copy;
         }

@@ -431,14 +431,14 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         /// </summary>
         public void CalculateTotals(DbCurrencyParameters currency = null, DbTaxParameters tax = null)
         {
-            SalesTotal = ActiveLines.Where(l => l.IsMi).Sum(l => (decimal)l.Total);
-            Discount = ActiveLines.Where(l => l.IsDsc).Sum(l => (decimal)l.Total);
-            Payment = ActiveLines.Where(l => l.IsTnd).Sum(l => (decimal)l.Total);
-            ChangeDue = -ActiveLines.Where(l => l.IsTnd && l.Total < 0).Sum(l => (decimal)l.Total);
+            SalesTotal = ActiveLines.Where(l => l.IsMi).Sum(l => l.Total);
+            Discount = ActiveLines.Where(l => l.IsDsc).Sum(l => l.Total);
+            Payment = ActiveLines.Where(l => l.IsTnd).Sum(l => l.Total);
+            ChangeDue = -ActiveLines.Where(l => l.IsTnd && l.Total < 0).Sum(l => l.Total);
             Subtotal = SalesTotal + Discount;
             // The service charge lines, and the automatic service charge while it is active (its percentage of the
             // subtotal and its amount).
-            AutoServiceChargeTtl = ActiveLines.Where(l => l.IsSvc).Sum(l => (decimal)l.Total)
+            AutoServiceChargeTtl = ActiveLines.Where(l => l.IsSvc).Sum(l => l.Total)
                 + (AutoServiceChargeActive && AutoServiceCharge != null ? Math.Round(Subtotal * AutoServiceCharge.Percentage + AutoServiceCharge.Amount, 2, MidpointRounding.AwayFromZero) : 0m);
             CalculateItemizersAndTax(currency, tax);
             if (TF_COVER_KEY_USED || TF_GMS_SEATING)

@@ -305,7 +305,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         {
             Def = period;
             IsValid = period != null;
-            DbId = period == null ? 0 : (int)period.ServingPeriodID.Value;
+            DbId = period == null ? 0 : period.ServingPeriodID.Value;
             Number = period == null ? 0 : period.ObjectNumber;
         }
 
@@ -530,7 +530,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
                 OrderType = from.OrderType;
                 OrderTypeID = from.OrderTypeID;
                 SplitFromCheckNum = from.CheckNumber;
-                SplitFromRevCtrID = (int)from.RevenueCenterID.Value;
+                SplitFromRevCtrID = from.RevenueCenterID.Value;
             }
             return global::Elmetor.PosCore.Common.PosCoreResult.Success;
         }
@@ -949,7 +949,7 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public void SetOrderType(RvcOrderType orderType)
         {
             OrderTypeID = orderType == null ? global::Elmetor.PosCore.DataStore.DbRecords.DbKey.OrdTypeID.NotDefined : orderType.OrdTypeID;
-            OrderTypeIndex = orderType == null ? 0 : (int)orderType.OrdTypeIndex;
+            OrderTypeIndex = orderType == null ? 0 : orderType.OrdTypeIndex;
         }
 
         public int OrderTypeIndex { get; set; }

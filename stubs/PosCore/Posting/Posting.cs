@@ -955,7 +955,7 @@ namespace Elmetor.PosCore.Posting
             if (posted != null && posted.total != null)
             {
                 posted.total.AddedToCheckNum = check != null ? check.CheckNumber : 0;
-                posted.total.AddedToRevCtrID = check != null ? (int)check.RevenueCenterID.Value : 0;
+                posted.total.AddedToRevCtrID = check != null ? check.RevenueCenterID.Value : 0;
                 posted.total.CheckCloseTime = DateTime.Now;
                 CancelCheckOpenOnSystem(offlineInfo, null, posted, false, null);
             }

@@ -226,7 +226,7 @@ namespace Elmetor.PosCore.Transaction
             TableDefs.Clear();
             foreach (DbDiningTable table in dataStore.ReadAllDiningTables(revCtrId))
             {
-                TableDefs[(int)table.ObjectNumber] = table;
+                TableDefs[table.ObjectNumber] = table;
             }
             DiningCourseDefs.Clear();
             int course = 1;
