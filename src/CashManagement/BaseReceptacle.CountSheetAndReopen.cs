@@ -380,18 +380,14 @@ namespace Elmetor.Ops.CashManagement
             }
 
             // Record transfer for source.
-            using (List<ClassStartAmount>.Enumerator enumerator = startAmounts.GetEnumerator())
+            foreach (ClassStartAmount amount in startAmounts)
             {
-                while (enumerator.MoveNext())
+                if (amount.SourceReceptacleDetail != null)
                 {
-                    ClassStartAmount amount = enumerator.Current;
-                    if (amount.SourceReceptacleDetail != null)
+                    result = ReceptacleHelper.DoSourceTransfer(this.mOP, receptacleDetail, amount.SourceReceptacleDetail, amount.CmItem, amount.Amount);
+                    if (result.IsFailed)
                     {
-                        result = ReceptacleHelper.DoSourceTransfer(this.mOP, receptacleDetail, amount.SourceReceptacleDetail, amount.CmItem, amount.Amount);
-                        if (result.IsFailed)
-                        {
-                            return result;
-                        }
+                        return result;
                     }
                 }
             }
