@@ -25,7 +25,7 @@ namespace Elmetor.Ops.SIM.SystemVariables
                     checkDetailItem.DetailType == DtlType.MenuItem
                     )
                 {
-                    (checkDetailItem as DbMenuItemDetail).SetItemHoldStatus((((value.Int > 0) ? 1 : 0) != 0));
+                    (checkDetailItem as DbMenuItemDetail).SetItemHoldStatus(value.Int > 0);
                     // Hold status changes the detail ordering, so the check session must re-sort
                     // its details.
                     OP.CheckSession.DoSortCheckDetail = true;
