@@ -430,9 +430,9 @@ namespace Elmetor.Ops.PMC.Functions
             if (mEGatewayClient != null) { return mEGatewayClient; }
 
             NetCredentials netcred = new NetCredentials("", "", mEGatewayUrl);
-            netcred.mbUseAuth = false;
+            netcred.mbUseAuth = true;
             netcred.mbPingConnectionStatus = false;
-            netcred.mbUseEncryption = false;
+            netcred.mbUseEncryption = true;
             EGatewayClientWS laclient = new EGatewayClientWS();
 
             if ((EGatewayRC.EGW_OK != laclient.Start(netcred)))
