@@ -10,7 +10,8 @@ namespace Elmetor.Ops.Operations.EditRoutingGroups
 {
     /// <summary>
     /// Edits routing-group order device masks for every workstation in memory and posts only the
-    /// groups whose mask differs from the snapshot taken at load or at the last save.
+    /// groups whose mask differs from the snapshot taken at load or at the last save that posted
+    /// every change.
     /// </summary>
     class EditRoutingGroups : BaseOperations
     {
@@ -80,10 +81,10 @@ namespace Elmetor.Ops.Operations.EditRoutingGroups
                 if (this.Update())
                 {
                     this.OP.ShowMessage("Changes saved.");
+                    // The snapshot is refreshed only when every change posted, so masks that did
+                    // not post still count as unsaved.
+                    this.UpdateOriginalValues();
                 }
-                // The snapshot is refreshed even when saving failed, so masks that did not post no
-                // longer count as unsaved.
-                this.UpdateOriginalValues();
                 this.OnPropertyChanged("HaveUnsavedChanges");
             }
 
