@@ -148,8 +148,8 @@ namespace Elmetor.Ops.Operations
                 return new CommandResult(OpsText.EErrorIds.PRIVILEGES_INSUFFICIENT);
             }
             page.OpsProcessor = OpsProcessor;
-            page.Init();
             page.RolePrivilegeSet = OpsProcessor.DataStore.ReadRolePrivilegesByEmployee(OpsProcessor.EmplSession.Employee.EmployeeID); 
+            page.Init();
             OpsProcessor.PushStackableRequest(page);
             return CommandResult.Success;
         }

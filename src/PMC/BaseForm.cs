@@ -192,8 +192,8 @@ namespace Elmetor.Ops.PMC
         public static void OpenNewPage(OpsProcessor op, BaseForm page)
         {
             page.OpsProcessor = op;
-            page.Init();
             page.RolePrivilegeSet = op.DataStore.ReadRolePrivilegesByEmployee(op.EmplSession.Employee.EmployeeID);
+            page.Init();
             op.PushStackableRequest(page);
         }
 
@@ -202,8 +202,8 @@ namespace Elmetor.Ops.PMC
             if (!privileged)
                 return new CommandResult(Elmetor.Ops.OpsText.EErrorIds.UNAUTHORIZED);
             page.OpsProcessor = this.OpsProcessor;
-            page.Init();
             page.RolePrivilegeSet = this.OpsProcessor.DataStore.ReadRolePrivilegesByEmployee(this.OpsProcessor.EmplSession.Employee.EmployeeID);
+            page.Init();
 
             this.OpsProcessor.PushStackableRequest(page);
             return CommandResult.Success;
