@@ -604,6 +604,7 @@ namespace Elmetor.Ops.PMC.Support.Network
                 EGatewayRC rc = EGatewayRC.OK;
                 if (es == null)
                 {
+                    rc = EGatewayRC.EGATEWAY_CONNECTION_FAILED;
                     response.Text = op.GetOpsText(OpsText.EPMCTEXTIds.NetworkGatewayUnavailable);
                 }
                 else
@@ -627,14 +628,15 @@ namespace Elmetor.Ops.PMC.Support.Network
 
                     NetDatagram rxDg = null;
                     rc = es.SendSyncRequest(txDg, out rxDg);
+                    response.Text = rc.ToString();
                 }
-                response.Text = rc.ToString();
                 response.Successful = (rc == EGatewayRC.OK);
                 entry.AppPingStatus = rc;
             }
             catch (SocketException soe)
             {
                 response.Text = soe.Message;
+                entry.AppPingStatus = EGatewayRC.EGATEWAY_CONNECTION_FAILED;
             }
 
             response.Duration = DateTime.Now - now;
