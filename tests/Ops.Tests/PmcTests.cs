@@ -47,8 +47,21 @@ namespace Ops.Tests
                 "PMC\nLaunchSupportPage 0 Launch.Network.PingTest\n@ServiceEntriesText\nClose\nClose\nSignOut\n");
 
             ShellSession.AssertAllSucceeded(printed);
-            Assert.Contains("= ServiceEntriesText: #  ServiceHost  HostName  Success  Error", printed);
+            Assert.Contains("= ServiceEntriesText: #  ServiceHost  HostName    Success  Error", printed);
             Assert.Contains("< SignOut: OK", printed);
+        }
+
+        /// <summary>Each row of the ping test page gives the host's id under ServiceHost and its name under HostName.</summary>
+        [Fact]
+        public void PingTestRowsGiveTheHostIdUnderServiceHost()
+        {
+            string printed = ShellSession.Run(
+                ShellSession.SignIn +
+                "PMC\nLaunchSupportPage 0 Launch.Network.PingTest\n@ServiceEntriesText\nClose\nClose\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            string table = printed.Split('\n').First(l => l.StartsWith("= ServiceEntriesText: "));
+            Assert.Matches(@"\| 1 +\d+ +localhost/ +0 +0", table);
         }
 
         /// <summary>The directories page lists the files of the folder walked into (Registry), not those of the root.</summary>

@@ -298,7 +298,7 @@ namespace Elmetor.Ops.Posting.ServiceLog
                             tab.Add(new object[] {
                                 entry.Number,
                                 entry.Name,
-                                entry.Name,
+                                entry.ServiceHostID,
                                 entry.HostName,
                                 entry.SuccessCountText,
                                 entry.FailCountText,

@@ -108,7 +108,7 @@ namespace Elmetor.Ops.PMC.Support.Network
                 int count = 1;
                 foreach ( ServiceHostEntry entry in m_ServiceEntries )
                 {
-                    f.Add( count++, entry.HostName, entry.SuccessCountText, entry.FailCountText, 
+                    f.Add( count++, entry.ServiceHostID, entry.HostName, entry.SuccessCountText, entry.FailCountText, 
                             entry.AppPingStatusText, entry.AppPingDuration, entry.PingsPerSecond, entry.AvgPingMS );
                 }
                 return f.Contents;
