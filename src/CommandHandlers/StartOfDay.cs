@@ -124,16 +124,6 @@ namespace Elmetor.Ops.CommandHandlers
             // unconverted.
             var sodResultDateTime = (propertyWithTimezone != null) ? TimeZoneInformation.FromUniversalTime(propertyWithTimezone.TZIndex, graph.RequestDateTime) : graph.RequestDateTime;
 
-            // The receipt and the journal entry are produced before the back office answers, so
-            // they appear even when the response later reports the day as already started or
-            // failed.
-            if (OP.TransactionState.PropertyParm.General.PrintStartOfDayOPS)
-            {
-                PrintSucessfullSOD(sodResultDateTime);
-            }
-
-            // Need to record this SOD in the journal. This will do nothing if journaling is turned off
-            OP.Journal.LogStartOfDayFromOps(sodResultDateTime);
             // The result of this call is not checked; failure shows up only as a response that
             // cannot be deserialized, which returns Failure below.
             postIf.SendToCheckAndPosting(EMsgTypes.DoStartOfDayRequest, reqEnvelope, rspEnvelope, offline);
@@ -161,6 +151,16 @@ namespace Elmetor.Ops.CommandHandlers
             {
                 return CommandResult.Failure;
             }
+
+            // The receipt and the journal entry are produced only once the back office has
+            // started the day.
+            if (OP.TransactionState.PropertyParm.General.PrintStartOfDayOPS)
+            {
+                PrintSucessfullSOD(sodResultDateTime);
+            }
+
+            // Need to record this SOD in the journal. This will do nothing if journaling is turned off
+            OP.Journal.LogStartOfDayFromOps(sodResultDateTime);
 
             OP.ShowMessage(OpsText.EErrorIds.SOD_COMPLETE);
             return CommandResult.Success; // success

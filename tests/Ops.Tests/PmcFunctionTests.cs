@@ -77,6 +77,22 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// A second start of day on the same business date is refused by the check and posting service: no start of
+        /// day receipt is printed and no start of day is journaled for it.
+        /// </summary>
+        [Fact]
+        public void StartOfDayAlreadyDoneIsNotPrintedOrJournaled()
+        {
+            const string startOfDay = ShellSession.SignIn + "StartOfDay\nDialogOk\nDialogOk\nSignOut\n";
+            ShellSession.Run(startOfDay);
+            string second = ShellSession.RunOnLastOutput(startOfDay);
+
+            Assert.Contains("< StartOfDay: SOD_ALREADY_DONE_FOR_DATE", second);
+            Assert.DoesNotContain("Print Start of Day", second);
+            Assert.DoesNotContain("LogStartOfDayFromOps", second);
+        }
+
+        /// <summary>
         /// The PMC services page uploads the list of service hosts and workstations to the service
         /// log: the service log page shows one more entry afterwards.
         /// </summary>
