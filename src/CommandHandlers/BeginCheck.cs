@@ -707,7 +707,7 @@ namespace Elmetor.Ops.CommandHandlers
     {
         protected override CommandResult AllowCommand()
         {
-            return CommandResult.Cancelled;
+            return base.AllowCommand();
         }
 
         protected override CommandResult RunCommand()

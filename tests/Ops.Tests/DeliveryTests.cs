@@ -17,26 +17,43 @@ namespace Ops.Tests
             "DTOCheckSelectionChanged 1\nUpdateOrderStatus\nAsciiData 0 2\nDialogOk\nDataGridRowSelected 0 2\nDialogOk\n";
 
         /// <summary>
-        /// A guest is entered on the delivery / take-out screen. Beginning a check by order type and
-        /// assigning a courier are refused by their AllowCommand (it returns Cancelled): each ends
-        /// quietly, no check is begun and nothing is posted, and the session goes on.
+        /// A guest is entered on the delivery / take-out screen. Assigning a courier is refused by its
+        /// AllowCommand (it returns Cancelled): it ends quietly, no check is begun and nothing is posted,
+        /// and the session goes on.
         /// </summary>
         [Fact]
         public void RefusedDeliveryCommandsEndQuietly()
         {
             string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
                 "DTOUpdateCustomerData 0 5550123;Ada;Lovelace;;;10115;Berlin;Main Street 1;;BE;DE",
-                "BeginCheckByOrderType 3",
                 "AssignDeliveryEmployee",
                 "SignOut",
                 ""));
 
             Assert.Contains("< DTOUpdateCustomerData: OK", printed);
-            Assert.Contains("< BeginCheckByOrderType: NoMessage", printed);
             Assert.Contains("< AssignDeliveryEmployee: NoMessage", printed);
             Assert.Contains("< SignOut: OK", printed);
             Assert.DoesNotContain("? Request", printed.Substring(printed.IndexOf("> DTOUpdateCustomerData")));
             Assert.False(File.Exists(Path.Combine(ShellSession.Folder, "Output", "Checks.json")));
+        }
+
+        /// <summary>
+        /// A guest entered on the delivery / take-out screen, then a check begun by order type 3 (delivery): the check
+        /// is begun with that order type, and the order paid is posted as a delivery order for the guest.
+        /// </summary>
+        [Fact]
+        public void CheckBegunByOrderTypeIsPostedWithIt()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "DTOUpdateCustomerData 0 5550123;Ada;Lovelace;;;10115;Berlin;Main Street 1;;BE;DE",
+                "BeginCheckByOrderType 3", "DialogOk", "MenuItem 101", "AsciiData 0 9.25",
+                "Payment 1 Cash:Cash", "DialogOk", "SignOut", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("< BeginCheckByOrderType: OK", printed);
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"OrderTypeID\": 3,", posted);
+            Assert.Contains("<FirstName>Ada</FirstName>", posted);
         }
 
         /// <summary>
