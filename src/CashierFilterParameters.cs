@@ -44,7 +44,7 @@ namespace Elmetor.Ops
         }
 
         /// <summary>
-        /// Resets only Name. RevenueCenter is kept, and IsClear looks at Name alone.
+        /// Resets only Name. RevenueCenter is kept, so a specific revenue center still filters.
         /// </summary>
         public void Clear()
         {
@@ -52,13 +52,14 @@ namespace Elmetor.Ops
         }
 
         /// <summary>
-        /// Null and empty string both count as clear.
+        /// Clear when Name is null or empty and no specific revenue center (none, or the "all"
+        /// entry with an id of 0 or less) is chosen.
         /// </summary>
         public Boolean IsClear
         {
             get
             {
-                return string.IsNullOrEmpty(Name);
+                return string.IsNullOrEmpty(Name) && (RevenueCenter == null || RevenueCenter.RevenueCenterID <= 0);
             }
         }
 

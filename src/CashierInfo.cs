@@ -114,9 +114,8 @@ namespace Elmetor.Ops
         }
 
         /// <summary>
-        /// IsClear checks only Name, so while Name is empty the revenue-center filter is not
-        /// applied and the list itself is returned, not a copy. That list is already ordered by the
-        /// SortOrder setter.
+        /// While the filter is clear (no name and no specific revenue center) the list itself is
+        /// returned, not a copy. That list is already ordered by the SortOrder setter.
         /// </summary>
         public List<CashierInfo> FilteredList
         {

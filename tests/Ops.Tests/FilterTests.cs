@@ -1,5 +1,9 @@
+using System.Linq;
 using Elmetor.Ops;
 using Elmetor.PosCore.Checks;
+using Elmetor.PosCore.DataStore;
+using Elmetor.PosCore.DataStore.DbRecords;
+using Elmetor.PosCore.DataStore.DbRecords.DbKey;
 using Xunit;
 
 namespace Ops.Tests
@@ -41,6 +45,18 @@ namespace Ops.Tests
             Assert.True(filter.IsClear);
             filter.SelectSpecialCount = null;
             Assert.True(filter.IsFilterActive);
+        }
+
+        [Fact]
+        public void CashierListFilteredByRevenueCenterAloneKeepsOnlyItsCashiers()
+        {
+            var list = new CashierInfoList();
+            list.Add(new CashierInfo(new DbCashier { CashierID = new CashierID(1), ObjectNumber = 1 }, 1, (DataStoreClient)null, 1));
+            list.Add(new CashierInfo(new DbCashier { CashierID = new CashierID(2), ObjectNumber = 2 }, 2, (DataStoreClient)null, 1));
+
+            list.Filter.RevenueCenter = new EmployeeRevenueCenter((DataStoreClient)null, 2, 1);
+
+            Assert.Equal(new[] { 2 }, list.FilteredList.Select(c => c.CashierNumber));
         }
     }
 }
