@@ -92,12 +92,11 @@ namespace Elmetor.Ops.CommandHandlers
                     }
                     ObjectTallyNode node = null;
                     ObjectTallyNodeList levelList = null;
+                    // Recorded as seen with or without a tree, so shared objects are walked once
+                    // and cycles end here.
+                    _FoundObjects.Add(obj);
                     if (_CreateObjectTree)
                     {
-                        // Objects are recorded as seen only when a tree is built, so without one a
-                        // cycle is cut off only by MaxDepth and shared objects are counted more
-                        // than once.
-                        _FoundObjects.Add(obj);
                         node = new ObjectTallyNode();
                         node.Name = name;
                         node.Type = obj.GetType();
