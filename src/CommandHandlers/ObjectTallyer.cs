@@ -144,9 +144,9 @@ namespace Elmetor.Ops.CommandHandlers
                 for (int ix = 0; ix < fields.Length; ++ix)
                 {
                     FieldInfo fi = fields[ix];
-                    // Only reference-type fields are followed; struct fields, and any objects held
-                    // inside them, are skipped.
-                    if (fi.FieldType.IsClass)
+                    // Only reference-type fields are followed; struct and pointer fields, and any
+                    // objects held inside them, are skipped.
+                    if (fi.FieldType.IsClass && !fi.FieldType.IsPointer)
                     {
                         object subobj = fi.GetValue(obj);
                         if(subobj != null)

@@ -81,6 +81,20 @@ namespace Ops.Tests
             Assert.DoesNotContain("FileName Shell.exe,", files);
         }
 
+        /// <summary>
+        /// The developer tally of the objects reachable from the processor walks past the pointer fields it meets
+        /// (a culture's) and shows its count; the workstation goes on to sign the employee out.
+        /// </summary>
+        [Fact]
+        public void ObjectTallyShowsTheCount()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + "CmdDevRimantas 0 |TallyObjects\nDialogOk\nSignOut\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Matches(@"\? Request Error: OpsProcessor object count: \d+", printed);
+            Assert.Contains("< SignOut: OK", printed);
+        }
+
         /// <summary>Entries in the queue folder plus those sent, as the service log page gives them.</summary>
         private static int Entries(string status)
         {
