@@ -115,7 +115,6 @@ namespace Elmetor.Ops.CommandHandlers
                     {
                         if (GetNumberOfItemsAvailable(item))
                         {
-                            itemAdded = AddCopyOfParentItem(item, menuItemDefinition, cntItemsAllowed);
                             //Make sure the new menu item's price is the same at the current/new selected menu/submenu level
                             DbMenuItemPrice menuDef = MenuItemOrderer.ReadPrice(OP, item.MenuItemDefID, item.MapPriceToSublvl ? subLevel : mainLevel);
                             if (menuDef == null)
@@ -127,6 +126,7 @@ namespace Elmetor.Ops.CommandHandlers
                                 CS.ActiveSubLevel = activeSubLevel;
                                 continue;
                             }
+                            itemAdded = AddCopyOfParentItem(item, menuItemDefinition, cntItemsAllowed);
                             ReplaceItemsPrice(itemAdded, mainLevel, subLevel);
                             MenuItemFeesHelper.AddMenuItemFeesToParentAndChildren(OP, itemAdded);
 

@@ -95,6 +95,23 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// The burger, priced at main level 1 only, is service totalled; picked up again at main level 2, repeat round
+        /// finds no burger price there: the error is shown and no second burger is put on the check, which stays 9.25.
+        /// </summary>
+        [Fact]
+        public void RepeatRoundAddsNothingWhenTheItemHasNoPriceAtTheLevel()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                "MenuItem 101\nTenderMedia 3\nPickUpCheckByNumber 0 1\nDialogOk\n" +
+                "MainMenuLevel 2\nRepeatRound\nDialogOk\nTenderMedia 3\n");
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Contains("? Request Error: MENUITEM_PRICE_NOT_AVAILABLE_AT_LEVEL Burger", printed);
+            Assert.Single(Regex.Matches(printed, @"\[order device OrderDevice1\] Burger"));
+            Assert.DoesNotContain("Total due 18.50", printed);
+        }
+
+        /// <summary>
         /// An open food item takes the 4.50 typed before it; the salad bar, weighed with no scale attached (the zero
         /// weight is refused), takes the 1.5 entered at 4.00: 10.50 in cash closes the check.
         /// </summary>
