@@ -51,14 +51,21 @@ namespace Elmetor.Ops
             }
             set
             {
-                // The parse result is ignored, so m_Value is whatever the parser writes for text
-                // it cannot read; the string is still stored as given.
-                m_CurrencyString = value;
+                // Text the parser cannot read is refused, so the string and Value keep their last
+                // valid pair.
+                decimal parsed;
+                MathUtils.ToIntResult rc;
 
                 if (m_IsWeight)
-                    MathUtils.StringToDecimal(m_CurrencyString, out m_Value, m_OpsNumberFormatInfo);
+                    rc = MathUtils.StringToDecimal(value, out parsed, m_OpsNumberFormatInfo);
                 else
-                    MathUtils.StringToCurrency(m_CurrencyString, out m_Value, m_CurrentCurrencyDp, m_OpsNumberFormatInfo);
+                    rc = MathUtils.StringToCurrency(value, out parsed, m_CurrentCurrencyDp, m_OpsNumberFormatInfo);
+
+                if (rc == MathUtils.ToIntResult.OK)
+                {
+                    m_CurrencyString = value;
+                    m_Value = parsed;
+                }
             }
         }
         public Decimal Value
