@@ -378,7 +378,7 @@ namespace Elmetor.Ops.AutomatedTesting
 
         /// <summary>
         /// Each log line is the local time, then the indent of the current script file, then the
-        /// text.
+        /// text. Nothing is written when the log could not be created.
         /// </summary>
         private void Log(string s)
         {
@@ -388,7 +388,10 @@ namespace Elmetor.Ops.AutomatedTesting
                 indent = m_FileInfoStack.Peek().Indent;
             }
             string time = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss.fff");
-            m_Log.WriteLine(string.Format("{0} {1}{2}", time, indent, s));
+            if (m_Log != null)
+            {
+                m_Log.WriteLine(string.Format("{0} {1}{2}", time, indent, s));
+            }
         }
 
         private Stack<FileInfo> m_FileInfoStack = new Stack<FileInfo>();
