@@ -421,11 +421,12 @@ namespace Elmetor.Ops
                 // Availability is cleared before it is updated from the same notification, so both
                 // together rebuild it.
                 MenuItemAvailabilityFunctions.ClearMenuItemAvailabilityStatus(this);
+                MenuItemAvailabilityFunctions.UpdateMenuItemAvailabilityStatus(notificationInfo, this);
             }
 
             if (updateStatusBits)
             {
-                MenuItemAvailabilityFunctions.UpdateMenuItemAvailabilityStatus(notificationInfo, this);
+                HandleUpdateStatusBits();
             }
 
             if (notifyDatabaseRefresh)
