@@ -137,7 +137,9 @@ namespace Elmetor.Ops
 											// A reloaded application gets the same init event
 											// sequence as at startup. A failure there is logged
 											// and does not undo the swap.
-											tempEnv.ExecuteSimEvent((EventTypes)ROLLING_ADDEND_OFFSET, string.Empty, EventUtil.MustProcess((EventTypes)ROLLING_ADDEND_OFFSET), null);
+											EventTypes startSimEventType = (EventTypes)0;
+											string startSimEvent = new OpsStartSimEventArgs().GetSimEventInfo(ref startSimEventType);
+											tempEnv.ExecuteSimEvent(startSimEventType, startSimEvent, EventUtil.MustProcess(startSimEventType), null);
 											tempEnv.RaiseEvent(null, new OpsInitEventArgs());
 										}
 										catch (System.Exception exp)
