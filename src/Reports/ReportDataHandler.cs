@@ -509,13 +509,13 @@ namespace Elmetor.Ops.Reports
         }
 
         /// <summary>
-        /// Blocks the report only when the employee holds the runWithOpenChecks privilege and has
+        /// Blocks the report only when the employee lacks the runWithOpenChecks privilege and has
         /// an open check. The end-of-day report is never blocked here.
         /// </summary>
         private bool HasPrivilegeToRunWithOpenCheck(int reportNumber)
         {
             if (reportNumber != (int)Elmetor.LES.SimphonyConstants.WsAutosequenceClientReportNumber.RPT_EOD &&
-                m_CS.EmplSession.RolePrivileges.GetPrivilege(ReportPrivileges.runWithOpenChecks) &&
+                !m_CS.EmplSession.RolePrivileges.GetPrivilege(ReportPrivileges.runWithOpenChecks) &&
                 SignedInEmployeeHasOpenCheck())
             {
                 return false;

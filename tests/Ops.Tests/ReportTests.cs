@@ -89,6 +89,30 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// With the manager's role not allowed to run reports with checks open (a copy of the sample), the system sales
+        /// report is refused while a check of hers is open at a service total.
+        /// </summary>
+        [Fact]
+        public void ReportIsRefusedWithAnOpenCheckWithoutThePrivilege()
+        {
+            string data = Path.Combine(ShellSession.Folder, "Data", "DbRolePrivilegeSet.json");
+            string original = File.ReadAllText(data);
+            try
+            {
+                File.WriteAllText(data, original.Replace("\"runWithOpenChecks\": true,", string.Empty));
+                string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck +
+                    "MenuItem 102\nTenderMedia 3\nAdHocReport 39\nDialogOk\nSignOut\n");
+
+                Assert.Contains("? Request Error: INSUFFICIENT_PRIVILEGE_TO_RUN_WITH_OPEN_CHECK", printed);
+                Assert.Contains("< AdHocReport: INSUFFICIENT_PRIVILEGE_TO_RUN_WITH_OPEN_CHECK", printed);
+            }
+            finally
+            {
+                File.WriteAllText(data, original);
+            }
+        }
+
+        /// <summary>
         /// Custom report 1 (tender summary) run after the check closed prints the check count, the
         /// total and the net cash tendered.
         /// </summary>

@@ -1498,6 +1498,9 @@ namespace Elmetor.PosCore.DataStore.DbRecords
         public bool EditOriginalBarcode { get; set; }
         public bool EditOriginalMenuItemDefinition { get; set; }
         public bool IncrementCashierShiftWhenChangingJob { get; set; }
+        // Report privilege to run a report while the employee has checks open (ReportPrivileges.runWithOpenChecks), read by
+        // GetPrivilege under its name.
+        public bool runWithOpenChecks { get; set; }
         public bool IncrementCashierShiftWhenClockingIn { get; set; }
         public bool IncrementCashierShiftWhenClockingOut { get; set; }
         public bool IncrementEmployeeShiftWhenChangingJob { get; set; }
