@@ -255,9 +255,7 @@ namespace Elmetor.Ops.CashManagement
             }
 
             // Offline, a transfer between two receptacles of type Till, SafeLoan or ServerBank is
-            // routed by the source receptacle's type. Every other case is routed as Safe. The
-            // target-side check tests the source's ServerBank type a second time, so a ServerBank
-            // source satisfies both halves.
+            // routed by the source receptacle's type. Every other case is routed as Safe.
             CMReceptacleType operationReceptacleType =
                     (transferInfo.OP.OfflineState.IsOfflineState &&
                      (transferInfo.SourceReceptacleDetail.mReceptacleType == (int)CMReceptacleType.Till ||
@@ -265,7 +263,7 @@ namespace Elmetor.Ops.CashManagement
                       transferInfo.SourceReceptacleDetail.mReceptacleType == (int)CMReceptacleType.ServerBank) &&
                      (transferInfo.TargetReceptacleDetail.mReceptacleType == (int)CMReceptacleType.Till ||
                       transferInfo.TargetReceptacleDetail.mReceptacleType == (int)CMReceptacleType.SafeLoan ||
-                      transferInfo.SourceReceptacleDetail.mReceptacleType == (int)CMReceptacleType.ServerBank)) ?
+                      transferInfo.TargetReceptacleDetail.mReceptacleType == (int)CMReceptacleType.ServerBank)) ?
                     (CMReceptacleType)transferInfo.SourceReceptacleDetail.mReceptacleType :
                     CMReceptacleType.Safe;
 
