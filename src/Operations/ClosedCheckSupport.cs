@@ -96,11 +96,11 @@ namespace Elmetor.Ops.Operations
                     result = new CommandResult(EErrorIds.CheckReopened, gwCheck.total.ReopenedToCheckNum);
                 else if (BitUtils.CheckBit(gwCheck.total.Status, (int)CheckStatusBits.cidPaidAndStored))
                 {
-                    result = new CommandResult(EErrorIds.CheckAlreadyCallFirst, gwCheck.total.AddedToCheckNum);
+                    result = new CommandResult(EErrorIds.CheckAlreadyPaid, gwCheck.total.AddedToCheckNum);
                 }
                 else
                 {
-                    result = new CommandResult(EErrorIds.CheckAlreadyPaid, gwCheck.total.AddedToCheckNum);
+                    result = new CommandResult(EErrorIds.CheckAlreadyCallFirst, gwCheck.total.AddedToCheckNum);
                 }
                 AbortClosedCheckPickup();
                 return result;

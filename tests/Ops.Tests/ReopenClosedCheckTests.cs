@@ -74,5 +74,30 @@ DialogOk
             Assert.Equal(14.50m, reopened.SubTotal);
             Assert.NotEqual(closed.Guid.ToGuid(), reopened.Guid.ToGuid());
         }
+
+        /// <summary>
+        /// Check 1, service totalled, is added to check 2, which is service totalled in turn: reopening check 1 (added to
+        /// check 2, not paid) is refused with the number of check 2 to call first.
+        /// </summary>
+        [Fact]
+        public void CheckAddedToAnotherIsRefusedWithTheCheckToCallFirst()
+        {
+            string printed = ShellSession.Run(ShellSession.SignInAndBeginCheck + @"MenuItem 101
+TenderMedia 3
+BeginCheck
+DialogOk
+AsciiData 0 1
+AddTransferCheckByNumber
+DialogOk
+TenderMedia 3
+ReopenClosedCheck
+AsciiData 0 1
+DialogOk
+DialogOk
+DialogOk
+");
+            Assert.Contains("? Request Error: CheckAlreadyCallFirst 2", printed);
+            Assert.Contains("< ReopenClosedCheck: CheckAlreadyCallFirst", printed);
+        }
     }
 }
