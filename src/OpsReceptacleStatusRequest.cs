@@ -134,24 +134,26 @@ namespace Elmetor.Ops
                     Print();
                     break;
 
-                // Moving forward only refreshes the Next flag and leaves Previous as it was.
+                // Moving forward refreshes the Next flag and enables Previous.
                 case OpsCommandType.DialogNext:  // Moves highlite to next class
                     if (m_CashManagementStatus.CurrentClassIndex < m_CashManagementStatus.ClassList.Count()-1)
                     {
                         m_CashManagementStatus.CurrentClassIndex++;
                         // With three classes, moving from index 1 to 2 makes this false.
                         m_nextEnabled = m_CashManagementStatus.CurrentClassIndex < m_CashManagementStatus.ClassList.Count() - 1;
+                        m_previousEnabled = true;
                         OnPropertyChanged("CashManagementStatus");
                     }
 
                     break;
 
-                // Moving back only refreshes the Previous flag and leaves Next as it was.
+                // Moving back refreshes the Previous flag and enables Next.
                 case OpsCommandType.DialogPrev:
                     if (m_CashManagementStatus.CurrentClassIndex > 0)
                     {
                         m_CashManagementStatus.CurrentClassIndex--;
                         m_previousEnabled = m_CashManagementStatus.CurrentClassIndex > 0;
+                        m_nextEnabled = true;
                         OnPropertyChanged("CashManagementStatus");
                     }
                     break;

@@ -159,6 +159,32 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// With a second class (a copy of the sample with coupons), moving to the next class on the receptacle status
+        /// enables the previous one, and moving back enables the next one again.
+        /// </summary>
+        [Fact]
+        public void ReceptacleStatusMovesBackAfterNext()
+        {
+            string data = Path.Combine(ShellSession.Folder, "Data", "DbCmItem.json");
+            string original = File.ReadAllText(data);
+            try
+            {
+                File.WriteAllText(data, original.Replace("\"CurrencyObjNum\": 1 }",
+                    "\"CurrencyObjNum\": 1 },\n  { \"CmItemID\": 2, \"ObjectNumber\": 2, \"Name\": \"Coupons\", \"CurrencyObjNum\": 0 }"));
+                string printed = ShellSession.Run(ShellSession.SignIn +
+                    "ViewReceptacleStatus\nDialogNext\n@PreviousEnabled\nDialogPrev\n@NextEnabled\nDialogOk\nSignOut\n");
+
+                Assert.Contains("< ViewReceptacleStatus: OK", printed);
+                Assert.Contains("= PreviousEnabled: True", printed);
+                Assert.Contains("= NextEnabled: True", printed);
+            }
+            finally
+            {
+                File.WriteAllText(data, original);
+            }
+        }
+
+        /// <summary>
         /// Employee 3's server bank (50.00) is counted at its start amount and closed.
         /// </summary>
         [Fact]
