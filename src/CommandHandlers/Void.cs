@@ -1213,10 +1213,8 @@ namespace Elmetor.Ops.CommandHandlers
             {
                 if (item.ItemObjectNumber == miDtl.ItemObjectNumber)
                 {
-                    // Removes the first detail item with the same object number. The loop stops
-                    // right after, so the collection is not changed while it is still being
-                    // enumerated.
-                    CS.GuestCheck.Detail.Items.Remove(item);
+                    // Only a check: the detail is left as it is, since the void itself takes the
+                    // voided line off, and only once it is allowed.
                     return CommandResult.Success;
                 }
             }

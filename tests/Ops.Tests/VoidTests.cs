@@ -3,6 +3,7 @@ using Elmetor.Ops.Void;
 using Elmetor.PosCore.Checks;
 using Elmetor.PosCore.DataStore.DbRecords;
 using Elmetor.PosCore.DataStore.DbRecords.DbKey;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Ops.Tests
@@ -81,6 +82,21 @@ namespace Ops.Tests
             string posted = ShellSession.PostedChecks();
             Assert.Contains("\"SubTotal\": 2.25,", posted);
             Assert.Contains("\"Due\": 0.00,", posted);
+        }
+
+        /// <summary>
+        /// A waste check of fries, burger (with its cheese) and fries, each with its waste reason: the second fries
+        /// (detail line 6) selected and voided takes only that line off; the first fries and the burger stay.
+        /// </summary>
+        [Fact]
+        public void WasteVoidTakesOffOnlyTheSelectedLine()
+        {
+            string printed = ShellSession.Run(ShellSession.SignIn + string.Join("\n",
+                "DeclareWaste", "DialogOk", "MenuItem 102", "AsciiData 0 1", "DialogOk", "MenuItem 101", "AsciiData 0 1", "DialogOk",
+                "MenuItem 102", "AsciiData 0 1", "DialogOk", "DetailSelected 6", "Void", "TenderMedia 3", ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Matches(new Regex(@"Fries 3.00\r?\nBurger 8.50\r?\n  Cheese 0.75\r?\nSubtotal 12.25"), printed);
         }
     }
 }
