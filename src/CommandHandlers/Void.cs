@@ -525,7 +525,9 @@ namespace Elmetor.Ops.CommandHandlers
             }
             OP.LastAction = new Elmetor.Ops.State.ActionVoid(OP.Text, deepCopyOfEntry, CS.BaseCurrencyDp, OP.OpsNumberFormatInfo);
 
-            return CommandResult.Success;
+            // A change entry that could not be voided is reported, after the totals of the tender
+            // already voided are brought up to date.
+            return result;
         }
 
         private void VoidFireNowItems(Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem selectedDetail, List<Elmetor.PosCore.DataStore.DbRecords.CheckDetailItem> voidList)
