@@ -1073,12 +1073,14 @@ namespace Elmetor.Ops.CommandHandlers
                     }
 
                 }
-                // These run once per detail entry, but they add the same sorted detail's discounts
-                // and fees each time. An entry holding several detail items can therefore queue
-                // the same sub-items more than once. Insert(0, ...) puts the newest additions at
-                // the front of the list.
-                AddItemDiscounts(sortedDetail, voidSubList);
-                AddFees(sortedDetail, voidSubList);
+                // The sorted detail's discounts and fees belong to the whole entry, so they are
+                // queued once, with its first voidable detail item, however many it holds.
+                // Insert(0, ...) puts the newest additions at the front of the list.
+                if (voidList.Count == 0)
+                {
+                    AddItemDiscounts(sortedDetail, voidSubList);
+                    AddFees(sortedDetail, voidSubList);
+                }
                 voidList.Add(item);
             }
             return CommandResult.Success;
