@@ -108,7 +108,7 @@ namespace Elmetor.Ops.CommandHandlers
                     foreach (CheckDetailItem checkDetailItem in _autoVoidList)
                     {
                         checkDetailItem.ExtensibilityData = new DbExtensibilityDataDetailList();
-                        Elmetor.Ops.Void.Voider voider = new Elmetor.Ops.Void.Voider(checkDetailModifierUtilityData.CheckSession, checkDetailModifierUtilityData.OpsProcessor, checkDetailModifierUtilityData.DataStoreClient, OpsVoidReason.Charity);
+                        Elmetor.Ops.Void.Voider voider = new Elmetor.Ops.Void.Voider(checkDetailModifierUtilityData.CheckSession, checkDetailModifierUtilityData.OpsProcessor, checkDetailModifierUtilityData.DataStoreClient, OpsVoidReason.Cancel);
                         voider.VoidOrErrorCorrectAll(checkDetailItem, true);
                     }
 
