@@ -133,7 +133,7 @@ namespace Elmetor.Ops.AutomatedTesting
 
         /// <summary>
         /// Executes one script line per call. Returns false when playback is not running, has
-        /// finished, or was aborted by an unknown keyword.
+        /// finished, or was aborted by an unknown keyword or an included file that cannot be opened.
         /// </summary>
         public bool Step()
         {
@@ -176,7 +176,14 @@ namespace Elmetor.Ops.AutomatedTesting
                 }
                 if (fileInfo.Command == "file")
                 {
-                    return DoFile(fileInfo.RestOfLine, fileInfo.Indent + "  ");
+                    // An included file that cannot be opened aborts the whole run, like an unknown
+                    // keyword.
+                    if (DoFile(fileInfo.RestOfLine, fileInfo.Indent + "  "))
+                    {
+                        return true;
+                    }
+                    CleanUp();
+                    return false;
                 }
                 // An unknown keyword aborts the whole run: every open file is closed and the log
                 // is ended.

@@ -83,5 +83,33 @@ namespace Ops.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// A silent test that includes a file that is not there: the run is aborted at the include, so the
+        /// line after it is not played and the test's log ends.
+        /// </summary>
+        [Fact]
+        public void MissingIncludedFileAbortsTheTest()
+        {
+            string script = Path.Combine(ShellSession.Folder, "Test98.txt");
+            File.WriteAllText(script, "# !SILENT!\nfile Missing98.txt\n# !TEST-ABOUT! after\n");
+            try
+            {
+                ShellSession.Run("AutoTestRun 98\nTimer\nTimer\nTimer\nTimer\n");
+
+                string log = File.ReadAllText(Directory.GetFiles(ShellSession.Folder, "AutoTestLog*.txt").Single());
+                Assert.Contains("Error Opening Missing98.txt", log);
+                Assert.Contains("Test98.txt Aborted", log);
+                Assert.DoesNotContain("after Purpose", log);
+            }
+            finally
+            {
+                File.Delete(script);
+                foreach (string file in Directory.GetFiles(ShellSession.Folder, "AutoTestLog*.txt"))
+                {
+                    File.Delete(file);
+                }
+            }
+        }
     }
 }
