@@ -283,11 +283,11 @@ namespace Elmetor.Ops.PMC.Support.Network
                         var logEntry = new CommunicationsLogEntry();
                         logEntry.Base = entry;
                         // Web addresses are cut down to host and port so the Remote column stays
-                        // short; a string that starts with "http" but is not a valid URI makes the
-                        // Uri constructor throw.
-                        if (entry.RemoteAddress.ToLower().StartsWith("http"))
+                        // short; a string that starts with "http" but is no URI with a host, such as
+                        // a host name "httpgw", is shown as it is.
+                        Uri uri;
+                        if (entry.RemoteAddress.ToLower().StartsWith("http") && Uri.TryCreate(entry.RemoteAddress, UriKind.Absolute, out uri) && uri.Host.Length > 0)
                         {
-                            Uri uri = new Uri(entry.RemoteAddress);
                             logEntry.RemoteAddress = uri.Host + ":" + uri.Port;
                         }
                         else
