@@ -404,9 +404,9 @@ namespace Elmetor.Ops.Common
 		/// </summary>
 		public IEnumerator<T> GetEnumerator()
 		{
-			// Enumeration yields the whole page buffer, including default entries for empty slots
-			// on a partial page.
-			return m_arrPage != null ? ((IEnumerable<T>)m_arrPage).GetEnumerator() : null;
+			// Enumeration yields the items of the current page only, not the empty slots of a
+			// partial page.
+			return m_arrPage != null ? m_arrPage.Take(PageItemCount).GetEnumerator() : null;
 		}
 
 		/// <summary>
@@ -414,7 +414,7 @@ namespace Elmetor.Ops.Common
 		/// </summary>
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			return m_arrPage != null ? ((IEnumerable)m_arrPage).GetEnumerator() : null;
+			return m_arrPage != null ? m_arrPage.Take(PageItemCount).GetEnumerator() : null;
 		}
 		#endregion ICollection methods
 

@@ -44,5 +44,20 @@ namespace Ops.Tests
             Assert.Equal(1, items.CurrentPage);
             Assert.Equal(Enumerable.Range(1, 10), items);
         }
+
+        [Fact]
+        public void AShortLastPageEnumeratesOnlyItsItems()
+        {
+            var items = new PagingCollection<int>(Enumerable.Range(1, 12));
+            Assert.True(items.NextPage());
+
+            Assert.Equal(new[] { 11, 12 }, items);
+            int rows = 0;
+            foreach (object row in (System.Collections.IEnumerable)items)
+            {
+                rows++;
+            }
+            Assert.Equal(2, rows);
+        }
     }
 }
