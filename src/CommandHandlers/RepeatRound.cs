@@ -260,9 +260,7 @@ namespace Elmetor.Ops.CommandHandlers
                     {
                         if (refe is DbReferenceDetail)
                         {
-                            // This sets the link on the source detail itself, not on the
-                            // reference.
-                            detail.ParentDetailLink = lastItem.DetailLink;
+                            refe.ParentDetailLink = lastItem.DetailLink;
                             CS.GuestCheck.Detail.AddReference(lastItem as DbMenuItemDetail, refe as DbReferenceDetail);
                         }
                     }
