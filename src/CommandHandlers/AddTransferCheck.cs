@@ -859,9 +859,13 @@ namespace Elmetor.Ops.CommandHandlers
                 ListOfQuebecSRMReferences.MergeSRMReferencesList(ref this.CS.GuestCheck, addFromCheck);
             }
             AppOfflineInfo appOfflineInfoFeature;
-            // The posting result is not checked. appOfflineInfoFeature is reused when the source
-            // check is closed below.
-            PostTotalsForAddCheckorTransferCheck(check, out appOfflineInfoFeature, true);
+            // A posting failure stops the add before the merge. appOfflineInfoFeature is reused
+            // when the source check is closed below.
+            PosCoreResult postResult = PostTotalsForAddCheckorTransferCheck(check, out appOfflineInfoFeature, true);
+            if (postResult.IsFailed)
+            {
+                return new CommandResult(postResult);
+            }
 
             addFromCheck.ChangeOrderType(CS.RvcParm.OrderTypes.GetById(DS, addFromCheck.OrderTypeID));
             addFromCheck.CheckEmployee = DS.ReadEmployeeByID(addFromCheck.EmployeeID);
