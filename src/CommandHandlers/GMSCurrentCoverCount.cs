@@ -102,9 +102,10 @@ namespace Elmetor.Ops.CommandHandlers
                     if (OP.DiningTableStatusList.ContainsKey((int)diningTable.DiningTableID))
                     {
                         OpsProcessor.DiningTableStatusList[(int)diningTable.DiningTableID].mCurrentCoverCount = currentCoverCount;
-                        // Reloads the table onto the current guest check for each table found in
-                        // the status cache.
-                        CS.GuestCheck.SetDiningTable(DS, OP.CurrentWsRvcId, diningTable.DiningTableID.Value, OP.CurrentLangId);
+                        // Reloads the table onto the current guest check when the check is open at
+                        // this table (SetDiningTable takes the table's number).
+                        if (CS.GuestCheck.CheckTransactionIsActive && CS.GuestCheck.DiningTableNum == tableSummaryEntry.TableNumber)
+                            CS.GuestCheck.SetDiningTable(DS, OP.CurrentWsRvcId, tableSummaryEntry.TableNumber, OP.CurrentLangId);
                     }
                 }
             }

@@ -324,6 +324,36 @@ namespace Ops.Tests
         }
 
         /// <summary>
+        /// Covers set on table 2 (its status kept from an earlier start) leave the workstation's check alone: a check begun
+        /// afterwards with no table, and a check open at table 1 while they are set, are posted without table 2.
+        /// </summary>
+        [Fact]
+        public void CoversSetOnAnotherTableLeaveTheCheckAtItsTable()
+        {
+            ShellSession.Run(ShellSession.SignIn + "DiningTableOpen 0 2\nSignOut\n");
+            string printed = ShellSession.RunOnLastOutput(ShellSession.SignIn + string.Join("\n",
+                "GMSCurrentCoverCount 0 2 {5}",
+                "BeginCheck",
+                "DialogOk",
+                "MenuItem 101",
+                "TenderMedia 3",
+                "BeginCheckByTable 0 1",
+                "DialogOk",
+                "MenuItem 101",
+                "GMSCurrentCoverCount 0 2 {6}",
+                "TenderMedia 3",
+                "SignOut",
+                ""));
+
+            ShellSession.AssertAllSucceeded(printed);
+            Assert.Matches("MsgCGwUpdateDiningTableGMSCurrentCoverCount\t[^\n]*\"mDiningTableDbId\":2,[^\n]*\"mGMSCurrentCoverCount\":6,", Posted());
+            string posted = ShellSession.PostedChecks();
+            Assert.Equal(2, Regex.Matches(posted, "\"CheckNumber\": ").Count);
+            Assert.Contains("\"DiningTableID\": 1,", posted);
+            Assert.DoesNotContain("\"DiningTableID\": 2,", posted);
+        }
+
+        /// <summary>
         /// A cookie (kitchen display course 2 in the sample) is ordered on a check at table 2 and service totalled: the
         /// course is posted for the table.
         /// </summary>
