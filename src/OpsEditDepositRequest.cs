@@ -400,10 +400,11 @@ namespace Elmetor.Ops
                 if (this.OpsContext.OpsProcessor.RunRequest(l_numReq))
                 {
                     // A result of 0 is treated as no entry, so the stored phone is left unchanged
-                    // and cannot be cleared from this keyboard.
+                    // and cannot be cleared from this keyboard. The phone is kept as typed (Text),
+                    // so its leading zeros stay.
                     if (l_numReq.Value != 0)
                     {
-                        this.CustomerPhone = Convert.ToString(l_numReq.Value);
+                        this.CustomerPhone = l_numReq.Text;
                         this.SetBuffer(this.CustomerPhone);
                     }
                 }
@@ -422,7 +423,7 @@ namespace Elmetor.Ops
                 {
                     if (l_numReq.Value != 0)
                     {
-                        this.CustomerAltPhone = Convert.ToString(l_numReq.Value);
+                        this.CustomerAltPhone = l_numReq.Text;
                         this.SetBuffer(this.CustomerAltPhone);
                     }
                 }
