@@ -890,12 +890,12 @@ namespace Elmetor.Ops
             {
                 if (!keyboardData.Read(out number, NumberRange.EMPLOYEE_ID, OpsNumberFormatInfo))
                 {
-                    AuthenticationRecord mr = new AuthenticationRecord();
-                    mr.AuthenticationType = EAuthenticationTypeIds.EMPLOYEE_ID;
-                    mr.AuthenticationID = number.ToString();
-                    m_AuthenticationType.Add(mr);
                     return keyboardData.LastReadResult;
                 }
+                AuthenticationRecord mr = new AuthenticationRecord();
+                mr.AuthenticationType = EAuthenticationTypeIds.EMPLOYEE_ID;
+                mr.AuthenticationID = number.ToString();
+                m_AuthenticationType.Add(mr);
                 keyboardData.Clear();
             }
             else
