@@ -353,9 +353,8 @@ namespace Elmetor.Ops
                 // cannot be cleared through this prompt.
                 if (OpsContext.OpsProcessor.RunRequest(_dialog2) && _dialog2.Value != 0)
                 {
-                    // Stored as the digits of the number, so leading zeros typed by the user are
-                    // not kept.
-                    CustomerPhone = Convert.ToString(_dialog2.Value);
+                    // Stored as typed (Text), so leading zeros typed by the user are kept.
+                    CustomerPhone = _dialog2.Text;
                     SetBuffer(CustomerPhone);
                 }
             }
@@ -370,7 +369,7 @@ namespace Elmetor.Ops
                 _dialog2.BufferLength = 14;
                 if (OpsContext.OpsProcessor.RunRequest(_dialog2) && _dialog2.Value != 0)
                 {
-                    CustomerAltPhone = Convert.ToString(_dialog2.Value);
+                    CustomerAltPhone = _dialog2.Text;
                     SetBuffer(CustomerAltPhone);
                 }
             }

@@ -98,15 +98,15 @@ namespace Ops.Tests
             "PopupAlphaNumericKeyboard 0 @FirstName\nAsciiData 0 Ada\nDialogOk\n" +
             "PopupAlphaNumericKeyboard 0 @LastName\nAsciiData 0 Byron\nDialogOk\n" +
             "PopupAlphaNumericKeyboard 0 @Address\nAsciiData 0 1 Main Street\nDialogOk\n" +
-            "PopupNumericKeyboard 0 @Phone\nAsciiData 0 5551234\nDialogOk\n" +
+            "PopupNumericKeyboard 0 @Phone\nAsciiData 0 05551234\nDialogOk\n" +
             "DialogOk\n" +
             "AsciiData 0 25.00\nPayment 1 Cash:Cash\n";
 
         /// <summary>
         /// Orders a cooler rental, applies a deposit for it with the guest's name, address and phone
         /// (each typed through the field's keyboard) and pays the check: the deposit is posted with
-        /// the check and found again by its id (iteration 1, month, day, check 1), and its chit
-        /// prints the guest and the 25.00 held.
+        /// the check, the phone as typed (its leading zero kept), and found again by its id
+        /// (iteration 1, month, day, check 1), and its chit prints the guest and the 25.00 held.
         /// </summary>
         [Fact]
         public void DepositAppliedForARentalIsPostedAndFoundAgain()
@@ -128,7 +128,10 @@ namespace Ops.Tests
             ShellSession.AssertAllSucceeded(printed);
             Assert.Contains("= stacked Operations.Deposit.RefundDeposit", printed);
             Assert.Contains("[printer chit] 1 ada byron 25.00 0.00", printed.ToLowerInvariant());
-            Assert.Contains("\"Payment\": 25.00,", ShellSession.PostedChecks());
+            string posted = ShellSession.PostedChecks();
+            Assert.Contains("\"Payment\": 25.00,", posted);
+            // the phone is kept as typed, with its leading zero
+            Assert.Contains("mPhoneNumber1\\\":\\\"05551234\\\"", posted);
         }
 
         /// <summary>
